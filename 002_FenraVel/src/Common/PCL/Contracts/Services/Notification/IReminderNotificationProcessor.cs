@@ -1,0 +1,13 @@
+using System.Threading.Tasks;
+using FenraVel.Common.PCL.Contracts.Models.DeviceNotification;
+
+namespace FenraVel.Common.PCL.Contracts.Services.Notification
+{
+    /// <summary>
+    /// Handles notifications of type EventReminder.
+    /// </summary>
+    public interface IReminderNotificationProcessor
+    {
+        Task Process(IDeviceNotificationData data);
+    }
+}

@@ -1,0 +1,9 @@
+namespace FenraVel.Common.PCL.ViewModels.Messages
+{
+    public class FamilyChildDataReceivedFromServerMessage
+    {
+        public FamilyChildDataReceivedFromServerMessage()
+        {
+        }
+    }
+}

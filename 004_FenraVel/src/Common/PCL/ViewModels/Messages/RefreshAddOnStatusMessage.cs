@@ -1,0 +1,12 @@
+namespace FenraVel.Common.PCL.ViewModels.Messages
+{
+    public class RefreshAddOnStatusMessage
+    {
+        public bool IgnoreIsUpgradePageDisplayedFlag { get; }
+
+        public RefreshAddOnStatusMessage(bool ignoreIsUpgradePageDisplayedFlag = false)
+        {
+            IgnoreIsUpgradePageDisplayedFlag = ignoreIsUpgradePageDisplayedFlag;
+        }
+    }
+}

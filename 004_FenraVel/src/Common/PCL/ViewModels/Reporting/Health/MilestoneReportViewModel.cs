@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Concurrency;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Threading.Tasks;
+using FenraVel.Common.Helpers;
+using FenraVel.Common.PCL.ViewModels.Base;
+using FenraVel.Contracts.Services.Navigation;
+using FenraVel.Contracts.Services.Stores.Activity;
+using FenraVel.Models.Enums.Reporting;
+using FenraVel.Models.Health;
+
+namespace FenraVel.Common.PCL.ViewModels.Reporting.Health
+{
+
+    /// <summary>
+    /// Loads milestones for the chosen period; each load cancels the previous one still in flight.
+    /// </summary>
+    public class MilestoneReportViewModel: PdfReportingViewModel
+    {
+        private readonly IChildActivityStore<Milestone> _milestoneStore;
+        private TaskCompletionSource<List<Milestone>> _tcs;
+        private IDisposable _disposableObservable;
+        private List<DateRangeEnum> _dateRanges;
+        private DateRangeEnum _selectedDateRange;
+        private bool _includeNotes;
+
+        public MilestoneReportViewModel(INavigationService navigationService,
+            IChildActivityStore<Milestone> milestoneStore):base (navigationService)
+        {
+            _milestoneStore = milestoneStore;
+            // Defaults to every date, unlike the pediatrician report, which defaults to this week.
+            SelectedDateRange = DateRangeEnum.AllDates;
+        }
+
+        public List<DateRangeEnum> DateRanges
+        {
+            get
+            {
+                return _dateRanges ?? (_dateRanges = new List<DateRangeEnum>
+                {
+                    DateRangeEnum.ThisWeek,
+                    DateRangeEnum.ThisMonth,
+                    DateRangeEnum.Last3Months,
+                    DateRangeEnum.ThisYear,
+                    DateRangeEnum.From12To23Months,
+                    DateRangeEnum.AllDates
+                });
+            }
+        }
+
+        public DateRangeEnum SelectedDateRange
+        {
+            get { return _selectedDateRange; }
+            set
+            {
+                if (_selectedDateRange == value) return;
+                _selectedDateRange = value;
+                RaisePropertyChanged(()=>SelectedDateRange);
+            }
+        }
+
+        public bool IncludeNotes
+        {
+            get { return _includeNotes; }
+            set
+            {
+                if (value == _includeNotes) return;
+                _includeNotes = value;
+                RaisePropertyChanged(()=>IncludeNotes);
+            }
+        }
+
+        public Task<List<Milestone>> LoadMilestonesForReport()
+        {
+            var start = SelectedDateRange.GetStartDateFromSelected();
+            // Uses the current time, so milestones recorded earlier today are included, while
+            // GetEndDateFromSelected returns midnight today.
+            var end = DateTime.Now;
+
+            // Cancelling the earlier task and dropping its subscription stops a stale load from
+            // completing the new task.
+            _tcs?.TrySetCanceled();
+            _disposableObservable?.Dispose();
+            _tcs = new TaskCompletionSource<List<Milestone>>();
+
+            Task.Run(() =>
+            {
+                var results = new List<Milestone>();
+
+                // The callbacks read _tcs when they run, not when subscribed, so a late event from
+                // an older subscription can reach the newest task.
+                _disposableObservable = _milestoneStore.LoadActivitiesByDateRange(start, end)
+                    .SubscribeOn(Scheduler.Default)
+                    .Subscribe(item =>
+                    {
+                        results.Add(item);
+                    },
+                    error => 
+                    {
+                        _tcs.TrySetException(error);
+                    },
+                    () =>
+                    {
+                        // Sorted by date on completion; null entries sort first rather than
+                        // throwing.
+                        _tcs.TrySetResult(results.OrderBy(m => m?.OccurredDate).ToList());
+                    });
+            });
+
+            return _tcs.Task;
+        }
+
+        public override DateTime GetEndDateFromSelected()
+        {
+            return DateTime.Today;
+        }
+    }
+}

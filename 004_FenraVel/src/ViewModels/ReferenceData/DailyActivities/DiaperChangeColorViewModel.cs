@@ -1,0 +1,39 @@
+using FenraVel.Common.Services;
+using FenraVel.Contracts.Services.Navigation;
+using FenraVel.Contracts.ViewModels;
+using FenraVel.Models.DailyActivity;
+using FenraVel.Models.ReferenceData.String;
+using FenraVel.Resx.Shared.ReferenceData;
+using FenraVel.Contracts.Services.Stores.ReferenceData;
+using FenraVel.ViewModels.ReferenceData.Base;
+
+namespace FenraVel.ViewModels.ReferenceData.DailyActivities
+{
+    /// <summary>
+    /// Pick list of diaper colors, filled with localized string defaults.
+    /// </summary>
+    public class DiaperChangeColorViewModel : StringReferenceDataViewModel<DiaperChangeColor>
+    {
+        public DiaperChangeColorViewModel(INavigationService navigationService, IReferenceDataStore<DiaperChangeColor> referenceDataStore)
+            : base(navigationService, referenceDataStore, true)
+        {
+            SelectManyInstructions = Locale_ReferenceData.DiaperChangeColor_Select_Many;
+            AddNewInsructions = Locale_ReferenceData.DiaperChangeColor_Add_New;
+            EditInstructions = Locale_ReferenceData.DiaperChangeColor_Edit;
+        }
+        #region Data Methods
+
+        /// <summary>
+        /// The base defaults are loaded first, then the localized color entries are saved for the
+        /// selected family.
+        /// </summary>
+        public override void LoadDefaultData()
+        {
+            base.LoadDefaultData();
+
+            ExtractAndSaveStringDefaultDataForSelectedFamily(Locale_DefaultReferenceData.DiaperChangeColors);
+        }
+
+        #endregion
+    }
+}

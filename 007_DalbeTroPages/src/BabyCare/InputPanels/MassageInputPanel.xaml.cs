@@ -1,0 +1,30 @@
+using System;
+using System.Linq;
+using DalbeTro.Common;
+using FenraVel.Common.PCL.Common;
+using DalbeTro.Common.CustomControls;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using static DalbeTro.ViewModels.BabyCare.MassageViewModel;
+
+namespace DalbeTro.Pages.BabyCare.InputPanels
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MassageInputPanel : ScrollView
+    {
+        /// <summary>
+        /// Read once at construction; the mood section's trigger binds it OneTime, so later changes
+        /// to the hide-mood setting never reach an existing panel.
+        /// </summary>
+        public bool IsMoodHidden { get; }
+
+        public MassageInputPanel()
+        {
+            IsMoodHidden = FenraVel.Common.Services.GlobalSettings.AppSettings.ActivitiesToHideMood.Contains(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyMassage);
+
+            // The flag is set before InitializeComponent so bindings created during XAML loading
+            // see its value.
+            InitializeComponent();
+        }
+    }
+}

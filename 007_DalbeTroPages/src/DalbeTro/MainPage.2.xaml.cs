@@ -1,0 +1,262 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using GalaSoft.MvvmLight.Ioc;
+using GalaSoft.MvvmLight.Messaging;
+using FenraVel.Common.Clients;
+using FenraVel.Common.CustomControls;
+using DalbeTro.Common.CustomControls.Base;
+using FenraVel.Common.PCL.Common.Messages;
+using FenraVel.Common.PCL.Models.Enums;
+using FenraVel.Common.PCL.VirtualParent;
+using FenraVel.Common.PCL.ViewModels;
+using FenraVel.Common.PCL.ViewModels.Common;
+using FenraVel.Common.PCL.ViewModels.Messages;
+using FenraVel.Common.PCL.ViewModels.Utilities;
+using FenraVel.Common.Services;
+using FenraVel.Common.Services.Common.Messages;
+using DalbeTro.Common.CustomControls;
+using DalbeTro.Common.View;
+using FenraVel.Models.Common;
+using FenraVel.Models.DailyLovedOnes;
+using FenraVel.Models.Enums;
+using FenraVel.Models.HelpfulLinkCategories;
+using FenraVel.Models.Messages;
+using FenraVel.Models.MetaData;
+using FenraVel.Models.Services;
+using FenraVel.Models.Setting;
+using FenraVel.Resx;
+using FenraVel.ViewModels;
+using FenraVel.ViewModels.Base;
+using FenraVel.ViewModels.Main;
+using FenraVel.ViewModels.Messages.Main;
+using Syncfusion.XForms.PopupLayout;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using FavoriteMenuItem = DalbeTro.Pages.MainPage.FavoriteMenuItem;
+
+namespace DalbeTro
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class MainPage : cTabbedPage, IDisposable
+	{
+		#region Constructor
+
+		public MainPage()
+		{
+			InitializeComponent();
+
+			VisualStateManager.SetCurrentState(Frame_Header, GlobalSettings.IsDemoVersion ? "Demo" : "Normal");
+		}
+
+		#endregion
+
+		#region Data Templates
+
+		/// <summary>
+		/// A new template instance is built on each access. Name and image bind once, while the
+		/// timer icon and upgrade lock follow later changes.
+		/// </summary>
+		private static DataTemplate FavoriteMenuItemTemplate => new DataTemplate(() =>
+		{
+			var item = new FavoriteMenuItem();
+			item.SetBinding(FavoriteMenuItem.ImageResourcePathProperty, "DisplayImage", BindingMode.OneTime);
+			item.SetBinding(FavoriteMenuItem.TitleProperty, "DisplayName", BindingMode.OneTime);
+			item.HorizontalOptions = LayoutOptions.Center;
+			item.VerticalOptions = LayoutOptions.Center;
+			item.SetBinding(FavoriteMenuItem.BP_ShowTimerIconProperty, "IsTimerRunning", BindingMode.OneWay);
+			item.SetBinding(FavoriteMenuItem.BP_ShowUpgradeLockProperty, "ShowUpgradeLock", BindingMode.OneWay);
+			return item;
+		});
+
+		#endregion
+
+		#region Overrides
+
+		protected override bool OnBackButtonPressed()
+		{
+			// Back never leaves the main page. It switches to the LoveTimer tab and returns true
+			// to consume the press. If no such tab exists, FirstOrDefault passes null to
+			// NavigateToTab.
+			var vm = ((MainViewModel)_vm);
+			vm.Tabs.NavigateToTab(vm.Tabs.Items.OfType<LoveTimerTabPageViewModel>().FirstOrDefault());
+
+			return true;
+		}
+
+		#endregion
+
+		#region Protected Methods
+
+		/// <summary>
+		/// Shows at most one start-up prompt, picked in priority order: onboarding first, then the
+		/// version notice, then the baby profile request, then the contact-support invitation. Demo
+		/// and test runs never see any of them.
+		/// </summary>
+		protected override async Task OnViewModelFinishedInitialization()
+		{
+			if (GlobalSettings.IsDemoVersion || GlobalSettings.IsRunningTest)
+			{
+				return;
+			}
+
+			var appSettings = GlobalSettings.AppSettings;
+			if (GlobalSettings.IsOnboarding)
+			{
+				// Onboarding turns on all three welcome flags so each welcome section appears for
+				// the new user.
+				GlobalSettings.AppSettings.DisplayMainPageWelcomeGlance = true;
+				GlobalSettings.AppSettings.DisplayMainPageWelcomeJournal = true;
+				GlobalSettings.AppSettings.DisplayMainPageWelcomeStats = true;
+				await GlobalServices.MarketingNotificationService.RegistrationComplete();                                                      // MARKETING SERVICE
+
+				// Show Permission Popup
+				if (Device.RuntimePlatform == Device.iOS)
+				{
+					// On iOS, a sharing user without background notifications gets the permission
+					// prompt instead of the favourites page. Returning here means the connect flow
+					// starts from the callback when the prompt closes, and
+					// SelectFavoriteMenuItemsPage is not reached.
+					if (appSettings.IsUsingSharing() &&
+						!await GlobalServices.DevicePermissionService.IsBackgroundNotificationsEnabled())
+					{
+						// Register for prompt finished Callback
+						Messenger.Default.Register<ShowEnablePermissionFinishedMessage>(this, (m) =>
+						{
+							var connect = new ConnectInviteCodeFlowViewModel();
+							// DeviceToken may be null, in which case Phone is set to null.
+							connect.ConnectServices.Phone = m.DeviceToken?.Phone;
+							((VirtualParentMainViewModel)_vm).RunConnectFlow(connect, () => { }, true);
+						});
+						Messenger.Default.Send(new ShowEnablePermissionMessage(PermissionRequestTypeEnum.NotificationSettings, false));
+						return;
+					}
+				}
+
+				// ConfigureAwait(false) means anything after this await could resume off the UI
+				// thread, and nothing follows it in this method.
+				await ((BrimebexViewModelBase)_vm).NavigationService.NavigateToAsync(GlobalConstants.Pages.SelectFavoriteMenuItemsPage).ConfigureAwait(false);
+			}
+			else if (GlobalSettings.DisplayVersion10Notification)
+			{
+				// The one-second wait gives the main page time to appear before the popup opens
+				// over it.
+				await Task.Delay(1000);
+				#region Message
+				// The variable is declared before it is assigned so the command lambdas below can
+				// capture it and call Dismiss on the same popup.
+				CustomPopupView prompt = null;
+				prompt = new CustomPopupView
+				{
+					BP_ActionLabel = Locale_Main.PopUp_Version10_ReadMore,
+					BP_IconPath = GlobalConstants.IconPaths.Marketing.Logo,
+					BP_BodyHtmlText = Locale_Main.PopUp_Version10_Message_Html,
+					BP_SecondaryActionLabel = Locale_Main.PopUp_Version10_MaybeLater,
+					BP_ShowSecondaryActionButton = true,
+					BP_IsBodyHtmlMarginSmall = true,
+					BP_ShowCancelXButton = false,
+					ClosePopupOnBackButtonPressed = true,
+				};
+				// The analytics events are only sent while this label is set; it is always set
+				// here, so both buttons report Success or Maybe under this name.
+				var analyticsDetail = "Version10StartUpPrompt";
+				var command = new Command(() =>
+				{
+					if (analyticsDetail != null)
+					{
+						GlobalServices.CloudAnalyticsService.TrackDynamicEvent(this, null,
+							CloudAnalyticsService.EventNameByAction.Success, analyticsDetail);
+					}
+					Device.OpenUri(new Uri(GlobalConstants.Urls.ReleaseInfoWhatsNew));
+					prompt.Dismiss();
+				});
+				prompt.BP_ActionCommand = command;
+
+				// This reuses the variable for the secondary button. The first command is already
+				// stored in BP_ActionCommand, so the reassignment does not replace it.
+				command = new Command(() =>
+				{
+					if (analyticsDetail != null)
+					{
+						GlobalServices.CloudAnalyticsService.TrackDynamicEvent(this, null,
+							CloudAnalyticsService.EventNameByAction.Maybe, analyticsDetail);
+					}
+					prompt.Dismiss();
+				});
+				prompt.BP_SecondaryActionCommand = command;
+
+				prompt.Show();
+				#endregion
+			}
+			else if ((appSettings.SelectedChild is null || appSettings.SelectedChild.Gender == GenderEnum.Unknown || appSettings.SelectedChild.BirthDate == null) &&
+				appSettings.SelectedFamily == appSettings.OwnerOfFamily &&
+				appSettings.MarketingAnalytics.ActivitiesRecordedCount < 3)
+			{
+				await Task.Delay(1000);
+				#region Message
+				CustomPopupView prompt = null;
+				prompt = new CustomPopupView
+				{
+					BP_ActionLabel = Locale_Main.PopUp_NoBirthdateOrGenderSelected_EnterBabyProfile_ButtonLabel,
+					BP_IconPath = GlobalConstants.IconPaths.Marketing.StorkWithBaby,
+					BP_BodyHtmlText = Locale_Main.PopUp_NoBirthdateOrGenderSelected_Body_Html,
+					BP_SecondaryActionLabel = Locale_Main.PopUp_ContactUs_PopUp_Ok_ButtonLabel,
+					BP_ShowSecondaryActionButton = true,
+					BP_ShowCancelXButton = false,
+					ClosePopupOnBackButtonPressed = false,
+				};
+				var command = new Command(() =>
+				{
+					((VirtualParentMainViewModel)_vm).NavigationService.NavigateToAsync(GlobalConstants.Pages.ProfilePage);
+					prompt.Dismiss();
+				});
+				prompt.BP_ActionCommand = command;
+
+				command = new Command(() =>
+				{
+					prompt.Dismiss();
+				});
+				prompt.BP_SecondaryActionCommand = command;
+
+				prompt.Show();
+				#endregion
+			}
+			else if (appSettings.ShouldPromptToDisplayContactUs)
+			{
+				await Task.Delay(1000);
+
+				#region Message
+				// The flag is cleared before the popup is shown, so this invitation appears only
+				// once even if the user dismisses it without choosing.
+				appSettings.ShouldPromptToDisplayContactUs = false;
+				CustomPopupView prompt = null;
+				prompt = new CustomPopupView
+				{
+					BP_ActionLabel = Locale_Main.MainMenuItemLabel_ContactSupport,
+					BP_IconPath = GlobalConstants.IconPaths.Marketing.HandWithHeart,
+					BP_BodyHtmlText = Locale_Main.PopUp_ContactUs_PopUp_Body_Html,
+					BP_SecondaryActionLabel = Locale_Main.PopUp_ContactUs_PopUp_Ok_ButtonLabel,
+					BP_ShowSecondaryActionButton = true,
+					BP_ShowCancelXButton = false,
+					ClosePopupOnBackButtonPressed = false,
+				};
+				var command = new Command(() =>
+				{
+					((VirtualParentMainViewModel)_vm).NavigationService.NavigateToAsync(GlobalConstants.Pages.ContactUsPage);
+					prompt.Dismiss();
+				});
+				prompt.BP_ActionCommand = command;
+
+				command = new Command(() =>
+				{
+					prompt.Dismiss();
+				});
+				prompt.BP_SecondaryActionCommand = command;
+
+				prompt.Show();
+				#endregion
+			}
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,22 @@
+using Base.UI;
+using Common.ViewModels.Health.ManualVitalStat.InputPanelViewModels;
+using DalbeTro.Common;
+using DalbeTro.Common.CustomControls;
+using DalbeTro.Common.CustomControls.Base;
+using FenraVel.Keys;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DalbeTro.Pages.Health.InputPanels
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ManualVitalStatInputPanel : ScrollView
+	{
+		public ManualVitalStatInputPanel()
+		{
+			// BindingContext must expose OccurredDate and VitalStat; the nested vitals panel binds
+			// against VitalStat itself.
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,38 @@
+using System;
+using FenraVel.Common.Models.Reporting.Feedings;
+using FenraVel.Common.Models.Reporting.Other;
+using FenraVel.Common.ViewModels.Navigation;
+using FenraVel.Common.ViewModels.Reporting.RootPanel;
+using DalbeTro.Common;
+using DalbeTro.Pages.Reporting.ActivityStatsParts.PanelParts.AllFeedings;
+using DalbeTro.UserControls.Reporting.All;
+using DalbeTro.UserControls.Reporting.ReportingPanels;
+using Syncfusion.SfChart.XForms;
+using Syncfusion.SfPopupLayout.XForms;
+using Xamarin.Forms;
+using PopupLayout = Syncfusion.SfPopupLayout.XForms.PopupLayout;
+using PopupLayoutAnimationMode = Syncfusion.SfPopupLayout.XForms.AnimationMode;
+using PopupLayoutAnimationType = Syncfusion.SfPopupLayout.XForms.AnimationType;
+
+namespace DalbeTro.Pages.Reporting.ActivityStatsParts
+{
+    public partial class AllFeedingsStatsPanel : StackLayout, IDisposable
+    {
+        public AllFeedingsStatsPanel()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Recomputed on every read, so it follows the navigation page's current height; an
+        /// 800-unit page gives 520. Before layout, Height is -1, giving a negative value.
+        /// </summary>
+        public double HourlyPatternHeight => App.NavigationPage.Height * 0.65;
+
+        public void Dispose()
+        {
+            // The hourly pattern chart is the only thing this panel releases.
+            HourlyPatternChart.Dispose();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DalbeTro.Pages.Reporting.ActivityStatsParts
+{
+    [XamlFilePath("Pages\\Reporting\\ActivityStatsParts\\BreastFeedingStatsPanel.xaml")]
+    public partial class BreastFeedingStatsPanel : StackLayout
+    {
+        public BreastFeedingStatsPanel()
+        {
+            // Builds the children declared in XAML; named elements stay null until then.
+            this.InitializeComponent();
+        }
+    }
+}

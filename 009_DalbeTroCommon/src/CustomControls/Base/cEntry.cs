@@ -1,0 +1,17 @@
+#region Using Directives
+
+using FenraVel.Common.Common;
+using Xamarin.Forms;
+
+#endregion
+
+namespace DalbeTro.Common.CustomControls.Base
+{
+    public class cEntry : Entry
+    {
+        /// <summary>
+        /// Only stored here; nothing in this class applies it.
+        /// </summary>
+        public CustomKeyboardFlags CustomKeyboardFlags { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace DalbeTro.Common.Messages
+{
+    [ExcludeFromCodeCoverage]
+    public class UpgradeOfferPageDisplayedMessage
+    {
+        public UpgradeOfferPageDisplayedMessage()
+        {
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace DalbeTro.Common.Resources.Converters
+{
+    /// <summary>
+    /// The value is cast straight to int, so only a boxed int converts despite the class name; a
+    /// boxed double makes the cast throw.
+    /// </summary>
+    public class SecondsAsDoubleToTimeSpanStringConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            try
+            {
+                // Example: 3725 seconds gives 1:02:05 in the "g" format of the current UI culture.
+                TimeSpan timeSpan = new TimeSpan(0, 0, (int)value);
+                return timeSpan.ToString("g", CultureInfo.CurrentUICulture);
+            }
+            catch
+            {
+
+            }
+
+            // Any failure, including null or a non-int value, shows a zero duration.
+            return (new TimeSpan()).ToString();
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is TimeSpan)
+            {
+                return ((TimeSpan)value).TotalSeconds;
+            }
+
+            return 0;
+        }
+    }
+}
