@@ -37,4 +37,11 @@ namespace FenraVel.Contracts.Services.Stores.InProcessActivity
     {
         T LoadByFamilyId(Guid familyId);
     }
+
+    /// <summary>
+    /// Restricts the activity type to IUserActivity; the user's store holds one set for the user.
+    /// </summary>
+    public interface IInProcessUserActivityStore<T, TA> : IInProcessActivityStore<T, TA> where T : IInProcessActivity<TA> where TA : IUserActivity
+    {
+    }
 }
