@@ -64,7 +64,6 @@ using FenraVel.Common.PCL.Contracts.Services.Notification;
 using FenraVel.Common.PCL.Contracts.Services.MarketingNotification;
 using FenraVel.Common.PCL.Contracts.Services.PhoneCallLinkBuilder;
 using FenraVel.Common.Services;
-using FenraVel.Resx.Localization;
 using FenraVel.Common.PCL.Common.Services.Reminder;
 using FenraVel.Common.PCL.ViewModels.Sharing;
 using FenraVel.Common.PCL.ViewModels.DemoStores;

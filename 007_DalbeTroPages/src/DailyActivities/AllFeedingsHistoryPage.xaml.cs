@@ -1,6 +1,5 @@
 using System;
 using FenraVel.Common.Contracts.Localization.Resources;
-using FenraVel.Resx.Common;
 using FenraVel.Resx.DailyActivity.BreastFeeding;
 using DalbeTro.Common.Helpers;
 using DalbeTro.Common.Resources.GroupingDescriptors;

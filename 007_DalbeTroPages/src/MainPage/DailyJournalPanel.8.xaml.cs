@@ -8,7 +8,6 @@ using DalbeTro.Common.Services;
 using FenraVel.Common.Services;
 using FenraVel.Resx.Main;
 using FenraVel.Resx.Health.Illness;
-using FenraVel.Resx.Inventory;
 using FenraVel.Resx.Health.Supplement;
 using Syncfusion.XForms.Border;
 using FenraVel.Resx.Shared;

@@ -2,7 +2,6 @@ using Syncfusion.XForms.Buttons;
 using FenraVel.Common.PCL.Models.Enums;
 using FenraVel.Common.PCL.Models.Models.Core;
 using FenraVel.Common.Services;
-using FenraVel.Resx.Common;
 using FenraVel.Resx.DailyActivity;
 using FenraVel.Resx.Main;
 

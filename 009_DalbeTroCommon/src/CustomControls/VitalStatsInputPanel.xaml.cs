@@ -1,6 +1,5 @@
 using FenraVel.Resx.Shared;
 using FenraVel.Common.Common;
-using FenraVel.Resx.SystemStyle;
 
 using DalbeTro.Common.CustomControls;
 

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 using FenraVel.Common.PCL.Common;
 using DalbeTro.Common.CustomControls.Base;
-using FenraVel.Resx.Resources;
 
 using DalbeTro.Common;
 

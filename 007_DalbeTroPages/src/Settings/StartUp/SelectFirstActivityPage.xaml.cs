@@ -1,8 +1,6 @@
 using Xamarin.Forms;
 using System.Linq;
 using System.Collections.ObjectModel;
-using FenraVel.Resx.Common;
-using FenraVel.Resx.Errors;
 using FenraVel;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Services;

@@ -7,7 +7,6 @@ using FenraVel.Models.ReferenceData;
 using FenraVel.Models.ReferenceData.Examples;
 using FenraVel.Repositories.ReferenceData;
 using FenraVel.Repositories.ReferenceData.Examples;
-using FenraVel.Resx.Shared.Error;
 using System.Linq;
 using System.Linq.Expressions;
 using FenraVel.ViewModels.Base;

@@ -8,7 +8,6 @@ using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.ReferenceData;
 using FenraVel.Models.ReferenceData;
 using FenraVel.Repositories.ReferenceData;
-using FenraVel.Resx.Shared.Error;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

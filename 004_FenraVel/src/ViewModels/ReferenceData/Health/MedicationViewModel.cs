@@ -10,7 +10,6 @@ using GalaSoft.MvvmLight.Command;
 using FenraVel.ServiceProxies.Activity;
 using FenraVel.Models.Enums;
 using FenraVel.Contracts.Services.Stores.ReferenceData;
-using FenraVel.Resx.Resources;
 
 namespace FenraVel.ViewModels.ReferenceData.Health
 {

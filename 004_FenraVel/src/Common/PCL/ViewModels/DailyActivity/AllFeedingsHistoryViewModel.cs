@@ -13,10 +13,8 @@ using FenraVel.Contracts.Services;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.Activity;
 using FenraVel.Models.DailyActivity;
-using FenraVel.Resx.Shared.DailyActivities;
 using FenraVel.ViewModels.Base;
 using GalaSoft.MvvmLight.Helpers;
-using FenraVel.Resx.Analytics;
 
 namespace FenraVel.Common.PCL.ViewModels.DailyActivity
 {

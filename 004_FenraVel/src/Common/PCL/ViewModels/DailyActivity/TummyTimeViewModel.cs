@@ -17,7 +17,6 @@ using FenraVel.Models.Controls.Enums;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.InProcessActivity;
 using FenraVel.Resx.DailyActivity;
-using FenraVel.Resx.DailyActivity.Shared;
 using FenraVel.Resx.Shared.ActivityTimer;
 using FenraVel.ViewModels.Base;
 using static FenraVel.Common.Services.GlobalConstants.IconPaths.DailyActivities;

@@ -13,7 +13,6 @@ using FenraVel.Models.ReferenceData.String;
 using FenraVel.Models.ReferenceData.Complex;
 using FenraVel.Models.Setting.Reporting;
 using FenraVel.Models.Statistics;
-using FenraVel.Resx.Resources;
 using FenraVel.Resx.Shared.ReferenceData;
 using FenraVel.Resx.Reporting;
 using FenraVel.ServiceProxies.Activity;
