@@ -488,17 +488,17 @@ namespace FenraVel.Models.Setting
                     {
                         _glanceSortingMenuItemParts = new List<MenuItemPart>
                         {
-                            new MenuItemPart {MenuItemId = ValidMenuItems.Glance, Rank = 1},
+                            new MenuItemPart {MenuItemId = ValidMenuItems.AllFeedings, Rank = 1},
                             new MenuItemPart {MenuItemId = ValidMenuItems.BreastFeeding, Rank = 2},
                             new MenuItemPart {MenuItemId = ValidMenuItems.BottleFeeding, Rank = 3},
-                            new MenuItemPart {MenuItemId = ValidMenuItems.Nappy, Rank = 4},
-                            new MenuItemPart {MenuItemId = ValidMenuItems.SolidFood, Rank = 5},
+                            new MenuItemPart {MenuItemId = ValidMenuItems.Diaper, Rank = 4},
+                            new MenuItemPart {MenuItemId = ValidMenuItems.SolidFoodFeeding, Rank = 5},
                             new MenuItemPart {MenuItemId = ValidMenuItems.Pumping, Rank = 6},
                             new MenuItemPart {MenuItemId = ValidMenuItems.Sleeping, Rank = 7},
-                            new MenuItemPart {MenuItemId = ValidMenuItems.WakingEvent, Rank = 8},
-                            new MenuItemPart {MenuItemId = ValidMenuItems.Iron, Rank = 9},
-                            new MenuItemPart {MenuItemId = ValidMenuItems.Playing, Rank = 10},
-                            new MenuItemPart {MenuItemId = ValidMenuItems.IllnessMedication, Rank = 11},
+                            new MenuItemPart {MenuItemId = ValidMenuItems.TummyTime, Rank = 8},
+                            new MenuItemPart {MenuItemId = ValidMenuItems.Supplement, Rank = 9},
+                            new MenuItemPart {MenuItemId = ValidMenuItems.Playtime, Rank = 10},
+                            new MenuItemPart {MenuItemId = ValidMenuItems.Illness, Rank = 11},
                         };
                     }
                 }
@@ -529,12 +529,12 @@ namespace FenraVel.Models.Setting
                         {
                             new MenuItemPart {MenuItemId = ValidMenuItems.BreastFeeding, Rank = 1},
                             new MenuItemPart {MenuItemId = ValidMenuItems.BottleFeeding, Rank = 2},
-                            new MenuItemPart {MenuItemId = ValidMenuItems.Nappy, Rank = 3},
-                            new MenuItemPart {MenuItemId = ValidMenuItems.SolidFood, Rank = 4},
+                            new MenuItemPart {MenuItemId = ValidMenuItems.Diaper, Rank = 3},
+                            new MenuItemPart {MenuItemId = ValidMenuItems.SolidFoodFeeding, Rank = 4},
                             new MenuItemPart {MenuItemId = ValidMenuItems.Pumping, Rank = 5},
                             new MenuItemPart {MenuItemId = ValidMenuItems.Sleeping, Rank = 6},
-                            new MenuItemPart {MenuItemId = ValidMenuItems.WakingEvent, Rank = 7},
-                            new MenuItemPart {MenuItemId = ValidMenuItems.Playing, Rank = 8}
+                            new MenuItemPart {MenuItemId = ValidMenuItems.TummyTime, Rank = 7},
+                            new MenuItemPart {MenuItemId = ValidMenuItems.Playtime, Rank = 8}
                         };
                     }
                 }
@@ -1542,12 +1542,12 @@ namespace FenraVel.Models.Setting
         {
             get
             {
-                // NotSet marks "not loaded". A stored NotSet, or nothing at all, becomes
+                // Unknown marks "not loaded". A stored Unknown, or nothing at all, becomes
                 // Favorites.
-                if (_mainPageTabToNavigateStartup == MainPageTabTypeEnum.NotSet)
+                if (_mainPageTabToNavigateStartup == MainPageTabTypeEnum.Unknown)
                 {
                     var loaded = ApplicationSettingsStore.LoadSettings<MainPageTabTypeEnum>(MainPageTabToNavigateStartupKey);
-                    if (loaded == MainPageTabTypeEnum.NotSet)
+                    if (loaded == MainPageTabTypeEnum.Unknown)
                     {
                         loaded = MainPageTabTypeEnum.Favorites;
                     }
@@ -1570,11 +1570,11 @@ namespace FenraVel.Models.Setting
         {
             get
             {
-                // NotSet marks "not loaded". Nothing stored means the Glance tab.
-                if (_mainPageTabToNavigateOnAddNewActivity == MainPageTabTypeEnum.NotSet)
+                // Unknown marks "not loaded". Nothing stored means the Glance tab.
+                if (_mainPageTabToNavigateOnAddNewActivity == MainPageTabTypeEnum.Unknown)
                 {
                     var loaded = ApplicationSettingsStore.LoadSettings<MainPageTabTypeEnum>("MainPageTabToNavigateOnAddNewActivity");
-                    if (loaded == MainPageTabTypeEnum.NotSet)
+                    if (loaded == MainPageTabTypeEnum.Unknown)
                     {
                         loaded = MainPageTabTypeEnum.Glance;
                     }
@@ -1676,11 +1676,11 @@ namespace FenraVel.Models.Setting
         {
             get
             {
-                // NotSet marks "not loaded". Nothing stored means the pop-up action.
-                if (_glanceItemDetailAction == GlanceItemDetailActionEnum.NotSet)
+                // Unknown marks "not loaded". Nothing stored means the pop-up action.
+                if (_glanceItemDetailAction == GlanceItemDetailActionEnum.Unknown)
                 {
                     var loaded = ApplicationSettingsStore.LoadSettings<GlanceItemDetailActionEnum>(GlanceItemDetailActionKey);
-                    if (loaded == GlanceItemDetailActionEnum.NotSet)
+                    if (loaded == GlanceItemDetailActionEnum.Unknown)
                     {
                         loaded = GlanceItemDetailActionEnum.ShowPopUp;
                     }

@@ -18,6 +18,11 @@ namespace FenraVel.Models.Controls.Enums
         /// <summary>
         /// Counting sessions stopped
         /// </summary>
-        Stopped = 2
+        Stopped = 2,
+
+        /// <summary>
+        /// Counting session paused; starting again goes on from the time counted so far
+        /// </summary>
+        Paused = 3
     }
 }

@@ -37,6 +37,11 @@ namespace FenraVel.Common.PCL.Models.Enums.Setting.Sharing
 		/// Left
 		/// </summary>
 		[EnumMember( Value = "5" )]
-		Left = 5
+		Left = 5,
+		/// <summary>
+		/// Requested: a member asked to join and waits for the owner
+		/// </summary>
+		[EnumMember( Value = "6" )]
+		Requested = 6
 	}
 }

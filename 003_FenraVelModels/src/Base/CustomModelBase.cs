@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
+using System.Text;
+
+namespace FenraVel.Models.Base
+{
+    /// <summary>
+    /// Base of every model: change notification and validation errors kept per property.
+    /// Subclasses add their rules in ValidateEntity through AddError and RemoveError; HasErrors is
+    /// true while any error stands, and callers do not save an entity that has errors.
+    /// </summary>
+    [DataContract(Namespace = "http://FenraVel.example/FenraVel")]
+    public abstract class CustomModelBase : INotifyPropertyChanged
+    {
+        private Dictionary<string, List<ModelError>> _errors;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// The messages that stand against each property, errors that prevent saving first.
+        /// </summary>
+        public IReadOnlyDictionary<string, IList<string>> Errors =>
+            ErrorTable.ToDictionary(e => e.Key, e => (IList<string>)e.Value.Select(m => m.Message).ToList());
+
+        public bool HasErrors => ErrorTable.Any(e => e.Value.Count > 0);
+
+        private Dictionary<string, List<ModelError>> ErrorTable =>
+            _errors ?? (_errors = new Dictionary<string, List<ModelError>>());
+
+        public void RaisePropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            PropertyChangedFinished(propertyName);
+        }
+
+        public void RaisePropertyChanged<T>(Expression<Func<T>> propertyExpression)
+        {
+            var member = propertyExpression.Body as MemberExpression;
+            RaisePropertyChanged(member?.Member.Name);
+        }
+
+        /// <summary>
+        /// Runs after the PropertyChanged event of a property has been raised.
+        /// </summary>
+        public virtual void PropertyChangedFinished(string propertyName)
+        {
+        }
+
+        /// <summary>
+        /// Checks the whole entity; subclasses add their rules and call the base.
+        /// </summary>
+        public virtual void ValidateEntity()
+        {
+        }
+
+        /// <summary>
+        /// Records a message against a property once. Messages that prevent saving are listed
+        /// before the others.
+        /// </summary>
+        public void AddError(string propertyName, string error, bool preventSave = true)
+        {
+            if (!ErrorTable.TryGetValue(propertyName, out var list))
+            {
+                list = new List<ModelError>();
+                ErrorTable[propertyName] = list;
+            }
+
+            if (list.Any(e => e.Message == error))
+                return;
+
+            if (preventSave)
+                list.Insert(0, new ModelError(error, true));
+            else
+                list.Add(new ModelError(error, false));
+
+            RaisePropertyChanged(nameof(HasErrors));
+        }
+
+        public void RemoveError(string propertyName, string error)
+        {
+            if (!ErrorTable.TryGetValue(propertyName, out var list))
+                return;
+
+            if (list.RemoveAll(e => e.Message == error) == 0)
+                return;
+
+            if (list.Count == 0)
+                ErrorTable.Remove(propertyName);
+
+            RaisePropertyChanged(nameof(HasErrors));
+        }
+
+        /// <summary>
+        /// The messages of one property, each on its own line after the label; null when the
+        /// property has none.
+        /// </summary>
+        public string GetPropertyErrorsAsString(string propertyName, string propertyLabel)
+        {
+            if (!ErrorTable.TryGetValue(propertyName, out var list) || list.Count == 0)
+                return null;
+
+            var text = new StringBuilder();
+            foreach (var error in list)
+            {
+                text.Append(propertyLabel);
+                text.Append(": ");
+                text.AppendLine(error.Message);
+            }
+
+            return text.ToString().TrimEnd();
+        }
+
+        /// <summary>
+        /// Every message of the entity, separated by a blank.
+        /// </summary>
+        public string GetAllErrorsAsString()
+        {
+            return string.Join(" ", ErrorTable.SelectMany(e => e.Value).Select(e => e.Message));
+        }
+
+        private sealed class ModelError
+        {
+            public ModelError(string message, bool preventSave)
+            {
+                Message = message;
+                PreventSave = preventSave;
+            }
+
+            public string Message { get; }
+
+            public bool PreventSave { get; }
+        }
+    }
+}

@@ -1,0 +1,119 @@
+using System.Runtime.Serialization;
+using FenraVel.Models.Base;
+using FenraVel.Models.Enums;
+using FenraVel.Models.Enums.BabyCare;
+
+namespace FenraVel.Models.DailyActivity
+{
+    /// <summary>
+    /// Represents a diaper change.
+    /// </summary>
+    [DataContract(Name = "DiaperChange", Namespace = "http://FenraVel.example/FenraVel")]
+    public class DiaperChange : BaseChildActivity, IBabyMoodActivity
+    {
+        private DiaperChangeTypeEnum _type;
+        private bool _isOpenAirAccident;
+        private bool _isDiaperLeak;
+        private string _amount;
+        private string _color;
+        private string _consistency;
+        private BabyMoodEnum _babyMood;
+        private string _comment;
+
+        [DataMember]
+        public DiaperChangeTypeEnum Type
+        {
+            get { return _type; }
+            set
+            {
+                if (_type == value) return;
+                _type = value;
+                RaisePropertyChanged(nameof(Type));
+            }
+        }
+
+        [DataMember]
+        public bool IsOpenAirAccident
+        {
+            get { return _isOpenAirAccident; }
+            set
+            {
+                if (_isOpenAirAccident == value) return;
+                _isOpenAirAccident = value;
+                RaisePropertyChanged(nameof(IsOpenAirAccident));
+            }
+        }
+
+        [DataMember]
+        public bool IsDiaperLeak
+        {
+            get { return _isDiaperLeak; }
+            set
+            {
+                if (_isDiaperLeak == value) return;
+                _isDiaperLeak = value;
+                RaisePropertyChanged(nameof(IsDiaperLeak));
+            }
+        }
+
+        [DataMember]
+        public string Amount
+        {
+            get { return _amount; }
+            set
+            {
+                if (_amount == value) return;
+                _amount = value;
+                RaisePropertyChanged(nameof(Amount));
+            }
+        }
+
+        [DataMember]
+        public string Color
+        {
+            get { return _color; }
+            set
+            {
+                if (_color == value) return;
+                _color = value;
+                RaisePropertyChanged(nameof(Color));
+            }
+        }
+
+        [DataMember]
+        public string Consistency
+        {
+            get { return _consistency; }
+            set
+            {
+                if (_consistency == value) return;
+                _consistency = value;
+                RaisePropertyChanged(nameof(Consistency));
+            }
+        }
+
+        [DataMember]
+        public BabyMoodEnum BabyMood
+        {
+            get { return _babyMood; }
+            set
+            {
+                if (_babyMood == value) return;
+                _babyMood = value;
+                RaisePropertyChanged(nameof(BabyMood));
+            }
+        }
+
+        [DataMember]
+        public string Comment
+        {
+            get { return _comment; }
+            set
+            {
+                if (_comment == value) return;
+                _comment = value;
+                RaisePropertyChanged(nameof(Comment));
+            }
+        }
+    }
+}
