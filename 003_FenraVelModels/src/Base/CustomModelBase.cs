@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Text;
@@ -121,6 +123,43 @@ namespace FenraVel.Models.Base
         public string GetAllErrorsAsString()
         {
             return string.Join(" ", ErrorTable.SelectMany(e => e.Value).Select(e => e.Message));
+        }
+
+        /// <summary>
+        /// Copies every stored value ([DataMember]) of the source onto this instance, through the
+        /// setters. Lists and models held are copied too, so editing the copy leaves the source
+        /// unchanged.
+        /// </summary>
+        public void CopyFrom(CustomModelBase source)
+        {
+            foreach (var property in source.GetType().GetRuntimeProperties())
+            {
+                if (property.GetCustomAttribute<DataMemberAttribute>() == null || !property.CanRead || !property.CanWrite ||
+                    property.GetIndexParameters().Length > 0)
+                    continue;
+
+                property.SetValue(this, CopyValue(property.GetValue(source)));
+            }
+        }
+
+        private static object CopyValue(object value)
+        {
+            if (value is CustomModelBase model)
+            {
+                var copy = (CustomModelBase)Activator.CreateInstance(model.GetType());
+                copy.CopyFrom(model);
+                return copy;
+            }
+
+            if (value is IList list && !(value is Array))
+            {
+                var copy = (IList)Activator.CreateInstance(value.GetType());
+                foreach (var item in list)
+                    copy.Add(CopyValue(item));
+                return copy;
+            }
+
+            return value;
         }
 
         private sealed class ModelError

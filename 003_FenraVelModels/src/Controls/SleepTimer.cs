@@ -1,11 +1,70 @@
 using System;
 using System.Runtime.Serialization;
-using FenraVel.Models.Base;
+using FenraVel.Models.DailyActivity;
 
 namespace FenraVel.Models.Controls
 {
+    /// <summary>
+    /// The sleep timer runs from the start of the sleep to its end; the time the child was awake
+    /// in between (the sleep's interruptions) does not count as sleep.
+    /// </summary>
     [DataContract(Name = "SleepTimer", Namespace = "http://FenraVel.example/FenraVel")]
-    public class SleepTimer : CustomModelBase
+    public class SleepTimer : BaseTimer
     {
+        private DateTime _endTime;
+        private bool _overwriteCanDelete;
+
+        /// <summary>
+        /// When the sleep ended; set when the timer stops, or by the user.
+        /// </summary>
+        [DataMember]
+        public DateTime EndTime
+        {
+            get { return _endTime; }
+            set
+            {
+                if (_endTime == value) return;
+                _endTime = value;
+                RaisePropertyChanged(nameof(EndTime));
+            }
+        }
+
+        /// <summary>
+        /// True when a sleep length the user typed may replace the one the timer counted.
+        /// </summary>
+        public bool OverwriteCanDelete
+        {
+            get { return _overwriteCanDelete; }
+            set
+            {
+                if (_overwriteCanDelete == value) return;
+                _overwriteCanDelete = value;
+                RaisePropertyChanged(nameof(OverwriteCanDelete));
+            }
+        }
+
+        /// <summary>
+        /// The sleep being timed; its interruptions are taken off the session length.
+        /// </summary>
+        public Sleeping SleepActivity { get; set; }
+
+        public override TimeSpan CurrentSessionLength
+        {
+            get
+            {
+                var length = base.CurrentSessionLength;
+                if (SleepActivity == null)
+                    return length;
+
+                length -= TimeSpan.FromSeconds(SleepActivity.TotalInterruptionsInSeconds);
+                return length < TimeSpan.Zero ? TimeSpan.Zero : length;
+            }
+        }
+
+        protected override void StopCounting(DateTime now)
+        {
+            base.StopCounting(now);
+            EndTime = now;
+        }
     }
 }

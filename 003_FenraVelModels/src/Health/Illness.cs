@@ -4,6 +4,7 @@ using System.Runtime.Serialization;
 using FenraVel.Common.Helpers;
 using FenraVel.Models.Base;
 using FenraVel.Models.Enums.BabyCare;
+using FenraVel.Resx.Shared;
 
 namespace FenraVel.Models.Health
 {
@@ -90,6 +91,27 @@ namespace FenraVel.Models.Health
                 _comment = value;
                 RaisePropertyChanged(nameof(Comment));
             }
+        }
+
+        /// <summary>
+        /// The temperature with its scale, e.g. "101.2 °F"; empty when none was taken.
+        /// </summary>
+        public string FormattedTemperature
+        {
+            get
+            {
+                if (Temperature == null)
+                    return string.Empty;
+
+                return $"{Temperature.Value:0.0} {(IsMetric ? Locale_Shared.CelsiusSymbol : Locale_Shared.FerinheightSymbol)}";
+            }
+        }
+
+        public override void PropertyChangedFinished(string propertyName)
+        {
+            base.PropertyChangedFinished(propertyName);
+            if (propertyName == nameof(Temperature) || propertyName == nameof(IsMetric))
+                RaisePropertyChanged(nameof(FormattedTemperature));
         }
 
         private ObservableCollection<MedicationUsage> _medicationUsagesForEdit;
