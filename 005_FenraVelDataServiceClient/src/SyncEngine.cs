@@ -1032,10 +1032,10 @@ namespace FenraVel.DataServiceClient
 
                 if (isAllSharesFromMyFamilyShare)
                 {
-                    // A family's own share stays listed while it is requested, pending or
+                    // A family's own share stays listed while it is pending or
                     // accepted. Every other status removes it. A share this user joined is kept
                     // only while it is accepted.
-                    if (shareStatus == FamilyShareStatusEnum.Requested || shareStatus == FamilyShareStatusEnum.Pending || shareStatus == FamilyShareStatusEnum.Accepted)
+                    if (shareStatus == FamilyShareStatusEnum.Pending || shareStatus == FamilyShareStatusEnum.Accepted)
                     {
                         shareSettings.AddOrUpdateShareToMyFamily(serverShare);
                     }
@@ -1081,7 +1081,7 @@ namespace FenraVel.DataServiceClient
         /// </summary>
         public Task RevokeFamilyShare(FamilyShare share)
         {
-            share.ShareStatus = FamilyShareStatusEnum.Deactivated;
+            share.ShareStatus = FamilyShareStatusEnum.Revoked;
 
             share.ChildAccessList.Clear();
             share.FamilyActivityPermissions.Clear();
@@ -1092,7 +1092,7 @@ namespace FenraVel.DataServiceClient
 
         public Task RemoveFamilyShare(FamilyShare share)
         {
-            share.ShareStatus = FamilyShareStatusEnum.Deleted;
+            share.ShareStatus = FamilyShareStatusEnum.Removed;
 
             share.ChildAccessList.Clear();
             share.FamilyActivityPermissions.Clear();

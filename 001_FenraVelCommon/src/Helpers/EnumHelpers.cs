@@ -78,84 +78,84 @@ namespace FenraVel.Common.Helpers
         /// for every value.
         /// </summary>
         public static string ValidMenuItemsToString(
-            ValidMenuItems menuItem)
+            this ValidMenuItems menuItem)
         {
             switch (menuItem)
             {
-                case ValidMenuItems.DailyActivity_AllFeedings:
+                case ValidMenuItems.AllFeedings:
                     return Locale_MenuItems.DailyActivity_AllFeedings;
-                case ValidMenuItems.DailyActivity_Bottle_Feeding:
+                case ValidMenuItems.BottleFeeding:
                     return Locale_MenuItems.DailyActivity_Bottle_Feeding;
-                case ValidMenuItems.DailyActivity_Breast_Feeding:
+                case ValidMenuItems.BreastFeeding:
                     return Locale_MenuItems.DailyActivity_Breast_Feeding;
-                case ValidMenuItems.DailyActivity_Diaper_Change:
+                case ValidMenuItems.Diaper:
                     return Locale_MenuItems.DailyActivity_Diaper_Change;
-                case ValidMenuItems.DailyActivity_Pumping:
+                case ValidMenuItems.Pumping:
                     return Locale_MenuItems.DailyActivity_Pumping;
-                case ValidMenuItems.DailyActivity_Sleeping:
+                case ValidMenuItems.Sleeping:
                     return Locale_MenuItems.DailyActivity_Sleeping;
-                case ValidMenuItems.DailyActivity_Solid_Food_Feeding:
+                case ValidMenuItems.SolidFoodFeeding:
                     return Locale_MenuItems.DailyActivity_Solid_Food_Feeding;
-                case ValidMenuItems.DailyActivity_TummyTime:
+                case ValidMenuItems.TummyTime:
                     return Locale_MenuItems.DailyActivity_TummyTime;
-                case ValidMenuItems.DailyActivity_Crying:
+                case ValidMenuItems.Crying:
                     return Locale_MenuItems.DailyActivity_Crying;
 
-                case ValidMenuItems.Health_All:
+                case ValidMenuItems.AllHealth:
                     return Locale_MenuItems.Health_All;
-                case ValidMenuItems.Health_Allergy:
+                case ValidMenuItems.Allergy:
                     return Locale_MenuItems.Health_Allergy;
-                case ValidMenuItems.Health_Doctor_Visit:
+                case ValidMenuItems.DoctorVisit:
                     return Locale_MenuItems.Health_Doctor_Visit;
-                case ValidMenuItems.Health_Illness:
+                case ValidMenuItems.Illness:
                     return Locale_MenuItems.Health_Illness;
-                case ValidMenuItems.Health_MedicineCabinet:
+                case ValidMenuItems.MedicineCabinet:
                     return Locale_MenuItems.Health_MedicineCabinet;
-                case ValidMenuItems.Health_ManualVaccine:
+                case ValidMenuItems.ManualVaccine:
                     return Locale_MenuItems.Health_ManualVaccine;
-                case ValidMenuItems.Health_ManualVitalStat:
+                case ValidMenuItems.ManualVitalStat:
                     return Locale_MenuItems.Health_ManualVitalStat;
-                case ValidMenuItems.Health_Milestone:
+                case ValidMenuItems.Milestone:
                     return Locale_MenuItems.Health_Milestone;
-                case ValidMenuItems.Health_Supplement:
+                case ValidMenuItems.Supplement:
                     return Locale_MenuItems.Health_Supplement;
 
-                case ValidMenuItems.BabyCare_All:
+                case ValidMenuItems.AllBabyCare:
                     return Locale_MenuItems.BabyCare_All;
-                case ValidMenuItems.BabyCare_BathTime:
+                case ValidMenuItems.BathTime:
                     return Locale_MenuItems.BabyCare_BathTime;
-                case ValidMenuItems.BabyCare_Massage:
+                case ValidMenuItems.Massage:
                     return Locale_MenuItems.BabyCare_Massage;
-                case ValidMenuItems.BabyCare_NailClipping:
+                case ValidMenuItems.NailClipping:
                     return Locale_MenuItems.BabyCare_NailClipping;
-                case ValidMenuItems.BabyCare_Playtime:
+                case ValidMenuItems.Playtime:
                     return Locale_MenuItems.BabyCare_Playtime;
-                case ValidMenuItems.BabyCare_OralCare:
+                case ValidMenuItems.OralCare:
                     return Locale_MenuItems.BabyCare_OralCare;
-                case ValidMenuItems.BabyCare_Outdoor:
+                case ValidMenuItems.Outdoor:
                     return Locale_MenuItems.BabyCare_Outdoor;
-                case ValidMenuItems.BabyCare_Reading:
+                case ValidMenuItems.Reading:
                     return Locale_MenuItems.BabyCare_Reading;
 
-                case ValidMenuItems.Events_Manage:
+                case ValidMenuItems.ManageEvents:
                     return Locale_MenuItems.Events_Manage;
 
-                case ValidMenuItems.Reporting_All:
+                case ValidMenuItems.AllReporting:
                     return Locale_MenuItems.Reporting_All;
-                case ValidMenuItems.Reporting_Activity_Summary:
+                case ValidMenuItems.DailyActivitySummary:
                     return Locale_MenuItems.Reporting_Activity_Summary;
-                case ValidMenuItems.Reporting_Activity_Detail:
+                case ValidMenuItems.DailyActivityDetail:
                     return Locale_MenuItems.Reporting_Activity_Detail;
-                case ValidMenuItems.Reporting_Growth:
+                case ValidMenuItems.Growth:
                     return Locale_MenuItems.Reporting_Growth;
-                case ValidMenuItems.Reporting_Vaccines:
+                case ValidMenuItems.Vaccines:
                     return Locale_MenuItems.Reporting_Vaccines;
 
-                case ValidMenuItems.Setting_Select_Background_Picture:
+                case ValidMenuItems.SelectBackPicture:
                     return Locale_MenuItems.Setting_Select_Background_Picture;
-                case ValidMenuItems.Setting_Sharing:
+                case ValidMenuItems.ManageSharing:
                     return Locale_MenuItems.Setting_Sharing;
-                case ValidMenuItems.Setting_Blog:
+                case ValidMenuItems.Blog:
                     return Locale_MenuItems.Setting_Blog;
 
                 // This literal is the same in every language, unlike the other labels here.
@@ -171,9 +171,9 @@ namespace FenraVel.Common.Helpers
         /// Only Health_Illness has a separate short form. Every other item uses its normal label.
         /// </summary>
         public static string ValidMenuItemToShortString(
-            ValidMenuItems menuItem)
+            this ValidMenuItems menuItem)
         {
-            if (menuItem == ValidMenuItems.Health_Illness)
+            if (menuItem == ValidMenuItems.Illness)
             {
                 return Locale_MenuItems.Health_Illness_Short;
             }
@@ -187,7 +187,7 @@ namespace FenraVel.Common.Helpers
         public static string ValidMenuItemToStringForEvent(
             ValidMenuItems menuItem)
         {
-            if (menuItem == ValidMenuItems.Health_Illness)
+            if (menuItem == ValidMenuItems.Illness)
             {
                 return Locale_MenuItems.Health_Illness_ForEventLabel;
             }
@@ -327,7 +327,7 @@ namespace FenraVel.Common.Helpers
                     return Locale_Enums.PumpingType_Left;
                 case PumpingTypeEnum.Right:
                     return Locale_Enums.PumpingType_Right;
-                case PumpingTypeEnum.Double:
+                case PumpingTypeEnum.Both:
                     return Locale_Enums.PumpingType_Double;
                 default:
                     return Locale_Enums.Unknown;
@@ -375,21 +375,21 @@ namespace FenraVel.Common.Helpers
         {
             switch (timeSpanEnum)
             {
-                case TimeSpanEnum.Weeks_0_4:
+                case TimeSpanEnum.ZeroTo4Weeks:
                     return Locale_Reporting_Enums.TimeSpan_0_4_Weeks;
-                case TimeSpanEnum.Weeks_0_8:
+                case TimeSpanEnum.ZeroTo8Weeks:
                     return Locale_Reporting_Enums.TimeSpan_0_8_Weeks;
-                case TimeSpanEnum.Weeks_0_13:
+                case TimeSpanEnum.ZeroTo13Weeks:
                     return Locale_Reporting_Enums.TimeSpan_0_13_Weeks;
-                case TimeSpanEnum.Months_0_6:
+                case TimeSpanEnum.ZeroTo6Months:
                     return Locale_Reporting_Enums.TimeSpan_0_6_Months;
-                case TimeSpanEnum.Months_0_9:
+                case TimeSpanEnum.ZeroTo9Months:
                     return Locale_Reporting_Enums.TimeSpan_0_9_Months;
-                case TimeSpanEnum.Months_0_12:
+                case TimeSpanEnum.ZeroTo12Months:
                     return Locale_Reporting_Enums.TimeSpan_0_12_Months;
-                case TimeSpanEnum.Months_0_18:
+                case TimeSpanEnum.ZeroTo18Months:
                     return Locale_Reporting_Enums.TimeSpan_0_18_Months;
-                case TimeSpanEnum.Months_0_24:
+                case TimeSpanEnum.ZeroTo24Months:
                     return Locale_Reporting_Enums.TimeSpan_0_24_Months;
                 default:
                     return Locale_Enums.Unknown;
@@ -481,7 +481,7 @@ namespace FenraVel.Common.Helpers
         {
             switch (trialStateEnum)
             {
-                case TrialStateEnum.None:
+                case TrialStateEnum.Allowed:
                     return Locale_PurchaseAddOns.Trial_Try_ButtonLabel;
                 case TrialStateEnum.Running:
                     return Locale_PurchaseAddOns.Trial_Running_Label;
@@ -502,9 +502,9 @@ namespace FenraVel.Common.Helpers
                     return Locale_Main.SectionLabel_Favorites;
                 case MainPageTabTypeEnum.Glance:
                     return Locale_Main.SectionLabel_Glance;
-                case MainPageTabTypeEnum.DailyJournal:
+                case MainPageTabTypeEnum.Journal:
                     return Locale_Main.SectionLabel_DailyJournal;
-                case MainPageTabTypeEnum.DailyStats:
+                case MainPageTabTypeEnum.StatSummary:
                     return Locale_Main.SectionLabel_Stats;
                 default:
                     return Locale_Enums.Unknown;
@@ -516,13 +516,13 @@ namespace FenraVel.Common.Helpers
         {
             switch (actionEnum)
             {
-                case GlanceItemDetailActionEnum.ShowDetailsPopUp:
+                case GlanceItemDetailActionEnum.ShowPopUp:
                     return Locale_MainSettings.Glance_ItemTapAction_ShowPopUp_Label;
-                case GlanceItemDetailActionEnum.GoToNewEntryForActivity:
+                case GlanceItemDetailActionEnum.AddNew:
                     return Locale_MainSettings.Glance_ItemTapAction_AddNew_Label;
-                case GlanceItemDetailActionEnum.GoToActivityHistory:
+                case GlanceItemDetailActionEnum.ViewHistory:
                     return Locale_MainSettings.Glance_ItemTapAction_ViewHistory_Label;
-                case GlanceItemDetailActionEnum.GoToEventDetail:
+                case GlanceItemDetailActionEnum.ViewEventDetail:
                     return Locale_MainSettings.Glance_ItemTapAction_ViewEventReminderDetail_Label;
                 default:
                     return Locale_Enums.Unknown;
@@ -571,7 +571,7 @@ namespace FenraVel.Common.Helpers
                     return FenraVel.Resx.Enums.Locale_SharingEnums.ActivityAccess_NoAccess;
                 case ActivityAccessLevelEnum.FullAccess:
                     return FenraVel.Resx.Enums.Locale_SharingEnums.ActivityAccess_FullAccess;
-                case ActivityAccessLevelEnum.View:
+                case ActivityAccessLevelEnum.ViewOnly:
                     return FenraVel.Resx.Enums.Locale_SharingEnums.ActivityAccess_ViewOnly;
                 case ActivityAccessLevelEnum.Add:
                     return FenraVel.Resx.Enums.Locale_SharingEnums.ActivityAccess_Add;
@@ -590,7 +590,7 @@ namespace FenraVel.Common.Helpers
                     return FenraVel.Resx.Enums.Locale_SharingEnums.MilkBankAccess_NoAccess;
                 case MilkBankAccessLevelEnum.FullAccess:
                     return FenraVel.Resx.Enums.Locale_SharingEnums.MilkBankAccess_FullAccess;
-                case MilkBankAccessLevelEnum.View:
+                case MilkBankAccessLevelEnum.ViewOnly:
                     return FenraVel.Resx.Enums.Locale_SharingEnums.MilkBankAccess_ViewOnly;
                 default:
                     return Locale_Enums.Unknown;
@@ -772,11 +772,11 @@ namespace FenraVel.Common.Helpers
         {
             switch (menuItemType)
             {
-                case MenuItemTypes.DailyActivities:
+                case MenuItemTypes.DailyActivity:
                     return Locale_Main.MainMenuItemLabel_Activities;
                 case MenuItemTypes.BabyCare:
                     return Locale_Main.MainMenuItemLabel_BabyCare;
-                case MenuItemTypes.Milestones:
+                case MenuItemTypes.Milestone:
                     return Locale_Main.MainMenuItemLabel_Milestones;
                 case MenuItemTypes.Health:
                     return Locale_Main.MainMenuItemLabel_Health;
@@ -787,7 +787,7 @@ namespace FenraVel.Common.Helpers
                     return Locale_Main.SectionLabel_ChartsReports;
                 case MenuItemTypes.Tools:
                     return Locale_Main.MainMenuItemLabel_Tools;
-                case MenuItemTypes.Settings:
+                case MenuItemTypes.Setting:
                     return Locale_Main.MainMenuItemLabel_Settings;
                 default:
                     return "";
@@ -805,7 +805,7 @@ namespace FenraVel.Common.Helpers
                     return Locale_Enums.BackgroundType_None;
                 case BackgroundTypeEnum.Gradient:
                     return Locale_Enums.BackgroundType_Gradient;
-                case BackgroundTypeEnum.Image:
+                case BackgroundTypeEnum.CustomImage:
                     return Locale_Enums.BackgroundType_Image;
                 case BackgroundTypeEnum.CustomImage:
                     return Locale_Enums.BackgroundType_CustomImage;
@@ -956,9 +956,9 @@ namespace FenraVel.Common.Helpers
         {
             switch (type)
             {
-                case InventoryExpirationAdjustmentTypeEnum.AdjustmentAdditive:
+                case InventoryExpirationAdjustmentTypeEnum.ExtendBy:
                     return Locale_MilkBankEnums.ExpirationAdjustmentType_ExtendBy;
-                case InventoryExpirationAdjustmentTypeEnum.AdjustmentSubtractive:
+                case InventoryExpirationAdjustmentTypeEnum.ReduceBy:
                     return Locale_MilkBankEnums.ExpirationAdjustmentType_ReduceBy;
                 default:
                     return Locale_Enums.Unknown;
@@ -1018,9 +1018,9 @@ namespace FenraVel.Common.Helpers
         {
             switch (method)
             {
-                case RecurringPumpingLastActivityMethod.LookForLastActivityPumping:
+                case RecurringPumpingLastActivityMethod.Pumping:
                     return Locale_Enums.EventRecurringPumpingLastActivityMethod_Pumping;
-                case RecurringPumpingLastActivityMethod.LookForLastActivityPumpingAndBreastFeeding:
+                case RecurringPumpingLastActivityMethod.PumpingOrBreastFeeding:
                     return Locale_Enums.EventRecurringPumpingLastActivityMethod_PumpingOrBreastFeeding;
                 default:
                     return Locale_Enums.Unknown;
@@ -1046,9 +1046,9 @@ namespace FenraVel.Common.Helpers
         {
             switch (method)
             {
-                case CalculateOvernightSleepSessionMethodEnum.EndDay:
+                case CalculateOvernightSleepSessionMethodEnum.EndDayTotal:
                     return Locale_Enums.ReportingCalc_IncludeOvernightIn_EndDayTotal;
-                case CalculateOvernightSleepSessionMethodEnum.StartDay:
+                case CalculateOvernightSleepSessionMethodEnum.StartDayTotal:
                     return Locale_Enums.ReportingCalc_IncludeOvernightIn_StartDayTotal;
                 default:
                     return Locale_Enums.Unknown;

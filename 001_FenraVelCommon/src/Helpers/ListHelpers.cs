@@ -16,7 +16,7 @@ namespace FenraVel.Common.Helpers
         /// Items are joined with ", ". A null or empty list gives an empty string. A null item
         /// throws on ToString.
         /// </summary>
-        public static string ListToCommaSeperatedString(IList list)
+        public static string ListToCommaSeperatedString(this IList list)
         {
             if (list != null && list.Count > 0)
             {

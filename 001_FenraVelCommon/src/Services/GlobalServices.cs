@@ -1,5 +1,4 @@
 using FenraVel.Common.PCL.Common.Services.Event.Contracts;
-using FenraVel.Common.PCL.Common.Services.LocaleDateTime;
 using FenraVel.Common.PCL.Common.Services.Marketing;
 using FenraVel.Common.PCL.Common.Services.Marketplace;
 using FenraVel.Common.PCL.Common.Services.Security;

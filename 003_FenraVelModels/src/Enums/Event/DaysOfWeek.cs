@@ -49,6 +49,10 @@ namespace FenraVel.Models.Enums.Event
 		/// Saturday
 		/// </summary>
 		[EnumMemberAttribute]
-		Saturday = 64
+		Saturday = 64,
+		/// <summary>
+		/// Every day of the week
+		/// </summary>
+		Daily = Sunday | Monday | Tuesday | Wednesday | Thursday | Friday | Saturday
 	}
 }

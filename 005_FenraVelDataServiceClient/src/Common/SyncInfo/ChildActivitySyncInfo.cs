@@ -37,7 +37,7 @@ namespace FenraVel.DataServiceClient.Common.SyncInfo
 
         public ActivityType ActivityType
         {
-            get { return ActivityType.ChildActivity; }
+            get { return ActivityType.Child; }
         }
 
         public DateTime? LastSyncedOn { get; set; }

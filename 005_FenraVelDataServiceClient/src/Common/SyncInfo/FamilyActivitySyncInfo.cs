@@ -31,7 +31,7 @@ namespace FenraVel.DataServiceClient.Common.SyncInfo
 
         public ActivityType ActivityType
         {
-            get { return ActivityType.FamilyActivity; }
+            get { return ActivityType.Family; }
         }
 
         public DateTime? LastSyncedOn { get; set; }

@@ -29,7 +29,7 @@ namespace FenraVel.DataServiceClient.Common.SyncInfo
 
         public ActivityType ActivityType
         {
-            get { return ActivityType.UserActivity; }
+            get { return ActivityType.User; }
         }
 
         public DateTime? LastSyncedOn { get; set; }

@@ -16,8 +16,8 @@ namespace FenraVel.Common.PCL.Common.Services
         public static async Task DisplayErrorMessageWithPromptAsync(string caption, string message, string emailBodyText)
         {
             var messageResponse = await GlobalServices.NotificationService.DisplayMessageWithPromptAsync(caption, message + System.Environment.NewLine + System.Environment.NewLine + Locale_Shared.ContactUs_ErrorMessage_Suffix,
-                                                                                                              Locale_Shared.ContactUs_ErrorMessage_ButtonLabel,
-                                                                                                              Locale_Shared.OkButtonLabel);
+                                                                                                              new[] { Locale_Shared.ContactUs_ErrorMessage_ButtonLabel,
+                                                                                                              Locale_Shared.OkButtonLabel });
             // The prompt returns the label of the button that was tapped, so a match with the
             // contact label means the user asked to email support.
             if (messageResponse == Locale_Shared.ContactUs_ErrorMessage_ButtonLabel)

@@ -34,7 +34,7 @@ namespace FenraVel.Common.PCL.Common.Services
                 return Task.FromResult(false);
 
             // Temp hack to force the Pro levels to have a trial
-            if(product.AppPurchaseLevelEnum == AppPurchaseLevelEnum.ProDevice || product.AppPurchaseLevelEnum == AppPurchaseLevelEnum.ProFamily)
+            if(product.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAPPro || product.AppPurchaseLevelEnum == AppPurchaseLevelEnum.ProFamily)
             {
                 product.IsTrialAllowed = true;
             }
@@ -63,7 +63,7 @@ namespace FenraVel.Common.PCL.Common.Services
                         }
                         else
                         {
-                            product.TrialState = TrialStateEnum.Active;
+                            product.TrialState = TrialStateEnum.Running;
 
                             // Determine the amount of time remaining on the trial from the trial that as been active the longest
                             product.TrialDaysRemaining = candidateTrials.Where(t => Math.Abs((t.StartedOn - DateTime.Now).Days) <= trialLength)
@@ -73,10 +73,10 @@ namespace FenraVel.Common.PCL.Common.Services
                 }
 
                 // If the Trial is Equal to 0 the product has never been tried
-                if (product.TrialState == TrialStateEnum.NotStarted)
+                if (product.TrialState == TrialStateEnum.Unknown)
                 {
                     // Offer the trial to the user
-                    product.TrialState = TrialStateEnum.Offered;
+                    product.TrialState = TrialStateEnum.Allowed;
                 }
             }
             
@@ -123,7 +123,7 @@ namespace FenraVel.Common.PCL.Common.Services
             GlobalSettings.AppSettings.SaveUserAccount();
 
             Messenger.Default.Send(new SyncUserFamilyAndChildMessage());
-            addOnProduct.TrialState = TrialStateEnum.Active;
+            addOnProduct.TrialState = TrialStateEnum.Running;
 
             return Task.FromResult(true);
         }
@@ -133,10 +133,10 @@ namespace FenraVel.Common.PCL.Common.Services
             if (GlobalSettings.AppSettings == null || GlobalSettings.AppSettings.UserAccount == null ||
                 GlobalSettings.AppSettings.UserAccount.IAPTrials == null)
             {
-                return Task.FromResult(AppPurchaseLevelEnum.None);
+                return Task.FromResult(AppPurchaseLevelEnum.Unknown);
             }
             
-            var activeTrialLevel = AppPurchaseLevelEnum.None;
+            var activeTrialLevel = AppPurchaseLevelEnum.Unknown;
             // This uses < where UpdateTrialProperties uses <=. On the last day, at exactly the
             // trial length, a product can show Active with 0 days remaining while this method no
             // longer includes its level.

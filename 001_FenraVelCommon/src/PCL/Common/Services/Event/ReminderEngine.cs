@@ -93,7 +93,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event
             // and Self items match only events for this child.
             foreach (var ev in (events.Where(e => e.MenuItem == validMenuItem && (menuItem.ActivityType == ActivityType.Family
                                                                                   || (menuItem.ActivityType == ActivityType.Child && e.FamilyId == familyId)
-                                                                                  || (menuItem.ActivityType == ActivityType.Self && e.ChildId == childId)))))
+                                                                                  || (menuItem.ActivityType == ActivityType.Child && e.ChildId == childId)))))
             {
                 Func<IReminderStrategy> getReminderStrategy;
 
@@ -106,7 +106,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event
                     if (activeTimerStartedAt.HasValue)
                     {
                         //Don't include countFromNow reminders
-                        if (ev.Type == EventType.Recurring && ev.RecurringEventIntervalStartMethod == IntervalStartMethod.FromNow)
+                        if (ev.Type == EventType.Recurring && ev.RecurringEventIntervalStartMethod == IntervalStartMethod.ActivityEndedAt)
                         {
                             continue;
                         }
@@ -115,7 +115,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event
                     else
                     {
                         //Don't inlcude countFromCompletion count reminders
-                        if (ev.Type == EventType.Recurring && ev.RecurringEventIntervalStartMethod == IntervalStartMethod.FromCompletion)
+                        if (ev.Type == EventType.Recurring && ev.RecurringEventIntervalStartMethod == IntervalStartMethod.InProcessStartedAt)
                         {
                             continue;
                         }
@@ -161,7 +161,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event
             var startDateTimes = new List<DateTime>();
             var eventsToCheck = events.Where(e => e.MenuItem == menuItem && e.Type == EventType.Recurring && (detailedMenuItem.ActivityType == ActivityType.Family
                                                                                                               || (detailedMenuItem.ActivityType == ActivityType.Child && e.FamilyId == familyId)
-                                                                                                              || (detailedMenuItem.ActivityType == ActivityType.Self && e.ChildId == childId)));
+                                                                                                              || (detailedMenuItem.ActivityType == ActivityType.Child && e.ChildId == childId)));
 
             foreach (var ev in eventsToCheck)
             {

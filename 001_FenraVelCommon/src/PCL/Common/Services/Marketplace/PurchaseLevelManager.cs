@@ -36,7 +36,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketplace
         public async Task<AppPurchaseLevelEnum> GetAppPurchaseLevel(Guid userId, bool hasMultipleFamilies, Guid selectedFamilyId,
                                                                     string instanceId)
         {
-            var purchaseLevel = AppPurchaseLevelEnum.NotSet;
+            var purchaseLevel = AppPurchaseLevelEnum.Unknown;
 
             #region App Store Purchases
 
@@ -78,7 +78,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketplace
                     if(localPurchaseDetail != null) {
                         // Don't do anything to purchase detail status
 
-                        if(localPurchaseDetail.State == PurchaseStateEnum.Active) {
+                        if(localPurchaseDetail.State == PurchaseStateEnum.Purchased) {
                             purchaseLevel = EnumFlagHelpers.Add(purchaseLevel, localPurchaseDetail.AppPurchaseLevel);
                         }
 
@@ -86,7 +86,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketplace
                     }
                     
                     // Family is Not Selected. Show Family Selection Screen
-                    if(hasMultipleFamilies && purchase.PurchaseLevel == AppPurchaseLevelEnum.Family) {
+                    if(hasMultipleFamilies && purchase.PurchaseLevel == AppPurchaseLevelEnum.ProFamily) {
                         Messenger.Default.Send(new SelectFamilyForFamilyIAPMessage(purchase.PurchaseLevel));
                         
                         continue;
@@ -119,7 +119,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketplace
 
             foreach (var existingPurchseDetail in purchaseDetailList) {
                 if ((existingPurchseDetail.UserId == userId || existingPurchseDetail.FamilyId == selectedFamilyId) &&
-                    existingPurchseDetail.State == PurchaseStateEnum.Active &&
+                    existingPurchseDetail.State == PurchaseStateEnum.Purchased &&
                     !purchaseLevel.HasFlag(existingPurchseDetail.AppPurchaseLevel))
                 {
                     purchaseLevel = EnumFlagHelpers.Add(purchaseLevel, existingPurchseDetail.AppPurchaseLevel);
@@ -128,11 +128,11 @@ namespace FenraVel.Common.PCL.Common.Services.Marketplace
 
             #endregion
 
-            if (purchaseLevel == AppPurchaseLevelEnum.NotSet) {
+            if (purchaseLevel == AppPurchaseLevelEnum.Unknown) {
                 purchaseLevel = AppPurchaseLevelEnum.Free;
             }
-            else if (EnumFlagHelpers.Has(purchaseLevel, AppPurchaseLevelEnum.Family)) {
-                purchaseLevel = EnumFlagHelpers.Add(purchaseLevel, AppPurchaseLevelEnum.Premium);
+            else if (EnumFlagHelpers.Has(purchaseLevel, AppPurchaseLevelEnum.ProFamily)) {
+                purchaseLevel = EnumFlagHelpers.Add(purchaseLevel, AppPurchaseLevelEnum.IAPPro);
             }
 
             return purchaseLevel;

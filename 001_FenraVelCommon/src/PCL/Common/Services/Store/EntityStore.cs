@@ -120,8 +120,8 @@ namespace FenraVel.Common.PCL.Common.Services.Store
             if (!doNotStoreSyncRecord)
             {
                 await UpdateSyncRecordAsync(entityId, isNew
-                    ? SyncActionEnum.Created
-                    : SyncActionEnum.Updated).ConfigureAwait(false);
+                    ? SyncActionEnum.Create
+                    : SyncActionEnum.Update).ConfigureAwait(false);
             }
 
             await PostSave(entity, doNotStoreSyncRecord).ConfigureAwait(false);
@@ -150,7 +150,7 @@ namespace FenraVel.Common.PCL.Common.Services.Store
 
             if (!doNotStoreSyncRecord)
             {
-                await UpdateSyncRecordAsync(entityId, SyncActionEnum.Deleted).ConfigureAwait(false);
+                await UpdateSyncRecordAsync(entityId, SyncActionEnum.Delete).ConfigureAwait(false);
             }
 
             await PostDelete(entityId, doNotStoreSyncRecord).ConfigureAwait(false);
@@ -199,7 +199,7 @@ namespace FenraVel.Common.PCL.Common.Services.Store
             // have both Create and Update markers and will then be returned by both queries.
             var filenames =
                 _fileStore.GetFileNames(syncStorePath)
-                    .Where(name => syncActionEnum == SyncActionEnum.Created
+                    .Where(name => syncActionEnum == SyncActionEnum.Create
                         ? name.Contains("Create")
                         : name.Contains("Update"));
             var ids = from f in filenames.Distinct()

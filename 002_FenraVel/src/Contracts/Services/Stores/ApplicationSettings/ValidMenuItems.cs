@@ -142,6 +142,9 @@ namespace FenraVel.Contracts.Services.Stores.ApplicationSettings
         [EnumMember(Value = "803")]
         AllReporting = 803,
 
+        [EnumMember(Value = "900")]
+        CustomActivity = 900,
+
         [EnumMember(Value = "999")]
         Favorites = 999,
         

@@ -35,11 +35,11 @@ namespace DalbeTro.XDataService.POCOToDTOAdapters.Sharing
 
             // Activity rows are sent only for CUSTOM access. Other levels send none, and an empty
             // or null list sends none too.
-            if ((fromValue.AccessLevel == ChildAccessLevelEnum.CUSTOM) && (fromValue.ChildActivityPermissions != null) && (fromValue.ChildActivityPermissions.Count() > 0))
+            if ((fromValue.AccessLevel == ChildAccessLevelEnum.CustomAccess) && (fromValue.ChildActivityPermissions != null) && (fromValue.ChildActivityPermissions.Count() > 0))
             {
                 // NA and NOT_VIEWABLE entries are not sent, so after a round trip through ToPOCO
                 // they disappear from the list.
-                foreach (var p in fromValue.ChildActivityPermissions.Where(p => ((p.AccessLevel != ActivityAccessLevelEnum.NA) && (p.AccessLevel != ActivityAccessLevelEnum.NOT_VIEWABLE))))
+                foreach (var p in fromValue.ChildActivityPermissions.Where(p => ((p.AccessLevel != ActivityAccessLevelEnum.Unknown) && (p.AccessLevel != ActivityAccessLevelEnum.NoAccess))))
                 {
                     ShareChildActivityAccess shareChildActivityAccess = new ShareChildActivityAccess()
                     {

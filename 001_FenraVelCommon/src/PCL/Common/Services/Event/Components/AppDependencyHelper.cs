@@ -140,7 +140,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
             if (activity != ValidMenuItems.Sleeping
                 && activity != ValidMenuItems.BreastFeeding
                 && activity != ValidMenuItems.Pumping
-                && activity != ValidMenuItems.Changing
+                && activity != ValidMenuItems.Diaper
                 && activity != ValidMenuItems.Crying
                 && activity != ValidMenuItems.Playtime
                 && activity != ValidMenuItems.OralCare
@@ -156,7 +156,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
                 // Changing deliberately shares the breast-feeding store, so a running
                 // breast-feeding session is returned for both menu items.
                 case ValidMenuItems.BreastFeeding:
-                case ValidMenuItems.Changing:
+                case ValidMenuItems.Diaper:
                     return InternalGetChildInProcessActivity<InProcessBreastFeeding, BreastFeeding>(childId);
                 case ValidMenuItems.Sleeping:
                     return InternalGetChildInProcessActivity<InProcessSleeping, Sleeping>(childId);

@@ -8,14 +8,14 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
     /// </summary>
     public class NextOccurrenceDetails
     {
-        public NextOccurrenceDetails(Models.Event.Event nextOccurenceEvent, Reminder reminder, DateTime nextOccurrence)
+        public NextOccurrenceDetails(global::FenraVel.Models.Event.Event nextOccurenceEvent, Reminder reminder, DateTime nextOccurrence)
         {
             Event = nextOccurenceEvent;
             Reminder = reminder;
             NextOccurrence = nextOccurrence;
         }
 
-        public Models.Event.Event Event { get; set; }
+        public global::FenraVel.Models.Event.Event Event { get; set; }
         public Reminder Reminder { get; set; }
 
         public DateTime NextOccurrence { get; set; }

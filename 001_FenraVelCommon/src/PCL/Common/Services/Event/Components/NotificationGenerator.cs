@@ -29,7 +29,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
         }
 
 
-        public void CreateNotifications(Models.Event.Event eventToProcess, Models.Event.Reminder reminder, IReminderStrategy strategy)
+        public void CreateNotifications(global::FenraVel.Models.Event.Event eventToProcess, global::FenraVel.Models.Event.Reminder reminder, IReminderStrategy strategy)
         {
             // Unknown and None both mean the slot is unused; ReminderToNotification throws on
             // Unknown, so it must be filtered here.
@@ -64,7 +64,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
                     {
                         // Recurring events started after the previous one get no warning.
                         if (eventToProcess.Type != EventType.Recurring 
-                            || eventToProcess.RecurringEventIntervalStartMethod != IntervalStartMethod.AfterPrevious)
+                            || eventToProcess.RecurringEventIntervalStartMethod != IntervalStartMethod.ActivityStartedAt)
                         {
                             var syncWarningOccurrence = strategy.GenerateSyncWarningOccurrence(occurrence);
                             var counter = 0;

@@ -24,7 +24,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
             _activityEventHelperFactory = activityEventHelperFactory;
         }
 
-        public NotificationTitleAndMessage GenerateNotificationTitleAndMessage(ReminderInterval interval, ReminderCustomInterval customInterval, Models.Event.Event eventToProcess)
+        public NotificationTitleAndMessage GenerateNotificationTitleAndMessage(ReminderInterval interval, ReminderCustomInterval customInterval, global::FenraVel.Models.Event.Event eventToProcess)
         {
             var helper = _activityEventHelperFactory.GetHelperForEvent(eventToProcess);
 
@@ -41,7 +41,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
             {
                 // Both branches use the same prior-to-event title format, so the title does not
                 // depend on the interval.
-                if (interval == ReminderInterval.AtEventTime)
+                if (interval == ReminderInterval.AtTimeOfEvent)
                 {
                     title = string.Format(Locale_EventMessages.Reminder_PriorToEvent_NotificationTitle, activityName);
                 }
@@ -64,7 +64,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
             else
             {
                 var activityNameForDeviceNotificationMessage = helper.GetActivityNameForDeviceNotificationMessage(eventToProcess);
-                if (interval == ReminderInterval.AtEventTime)
+                if (interval == ReminderInterval.AtTimeOfEvent)
                 {
                     // Child activities name the child in the message; other activity types omit
                     // it.
@@ -93,7 +93,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
             return new NotificationTitleAndMessage(title, message);
         }
 
-        public NotificationTitleAndMessage GenerateSyncWarningNotificationTitleAndMessage(Models.Event.Event eventToProcess)
+        public NotificationTitleAndMessage GenerateSyncWarningNotificationTitleAndMessage(global::FenraVel.Models.Event.Event eventToProcess)
         {
             var helper = _activityEventHelperFactory.GetHelperForEvent(eventToProcess);
             var activityName = helper.GetActivityNameForDeviceNotificationCaption(eventToProcess);

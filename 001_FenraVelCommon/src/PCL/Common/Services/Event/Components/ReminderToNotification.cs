@@ -38,16 +38,16 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
         {
             IntervalsWithTimespans = new Dictionary<ReminderInterval, TimeSpan>
                                      {
-                                         {ReminderInterval.AtEventTime, new TimeSpan(0)},
-                                         {ReminderInterval.FiveMinutes, new TimeSpan(0, 5, 0)},
-                                         {ReminderInterval.TenMinutes, new TimeSpan(0, 10, 0)},
-                                         {ReminderInterval.FifteenMinutes, new TimeSpan(0, 15, 0)},
-                                         {ReminderInterval.TwentyMinutes, new TimeSpan(0, 20, 0)},
-                                         {ReminderInterval.TwentyFiveMinutes, new TimeSpan(0, 25, 0)},
-                                         {ReminderInterval.ThirtyMinutes, new TimeSpan(0, 30, 0)},
-                                         {ReminderInterval.OneHour, new TimeSpan(1, 0, 0)},
-                                         {ReminderInterval.OneDay, new TimeSpan(1, 0, 0, 0)},
-                                         {ReminderInterval.OneWeek, new TimeSpan(7, 0, 0, 0)}
+                                         {ReminderInterval.AtTimeOfEvent, new TimeSpan(0)},
+                                         {ReminderInterval.MinPrior5, new TimeSpan(0, 5, 0)},
+                                         {ReminderInterval.MinPrior10, new TimeSpan(0, 10, 0)},
+                                         {ReminderInterval.MinPrior15, new TimeSpan(0, 15, 0)},
+                                         {ReminderInterval.MinPrior20, new TimeSpan(0, 20, 0)},
+                                         {ReminderInterval.MinPrior25, new TimeSpan(0, 25, 0)},
+                                         {ReminderInterval.MinPrior30, new TimeSpan(0, 30, 0)},
+                                         {ReminderInterval.HourPrior1, new TimeSpan(1, 0, 0)},
+                                         {ReminderInterval.DayPrior1, new TimeSpan(1, 0, 0, 0)},
+                                         {ReminderInterval.WeekPrior1, new TimeSpan(7, 0, 0, 0)}
                                      };
         }
 
@@ -57,7 +57,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
             _serializer = serializer;
         }
 
-        public void CreateNotificationForOccurrence(IReminderStrategy strategy, Models.Event.Event eventToProcess, 
+        public void CreateNotificationForOccurrence(IReminderStrategy strategy, global::FenraVel.Models.Event.Event eventToProcess, 
                                                     DateTime occurrence, ReminderInterval interval, 
                                                     ReminderCustomInterval customInterval, bool isInsistentNotification, 
                                                     string notificationIdSuffix)
@@ -95,7 +95,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
                 notificationData);
         }
 
-        public void CreateSyncWarningNotificationForOccurrence(IReminderStrategy strategy, Models.Event.Event eventToProcess, 
+        public void CreateSyncWarningNotificationForOccurrence(IReminderStrategy strategy, global::FenraVel.Models.Event.Event eventToProcess, 
                                                                DateTime warningOccurrence, DateTime actualOccurrence, 
                                                                bool isInsistentNotification)
         {
@@ -124,7 +124,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
             return ReminderNotificationIdBasePrefix + "-" + eventId.ToString().Substring(0, 5);
         }
 
-        public DeviceNotificationData GetNotificationDataForEventReminder(Models.Event.Event eventToProcess, string prefix, DateTime occursAt, bool isInsistentNotification)
+        public DeviceNotificationData GetNotificationDataForEventReminder(global::FenraVel.Models.Event.Event eventToProcess, string prefix, DateTime occursAt, bool isInsistentNotification)
         {
             var notificationData = new EventReminderNotificationData
                                    {
@@ -144,7 +144,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
             return new DeviceNotificationData
                    {
                        Key = prefix + "-" + Guid.NewGuid().ToString().Substring(0, 5),
-                       NotificationType = DeviceNotificationTypeEnum.UserNotification,
+                       NotificationType = DeviceNotificationTypeEnum.EventReminder,
                        ExtendedData = _serializer.Serialize(notificationData),
                        IsInsistent = isInsistentNotification
                    };

@@ -3,7 +3,7 @@ using FenraVel.Resx.Settings.Marketing.Blog;
 
 namespace FenraVel.Common.PCL.Common.Services.Marketing.BlogPosts
 {
-    public class BlogPost_1 : Models.Setting.Marketing.Blog.BlogPost
+    public class BlogPost_1 : global::FenraVel.Models.Setting.Marketing.Blog.BlogPost
     {
         public BlogPost_1()
             : base(1,
@@ -18,7 +18,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.BlogPosts
         /// Shown only while the child is less than 4 days old; a child with no birth date never
         /// qualifies.
         /// </summary>
-        public override bool ShouldDisplayPost(Models.Setting.Child child)
+        public override bool ShouldDisplayPost(global::FenraVel.Models.Setting.Child child)
         {
             if (child.BirthDate.HasValue)
             {

@@ -3,7 +3,7 @@ using FenraVel.Resx.Settings.Marketing.Blog;
 
 namespace FenraVel.Common.PCL.Common.Services.Marketing.BlogPosts
 {
-    public class BlogPost_2 : Models.Setting.Marketing.Blog.BlogPost
+    public class BlogPost_2 : global::FenraVel.Models.Setting.Marketing.Blog.BlogPost
     {
         public BlogPost_2()
             : base(2,
@@ -18,7 +18,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.BlogPosts
         /// Covers the age window from 4 days inclusive up to 6 days exclusive, picking up where
         /// post 1 stops.
         /// </summary>
-        public override bool ShouldDisplayPost(Models.Setting.Child child)
+        public override bool ShouldDisplayPost(global::FenraVel.Models.Setting.Child child)
         {
             if (child.BirthDate.HasValue)
             {

@@ -3,7 +3,7 @@ using FenraVel.Resx.Settings.Marketing.Blog;
 
 namespace FenraVel.Common.PCL.Common.Services.Marketing.BlogPosts
 {
-    public class BlogPost_3 : Models.Setting.Marketing.Blog.BlogPost
+    public class BlogPost_3 : global::FenraVel.Models.Setting.Marketing.Blog.BlogPost
     {
 
         public BlogPost_3()
@@ -18,7 +18,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.BlogPosts
         /// Covers the age window from 6 days inclusive up to 10 days exclusive, starting where post
         /// 2 ends.
         /// </summary>
-        public override bool ShouldDisplayPost(Models.Setting.Child child)
+        public override bool ShouldDisplayPost(global::FenraVel.Models.Setting.Child child)
         {
             if (child.BirthDate.HasValue)
             {

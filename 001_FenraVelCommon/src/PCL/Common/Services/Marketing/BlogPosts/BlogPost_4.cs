@@ -3,7 +3,7 @@ using FenraVel.Resx.Settings.Marketing.Blog;
 
 namespace FenraVel.Common.PCL.Common.Services.Marketing.BlogPosts
 {
-    public class BlogPost_4 : Models.Setting.Marketing.Blog.BlogPost
+    public class BlogPost_4 : global::FenraVel.Models.Setting.Marketing.Blog.BlogPost
     {
         public BlogPost_4()
             : base(4,
@@ -16,7 +16,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.BlogPosts
         /// Covers the age window from 10 days inclusive up to 14 days exclusive, starting where
         /// post 3 ends.
         /// </summary>
-        public override bool ShouldDisplayPost(Models.Setting.Child child)
+        public override bool ShouldDisplayPost(global::FenraVel.Models.Setting.Child child)
         {
             if (child.BirthDate.HasValue)
             {

@@ -3,7 +3,7 @@ using FenraVel.Resx.Settings.Marketing.Blog;
 
 namespace FenraVel.Common.PCL.Common.Services.Marketing.BlogPosts
 {
-    public class BlogPost_5 : Models.Setting.Marketing.Blog.BlogPost
+    public class BlogPost_5 : global::FenraVel.Models.Setting.Marketing.Blog.BlogPost
     {
 
         public BlogPost_5()
@@ -17,7 +17,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.BlogPosts
         /// Covers the age window from just over 14 days up to 35 days exclusive, both bounds
         /// strict.
         /// </summary>
-        public override bool ShouldDisplayPost(Models.Setting.Child child)
+        public override bool ShouldDisplayPost(global::FenraVel.Models.Setting.Child child)
         {
             if (child.BirthDate.HasValue)
             {

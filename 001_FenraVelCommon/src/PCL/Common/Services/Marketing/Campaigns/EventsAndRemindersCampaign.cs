@@ -46,13 +46,13 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         // between sections.
                         SectionNumber = 1,
                         Content = Locale_CampainMessages.EventsAndRemindersUpdate_Part1,
-                        ButtonType = ButtonTypeEnum.VisitPage
+                        ButtonType = ButtonTypeEnum.None
                     },
                     new()
                     {
                         SectionNumber = 2,
                         Content = Locale_CampainMessages.EventsAndRemindersUpdate_Part2,
-                        ButtonType = ButtonTypeEnum.OpenUrl,
+                        ButtonType = ButtonTypeEnum.NavigateToUrl,
                         Url = "https://www.facebook.com/ExampleBabyApp",
                         CustomTitle = Locale_CampainMessages.FollowUsOnFacebookButton
                     }

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 using FenraVel.Common.PCL.Common.Services.Marketing.Contracts;
-using FenraVel.Common.Services.GlobalSettings;
-using FenraVel.Common.Services.GlobalConstants;
+using static FenraVel.Common.Services.GlobalSettings;
+using static FenraVel.Common.Services.GlobalConstants;
 using FenraVel.Models.Enums.Marketing;
 using FenraVel.Models.Setting.Marketing;
 using FenraVel.Resx.Settings.Marketing;
@@ -50,7 +50,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                             // with its own label.
                             SectionNumber = 1,
                             Content = Locale_CampainMessages.GettingStartedPart1_Html,
-                            ButtonType = ButtonTypeEnum.Custom,
+                            ButtonType = ButtonTypeEnum.NavigateToUrl,
                             Url = YoutubeLinks.Welcome,
                             CustomTitle = Locale_CampainMessages.GettingStarted_WatchAppOverview_ButtonLabel,
                             IsContentHtml = true
@@ -58,7 +58,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         new MessageSection
                         {
                             SectionNumber = 2,
-                            ButtonType = ButtonTypeEnum.Custom,
+                            ButtonType = ButtonTypeEnum.NavigateToUrl,
                             Url = YoutubeLinks.GettingStarted,
                             CustomTitle = Locale_CampainMessages.GettingStarted_WatchGettingStarted_ButtonLabel,
 							IsContentHtml = true
@@ -67,7 +67,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
 						{
 							SectionNumber = 3,
 							Content=Locale_CampainMessages.GettingStartedPart3,
-                            ButtonType = ButtonTypeEnum.DismissAndDoNotShowAgain,
+                            ButtonType = ButtonTypeEnum.None,
                             IsContentHtml = true
 						},
                         new MessageSection

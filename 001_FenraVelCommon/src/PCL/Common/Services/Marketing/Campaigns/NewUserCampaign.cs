@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using FenraVel.Common.PCL.Common.Services.Marketing.Contracts;
-using FenraVel.Common.Services.GlobalConstants;
+using static FenraVel.Common.Services.GlobalConstants;
 using FenraVel.Models.Enums.Marketing;
 using FenraVel.Models.Setting.Marketing;
 using FenraVel.Resx.Settings.Marketing;
@@ -44,7 +44,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                             // 3 and 4 are plain text.
                             SectionNumber = 1,
                             Content = Locale_CampainMessages.NewUserPart1_Html,
-                            ButtonType = ButtonTypeEnum.Custom,
+                            ButtonType = ButtonTypeEnum.NavigateToUrl,
                             Url=YoutubeLinks.Welcome,
                             CustomTitle = Locale_CampainMessages.NewUser_WatchAppOverview_ButtonLabel,
                             IsContentHtml=true,                           
@@ -53,7 +53,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         {
                             SectionNumber = 2,
                             Content = Locale_CampainMessages.NewUserPart2_Html,
-                            ButtonType = ButtonTypeEnum.Custom,
+                            ButtonType = ButtonTypeEnum.NavigateToUrl,
                             Url=YoutubeLinks.GettingStarted,
                             CustomTitle = Locale_CampainMessages.NewUser_WatchGettingStarted_ButtonLabel,
                             IsContentHtml=true                                                       
@@ -62,13 +62,13 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         {
                             SectionNumber = 3,
                             Content = Locale_CampainMessages.NewUserPart3,
-                            ButtonType = ButtonTypeEnum.DismissAndDoNotShowAgain
+                            ButtonType = ButtonTypeEnum.None
                         },
                         new MessageSection
                         {
                             SectionNumber = 4,
                             Content = Locale_CampainMessages.NewUserPart4,
-                            ButtonType = ButtonTypeEnum.Custom,
+                            ButtonType = ButtonTypeEnum.NavigateToUrl,
                             Url="https://www.facebook.com/ExampleBabyPage",
                             CustomTitle = Locale_CampainMessages.FollowUsOnFacebookButton                           
                         }                      

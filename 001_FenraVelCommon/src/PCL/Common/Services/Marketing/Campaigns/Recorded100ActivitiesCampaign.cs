@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using FenraVel.Common.PCL.Common.Services.Marketing.Contracts;
-using FenraVel.Common.Services.GlobalSettings;
+using static FenraVel.Common.Services.GlobalSettings;
 using FenraVel.Models.Enums.Marketing;
 using FenraVel.Models.Setting.Marketing;
 using FenraVel.Resx.Settings.Marketing;
@@ -49,19 +49,19 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                 // section 3 a link to the Facebook page.
                 SectionNumber = 1,
                 Content = Locale_CampainMessages.Recorded100Activities_Part1,
-                ButtonType = ButtonTypeEnum.DismissAndDoNotShowAgain
+                ButtonType = ButtonTypeEnum.None
             },
             new MessageSection
             {
                 SectionNumber = 2,
                 Content = Locale_CampainMessages.Recorded100Activities_Part2,
-                ButtonType = ButtonTypeEnum.TellMeMore
+                ButtonType = ButtonTypeEnum.None
             },
             new MessageSection
             {
                 SectionNumber = 3,
                 Content = Locale_CampainMessages.Recorded100Activities_Part3,
-                ButtonType = ButtonTypeEnum.Custom,
+                ButtonType = ButtonTypeEnum.NavigateToUrl,
                 Url = "https://www.facebook.com/ExampleBabyPage",
                 CustomTitle = Locale_CampainMessages.FollowUsOnFacebookButton
 
@@ -110,19 +110,19 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                 // texts.
                 SectionNumber = 1,
                 Content = Locale_CampainMessages.Recorded500Activities_Part1,
-                ButtonType = ButtonTypeEnum.DismissAndDoNotShowAgain
+                ButtonType = ButtonTypeEnum.None
             },
             new MessageSection
             {
                 SectionNumber = 2,
                 Content = Locale_CampainMessages.Recorded500Activities_Part2,
-                ButtonType = ButtonTypeEnum.TellMeMore
+                ButtonType = ButtonTypeEnum.None
             },
             new MessageSection
             {
                 SectionNumber = 3,
                 Content = Locale_CampainMessages.Recorded500Activities_Part3,
-                ButtonType = ButtonTypeEnum.Custom,
+                ButtonType = ButtonTypeEnum.NavigateToUrl,
                 Url = "https://www.facebook.com/ExampleBabyPage",
                 CustomTitle = Locale_CampainMessages.FollowUsOnFacebookButton
 

@@ -51,7 +51,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         SectionNumber = 1,
                         Content = Locale_CampainMessages.Version10_4_Part1_Html,
                         IsContentHtml = true,
-                        ButtonType = ButtonTypeEnum.LearnMore
+                        ButtonType = ButtonTypeEnum.None
                     },
                     new()
                     {
@@ -59,14 +59,14 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         Content = Locale_CampainMessages.Version10_4_Part2_Html,
                         CustomTitle = Locale_Main.MainMenuItemLabel_ContactSupport,
                         IsContentHtml = true,
-                        ButtonType = ButtonTypeEnum.VisitPage
+                        ButtonType = ButtonTypeEnum.None
                     },
                     new()
                     {
                         SectionNumber = 3,
                         Content = Locale_CampainMessages.Version10_4_Part3_Html,
                         IsContentHtml = true,
-                        ButtonType = ButtonTypeEnum.Subscribe
+                        ButtonType = ButtonTypeEnum.ViewUpgrades
                     },
                     new()
                     {

@@ -51,7 +51,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         SectionNumber = 1,
                         Content = Locale_CampainMessages.Version10_5_Part1_Html,
                         IsContentHtml = true,
-                        ButtonType = ButtonTypeEnum.Subscribe
+                        ButtonType = ButtonTypeEnum.ViewUpgrades
                     },
                     new()
                     {
@@ -59,7 +59,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         Content = Locale_CampainMessages.Version10_5_Part2_Html,
                         CustomTitle = Locale_Main.MainMenuItemLabel_ContactSupport,
                         IsContentHtml = true,
-                        ButtonType = ButtonTypeEnum.VisitPage
+                        ButtonType = ButtonTypeEnum.None
                     },
                     new()
                     {

@@ -48,7 +48,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                     new MessageSection {
                         SectionNumber = 2,
                         Content = Locale_CampainMessages.Version5_Part2,
-                        ButtonType = ButtonTypeEnum.OpenUrl,
+                        ButtonType = ButtonTypeEnum.NavigateToUrl,
                         Url = "https://www.facebook.com/ExampleAppPage",
                         CustomTitle = Locale_CampainMessages.FollowUsOnFacebookButton
                     },

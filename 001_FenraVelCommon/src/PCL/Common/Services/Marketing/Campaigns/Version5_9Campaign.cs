@@ -48,12 +48,12 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         SectionNumber = 3,
                         Content = Locale_CampainMessages.Version5_9_Part2,
                         CustomTitle = Locale_Main.MainMenuItemLabel_ContactSupport,
-                        ButtonType = ButtonTypeEnum.Email
+                        ButtonType = ButtonTypeEnum.EmailUs
                     },
                     new MessageSection {
                         SectionNumber = 4,
                         Content = Locale_CampainMessages.Version5_9_Part3,
-                        ButtonType = ButtonTypeEnum.OpenUrl,
+                        ButtonType = ButtonTypeEnum.NavigateToUrl,
                         Url = "https://www.facebook.com/ExampleAppPage",
                         CustomTitle = Locale_CampainMessages.FollowUsOnFacebookButton
                     }

@@ -52,12 +52,12 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         SectionNumber = 2,
                         Content = Locale_CampainMessages.Version7_4_Part2,
                         CustomTitle = Locale_Main.MainMenuItemLabel_ContactSupport,
-                        ButtonType = ButtonTypeEnum.Email
+                        ButtonType = ButtonTypeEnum.EmailUs
                     },
                     new MessageSection {
                         SectionNumber = 3,
                         Content = Locale_CampainMessages.Version7_4_Part3,
-                        ButtonType = ButtonTypeEnum.OpenUrl,
+                        ButtonType = ButtonTypeEnum.NavigateToUrl,
                         Url = "https://www.facebook.com/ExampleAppPage",
                         CustomTitle = Locale_CampainMessages.FollowUsOnFacebookButton
                     }

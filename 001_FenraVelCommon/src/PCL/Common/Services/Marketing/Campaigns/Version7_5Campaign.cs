@@ -45,7 +45,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         // because the resource contains markup.
                         SectionNumber = 1,
                         Content = Locale_CampainMessages.Version7_5_Part1_Html,
-                        ButtonType = ButtonTypeEnum.OpenLocalHistoryKeepingIncentive,
+                        ButtonType = ButtonTypeEnum.ViewUpgrades,
                         IsContentHtml = true
                     },
                     new MessageSection {
@@ -57,7 +57,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         SectionNumber = 3,
                         Content = Locale_CampainMessages.Version7_5_Part3,
                         CustomTitle = Locale_Main.MainMenuItemLabel_ContactSupport,
-                        ButtonType = ButtonTypeEnum.Email
+                        ButtonType = ButtonTypeEnum.EmailUs
                     },
                     new MessageSection {
                         SectionNumber = 4,

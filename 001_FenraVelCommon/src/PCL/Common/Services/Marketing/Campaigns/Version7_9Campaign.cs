@@ -51,13 +51,13 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         SectionNumber = 2,
                         Content = Locale_CampainMessages.Version7_9_Part2_Html,
                         IsContentHtml = true,
-                        ButtonType = ButtonTypeEnum.OpenLocalHistoryKeepingIncentive
+                        ButtonType = ButtonTypeEnum.ViewUpgrades
                     },
                     new MessageSection {
                         SectionNumber = 3,
                         Content = Locale_CampainMessages.Version7_9_Part3,
                         CustomTitle = Locale_Main.MainMenuItemLabel_ContactSupport,
-                        ButtonType = ButtonTypeEnum.Email
+                        ButtonType = ButtonTypeEnum.EmailUs
                     },
                     new MessageSection {
                         SectionNumber = 4,

@@ -1,7 +1,7 @@
 namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
 {
     using FenraVel.Common.PCL.Common.Services.Marketing.Contracts;
-    using FenraVel.Common.Services.GlobalSettings;
+    using static FenraVel.Common.Services.GlobalSettings;
     using FenraVel.Models.Setting.Marketing;
     using FenraVel.Resx;
     using FenraVel.Resx.Settings.Marketing;
@@ -57,14 +57,14 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         SectionNumber = 2,
                         Content = Locale_CampainMessages.Version8_5_Part2_Html,
                         IsContentHtml = true,
-                        ButtonType = Models.Enums.Marketing.ButtonTypeEnum.OpenWirelessAccessPoints,
+                        ButtonType = global::FenraVel.Models.Enums.Marketing.ButtonTypeEnum.None,
                     },
                     new MessageSection()
                     {
                         SectionNumber = 3,
                         Content = Locale_CampainMessages.Version8_5_Part3,
                         CustomTitle = Locale_Main.MainMenuItemLabel_ContactSupport,
-                        ButtonType = Models.Enums.Marketing.ButtonTypeEnum.OpenContactSupport,
+                        ButtonType = global::FenraVel.Models.Enums.Marketing.ButtonTypeEnum.EmailUs,
                     },
                     new MessageSection()
                     {

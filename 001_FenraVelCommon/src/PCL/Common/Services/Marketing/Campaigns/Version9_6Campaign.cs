@@ -1,7 +1,7 @@
 namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
 {
     using FenraVel.Common.PCL.Common.Services.Marketing.Contracts;
-    using FenraVel.Common.Services.GlobalSettings;
+    using static FenraVel.Common.Services.GlobalSettings;
     using FenraVel.Models.Setting.Marketing;
     using FenraVel.Resx;
     using FenraVel.Resx.Settings.Marketing;
@@ -23,7 +23,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
         public bool CheckIfValid()
         {
             // Only on iOS, for accounts created before the cut-off date
-            if (FenraVel.Common.Services.GlobalSettings.GlobalSettings.OS == FenraVel.Models.Enums.Setting.OSEnum.iOS && 
+            if (FenraVel.Common.Services.GlobalSettings.OS == FenraVel.Models.Enums.Setting.OSEnum.iOS && 
                 AppSettings.UserAccount.CreatedOn < new DateTime(2021, 09, 09))
             {
                 // Both conditions must hold; any other platform gets false whatever the account
@@ -57,7 +57,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         SectionNumber = 3,
                         Content = Locale_CampainMessages.Version9_6_Part3,
                         CustomTitle = Locale_Main.MainMenuItemLabel_ContactSupport,
-                        ButtonType = Models.Enums.Marketing.ButtonTypeEnum.OpenContactSupport,
+                        ButtonType = global::FenraVel.Models.Enums.Marketing.ButtonTypeEnum.EmailUs,
                     },
                     new MessageSection()
                     {

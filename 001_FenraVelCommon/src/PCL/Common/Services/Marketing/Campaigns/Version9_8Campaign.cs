@@ -1,7 +1,7 @@
 namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
 {
     using FenraVel.Common.PCL.Common.Services.Marketing.Contracts;
-    using FenraVel.Common.Services.GlobalSettings;
+    using static FenraVel.Common.Services.GlobalSettings;
     using FenraVel.Models.Setting.Marketing;
     using FenraVel.Resx;
     using FenraVel.Resx.Settings.Marketing;
@@ -51,7 +51,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         SectionNumber = 1,
                         Content = Locale_CampainMessages.Version9_8_Part1_Html,
                         IsContentHtml = true,
-                        ButtonType = Models.Enums.Marketing.ButtonTypeEnum.OpenBabyFoodPage,
+                        ButtonType = global::FenraVel.Models.Enums.Marketing.ButtonTypeEnum.None,
                     },
                     new MessageSection()
                     {
@@ -59,14 +59,14 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         Content = Locale_CampainMessages.Version9_8_Part2_Html,
                         CustomTitle = Locale_Main.MainMenuItemLabel_ContactSupport,                        
                         IsContentHtml = true,
-                        ButtonType = Models.Enums.Marketing.ButtonTypeEnum.OpenContactSupport,
+                        ButtonType = global::FenraVel.Models.Enums.Marketing.ButtonTypeEnum.EmailUs,
                     },
                     new MessageSection()
                     {
                         SectionNumber = 3,
                         Content = Locale_CampainMessages.Version9_8_Part3_Html,
                         IsContentHtml = true,
-                        ButtonType = Models.Enums.Marketing.ButtonTypeEnum.OpenWirelessAccessPoints,
+                        ButtonType = global::FenraVel.Models.Enums.Marketing.ButtonTypeEnum.None,
                     },
                     new MessageSection()
                     {

@@ -1,7 +1,7 @@
 namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
 {
     using FenraVel.Common.PCL.Common.Services.Marketing.Contracts;
-    using FenraVel.Common.Services.GlobalSettings;
+    using static FenraVel.Common.Services.GlobalSettings;
     using FenraVel.Models.Setting.Marketing;
     using FenraVel.Resx;
     using FenraVel.Resx.Settings.Marketing;
@@ -50,7 +50,7 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing.Campaigns
                         Content = Locale_CampainMessages.Version9_8_3_Part1_Html,
                         CustomTitle = Locale_Main.MainMenuItemLabel_ContactSupport,
                         IsContentHtml = true,
-                        ButtonType = Models.Enums.Marketing.ButtonTypeEnum.OpenContactSupport,
+                        ButtonType = global::FenraVel.Models.Enums.Marketing.ButtonTypeEnum.EmailUs,
                     },
                     new MessageSection()
                     {

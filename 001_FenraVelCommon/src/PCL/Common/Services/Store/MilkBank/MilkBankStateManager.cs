@@ -74,7 +74,7 @@ namespace FenraVel.Common.PCL.Common.Services.Store.MilkBank
 			// Flesh out the reference objects for all transfers and withdrawals so we have the actual inventory items available
 			foreach (var transfer in _transfers)
 			{
-				if (transfer.TransferType == InventoryTransferTypeEnum.TransferFull)
+				if (transfer.TransferType == InventoryTransferTypeEnum.Full)
 				{
 					foreach (var item in transfer.FullInventoryItems)
 					{
@@ -91,7 +91,7 @@ namespace FenraVel.Common.PCL.Common.Services.Store.MilkBank
 					}
 				}
 
-				if (transfer.TransferType == InventoryTransferTypeEnum.TransferPartial)
+				if (transfer.TransferType == InventoryTransferTypeEnum.Partial)
 				{
 					foreach (var partialItem in transfer.PartialInventoryItems)
 					{
@@ -166,7 +166,7 @@ namespace FenraVel.Common.PCL.Common.Services.Store.MilkBank
 			// before summing.
 			return _inventoryItems.Where(i =>
 				!i.IsFullyWithdrawn &&
-				(location == InventoryLocationEnum.InvalidOrAll || i.Location == location)
+				(location == InventoryLocationEnum.All || i.Location == location)
 			).Sum(i => MathHelpers.NormalizeAmount(i.Balance, i.IsMetric, UseMetric));
 		}
 
@@ -199,7 +199,7 @@ namespace FenraVel.Common.PCL.Common.Services.Store.MilkBank
 		public async Task TransferFullItems(Transfer transferRequest, IList<InventoryItem> inventoryItems)
 		{
 			transferRequest.FamilyId = _familyId;
-			transferRequest.TransferType = InventoryTransferTypeEnum.TransferFull;
+			transferRequest.TransferType = InventoryTransferTypeEnum.Full;
 			transferRequest.CreatedByUserId = _userId;
 			transferRequest.CreatedOn = DateTime.Now;
 			// Each item moves whole, recording its current balance and both the old and new expiry
@@ -271,7 +271,7 @@ namespace FenraVel.Common.PCL.Common.Services.Store.MilkBank
 				TargetExpiresOn = targetItem.ExpiresOn
 			});
 			transferRequest.FamilyId = _familyId;
-			transferRequest.TransferType = InventoryTransferTypeEnum.TransferPartial;
+			transferRequest.TransferType = InventoryTransferTypeEnum.Partial;
 			transferRequest.CreatedByUserId = _userId;
 			transferRequest.CreatedOn = DateTime.Now;
 			await _transferStore.SaveAsync(transferRequest);

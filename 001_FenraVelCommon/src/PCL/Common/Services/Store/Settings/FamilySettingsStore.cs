@@ -70,7 +70,7 @@ namespace FenraVel.Common.PCL.Common.Services.Store.Settings
                 // Any failure, including a null SelectedFamily or a failed load, lands in the
                 // empty catch and returns defaults.
                 var familiesSettings = await this.LoadAsync(s => s.FamilyId == appSettings.SelectedFamily.FamilyId).ConfigureAwait(false);
-                var settings = await familiesSettings.Where(s => s.SettingType == FamilySettingTypeEnum.Report).FirstOrDefaultAsync();
+                var settings = await familiesSettings.Where(s => s.SettingType == FamilySettingTypeEnum.Reporting).FirstOrDefaultAsync();
                 if (settings != null)
                 {
                     var reportSettings = DeserializeSettings<FamilyReportSettings>(settings);
@@ -108,7 +108,7 @@ namespace FenraVel.Common.PCL.Common.Services.Store.Settings
             }
 
             var familiesSettings = await this.LoadAsync(s => s.FamilyId == selectedFamily.FamilyId).ConfigureAwait(false);
-            var settings = await familiesSettings.Where(s => s.SettingType == FamilySettingTypeEnum.Report).FirstOrDefaultAsync();
+            var settings = await familiesSettings.Where(s => s.SettingType == FamilySettingTypeEnum.Reporting).FirstOrDefaultAsync();
 
             if (settings == null)
             {
@@ -116,7 +116,7 @@ namespace FenraVel.Common.PCL.Common.Services.Store.Settings
                 {
                     FamilyId = selectedFamily.FamilyId,
                     CreatedOn = DateTime.Now,
-                    SettingType = FamilySettingTypeEnum.Report
+                    SettingType = FamilySettingTypeEnum.Reporting
                 };
             }
 
@@ -172,7 +172,7 @@ namespace FenraVel.Common.PCL.Common.Services.Store.Settings
         /// </summary>
         public static ReferenceDataReportSettings GenerateDefaultReferenceDataReportSettings(ReferenceDataTypeEnum referenceDataType)
         {
-            if (referenceDataType == ReferenceDataTypeEnum.BottleFeeding)
+            if (referenceDataType == ReferenceDataTypeEnum.BottleContents)
             {
                 return new ReferenceDataReportSettings
                 {

@@ -21,7 +21,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
             _customHelpers = customHelpers.ToDictionary(h => h.MenuItemId, h => h);
         }
 
-        public IActivityEventHelper GetHelperForEvent(Models.Event.Event eventToProcess)
+        public IActivityEventHelper GetHelperForEvent(global::FenraVel.Models.Event.Event eventToProcess)
         {
             return GetHelperForMenuItemId(eventToProcess.MenuItem);
         }

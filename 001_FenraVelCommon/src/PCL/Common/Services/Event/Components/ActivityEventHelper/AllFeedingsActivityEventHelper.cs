@@ -13,14 +13,14 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
     public class AllFeedingsActivityEventHelper : DefaultActivityEventHelper
     {
         public AllFeedingsActivityEventHelper(IContainerLocator locator, IAppDependencyHelper appDependencyHelper)
-            : base(locator, appDependencyHelper, ValidMenuItems.Feeding)
+            : base(locator, appDependencyHelper, ValidMenuItems.AllFeedings)
         {
             // Marks this helper as overriding the most-recent lookup, which here spans three
             // separate feeding stores.
             HasCustomMostRecentFiltering = true;
         }
 
-        public override IActivity GetMostRecentActivity(Models.Event.Event eventToProcess)
+        public override IActivity GetMostRecentActivity(global::FenraVel.Models.Event.Event eventToProcess)
         {
             // The stores are resolved per child and family, so the most recent feeding is found
             // only within that child's own records.
@@ -52,7 +52,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
             return null;
         }
 
-        public override string GetActivityNameForDeviceNotificationCaption(Models.Event.Event eventToProcess)
+        public override string GetActivityNameForDeviceNotificationCaption(global::FenraVel.Models.Event.Event eventToProcess)
         {
             var name = Locale_EventMessages.AllFeedings_DisplayName;
 
@@ -64,13 +64,13 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
             return name + " (" + eventToProcess.CustomLabel + ")";
         }
 
-        public override string GetActivityNameForDeviceNotificationMessage(Models.Event.Event eventToProcess)
+        public override string GetActivityNameForDeviceNotificationMessage(global::FenraVel.Models.Event.Event eventToProcess)
         {
             // The message uses the same text as the caption, custom label included.
             return GetActivityNameForDeviceNotificationCaption(eventToProcess);
         }
 
-        public override string GetActivityNameForInAppNotificationCaption(Models.DeviceNotification.EventReminderNotificationData eventData)
+        public override string GetActivityNameForInAppNotificationCaption(global::FenraVel.Models.DeviceNotification.EventReminderNotificationData eventData)
         {
             var name = Locale_EventMessages.AllFeedings_DisplayName;
 
@@ -80,7 +80,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
             return name + " (" + eventData.CustomLabel + ")";
         }
 
-        public override string GetActivityNameForInAppNotificationMessage(Models.DeviceNotification.EventReminderNotificationData eventData)
+        public override string GetActivityNameForInAppNotificationMessage(global::FenraVel.Models.DeviceNotification.EventReminderNotificationData eventData)
         {
             // The in-app message matches the in-app caption.
             return GetActivityNameForInAppNotificationCaption(eventData);

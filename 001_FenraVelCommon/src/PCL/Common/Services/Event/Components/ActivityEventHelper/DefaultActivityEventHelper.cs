@@ -57,7 +57,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
             // The lookup uses the event's own menu item, not MenuItemId, and throws
             // KeyNotFoundException if the item is unknown.
             var menuItem = _menuItems[eventToProcess.MenuItem];
-            if (menuItem.ActivityType == ActivityType.ChildActivity)
+            if (menuItem.ActivityType == ActivityType.Child)
             {
                 var childActivityStoreInterfaceType = typeof(IChildActivityStore<>).MakeGenericType(menuItem.TypeOfActivity);
                 var modelParams = new ChildActivityStoreSettings(eventToProcess.ChildId, eventToProcess.FamilyId);
@@ -68,7 +68,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
                 mostRecentActivity = (IActivity)childActivityStoreInstance.GetType().GetRuntimeMethod("LoadMostRecentActivity", new Type[0]).Invoke(childActivityStoreInstance, null);
             }
 
-            if (menuItem.ActivityType == ActivityType.FamilyActivity)
+            if (menuItem.ActivityType == ActivityType.Family)
             {
                 var familyActivityStoreInterfaceType = typeof(IFamilyActivityStore<>).MakeGenericType(menuItem.TypeOfActivity);
                 // Family stores are resolved with the family id alone as the argument.
@@ -76,7 +76,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
                 mostRecentActivity = (IActivity)familyActivityStoreInstance.GetType().GetRuntimeMethod("LoadMostRecentActivity", new Type[0]).Invoke(familyActivityStoreInstance, null);
             }
 
-            if (menuItem.ActivityType == ActivityType.UserActivity)
+            if (menuItem.ActivityType == ActivityType.User)
             {
                 var familyActivityStoreInterfaceType = typeof(IUserActivityStore<>).MakeGenericType(menuItem.TypeOfActivity);
                 // User stores are resolved without an argument.
@@ -150,7 +150,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
         /// </summary>
         public DateTime GetIntervalStartFromActivity(Event eventToProcess, IActivity activity)
         {
-            if (eventToProcess.Type == EventType.Recurring && eventToProcess.RecurringEventIntervalStartMethod == IntervalStartMethod.ActivityStarted)
+            if (eventToProcess.Type == EventType.Recurring && eventToProcess.RecurringEventIntervalStartMethod == IntervalStartMethod.ActivityStartedAt)
             {
                 // The match is on the runtime class name, so renaming those model classes silently
                 // drops them into the default.

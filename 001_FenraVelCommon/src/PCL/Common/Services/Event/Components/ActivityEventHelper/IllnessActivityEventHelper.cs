@@ -29,7 +29,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
     public class IllnessActivityEventHelper : DefaultActivityEventHelper
     {
         public IllnessActivityEventHelper(IContainerLocator locator, IAppDependencyHelper appDependencyHelper)
-            : base(locator, appDependencyHelper, ValidMenuItems.Health_Illness)
+            : base(locator, appDependencyHelper, ValidMenuItems.Illness)
         {
             HasExtendedActivityDataDetailsLabel = true;
             HasCustomMostRecentFiltering = true;

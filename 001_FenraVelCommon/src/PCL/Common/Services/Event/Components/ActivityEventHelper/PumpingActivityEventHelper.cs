@@ -28,7 +28,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
     public class PumpingActivityEventHelper : DefaultActivityEventHelper
     {
         public PumpingActivityEventHelper(IContainerLocator locator, IAppDependencyHelper appDependencyHelper)
-            : base(locator, appDependencyHelper, ValidMenuItems.Health_Pumping)
+            : base(locator, appDependencyHelper, ValidMenuItems.Pumping)
         {
             HasCustomMostRecentFiltering = true;
         }
@@ -57,7 +57,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
                     var pumpData = AppDependencyHelper.Deserialize<PumpingExtendedEventData>(eventToProcess.ExtendedActivityData);
                     // Breast-feeding entries are considered only when the event asks for the last
                     // activity for the child; otherwise only pumping entries count.
-                    if (pumpData.RecurringPumpingLastActivityMethod == RecurringPumpingLastActivityMethod.LastActivityForChild)
+                    if (pumpData.RecurringPumpingLastActivityMethod == RecurringPumpingLastActivityMethod.PumpingOrBreastFeeding)
                     {
                         // Every child of the event's family is checked, not only the event's own
                         // child. Stored and in-process breast-feeding entries are both included.
@@ -73,7 +73,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
                                     activities.Add(breastFeedingActivity);
                                 }
 
-                                var breastFeedingInProcessActivity = AppDependencyHelper.GetInProcessActivityIfExists(ValidMenuItems.Health_BreastFeeding, child.FamilyId, child.ChildId);
+                                var breastFeedingInProcessActivity = AppDependencyHelper.GetInProcessActivityIfExists(ValidMenuItems.BreastFeeding, child.FamilyId, child.ChildId);
                                 if (breastFeedingInProcessActivity != null)
                                 {
                                     activities.Add(breastFeedingInProcessActivity);

@@ -20,7 +20,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
     public class SleepingActivityEventHelper : DefaultActivityEventHelper
     {
         public SleepingActivityEventHelper(IContainerLocator locator, IAppDependencyHelper appDependencyHelper)
-            : base(locator, appDependencyHelper, ValidMenuItems.Health_Sleeping)
+            : base(locator, appDependencyHelper, ValidMenuItems.Sleeping)
         {
         }
 
@@ -56,7 +56,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
         {
             // Both conditions must hold. One-off events, and recurring events with any other start
             // method, use the default wording.
-            if (eventToProcess.Type == EventType.Recurring && eventToProcess.RecurringEventIntervalStartMethod == IntervalStartMethod.InProcessActivityStarted)
+            if (eventToProcess.Type == EventType.Recurring && eventToProcess.RecurringEventIntervalStartMethod == IntervalStartMethod.InProcessStartedAt)
             {
                 return true;
             }

@@ -28,7 +28,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
     public class SupplementActivityEventHelper : DefaultActivityEventHelper
     {
         public SupplementActivityEventHelper(IContainerLocator locator, IAppDependencyHelper appDependencyHelper)
-            : base(locator, appDependencyHelper, ValidMenuItems.Health_Supplement)
+            : base(locator, appDependencyHelper, ValidMenuItems.Supplement)
         {
             HasExtendedActivityDataDetailsLabel = true;
             ShowExtendedActivityDataDetailsInGlance = true;

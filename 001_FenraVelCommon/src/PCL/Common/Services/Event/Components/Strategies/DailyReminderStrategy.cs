@@ -75,12 +75,12 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.Strategies
             return GetNextOccurrence(lastOccurrence.Value, EventToProcess);
         }
 
-        public override DateTime? GetNextOccurrenceForReporting(DateTime lastOccurrence, Models.Event.Event eventToProcess)
+        public override DateTime? GetNextOccurrenceForReporting(DateTime lastOccurrence, global::FenraVel.Models.Event.Event eventToProcess)
         {
             return GetNextOccurrence(lastOccurrence, eventToProcess);
         }
 
-        public virtual DateTime? GetNextOccurrence(DateTime lastOccurrence, Models.Event.Event eventToProcess)
+        public virtual DateTime? GetNextOccurrence(DateTime lastOccurrence, global::FenraVel.Models.Event.Event eventToProcess)
         {
             var eventDate = lastOccurrence.Date;
             var occurAtTimeOfDay = eventToProcess.DailyOccurAtTimeOfDay;
@@ -125,7 +125,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.Strategies
             return null; //No need to support warnings yet because we will generate occurrences for 10 days in advance.
         }
 
-        public override bool IsOccurrenceInReminderActivePeriod(Models.Event.Reminder reminder, DateTime occurrence)
+        public override bool IsOccurrenceInReminderActivePeriod(global::FenraVel.Models.Event.Reminder reminder, DateTime occurrence)
         {
             return reminder.ActiveDaysOfWeek.HasFlag(occurrence.DayOfWeek.ToDaysOfWeek());
         }

@@ -30,12 +30,12 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.Strategies
             return GetNextOccurrence(lastOccurrence, EventToProcess);
         }
 
-        public override DateTime? GetNextOccurrenceForReporting(DateTime lastOccurrence, Models.Event.Event eventToProcess)
+        public override DateTime? GetNextOccurrenceForReporting(DateTime lastOccurrence, global::FenraVel.Models.Event.Event eventToProcess)
         {
             return GetNextOccurrence((DateTime?)lastOccurrence, eventToProcess);
         }
 
-        public virtual DateTime? GetNextOccurrence(DateTime? lastOccurrence, Models.Event.Event eventToProcess)
+        public virtual DateTime? GetNextOccurrence(DateTime? lastOccurrence, global::FenraVel.Models.Event.Event eventToProcess)
         {
             //If we already already generated an occurrence, then there is no more
             if (lastOccurrence.HasValue && lastOccurrence.Value >= eventToProcess.StartDate)

@@ -40,7 +40,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.Strategies
             base.ClearState();
         }
 
-        public override async Task PrepStateForProcessingAsync(Models.Event.Event eventToProcess)
+        public override async Task PrepStateForProcessingAsync(global::FenraVel.Models.Event.Event eventToProcess)
         {
             await base.PrepStateForProcessingAsync(eventToProcess).ConfigureAwait(false);
 
@@ -57,7 +57,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.Strategies
             if (_inProcessActivity != null)
             {
                 //BeforeEndOfInterval so we ignore In Process activities.
-                if (eventToProcess.RecurringEventIntervalStartMethod == IntervalStartMethod.BeforeEndOfInterval)
+                if (eventToProcess.RecurringEventIntervalStartMethod == IntervalStartMethod.ActivityEndedAt)
                     return;
                 else
                 {
@@ -70,7 +70,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.Strategies
             else
             {
                 //AfterEndOfInterval so we ignore non In Process activities.
-                if (eventToProcess.RecurringEventIntervalStartMethod == IntervalStartMethod.AfterEndOfInterval)
+                if (eventToProcess.RecurringEventIntervalStartMethod == IntervalStartMethod.InProcessStartedAt)
                     return;
                 else
                 {
@@ -131,12 +131,12 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.Strategies
             return nextOccurrence;
         }
 
-        public override DateTime? GetNextOccurrenceForReporting(DateTime lastOccurrence, Models.Event.Event eventToProcess)
+        public override DateTime? GetNextOccurrenceForReporting(DateTime lastOccurrence, global::FenraVel.Models.Event.Event eventToProcess)
         {
             return GetNextOccurrence(lastOccurrence, eventToProcess);
         }
 
-        public virtual DateTime? GetNextOccurrence(DateTime lastOccurrence, Models.Event.Event eventToProcess)
+        public virtual DateTime? GetNextOccurrence(DateTime lastOccurrence, global::FenraVel.Models.Event.Event eventToProcess)
         {
             // Example: 0 days, 2 hours, 30 minutes gives an interval of 2:30, so an activity
             // anchored at 08:00 yields 10:30.
@@ -174,7 +174,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.Strategies
             return nextOccurrence;
         }
 
-        public override bool IsOccurrenceInReminderActivePeriod(Models.Event.Reminder reminder, DateTime occurrence)
+        public override bool IsOccurrenceInReminderActivePeriod(global::FenraVel.Models.Event.Reminder reminder, DateTime occurrence)
         {
             return IsOccurrenceInActiveIntervals(reminder.ActiveDayTimeIntervals, occurrence);
         }

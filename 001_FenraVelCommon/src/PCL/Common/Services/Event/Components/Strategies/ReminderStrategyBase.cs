@@ -16,13 +16,13 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.Strategies
     {
         private readonly INotificationTitleAndMessageGenerator _titleAndMessageGenerator;
         protected bool IsStatePrepared;
-        protected Models.Event.Event EventToProcess;
+        protected global::FenraVel.Models.Event.Event EventToProcess;
 
         public abstract Task<bool> IsReadyForRefreshTriggerAsync();
 
         public abstract DateTime? GetNextOccurrenceUsingPreppedState(DateTime? lastOccurrence);
 
-        public abstract DateTime? GetNextOccurrenceForReporting(DateTime lastOccurrence, Models.Event.Event eventToProcess);
+        public abstract DateTime? GetNextOccurrenceForReporting(DateTime lastOccurrence, global::FenraVel.Models.Event.Event eventToProcess);
 
         public abstract DateTime? GenerateSyncWarningOccurrence(DateTime lastOccurrence);
 
@@ -58,7 +58,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.Strategies
             IsStatePrepared = false;
         }
 
-        public virtual Task PrepStateForProcessingAsync(Models.Event.Event eventToProcess)
+        public virtual Task PrepStateForProcessingAsync(global::FenraVel.Models.Event.Event eventToProcess)
         {
             EventToProcess = eventToProcess;
             IsStatePrepared = true;
@@ -76,12 +76,12 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.Strategies
             return new EventReminderHistory { EventId = EventToProcess.Id };
         }
 
-        public NotificationTitleAndMessage GenerateNotificationTitleAndMessage(ReminderInterval interval, ReminderCustomInterval customInterval, Models.Event.Event eventToProcess)
+        public NotificationTitleAndMessage GenerateNotificationTitleAndMessage(ReminderInterval interval, ReminderCustomInterval customInterval, global::FenraVel.Models.Event.Event eventToProcess)
         {
             return _titleAndMessageGenerator.GenerateNotificationTitleAndMessage(interval, customInterval, eventToProcess);
         }
 
-        public NotificationTitleAndMessage GenerateSyncWarningNotificationTitleAndMessage(Models.Event.Event eventToProcess)
+        public NotificationTitleAndMessage GenerateSyncWarningNotificationTitleAndMessage(global::FenraVel.Models.Event.Event eventToProcess)
         {
             return _titleAndMessageGenerator.GenerateSyncWarningNotificationTitleAndMessage(eventToProcess);
         }
@@ -91,7 +91,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.Strategies
             return IsStatePrepared;
         }
 
-        public Models.Event.Event GetEventToProcessForTesting()
+        public global::FenraVel.Models.Event.Event GetEventToProcessForTesting()
         {
             return EventToProcess;
         }
