@@ -404,37 +404,37 @@ namespace FenraVel.DataServiceClient
                 var familyId = family.FamilyId;
 
                 // MedicineCabinet (FA)
-                activitySyncInfoList.Add(new FamilyActivitySyncInfo<Models.Health.MedicineCabinet>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MedicineCabinetSetup, familyId));
+                activitySyncInfoList.Add(new FamilyActivitySyncInfo<Models.Health.MedicineCabinet>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MedicineCabinet, familyId));
 
                 // Pumping (FA)
-                activitySyncInfoList.Add(new FamilyActivitySyncInfo<Models.DailyActivity.Pumping>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Pumping, familyId));
+                activitySyncInfoList.Add(new FamilyActivitySyncInfo<Models.DailyActivity.Pumping>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Pumping, familyId));
 
                 foreach (var child in children)
                 {
                     // Child Level Activities (Child Required)
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.BabyCare.BathTime>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BathTime, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.BabyCare.Massage>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Massage, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.BabyCare.NailClipping>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.NailClipping, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.BabyCare.Playtime>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Playtime, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.BabyCare.OralCare>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.OralCare, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.BabyCare.Outdoor>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Outdoor, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.BabyCare.Reading>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reading, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.BabyCare.BathTime>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BathTime, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.BabyCare.Massage>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Massage, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.BabyCare.NailClipping>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.NailClipping, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.BabyCare.Playtime>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Playtime, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.BabyCare.OralCare>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.OralCare, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.BabyCare.Outdoor>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Outdoor, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.BabyCare.Reading>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reading, child));
 
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.DailyActivity.BottleFeeding>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BottleFeeding, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.DailyActivity.BreastFeeding>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BreastFeeding, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.DailyActivity.Crying>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Crying, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.DailyActivity.DiaperChange>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DiaperChange, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.DailyActivity.Sleeping>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Sleeping, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.DailyActivity.SolidFoodFeeding>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.SolidFoodFeeding, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.DailyActivity.TummyTime>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.TummyTime, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.DailyActivity.BottleFeeding>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BottleFeeding, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.DailyActivity.BreastFeeding>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BreastFeeding, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.DailyActivity.Crying>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Crying, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.DailyActivity.DiaperChange>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Diaper, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.DailyActivity.Sleeping>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Sleeping, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.DailyActivity.SolidFoodFeeding>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.SolidFoodFeeding, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.DailyActivity.TummyTime>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.TummyTime, child));
 
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.Health.Allergy>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Allergies, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.Health.DoctorVisit>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Seen, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.Health.Illness>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.IllnessAndInjuries, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.Health.ManualVitalStat>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.HeightSetup, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.Health.ManualVaccine>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.VaccinesSetup, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.Health.Milestone>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MilestoneSetup, child));
-                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.Health.Supplement>(_locator, Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Supplements, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.Health.Allergy>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Allergy, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.Health.DoctorVisit>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DoctorVisit, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.Health.Illness>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Illness, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.Health.ManualVitalStat>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ManualVitalStat, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.Health.ManualVaccine>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ManualVaccine, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.Health.Milestone>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Milestone, child));
+                    activitySyncInfoList.Add(new ChildActivitySyncInfo<Models.Health.Supplement>(_locator, global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Supplement, child));
                 }
             }            
             return activitySyncInfoList;

@@ -109,11 +109,11 @@ namespace DalbeTro.XDataService.POCOToDTOAdapters.Sharing
 			}
 
 
-			// None and InheritedAll levels are not sent, so on the server a missing row stands for
-			// those levels.
+			// Unknown levels are not sent, so on the server a missing row stands for
+			// that level.
 			if (fromValue.ChildAccessList != null && fromValue.ChildAccessList.Count > 0)
 			{
-				foreach (var c in fromValue.ChildAccessList.Where(c => c.AccessLevel != FenraVel.Common.PCL.Models.Enums.Setting.Sharing.ChildAccessLevelEnum.None && c.AccessLevel != FenraVel.Common.PCL.Models.Enums.Setting.Sharing.ChildAccessLevelEnum.InheritedAll))
+				foreach (var c in fromValue.ChildAccessList.Where(c => c.AccessLevel != FenraVel.Common.PCL.Models.Enums.Setting.Sharing.ChildAccessLevelEnum.Unknown))
 				{
 					var childAccess = new FenraVel.DataServiceClient.SyncService.ShareChildAccess();
 					// The child access is attached to the context and linked before
@@ -128,7 +128,7 @@ namespace DalbeTro.XDataService.POCOToDTOAdapters.Sharing
 
 			if (fromValue.FamilyActivityPermissions != null && fromValue.FamilyActivityPermissions.Count > 0)
 			{
-				foreach (var p in fromValue.FamilyActivityPermissions.Where(p => p.AccessLevel != FenraVel.Common.PCL.Models.Enums.Setting.Sharing.ActivityAccessLevelEnum.None && p.AccessLevel != FenraVel.Common.PCL.Models.Enums.Setting.Sharing.ActivityAccessLevelEnum.InheritedAll))
+				foreach (var p in fromValue.FamilyActivityPermissions.Where(p => p.AccessLevel != FenraVel.Common.PCL.Models.Enums.Setting.Sharing.ActivityAccessLevelEnum.Unknown))
 				{
 					// ActivityId is cast to int first and then narrowed to short for the server
 					// column.
