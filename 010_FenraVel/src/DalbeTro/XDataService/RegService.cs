@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using Android.Runtime;
 using FenraVel.DataServiceClient.Common;
 using FenraVel.DataServiceClient.Contracts;
 using FenraVel.DataServiceClient.POCOToDTOAdapters.Settings;
@@ -30,7 +29,6 @@ namespace DalbeTro.XDataService
     /// Every method builds its own FenraVelEntities context, so no tracked entities or request
     /// headers carry over from one call to the next.
     /// </summary>
-    [Preserve(AllMembers = true)]
     public class RegService : IRegistrationService
     {
         private readonly ISerializer _serializer;

@@ -1,9 +1,6 @@
-using DalbeTro.XDataService.Exceptions;
 using FenraVel.Common.PCL.Contracts;
-using FenraVel.Common.PCL.Exceptions;
 using FenraVel.DataServiceClient;
 using FenraVel.DataServiceClient.Contracts;
-using FenraVel.DataServiceClient.ExceptionTranslators;
 using FenraVel.DataServiceClient.POCOToDTOAdapters.DailyActivity;
 using FenraVel.DataServiceClient.POCOToDTOAdapters.BabyCare;
 using FenraVel.DataServiceClient.POCOToDTOAdapters.Health;
@@ -12,7 +9,6 @@ using DalbeTro.XDataService.POCOToDTOAdapters.InProcessActivity;
 using DalbeTro.XDataService.POCOToDTOAdapters.Settings;
 using DalbeTro.XDataService.POCOToDTOAdapters.Event;
 using DalbeTro.XDataService.POCOToDTOAdapters.MilkBank;
-using FenraVel.DataServiceClient.ResponseHandler;
 using FenraVel.DataServiceClient.SyncService.Settings.DailyActivity;
 using FenraVel.DataServiceClient.SyncService.Settings.Health;
 using FenraVel.DataServiceClient.SyncService.Settings.BabyCare;

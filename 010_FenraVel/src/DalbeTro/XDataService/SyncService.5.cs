@@ -4,49 +4,18 @@ using System.Data.Services.Client;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
-using Android.Net;
-using Android.Runtime;
 using Funq;
 using Newtonsoft.Json;
 using FenraVel.Common;
-using FenraVel.Common.Extensions;
-using FenraVel.Common.PCL.Common.Files;
-using FenraVel.Common.PCL.Common.Resources;
 using FenraVel.Common.PCL.Contracts;
-using FenraVel.Common.PCL.Contracts.Framework;
 using FenraVel.Common.PCL.Contracts.Models.Activity;
-using FenraVel.Common.PCL.Contracts.Models.ChildProfile;
-using FenraVel.Common.PCL.Contracts.Models.Notifications;
-using FenraVel.Common.PCL.Contracts.Models.Resources;
-using FenraVel.Common.PCL.Contracts.Models.Setting.Sharing;
-using FenraVel.Common.PCL.Contracts.Models.Subscription;
-using FenraVel.Common.PCL.Contracts.Models.UserStatus;
-using FenraVel.Common.PCL.Models.Activity;
-using FenraVel.Common.PCL.Models.ChildProfile;
-using FenraVel.Common.PCL.Models.Extensions;
-using FenraVel.Common.PCL.Models.Invitations;
-using FenraVel.Common.PCL.Models.Notifications;
-using FenraVel.Common.PCL.Models.Resource;
 using FenraVel.Common.PCL.Models.Setting.Sharing;
-using FenraVel.Common.PCL.Models.Subscription;
-using FenraVel.Common.PCL.Models.UserSession;
-using FenraVel.Common.PCL.Models.UserStatus;
-using FenraVel.Common.PCL.Models.UserSupport;
 using FenraVel.DataServiceClient.Common;
 using FenraVel.DataServiceClient.Contracts;
 using FenraVel.DataServiceClient.SyncService;
 using FenraVel.DataServiceClient.SyncService.Contracts;
-using FenraVel.DataServiceClient.SyncService.Model;
-using FenraVel.DataServiceClient.SyncService.Model.Contracts;
-using FenraVel.DataServiceClient.SyncService.Model.FamilyAccess;
 using FenraVel.DataServiceClient.SyncService.Settings.Base;
 using DalbeTro.XDataService.POCOToDTOAdapters.Sharing;
-using DalbeTro.XDataService.POCOToDTOAdapters.UserInvitation;
-using DalbeTro.XDataService.POCOToDTOAdapters.UserSession;
-using DalbeTro.XDataService.POCOToDTOAdapters.UserSettings;
-using DalbeTro.XDataService.POCOToDTOAdapters.UserSupport;
-using DalbeTro.XDataService.POCOToDTOAdapters.UserTips;
-using DalbeTro.XDevices.Common.Invitations;
 
 namespace DalbeTro.XDataService {
 	public partial class SyncService:ISyncService {
@@ -59,7 +28,7 @@ namespace DalbeTro.XDataService {
 		/// <param name="userSessionId"></param>
 		/// <param name="userId"></param>
 		/// <returns></returns>
-		public async Task AddFamilyShare(FamilyShare clientShare, bool updateStatusAndMemberId, string userSessionId, Guid userId) {
+		public async Task AddOrUpdateFamilyShare(string userSessionId, Guid userId, FamilyShare clientShare, bool updateStatusAndMemberId) {
 			// Verify incoming share
 			if(clientShare.Id == Guid.Empty && updateStatusAndMemberId){
 				// An empty id means a new share, and only an existing share can have its status
@@ -74,18 +43,6 @@ namespace DalbeTro.XDataService {
 
 			if (clientShare.Id != Guid.Empty) {
 				// Get the share from the server that we want to edit.
-
-				if (updateStatusAndMemberId && clientShare.UserId == userId) {
-					// The header is added only when the caller edits its own membership status;
-					// the handler stays attached for every request this context sends, including
-					// SaveChanges.
-					context.SendingRequest += (sender, evtArgs) => {
-						var request = evtArgs.Request as HttpWebRequest;
-						// update header to include scheduler for dev testing
-						if (request != null)
-							request.Headers.Add(Constants.SchedulerUserName, SYNCServiceConstants.USER_ID);
-					};
-				}
 
 				// The expands load the child, child-activity and family-activity accesses with the
 				// share, so the adapter can update descendant accesses on the same tracked
@@ -157,7 +114,7 @@ namespace DalbeTro.XDataService {
 			}
 
 			if(response==null){
-				throw new NullReferenceException("No response from context.SaveChanges. AddFamilyShare");
+				throw new NullReferenceException("No response from context.SaveChanges. AddOrUpdateFamilyShare");
 			}
 			// A batch can complete with per-operation failures, so any status outside 200-299 is
 			// raised as that operation's error.
@@ -176,7 +133,7 @@ namespace DalbeTro.XDataService {
 		/// <param name="userSessionId"></param>
 		/// <param name="memberOfShares"></param>
 		/// <returns></returns>
-		public async Task<bool> GetMemberShareSettings(string userSessionId, IList<FamilyShare> memberOfShares) {
+		public async Task<bool> GetAndProcessServerMemberSettings(string userSessionId, IList<FamilyShare> memberOfShares) {
 			var context = this.CreateContext(userSessionId, null);
 
 			IQueryable<ShareMemberSetting> query = context.ShareMemberSettings.Expand(nameof(ShareMemberSetting.ShareMemberChildSettings)+","
@@ -203,14 +160,14 @@ namespace DalbeTro.XDataService {
 
 			var serverSettingsCollection = new DataServiceCollection<ShareMemberSetting>(context);
 
-			var loadOperation1 = Task.Run(() => serverSettingsCollection.Load(query, null, null)).ConfigureAwait(false);
+			var loadOperation1 = Task.Run(() => serverSettingsCollection.Load(query)).ConfigureAwait(false);
 			await loadOperation1;
 
 			// The server pages results; each Load() follows the continuation until every page is
 			// in the collection.
 			while (serverSettingsCollection.Continuation != null) {
 				var loadOperation2 = Task.Run(
-					() => serverSettingsCollection.Load()).ConfigureAwait(false);
+					() => serverSettingsCollection.Load(context.Execute<ShareMemberSetting>(serverSettingsCollection.Continuation))).ConfigureAwait(false);
 				await loadOperation2;
 			}
 
@@ -246,7 +203,7 @@ namespace DalbeTro.XDataService {
 		/// <param name="entityId"></param>
 		/// <param name="param"></param>
 		/// <returns></returns>
-		public async Task<SyncResponse<T>> GetServerEntity<T, TS>(Guid entityId, PostParam<T> param) 
+		public async Task<SyncResponse<T>> DeleteActivityInCloud<T, TS>(Guid entityId, PostParam<T> param) 
 			where TS : IServerEntity,new() 
 			where T:IEntity 
 		{
@@ -280,7 +237,7 @@ namespace DalbeTro.XDataService {
 					var loadOperation2 =
 						Task
 							.Run(
-								() => dataServiceCollection.Load()
+								() => dataServiceCollection.Load(context.Execute<TS>(dataServiceCollection.Continuation))
 							)
 							.ConfigureAwait(false);
 
@@ -351,19 +308,20 @@ namespace DalbeTro.XDataService {
 
 
 			var response = new SyncQueryResponse<T>();
+			var adapter = this._serviceDIcontainer.Resolve<IPOCOToDTOConverter<TS, T>>();
 
 			try {
 				// The query runs on a worker thread; each server row is converted with the given
 				// context. If the query throws, Result raises an AggregateException, so the inner
 				// exception is reported.
-				response.SyncResult =
+				response.Entities =
 					await 
 						Task.Run(() => subquery.ToList())
 									.ContinueWith(
 										(tsList) => 
 												tsList
 													.Result.Select(
-															ts=>ts.ToPOCO<T,TS>(context)
+															ts=>{ var local = new T(); adapter.ToPOCO(ts, local); return local; }
 														)
 													.ToList()
 									);

@@ -21,7 +21,7 @@ namespace DalbeTro.XDataService
 		/// Get shares with send to server = true
 		///		Load from server, update the existing; or if not exists, create new
 		/// </summary>
-		public async Task<bool> FetchShareSettingFromServer(string userSessionId, IList<FamilyShare> memberOfShares)
+		public async Task<bool> SendMemberSettingsToServer(string userSessionId, IList<FamilyShare> memberOfShares)
 		{
 			// Stays false when no share is marked for sending or every existing setting is missing
 			// on the server, so true means at least one setting was saved and copied back.
@@ -126,7 +126,7 @@ namespace DalbeTro.XDataService
 				// since one Load fetches a single page.
 				while (dataServiceCollection.Continuation != null)
 				{
-					await Task.Run(() => dataServiceCollection.Load(dataServiceCollection.Continuation)).ConfigureAwait(false);
+					await Task.Run(() => dataServiceCollection.Load(context.Execute<TS>(dataServiceCollection.Continuation))).ConfigureAwait(false);
 				}
 			}
 			catch(Exception ex)
@@ -159,7 +159,7 @@ namespace DalbeTro.XDataService
 			query.Entities	= dataServiceCollection
 														.Where(a => !isSoftDelete || !((ISoftDeleteServerEntity)a).IsDeleted)
 														.Select(
-																										entity => adapter.ConvertToLocalFormat(entity)
+																										entity => { var local = new T(); adapter.ToPOCO(entity, local); return local; }
 														)
 														.ToList();
 

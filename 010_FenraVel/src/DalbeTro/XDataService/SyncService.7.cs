@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Services.Client;
 using System.Linq;
 using System.Threading.Tasks;
-using Android.Runtime;
 using FenraVel.Common.PCL.Contracts.Models.Activity;
 using FenraVel.Contracts;
 using FenraVel.DataServiceClient;
@@ -66,8 +65,9 @@ namespace DalbeTro.XDataService
             var dtoConverter = _serviceDIcontainer.Resolve<IPOCOToDTOConverter<TS, T>>();
             dtoConverter.ToDTO(param.ClientEntity, serverEntity, context);
 
-            // Records which app instance wrote last.
+            // Records which app instance wrote last, and when.
             serverEntity.LastSyncedBy = param.InstanceId;
+            serverEntity.LastSyncedOn = DateTime.UtcNow;
 
             context.UpdateObject(serverEntity);
 

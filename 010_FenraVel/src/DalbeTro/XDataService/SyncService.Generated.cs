@@ -5,7 +5,6 @@ using System.Data.Services.Client;
 using System.Linq;
 using System.Threading.Tasks;
 using FenraVel.DataServiceClient.Common;
-using FenraVel.Contracts.Models.Child;
 using FenraVel.Common.PCL.Contracts.Services.Serializer;
 using FenraVel.DataServiceClient.Contracts;
 using FenraVel.Contracts.Models.Activity;
@@ -13,13 +12,11 @@ using FenraVel.DataServiceClient.Common.SyncInfo;
 using FenraVel.DataServiceClient.SyncService.Settings;
 using FenraVel.DataServiceClient.SyncService.Settings.Base;
 using System.Reflection;
-using Android.Runtime;
 using FenraVel.Common.PCL.Contracts.Models.Activity;
 using FenraVel.DataServiceClient.SyncService.Contracts;
 
 namespace DalbeTro.XDataService
 {
-    [Preserve(AllMembers = true)]
     public partial class SyncService : ISyncService
     {
         private readonly ISerializer _serializer;
@@ -96,60 +93,32 @@ namespace DalbeTro.XDataService
         }
 
         /// <summary>
-        /// The server copy is stamped with this instance and the current UTC time before upload.
-        /// The same timestamp is then written back to the client entity, so both sides hold the
-        /// same LastSyncedOn.
+        /// The server copy is stamped with this instance and the current UTC time before upload
+        /// (PostSingleAsync), and the server's answer decides IsSuccess.
         /// </summary>
-        public async Task<SyncResponse<T>> AddEntityInCloud<T, TS>(PostParam<T> param) 
+        public Task<SyncResponse<T>> AddEntityInCloud<T, TS>(PostParam<T> param) 
             where T : IEntity 
             where TS : IServerEntity, new()
         {
-            //1. convert to server type
-            var serverActivity = new TS();
-            serverActivity.PopulateServerEntityUsingClientEntity(param.ClientEntity);
-            serverActivity.LastSyncedBy = param.InstanceId;
-            serverActivity.LastSyncedOn = DateTime.UtcNow;
-            await this.AddActivityToCloud<TS>(param.UserSessionId, serverActivity).ConfigureAwait(false);
-            //2. update client instance's sync time to match server
-            param.ClientEntity.LastSyncedOn = serverActivity.LastSyncedOn;
-            return new SyncResponse<T>()
-            {
-                ClientEntity = param.ClientEntity
-            };
+            return this.PostSingleAsync<T, TS>(param);
         }
 
-        public async Task<SyncResponse<T>> UpdateEntityInCloud<T, TS>(PostParam<T> param) 
+        public Task<SyncResponse<T>> UpdateEntityInCloud<T, TS>(PostParam<T> param) 
             where T : IEntity 
             where TS : IServerEntity, new()
         {
-            //1. convert to server type
-            var serverActivity = new TS();
-            serverActivity.PopulateServerEntityUsingClientEntity(param.ClientEntity);
-            serverActivity.LastSyncedBy = param.InstanceId;
-            serverActivity.LastSyncedOn = DateTime.UtcNow;
-            await this.UpdateActivityInCloud<TS>(param.UserSessionId, serverActivity).ConfigureAwait(false);
-            //2. update client instance's sync time to match server
-            param.ClientEntity.LastSyncedOn = serverActivity.LastSyncedOn;
-            //3. return
-            return new SyncResponse<T>()
-            {
-                ClientEntity = param.ClientEntity
-            };
+            return this.PostSingleAsync<T, TS>(param);
         }
 
         /// <summary>
-        /// Only the sync stamp is set on the new server object. The id passed separately identifies
-        /// what is deleted, and the response carries no entity.
+        /// The id passed separately identifies what is deleted (or flagged deleted, for soft-delete
+        /// types), and the response carries no entity.
         /// </summary>
-        public async Task<SyncResponse<T>> DeleteEntityInCloud<T, TS>(PostParam<T> param, Guid entityId) 
+        public Task<SyncResponse<T>> DeleteEntityInCloud<T, TS>(PostParam<T> param, Guid entityId) 
             where T : IEntity 
             where TS : IServerEntity, new()
         {
-            var childActivity = new TS();
-            childActivity.LastSyncedBy = param.InstanceId;
-            childActivity.LastSyncedOn = DateTime.UtcNow;
-            await DeleteActivityInCloud(param.UserSessionId, childActivity, entityId).ConfigureAwait(false);
-            return new SyncResponse<T>();
+            return DeleteActivityInCloud<T, TS>(entityId, param);
         }
 
         /// <summary>
@@ -388,7 +357,84 @@ namespace DalbeTro.XDataService
                 && a.LastSyncedOn > param.LastSyncedOn.Value
                 && (a.LastSyncedBy != param.InstanceId || a.LastSyncedBy == null));                
             }
-            return this.GetActivitiesInCloud<T, TS>(context, query);
+            return this.ForResourceFromServer<T, TS>(query, context);
+        }
+
+        /// <summary>
+        /// The family counterpart of GetChildActivitiesInCloud: the same time and instance filters,
+        /// on FamilyId.
+        /// </summary>
+        public Task<SyncQueryResponse<T>> GetFamilyActivitiesInCloud<T, TS>(QueryParameters param)
+            where T : IFamilyActivity, new()
+            where TS : IFamilyServerActivity
+        {
+            var context = CreateContext(param.UserSessionId);
+            var settings = _serviceDIcontainer.Resolve<ISyncEntitySettings<TS>>();
+            var query = default(DataServiceQuery<TS>);
+            if (param.LastSyncedOn == null)
+            {
+                query = (DataServiceQuery<TS>)settings.GetQueryForContext(context)
+                .Where((a) => a.FamilyId == param.FamilyId);
+            }
+            else
+            {
+                query = (DataServiceQuery<TS>)settings.GetQueryForContext(context)
+                .Where((a) => a.FamilyId == param.FamilyId
+                && a.LastSyncedOn > param.LastSyncedOn.Value
+                && (a.LastSyncedBy != param.InstanceId || a.LastSyncedBy == null));
+            }
+            return this.ForResourceFromServer<T, TS>(query, context);
+        }
+
+        /// <summary>
+        /// As GetFamilyActivitiesInCloud, for server types whose FamilyId may be null (rows not yet
+        /// assigned to a family never match).
+        /// </summary>
+        public Task<SyncQueryResponse<T>> GetFamilyNullableActivitiesInCloud<T, TS>(QueryParameters param)
+            where T : IFamilyActivity, new()
+            where TS : IFamilyServerActivityNullable
+        {
+            var context = CreateContext(param.UserSessionId);
+            var settings = _serviceDIcontainer.Resolve<ISyncEntitySettings<TS>>();
+            var query = default(DataServiceQuery<TS>);
+            if (param.LastSyncedOn == null)
+            {
+                query = (DataServiceQuery<TS>)settings.GetQueryForContext(context)
+                .Where((a) => a.FamilyId == param.FamilyId);
+            }
+            else
+            {
+                query = (DataServiceQuery<TS>)settings.GetQueryForContext(context)
+                .Where((a) => a.FamilyId == param.FamilyId
+                && a.LastSyncedOn > param.LastSyncedOn.Value
+                && (a.LastSyncedBy != param.InstanceId || a.LastSyncedBy == null));
+            }
+            return this.ForResourceFromServer<T, TS>(query, context);
+        }
+
+        /// <summary>
+        /// The user counterpart of GetChildActivitiesInCloud: activities created by param.UserId.
+        /// </summary>
+        public Task<SyncQueryResponse<T>> GetUserActivitiesInCloud<T, TS>(QueryParameters param)
+            where T : IUserActivity, new()
+            where TS : IServerActivity
+        {
+            var context = CreateContext(param.UserSessionId);
+            var settings = _serviceDIcontainer.Resolve<ISyncEntitySettings<TS>>();
+            var query = default(DataServiceQuery<TS>);
+            if (param.LastSyncedOn == null)
+            {
+                query = (DataServiceQuery<TS>)settings.GetQueryForContext(context)
+                .Where((a) => a.CreatedByUserId == param.UserId);
+            }
+            else
+            {
+                query = (DataServiceQuery<TS>)settings.GetQueryForContext(context)
+                .Where((a) => a.CreatedByUserId == param.UserId
+                && a.LastSyncedOn > param.LastSyncedOn.Value
+                && (a.LastSyncedBy != param.InstanceId || a.LastSyncedBy == null));
+            }
+            return this.ForResourceFromServer<T, TS>(query, context);
         }
     }
 }
