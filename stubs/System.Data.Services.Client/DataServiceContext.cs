@@ -490,7 +490,7 @@ namespace System.Data.Services.Client
 
             protected override Expression VisitConstant(ConstantExpression node)
             {
-                return node.Value is DataServiceQueryRoot ? _replacement : node;
+                return node.Value is DataServiceQuery ? _replacement : node;
             }
         }
     }

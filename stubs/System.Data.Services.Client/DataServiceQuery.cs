@@ -1,6 +1,7 @@
 // Stand-in for System.Data.Services.Client (the OData client): DataServiceQuery<T>, a real
 // IQueryable over one entity set or service operation. Where/OrderBy/... stay DataServiceQuery<T>
-// (the code casts them back); running it fetches the rows the service answers for the set and runs
+// (the code casts them back); the query at the root of the expression tree stands for the set, and
+// running it fetches the rows the service answers for the set and runs
 // the code's own LINQ expression over them.
 using System.Collections;
 using System.Collections.Generic;
@@ -68,7 +69,8 @@ namespace System.Data.Services.Client
             : base(context, resourceName, expands)
         {
             _provider = new DataServiceQueryProvider(this);
-            _expression = expression ?? Expression.Constant(new DataServiceQueryRoot(resourceName), typeof(IQueryable<TElement>));
+            // A new query stands for itself at the root of its expression tree.
+            _expression = expression ?? Expression.Constant(this);
         }
 
         public override Expression Expression
@@ -115,20 +117,6 @@ namespace System.Data.Services.Client
         {
             return Execute();
         }
-    }
-
-    /// <summary>
-    /// Placeholder at the root of a query's expression tree; replaced by the rows fetched from the
-    /// service when the query runs.
-    /// </summary>
-    internal sealed class DataServiceQueryRoot
-    {
-        public DataServiceQueryRoot(string resourceName)
-        {
-            ResourceName = resourceName;
-        }
-
-        public string ResourceName { get; private set; }
     }
 
     /// <summary>Keeps composed queries as DataServiceQuery and runs them through the context.</summary>
@@ -201,7 +189,7 @@ namespace System.Data.Services.Client
 
             protected override Expression VisitConstant(ConstantExpression node)
             {
-                if (node.Value is DataServiceQueryRoot)
+                if (node.Value is DataServiceQuery)
                 {
                     Root = node;
                 }
