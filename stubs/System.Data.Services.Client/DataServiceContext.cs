@@ -123,42 +123,39 @@ namespace System.Data.Services.Client
             entry.State = EntityState.Deleted;
         }
 
-        /// <summary>Relates target to source through source's collection navigation property.</summary>
+        /// <summary>
+        /// Relates target to source through source's collection navigation property. The relation is
+        /// sent by SaveChanges, when both ends are tracked (an end may be added after the call).
+        /// </summary>
         public void AddLink(object source, string sourceProperty, object target)
         {
-            Entry(source);
-            Entry(target);
-            var property = EntityModel.Property(source.GetType(), sourceProperty);
-            if (property == null)
-            {
-                throw new InvalidOperationException("The type " + source.GetType().Name + " has no property " + sourceProperty + ".");
-            }
-            var collection = property.GetValue(source, null) as IList;
-            if (collection != null && !collection.Cast<object>().Any(o => ReferenceEquals(o, target)))
-            {
-                collection.Add(target);
-            }
+            CheckLink(source, sourceProperty, target);
             _links.Add(new LinkEntry { Source = source, Property = sourceProperty, Target = target, IsReference = false });
         }
 
         /// <summary>Sets source's reference navigation property to target (null clears it).</summary>
         public void SetLink(object source, string sourceProperty, object target)
         {
-            Entry(source);
-            if (target != null)
+            var property = CheckLink(source, sourceProperty, target ?? source);
+            if (property.CanWrite)
             {
-                Entry(target);
+                property.SetValue(source, target, null);
+            }
+            _links.Add(new LinkEntry { Source = source, Property = sourceProperty, Target = target, IsReference = true });
+        }
+
+        private static Reflection.PropertyInfo CheckLink(object source, string sourceProperty, object target)
+        {
+            if (source == null || target == null)
+            {
+                throw new ArgumentNullException(source == null ? "source" : "target");
             }
             var property = EntityModel.Property(source.GetType(), sourceProperty);
             if (property == null)
             {
                 throw new InvalidOperationException("The type " + source.GetType().Name + " has no property " + sourceProperty + ".");
             }
-            if (property.CanWrite)
-            {
-                property.SetValue(source, target, null);
-            }
-            _links.Add(new LinkEntry { Source = source, Property = sourceProperty, Target = target, IsReference = true });
+            return property;
         }
 
         public DataServiceResponse SaveChanges()
@@ -410,7 +407,7 @@ namespace System.Data.Services.Client
             if (link.IsReference)
             {
                 var fk = EntityModel.Property(sourceType, link.Property + "Id");
-                if (fk == null)
+                if (fk == null || !_entries.ContainsKey(link.Source))
                 {
                     return;
                 }
@@ -427,7 +424,7 @@ namespace System.Data.Services.Client
                 var back = EntityModel.Properties(targetType).FirstOrDefault(p => p.PropertyType == sourceType);
                 foreignKey = back == null ? null : EntityModel.Property(targetType, back.Name + "Id");
             }
-            if (foreignKey == null)
+            if (foreignKey == null || !_entries.ContainsKey(link.Target))
             {
                 return;
             }

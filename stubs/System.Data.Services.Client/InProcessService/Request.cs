@@ -52,7 +52,7 @@ namespace System.Data.Services.Client.InProcessService
             }
             using (var input = new GZipStream(new MemoryStream(Convert.FromBase64String(value)), CompressionMode.Decompress))
             using (var reader = new StreamReader(input, Encoding.UTF8))
-            using (var json = new Newtonsoft.Json.JsonTextReader(reader) { DateParseHandling = Newtonsoft.Json.DateParseHandling.None })
+            using (var json = new Newtonsoft.Json.JsonTextReader(reader) { DateParseHandling = Newtonsoft.Json.DateParseHandling.None, FloatParseHandling = Newtonsoft.Json.FloatParseHandling.Decimal })
             {
                 return JToken.ReadFrom(json);
             }

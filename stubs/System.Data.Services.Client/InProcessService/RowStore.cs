@@ -37,7 +37,7 @@ namespace System.Data.Services.Client.InProcessService
             var path = PathOf(name);
             if (File.Exists(path))
             {
-                using (var reader = new JsonTextReader(new StreamReader(path)) { DateParseHandling = DateParseHandling.None })
+                using (var reader = new JsonTextReader(new StreamReader(path)) { DateParseHandling = DateParseHandling.None, FloatParseHandling = FloatParseHandling.Decimal })
                 {
                     rows.AddRange(JArray.Load(reader).OfType<JObject>());
                 }
