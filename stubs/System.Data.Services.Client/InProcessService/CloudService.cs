@@ -249,7 +249,7 @@ namespace System.Data.Services.Client.InProcessService
                     var foreignKey = ForeignKeyTo(elementType, type);
                     var related = foreignKey == null
                         ? Enumerable.Empty<JObject>()
-                        : RowsOfType(store, elementType, group.Key).Where(r => Same(Str(r, foreignKey), Str(row, "Id")));
+                        : RowsOfType(store, elementType).Where(r => Same(Str(r, foreignKey), Str(row, "Id")));
                     copy[group.Key] = new JArray(related.Select(r => Expand(store, caller, r, elementType, rest)));
                 }
                 else if (EntityModel.IsReferenceNavigation(property))
@@ -257,12 +257,12 @@ namespace System.Data.Services.Client.InProcessService
                     JObject target = null;
                     if (row[group.Key + "Id"] != null)
                     {
-                        target = RowsOfType(store, property.PropertyType, group.Key).FirstOrDefault(r => Same(Str(r, "Id"), Str(row, group.Key + "Id")));
+                        target = RowsOfType(store, property.PropertyType).FirstOrDefault(r => Same(Str(r, "Id"), Str(row, group.Key + "Id")));
                     }
                     else
                     {
                         var back = ForeignKeyTo(property.PropertyType, type);
-                        target = back == null ? null : RowsOfType(store, property.PropertyType, group.Key).FirstOrDefault(r => Same(Str(r, back), Str(row, "Id")));
+                        target = back == null ? null : RowsOfType(store, property.PropertyType).FirstOrDefault(r => Same(Str(r, back), Str(row, "Id")));
                     }
                     if (target != null)
                     {
@@ -284,20 +284,10 @@ namespace System.Data.Services.Client.InProcessService
             return back == null ? null : back.Name + "Id";
         }
 
-        /// <summary>Stored rows of an entity type, wherever their set is (found by the type name kept with each row).</summary>
-        private static IEnumerable<JObject> RowsOfType(RowStore store, Type type, string navigationName)
+        /// <summary>Stored rows of an entity type, in whichever sets they were added to (found by the type name kept with each row).</summary>
+        private static IEnumerable<JObject> RowsOfType(RowStore store, Type type)
         {
-            var sets = store.SetNames().Where(n => !n.StartsWith("_", StringComparison.Ordinal)).ToList();
-            var preferred = sets.Where(n => n == navigationName).Concat(sets.Where(n => n != navigationName));
-            foreach (var set in preferred)
-            {
-                var rows = store.Set(set);
-                if (rows.Count > 0 && rows.Any(r => (string)r[EntityModel.TypeField] == type.Name))
-                {
-                    return rows.Where(r => (string)r[EntityModel.TypeField] == type.Name);
-                }
-            }
-            return Enumerable.Empty<JObject>();
+            return store.OfType(type.Name);
         }
 
         internal static string Str(JObject row, string field)

@@ -396,10 +396,7 @@ namespace System.Data.Services.Client.InProcessService
             foreach (var item in items.OfType<JObject>())
             {
                 var typeName = Str(item, "EntityName");
-                var rows = request.Store.SetNames()
-                    .Where(n => !n.StartsWith("_", StringComparison.Ordinal))
-                    .SelectMany(n => request.Store.Set(n))
-                    .Where(r => (string)r[EntityModel.TypeField] == typeName);
+                var rows = typeName == null ? new List<JObject>() : request.Store.OfType(typeName);
                 item["DownloadCount"] = CountChanged(request.Caller, rows, item);
             }
             yield return new JValue(items.ToString(Formatting.None));

@@ -13,6 +13,7 @@ namespace System.Data.Services.Client.InProcessService
     {
         private readonly string _folder;
         private readonly Dictionary<string, List<JObject>> _sets = new Dictionary<string, List<JObject>>(StringComparer.Ordinal);
+        private readonly Dictionary<string, List<JObject>> _byType = new Dictionary<string, List<JObject>>(StringComparer.Ordinal);
         private readonly HashSet<string> _changed = new HashSet<string>(StringComparer.Ordinal);
 
         public RowStore()
@@ -58,6 +59,22 @@ namespace System.Data.Services.Client.InProcessService
                 }
             }
             return names;
+        }
+
+        /// <summary>Rows of one entity type across the entity sets (read once per request: queries only read).</summary>
+        public List<JObject> OfType(string typeName)
+        {
+            List<JObject> rows;
+            if (!_byType.TryGetValue(typeName, out rows))
+            {
+                rows = SetNames()
+                    .Where(n => !n.StartsWith("_", StringComparison.Ordinal))
+                    .SelectMany(n => Set(n))
+                    .Where(r => (string)r[EntityModel.TypeField] == typeName)
+                    .ToList();
+                _byType[typeName] = rows;
+            }
+            return rows;
         }
 
         public JObject Find(string set, string key)
