@@ -167,7 +167,7 @@ namespace System.Data.Services.Client
         /// Sends every pending add, update, delete and link to the service. Entities read through this
         /// context whose values were changed since count as updated. Added entities get the values the
         /// service gave them (Id, CreatedOn, LastSyncedOn ...). Throws DataServiceRequestException when
-        /// an operation fails.
+        /// an operation fails; the service then applied none of them and they stay pending.
         /// </summary>
         public DataServiceResponse SaveChanges(SaveChangesOptions options)
         {
@@ -255,8 +255,11 @@ namespace System.Data.Services.Client
                 entry.State = EntityState.Unchanged;
                 entry.Snapshot = EntityModel.ToRow(entity);
             }
-            _pending.Clear();
-            _links.Clear();
+            if (firstError == null)
+            {
+                _pending.Clear();
+                _links.Clear();
+            }
 
             var response = new DataServiceResponse(responses) { IsBatchResponse = (options & SaveChangesOptions.Batch) != 0 };
             if (firstError != null)
