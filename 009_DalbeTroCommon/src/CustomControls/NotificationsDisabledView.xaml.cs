@@ -1,5 +1,6 @@
 using Xamarin.Forms;
 using GalaSoft.MvvmLight.Messaging;
+using FenraVel.Common.PCL.Common.Messages;
 using FenraVel.Common.PCL.ViewModels.Messages;
 
 namespace DalbeTro.Common.CustomControls
@@ -62,7 +63,7 @@ namespace DalbeTro.Common.CustomControls
         {
             // The banner does not enable anything itself. It only broadcasts the request with
             // false, and whoever is registered for the message does the work.
-            get { return new Command(() => Messenger.Default.Send<EnableDeviceNotificationsMessage>(new EnableDeviceNotificationsMessage(false))); }
+            get { return new Command(() => Messenger.Default.Send<EnableDeviceNotificationFinishedMessage>(new EnableDeviceNotificationFinishedMessage(false))); }
         }
     }
 }

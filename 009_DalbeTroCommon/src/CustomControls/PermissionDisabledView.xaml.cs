@@ -71,13 +71,13 @@ namespace DalbeTro.Common.CustomControls
             switch (MessageType)
             {
                 case NotificationsDisabledMessageTypeEnum.Reminder:
-                    if (RequestTypeEnum == PermissionRequestTypeEnum.Display)
+                    if (RequestTypeEnum == PermissionRequestTypeEnum.DisplayNotification)
                     {
                         TitleLabel.Text = FenraVel.Resx.Notifications.Locale_EnableDisplayNotifications.NotificationTitle;
                         MessageLabel.Text = FenraVel.Resx.Notifications.Locale_EnableDisplayNotifications.NotificationsNotEnabled_Reminder_Message;
                         ActionLabel.Text = FenraVel.Resx.Notifications.Locale_EnableDisplayNotifications.ActionLabel_TapToFix;
                     }
-                    else if (RequestTypeEnum == PermissionRequestTypeEnum.Schedule)
+                    else if (RequestTypeEnum == PermissionRequestTypeEnum.ScheduleNotification)
                     {
                         TitleLabel.Text = FenraVel.Resx.Notifications.Locale_EnableDisplayNotifications.NotificationTitle;
                         MessageLabel.Text = FenraVel.Resx.Notifications.Locale_EnableScheduleNotifications_Android.PermissionNotEnabled_Reminder_Message;
@@ -85,13 +85,13 @@ namespace DalbeTro.Common.CustomControls
                     }
                     break;
                 case NotificationsDisabledMessageTypeEnum.PumpingStopTimer:
-                    if (RequestTypeEnum == PermissionRequestTypeEnum.Display)
+                    if (RequestTypeEnum == PermissionRequestTypeEnum.DisplayNotification)
                     {
                         TitleLabel.Text = FenraVel.Resx.Notifications.Locale_EnableDisplayNotifications.NotificationTitle;
                         MessageLabel.Text = FenraVel.Resx.Notifications.Locale_EnableDisplayNotifications.NotificationsNotEnabled_PumpingStopTimer_Message;
                         ActionLabel.Text = FenraVel.Resx.Notifications.Locale_EnableDisplayNotifications.ActionLabel_TapToFix;
                     }
-                    else if (RequestTypeEnum == PermissionRequestTypeEnum.Schedule)
+                    else if (RequestTypeEnum == PermissionRequestTypeEnum.ScheduleNotification)
                     {
                         TitleLabel.Text = FenraVel.Resx.Notifications.Locale_EnableDisplayNotifications.NotificationTitle;
                         MessageLabel.Text = FenraVel.Resx.Notifications.Locale_EnableScheduleNotifications_Android.PermissionNotEnabled_PumpingStopTimer_Message;

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using FenraVel.Common.Services;
 using FenraVel.Models.Base;
+using FenraVel.Models.Setting;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -36,7 +37,7 @@ namespace DalbeTro.Common.CustomControls
         private void AppSettings_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Other settings changes are ignored so they never restart the fade.
-            if(e.PropertyName != nameof(AppSettingsModel.IsBusySyncing))
+            if(e.PropertyName != nameof(ApplicationSettings.IsBusySyncing))
             {
                 return;
             }

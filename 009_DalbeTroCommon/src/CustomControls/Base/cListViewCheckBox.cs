@@ -76,13 +76,13 @@ namespace DalbeTro.Common.CustomControls.Base
         public cListViewCheckBox()
         {
             this.SelectedFontFamily = FontAwesomeFontFamilyEnum.Solid;
-            this.SelectedFontAwesomeIcon = FontAwesome.Icons.CheckCircle;
+            this.SelectedFontAwesomeIcon = FontAwesomeIconString.SolidIcon.CircleChecked;
             // Dynamic resources let the colors follow a theme change without recreating the
             // control.
             this.SetDynamicResource(SelectedColorProperty, "ColorPrimary");
 
             this.UnSelectedFontFamily = FontAwesomeFontFamilyEnum.Light;
-            this.UnSelectedFontAwesomeIcon = FontAwesome.Icons.Circle;
+            this.UnSelectedFontAwesomeIcon = FontAwesomeIconString.Light.Circle;
             this.SetDynamicResource(UnSelectedColorProperty, "ColorSecondaryUnselected");
             // Syncs the initial state from IsChecked, which is false unless it is already set.
             this.IsSelected = IsChecked;

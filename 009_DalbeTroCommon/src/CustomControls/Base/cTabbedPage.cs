@@ -3,6 +3,7 @@ using FenraVel.Common.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using TabbedPage = Xamarin.Forms.TabbedPage;
 
 namespace DalbeTro.Common.CustomControls.Base
 {

@@ -183,7 +183,7 @@ namespace DalbeTro.Common.CustomControls.Base
                 var timePickerIcon = new FontAwesomeIconLabel()
                     {
                         FontAwesomeFontFamily = FontAwesomeFontFamilyEnum.Solid,
-                        Text = FontAwesomeIcons.Clock,
+                        Text = FontAwesomeIconString.SolidIcon.Clock,
                         FontSize = 16,
                         VerticalOptions = LayoutOptions.Center,
                         HorizontalOptions = LayoutOptions.End,

@@ -29,7 +29,7 @@ namespace DalbeTro.Common.CustomControls.ReferenceData
         /// The caller's callback gets the ticked names when the toolbar button confirms them, and
         /// at most once.
         /// </summary>
-        public MultipleStringReferenceDataPickerPage(IStringReferenceDataViewModel vm, string title, IList<string> selectedItems, Action<IList<string>> itemsSelectedAction) : base(vm, title, quickResults: false, isMultipleSelect: true)
+        public MultipleStringReferenceDataPickerPage(IStringReferenceDataViewModel vm, string title, IList<string> selectedItems, Action<IList<string>> itemsSelectedAction) : base(vm, title, includeNone: false, isMultiSelect: true)
         {
             // Must be set before the first refresh, because that refresh re-ticks these names.
             _selectedItems = selectedItems;

@@ -19,7 +19,7 @@ namespace DalbeTro.Common.CustomControls.ReferenceData
 
         #region Constructors
 
-        public SingleStringReferenceDataPickerPage(IStringReferenceDataViewModel vm, string title, string currentSelection, Action<string> itemSelected) : base(vm, title, quickResults: true, isMultipleSelect: false)
+        public SingleStringReferenceDataPickerPage(IStringReferenceDataViewModel vm, string title, string currentSelection, Action<string> itemSelected) : base(vm, title, includeNone: true, isMultiSelect: false)
         {
             // A null or blank value is replaced by the none label on refresh, so the none row
             // starts highlighted.

@@ -42,7 +42,7 @@ namespace DalbeTro.Common.CustomControls.Reporting
 
 		public static readonly BindableProperty BP_SelectedIntervalProperty =
 			BindableProperty.Create(nameof(BP_SelectedInterval), typeof(DateTimeIntervalEnum), typeof(DateTimeIntervalSegmentedControl),
-				DateTimeIntervalEnum.DailyValues, BindingMode.OneWay, null, SelectedIntervalChanged);
+				DateTimeIntervalEnum.Daily, BindingMode.OneWay, null, SelectedIntervalChanged);
 
 		private static void SelectedIntervalChanged(BindableObject bindable, object oldvalue, object newvalue)
 		{
@@ -124,14 +124,14 @@ namespace DalbeTro.Common.CustomControls.Reporting
 			if (days < 20)
 			{
 				IsVisible = false;
-				BP_SelectedInterval = DateTimeIntervalEnum.DailyValues;
+				BP_SelectedInterval = DateTimeIntervalEnum.Daily;
 				return;
 			}
 
 			List<string> _dataSource = new List<string>()
 			{
-				DateTimeIntervalEnum.DailyValues.DateTimeIntervalEnumToString(),
-				DateTimeIntervalEnum.WeeklyValues.DateTimeIntervalEnumToString()
+				EnumHelpers.DateTimeIntervalEnumToString(DateTimeIntervalEnum.Daily),
+				EnumHelpers.DateTimeIntervalEnumToString(DateTimeIntervalEnum.Weekly)
 			};
 
 			IsVisible = true;
@@ -140,15 +140,15 @@ namespace DalbeTro.Common.CustomControls.Reporting
 			// weekly up to 180 days, monthly above that.
 			if (days > 59)
 			{
-				_dataSource.Add(DateTimeIntervalEnum.MonthlyValues.DateTimeIntervalEnumToString());
+				_dataSource.Add(EnumHelpers.DateTimeIntervalEnumToString(DateTimeIntervalEnum.Monthly));
 				VisibleSegmentsCount = 3;
 				if (days > 180)
 				{
-					BP_SelectedInterval = DateTimeIntervalEnum.MonthlyValues;
+					BP_SelectedInterval = DateTimeIntervalEnum.Monthly;
 				}
 				else
 				{
-					BP_SelectedInterval = DateTimeIntervalEnum.WeeklyValues;
+					BP_SelectedInterval = DateTimeIntervalEnum.Weekly;
 				}
 			}
 			else
@@ -157,9 +157,9 @@ namespace DalbeTro.Common.CustomControls.Reporting
 
 				// Monthly is not offered for 20 to 59 days, so a monthly selection falls back to
 				// weekly.
-				if (BP_SelectedInterval == DateTimeIntervalEnum.MonthlyValues)
+				if (BP_SelectedInterval == DateTimeIntervalEnum.Monthly)
 				{
-					BP_SelectedInterval = DateTimeIntervalEnum.WeeklyValues;
+					BP_SelectedInterval = DateTimeIntervalEnum.Weekly;
 				}
 			}
 
@@ -202,16 +202,16 @@ namespace DalbeTro.Common.CustomControls.Reporting
 
 				switch (BP_SelectedInterval)
 				{
-					case DateTimeIntervalEnum.DailyValues:
+					case DateTimeIntervalEnum.Daily:
 					{
 						break;
 					}
-					case DateTimeIntervalEnum.WeeklyValues:
+					case DateTimeIntervalEnum.Weekly:
 					{
 						path = hasDailyWeeklyMonthly ? one + nameof(config.WeeklyItems) : config.WeeklyItems;
 						break;
 					}
-					case DateTimeIntervalEnum.MonthlyValues:
+					case DateTimeIntervalEnum.Monthly:
 					{
 						path = hasDailyWeeklyMonthly ? one + nameof(config.MonthlyItems) : config.MonthlyItems;
 						break;

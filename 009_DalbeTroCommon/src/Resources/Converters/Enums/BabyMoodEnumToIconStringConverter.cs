@@ -6,7 +6,7 @@ using Xamarin.Forms;
 namespace DalbeTro.Common.Resources.Converters.Enums
 {
     /// <summary>
-    /// Maps each mood to a glyph from an icon font; None maps to no icon.
+    /// Maps each mood to a glyph from an icon font; Unknown maps to no icon.
     /// </summary>
     public class BabyMoodEnumToIconStringConverter : IValueConverter
     {
@@ -16,17 +16,17 @@ namespace DalbeTro.Common.Resources.Converters.Enums
             {
                 switch ((BabyMoodEnum)value)
                 {
-                    case BabyMoodEnum.None:
+                    case BabyMoodEnum.Unknown:
                         return string.Empty;
-                    case BabyMoodEnum.HappyCalm:
+                    case BabyMoodEnum.Excited:
                         return "\uF59A";
-                    case BabyMoodEnum.SoftCrying:
+                    case BabyMoodEnum.Happy:
                         return "\uF118";
-                    case BabyMoodEnum.NormalCrying:
+                    case BabyMoodEnum.Indifferent:
                         return "\uF11A";
-                    case BabyMoodEnum.BadCrying:
+                    case BabyMoodEnum.Sad:
                         return "\uF119";
-                    case BabyMoodEnum.Panic:
+                    case BabyMoodEnum.Cry:
                         return "\uF5B3";
                 }
             }

@@ -17,16 +17,16 @@ namespace DalbeTro.Common.Resources.Converters.Enums
             {
                 switch ((CryingIntensityEnum)value)
                 {
-                    // None shows no icon rather than an empty glyph.
-                    case CryingIntensityEnum.None:
+                    // Unknown shows no icon rather than an empty glyph.
+                    case CryingIntensityEnum.Unknown:
                         return string.Empty;
-                    case CryingIntensityEnum.LowIntensity:
+                    case CryingIntensityEnum.Light:
                         return "\uF11A";
-                    case CryingIntensityEnum.MediumIntensity:
+                    case CryingIntensityEnum.Medium:
                         return "\uF119";
-                    case CryingIntensityEnum.HighIntensity:
+                    case CryingIntensityEnum.Intense:
                         return "\uF5B4";
-                    case CryingIntensityEnum.Panic:
+                    case CryingIntensityEnum.Desperate:
                         return "\uF5B3";
                 }
             }

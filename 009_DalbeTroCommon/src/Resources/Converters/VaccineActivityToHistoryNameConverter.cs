@@ -1,0 +1,34 @@
+using System;
+using System.Globalization;
+using FenraVel.Common.Helpers;
+using FenraVel.Contracts.Services.Stores.ApplicationSettings;
+using FenraVel.Models.Health;
+using Xamarin.Forms;
+
+namespace DalbeTro.Common.Resources.Converters
+{
+    /// <summary>
+    /// Names the history a vaccine entry comes from: a doctor visit or a manually entered
+    /// vaccine. Any other value shows nothing.
+    /// </summary>
+    public class VaccineActivityToHistoryNameConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            switch (value)
+            {
+                case DoctorVisit _:
+                    return EnumHelpers.ValidMenuItemsToString(ValidMenuItems.Health_Doctor_Visit);
+                case ManualVaccine _:
+                    return EnumHelpers.ValidMenuItemsToString(ValidMenuItems.Health_ManualVaccine);
+                default:
+                    return string.Empty;
+            }
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
