@@ -4,7 +4,6 @@ using FenraVel.Common.PCL.ViewModels.Events;
 using FenraVel.Common.PCL.ViewModels.Main.GlanceParts.Health;
 using FenraVel.Common.PCL.ViewModels.Messages;
 using FenraVel.Common.Services;
-using FenraVel.Helpers;
 using FenraVel.Models.Enums.Setting;
 using FenraVel.Models.Event.ExtendedData;
 using FenraVel.Models.Setting;

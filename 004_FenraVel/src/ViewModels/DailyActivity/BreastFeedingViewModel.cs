@@ -12,14 +12,12 @@ using FenraVel.Common.PCL.Common.Helpers;
 using FenraVel.Common.PCL.Common.Services.Event.Contracts;
 using FenraVel.Common.PCL.Contracts.Services.Analytics;
 using FenraVel.Common.PCL.Contracts.Services.LocaleDateTime;
-using FenraVel.Common.PCL.Models.Activity;
 using FenraVel.Common.PCL.ViewModels;
 using FenraVel.Common.PCL.ViewModels.Base.Interfaces;
 using FenraVel.Common.Services;
 using FenraVel.Common.Helpers;
 using FenraVel.Contracts.Models.Activity;
 using FenraVel.Contracts.Services.Navigation;
-using FenraVel.Contracts.Services.Settings;
 using FenraVel.Contracts.Services.Stores.Activity;
 using FenraVel.Contracts.Services.Stores.InProcessActivity;
 using FenraVel.Models.Base;
@@ -35,7 +33,6 @@ using FenraVel.Resx.Settings.MenuItems;
 using FenraVel.Resx.TipMessages;
 using FenraVel.Resx.Shared.Activity;
 using FenraVel.Resx.Shared.ActivityTimer;
-using FenraVel.Services;
 
 namespace FenraVel.ViewModels.DailyActivity
 {

@@ -32,7 +32,6 @@ using FenraVel.Resx.Shared.Activity;
 using FenraVel.Resx.Shared.ActivityTimer;
 using FenraVel.Resx.TipMessages;
 using FenraVel.ViewModels.Base;
-using FenraVel.ViewModels.Services;
 
 namespace FenraVel.ViewModels.DailyActivity
 {

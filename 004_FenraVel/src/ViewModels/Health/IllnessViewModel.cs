@@ -2,7 +2,6 @@ using FenraVel.Common.Services;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.Activity;
 using FenraVel.Models.Health;
-using FenraVel.Resx.FamilyActivities;
 using FenraVel.Resx.Health;
 using FenraVel.ViewModels.Base;
 using FenraVel.ViewModels.Reporting.Health;

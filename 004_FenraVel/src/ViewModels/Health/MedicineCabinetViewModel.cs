@@ -3,7 +3,6 @@ using FenraVel.Common.Services;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.Activity;
 using FenraVel.Models.Health;
-using FenraVel.Resx.FamilyActivities;
 using FenraVel.Resx.Health.MedicineCabinet;
 using FenraVel.Resx.Shared.Activity;
 using FenraVel.ViewModels.Base;

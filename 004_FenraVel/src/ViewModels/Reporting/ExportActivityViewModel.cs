@@ -11,7 +11,6 @@ using FenraVel.Common.PCL.Contracts.Services.Analytics;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Models;
 using FenraVel.Contracts.Models.Activity;
-using FenraVel.Contracts.Services.Dialog;
 using FenraVel.Contracts.Services.Email;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.Activity;

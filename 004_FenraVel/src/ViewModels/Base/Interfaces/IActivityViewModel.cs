@@ -1,5 +1,4 @@
 using FenraVel.Contracts.Models.Activity;
-using FenraVel.Models.ReferenceData.Notification;
 using System;
 using System.Threading.Tasks;
 

@@ -1,14 +1,10 @@
 using GalaSoft.MvvmLight.Messaging;
-using HyperMediaJsonClient;
 using FenraVel.Common.Helpers;
 using FenraVel.Common.Services;
-using FenraVel.Contracts.BrimebexServerDataServices.Base;
 using FenraVel.Contracts.Models.ReferenceData;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.ReferenceData;
 using FenraVel.Models.ReferenceData;
-using FenraVel.Repositories.ReferenceData;
-using FenraVel.Resx.Shared.Error;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,6 +1,5 @@
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Services.Navigation;
-using FenraVel.Contracts.ViewModels;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.ReferenceData.String;
 using FenraVel.Resx.Shared.ReferenceData;

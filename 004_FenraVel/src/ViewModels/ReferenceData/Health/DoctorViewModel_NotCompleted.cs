@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Services.Navigation;
-using FenraVel.Contracts.ViewModels;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.ReferenceData.String;
 using FenraVel.Resx.Shared.ReferenceData;
-using FenraVel.ServiceProxies.ReferenceData;
 using FenraVel.ViewModels.ReferenceData.Base;
 using FenraVel.Models.ReferenceData.Complex;
 using GalaSoft.MvvmLight.Command;
-using FenraVel.ServiceProxies.Activity;
-using FenraVel.ServiceProxies.Health;
 using FenraVel.Models.Enums;
 using FenraVel.Contracts.Services.Stores.ReferenceData;
 

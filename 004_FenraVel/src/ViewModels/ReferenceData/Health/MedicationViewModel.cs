@@ -1,16 +1,12 @@
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Services.Navigation;
-using FenraVel.Contracts.ViewModels;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.ReferenceData.String;
 using FenraVel.Resx.Shared.ReferenceData;
-using FenraVel.ServiceProxies.ReferenceData;
 using FenraVel.ViewModels.ReferenceData.Base;
 using GalaSoft.MvvmLight.Command;
-using FenraVel.ServiceProxies.Activity;
 using FenraVel.Models.Enums;
 using FenraVel.Contracts.Services.Stores.ReferenceData;
-using FenraVel.Resx.Resources;
 
 namespace FenraVel.ViewModels.ReferenceData.Health
 {

@@ -20,8 +20,6 @@ using FenraVel.Models.Enums.MilkBank;
 using FenraVel.Models.Setting;
 using FenraVel.ViewModels.Base;
 using FenraVel.Common.PCL.ViewModels.Events;
-using FenraVel.Contracts.Services.Stores.Reference;
-using FenraVel.Models.Base.Reference;
 using FenraVel.Models.Setting.MilkBank;
 using FenraVel.Models.MilkBank;
 using FenraVel.Models.Event;

@@ -10,7 +10,6 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 
 	using FenraVel.Common.PCL.ViewModels.ReferenceData.BabyCare;
 	using FenraVel.Common.Services;
-	using FenraVel.Common.Services.GlobalConstants;
 	using FenraVel.Contracts.Services.Navigation;
 	using FenraVel.Contracts.Services.Stores.Activity;
 	using FenraVel.Contracts.Services.Stores.InProcessActivity;

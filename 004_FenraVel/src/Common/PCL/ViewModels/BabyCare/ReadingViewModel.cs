@@ -9,7 +9,6 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 	using System.Threading.Tasks;
 
 	using FenraVel.Common.Services;
-	using FenraVel.Common.Services.GlobalConstants;
 	using FenraVel.Contracts.Services.Navigation;
 	using FenraVel.Contracts.Services.Stores.Activity;
 	using FenraVel.Contracts.Services.Stores.InProcessActivity;

@@ -8,15 +8,12 @@ using FenraVel.Common.Helpers;
 using FenraVel.Common.PCL.Models.Enums.Setting.Sharing;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Models.Activity;
-using FenraVel.Contracts.Models.DailyActivity;
 using FenraVel.Contracts.Services;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.Activity;
 using FenraVel.Models.DailyActivity;
-using FenraVel.Resx.Shared.DailyActivities;
 using FenraVel.ViewModels.Base;
 using GalaSoft.MvvmLight.Helpers;
-using FenraVel.Resx.Analytics;
 
 namespace FenraVel.Common.PCL.ViewModels.DailyActivity
 {

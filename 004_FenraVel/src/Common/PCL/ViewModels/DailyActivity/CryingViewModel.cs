@@ -15,7 +15,6 @@ using FenraVel.Models.Controls;
 using FenraVel.Models.Controls.Enums;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.InProcessActivity;
-using FenraVel.Resx.Analytics;
 using FenraVel.Resx.Settings.MenuItems;
 using FenraVel.Resx.Shared.Activity;
 using FenraVel.Resx.Shared.ActivityTimer;

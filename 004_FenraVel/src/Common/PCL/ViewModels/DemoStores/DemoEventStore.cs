@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using FenraVel.Common.PCL.Common.Services.Store.Event.Contracts;
 using FenraVel.Common.PCL.Contracts.Services.FileStore;
 using FenraVel.Common.Services;
-using FenraVel.Common.Services.Providers;
 using FenraVel.Models.Setting;
 
 namespace FenraVel.Common.PCL.ViewModels.DemoStores

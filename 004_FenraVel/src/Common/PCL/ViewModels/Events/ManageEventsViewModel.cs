@@ -9,7 +9,6 @@ using FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelper.C
 using FenraVel.Common.PCL.Common.Services.Event.Contracts;
 using FenraVel.Common.PCL.Common.Services.Store.Event.Contracts;
 using FenraVel.Contracts.Services.Navigation;
-using FenraVel.Contracts.Services.Resources;
 using FenraVel.Models.Event;
 using FenraVel.Models.Setting;
 using FenraVel.ViewModels;
@@ -18,7 +17,6 @@ using FenraVel.Resx;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using System.Reactive.Linq;
-using FenraVel.Common.PCL.Common.Services.Store.Setting.Contracts;
 using ValidMenuItems = FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems;
 
 namespace FenraVel.Common.PCL.ViewModels.Events

@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Messaging;
 using FenraVel.Common.PCL.Common.Services.Store.Settings;
 
-using FenraVel.Common.PCL.Contracts.Constants.App;
-using FenraVel.Common.PCL.Models.Reporting;
 using FenraVel.Common.PCL.ViewModels.Base;
 using FenraVel.Common.PCL.ViewModels.Main.StatSummaryParts;
 using FenraVel.Common.PCL.ViewModels.Main.StatSummaryParts.Base;
@@ -15,7 +13,6 @@ using FenraVel.Common.PCL.ViewModels.Reporting.Data;
 using FenraVel.Common.PCL.ViewModels.Reporting.PediatricianReport;
 using FenraVel.Common.PCL.ViewModels.Reporting.Service;
 using FenraVel.Common.Services;
-using FenraVel.Common.Services.Constants;
 using FenraVel.ViewModels.Base;
 
 using FenraVel.Common.Helpers;
@@ -24,7 +21,6 @@ using FenraVel.Contracts.Services.Stores.ApplicationSettings;
 using FenraVel.Models.Enums.Reporting;
 using FenraVel.Models.Setting;
 using FenraVel.Models.Setting.Reporting;
-using FenraVel.Services;
 
 
 namespace FenraVel.Common.PCL.ViewModels.Main

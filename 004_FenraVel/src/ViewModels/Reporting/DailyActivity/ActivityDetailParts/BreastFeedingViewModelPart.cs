@@ -7,7 +7,6 @@ using FenraVel.Contracts.Services.Navigation;
 using FenraVel.ViewModels.Base;
 using FenraVel.Models.DailyActivity;
 using System.Collections.ObjectModel;
-using FenraVel.Models.Family.Account;
 using FenraVel.Models.Setting.Reporting;
 using FenraVel.Resx.Reporting;
 

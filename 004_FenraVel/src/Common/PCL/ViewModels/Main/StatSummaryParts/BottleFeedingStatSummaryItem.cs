@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using FenraVel.Common.PCL.Models.Reporting;
 using FenraVel.Common.PCL.ViewModels.Main.StatSummaryParts.Base;
 using FenraVel.Common.PCL.ViewModels.Reporting.Data;
 using FenraVel.Common.PCL.ViewModels.Reporting.PediatricianReport;
-using FenraVel.Common.Services.Constants;
 
 using FenraVel.Common.Helpers;
 using FenraVel.Contracts.Services.Stores.ApplicationSettings;

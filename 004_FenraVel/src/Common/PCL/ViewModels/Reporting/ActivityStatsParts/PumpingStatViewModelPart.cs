@@ -11,7 +11,6 @@ using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Models.Enums.Reporting;
 using FenraVel.Resx.Reporting;
 using FenraVel.Models;
-using FenraVel.Resx.Base;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Resx.Settings.Reporting;
 

@@ -7,7 +7,6 @@ using Funq;
 using FenraVel.Contracts.Models.Activity;
 using FenraVel.Contracts.Services.Stores.ApplicationSettings;
 using FenraVel.Contracts.Services.Stores.Activity;
-using FenraVel.DataServiceClient.Activities;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Enums.Reporting;
 using FenraVel.Models.Health;

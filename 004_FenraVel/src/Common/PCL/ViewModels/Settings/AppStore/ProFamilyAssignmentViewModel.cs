@@ -12,8 +12,6 @@ using FenraVel.Common.PCL.Common.Services.Marketplace;
 using FenraVel.Common.PCL.Contracts.Services.Stores;
 using FenraVel.Contracts.Enums;
 using FenraVel.Contracts.Services.Navigation;
-using FenraVel.Contracts.ViewModels;
-using FenraVel.Contracts.ViewModels.Settings.AppStore;
 using FenraVel.DataServiceClient;
 using FenraVel.Models.Setting;
 using FenraVel.Models.Setting.Marketplace;

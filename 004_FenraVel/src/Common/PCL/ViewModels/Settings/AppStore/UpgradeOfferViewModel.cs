@@ -7,7 +7,6 @@ using FenraVel.Contracts.Enums;
 using FenraVel.Contracts.Services.Marketplace;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Models.Setting.Marketplace;
-using FenraVel.Resx.Marketing;
 using FenraVel.Resx.Shared;
 using FenraVel.Resx.Settings.AppStore;
 using FenraVel.ViewModels.Base;

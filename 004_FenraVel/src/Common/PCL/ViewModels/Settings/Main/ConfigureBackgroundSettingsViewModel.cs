@@ -16,7 +16,6 @@ using FenraVel.Common.PCL.ViewModels.Messages;
 using FenraVel.Common.PCL.ViewModels.Settings.Main.Parts;
 using FenraVel.Common.Services;
 using FenraVel.Models.Enums.Setting.Background;
-using FenraVel.Models.Enums.StorageAnalytics;
 using FenraVel.Resx.Settings.Main;
 using GalaSoft.MvvmLight.Messaging;
 

@@ -11,7 +11,6 @@ using FenraVel.Common.Services;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Models.Setting.Marketing;
 using FenraVel.ViewModels.Base;
-using FenraVel.ViewModels.Onboarding;
 
 namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 {

@@ -1,11 +1,7 @@
-using FenraVel.CloudService.Family;
 using FenraVel.Common.PCL.Contracts.Services.UpdateManager;
 using FenraVel.Common.PCL.ViewModels.Base;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Services.Navigation;
-using FenraVel.DataModel;
-using FenraVel.Helpers;
-using FenraVel.Models.Setting.Sharing;
 using FenraVel.Resx.Settings.Migration;
 using FenraVel.ViewModels.Base;
 using System.Collections.ObjectModel;

@@ -1,8 +1,6 @@
-using FenraVel.CloudService.Family;
 using FenraVel.Common.PCL.Common.Services.Store.Settings;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Services.Navigation;
-using FenraVel.Helpers;
 using FenraVel.Models.Setting.Reporting;
 using System.Collections.Generic;
 using System.Linq;

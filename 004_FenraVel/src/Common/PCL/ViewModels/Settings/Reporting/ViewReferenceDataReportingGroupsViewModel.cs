@@ -1,7 +1,6 @@
 using Funq;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using FenraVel.CloudService.Family;
 using FenraVel.Common.Helpers;
 using FenraVel.Common.PCL.Common.Services.Store.Settings;
 using FenraVel.Common.Services;
@@ -9,7 +8,6 @@ using FenraVel.Contracts.Services;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.Activity;
 using FenraVel.Contracts.Services.Stores.ApplicationSettings;
-using FenraVel.Helpers;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Enums.Reporting;
 using FenraVel.Models.Setting.DataStore;

@@ -9,7 +9,6 @@ using System.Collections.ObjectModel;
 using GalaSoft.MvvmLight.Command;
 using FenraVel.Common.Services;
 using System.Linq;
-using FenraVel.Common.PCL.Models.DataServices.Dto;
 using FenraVel.Common.PCL.Models.Enums.Setting.Sharing;
 using FenraVel.Common.PCL.Common.Helpers;
 
