@@ -38,7 +38,7 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 								IChildActivityStore<Outdoor> activityStore,
 								IInProcessChildActivityStore<InProcessOutdoor, Outdoor> inProcessActivityStore,
 								OutdoorCarrierViewModel outdoorCarrierViewModel)
-									: base(navigationService, activityStore, inProcessActivityStore, Common.Services.GlobalConstants.IconPaths.BabyCare.Outdoor)
+									: base(navigationService, activityStore, inProcessActivityStore, global::FenraVel.Common.Services.GlobalConstants.IconPaths.BabyCare.Outdoor)
 		{
 			IsBabyCare = true;
 			OutdoorCarrierViewModel = outdoorCarrierViewModel;
@@ -117,7 +117,7 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 			// Cancelling is refused outright while the timer runs; the user must stop it first.
 			if (SessionTimer.StateEnum == TimerStateEnum.Running)
 			{
-				Common.Services.GlobalServices.NotificationService.DisplayMessage(Locale_ActivityTimer.Notification_CancelWhileTimerRunning_Message,
+				global::FenraVel.Common.Services.GlobalServices.NotificationService.DisplayMessage(Locale_ActivityTimer.Notification_CancelWhileTimerRunning_Message,
 																			   			Locale_ActivityTimer.Notification_CancelWhileTimerRunning_Caption);
 				return;
 			}
@@ -126,7 +126,7 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 			// confirmation; a zero-length session is discarded without asking.
 			if (SessionTimer.CurrentSessionLength.TotalSeconds != 0)
 			{
-				Common.Services.GlobalServices.NotificationService.DisplayDestructivePrompt(Locale_Activity.Prompt_DiscardChanges_Caption,
+				global::FenraVel.Common.Services.GlobalServices.NotificationService.DisplayDestructivePrompt(Locale_Activity.Prompt_DiscardChanges_Caption,
 																							Locale_Activity.Prompt_DiscardChanges_Message,
 																							Locale_Activity.Prompt_DiscardChanges_YesButtonLabel,
 																							Locale_Activity.Prompt_DiscardChanges_NoButtonLabel,
@@ -150,7 +150,7 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 			// If the timer was running, prompt
 			if (SessionTimer.StateEnum == TimerStateEnum.Running)
 			{
-				var result = await Common.Services.GlobalServices.NotificationService.DisplayMessageWithPromptAsync(
+				var result = await global::FenraVel.Common.Services.GlobalServices.NotificationService.DisplayMessageWithPromptAsync(
 																Locale_ActivityTimer.Prompt_SaveWhileTimerRunning_Caption,
                                                                 Locale_ActivityTimer.Prompt_SaveWhileTimerRunning_Message,
                                                                 new string[] {
@@ -187,7 +187,7 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 		public override async Task LoadInProcessActivityAsync()
 		{
 			// Check for existing in-process activity
-			var storedActivity = await Task.Run(() => InProcessActivityStore.LoadByChildId(Common.Services.GlobalSettings.AppSettings.SelectedChild.ChildId));
+			var storedActivity = await Task.Run(() => InProcessActivityStore.LoadByChildId(global::FenraVel.Common.Services.GlobalSettings.AppSettings.SelectedChild.ChildId));
 
 			if (storedActivity != null)
 			{
@@ -230,7 +230,7 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 				}
 				catch (Exception ex)
 				{
-					Common.Services.GlobalServices.Analytics.TrackKnownErrorEvent($"{TypeOfActivity}-SaveInProcessActivityAsync.FirstCancel", ex);
+					global::FenraVel.Common.Services.GlobalServices.Analytics.TrackKnownErrorEvent($"{TypeOfActivity}-SaveInProcessActivityAsync.FirstCancel", ex);
 				}
 				oldCts.Dispose();
 			}
@@ -277,7 +277,7 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 					Clear_saveIpaCtsIfNeeded(newSource, $"{TypeOfActivity}-SaveInProcessActivityAsync.CompareExchange-4");
 
 					// Track
-					Common.Services.GlobalServices.Analytics.TrackKnownErrorEvent($"{TypeOfActivity}-SaveInProcessActivityAsync", ex);
+					global::FenraVel.Common.Services.GlobalServices.Analytics.TrackKnownErrorEvent($"{TypeOfActivity}-SaveInProcessActivityAsync", ex);
 				}
 			}).ConfigureAwait(false);
 		}
@@ -297,12 +297,12 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 				catch (NullReferenceException ex)
 				{
 					// Ignore
-					Common.Services.GlobalServices.Analytics.TrackKnownErrorEvent(callingSource + "-1", ex);
+					global::FenraVel.Common.Services.GlobalServices.Analytics.TrackKnownErrorEvent(callingSource + "-1", ex);
 				}
 				catch (Exception ex)
 				{
 					// Track
-					Common.Services.GlobalServices.Analytics.TrackKnownErrorEvent(callingSource + "-2", ex);
+					global::FenraVel.Common.Services.GlobalServices.Analytics.TrackKnownErrorEvent(callingSource + "-2", ex);
 				}
 			}
 			sourceToClear.Dispose();
@@ -332,7 +332,7 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 
 			// Runs on the UI dispatcher because clearing raises a property change; the next read
 			// of InProcessActivity then builds a fresh draft.
-			await Common.Services.GlobalServices.DispatcherService.BeginInvoke(() => InProcessActivity = null).ConfigureAwait(false);
+			await global::FenraVel.Common.Services.GlobalServices.DispatcherService.BeginInvoke(() => InProcessActivity = null).ConfigureAwait(false);
 		}
 		#endregion
 		

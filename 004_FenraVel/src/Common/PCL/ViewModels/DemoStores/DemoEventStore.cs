@@ -10,9 +10,9 @@ using FenraVel.Models.Setting;
 
 namespace FenraVel.Common.PCL.ViewModels.DemoStores
 {
-    public class DemoEventStore : DemoEntityStore<Models.Event.Event>, IEventStore
+    public class DemoEventStore : DemoEntityStore<global::FenraVel.Models.Event.Event>, IEventStore
     {
-        public async Task<IList<Models.Event.Event>> GetAllEventsAsync()
+        public async Task<IList<global::FenraVel.Models.Event.Event>> GetAllEventsAsync()
         {
             // The base stream is turned back into a list, so callers get a snapshot in storage
             // order.

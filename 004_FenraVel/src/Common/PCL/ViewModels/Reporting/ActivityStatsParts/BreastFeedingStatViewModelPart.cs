@@ -11,7 +11,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
 	/// </summary>
 	public class BreastFeedingStatViewModelPart : Base.StatViewModelPartBase
 	{
-		public BreastFeedingStatViewModelPart(Contracts.Services.Navigation.INavigationService navigationService) : base(navigationService)
+		public BreastFeedingStatViewModelPart(global::FenraVel.Contracts.Services.Navigation.INavigationService navigationService) : base(navigationService)
 		{
 		}
 
@@ -162,7 +162,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
 			// from their per-side totals.
 			HasBreastFeedingIntervals = ReportData.BreastFeedings.Any(b => b.Intervals.Any());
 
-			var helper = new ChartHelpers.DayWeekMonthChartItemGenerator<Models.DailyActivity.BreastFeeding>(RangeStart, RangeEnd, ReportData);
+			var helper = new ChartHelpers.DayWeekMonthChartItemGenerator<global::FenraVel.Models.DailyActivity.BreastFeeding>(RangeStart, RangeEnd, ReportData);
 
 			LeftDailyAmountChartItems = helper.GenerateDailyWeeklyMonthlyChartItems(a => a.Sum(b => b.LeftBreastSessionLengthInMinutes), c => CalcAvgOrMed(c.Select(d => d.Value)));
 			RightDailyAmountChartItems = helper.GenerateDailyWeeklyMonthlyChartItems(a => a.Sum(b => b.RightBreastSessionLengthInMinutes), c => CalcAvgOrMed(c.Select(d => d.Value)));
@@ -204,7 +204,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
 						// When both sides were used and left was the last one, right is taken to
 						// have come first, so left starts after right's length, e.g. 10:00 with
 						// right 8 minutes puts left at 10:08.
-						if (feeding.RightBreastSessionLengthInMinutes > 0 && feeding.LastUsedBreast == Models.Enums.BreastEnum.Left)
+						if (feeding.RightBreastSessionLengthInMinutes > 0 && feeding.LastUsedBreast == global::FenraVel.Models.Enums.BreastEnum.Left)
 						{
 							// AddMinutes can carry into the next day, and TimeOfDay then wraps
 							// back to the early minutes of the day while Date stays on the
@@ -224,7 +224,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
 						var right = feeding.OccurredDate;
 						// Same rule for the right side: it starts after the left side's length
 						// when right was the last breast used.
-						if (feeding.LeftBreastSessionLengthInMinutes > 0 && feeding.LastUsedBreast == Models.Enums.BreastEnum.Right)
+						if (feeding.LeftBreastSessionLengthInMinutes > 0 && feeding.LastUsedBreast == global::FenraVel.Models.Enums.BreastEnum.Right)
 						{
 							right = right.AddMinutes((double)feeding.LeftBreastSessionLengthInMinutes);
 						}
@@ -246,7 +246,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
 						Date = fs.Started.Date,
 						StartTimeMinutes = (int)Math.Floor(fs.Started.TimeOfDay.TotalMinutes),
 						TotalSessionLengthInMinutes = Math.Ceiling(fs.Length.TotalMinutes),
-						Type = fs.BreastSide == Models.Enums.BreastEnum.Left ? Base.ChartItemTypeEnum.BreastFeedingLeft : Base.ChartItemTypeEnum.BreastFeedingRight
+						Type = fs.BreastSide == global::FenraVel.Models.Enums.BreastEnum.Left ? Base.ChartItemTypeEnum.BreastFeedingLeft : Base.ChartItemTypeEnum.BreastFeedingRight
 					}));
 					// Zero-length interruptions are skipped so no empty paused bars are drawn; the
 					// bar length comes from the pause end minus the pause start.

@@ -256,7 +256,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
             // One generator over pumpings serves all nine series, so they share the same day, week
             // and month buckets. Each call pairs a per-day value with a reducer that combines days
             // through CalcAvgOrMed.
-            var generator = new DayWeekMonthChartItemGenerator<Models.DailyActivity.Pumping>(RangeStart, RangeEnd, ReportData);
+            var generator = new DayWeekMonthChartItemGenerator<global::FenraVel.Models.DailyActivity.Pumping>(RangeStart, RangeEnd, ReportData);
             // Only positive left amounts contribute. Each entry is normalized by its own IsMetric
             // flag, so days mixing metric and non-metric entries still sum on one scale.
             LeftDailyAmountChartItems = generator.GenerateDailyWeeklyMonthlyChartItems(d => d.Where(a => a.LeftAmount > 0).Sum(a => NormalizeLiquidAmount(a.LeftAmount, a.IsMetric)),
@@ -319,7 +319,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
         {
             // Bottle feedings use their own generator over the same range and ReportData, so their
             // buckets line up with the pumping charts.
-            var bottleGenerator = new DayWeekMonthChartItemGenerator<Models.DailyActivity.BottleFeeding>(RangeStart, RangeEnd, ReportData);
+            var bottleGenerator = new DayWeekMonthChartItemGenerator<global::FenraVel.Models.DailyActivity.BottleFeeding>(RangeStart, RangeEnd, ReportData);
 
             var applicationSettings = Services.GlobalSettings.AppSettings;
             var referenceDataReportSettings = await _familySettingsStore.GetReferenceDataReportSettingsForType(applicationSettings, ReferenceDataTypeEnum.Contents);

@@ -72,7 +72,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
 
         protected override Task RefreshData()
         {
-            var chartItemGenerator = new DayWeekMonthChartItemGenerator<Models.DailyActivity.SolidFoodFeeding>(RangeStart, RangeEnd, ReportData);
+            var chartItemGenerator = new DayWeekMonthChartItemGenerator<global::FenraVel.Models.DailyActivity.SolidFoodFeeding>(RangeStart, RangeEnd, ReportData);
 
             // Each bucket's value is the number of feedings in it; the summary line is
             // CalcAvgOrMed over those counts, so empty days count as zeros.

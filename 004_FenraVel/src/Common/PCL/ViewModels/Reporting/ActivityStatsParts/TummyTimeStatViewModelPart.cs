@@ -90,7 +90,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
 
         protected override Task RefreshData()
         {
-            var chartItemGenerator = new DayWeekMonthChartItemGenerator<Models.DailyActivity.TummyTime>(RangeStart, RangeEnd, ReportData);
+            var chartItemGenerator = new DayWeekMonthChartItemGenerator<global::FenraVel.Models.DailyActivity.TummyTime>(RangeStart, RangeEnd, ReportData);
 
             // Both charts come from the same generator, so they share identical bucket boundaries
             // for the range.

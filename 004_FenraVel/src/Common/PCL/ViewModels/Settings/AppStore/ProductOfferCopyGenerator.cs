@@ -447,61 +447,61 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
         {
             switch (menuItem)
             {
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Allergy:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Allergy:
                     return Locale_ProductFeaturePopUpCopy.Health_Allergy_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DoctorVisit:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DoctorVisit:
                     return Locale_ProductFeaturePopUpCopy.Health_DoctorVisit_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Illness:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Illness:
                     return Locale_ProductFeaturePopUpCopy.Health_Illness_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MedicineCabinet:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MedicineCabinet:
                     return Locale_ProductFeaturePopUpCopy.Health_MedicineCabinent_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.VaccinationReport:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.VaccinationReport:
                     return Locale_ProductFeaturePopUpCopy.Health_Vaccine_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.VitaminSupplement:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.VitaminSupplement:
                     return Locale_ProductFeaturePopUpCopy.Health_Supplement_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.GrowthChart:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.GrowthChart:
                     return Locale_ProductFeaturePopUpCopy.Health_GrowthChart_Benefits_Html;
 
                 // The vaccination chart and the vaccination report share the same vaccine pop-up
                 // text.
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.VaccinationChart:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.VaccinationChart:
                     return Locale_ProductFeaturePopUpCopy.Health_Vaccine_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.PediatricianReport:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.PediatricianReport:
                     return Locale_ProductFeaturePopUpCopy.Health_PediatricianReport_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BathTime:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BathTime:
                     return Locale_ProductFeaturePopUpCopy.BabyCare_BathTime_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Massage:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Massage:
                     return Locale_ProductFeaturePopUpCopy.BabyCare_Massage_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.NailClipping:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.NailClipping:
                     return Locale_ProductFeaturePopUpCopy.BabyCare_NailClipping_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Playtime:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Playtime:
                     return Locale_ProductFeaturePopUpCopy.BabyCare_Playtime_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ToothingManagement:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ToothingManagement:
                     return Locale_ProductFeaturePopUpCopy.BabyCare_OralCare_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.OutTime:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.OutTime:
                     return Locale_ProductFeaturePopUpCopy.BabyCare_Outdoor_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ReadingTime:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ReadingTime:
                     return Locale_ProductFeaturePopUpCopy.BabyCare_Reading_Benefits_Html;
 
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MilkBank:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MilkBank:
                     return Locale_ProductFeaturePopUpCopy.MilkBank_Benefits_Html;
 
                 // - These are no popups available for these
-                case Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllReports:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllReports:
                     return string.Empty;
 
                 default:

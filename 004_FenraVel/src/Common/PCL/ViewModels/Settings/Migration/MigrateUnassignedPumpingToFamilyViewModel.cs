@@ -69,7 +69,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Migration
             else
             {
                 // Families the user owns sort first, then alphabetically by name.
-                AvailableFamilies = availableFamiliesWithChildren.OrderByDescending(f => f.OwnerId == userId).ThenBy(f => f.Name).Select(f => new SelectableItem<Models.Setting.Family>(f)).ToObservableCollection();
+                AvailableFamilies = availableFamiliesWithChildren.OrderByDescending(f => f.OwnerId == userId).ThenBy(f => f.Name).Select(f => new SelectableItem<global::FenraVel.Models.Setting.Family>(f)).ToObservableCollection();
 
                 HasMultipleFamilies = true;
 
@@ -116,8 +116,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Migration
             }
         }
 
-        private ObservableCollection<SelectableItem<Models.Setting.Family>> _availableFamilies;
-        public ObservableCollection<SelectableItem<Models.Setting.Family>> AvailableFamilies
+        private ObservableCollection<SelectableItem<global::FenraVel.Models.Setting.Family>> _availableFamilies;
+        public ObservableCollection<SelectableItem<global::FenraVel.Models.Setting.Family>> AvailableFamilies
         {
             get { return _availableFamilies; }
             set
@@ -129,8 +129,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Migration
                 RaisePropertyChanged(() => AvailableFamilies);
             }
         }
-        private Models.Setting.Family _selectedFamily;
-        public Models.Setting.Family SelectedFamily
+        private global::FenraVel.Models.Setting.Family _selectedFamily;
+        public global::FenraVel.Models.Setting.Family SelectedFamily
         {
             get { return _selectedFamily; }
             set

@@ -34,12 +34,12 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Reporting
     {
         private readonly ViewModelLocator _viewModelLocator;
         private readonly IContainerLocator _locator;
-        private readonly Models.Setting.Family _family;
+        private readonly global::FenraVel.Models.Setting.Family _family;
         private readonly IFamilySettingsStore _familySettingsStore;
 
         private ReferenceDataReportSettings _settingsForSelectedReferenceType;
 
-        public ViewReferenceDataReportingGroupsViewModel(INavigationService navigationService, ViewModelLocator viewModelLocator, IContainerLocator locator, Models.Setting.Family family)
+        public ViewReferenceDataReportingGroupsViewModel(INavigationService navigationService, ViewModelLocator viewModelLocator, IContainerLocator locator, global::FenraVel.Models.Setting.Family family)
             : base(navigationService)
         {
             _viewModelLocator = viewModelLocator;
@@ -241,7 +241,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Reporting
             return otherGroup;
         }
 
-        private ChildActivityStoreSettings CreateStoreSettingsForChild(Models.Setting.Child child)
+        private ChildActivityStoreSettings CreateStoreSettingsForChild(global::FenraVel.Models.Setting.Child child)
         {
             var storeSettings = new ChildActivityStoreSettings(child.ChildId, child.FamilyId);
             return storeSettings;

@@ -14,7 +14,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts.Base
 
 		protected Reporting.Data.ReportData ReportData;
 
-		public StatViewModelPartBase(Contracts.Services.Navigation.INavigationService navigationService) : base(navigationService)
+		public StatViewModelPartBase(global::FenraVel.Contracts.Services.Navigation.INavigationService navigationService) : base(navigationService)
 		{
 		}
 
@@ -112,7 +112,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts.Base
 			DailyData = dailyData;
 			// The unit suffix follows the user's account setting: millilitres when metric, fluid
 			// ounces otherwise.
-			MeasurementScale = Common.Services.GlobalSettings.AppSettings.UserAccount.UseMetric ? Resx.Shared.Locale_Shared.FluidMillilitersSuffix : Resx.Shared.Locale_Shared.FluidOuncesSuffix;
+			MeasurementScale = global::FenraVel.Common.Services.GlobalSettings.AppSettings.UserAccount.UseMetric ? Resx.Shared.Locale_Shared.FluidMillilitersSuffix : Resx.Shared.Locale_Shared.FluidOuncesSuffix;
 
 			return RefreshData();
 		}
@@ -120,7 +120,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts.Base
 		protected decimal CalcAvgOrMed(IEnumerable<decimal> list)
 		{
 			// Whether this is a mean or a median depends on DailyData.CalculationMethod.
-			return Common.Helpers.ListHelpers.CalcAvgOrMed(list, DailyData.CalculationMethod);
+			return global::FenraVel.Common.Helpers.ListHelpers.CalcAvgOrMed(list, DailyData.CalculationMethod);
 		}
 
 		/// <summary>
@@ -129,19 +129,19 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts.Base
 		/// </summary>
 		protected decimal NormalizeLiquidAmount(decimal amount, bool isAmountMetric)
 		{
-			if (Common.Services.GlobalSettings.AppSettings.UserAccount.UseMetric)
+			if (global::FenraVel.Common.Services.GlobalSettings.AppSettings.UserAccount.UseMetric)
 			{
 				if (isAmountMetric)
 					return amount;
 
 				// Converting to millilitres is passed 0 and converting to ounces is passed 1.
-				return Common.Helpers.MathHelpers.OuncesToMilliliters(amount, 0);
+				return global::FenraVel.Common.Helpers.MathHelpers.OuncesToMilliliters(amount, 0);
 			}
 
 			if (!isAmountMetric)
 				return amount;
 
-			return Common.Helpers.MathHelpers.MillilitersToOunces(amount, 1);
+			return global::FenraVel.Common.Helpers.MathHelpers.MillilitersToOunces(amount, 1);
 		}
 	}
 }
