@@ -47,7 +47,6 @@ using FenraVel.Resx.Settings.Marketing;
 using FenraVel.Resx.Settings.Main;
 using FenraVel.Common.PCL.Contracts.Services.DeepLinking;
 using FenraVel.Common.PCL.Common.Services;
-using DataServiceFamily = FenraVel.DataService.Contracts.Model.Family.Family;
 using FenraVel.Common.PCL.ViewModels.Reporting.Service;
 using FenraVel.Common.PCL.ViewModels.Reporting.Data;
 using FenraVel.Common.PCL.Contracts.Services.Marketplace;
@@ -910,6 +909,7 @@ namespace FenraVel.ViewModels
 
         static async Task CheckAndPerformInitialSyncing_LongRunningLogic (bool displayError, bool doNotSyncActivityData)
         {
+            await CheckAndPerformInitialSyncing(displayError, doNotSyncActivityData).ConfigureAwait(false);
         }
 
         /// <summary>
