@@ -244,9 +244,9 @@ namespace FenraVel.ViewModels
 
                     // Check for Spoof User
                     var vm = MigrateUnassignedPumpingToFamilyViewModel;
-                    // A RealUser is migrated at once without a page; every other user type is sent
+                    // An owner of one family with no shares is migrated at once without a page; every other user type is sent
                     // to the migration page instead.
-                    if (vm.UserType == MigrateUnassignedPumpingToFamilyUserTypeEnum.RealUser)
+                    if (vm.UserType == UserTypeEnum.OwnerOfFamilyWithNoShares)
                     {
                         await vm.PerformMigration(false);
                     }

@@ -143,7 +143,7 @@ namespace FenraVel.ViewModels
                 GlobalSettings.AppSettings.SaveUserAccount();
 
                 // now that we perform a full replace merge, notify add-on status has been refreshed
-                Messenger.Default.Send(new RefreshAddOnStatusMessage(publishSelected: false));
+                Messenger.Default.Send(new RefreshAddOnStatusMessage(false));
 
                 // check that the selected child and family still exist in the user account
                 var fullReplaceMergeRefreshSelectedChildAndFamilyState = false;
@@ -192,7 +192,7 @@ namespace FenraVel.ViewModels
             // Add-on status is broadcast again only when the purchase refresh reports a change.
             if (refreshAddOn)
             {
-                Messenger.Default.Send(new RefreshAddOnStatusMessage(publishSelected: false));
+                Messenger.Default.Send(new RefreshAddOnStatusMessage(false));
             }
 
             await CreateUpdateDeviceInfo().ConfigureAwait(false);

@@ -10,7 +10,7 @@ namespace FenraVel.Contracts.Services.Notification
     {
         void DisplayMessage(string message, string caption);
         void DisplayMessageWithPrompt(string caption, string message, string[] buttons, Action<string> callback);
-        Task<string> DisplayMessageWithPromptAsync(string caption, string message, string[] buttons);
+        Task<string> DisplayMessageWithPromptAsync(string caption, string message, params string[] buttons);
 
         /// <summary>
         /// The callback gets the chosen button and whether the box is checked.

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Messaging;
 using FenraVel.Common.PCL.Common.Messages;
 using FenraVel.Common.PCL.Common.Services.Store.MilkBank;
+using FenraVel.Models.Enums.MilkBank;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Resx.Shared;
@@ -79,9 +80,9 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
         private async Task RefreshBalances()
         {
-            // This total uses the parameterless GetBalance, whereas the goal manager sums only the
+            // This total is the balance over all locations, whereas the goal manager sums only the
             // freezer and deep-freezer balances.
-            this.TotalBalance = this._milkBankStateManager.GetBalance();
+            this.TotalBalance = this._milkBankStateManager.GetBalance(InventoryLocationEnum.InvalidOrAll);
             await this.GoalManager.RefreshCalculations();
         }
     }

@@ -832,7 +832,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 			IsBusy = false;
 			if (isTrialStarted)
 			{
-				Messenger.Default.Send (new RefreshAddOnStatusMessage (isPurchaseCall: true));
+				Messenger.Default.Send (new RefreshAddOnStatusMessage (true));
 			}
 
 			return isTrialStarted;
@@ -892,7 +892,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 				// restored.
 				if (itemsRestored > 0)
 				{
-					Messenger.Default.Send (new RefreshAddOnStatusMessage (isPurchaseCall: false));
+					Messenger.Default.Send (new RefreshAddOnStatusMessage (false));
 				}
 			}
 			else if (!marketplaceErrorMessageDisplayed)

@@ -68,8 +68,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Main
                 await _familySettingsStore.SaveCalcSettings(_familyId, CalcSettings);
                 await _navigationService.GoBack();
                 await
-                    ViewModelLocator.CheckAndPeformInitialSyncingAsync(usingBackgroundService: false,
-                                                                       compressPostData: false);
+                    ViewModelLocator.CheckAndPeformInitialSyncingAsync(false, false);
             });
 
         async Task LoadSettings()

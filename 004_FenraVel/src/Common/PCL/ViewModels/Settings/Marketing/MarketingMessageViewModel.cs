@@ -101,7 +101,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
                 case ButtonTypeEnum.EmailButton:
                     // The ticket id is the first 8 characters of the user id in "D" format,
                     // upper-cased; for example, an id starting with "1b4e28ba-" gives "1B4E28BA".
-                    GlobalServices.CommunicationService.OpenNativeEmail("care@support.example", "DalbeTro Care - TicketId: " + GlobalSettings.AppSettings.UserAccount.UserId.ToString("D").Substring(0, 8).ToUpperInvariant());
+                    GlobalServices.CommunicationService.OpenNativeEmail("care@support.example", "DalbeTro Care - TicketId: " + GlobalSettings.AppSettings.UserAccount.UserId.ToString("D").Substring(0, 8).ToUpperInvariant(), string.Empty);
                     break;
                 case ButtonTypeEnum.OpenUrlButton:
                     GlobalServices.DeviceInfoService.NavigateToUrl(section.Url);

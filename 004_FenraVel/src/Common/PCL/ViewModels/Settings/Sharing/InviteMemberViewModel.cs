@@ -126,7 +126,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
       {
         // An empty ShareId is reported when there is no share to name.
         string s = (familyShare == null) ? "" : familyShare.Id.ToString();
-        GlobalServices.Analytics.TrackError(ex, "ShareId", s, reportToGA: true);
+        GlobalServices.Analytics.TrackError(ex, "ShareId", s, isWarning: false);
         if (!_errorOccurredWhileCreatingShare)
         {
           _errorOccurredWhileCreatingShare = true;
@@ -196,7 +196,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
       catch (Exception ex1)
       {
         string s1 = (familyShare == null) ? "" : familyShare.Id.ToString();
-        GlobalServices.Analytics.TrackError(ex1, "CreateBranchLink.ShareId", s1, reportToGA: true);
+        GlobalServices.Analytics.TrackError(ex1, "CreateBranchLink.ShareId", s1, isWarning: false);
         if (!_errorOccurredWhileCreatingShare)
         {
           _errorOccurredWhileCreatingShare = true;
@@ -260,7 +260,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
           }
           catch (Exception ex)
           {
-            GlobalServices.Analytics.TrackError(ex, "InviteMember", "Email failed", reportToGA: true);
+            GlobalServices.Analytics.TrackError(ex, "InviteMember", "Email failed", isWarning: false);
             GlobalServices.NotificationService.DisplayMessage("Uh-oh",
                 "The share was created, but there was a problem opening up the email app. Please click 'Resend' to try again");
           }

@@ -93,7 +93,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
       {
         // A lookup failure is logged and then treated like an unknown code, because share stays
         // null.
-        GlobalServices.Analytics.TrackError(ex, "Invite Code", inviteCode, reportToGA: true);
+        GlobalServices.Analytics.TrackError(ex, "Invite Code", inviteCode, isWarning: false);
       }
 
       // A missing share and an inactive share get the same message and support option.
@@ -162,7 +162,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
       }
       catch (Exception ex)
       {
-        GlobalServices.Analytics.TrackError(ex, "Accept ShareId", share.Id.ToString(), reportToGA: true);
+        GlobalServices.Analytics.TrackError(ex, "Accept ShareId", share.Id.ToString(), isWarning: false);
 
         GlobalServices.NotificationService.DisplayMessage(Resource.Notification_AcceptInviteError_Message,
           Resource.Notification_AcceptInviteError_Caption);
@@ -181,7 +181,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
         }
         catch (Exception ex1)
         {
-          GlobalServices.Analytics.TrackError(ex1, "Accept ShareId Unable To Reactive Child", share.Id.ToString(), reportToGA: true);
+          GlobalServices.Analytics.TrackError(ex1, "Accept ShareId Unable To Reactive Child", share.Id.ToString(), isWarning: false);
         }
 
         return;
