@@ -21,6 +21,16 @@ namespace FenraVel.ViewModels.DemoStores
         /// <summary>
         /// <see cref="IInProcessActivityStore{T,TB}"/>
         /// </summary>
+        public void Save(T inProcessActivity, bool doNotStoreSyncRecord = false)
+        {
+            // Saving again replaces the entry for the same wrapped activity.
+            Items.Remove(i => i.Activity.Id == inProcessActivity.Activity.Id);
+            Items.Add(inProcessActivity);
+        }
+
+        /// <summary>
+        /// <see cref="IInProcessActivityStore{T,TB}"/>
+        /// </summary>
         public IList<T> LoadAll()
         {
             // Returns the live collection, so callers' changes alter the store.
