@@ -8,7 +8,6 @@ using FenraVel.Common.Helpers;
 using FenraVel.Common.PCL.Models.Enums.Setting.Sharing;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Models.Activity;
-using FenraVel.Contracts.Models.DailyActivity;
 using FenraVel.Contracts.Services;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.Activity;
