@@ -9,7 +9,7 @@ namespace FenraVel.Common.Helpers
         /// <summary>
         /// Compares only the date parts against the device's current local date.
         /// </summary>
-        public static string DateToStringShortWithDayOfWeek(DateTime date, bool useShortDayOfWeek)
+        public static string DateToStringShortWithDayOfWeek(this DateTime date, bool useShortDayOfWeek)
         {
             if (date.Date == DateTime.Now.Date)
             {
@@ -29,7 +29,7 @@ namespace FenraVel.Common.Helpers
         /// Over two months shows months and weeks. Anything less shows weeks and days. A zero day
         /// difference gives the just-born label instead.
         /// </summary>
-        public static string DateToAge(DateTime birthdate, DateTime dateTime,
+        public static string DateToAge(this DateTime birthdate, DateTime dateTime,
             bool useSingleLetterAbbreviations = false)
         {
             // Subtracts a year when the birthday has not yet come this year. For example, born

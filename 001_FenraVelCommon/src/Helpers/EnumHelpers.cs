@@ -397,12 +397,20 @@ namespace FenraVel.Common.Helpers
         }
 
         /// <summary>
+        /// True when the purchase level holds every flag of the given level.
+        /// </summary>
+        public static bool Has(this global::FenraVel.Contracts.Enums.AppPurchaseLevelEnum purchaseLevel, global::FenraVel.Contracts.Enums.AppPurchaseLevelEnum flag)
+        {
+            return (purchaseLevel & flag) == flag;
+        }
+
+        /// <summary>
         /// Works out the start of a reporting window that ends now. The hour-based ranges count
         /// back from the current time of day. The week, month and year ranges count back from
         /// today's midnight, so they cover whole days. For example, at 15:00 on the 10th, Hours24
         /// starts at 15:00 on the 9th, while Week1 starts at 00:00 on the 3rd.
         /// </summary>
-        public static DateTime GetStartDateFromSelected(DateRangeEnum dateRangeEnum)
+        public static DateTime GetStartDateFromSelected(this DateRangeEnum dateRangeEnum)
         {
             // This value is truncated to midnight. Only the day-based ranges use it; the
             // hour-based cases read DateTime.Now again.

@@ -24,7 +24,7 @@ namespace FenraVel.Common.Helpers
         /// If rounding throws, this retries at 6 places. If that also throws, it returns the input
         /// unconverted.
         /// </summary>
-        public static decimal OuncesToMilliliters(decimal value, int decimalPlaces = 28)
+        public static decimal OuncesToMilliliters(this decimal value, int decimalPlaces = 28)
         {
             try
             {
@@ -55,7 +55,7 @@ namespace FenraVel.Common.Helpers
             }
         }
 
-        public static decimal MillilitersToOunces(decimal value, int decimalPlaces = 28)
+        public static decimal MillilitersToOunces(this decimal value, int decimalPlaces = 28)
             => System.Math.Round(value / (decimal)29.57353, decimalPlaces);
 
         public static decimal PoundsToKilograms(decimal value, int decimalPlaces = 28) 
@@ -101,7 +101,7 @@ namespace FenraVel.Common.Helpers
         /// Converts a volume to the target system. The result is rounded to whole millilitres when
         /// going to metric and to one decimal place of ounces when going to imperial.
         /// </summary>
-        public static decimal NormalizeAmount(decimal amount, bool isAmountMetric, bool normalizeToIsMetric)
+        public static decimal NormalizeAmount(this decimal amount, bool isAmountMetric, bool normalizeToIsMetric)
         {
             if (normalizeToIsMetric)
             {

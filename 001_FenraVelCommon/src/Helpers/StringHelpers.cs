@@ -10,7 +10,7 @@ namespace FenraVel.Common.Helpers
         /// <summary>
         /// Resource strings hold list items separated by "++". Empty entries are dropped.
         /// </summary>
-        public static IList<string> ExtractListFromDelimetedResx(string resxString) =>
+        public static IList<string> ExtractListFromDelimetedResx(this string resxString) =>
             resxString.Split(new[] {"++"}, System.StringSplitOptions.RemoveEmptyEntries);
 
         /// <summary>

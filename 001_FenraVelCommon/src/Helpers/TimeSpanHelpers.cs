@@ -39,7 +39,7 @@ namespace FenraVel.Common.Helpers
         /// Minutes are dropped whenever days are shown. A zero span still gives "0" plus the
         /// minutes abbreviation, so the result is never empty.
         /// </summary>
-        public static string TimeSpanToLongFormattedString(TimeSpan timeSpan)
+        public static string TimeSpanToLongFormattedString(this TimeSpan timeSpan)
         {
             var retval = string.Empty;
 
