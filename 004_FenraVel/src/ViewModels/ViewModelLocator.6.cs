@@ -13,7 +13,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using static FenraVel.Contracts.Services.Stores.ApplicationSettings;
+using FenraVel.Contracts.Services.Stores.ApplicationSettings;
 
 namespace FenraVel.ViewModels
 {

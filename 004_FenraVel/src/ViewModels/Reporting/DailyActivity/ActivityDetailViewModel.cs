@@ -17,10 +17,12 @@ using FenraVel.Models.Enums.Reporting;
 using FenraVel.Models.Setting.Reporting;
 using FenraVel.ViewModels.Base;
 using FenraVel.ViewModels.Reporting.DailyActivity.ActivityDetailParts;
-using Resx = FenraVel.Resx.Settings.MenuItems.Locale_MenuItems;
 
 namespace FenraVel.ViewModels.Reporting.DailyActivity
 {
+    // Inside the namespace, so the alias is found before the namespace FenraVel.Resx.
+    using Resx = FenraVel.Resx.Settings.MenuItems.Locale_MenuItems;
+
     /// <summary>
     /// Shows past records of one activity type over a chosen range; today's records are left out.
     /// </summary>
