@@ -23,7 +23,8 @@ namespace Syncfusion.SfChart.XForms
     public enum ZoomMode { X, Y, XY }
     public enum ChartLegendOverflowMode { Scroll, Wrap }
 
-    public class ChartLabelStyle : BindableObject
+    // An Element, so a style can take dynamic resources through the axis and chart it belongs to.
+    public class ChartLabelStyle : Element
     {
         public static readonly BindableProperty TextColorProperty = Bp.Create<ChartLabelStyle, Color>(nameof(TextColor), Color.Default);
         public static readonly BindableProperty FontSizeProperty = Bp.Create<ChartLabelStyle, double>(nameof(FontSize), 12d);
@@ -105,7 +106,7 @@ namespace Syncfusion.SfChart.XForms
         public static readonly BindableProperty MajorGridLineStyleProperty = Bp.Create<ChartAxis, ChartLineStyle>(nameof(MajorGridLineStyle));
         public static readonly BindableProperty AxisLineStyleProperty = Bp.Create<ChartAxis, ChartLineStyle>(nameof(AxisLineStyle));
         public static readonly BindableProperty MajorTickStyleProperty = Bp.Create<ChartAxis, ChartAxisTickStyle>(nameof(MajorTickStyle));
-        public static readonly BindableProperty LabelStyleProperty = Bp.Create<ChartAxis, ChartAxisLabelStyle>(nameof(LabelStyle));
+        public static readonly BindableProperty LabelStyleProperty = Bp.Create<ChartAxis, ChartAxisLabelStyle>(nameof(LabelStyle), changed: Adopt);
         public static readonly BindableProperty EdgeLabelsDrawingModeProperty = Bp.Create<ChartAxis, EdgeLabelsDrawingMode>(nameof(EdgeLabelsDrawingMode));
         public static readonly BindableProperty IsInversedProperty = Bp.Create<ChartAxis, bool>(nameof(IsInversed));
 
@@ -119,6 +120,14 @@ namespace Syncfusion.SfChart.XForms
         public bool IsInversed { get => (bool)GetValue(IsInversedProperty); set => SetValue(IsInversedProperty, value); }
 
         public event EventHandler<ChartAxisLabelEventArgs> LabelCreated;
+
+        private static void Adopt(BindableObject bindable, object oldValue, object newValue)
+        {
+            if (oldValue is Element oldChild)
+                oldChild.Parent = null;
+            if (newValue is Element newChild)
+                newChild.Parent = (Element)bindable;
+        }
 
         /// <summary>
         /// Gives a label to the LabelCreated handlers and returns the text they leave; the host
