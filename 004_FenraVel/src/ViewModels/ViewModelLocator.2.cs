@@ -3,47 +3,28 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using GalaSoft.MvvmLight.Messaging;
-using FenraVel.Common.Analytics;
-using FenraVel.Common.Communication.Service;
-using FenraVel.Common.Communication.Sync;
 using FenraVel.Common.Services;
-using FenraVel.Common.Services.Store.Lookup.LookupViewModels;
-using FenraVel.Common.PCL.Common.Services.Stores.AppInitialization;
-using FenraVel.Common.PCL.Common.Services.Stores.Family;
-using FenraVel.Common.PCL.Common.Services.Stores.Migration;
-using FenraVel.Contracts.Services.Containers;
 using FenraVel.Contracts.Services.Stores.ApplicationSettings;
 using FenraVel.Models.Enums;
-using FenraVel.Models.Setting.Components;
 using FenraVel.Models.Setting.DataStore;
 
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Resx;
 using FenraVel.ViewModels.DailyActivity;
 using FenraVel.ViewModels.Health;
-using FenraVel.ViewModels.Settings.Export;
-using FenraVel.ViewModels.Settings.ReferenceData;
-using FenraVel.ViewModels.Settings.Backup;
 using FenraVel.ViewModels.Settings.StartUp;
-using FenraVel.ViewModels.Compatibility;
 using FenraVel.Models.Setting;
 using FenraVel.Common.PCL.Common.Services.Store.MilkBank;
-using FenraVel.Common.Services.Store.Lookup;
 using FenraVel.Common.PCL.ViewModels.Messages;
 using System.Collections.Generic;
 using FenraVel.Common.PCL.ViewModels.Reporting.Data;
 using FenraVel.Common.PCL.ViewModels.Reporting.Service;
-using FenraVel.Common.Services.Files;
 using FenraVel.Common.PCL.Common.Services.Store.Settings;
 using FenraVel.Common.PCL.ViewModels;
-using FenraVel.ViewModels.Settings.Lookup;
-using FenraVel.Common.PCL.Common.Services.Compatibility;
 using FenraVel.Common.PCL.ViewModels.Health;
 using FenraVel.Models.Health;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Common.PCL.ViewModels.Settings.StartUp;
-using FenraVel.Common.PCL.Models.Setting.Components;
-using FenraVel.Common.PCL.Common.Services.Event.Components.EventViewModel.Contracts;
 using FenraVel.Common.PCL.Common.Services.Event.Contracts;
 using FenraVel.ViewModels.Main;
 using FenraVel.Common.PCL.ViewModels.Main;
@@ -263,9 +244,9 @@ namespace FenraVel.ViewModels
 
                     // Check for Spoof User
                     var vm = MigrateUnassignedPumpingToFamilyViewModel;
-                    // A RealUser is migrated at once without a page; every other user type is sent
+                    // An owner of one family with no shares is migrated at once without a page; every other user type is sent
                     // to the migration page instead.
-                    if (vm.UserType == MigrateUnassignedPumpingToFamilyUserTypeEnum.RealUser)
+                    if (vm.UserType == UserTypeEnum.OwnerOfFamilyWithNoShares)
                     {
                         await vm.PerformMigration(false);
                     }
