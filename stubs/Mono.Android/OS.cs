@@ -131,7 +131,7 @@ namespace Android.Telephony
 
 namespace Android.Net
 {
-    public class Uri : Java.Lang.Object
+    public class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
         readonly string _uriString;
         Uri(string uriString) { _uriString = uriString; }
