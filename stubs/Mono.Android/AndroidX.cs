@@ -209,16 +209,6 @@ namespace Google.Android.Material.Tabs
 
         public Tab GetTabAt(int index) => index >= 0 && index < _tabs.Count ? _tabs[index] : null;
 
-        public Tab NewTab() => new Tab(Context);
-
-        public void AddTab(Tab tab)
-        {
-            _tabs.Add(tab);
-            if (SelectedTabPosition < 0) SelectedTabPosition = 0;
-        }
-
-        public void SelectTab(Tab tab) => SelectedTabPosition = _tabs.IndexOf(tab);
-
         public class Tab : Java.Lang.Object
         {
             internal Tab(Context context)

@@ -65,7 +65,6 @@ namespace Android.App
         public Application Application => Application.Current;
         public Android.Views.Window Window { get; } = new Android.Views.Window();
         public Intent Intent { get; set; } = new Intent();
-        public bool IsFinishing { get; private set; }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
@@ -76,9 +75,6 @@ namespace Android.App
         protected virtual void OnNewIntent(Intent intent) { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
-        public virtual void OnBackPressed() => Finish();
-
-        public void Finish() => IsFinishing = true;
 
         public void PerformCreate(Bundle savedInstanceState) => Looper.MainLooper.Invoke(() =>
         {

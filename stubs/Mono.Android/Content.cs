@@ -109,7 +109,7 @@ namespace Android.Content
             get
             {
                 var home = Environment.GetEnvironmentVariable("DALBETRO_HOME");
-                return string.IsNullOrWhiteSpace(home) ? Path.Combine(Path.GetTempPath(), "dalbetro") : home;
+                return string.IsNullOrWhiteSpace(home) ? Path.Combine(Path.GetTempPath(), "DalbeTro") : home;
             }
         }
 
@@ -186,7 +186,6 @@ namespace Android.Content
         public string GetStringExtra(string name) => _extras.Get(name) as string;
         public int GetIntExtra(string name, int defaultValue) => _extras.Get(name) is int i ? i : defaultValue;
         public bool GetBooleanExtra(string name, bool defaultValue) => _extras.Get(name) is bool b ? b : defaultValue;
-        public string[] GetStringArrayExtra(string name) => _extras.Get(name) as string[];
 
         public Intent PutExtra(string name, string value) { _extras.Put(name, value); return this; }
         public Intent PutExtra(string name, bool value) { _extras.Put(name, value); return this; }

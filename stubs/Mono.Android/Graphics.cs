@@ -83,8 +83,6 @@ namespace Android.Graphics
         public int Top;
         public int Right;
         public int Bottom;
-        public int Width() => Right - Left;
-        public int Height() => Bottom - Top;
         public void Inset(int dx, int dy) { Left += dx; Top += dy; Right -= dx; Bottom -= dy; }
     }
 

@@ -57,8 +57,6 @@ namespace Java.Lang
     {
         public Class(Type type) { Type = type; }
         public Type Type { get; }
-        public string Name => Type.FullName;
-        public static Class FromType(Type type) => new Class(type);
     }
 
     public interface ICharSequence : IJavaObject
@@ -80,14 +78,11 @@ namespace Java.IO
     public class File : Java.Lang.Object
     {
         public File(string path) { Path = path; }
-        public File(File parent, string child) { Path = System.IO.Path.Combine(parent.Path, child); }
 
         public string Path { get; }
-        public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-        public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
 
         /// <summary>Every file the host can read stays readable; answers whether the file is there.</summary>
-        public bool SetReadable(bool readable, bool ownerOnly) => Exists();
+        public bool SetReadable(bool readable, bool ownerOnly) => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
 
         public override string ToString() => Path;
     }
@@ -113,7 +108,6 @@ namespace Java.Util
         public Date(long milliseconds) { Time = milliseconds; }
         public long Time { get; set; }
         internal DateTimeOffset ToUtc() => DateTimeOffset.FromUnixTimeMilliseconds(Time);
-        public override string ToString() => ToUtc().ToLocalTime().ToString("ddd MMM dd HH:mm:ss yyyy", CultureInfo.InvariantCulture);
     }
 
     public class Calendar : Java.Lang.Object

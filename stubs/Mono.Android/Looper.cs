@@ -24,9 +24,6 @@ namespace Android.OS
 
         public static Looper MainLooper => Main.Value;
 
-        /// <summary>The looper of the calling thread (the main looper on the main thread), else null.</summary>
-        public static Looper MyLooper() => Main.IsValueCreated && Thread.CurrentThread == Main.Value._thread ? Main.Value : null;
-
         public bool IsCurrentThread => Thread.CurrentThread == _thread;
 
         /// <summary>Raised (on the main thread) when posted work throws; the loop goes on.</summary>

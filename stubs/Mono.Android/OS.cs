@@ -40,7 +40,6 @@ namespace Android.OS
         public bool ContainsKey(string key) => key != null && _values.ContainsKey(key);
         public string GetString(string key) => Get(key) as string;
         public void PutString(string key, string value) => Put(key, value);
-        public ICollection<string> KeySet() => _values.Keys.ToList();
         public bool IsEmpty => _values.Count == 0;
 
         internal object Get(string key) => key != null && _values.TryGetValue(key, out var v) ? v : null;
@@ -136,7 +135,6 @@ namespace Android.Net
         readonly string _uriString;
         Uri(string uriString) { _uriString = uriString; }
         public static Uri Parse(string uriString) => new Uri(uriString ?? throw new ArgumentNullException(nameof(uriString)));
-        public string Scheme => _uriString.Contains(":") ? _uriString.Substring(0, _uriString.IndexOf(':')) : null;
         public override string ToString() => _uriString;
     }
 
