@@ -44,6 +44,49 @@ namespace DalbeTro.Services.Data.Activity
         /// </summary>
         protected abstract void UpdateStorePath();
 
+        /// <summary>
+        /// Writes the activity under a name made of its OccurredDate and id; any earlier file of the
+        /// same id is removed first, since a changed date gives the file a new name. An empty id is
+        /// replaced by a new one and the save is queued as a Create, otherwise as an Update when a
+        /// file of that id was already stored.
+        /// </summary>
+        public Guid SaveActivity(T activity, bool doNotStoreSyncRecord = false)
+        {
+            UpdateStorePath();
+
+            if (!FileStore.DirectoryExists(StoreDirName))
+            {
+                FileStore.CreateDirectory(StoreDirName);
+            }
+
+            if (activity.Id == Guid.Empty)
+            {
+                activity.Id = Guid.NewGuid();
+            }
+
+            var existingFileNames = FileStore.GetFileNames(StoreDirName, activity.Id.ToString()).ToList();
+
+            foreach (var fileName in existingFileNames)
+            {
+                FileStore.DeleteFile(Path.Combine(StoreDirName, fileName));
+            }
+
+            if (!doNotStoreSyncRecord)
+            {
+                // Data written from the server keeps its own LastUpdatedOn.
+                activity.LastUpdatedOn = DateTime.Now;
+            }
+
+            FileStore.SaveObject(Path.Combine(StoreDirName, FileNameHelper.GetFileNameForDateAndGUID(activity.OccurredDate, activity.Id)), activity);
+
+            if (!doNotStoreSyncRecord)
+            {
+                UpdateSyncRecord(activity.Id, existingFileNames.Count > 0 ? SyncActionEnum.Update : SyncActionEnum.Create);
+            }
+
+            return activity.Id;
+        }
+
         public bool DeleteActivityById(Guid id, bool doNotStoreSyncRecord = false)
         {
             UpdateStorePath();

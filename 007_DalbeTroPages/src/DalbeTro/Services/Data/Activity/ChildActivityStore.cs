@@ -12,7 +12,6 @@ using FenraVel.Contracts.Services.Stores.Activity;
 using FenraVel.Contracts.Services.Stores.Child;
 using FenraVel.Contracts.Services.Stores.Family;
 using FenraVel.Models.Setting.DataStore;
-using DalbeTro.Services.Data.Child;
 
 namespace DalbeTro.Services.Data.Activity
 {

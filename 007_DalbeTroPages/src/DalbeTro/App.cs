@@ -1,0 +1,173 @@
+using System;
+using System.Threading.Tasks;
+
+using DalbeTro.Common;
+using DalbeTro.Common.CustomControls;
+using DalbeTro.Common.Messages;
+using DalbeTro.ThemeResources;
+using FenraVel.Common.Services;
+using FenraVel.Contracts.Services;
+using FenraVel.ViewModels;
+using GalaSoft.MvvmLight.Messaging;
+using Xamarin.Forms;
+
+namespace DalbeTro
+{
+    /// <summary>
+    /// The shared application: built by the platform with its container locator, it adds the
+    /// common services and stores, creates the view model locator and shows the page the start
+    /// view model picks inside one navigation page.
+    /// </summary>
+    public partial class App
+    {
+        private const uint FadeInLength = 250;
+
+        public static CommonBootStrapper CommonBootStrapper { get; private set; }
+
+        /// <summary>
+        /// Also the application resource "Locator" the pages bind to.
+        /// </summary>
+        public static AppViewModelLocator Locator { get; private set; }
+
+        public static AppNavigationPage NavigationPage { get; private set; }
+
+        private bool _hasStarted;
+
+        public App(IContainerLocator containerLocator)
+        {
+            Constants.App = this;
+
+            CommonBootStrapper = new CommonBootStrapper(containerLocator);
+
+            InitializeComponent();
+
+            Locator = new AppViewModelLocator(containerLocator);
+            Resources.Add("Locator", Locator);
+            Locator.PostInit();
+
+            ThemeManager.RefreshTheme(true);
+
+            NavigationPage = new AppNavigationPage();
+            MainPage = NavigationPage;
+        }
+
+        /// <summary>
+        /// Once the settings needed at start-up are loaded, the data objects are built and the start
+        /// view model routes to the main page or, for a user not signed in, to the welcome page.
+        /// </summary>
+        protected override async void OnStart()
+        {
+            base.OnStart();
+
+            Messenger.Default.Send(new ApplicationResumingMessage(true));
+
+            try
+            {
+                await Task.Run(async () =>
+                {
+                    while (!GlobalSettings.AppSettings.IsStartUpDataPrepped)
+                    {
+                        await Task.Delay(10).ConfigureAwait(false);
+                    }
+
+                    Locator.InitDataRelatedObjects();
+                });
+
+                var isInitialized = await Locator.StartViewModel.InitializeSystem(true);
+
+                if (!isInitialized && NavigationPage.Navigation.NavigationStack.Count == 0)
+                {
+                    await Locator.StartViewModel.GoToWelcome();
+                }
+            }
+            catch (Exception ex)
+            {
+                GlobalServices.Analytics?.TrackError(ex, "App", "OnStart", false);
+                throw;
+            }
+            finally
+            {
+                _hasStarted = true;
+            }
+        }
+
+        protected override void OnSleep()
+        {
+            base.OnSleep();
+
+            Messenger.Default.Send(new ApplicationSleepingMessage());
+            GlobalServices.Analytics?.Flush(false);
+        }
+
+        /// <summary>
+        /// Back in front: the data changed elsewhere is synced and the reminders are set again.
+        /// </summary>
+        protected override void OnResume()
+        {
+            base.OnResume();
+
+            Messenger.Default.Send(new ApplicationResumingMessage(false));
+
+            if (!_hasStarted || !GlobalSettings.IsInitialized)
+            {
+                return;
+            }
+
+            ThemeManager.RefreshTheme(false);
+
+            Task.Run(async () =>
+            {
+                try
+                {
+                    if (!GlobalSettings.IsDemoVersion)
+                    {
+                        await ViewModelLocator.SyncOnResume().ConfigureAwait(false);
+                    }
+
+                    await ViewModelLocator.RefreshReminderEngineAsNeeded().ConfigureAwait(false);
+                }
+                catch (Exception ex)
+                {
+                    GlobalServices.Analytics?.TrackError(ex, "App", "OnResume");
+                }
+            });
+        }
+
+        /// <summary>
+        /// The navigation page starts hidden; the first page that appears fades it in. With
+        /// forceVisible it is shown at once.
+        /// </summary>
+        public async Task AnimateInToVisibleAsNeeded(bool forceVisible)
+        {
+            var navigationPage = NavigationPage;
+
+            if (navigationPage == null || navigationPage.Opacity >= 1)
+            {
+                return;
+            }
+
+            if (forceVisible || !GlobalServices.DeviceInfoService.IsAnimationEnabled())
+            {
+                await Device.InvokeOnMainThreadAsync(() => navigationPage.ShowAllElements()).ConfigureAwait(false);
+                return;
+            }
+
+            await Device.InvokeOnMainThreadAsync(() => navigationPage.FadeTo(1, FadeInLength)).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// The header over each day of a history list: the group's key, the date text.
+        /// </summary>
+        private static object LoadActivityGroupHeaderTemplate()
+        {
+            var dateLabel = new SubtleLabel
+            {
+                Margin = new Thickness(16, 12, 16, 4),
+                VerticalOptions = LayoutOptions.End
+            };
+            dateLabel.SetBinding(Label.TextProperty, "Key");
+
+            return new ViewCell { View = dateLabel };
+        }
+    }
+}
