@@ -132,7 +132,9 @@ namespace FenraVel.Models.Base
         /// </summary>
         public void CopyFrom(CustomModelBase source)
         {
-            foreach (var property in source.GetType().GetRuntimeProperties())
+            // Base-class values first, so a setter that depends on them (e.g. an end kept after
+            // its start) sees them already copied.
+            foreach (var property in source.GetType().GetRuntimeProperties().OrderBy(p => Depth(p.DeclaringType)))
             {
                 if (property.GetCustomAttribute<DataMemberAttribute>() == null || !property.CanRead || !property.CanWrite ||
                     property.GetIndexParameters().Length > 0)
@@ -140,6 +142,14 @@ namespace FenraVel.Models.Base
 
                 property.SetValue(this, CopyValue(property.GetValue(source)));
             }
+        }
+
+        private static int Depth(Type type)
+        {
+            var depth = 0;
+            for (var t = type; t != null; t = t.GetTypeInfo().BaseType)
+                depth++;
+            return depth;
         }
 
         private static object CopyValue(object value)
