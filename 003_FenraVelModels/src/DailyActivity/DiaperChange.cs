@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Runtime.Serialization;
 using FenraVel.Models.Base;
 using FenraVel.Models.Enums;
@@ -114,6 +115,29 @@ namespace FenraVel.Models.DailyActivity
                 _comment = value;
                 RaisePropertyChanged(nameof(Comment));
             }
+        }
+
+        /// <summary>
+        /// The amount, color and consistency recorded, e.g. "Large, Yellow, Runny".
+        /// </summary>
+        public string AmountColorAndConsistency
+        {
+            get { return string.Join(", ", new[] { Amount, Color, Consistency }.Where(v => !string.IsNullOrWhiteSpace(v))); }
+        }
+
+        public bool HasDetailsRecorded
+        {
+            get { return IsOpenAirAccident || IsDiaperLeak || !string.IsNullOrEmpty(AmountColorAndConsistency); }
+        }
+
+        public override void PropertyChangedFinished(string propertyName)
+        {
+            base.PropertyChangedFinished(propertyName);
+            if (propertyName == nameof(Amount) || propertyName == nameof(Color) || propertyName == nameof(Consistency))
+                RaisePropertyChanged(nameof(AmountColorAndConsistency));
+            if (propertyName == nameof(AmountColorAndConsistency) || propertyName == nameof(IsOpenAirAccident) ||
+                propertyName == nameof(IsDiaperLeak))
+                RaisePropertyChanged(nameof(HasDetailsRecorded));
         }
     }
 }

@@ -113,6 +113,13 @@ namespace FenraVel.Models.DailyActivity
             base.PropertyChangedFinished(propertyName);
             if (propertyName == nameof(SessionLengthInSeconds))
                 RaisePropertyChanged(nameof(SessionLengthInMinutes));
+            if (propertyName == nameof(PushedUpOnForearm) || propertyName == nameof(RolledLeft) || propertyName == nameof(RolledRight))
+                RaisePropertyChanged(nameof(HasDetailsRecorded));
+        }
+
+        public bool HasDetailsRecorded
+        {
+            get { return PushedUpOnForearm || RolledLeft || RolledRight; }
         }
     }
 }
