@@ -6,7 +6,7 @@ using Xamarin.Forms;
 namespace Syncfusion.RangeNavigator.XForms
 {
     [Flags]
-    public enum DateTimeIntervalType
+    public enum DateTimeRangeIntervals
     {
         Auto = 0,
         Year = 1,
@@ -81,7 +81,7 @@ namespace Syncfusion.RangeNavigator.XForms
             BindableProperty.Create(nameof(ViewRangeEnd), typeof(DateTime?), typeof(SfDateTimeRangeNavigator), null, BindingMode.TwoWay,
                 propertyChanged: (b, o, n) => ((SfDateTimeRangeNavigator)b).OnViewRangeChanged());
         public static readonly BindableProperty IntervalsProperty =
-            BindableProperty.Create(nameof(Intervals), typeof(DateTimeIntervalType), typeof(SfDateTimeRangeNavigator), DateTimeIntervalType.Auto);
+            BindableProperty.Create(nameof(Intervals), typeof(DateTimeRangeIntervals), typeof(SfDateTimeRangeNavigator), DateTimeRangeIntervals.Auto);
         public static readonly BindableProperty EnableDeferredUpdateProperty =
             BindableProperty.Create(nameof(EnableDeferredUpdate), typeof(bool), typeof(SfDateTimeRangeNavigator), false);
         public static readonly BindableProperty MajorScaleStyleProperty =
@@ -101,7 +101,7 @@ namespace Syncfusion.RangeNavigator.XForms
         public DateTime? Maximum { get => (DateTime?)GetValue(MaximumProperty); set => SetValue(MaximumProperty, value); }
         public DateTime? ViewRangeStart { get => (DateTime?)GetValue(ViewRangeStartProperty); set => SetValue(ViewRangeStartProperty, value); }
         public DateTime? ViewRangeEnd { get => (DateTime?)GetValue(ViewRangeEndProperty); set => SetValue(ViewRangeEndProperty, value); }
-        public DateTimeIntervalType Intervals { get => (DateTimeIntervalType)GetValue(IntervalsProperty); set => SetValue(IntervalsProperty, value); }
+        public DateTimeRangeIntervals Intervals { get => (DateTimeRangeIntervals)GetValue(IntervalsProperty); set => SetValue(IntervalsProperty, value); }
         public bool EnableDeferredUpdate { get => (bool)GetValue(EnableDeferredUpdateProperty); set => SetValue(EnableDeferredUpdateProperty, value); }
         public ScaleStyle MajorScaleStyle { get => (ScaleStyle)GetValue(MajorScaleStyleProperty); set => SetValue(MajorScaleStyleProperty, value); }
         public ThumbStyle LeftThumbStyle { get => (ThumbStyle)GetValue(LeftThumbStyleProperty); set => SetValue(LeftThumbStyleProperty, value); }
