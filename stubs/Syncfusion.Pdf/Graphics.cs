@@ -166,7 +166,21 @@ namespace Syncfusion.Pdf.Graphics
 
     public abstract class PdfImage
     {
+        private XImage _image;
+        private object _owner;
+
         internal abstract byte[] Data { get; }
+
+        // One image object per written document, so a logo on every page is stored once.
+        internal XImage ForDocument(object document)
+        {
+            if (_owner != document)
+            {
+                _image = SystemFonts.LoadImage(Data);
+                _owner = document;
+            }
+            return _image;
+        }
     }
 
     public class PdfBitmap : PdfImage
@@ -235,12 +249,8 @@ namespace Syncfusion.Pdf.Graphics
         {
             if (image == null)
                 throw new ArgumentNullException(nameof(image));
-            var data = image.Data;
             _drawings.Add((gfx, ox, oy) =>
-            {
-                using (var xImage = SystemFonts.LoadImage(data))
-                    gfx.DrawImage(xImage, ox + point.X, oy + point.Y, size.Width, size.Height);
-            });
+                gfx.DrawImage(image.ForDocument(gfx.PdfPage.Owner), ox + point.X, oy + point.Y, size.Width, size.Height));
         }
 
         /// <summary>Lines stacked from y; each aligned within [x, x + width].</summary>
