@@ -434,7 +434,10 @@ namespace Android.App
             lock (_lock)
             {
                 if (notification.ChannelId == null || !_channels.ContainsKey(notification.ChannelId))
+                {
+                    Console.Error.WriteLine($"NotificationManager: no channel \"{notification.ChannelId}\"; notification {id} not posted.");
                     return;
+                }
                 _active[id] = new StatusBarNotification(id, notification);
             }
         }

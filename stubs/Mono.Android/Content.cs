@@ -42,14 +42,11 @@ namespace Android.Content
         public virtual Java.Lang.Object GetSystemService(string name) => HostDevice.GetSystemService(name);
 
         /// <summary>
-        /// Registers a receiver for the filter's broadcasts and returns the current sticky broadcast that
-        /// matches it (the battery state), or null.
+        /// Returns the current sticky broadcast that matches the filter (the battery state), or null. The
+        /// stand-in device sends no other broadcasts, so a receiver given here hears nothing more.
         /// </summary>
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
-        {
-            if (receiver != null) HostDevice.Receivers.Add(Tuple.Create(receiver, filter));
-            return filter.Actions.Contains(Intent.ActionBatteryChanged) ? HostDevice.BatteryState() : null;
-        }
+            => filter.Actions.Contains(Intent.ActionBatteryChanged) ? HostDevice.BatteryState() : null;
 
         /// <summary>Starts the activity the intent names; the host sees it in <see cref="HostDevice.StartedActivities"/>.</summary>
         public virtual void StartActivity(Intent intent)
@@ -92,7 +89,6 @@ namespace Android.Content
         internal static readonly Android.Content.Res.Resources Resources = new Android.Content.Res.Resources();
         internal static readonly Android.Content.Res.AssetManager Assets = new Android.Content.Res.AssetManager();
         internal static readonly ContentResolver ContentResolver = new ContentResolver();
-        internal static readonly ConcurrentBag<Tuple<BroadcastReceiver, IntentFilter>> Receivers = new ConcurrentBag<Tuple<BroadcastReceiver, IntentFilter>>();
 
         /// <summary>Intents of the activities the app started (settings screens, mail, store page ...), oldest first.</summary>
         public static ConcurrentQueue<Intent> StartedActivities { get; } = new ConcurrentQueue<Intent>();

@@ -21,8 +21,13 @@ namespace Java.Lang
 
         public Object()
         {
-            Handle = new IntPtr(Interlocked.Increment(ref _lastHandle));
+            var handle = Interlocked.Increment(ref _lastHandle);
+            Handle = new IntPtr(handle);
             Peers[Handle] = new WeakReference<Object>(this);
+            // Peers collected without Dispose leave dead entries; sweep them now and then.
+            if (handle % 4096 == 0)
+                foreach (var entry in Peers)
+                    if (!entry.Value.TryGetTarget(out _)) Peers.TryRemove(entry.Key, out _);
         }
 
         public IntPtr Handle { get; private set; }
