@@ -21,8 +21,13 @@ namespace Java.Lang
 
         public Object()
         {
-            Handle = new IntPtr(Interlocked.Increment(ref _lastHandle));
+            var handle = Interlocked.Increment(ref _lastHandle);
+            Handle = new IntPtr(handle);
             Peers[Handle] = new WeakReference<Object>(this);
+            // Peers collected without Dispose leave dead entries; sweep them now and then.
+            if (handle % 4096 == 0)
+                foreach (var entry in Peers)
+                    if (!entry.Value.TryGetTarget(out _)) Peers.TryRemove(entry.Key, out _);
         }
 
         public IntPtr Handle { get; private set; }
@@ -57,8 +62,6 @@ namespace Java.Lang
     {
         public Class(Type type) { Type = type; }
         public Type Type { get; }
-        public string Name => Type.FullName;
-        public static Class FromType(Type type) => new Class(type);
     }
 
     public interface ICharSequence : IJavaObject
@@ -80,14 +83,11 @@ namespace Java.IO
     public class File : Java.Lang.Object
     {
         public File(string path) { Path = path; }
-        public File(File parent, string child) { Path = System.IO.Path.Combine(parent.Path, child); }
 
         public string Path { get; }
-        public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-        public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
 
         /// <summary>Every file the host can read stays readable; answers whether the file is there.</summary>
-        public bool SetReadable(bool readable, bool ownerOnly) => Exists();
+        public bool SetReadable(bool readable, bool ownerOnly) => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
 
         public override string ToString() => Path;
     }
@@ -113,7 +113,6 @@ namespace Java.Util
         public Date(long milliseconds) { Time = milliseconds; }
         public long Time { get; set; }
         internal DateTimeOffset ToUtc() => DateTimeOffset.FromUnixTimeMilliseconds(Time);
-        public override string ToString() => ToUtc().ToLocalTime().ToString("ddd MMM dd HH:mm:ss yyyy", CultureInfo.InvariantCulture);
     }
 
     public class Calendar : Java.Lang.Object
