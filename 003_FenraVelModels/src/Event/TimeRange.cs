@@ -5,8 +5,8 @@ using FenraVel.Models.Base;
 namespace FenraVel.Models.Event
 {
     /// <summary>
-    /// A part of the day, from a start time to an end time; an end at or before the start runs past
-    /// midnight, and a range from 0:00 to 0:00 is the whole day.
+    /// A part of the day, from a start time to an end time. An end of 24:00 runs to midnight; a
+    /// new range covers the whole day.
     /// </summary>
     [DataContract(Name = "TimeRange", Namespace = "http://FenraVel.example/FenraVel")]
     public class TimeRange : CustomModelBase
@@ -40,6 +40,8 @@ namespace FenraVel.Models.Event
 
         public TimeRange()
         {
+            Start = TimeSpan.Zero;
+            End = TimeSpan.FromDays(1);
         }
 
         public TimeRange(int startHour, int startMinute, int endHour, int endMinute)
@@ -50,7 +52,7 @@ namespace FenraVel.Models.Event
 
         public bool IsAllDay
         {
-            get { return Start == End; }
+            get { return Start == TimeSpan.Zero && End >= TimeSpan.FromDays(1); }
         }
 
         public string FormattedStartAndEnd
@@ -59,17 +61,11 @@ namespace FenraVel.Models.Event
         }
 
         /// <summary>
-        /// True when the time of day falls in the range; the end itself is outside.
+        /// True when the time of day falls in the range, both ends included.
         /// </summary>
         public bool IsIn(TimeSpan timeOfDay)
         {
-            if (IsAllDay)
-                return true;
-
-            if (Start < End)
-                return timeOfDay >= Start && timeOfDay < End;
-
-            return timeOfDay >= Start || timeOfDay < End;
+            return timeOfDay >= Start && timeOfDay <= End;
         }
     }
 }
