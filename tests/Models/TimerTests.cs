@@ -38,7 +38,9 @@ namespace DalbeTro.Tests.Models
 
             timer.StateEnum = TimerStateEnum.Running;
             timer.StartTime = DateTime.Now.AddMinutes(-4);
+            timer.StateEnum = TimerStateEnum.Paused;
             timer.PumpingType = PumpingTypeEnum.Both;
+            timer.StateEnum = TimerStateEnum.Running;
             timer.StartTime = DateTime.Now.AddMinutes(-6);
             timer.StateEnum = TimerStateEnum.Stopped;
 

@@ -23,13 +23,7 @@ namespace FenraVel.Models.Controls
             set
             {
                 if (_pumpingType == value) return;
-                // Time already running is booked to the side chosen until now.
-                if (IsRunning)
-                {
-                    var now = DateTime.Now;
-                    StopCounting(now);
-                    StartTime = now;
-                }
+                // The screen lets the side change only while the timer is not running.
                 _pumpingType = value;
                 RaisePropertyChanged(nameof(PumpingType));
             }

@@ -5,7 +5,7 @@ using FenraVel.Models.ReferenceData;
 namespace FenraVel.Models.ReferenceData.String
 {
     [DataContract(Name = "BaseStringReferenceData", Namespace = "http://FenraVel.example/FenraVel")]
-    public abstract class BaseStringReferenceData : BaseReferenceData, IStringReferenceData
+    public class BaseStringReferenceData : BaseReferenceData, IStringReferenceData
     {
         private string _name;
 
