@@ -19,20 +19,14 @@ namespace FenraVel.Models.Base
     [DataContract(Namespace = "http://FenraVel.example/FenraVel")]
     public abstract class CustomModelBase : INotifyPropertyChanged
     {
-        private Dictionary<string, List<ModelError>> _errors;
+        private Dictionary<string, List<string>> _errors;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        /// <summary>
-        /// The messages that stand against each property, errors that prevent saving first.
-        /// </summary>
-        public IReadOnlyDictionary<string, IList<string>> Errors =>
-            ErrorTable.ToDictionary(e => e.Key, e => (IList<string>)e.Value.Select(m => m.Message).ToList());
-
         public bool HasErrors => ErrorTable.Any(e => e.Value.Count > 0);
 
-        private Dictionary<string, List<ModelError>> ErrorTable =>
-            _errors ?? (_errors = new Dictionary<string, List<ModelError>>());
+        private Dictionary<string, List<string>> ErrorTable =>
+            _errors ?? (_errors = new Dictionary<string, List<string>>());
 
         public void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
@@ -68,17 +62,17 @@ namespace FenraVel.Models.Base
         {
             if (!ErrorTable.TryGetValue(propertyName, out var list))
             {
-                list = new List<ModelError>();
+                list = new List<string>();
                 ErrorTable[propertyName] = list;
             }
 
-            if (list.Any(e => e.Message == error))
+            if (list.Contains(error))
                 return;
 
             if (preventSave)
-                list.Insert(0, new ModelError(error, true));
+                list.Insert(0, error);
             else
-                list.Add(new ModelError(error, false));
+                list.Add(error);
 
             RaisePropertyChanged(nameof(HasErrors));
         }
@@ -88,7 +82,7 @@ namespace FenraVel.Models.Base
             if (!ErrorTable.TryGetValue(propertyName, out var list))
                 return;
 
-            if (list.RemoveAll(e => e.Message == error) == 0)
+            if (!list.Remove(error))
                 return;
 
             if (list.Count == 0)
@@ -111,7 +105,7 @@ namespace FenraVel.Models.Base
             {
                 text.Append(propertyLabel);
                 text.Append(": ");
-                text.AppendLine(error.Message);
+                text.AppendLine(error);
             }
 
             return text.ToString().TrimEnd();
@@ -122,7 +116,7 @@ namespace FenraVel.Models.Base
         /// </summary>
         public string GetAllErrorsAsString()
         {
-            return string.Join(" ", ErrorTable.SelectMany(e => e.Value).Select(e => e.Message));
+            return string.Join(" ", ErrorTable.SelectMany(e => e.Value));
         }
 
         /// <summary>
@@ -170,19 +164,6 @@ namespace FenraVel.Models.Base
             }
 
             return value;
-        }
-
-        private sealed class ModelError
-        {
-            public ModelError(string message, bool preventSave)
-            {
-                Message = message;
-                PreventSave = preventSave;
-            }
-
-            public string Message { get; }
-
-            public bool PreventSave { get; }
         }
     }
 }
