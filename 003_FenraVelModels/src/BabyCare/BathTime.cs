@@ -148,7 +148,7 @@ namespace FenraVel.Models.BabyCare
         {
             if (BathType == BathTimeTypeEnum.Unknown)
             {
-                // preventSave false means the error is shown but does not block saving.
+                // preventSave false lists the message after those that prevent saving; HasErrors is still true.
                 AddError(nameof(BathType), Resx.ModelValidation.BabyCare.Locale_Validation_BabyCare.BathTime_BathTypeRequired, preventSave: false);
 
                 return false;

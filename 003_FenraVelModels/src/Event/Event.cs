@@ -589,7 +589,7 @@ namespace FenraVel.Models.Event
             if (Type == EventType.OneTime)
             {
                 // Compared with local time, so a StartDate that is a few seconds old already
-                // counts as in the past; the error does not block saving.
+                // counts as in the past; the error keeps HasErrors true, so the event is not saved.
                 if (StartDate < DateTime.Now)
                 {
                     AddError(nameof(StartDate), oneTimeDateInPastErrorSid, preventSave: false);
