@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using FenraVel.Common.Helpers;
+using FenraVel.Contracts.Models;
 using FenraVel.Models.Base;
 using FenraVel.Models.Enums;
 
@@ -13,7 +14,7 @@ namespace FenraVel.Models.DailyActivity
     /// the time on each side follow the intervals, and the gaps between them are its interruptions.
     /// </summary>
     [DataContract(Name = "BreastFeeding", Namespace = "http://FenraVel.example/FenraVel")]
-    public class BreastFeeding : BaseChildActivity
+    public class BreastFeeding : BaseChildActivity, IExportable
     {
         private int _leftBreastSessionLengthInSeconds;
         private int _rightBreastSessionLengthInSeconds;
@@ -206,5 +207,25 @@ namespace FenraVel.Models.DailyActivity
 
             return pauses;
         }
+
+        #region IExportable
+
+        /// <summary>
+        /// The export columns, in order; the list is built once per instance.
+        /// </summary>
+        public IEnumerable<string> ExportFields => _exportFields ??
+                                                   (_exportFields = new List<string>
+                                                       {
+                                                           nameof(OccurredDate),
+                                                           nameof(EndedAt),
+                                                           nameof(LeftBreastSessionLengthInSeconds),
+                                                           nameof(RightBreastSessionLengthInSeconds),
+                                                           nameof(LastUsedBreast),
+                                                           nameof(Comment),
+                                                       });
+
+        private IEnumerable<string> _exportFields;
+
+        #endregion
     }
 }

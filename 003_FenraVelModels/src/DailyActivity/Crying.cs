@@ -1,6 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using FenraVel.Contracts.Models;
 using FenraVel.Models.Base;
 using FenraVel.Models.Enums.DailyActivities;
 
@@ -10,7 +12,7 @@ namespace FenraVel.Models.DailyActivity
     /// Represents a crying session, with its possible reasons and the soothing techniques tried.
     /// </summary>
     [DataContract(Name = "Crying", Namespace = "http://FenraVel.example/FenraVel")]
-    public class Crying : BaseChildActivity
+    public class Crying : BaseChildActivity, IExportable
     {
         private int _sessionLengthInSeconds;
         private CryingIntensityEnum _intensity;
@@ -89,5 +91,25 @@ namespace FenraVel.Models.DailyActivity
             if (propertyName == nameof(SessionLengthInSeconds))
                 RaisePropertyChanged(nameof(SessionLengthInMinutes));
         }
+
+        #region IExportable
+
+        /// <summary>
+        /// The export columns, in order; the list is built once per instance.
+        /// </summary>
+        public IEnumerable<string> ExportFields => _exportFields ??
+                                                   (_exportFields = new List<string>
+                                                       {
+                                                           nameof(OccurredDate),
+                                                           nameof(SessionLengthInSeconds),
+                                                           nameof(Intensity),
+                                                           nameof(PotentialReasons),
+                                                           nameof(SoothingTechniquesUsed),
+                                                           nameof(Comment),
+                                                       });
+
+        private IEnumerable<string> _exportFields;
+
+        #endregion
     }
 }

@@ -1,5 +1,7 @@
 using System.Linq;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using FenraVel.Contracts.Models;
 using FenraVel.Models.Base;
 using FenraVel.Models.Enums;
 using FenraVel.Models.Enums.BabyCare;
@@ -10,7 +12,7 @@ namespace FenraVel.Models.DailyActivity
     /// Represents a diaper change.
     /// </summary>
     [DataContract(Name = "DiaperChange", Namespace = "http://FenraVel.example/FenraVel")]
-    public class DiaperChange : BaseChildActivity, IBabyMoodActivity
+    public class DiaperChange : BaseChildActivity, IBabyMoodActivity, IExportable
     {
         private DiaperChangeTypeEnum _type;
         private bool _isOpenAirAccident;
@@ -139,5 +141,28 @@ namespace FenraVel.Models.DailyActivity
                 propertyName == nameof(IsDiaperLeak))
                 RaisePropertyChanged(nameof(HasDetailsRecorded));
         }
+
+        #region IExportable
+
+        /// <summary>
+        /// The export columns, in order; the list is built once per instance.
+        /// </summary>
+        public IEnumerable<string> ExportFields => _exportFields ??
+                                                   (_exportFields = new List<string>
+                                                       {
+                                                           nameof(OccurredDate),
+                                                           nameof(Type),
+                                                           nameof(Amount),
+                                                           nameof(Color),
+                                                           nameof(Consistency),
+                                                           nameof(IsOpenAirAccident),
+                                                           nameof(IsDiaperLeak),
+                                                           nameof(BabyMood),
+                                                           nameof(Comment),
+                                                       });
+
+        private IEnumerable<string> _exportFields;
+
+        #endregion
     }
 }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using FenraVel.Contracts.Models.Activity;
+using FenraVel.Contracts.Models;
 using FenraVel.Models.Base;
 
 namespace FenraVel.Models.DailyActivity
@@ -9,7 +11,7 @@ namespace FenraVel.Models.DailyActivity
     /// Represents a pumping session. Pumping belongs to the family, not to one child.
     /// </summary>
     [DataContract(Name = "Pumping", Namespace = "http://FenraVel.example/FenraVel")]
-    public class Pumping : BaseDataActivity, IFamilyActivity
+    public class Pumping : BaseDataActivity, IFamilyActivity, IExportable
     {
         private Guid _familyId;
         private decimal _leftAmount;
@@ -155,5 +157,26 @@ namespace FenraVel.Models.DailyActivity
                 RaisePropertyChanged(nameof(TotalSessionLengthInMinutes));
             }
         }
+
+        #region IExportable
+
+        /// <summary>
+        /// The export columns, in order; the list is built once per instance.
+        /// </summary>
+        public IEnumerable<string> ExportFields => _exportFields ??
+                                                   (_exportFields = new List<string>
+                                                       {
+                                                           nameof(OccurredDate),
+                                                           nameof(LeftAmount),
+                                                           nameof(RightAmount),
+                                                           nameof(LeftSessionLengthInSeconds),
+                                                           nameof(RightSessionLengthInSeconds),
+                                                           nameof(IsMetric),
+                                                           nameof(Comment),
+                                                       });
+
+        private IEnumerable<string> _exportFields;
+
+        #endregion
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using FenraVel.Contracts.Models;
 using FenraVel.Models.Base;
 using FenraVel.Models.Enums.BabyCare;
 
@@ -9,7 +11,7 @@ namespace FenraVel.Models.DailyActivity
     /// Represents a tummy time session: its length, how long the head was up and the moves seen.
     /// </summary>
     [DataContract(Name = "TummyTime", Namespace = "http://FenraVel.example/FenraVel")]
-    public class TummyTime : BaseChildActivity, IBabyMoodActivity
+    public class TummyTime : BaseChildActivity, IBabyMoodActivity, IExportable
     {
         private int _sessionLengthInSeconds;
         private int _headUpSessionLengthInSeconds;
@@ -121,5 +123,27 @@ namespace FenraVel.Models.DailyActivity
         {
             get { return PushedUpOnForearm || RolledLeft || RolledRight; }
         }
+
+        #region IExportable
+
+        /// <summary>
+        /// The export columns, in order; the list is built once per instance.
+        /// </summary>
+        public IEnumerable<string> ExportFields => _exportFields ??
+                                                   (_exportFields = new List<string>
+                                                       {
+                                                           nameof(OccurredDate),
+                                                           nameof(SessionLengthInSeconds),
+                                                           nameof(HeadUpSessionLengthInSeconds),
+                                                           nameof(PushedUpOnForearm),
+                                                           nameof(RolledLeft),
+                                                           nameof(RolledRight),
+                                                           nameof(BabyMood),
+                                                           nameof(Comment),
+                                                       });
+
+        private IEnumerable<string> _exportFields;
+
+        #endregion
     }
 }

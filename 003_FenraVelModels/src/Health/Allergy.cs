@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using FenraVel.Contracts.Models;
 using FenraVel.Models.Base;
 using FenraVel.Resx.ModelValidation.Shared;
 
@@ -8,7 +10,7 @@ namespace FenraVel.Models.Health
     /// Represents an allergy found in a child and the reaction it causes.
     /// </summary>
     [DataContract(Name = "Allergy", Namespace = "http://FenraVel.example/FenraVel")]
-    public class Allergy : BaseChildActivity
+    public class Allergy : BaseChildActivity, IExportable
     {
         private string _allergyTo;
         private string _reaction;
@@ -68,5 +70,23 @@ namespace FenraVel.Models.Health
             RemoveError(nameof(AllergyTo), Locale_Validation_Shared.RequiredField_Label);
             return true;
         }
+
+        #region IExportable
+
+        /// <summary>
+        /// The export columns, in order; the list is built once per instance.
+        /// </summary>
+        public IEnumerable<string> ExportFields => _exportFields ??
+                                                   (_exportFields = new List<string>
+                                                       {
+                                                           nameof(OccurredDate),
+                                                           nameof(AllergyTo),
+                                                           nameof(Reaction),
+                                                           nameof(Comment),
+                                                       });
+
+        private IEnumerable<string> _exportFields;
+
+        #endregion
     }
 }

@@ -1,5 +1,7 @@
 using System.Collections.ObjectModel;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using FenraVel.Contracts.Models;
 using FenraVel.Models.Base;
 using FenraVel.Models.Enums.BabyCare;
 using FenraVel.Models.Enums.Health;
@@ -10,7 +12,7 @@ namespace FenraVel.Models.Health
     /// Represents a doctor visit: symptoms, diagnosis, prescriptions, vaccines and measurements.
     /// </summary>
     [DataContract(Name = "DoctorVisit", Namespace = "http://FenraVel.example/FenraVel")]
-    public class DoctorVisit : BaseChildActivity, IBabyMoodActivity
+    public class DoctorVisit : BaseChildActivity, IBabyMoodActivity, IExportable
     {
         private DoctorVisitTypeEnum _doctorVisitType;
         private string _symptoms;
@@ -143,5 +145,27 @@ namespace FenraVel.Models.Health
         {
             Prescriptions = new ObservableCollection<Prescription>(PrescriptionsForEdit);
         }
+
+        #region IExportable
+
+        /// <summary>
+        /// The export columns, in order; the list is built once per instance.
+        /// </summary>
+        public IEnumerable<string> ExportFields => _exportFields ??
+                                                   (_exportFields = new List<string>
+                                                       {
+                                                           nameof(OccurredDate),
+                                                           nameof(DoctorVisitType),
+                                                           nameof(Symptoms),
+                                                           nameof(Diagnosis),
+                                                           nameof(Prescriptions),
+                                                           nameof(Vaccines),
+                                                           nameof(BabyMood),
+                                                           nameof(Comment),
+                                                       });
+
+        private IEnumerable<string> _exportFields;
+
+        #endregion
     }
 }

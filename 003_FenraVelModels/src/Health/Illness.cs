@@ -1,7 +1,9 @@
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using FenraVel.Common.Helpers;
+using FenraVel.Contracts.Models;
 using FenraVel.Models.Base;
 using FenraVel.Models.Enums.BabyCare;
 using FenraVel.Resx.Shared;
@@ -12,7 +14,7 @@ namespace FenraVel.Models.Health
     /// Represents an illness: temperature, conditions and the medications given.
     /// </summary>
     [DataContract(Name = "Illness", Namespace = "http://FenraVel.example/FenraVel")]
-    public class Illness : BaseChildActivity, IBabyMoodActivity
+    public class Illness : BaseChildActivity, IBabyMoodActivity, IExportable
     {
         private decimal? _temperature;
         private bool _isMetric;
@@ -141,5 +143,26 @@ namespace FenraVel.Models.Health
             MedicationUsages.ClearWithAddRange(MedicationUsagesForEdit.ToList());
             RaisePropertyChanged(nameof(MedicationUsages));
         }
+
+        #region IExportable
+
+        /// <summary>
+        /// The export columns, in order; the list is built once per instance.
+        /// </summary>
+        public IEnumerable<string> ExportFields => _exportFields ??
+                                                   (_exportFields = new List<string>
+                                                       {
+                                                           nameof(OccurredDate),
+                                                           nameof(Temperature),
+                                                           nameof(IsMetric),
+                                                           nameof(Conditions),
+                                                           nameof(MedicationUsages),
+                                                           nameof(BabyMood),
+                                                           nameof(Comment),
+                                                       });
+
+        private IEnumerable<string> _exportFields;
+
+        #endregion
     }
 }

@@ -1,5 +1,7 @@
 using System.Collections.ObjectModel;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using FenraVel.Contracts.Models;
 using FenraVel.Models.Base;
 using FenraVel.Resx.ModelValidation.Shared;
 
@@ -9,7 +11,7 @@ namespace FenraVel.Models.Health
     /// Vaccines given outside a recorded doctor visit.
     /// </summary>
     [DataContract(Name = "ManualVaccine", Namespace = "http://FenraVel.example/FenraVel")]
-    public class ManualVaccine : BaseChildActivity
+    public class ManualVaccine : BaseChildActivity, IExportable
     {
         private ObservableCollection<string> _vaccines;
         private string _comment;
@@ -56,5 +58,22 @@ namespace FenraVel.Models.Health
             RemoveError(nameof(Vaccines), Locale_Validation_Shared.RequiredField_Label);
             return true;
         }
+
+        #region IExportable
+
+        /// <summary>
+        /// The export columns, in order; the list is built once per instance.
+        /// </summary>
+        public IEnumerable<string> ExportFields => _exportFields ??
+                                                   (_exportFields = new List<string>
+                                                       {
+                                                           nameof(OccurredDate),
+                                                           nameof(Vaccines),
+                                                           nameof(Comment),
+                                                       });
+
+        private IEnumerable<string> _exportFields;
+
+        #endregion
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using FenraVel.Contracts.Models;
 using FenraVel.Models.Base;
 
 namespace FenraVel.Models.Health
@@ -7,7 +9,7 @@ namespace FenraVel.Models.Health
     /// Growth measurements taken outside a recorded doctor visit.
     /// </summary>
     [DataContract(Name = "ManualVitalStat", Namespace = "http://FenraVel.example/FenraVel")]
-    public class ManualVitalStat : BaseChildActivity
+    public class ManualVitalStat : BaseChildActivity, IExportable
     {
         private VitalStat _vitalStat;
         private string _comment;
@@ -35,5 +37,22 @@ namespace FenraVel.Models.Health
                 RaisePropertyChanged(nameof(Comment));
             }
         }
+
+        #region IExportable
+
+        /// <summary>
+        /// The export columns, in order; the list is built once per instance.
+        /// </summary>
+        public IEnumerable<string> ExportFields => _exportFields ??
+                                                   (_exportFields = new List<string>
+                                                       {
+                                                           nameof(OccurredDate),
+                                                           nameof(VitalStat),
+                                                           nameof(Comment),
+                                                       });
+
+        private IEnumerable<string> _exportFields;
+
+        #endregion
     }
 }

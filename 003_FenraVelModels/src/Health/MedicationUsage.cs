@@ -119,5 +119,10 @@ namespace FenraVel.Models.Health
             DosageType = donor.DosageType;
             Dose = donor.Dose;
         }
+
+        public override string ToString()
+        {
+            return Medication + " - " + DosageAmountAndType;
+        }
     }
 }

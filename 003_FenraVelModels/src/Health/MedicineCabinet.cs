@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using FenraVel.Contracts.Models.Activity;
+using FenraVel.Contracts.Models;
 using FenraVel.Models.Base;
 using FenraVel.Resx.ModelValidation.Shared;
 
@@ -10,7 +12,7 @@ namespace FenraVel.Models.Health
     /// A medicine kept by the family: what it is for, its dosage, and when it expires.
     /// </summary>
     [DataContract(Name = "MedicineCabinet", Namespace = "http://FenraVel.example/FenraVel")]
-    public class MedicineCabinet : BaseDataActivity, IFamilyActivity
+    public class MedicineCabinet : BaseDataActivity, IFamilyActivity, IExportable
     {
         private Guid _familyId;
         private string _medication;
@@ -122,5 +124,26 @@ namespace FenraVel.Models.Health
             RemoveError(nameof(Medication), Locale_Validation_Shared.RequiredField_Label);
             return true;
         }
+
+        #region IExportable
+
+        /// <summary>
+        /// The export columns, in order; the list is built once per instance.
+        /// </summary>
+        public IEnumerable<string> ExportFields => _exportFields ??
+                                                   (_exportFields = new List<string>
+                                                       {
+                                                           nameof(OccurredDate),
+                                                           nameof(Medication),
+                                                           nameof(Uses),
+                                                           nameof(Dosage),
+                                                           nameof(Frequency),
+                                                           nameof(ExpiresOn),
+                                                           nameof(Comment),
+                                                       });
+
+        private IEnumerable<string> _exportFields;
+
+        #endregion
     }
 }

@@ -70,5 +70,10 @@ namespace FenraVel.Models.Health
             Dose = donor.Dose;
             Frequency = donor.Frequency;
         }
+
+        public override string ToString()
+        {
+            return Medication + " - " + Dose + " - " + Frequency;
+        }
     }
 }
