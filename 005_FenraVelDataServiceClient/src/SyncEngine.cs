@@ -226,7 +226,7 @@ namespace FenraVel.DataServiceClient
 
             // Adds go after deletes so that a re-created item does not get removed by a delete
             // that is still queued for the same id.
-            var addedActivities = store.GetCreateOrUpdateActivitiesToSync(SyncActionEnum.Add);
+            var addedActivities = store.GetCreateOrUpdateActivitiesToSync(SyncActionEnum.Create);
             if (addedActivities != null)
             {
                 foreach (T clientActivity in addedActivities)
@@ -723,7 +723,7 @@ namespace FenraVel.DataServiceClient
                 }
             }
 
-            var addedEntities = store.GetCreateOrUpdateEntitiesToSync(SyncActionEnum.Add).ToEnumerable();
+            var addedEntities = store.GetCreateOrUpdateEntitiesToSync(SyncActionEnum.Create).ToEnumerable();
             if (addedEntities != null)
             {
                 foreach (var clientEntity in addedEntities)

@@ -805,7 +805,7 @@ namespace FenraVel.Common.Helpers
                     return Locale_Enums.BackgroundType_None;
                 case BackgroundTypeEnum.Gradient:
                     return Locale_Enums.BackgroundType_Gradient;
-                case BackgroundTypeEnum.CustomImage:
+                case BackgroundTypeEnum.DefaultImage:
                     return Locale_Enums.BackgroundType_Image;
                 case BackgroundTypeEnum.CustomImage:
                     return Locale_Enums.BackgroundType_CustomImage;

@@ -10,6 +10,7 @@ using FenraVel.Common;
 using FenraVel.Common.PCL.Contracts;
 using FenraVel.Common.PCL.Contracts.Models.Activity;
 using FenraVel.Common.PCL.Models.Setting.Sharing;
+using FenraVel.DataServiceClient;
 using FenraVel.DataServiceClient.Common;
 using FenraVel.DataServiceClient.Contracts;
 using FenraVel.DataServiceClient.SyncService;

@@ -1,6 +1,6 @@
 namespace FenraVel.DataServiceClient
 {
-    using Common.PCL.Contracts.Models.Activity;
+    using global::FenraVel.Common.PCL.Contracts.Models.Activity;
 
     using SyncService;
     using SyncService.Contracts;

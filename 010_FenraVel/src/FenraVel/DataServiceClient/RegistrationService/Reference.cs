@@ -79,7 +79,7 @@ namespace FenraVel.DataServiceClient.RegistrationService
         public DateTime CreatedOn { get; set; }
         public string LicenseKey { get; set; }
         public bool? IsAppReviewed { get; set; }
-        public DateTime LastUpdatedOn { get; set; }
+        public DateTime? LastUpdatedOn { get; set; }
         public DataServiceCollection<IAPTrial> IAPTrials { get; set; } = new DataServiceCollection<IAPTrial>();
     }
 
@@ -88,7 +88,7 @@ namespace FenraVel.DataServiceClient.RegistrationService
         public Guid Id { get; set; }
         public string Name { get; set; }
         public Guid MasterUserId { get; set; }
-        public DateTime LastUpdatedOn { get; set; }
+        public DateTime? LastUpdatedOn { get; set; }
         public DataServiceCollection<Child> Children { get; set; } = new DataServiceCollection<Child>();
     }
 
@@ -114,7 +114,7 @@ namespace FenraVel.DataServiceClient.RegistrationService
         public DateTime? BirthDate { get; set; }
         public DateTime? DueDate { get; set; }
         public bool IsPreemie { get; set; }
-        public DateTime LastUpdatedOn { get; set; }
+        public DateTime? LastUpdatedOn { get; set; }
         public VitalStat BirthVitalStat { get; set; }
         public Guid? BirthVitalStatId { get; set; }
     }

@@ -824,7 +824,7 @@ namespace FenraVel.DataServiceClient.SyncService
         public DateTime CreatedOn { get; set; }
         public byte SettingType { get; set; }
         public string Settings { get; set; }
-        public DateTime LastUpdatedOn { get; set; }
+        public DateTime? LastUpdatedOn { get; set; }
     }
 
     public partial class PolicyAcceptance : Contracts.IServerEntity
@@ -840,7 +840,7 @@ namespace FenraVel.DataServiceClient.SyncService
         public string OS { get; set; }
         public string OSVersion { get; set; }
         public string Manufacturer { get; set; }
-        public DateTime LastUpdatedOn { get; set; }
+        public DateTime? LastUpdatedOn { get; set; }
         public DateTime CreatedOn { get; set; }
     }
 
@@ -861,7 +861,7 @@ namespace FenraVel.DataServiceClient.SyncService
         public string GlanceTitle { get; set; }
         public string GlanceSubTitle { get; set; }
         public string GlanceButtonLabel { get; set; }
-        public DateTime LastUpdatedOn { get; set; }
+        public DateTime? LastUpdatedOn { get; set; }
     }
 
     public partial class MarketingCampaignState : Contracts.IServerEntity
@@ -872,12 +872,12 @@ namespace FenraVel.DataServiceClient.SyncService
         public Guid UserId { get; set; }
         public Guid CampaignId { get; set; }
         public DateTime CreatedOn { get; set; }
-        public DateTime ReadOn { get; set; }
-        public DateTime Button1TappedOn { get; set; }
-        public DateTime Button2TappedOn { get; set; }
-        public DateTime Button3TappedOn { get; set; }
-        public DateTime Button4TappedOn { get; set; }
-        public DateTime LastUpdatedOn { get; set; }
+        public DateTime? ReadOn { get; set; }
+        public DateTime? Button1TappedOn { get; set; }
+        public DateTime? Button2TappedOn { get; set; }
+        public DateTime? Button3TappedOn { get; set; }
+        public DateTime? Button4TappedOn { get; set; }
+        public DateTime? LastUpdatedOn { get; set; }
     }
 
     public partial class MBSetting : Contracts.IFamilyServerEntity
@@ -1026,7 +1026,7 @@ namespace FenraVel.DataServiceClient.SyncService
 
     public partial class SleepingInterruption
     {
-        public DateTime Began { get; set; }
+        public DateTime? Began { get; set; }
         public DateTime? Ended { get; set; }
         public Guid SleepingId { get; set; }
         public Guid Id { get; set; }
@@ -1126,7 +1126,7 @@ namespace FenraVel.DataServiceClient.SyncService
         public Guid SettingId { get; set; }
         public Guid ChildId { get; set; }
         public bool IsGoalEnabled { get; set; }
-        public int? GoalFeedWithBreastMilkUntilAgeInMonths { get; set; }
+        public int GoalFeedWithBreastMilkUntilAgeInMonths { get; set; }
         public bool IsOverrideMilkConsumption { get; set; }
         public decimal OverrideDailyMilkConsumptionAmount { get; set; }
         public bool IsMetricOverrideMilkConsumption { get; set; }
@@ -1179,7 +1179,7 @@ namespace FenraVel.DataServiceClient.SyncService
         public string InviteCode { get; set; }
         public byte MilkBankAccessLevel { get; set; }
         public DateTime LastSyncedOn { get; set; }
-        public DateTime LastUpdatedOn { get; set; }
+        public DateTime? LastUpdatedOn { get; set; }
         public DataServiceCollection<ShareChildAccess> ShareChildAccesses { get; set; } = new DataServiceCollection<ShareChildAccess>();
         public DataServiceCollection<ShareFamilyActivityAccess> ShareFamilyActivityAccesses { get; set; } = new DataServiceCollection<ShareFamilyActivityAccess>();
     }

@@ -7,7 +7,6 @@ using GalaSoft.MvvmLight.Messaging;
 using FenraVel.Common.PCL.Common.Helpers;
 using FenraVel.Common.PCL.Common.Messages;
 using FenraVel.Common.PCL.Contracts.Enums;
-using FenraVel.Common.PCL.Contracts.Managers.Setting.Marketplace;
 using FenraVel.Common.PCL.Contracts.Services.Marketplace;
 using FenraVel.Common.PCL.Contracts.Services.Stores;
 using FenraVel.Common.Services;

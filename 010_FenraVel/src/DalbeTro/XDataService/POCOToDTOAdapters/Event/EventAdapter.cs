@@ -32,7 +32,7 @@ namespace DalbeTro.XDataService.POCOToDTOAdapters.Event
 			toValue.Type = (EventType)fromValue.EventType;
 			toValue.CreatedByUserId = fromValue.CreatedByUserId;
 			toValue.CreatedOn = fromValue.CreatedOn.ToLocalTimeFromServerUtc ();
-			toValue.MenuItem = (ApplicationSettings.ValidMenuItems)fromValue.MenuItemId;
+			toValue.MenuItem = (FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems)fromValue.MenuItemId;
 			toValue.FamilyId = fromValue.FamilyId;
 			toValue.CustomLabel = fromValue.CustomLabel;
 

@@ -3,7 +3,6 @@ using FenraVel.Common.PCL.Contracts.Services.Serializer;
 using FenraVel.DataServiceClient;
 using FenraVel.DataServiceClient.SyncService;
 using FenraVel.Models.DailyActivity;
-using FenraVel.Models.Enums.Activity;
 using POCOInProcessSleeping = FenraVel.Models.InProcessActivity.InProcessSleeping;
 using FenraVel.Models.Base;
 

@@ -1,11 +1,11 @@
 namespace FenraVel.DataServiceClient.POCOToDTOAdapters.Base
 {
-    using Common.PCL.Contracts;
+    using global::FenraVel.Common.PCL.Contracts;
 
     using SyncService;
     using SyncService.Contracts;
 
-    using Contracts.Models.Activity;
+    using global::FenraVel.Contracts.Models.Activity;
 
     /// <summary>
     /// Common mapping for every activity: the creator, and the dates converted between server UTC

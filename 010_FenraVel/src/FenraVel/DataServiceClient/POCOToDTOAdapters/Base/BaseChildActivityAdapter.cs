@@ -3,7 +3,7 @@ namespace FenraVel.DataServiceClient.POCOToDTOAdapters.Base
     using SyncService;
     using SyncService.Contracts;
 
-    using Contracts.Models.Activity;
+    using global::FenraVel.Contracts.Models.Activity;
 
     /// <summary>
     /// Adds the ChildId copy on top of the shared activity mapping.

@@ -1,6 +1,6 @@
 namespace FenraVel.DataServiceClient.POCOToDTOAdapters.Base
 {
-    using Contracts.Models.Activity;
+    using global::FenraVel.Contracts.Models.Activity;
 
     using SyncService;
     using SyncService.Contracts;

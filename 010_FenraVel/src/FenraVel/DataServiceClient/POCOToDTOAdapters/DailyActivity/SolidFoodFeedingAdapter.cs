@@ -4,7 +4,7 @@ namespace FenraVel.DataServiceClient.POCOToDTOAdapters.DailyActivity
 
     using Base;
 
-    using Common.PCL.Contracts;
+    using global::FenraVel.Common.PCL.Contracts;
 
     using FenraVel.DataServiceClient.SyncService;
 

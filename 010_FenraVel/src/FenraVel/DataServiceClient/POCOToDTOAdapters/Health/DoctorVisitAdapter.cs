@@ -1,7 +1,7 @@
 using System.Linq;
 
 using FenraVel.DataServiceClient.SyncService;
-using FenraVel.Common.PCL.Models.Common.Enums;
+using FenraVel.Models.Enums.Health;
 
 namespace FenraVel.DataServiceClient.POCOToDTOAdapters.Health
 {	

@@ -1,6 +1,5 @@
 using System.Linq;
 using FenraVel.DataServiceClient.SyncService;
-using FenraVel.Common.PCL.Models.Common.Enums;
 
 namespace FenraVel.DataServiceClient.POCOToDTOAdapters.Health
 {	

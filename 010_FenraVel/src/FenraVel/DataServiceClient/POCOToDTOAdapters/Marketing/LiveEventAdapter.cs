@@ -1,4 +1,3 @@
-using FenraVel.Common.PCL.Common.Extensions;
 using FenraVel.Common.PCL.Contracts;
 using FenraVel.DataServiceClient.SyncService;
 using FenraVel.Models.Setting.Marketing;

@@ -1,5 +1,4 @@
 using System;
-using FenraVel.Models.Utility;
 
 namespace FenraVel.DataServiceClient.POCOToDTOAdapters.Settings
 {

@@ -6,9 +6,7 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using FenraVel.Common.PCL.Contracts.Services.FileStore;
 using FenraVel.Common.Services;
-using FenraVel.Common.Services.Store;
 using FenraVel.Models.Setting.MilkBank;
-using FenraVel.Common.Services.MilkBank.Store;
 
 namespace FenraVel.Common.PCL.Common.Services.Store.MilkBank
 {
