@@ -37,7 +37,7 @@ namespace FenraVel.Common.Services
         /// </summary>
         public static bool IsInitialized = false;
 
-        public static readonly global::FenraVel.Models.Setting.AddOnFeatures AddOnFeatures = new global::FenraVel.Models.Setting.AddOnFeatures();
+        public static readonly Common.PCL.Models.Setting.AddOnFeatures AddOnFeatures = new Common.PCL.Models.Setting.AddOnFeatures();
         public static readonly FontFamilies FontFamilies = new FontFamilies();
         
         public static bool IsDemoVersion = false;
