@@ -108,8 +108,8 @@ namespace FenraVel.DataServiceClient.RegistrationService
         public short UnspecifiedGrowthChartGender { get; set; }
         public short BloodType { get; set; }
         public string Color { get; set; }
-        public bool IsBottleFeeding { get; set; }
-        public bool IsBreastFeeding { get; set; }
+        public bool? IsBottleFeeding { get; set; }
+        public bool? IsBreastFeeding { get; set; }
         public bool IsInactive { get; set; }
         public DateTime? BirthDate { get; set; }
         public DateTime? DueDate { get; set; }

@@ -806,12 +806,12 @@ namespace FenraVel.DataServiceClient.SyncService
         public byte RecurringEventIntervalStartMethod { get; set; }
         public string ExtendedActivityData { get; set; }
         public Guid? ChildId { get; set; }
-        public DateTime StartDate { get; set; }
-        public short DailyDaysOfWeek { get; set; }
-        public long DailyOccurAtTimeOfDayTicks { get; set; }
-        public short RecurringFrequencyDays { get; set; }
-        public byte RecurringFrequencyHours { get; set; }
-        public byte RecurringFrequencyMinutes { get; set; }
+        public DateTime? StartDate { get; set; }
+        public short? DailyDaysOfWeek { get; set; }
+        public long? DailyOccurAtTimeOfDayTicks { get; set; }
+        public short? RecurringFrequencyDays { get; set; }
+        public byte? RecurringFrequencyHours { get; set; }
+        public byte? RecurringFrequencyMinutes { get; set; }
         public string ActiveDayTimeIntervals { get; set; }
     }
 
