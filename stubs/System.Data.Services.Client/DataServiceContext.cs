@@ -202,17 +202,17 @@ namespace System.Data.Services.Client
                 AddLinkChange(links, changes, changeOf, link);
             }
             // A reference property set to an entity also relates the two (e.g. a new row pointing at
-            // another new row whose Id the service has yet to give).
+            // another new row whose Id the service has yet to give). The service keeps a relation as
+            // the row's <Navigation>Id field, whether or not the class has that property.
             foreach (var change in changes.Where(c => c.Kind != ChangeKind.Delete))
             {
                 var entity = changeOf.First(p => ReferenceEquals(p.Value, change)).Key;
                 foreach (var property in EntityModel.Properties(entity.GetType()).Where(EntityModel.IsReferenceNavigation))
                 {
                     var target = property.GetValue(entity, null);
-                    var fk = EntityModel.Property(entity.GetType(), property.Name + "Id");
-                    if (target != null && fk != null && fk.CanWrite)
+                    if (target != null)
                     {
-                        links.Add(new Link { From = RefOf(entity, changeOf), ForeignKey = fk.Name, To = RefOf(target, changeOf) });
+                        links.Add(new Link { From = RefOf(entity, changeOf), ForeignKey = property.Name + "Id", To = RefOf(target, changeOf) });
                     }
                 }
             }
@@ -409,30 +409,26 @@ namespace System.Data.Services.Client
             var sourceType = link.Source.GetType();
             if (link.IsReference)
             {
-                var fk = EntityModel.Property(sourceType, link.Property + "Id");
-                if (fk == null || !_entries.ContainsKey(link.Source))
+                if (!_entries.ContainsKey(link.Source))
                 {
                     return;
                 }
                 EnsureChange(link.Source, changes, changeOf);
-                links.Add(new Link { From = RefOf(link.Source, changeOf), ForeignKey = fk.Name, To = link.Target == null ? null : RefOf(link.Target, changeOf) });
+                links.Add(new Link { From = RefOf(link.Source, changeOf), ForeignKey = link.Property + "Id", To = link.Target == null ? null : RefOf(link.Target, changeOf) });
                 return;
             }
             // A collection link is kept by the related row naming its owner: Target.<SourceType>Id,
             // or Target.<Nav>Id where Target's reference property Nav has the source's type.
+            // The service keeps that field whether or not the class has the property.
             var targetType = link.Target.GetType();
-            var foreignKey = EntityModel.Property(targetType, sourceType.Name + "Id");
-            if (foreignKey == null)
-            {
-                var back = EntityModel.Properties(targetType).FirstOrDefault(p => p.PropertyType == sourceType);
-                foreignKey = back == null ? null : EntityModel.Property(targetType, back.Name + "Id");
-            }
-            if (foreignKey == null || !_entries.ContainsKey(link.Target))
+            var back = EntityModel.Properties(targetType).FirstOrDefault(p => p.PropertyType == sourceType);
+            var foreignKey = EntityModel.Property(targetType, sourceType.Name + "Id") == null && back != null ? back.Name + "Id" : sourceType.Name + "Id";
+            if (!_entries.ContainsKey(link.Target))
             {
                 return;
             }
             EnsureChange(link.Target, changes, changeOf);
-            links.Add(new Link { From = RefOf(link.Target, changeOf), ForeignKey = foreignKey.Name, To = RefOf(link.Source, changeOf) });
+            links.Add(new Link { From = RefOf(link.Target, changeOf), ForeignKey = foreignKey, To = RefOf(link.Source, changeOf) });
         }
 
         /// <summary>A link changes the row that holds the foreign key: it goes out as an update if nothing else changed it.</summary>

@@ -247,9 +247,7 @@ namespace System.Data.Services.Client.InProcessService
                 if (elementType != null)
                 {
                     var foreignKey = ForeignKeyTo(elementType, type);
-                    var related = foreignKey == null
-                        ? Enumerable.Empty<JObject>()
-                        : RowsOfType(store, elementType).Where(r => Same(Str(r, foreignKey), Str(row, "Id")));
+                    var related = RowsOfType(store, elementType).Where(r => Same(Str(r, foreignKey), Str(row, "Id")));
                     copy[group.Key] = new JArray(related.Select(r => Expand(store, caller, r, elementType, rest)));
                 }
                 else if (EntityModel.IsReferenceNavigation(property))
@@ -262,7 +260,7 @@ namespace System.Data.Services.Client.InProcessService
                     else
                     {
                         var back = ForeignKeyTo(property.PropertyType, type);
-                        target = back == null ? null : RowsOfType(store, property.PropertyType).FirstOrDefault(r => Same(Str(r, back), Str(row, "Id")));
+                        target = RowsOfType(store, property.PropertyType).FirstOrDefault(r => Same(Str(r, back), Str(row, "Id")));
                     }
                     if (target != null)
                     {
@@ -273,15 +271,11 @@ namespace System.Data.Services.Client.InProcessService
             return copy;
         }
 
-        /// <summary>The field of a related type that names its owner: &lt;Owner&gt;Id, or &lt;Nav&gt;Id for a reference back to the owner.</summary>
+        /// <summary>The field of a related type that names its owner: &lt;Nav&gt;Id for a reference back to the owner, else &lt;Owner&gt;Id.</summary>
         private static string ForeignKeyTo(Type related, Type owner)
         {
-            if (EntityModel.Property(related, owner.Name + "Id") != null)
-            {
-                return owner.Name + "Id";
-            }
-            var back = EntityModel.Properties(related).FirstOrDefault(p => p.PropertyType == owner && EntityModel.Property(related, p.Name + "Id") != null);
-            return back == null ? null : back.Name + "Id";
+            var back = EntityModel.Properties(related).FirstOrDefault(p => p.PropertyType == owner);
+            return EntityModel.Property(related, owner.Name + "Id") == null && back != null ? back.Name + "Id" : owner.Name + "Id";
         }
 
         /// <summary>Stored rows of an entity type, in whichever sets they were added to (found by the type name kept with each row).</summary>
