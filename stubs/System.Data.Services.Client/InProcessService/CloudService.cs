@@ -284,6 +284,7 @@ namespace System.Data.Services.Client.InProcessService
             return store.OfType(type.Name);
         }
 
+        /// <summary>A field's value as text; null when it is missing, null, or the empty id.</summary>
         internal static string Str(JObject row, string field)
         {
             var token = row == null ? null : row[field];
@@ -291,8 +292,12 @@ namespace System.Data.Services.Client.InProcessService
             {
                 return null;
             }
-            return token.Type == JTokenType.String ? (string)token : token.ToString(Newtonsoft.Json.Formatting.None);
+            var text = token.Type == JTokenType.String ? (string)token : token.ToString(Newtonsoft.Json.Formatting.None);
+            // An empty id names nothing (a relation not set).
+            return text == EmptyId ? null : text;
         }
+
+        private static readonly string EmptyId = Guid.Empty.ToString();
 
         internal static bool Same(string a, string b)
         {

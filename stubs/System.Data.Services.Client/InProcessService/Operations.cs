@@ -411,8 +411,8 @@ namespace System.Data.Services.Client.InProcessService
             var set = rows.Select(r => (string)r[EntityModel.SetField]).FirstOrDefault();
             return rows.Count(r =>
                 caller.CanSee(set, r)
-                && (childId == null || childId == Guid.Empty.ToString() || Same(Str(r, "ChildId"), childId))
-                && (familyId == null || familyId == Guid.Empty.ToString() || r["FamilyId"] == null || Same(Str(r, "FamilyId"), familyId))
+                && (childId == null || Same(Str(r, "ChildId"), childId))
+                && (familyId == null || r["FamilyId"] == null || Same(Str(r, "FamilyId"), familyId))
                 && (since == null || Time(r["LastSyncedOn"]) > since)
                 && (by == null || Str(r, "LastSyncedBy") != by));
         }
