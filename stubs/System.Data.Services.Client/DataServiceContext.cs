@@ -259,6 +259,7 @@ namespace System.Data.Services.Client
             {
                 _pending.Clear();
                 _links.Clear();
+                RefreshCollections(changes, changeOf, results);
             }
 
             var response = new DataServiceResponse(responses) { IsBatchResponse = (options & SaveChangesOptions.Batch) != 0 };
@@ -267,6 +268,50 @@ namespace System.Data.Services.Client
                 throw new DataServiceRequestException("An error occurred while processing this request.", firstError, response);
             }
             return response;
+        }
+
+        /// <summary>
+        /// Brings the navigation collections of tracked entities in line with what was saved: a
+        /// deleted entity leaves them, an added one joins its owner's (the tracked entity its
+        /// &lt;Owner&gt;Id names), as the service's answer would show them.
+        /// </summary>
+        private void RefreshCollections(List<Change> changes, Dictionary<object, Change> changeOf, Dictionary<Change, ChangeResult> results)
+        {
+            var deleted = new HashSet<object>(changes.Where(c => c.Kind == ChangeKind.Delete)
+                .Select(c => changeOf.First(p => ReferenceEquals(p.Value, c)).Key), ReferenceComparer.Instance);
+            var added = changes.Where(c => c.Kind == ChangeKind.Add)
+                .Select(c => new { Entity = changeOf.First(p => ReferenceEquals(p.Value, c)).Key, Row = results[c].Row })
+                .ToList();
+            foreach (var owner in _entries.Keys.ToList())
+            {
+                var ownerId = EntityModel.IdOf(owner);
+                foreach (var property in EntityModel.Properties(owner.GetType()))
+                {
+                    var elementType = EntityModel.CollectionElementType(property.PropertyType);
+                    var collection = elementType == null ? null : property.GetValue(owner, null) as IList;
+                    if (collection == null)
+                    {
+                        continue;
+                    }
+                    foreach (var item in collection.Cast<object>().Where(deleted.Contains).ToList())
+                    {
+                        collection.Remove(item);
+                    }
+                    if (ownerId == null)
+                    {
+                        continue;
+                    }
+                    var foreignKey = owner.GetType().Name + "Id";
+                    foreach (var item in added.Where(a => a.Entity.GetType() == elementType
+                        && string.Equals((string)a.Row[foreignKey], ownerId, StringComparison.OrdinalIgnoreCase)))
+                    {
+                        if (!collection.Cast<object>().Any(o => ReferenceEquals(o, item.Entity)))
+                        {
+                            collection.Add(item.Entity);
+                        }
+                    }
+                }
+            }
         }
 
         internal Uri ResolveUri(string resourceName)

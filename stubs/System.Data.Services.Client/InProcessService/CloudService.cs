@@ -37,6 +37,11 @@ namespace System.Data.Services.Client.InProcessService
                     return answer;
                 }
                 var caller = request.Caller;
+                if (caller.UserId == null && caller.Identity != null)
+                {
+                    // A signed-in account that has not registered yet: nothing is its own.
+                    return new List<JToken>();
+                }
                 if (caller.UserId == null)
                 {
                     throw new DataServiceQueryException("An error occurred while processing this request.",
