@@ -91,8 +91,7 @@ namespace System.Data.Services.Client.InProcessService
                             row["Id"] = Guid.NewGuid().ToString();
                         }
                         var key = row["Id"] != null ? (string)row["Id"] : Guid.NewGuid().ToString();
-                        if (store.Find(change.Set, key) != null || changes.Any(c => c != change && results.ContainsKey(c) && results[c].Row != null
-                                && c.Set == change.Set && (string)results[c].Row[EntityModel.KeyField] == key))
+                        if (ExistsAt(store, changes, results, change, key))
                         {
                             Fail(result, 409, "A row with key " + key + " already exists in " + change.Set + ".");
                             continue;
@@ -113,7 +112,7 @@ namespace System.Data.Services.Client.InProcessService
                     }
                     else
                     {
-                        var stored = store.Find(change.Set, change.Key);
+                        var stored = ExistsAt(store, changes, results, change, change.Key) ? store.Find(change.Set, change.Key) : null;
                         if (stored == null || !caller.CanSee(change.Set, stored))
                         {
                             Fail(result, 404, "Resource not found for the segment '" + change.Set + "'.");
@@ -174,6 +173,24 @@ namespace System.Data.Services.Client.InProcessService
                 store.Commit();
                 return results;
             }
+        }
+
+        /// <summary>
+        /// Whether a row with the key is there when the change runs: the operations of a save run in
+        /// order, so a row deleted earlier in it is gone and one added earlier is there.
+        /// </summary>
+        private static bool ExistsAt(RowStore store, List<Change> changes, Dictionary<Change, ChangeResult> results, Change change, string key)
+        {
+            var exists = store.Find(change.Set, key) != null;
+            foreach (var earlier in changes.TakeWhile(c => c != change))
+            {
+                var result = results[earlier];
+                if (earlier.Set == change.Set && result.Row != null && (string)result.Row[EntityModel.KeyField] == key)
+                {
+                    exists = earlier.Kind != ChangeKind.Delete;
+                }
+            }
+            return exists;
         }
 
         /// <summary>A new user becomes the owner of the identity it registered with, and gets its first session.</summary>
