@@ -198,12 +198,12 @@ namespace FenraVel.ViewModels
             var features = GlobalSettings.AddOnFeatures;
             foreach (var item in menuItems)
             {
-                // No lock is ever shown at the Basic effective level or on MainSettings. Doctors
+                // No lock is ever shown at the Unknown effective level or on MainSettings. Doctors
                 // is exempt from the Health lock, and the two vitamin-reminder entries count as
                 // Health. Because && binds tighter than ||, the milk-bank check stands on its own
                 // as the last alternative.
                 item.ShowUpgradeLock =
-                    features.EffectivePurchaseLevel != Contracts.Enums.AppPurchaseLevelEnum.Basic &&
+                    features.EffectivePurchaseLevel != Contracts.Enums.AppPurchaseLevelEnum.Unknown &&
                     item.MenuItemId != ValidMenuItems.MainSettings &&
                     (((item.MenuItemType == Models.Enums.MenuItemTypes.Health ||
                        item.MenuItemId == ValidMenuItems.CreateVitaminReminder ||
@@ -548,7 +548,7 @@ namespace FenraVel.ViewModels
                 var trialService = containerLocator.Container.Resolve<ITrialService>();
                 var trialStatus = await trialService.GetActiveTrialPurchaseLevel();
                 // While a trial level other than Basic is active, the Upgrade entry is kept.
-                if (trialStatus != Contracts.Enums.AppPurchaseLevelEnum.Basic)
+                if (trialStatus != Contracts.Enums.AppPurchaseLevelEnum.Unknown)
                     return;
             }
             catch (Exception) 
@@ -575,14 +575,14 @@ namespace FenraVel.ViewModels
                 var purchaseLevel = GlobalSettings.AddOnFeatures.ActualPurchaseLevel;
                 // Because && binds tighter than ||, this is true when the level has SubPremium, or
                 // Premium, or all five Basic add-ons together with Share.
-                return purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.SubPremium) ||
-                       purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.Premium) || 
-                       purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.BasicHealth) && 
-                           purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.BasicBabyCare) &&
-                           purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.BasicBabyTracker) &&
-                           purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.BasicPotty) &&
-                           purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.BasicMilkBank) &&
-                       purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.Share);
+                return purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.IAPPro) ||
+                       purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.ProFamily) || 
+                       purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.Health) && 
+                           purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.BabyCare) &&
+                           purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.AllStats) &&
+                           purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.Export) &&
+                           purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.MilkBank) &&
+                       purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.AdFree);
             }
         }
 
@@ -593,9 +593,9 @@ namespace FenraVel.ViewModels
             var addOnPurchaseLevel = GlobalSettings.AddOnFeatures.ActualPurchaseLevel;
             var deviceInfoExpectedPurchaseLevel = GlobalSettings.AppSettings.DeviceInfo.AppPurchaseLevel;
 
-            // If the add-ons report Basic but the device info holds a better level, that stored
-            // level becomes the effective one. A stored None or Basic is ignored.
-            if (addOnPurchaseLevel == Contracts.Enums.AppPurchaseLevelEnum.Basic && deviceInfoExpectedPurchaseLevel != Contracts.Enums.AppPurchaseLevelEnum.Basic && deviceInfoExpectedPurchaseLevel != Contracts.Enums.AppPurchaseLevelEnum.None)
+            // If the add-ons report Unknown but the device info holds a better level, that stored
+            // level becomes the effective one. A stored Unknown is ignored.
+            if (addOnPurchaseLevel == Contracts.Enums.AppPurchaseLevelEnum.Unknown && deviceInfoExpectedPurchaseLevel != Contracts.Enums.AppPurchaseLevelEnum.Unknown && deviceInfoExpectedPurchaseLevel != Contracts.Enums.AppPurchaseLevelEnum.Unknown)
                 GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = deviceInfoExpectedPurchaseLevel;
 
             //ensure UI elements are in sync with AddOns flags
@@ -607,7 +607,7 @@ namespace FenraVel.ViewModels
             // A Basic actual level never overwrites the stored device level, so the promotion
             // above can still apply on a later start. The level is only saved and synced when it
             // differs.
-            if (addOnPurchaseLevel != Contracts.Enums.AppPurchaseLevelEnum.Basic && deviceInfoExpectedPurchaseLevel != addOnPurchaseLevel)
+            if (addOnPurchaseLevel != Contracts.Enums.AppPurchaseLevelEnum.Unknown && deviceInfoExpectedPurchaseLevel != addOnPurchaseLevel)
             {
                 GlobalSettings.AppSettings.DeviceInfo.AppPurchaseLevel = addOnPurchaseLevel;
                 GlobalSettings.AppSettings.SaveDeviceInfo();

@@ -93,7 +93,7 @@ namespace FenraVel.ViewModels
                     // refreshed only on first creation, so a purchase made later is not reflected
                     // until this view model is replaced through the setter.
                     var menu = (from i in Main.AllMenuItems
-                                where i.MenuItemType == Models.Enums.MenuItemTypes.Reporting && i.MenuItemId != ApplicationSettings.ValidMenuItems.FreeTrial
+                                where i.MenuItemType == Models.Enums.MenuItemTypes.ChartsReports && i.MenuItemId != ApplicationSettings.ValidMenuItems.FreeTrial
                                 select i)
                         .ToList ();
 
@@ -271,7 +271,7 @@ namespace FenraVel.ViewModels
                     var menu = (from m in GetAllAvailableMenuItems ()
                                 where 
                                 (
-                                    (m.MenuItemType == Models.Enums.MenuItemTypes.Activity && m.ActivityType == Models.Setting.ActivityType.Health &&
+                                    (m.MenuItemType == Models.Enums.MenuItemTypes.Health && m.ActivityType == Models.Setting.ActivityType.Child &&
                                      m.MenuItemId != ApplicationSettings.ValidMenuItems.DoctorVisit && m.MenuItemId != ApplicationSettings.ValidMenuItems.HealthAddOn) || 
                                     m.MenuItemId == ApplicationSettings.ValidMenuItems.TeethingTooComplicated || 
                                     m.MenuItemId == ApplicationSettings.ValidMenuItems.ViewDailyActivity

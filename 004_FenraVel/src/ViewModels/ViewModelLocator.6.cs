@@ -49,7 +49,7 @@ namespace FenraVel.ViewModels
 
             switch (message.Action)
             {
-                case GlanceItemDetailActionEnum.ViewEvents:
+                case GlanceItemDetailActionEnum.ViewEventDetail:
 
                     // The property is cleared and read straight back, and the result is used
                     // without a null check, so this relies on the getter to supply an instance.
@@ -75,11 +75,11 @@ namespace FenraVel.ViewModels
                             {
                                 return false;
                             }
-                            else if (activityType == ActivityType.BabyManaged)
+                            else if (activityType == ActivityType.Child)
                             {
                                 return e.Event.ChildId == childId;
                             }
-                            else if (activityType == ActivityType.FamilyManaged)
+                            else if (activityType == ActivityType.Family)
                             {
                                 return e.Event.FamilyId == familyId;
                             }
@@ -103,7 +103,7 @@ namespace FenraVel.ViewModels
                     }
 
                     break;
-                case GlanceItemDetailActionEnum.LogEvent:
+                case GlanceItemDetailActionEnum.AddNewEvent:
                     this.AddEditEventViewModel = null;
                     // As with the events view model, the cleared property is used directly after
                     // being read back.

@@ -37,7 +37,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Breast_Feeding,
                 GoToPage = GlobalConstants.Pages.DailyActivity.BreastFeedingPage,
-                MenuItemType = MenuItemTypes.MainMenu,
+                MenuItemType = MenuItemTypes.DailyActivity,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_BreastFeeding,
                 MenuItemAction = delegate
                 {
@@ -45,7 +45,7 @@ namespace FenraVel.ViewModels
                     // breast-feeding view model is dropped at that point.
                     BreastFeedingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.DailyActivity.BreastFeeding),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.BreastFeeding,
                 DisplayGlyph = "\uE014",
@@ -58,13 +58,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Bottle_Feeding,
                 GoToPage = GlobalConstants.Pages.DailyActivity.BottleFeedingPage,
-                MenuItemType = MenuItemTypes.MainMenu,
+                MenuItemType = MenuItemTypes.DailyActivity,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_BottleFeeding,
                 MenuItemAction = delegate
                 {
                     BottleFeedingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.DailyActivity.BottleFeeding),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.BottleFeeding,
                 DisplayGlyph = "\uE013",
@@ -77,13 +77,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Diaper_Change,
                 GoToPage = GlobalConstants.Pages.DailyActivity.DiaperChangePage,
-                MenuItemType = MenuItemTypes.MainMenu,
+                MenuItemType = MenuItemTypes.DailyActivity,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Diaper_Change,
                 MenuItemAction = delegate
                 {
                     DiaperChangeViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.DailyActivity.DiaperChange),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.DiaperChange,
                 DisplayGlyph = "\uE017",
@@ -92,19 +92,19 @@ namespace FenraVel.ViewModels
                 Rank = 103
             });
 
-            // Pumping uses With_Additional_Field instead of With_Event, unlike the other daily
+            // Pumping is a Family activity type instead of Child, unlike the other daily
             // activities apart from AllFeedings.
             _allAvailableMenuItems.Add(new MenuItem
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Pumping,
                 GoToPage = GlobalConstants.Pages.DailyActivity.PumpingPage,
-                MenuItemType = MenuItemTypes.MainMenu,
+                MenuItemType = MenuItemTypes.DailyActivity,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Pumping,
                 MenuItemAction = delegate
                 {
                     PumpingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Additional_Field,
+                ActivityType = ActivityType.Family,
                 TypeOfActivity = typeof(Models.DailyActivity.Pumping),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.Pumping,
                 DisplayGlyph = "\uE00E",
@@ -117,7 +117,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Solid_Food_Feeding,
                 GoToPage = GlobalConstants.Pages.DailyActivity.SolidFoodFeedingPage,
-                MenuItemType = MenuItemTypes.MainMenu,
+                MenuItemType = MenuItemTypes.DailyActivity,
                 MenuItemId =
                     Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Solid_Food_Feeding,
                 MenuItemAction = delegate
@@ -126,7 +126,7 @@ namespace FenraVel.ViewModels
                     // pattern as its neighbours.
                     SolidFoodFeedingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.DailyActivity.SolidFoodFeeding),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.SolidFoodFeeding,
                 DisplayGlyph = "\uE034",
@@ -139,13 +139,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Sleeping,
                 GoToPage = GlobalConstants.Pages.DailyActivity.SleepingPage,
-                MenuItemType = MenuItemTypes.MainMenu,
+                MenuItemType = MenuItemTypes.DailyActivity,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Sleeping,
                 MenuItemAction = delegate
                 {
                     SleepingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.DailyActivity.Sleeping),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.Sleeping,
                 DisplayGlyph = "\uE025",
@@ -160,13 +160,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Crying,
                 GoToPage = GlobalConstants.Pages.DailyActivity.CryingPage,
-                MenuItemType = MenuItemTypes.MainMenu,
+                MenuItemType = MenuItemTypes.DailyActivity,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Crying,
                 MenuItemAction = delegate
                 {
                     CryingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.DailyActivity.Crying),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.Crying,
                 DisplayGlyph = "\uE035",
@@ -179,13 +179,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_TummyTime,
                 GoToPage = GlobalConstants.Pages.DailyActivity.TummyTimePage,
-                MenuItemType = MenuItemTypes.MainMenu,
+                MenuItemType = MenuItemTypes.DailyActivity,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_TummyTime,
                 MenuItemAction = delegate
                 {
                     TummyTimeViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.DailyActivity.TummyTime),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.TummyTime,
                 DisplayGlyph = "\uE00C",
@@ -200,9 +200,9 @@ namespace FenraVel.ViewModels
             _allAvailableMenuItems.Add(new MenuItem
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_AllFeedings,
-                MenuItemType = MenuItemTypes.MainMenu,
+                MenuItemType = MenuItemTypes.DailyActivity,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_AllFeedings,
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.AllFeedings,
                 GoToPage = GlobalConstants.Pages.DailyActivity.AllFeedingsHistoryPage,
                 DisplayGlyph = "\uE03C",
@@ -222,7 +222,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_All,
                 GoToPage = GlobalConstants.Pages.Health.HealthMainPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
+                MenuItemType = MenuItemTypes.Health,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_All,
                 MenuItemAction = delegate
                 {
@@ -242,13 +242,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Allergy,
                 GoToPage = GlobalConstants.Pages.Health.AllergyPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
+                MenuItemType = MenuItemTypes.Health,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_Allergy,
                 MenuItemAction = delegate
                 {
                     AllergyViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.Health.Allergy),
                 DisplayImage = GlobalConstants.IconPaths.Health.Allergy,
                 DisplayGlyph = "\uE01F",
@@ -260,13 +260,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Doctor_Visit,
                 GoToPage = GlobalConstants.Pages.Health.DoctorVisitPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
+                MenuItemType = MenuItemTypes.Health,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_DoctorVisit,
                 MenuItemAction = delegate
                 {
                     DoctorVisitViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.Health.DoctorVisit),
                 DisplayImage = GlobalConstants.IconPaths.Health.DoctorVisit,
                 DisplayGlyph = "\uE016",
@@ -279,13 +279,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Illness,
                 GoToPage = GlobalConstants.Pages.Health.IllnessPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
+                MenuItemType = MenuItemTypes.Health,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_Illness,
                 MenuItemAction = delegate
                 {
                     IllnessViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.Health.Illness),
                 DisplayImage = GlobalConstants.IconPaths.Health.Illness,
                 DisplayGlyph = "\uE01D",
@@ -294,19 +294,19 @@ namespace FenraVel.ViewModels
                 Rank = 600
             });
 
-            // MedicineCabinet shares the With_Additional_Field type with Pumping and leaves
+            // MedicineCabinet shares the Family activity type with Pumping and leaves
             // CanHaveEvent at the MenuItem default.
             _allAvailableMenuItems.Add(new MenuItem
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_MedicineCabinet,
                 GoToPage = GlobalConstants.Pages.Health.MedicineCabinetPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
+                MenuItemType = MenuItemTypes.Health,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_MedicineCabinet,
                 MenuItemAction = delegate
                 {
                     MedicineCabinetViewModel = null;
                 },
-                ActivityType = ActivityType.With_Additional_Field,
+                ActivityType = ActivityType.Family,
                 TypeOfActivity = typeof(Models.Health.MedicineCabinet),
                 DisplayImage = GlobalConstants.IconPaths.Health.MedicineCabinet,
                 DisplayGlyph = "\uE00B",
@@ -320,13 +320,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Milestone,
                 GoToPage = GlobalConstants.Pages.Health.MilestonePage,
-                MenuItemType = MenuItemTypes.HealthMenu,
+                MenuItemType = MenuItemTypes.Health,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_Milestone,
                 MenuItemAction = delegate
                 {
                     MilestoneViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.Health.Milestone),
                 DisplayImage = GlobalConstants.IconPaths.Health.Milestone,
                 DisplayGlyph = "\uE026",
@@ -338,13 +338,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Supplement,
                 GoToPage = GlobalConstants.Pages.Health.SupplementPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
+                MenuItemType = MenuItemTypes.Health,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_Supplement,
                 MenuItemAction = delegate
                 {
                     SupplementViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.Health.Supplement),
                 DisplayImage = GlobalConstants.IconPaths.Health.Supplement,
                 DisplayGlyph = "\uE010",
@@ -360,13 +360,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_ManualVaccine,
                 GoToPage = GlobalConstants.Pages.Health.ManualVaccinePage,
-                MenuItemType = MenuItemTypes.HealthMenu,
+                MenuItemType = MenuItemTypes.Health,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_ManualVaccine,
                 MenuItemAction = delegate
                 {
                     ManualVaccineViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.Health.ManualVaccine),
                 ShowDisplayImage = false,
                 Rank = 600
@@ -376,13 +376,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_ManualVitalStat,
                 GoToPage = GlobalConstants.Pages.Health.ManualVitalStatPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
+                MenuItemType = MenuItemTypes.Health,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_ManualVitalStat,
                 MenuItemAction = delegate
                 {
                     ManualVitalStatViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.Health.ManualVitalStat),
                 ShowDisplayImage = false,
                 Rank = 600
@@ -398,7 +398,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_All,
                 GoToPage = GlobalConstants.Pages.BabyCare.BabyCareMainPage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
+                MenuItemType = MenuItemTypes.BabyCare,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_All,
                 MenuItemAction = delegate
                 {
@@ -416,13 +416,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_BathTime,
                 GoToPage = GlobalConstants.Pages.BabyCare.BathTimePage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
+                MenuItemType = MenuItemTypes.BabyCare,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_BathTime,
                 MenuItemAction = delegate
                 {
                     BathTimeViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.BabyCare.BathTime),
                 DisplayImage = GlobalConstants.IconPaths.BabyCare.BathTime,
                 DisplayGlyph = "\uE023",
@@ -434,13 +434,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_Massage,
                 GoToPage = GlobalConstants.Pages.BabyCare.MassagePage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
+                MenuItemType = MenuItemTypes.BabyCare,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_Massage,
                 MenuItemAction = delegate
                 {
                     MassageViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.BabyCare.Massage),
                 DisplayImage = GlobalConstants.IconPaths.BabyCare.Massage,
                 DisplayGlyph = "\uE00F",
@@ -452,13 +452,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_NailClipping,
                 GoToPage = GlobalConstants.Pages.BabyCare.NailClippingPage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
+                MenuItemType = MenuItemTypes.BabyCare,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_NailClipping,
                 MenuItemAction = delegate
                 {
                     NailClippingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.BabyCare.NailClipping),
                 DisplayImage = GlobalConstants.IconPaths.BabyCare.NailClipping,
                 DisplayGlyph = "\uE02D",
@@ -470,13 +470,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_OralCare,
                 GoToPage = GlobalConstants.Pages.BabyCare.OralCarePage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
+                MenuItemType = MenuItemTypes.BabyCare,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_OralCare,
                 MenuItemAction = delegate
                 {
                     OralCareViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.BabyCare.OralCare),
                 DisplayImage = GlobalConstants.IconPaths.BabyCare.OralCare,
                 DisplayGlyph = "\uE011",
@@ -488,13 +488,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_Outdoor,
                 GoToPage = GlobalConstants.Pages.BabyCare.OutdoorPage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
+                MenuItemType = MenuItemTypes.BabyCare,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_Outdoor,
                 MenuItemAction = delegate
                 {
                     OutdoorViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.BabyCare.Outdoor),
                 DisplayImage = GlobalConstants.IconPaths.BabyCare.Outdoor,
                 DisplayGlyph = "\uE030",
@@ -506,13 +506,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_Playtime,
                 GoToPage = GlobalConstants.Pages.BabyCare.PlaytimePage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
+                MenuItemType = MenuItemTypes.BabyCare,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_Playtime,
                 MenuItemAction = delegate
                 {
                     PlaytimeViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.BabyCare.Playtime),
                 DisplayImage = GlobalConstants.IconPaths.BabyCare.Playtime,
                 DisplayGlyph = "\uE03A",
@@ -524,13 +524,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_Reading,
                 GoToPage = GlobalConstants.Pages.BabyCare.ReadingPage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
+                MenuItemType = MenuItemTypes.BabyCare,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_Reading,
                 MenuItemAction = delegate
                 {
                     ReadingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.BabyCare.Reading),
                 DisplayImage = GlobalConstants.IconPaths.BabyCare.Reading,
                 DisplayGlyph = "\uE01E",
@@ -549,7 +549,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Events_Manage,
                 GoToPage = GlobalConstants.Pages.Events.ManageEventsPage,
-                MenuItemType = MenuItemTypes.EventReminderMenu,
+                MenuItemType = MenuItemTypes.Tools,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Events_Manage,
                 MenuItemAction = delegate
                 {
@@ -571,7 +571,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_All,
                 GoToPage = GlobalConstants.Pages.Reporting.ReportingMainPage,
-                MenuItemType = MenuItemTypes.StatsMenu,
+                MenuItemType = MenuItemTypes.ChartsReports,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_All,
                 MenuItemAction = delegate
                 {
@@ -590,7 +590,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_Activity_Summary,
                 GoToPage = GlobalConstants.Pages.Reporting.ActivitySummaryPage,
-                MenuItemType = MenuItemTypes.StatsMenu,
+                MenuItemType = MenuItemTypes.ChartsReports,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_ActivitySummary,
                 MenuItemAction = delegate
                 {
@@ -606,7 +606,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_Activity_Detail,
                 GoToPage = GlobalConstants.Pages.Reporting.ActivityDetailPage,
-                MenuItemType = MenuItemTypes.StatsMenu,
+                MenuItemType = MenuItemTypes.ChartsReports,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_ActivityDetail,
                 MenuItemAction = delegate
                 {
@@ -625,7 +625,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_Growth,
                 GoToPage = GlobalConstants.Pages.Reporting.GrowthPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
+                MenuItemType = MenuItemTypes.Health,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_Growth,
                 MenuItemAction = delegate
                 {
@@ -644,7 +644,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_Vaccines,
                 GoToPage = GlobalConstants.Pages.Reporting.VaccinesPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
+                MenuItemType = MenuItemTypes.Health,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_Vaccines,
                 MenuItemAction = delegate
                 {
@@ -660,7 +660,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_PediatricianReport,
                 GoToPage = GlobalConstants.Pages.Reporting.PediatricianReportPage,
-                MenuItemType = MenuItemTypes.StatsMenu,
+                MenuItemType = MenuItemTypes.ChartsReports,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_PediatricianReport,
                 MenuItemAction = delegate
                 {
@@ -676,7 +676,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_MilestoneReport,
                 GoToPage = GlobalConstants.Pages.Reporting.MilestoneReportPage,
-                MenuItemType = MenuItemTypes.StatsMenu,
+                MenuItemType = MenuItemTypes.ChartsReports,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_MilestoneReport,
                 MenuItemAction = delegate
                 {
@@ -694,7 +694,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_ActivityStats,
                 GoToPage = GlobalConstants.Pages.Reporting.ActivityStatsPage,
-                MenuItemType = MenuItemTypes.StatsMenu,
+                MenuItemType = MenuItemTypes.ChartsReports,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_ActivityStats,
                 MenuItemAction = delegate
                 {
@@ -746,7 +746,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Tools_MilkBank,
                 GoToPage = GlobalConstants.Pages.MilkBank.MilkBankMainPage,
-                MenuItemType = MenuItemTypes.EventReminderMenu,
+                MenuItemType = MenuItemTypes.Tools,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Tools_MILKBANK,
                 MenuItemAction = delegate
                 {
@@ -767,7 +767,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Setting_Blog,
                 GoToPage = string.Empty,
-                MenuItemType = MenuItemTypes.EventReminderMenu,
+                MenuItemType = MenuItemTypes.Tools,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Setting_BLOG,
                 MenuItemAction = async delegate
                 {
@@ -789,7 +789,7 @@ namespace FenraVel.ViewModels
             _allAvailableMenuItems.Add(new MenuItem
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Tools_Training,
-                MenuItemType = MenuItemTypes.EventReminderMenu,
+                MenuItemType = MenuItemTypes.Tools,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Setting_TRAINING,
                 MenuItemAction = delegate
                 {
@@ -809,7 +809,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Settings_LiveEvents,
                 GoToPage = GlobalConstants.Pages.Settings.Marketing.LiveEventsPage,
-                MenuItemType = MenuItemTypes.EventReminderMenu,
+                MenuItemType = MenuItemTypes.Tools,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Setting_LiveEvents,
                 DisplayImage = GlobalConstants.IconPaths.Marketing.LiveEvent,
                 DisplayGlyph = "\uE042",
@@ -827,7 +827,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Setting_Sharing,
                 GoToPage = GlobalConstants.Pages.Settings.Sharing.ManageSharingPage,
-                MenuItemType = MenuItemTypes.EventReminderMenu,
+                MenuItemType = MenuItemTypes.Tools,
                 MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Setting_Sharing,
                 MenuItemAction = delegate { ManageSharingViewModel = null; },
                 DisplayImage = GlobalConstants.IconPaths.Settings.ManageSharing,

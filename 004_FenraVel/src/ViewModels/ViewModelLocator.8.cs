@@ -37,7 +37,7 @@ namespace FenraVel.ViewModels
             int count = 0;
             // Only log-type items backed by a store are counted; with no matching items the result
             // is 0.
-            foreach (var menuItem in menuItems.Where(i => i.IsActivityWithStore && i.ActivityType == ActivityType.Log))
+            foreach (var menuItem in menuItems.Where(i => i.IsActivityWithStore && i.ActivityType == ActivityType.Child))
             {
                 var iGenericActivityStoreType = typeof(IChildActivityStore<>).MakeGenericType(menuItem.TypeOfActivity);
                 // Each store is resolved with settings for this child and family, so the sum

@@ -49,6 +49,10 @@ namespace FenraVel.Models.Enums.Event
 		/// Saturday
 		/// </summary>
 		[EnumMemberAttribute]
-		Saturday = 64
+		Saturday = 64,
+		[EnumMemberAttribute]
+		Weekdays = 62,
+		[EnumMemberAttribute]
+		All = 127
 	}
 }

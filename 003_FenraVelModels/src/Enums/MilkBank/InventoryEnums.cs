@@ -40,6 +40,8 @@ namespace FenraVel.Models.Enums.MilkBank
 		/// </summary>
 		[EnumMember(Value = "2")]
 		DeepFreezer = 2,
+		[EnumMember(Value = "3")]
+		Fridge = 3,
 
 		/// <summary>
 		/// All - reporting purposes only

@@ -108,7 +108,7 @@ namespace FenraVel.ViewModels.Base
                 previousDateNotSeconds = sleepingActivity.EndedAt.AddSeconds(-sleepingActivity.EndedAt.Second);
             }
                 // If the previous event is breast feeding and the interval calculation is between sessions, we need to take the total session length into account
-            else if (previousIsBreastFeeding && _calcSettings.CalculateBreastFeedingIntervalMethod == CalculateActivityIntervalMethodEnum.NumberBetweenSessions)
+            else if (previousIsBreastFeeding && _calcSettings.CalculateBreastFeedingIntervalMethod == CalculateActivityIntervalMethodEnum.PreviousEndToNextStart)
             {
                 var breastFeedingActivity = (BreastFeeding)previousActivity;
                 // A session that is still open uses start plus its total length, e.g. a start of

@@ -1003,7 +1003,7 @@ namespace FenraVel.ViewModels.Base
                         }
                     }
                 }
-                else if (timer.StateEnum == TimerStateEnum.Paused)
+                else if (timer.StateEnum == TimerStateEnum.Stopped)
                 {
                     TimerHasBeenStoppedOrReloaded = true;
                 }
@@ -1037,7 +1037,7 @@ namespace FenraVel.ViewModels.Base
                                  {
                                      if (!TimerHasBeenStoppedOrReloaded)
                                      {
-                                         if (indexStopWatch.StateEnum == TimerStateEnum.Running || indexStopWatch.StateEnum == TimerStateEnum.Paused)
+                                         if (indexStopWatch.StateEnum == TimerStateEnum.Running || indexStopWatch.StateEnum == TimerStateEnum.Stopped)
                                          {
                                              RefreshDisplayInProcessActivityPermissionDisabledView();
                                          }

@@ -191,7 +191,7 @@ namespace FenraVel.ViewModels.DailyActivity
 
             // The side from the last recorded session is copied only when the new session has no
             // side yet. A side restored from an in-process session is kept.
-            if (LastRecordedBreastFeeding != null && AddNewActivity.LastUsedBreast == BreastEnum.NotSpecified)
+            if (LastRecordedBreastFeeding != null && AddNewActivity.LastUsedBreast == BreastEnum.Unknown)
             {
                 AddNewActivity.LastUsedBreast = LastRecordedBreastFeeding.LastUsedBreast;
             }
@@ -714,7 +714,7 @@ namespace FenraVel.ViewModels.DailyActivity
                     _leftBreastTimer = new ActivityTimer
                     {
                         IsAlive = true,
-                        TypeEnum = TimerTypeEnum.LeftBreast
+                        TypeEnum = TimerTypeEnum.LeftBreastFeeding
                     };
                     _leftBreastTimer.PropertyChanged += BreastTimer_StateChanged;
                     _leftBreastTimer.SetCanChangeToRunningFunc(_canChangeToRunningFunc);
@@ -760,7 +760,7 @@ namespace FenraVel.ViewModels.DailyActivity
                     _rightBreastTimer = new ActivityTimer
                     {
                         IsAlive = true,
-                        TypeEnum = TimerTypeEnum.RightBreast
+                        TypeEnum = TimerTypeEnum.RightBreastFeeding
                     };
                     _rightBreastTimer.PropertyChanged += BreastTimer_StateChanged;
                     _rightBreastTimer.SetCanChangeToRunningFunc(_canChangeToRunningFunc);
@@ -1205,8 +1205,8 @@ namespace FenraVel.ViewModels.DailyActivity
         /// </summary>
         private bool IsNewActivity()
         {
-            if (LeftBreastTimer.StateEnum == TimerStateEnum.Reset &&
-                RightBreastTimer.StateEnum == TimerStateEnum.Reset &&
+            if (LeftBreastTimer.StateEnum == TimerStateEnum.New &&
+                RightBreastTimer.StateEnum == TimerStateEnum.New &&
                 RightBreastTimer.PreviousSessionLength.Ticks == 0 &&
                 LeftBreastTimer.PreviousSessionLength.Ticks == 0 &&
                 (!IsBreastFeedingIntervalEnabled || AddNewActivity.Intervals.Count == 0) &&
@@ -1295,7 +1295,7 @@ namespace FenraVel.ViewModels.DailyActivity
                 return true;
             }
 
-            var side = BreastEnum.NotSpecified;
+            var side = BreastEnum.Unknown;
             if (sessionType == "Left")
             {
                 side = BreastEnum.Left;
@@ -1305,7 +1305,7 @@ namespace FenraVel.ViewModels.DailyActivity
                 side = BreastEnum.Right;
             }
 
-            if (side == BreastEnum.NotSpecified)
+            if (side == BreastEnum.Unknown)
             {
                 await GlobalServices.NotificationService.DisplayMessageWithPromptAsync(
                     "Unknown interval type.", "Unknown interval type. Type:" + sessionType,

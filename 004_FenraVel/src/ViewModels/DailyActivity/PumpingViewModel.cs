@@ -135,7 +135,7 @@ namespace FenraVel.ViewModels.DailyActivity
         {
             // UpdateEndReminder is not awaited here. Its prompts and scheduling run on after this
             // handler returns. Demo builds never touch reminders.
-            if (e.PropertyName == "StateEnum" && !GlobalSettings.IsDemoVersion && Timer.StateEnum != TimerStateEnum.Stopped)
+            if (e.PropertyName == "StateEnum" && !GlobalSettings.IsDemoVersion && Timer.StateEnum != TimerStateEnum.New)
             {
                 UpdateEndReminder();
             }
@@ -145,32 +145,32 @@ namespace FenraVel.ViewModels.DailyActivity
                 {
                     // On a side change while stopped, a side that already has time counted means
                     // the session is partway through. It shows as paused, not as a fresh start.
-                    case TimerStateEnum.Stopped:
-                        if ((Timer.PumpingType == PumpingTypeEnum.LeftBreast || Timer.PumpingType == PumpingTypeEnum.BothBreasts) && (Timer.LeftCurrentSessionLength.TotalSeconds != 0))
+                    case TimerStateEnum.New:
+                        if ((Timer.PumpingType == PumpingTypeEnum.Left || Timer.PumpingType == PumpingTypeEnum.Both) && (Timer.LeftCurrentSessionLength.TotalSeconds != 0))
                         {
-                            Timer.StateEnum = TimerStateEnum.Paused;
+                            Timer.StateEnum = TimerStateEnum.Stopped;
                         }
-                        if ((Timer.PumpingType == PumpingTypeEnum.RightBreast || Timer.PumpingType == PumpingTypeEnum.BothBreasts) && (Timer.RightCurrentSessionLength.TotalSeconds != 0))
+                        if ((Timer.PumpingType == PumpingTypeEnum.Right || Timer.PumpingType == PumpingTypeEnum.Both) && (Timer.RightCurrentSessionLength.TotalSeconds != 0))
                         {
-                            Timer.StateEnum = TimerStateEnum.Paused;
+                            Timer.StateEnum = TimerStateEnum.Stopped;
                         }
                         break;
                     // Going back to a single side with no time counted shows as stopped, not
                     // paused.
-                    case TimerStateEnum.Paused:
-                        if (Timer.PumpingType == PumpingTypeEnum.LeftBreast && Timer.LeftCurrentSessionLength.TotalSeconds == 0)
+                    case TimerStateEnum.Stopped:
+                        if (Timer.PumpingType == PumpingTypeEnum.Left && Timer.LeftCurrentSessionLength.TotalSeconds == 0)
                         {
-                            Timer.StateEnum = TimerStateEnum.Stopped;
+                            Timer.StateEnum = TimerStateEnum.New;
                         }
-                        if (Timer.PumpingType == PumpingTypeEnum.RightBreast && Timer.RightCurrentSessionLength.TotalSeconds == 0)
+                        if (Timer.PumpingType == PumpingTypeEnum.Right && Timer.RightCurrentSessionLength.TotalSeconds == 0)
                         {
-                            Timer.StateEnum = TimerStateEnum.Stopped;
+                            Timer.StateEnum = TimerStateEnum.New;
                         }
                         break;
                 }
             }
 
-            if (e.PropertyName == "SoundReminderAfterInMinutes" && !GlobalSettings.IsDemoVersion && Timer.StateEnum == TimerStateEnum.Started)
+            if (e.PropertyName == "SoundReminderAfterInMinutes" && !GlobalSettings.IsDemoVersion && Timer.StateEnum == TimerStateEnum.Running)
             {
                 UpdateEndReminder(true);
             }
@@ -182,8 +182,8 @@ namespace FenraVel.ViewModels.DailyActivity
                 // Only when stopped with both sides chosen: a length typed for one side is copied
                 // to the other while that other side is still zero. For example, left set to 5
                 // minutes and right at 0 gives right 5 minutes too.
-                if (Timer.StateEnum == TimerStateEnum.Stopped //Can only add/subtract when timer is stopped because when the timer is in use these values need to map to the current session length and need to stay 0 if they were set that way.
-                    && Timer.PumpingType == PumpingTypeEnum.BothBreasts)
+                if (Timer.StateEnum == TimerStateEnum.New //Can only add/subtract when timer is stopped because when the timer is in use these values need to map to the current session length and need to stay 0 if they were set that way.
+                    && Timer.PumpingType == PumpingTypeEnum.Both)
                 {
                     //Ensure that the previous session lengths are kept in sync if the user intended to start a session on a both.
                     if (previousSessionLengthUpdated && Timer.RightPreviousSessionLength == TimeSpan.Zero && Timer.LeftPreviousSessionLength != Timer.RightPreviousSessionLength)
@@ -200,7 +200,7 @@ namespace FenraVel.ViewModels.DailyActivity
             //Logic related to StartDate and time behavior
             if (e.PropertyName == "StateEnum")
             {
-                if (Timer.StateEnum == TimerStateEnum.Started)
+                if (Timer.StateEnum == TimerStateEnum.Running)
                 {
                     //If the Activity.OccurredDate was updated and then the Timer 
                     //StartTime is in the same day, then update it to match the new Activity.OccurredDate
@@ -212,7 +212,7 @@ namespace FenraVel.ViewModels.DailyActivity
                         }
                     }
                 }
-                else if (Timer.StateEnum == TimerStateEnum.Paused)
+                else if (Timer.StateEnum == TimerStateEnum.Stopped)
                 {
                     _timerHasBeenStoppedOrReloaded = true;
                 }
@@ -280,7 +280,7 @@ namespace FenraVel.ViewModels.DailyActivity
 
         public List<PumpingTypeEnum> PumpingTypesList
         {
-            get { return _pumpingTypesList ?? (_pumpingTypesList = new List<PumpingTypeEnum> { PumpingTypeEnum.LeftBreast, PumpingTypeEnum.RightBreast, PumpingTypeEnum.BothBreasts }); }
+            get { return _pumpingTypesList ?? (_pumpingTypesList = new List<PumpingTypeEnum> { PumpingTypeEnum.Left, PumpingTypeEnum.Right, PumpingTypeEnum.Both }); }
         }
         
         public InProcessPumping InProcessActivity
@@ -389,7 +389,7 @@ namespace FenraVel.ViewModels.DailyActivity
             var soundReminderAfterSeconds = Timer.SoundReminderAfterInMinutes * 60;
 
             //Cancel scheduled notifications
-            if ((soundReminderAfterSeconds == 0 || Timer.StateEnum == TimerStateEnum.Paused || forceRemovalOfExisting) && await _devicePermissionService.IsSchedulingOfNotificationsEnabled(true))
+            if ((soundReminderAfterSeconds == 0 || Timer.StateEnum == TimerStateEnum.Stopped || forceRemovalOfExisting) && await _devicePermissionService.IsSchedulingOfNotificationsEnabled(true))
             {
                 await GlobalServices.DeviceNotificationService.CancelNotificationAsync(LeftPumpingReminder);
                 await GlobalServices.DeviceNotificationService.CancelNotificationAsync(RightPumpingReminder);
@@ -397,7 +397,7 @@ namespace FenraVel.ViewModels.DailyActivity
 
             // Removal above runs for a pause, but a new reminder is scheduled only while the timer
             // runs.
-            if (Timer.StateEnum != TimerStateEnum.Started)
+            if (Timer.StateEnum != TimerStateEnum.Running)
             {
                 return;
             }
@@ -450,7 +450,7 @@ namespace FenraVel.ViewModels.DailyActivity
             var leftSession = Timer.LeftCurrentSessionLength;
             var rightSession = Timer.RightCurrentSessionLength;
 
-            if (Timer.PumpingType == PumpingTypeEnum.LeftBreast || Timer.PumpingType == PumpingTypeEnum.BothBreasts)
+            if (Timer.PumpingType == PumpingTypeEnum.Left || Timer.PumpingType == PumpingTypeEnum.Both)
             {
                 // The 10 second buffer stops a reminder being scheduled too close to now. With a
                 // 10 minute setting (600 s) and 595 s already pumped, 605 is not below 600, so
@@ -467,7 +467,7 @@ namespace FenraVel.ViewModels.DailyActivity
 
             // Only one reminder is scheduled. For both sides, the left side's time wins, and the
             // right side is tried only when the left was too close or past the limit.
-            if (!scheduled && (Timer.PumpingType == PumpingTypeEnum.RightBreast || Timer.PumpingType == PumpingTypeEnum.BothBreasts))
+            if (!scheduled && (Timer.PumpingType == PumpingTypeEnum.Right || Timer.PumpingType == PumpingTypeEnum.Both))
             {
                 if ((rightSession.TotalSeconds + 10) < soundReminderAfterSeconds) //There is a 10 second buffer to not schedule too close.
                 {
@@ -489,7 +489,7 @@ namespace FenraVel.ViewModels.DailyActivity
         
         public override void CancelNewActivity()
         {
-            if (Timer.StateEnum == TimerStateEnum.Started)
+            if (Timer.StateEnum == TimerStateEnum.Running)
             {
                 GlobalServices.NotificationService.DisplayMessage(Locale_ActivityTimer.Notification_CancelWhileTimerRunning_Message,
                    Locale_ActivityTimer.Notification_CancelWhileTimerRunning_Caption);
@@ -520,7 +520,7 @@ namespace FenraVel.ViewModels.DailyActivity
 
         public override async Task SaveNewActivityAsync()
         {
-            if (Timer.StateEnum == TimerStateEnum.Started)
+            if (Timer.StateEnum == TimerStateEnum.Running)
             {
                 var response = await GlobalServices.NotificationService.DisplayMessageWithPromptAsync(Locale_ActivityTimer.Prompt_SaveWhileTimerRunning_Caption,
                     Locale_ActivityTimer.Prompt_SaveWhileTimerRunning_Message,
@@ -533,7 +533,7 @@ namespace FenraVel.ViewModels.DailyActivity
 
                 // Pausing stops the clock, so the lengths read below are final. The lengths are
                 // stored as whole seconds.
-                Timer.StateEnum = TimerStateEnum.Paused;
+                Timer.StateEnum = TimerStateEnum.Stopped;
             }
 
             AddNewActivity.LeftSessionLengthInSeconds = Math.Abs((int)Timer.LeftCurrentSessionLength.TotalSeconds);
@@ -692,7 +692,7 @@ namespace FenraVel.ViewModels.DailyActivity
         /// </summary>
         private bool IsNewActivity()
         {
-            return Timer.StateEnum == TimerStateEnum.Stopped && AddNewActivity.TotalAmount == 0M && AddNewActivity.TotalSessionLengthInSeconds == 0 && string.IsNullOrWhiteSpace(AddNewActivity.Comment);
+            return Timer.StateEnum == TimerStateEnum.New && AddNewActivity.TotalAmount == 0M && AddNewActivity.TotalSessionLengthInSeconds == 0 && string.IsNullOrWhiteSpace(AddNewActivity.Comment);
         }
 
         public override async Task DeleteInProcessActivityAsync()

@@ -70,7 +70,7 @@ namespace FenraVel.ViewModels.Health
 	        var activity = base.CreateNewActivity();
 
 			// New visits default to a checkup with a blank vital stats record.
-			activity.DoctorVisitType = DoctorVisitTypeEnum.Checkup;
+			activity.DoctorVisitType = DoctorVisitTypeEnum.CheckUpVaccine;
 			activity.VitalStat = CreateNewVitalStat();
 
 	        return activity;
@@ -82,8 +82,8 @@ namespace FenraVel.ViewModels.Health
 	    private List<DoctorVisitTypeEnum> _doctorVisitTypes;
 	    public List<DoctorVisitTypeEnum> DoctorVisitTypes => _doctorVisitTypes ?? (_doctorVisitTypes = new List<DoctorVisitTypeEnum>
 	    {
-		    DoctorVisitTypeEnum.Checkup,
-		    DoctorVisitTypeEnum.Sick
+		    DoctorVisitTypeEnum.CheckUpVaccine,
+		    DoctorVisitTypeEnum.Illness
 	    });
 
 	    public override System.Threading.Tasks.Task SaveNewActivityAsync()

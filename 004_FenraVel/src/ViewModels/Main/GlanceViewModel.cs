@@ -63,7 +63,7 @@ namespace FenraVel.ViewModels.Main
         private List<DateRangeEnum> _dateRange;
         public List<DateRangeEnum> DateRange
         {
-            get { return _dateRange ?? (_dateRange = new List<DateRangeEnum> { DateRangeEnum.LastTwelveHours, DateRangeEnum.LastTwentyFourHours, DateRangeEnum.Today, DateRangeEnum.LastFourtyEightHours }); }
+            get { return _dateRange ?? (_dateRange = new List<DateRangeEnum> { DateRangeEnum.Hours12, DateRangeEnum.Hours24, DateRangeEnum.Today, DateRangeEnum.Hours48 }); }
         }
 
         private List<string> _glanceSections;
@@ -84,7 +84,7 @@ namespace FenraVel.ViewModels.Main
                     _selectedDateRange = _appSettingsStore.LoadSettings<DateRangeEnum>(GlanceSelectedDateRangeSettingsKey);
                     if (_selectedDateRange == 0)
                     {
-                        _selectedDateRange = DateRangeEnum.LastTwentyFourHours;
+                        _selectedDateRange = DateRangeEnum.Hours24;
                     }
                 }
                 return _selectedDateRange.Value;
@@ -354,13 +354,13 @@ namespace FenraVel.ViewModels.Main
             {
                 case DateRangeEnum.Today:
                     return DateTime.Today;
-                case DateRangeEnum.LastTwelveHours:
+                case DateRangeEnum.Hours12:
                     return DateTime.Now.AddHours(-12);
-                case DateRangeEnum.LastTwentyFourHours:
+                case DateRangeEnum.Hours24:
                     return DateTime.Now.AddHours(-24);
-                case DateRangeEnum.LastFourtyEightHours:
+                case DateRangeEnum.Hours48:
                     return DateTime.Now.AddHours(-48);
-                case DateRangeEnum.LastSeventyTwoHours:
+                case DateRangeEnum.Hours72:
                     return DateTime.Now.AddHours(-72);
                 default:
                     return DateTime.Today;
@@ -376,7 +376,7 @@ namespace FenraVel.ViewModels.Main
                 var accessLevel = GlobalServices.SecurityAccessService.GetAccessLevelForActivityTypeCurrentFamilyAndUser(typeof(T));
                 // Activity types the current user may not see produce no items rather than an
                 // error.
-                if (accessLevel == ActivityAccessLevelEnum.None || accessLevel == ActivityAccessLevelEnum.Denied)
+                if (accessLevel == ActivityAccessLevelEnum.Unknown || accessLevel == ActivityAccessLevelEnum.NoAccess)
                 {
                     return Observable.Empty<IActivity>();
                 }
@@ -617,9 +617,9 @@ namespace FenraVel.ViewModels.Main
                     // Family activities match on family, child activities match on child, and
                     // family-child activities match on menu item alone.
                     if (e.MenuItem == glanceItem.DisplayDetailsMenuItem &&
-                    (menuItem.ActivityType == ActivityType.FamilyActivity && e.FamilyId == familyId
-                    || menuItem.ActivityType == ActivityType.ChildActivity && e.ChildId == childId
-                    || menuItem.ActivityType == ActivityType.FamilyChildActivity))
+                    (menuItem.ActivityType == ActivityType.Family && e.FamilyId == familyId
+                    || menuItem.ActivityType == ActivityType.Child && e.ChildId == childId
+                    || menuItem.ActivityType == ActivityType.User))
                     {
                         return true;
                     }
@@ -715,11 +715,11 @@ namespace FenraVel.ViewModels.Main
                     // Events whose interval starts from the activity date are skipped while a
                     // session is in progress. Events that start from completion are skipped when
                     // no session is in progress.
-                    if (inProcessActivity != null && eventsForGlanceItem.All(e => e.RecurringEventIntervalStartMethod == IntervalStartMethod.IntervalIsStartedFromDateOfActivity))
+                    if (inProcessActivity != null && eventsForGlanceItem.All(e => e.RecurringEventIntervalStartMethod == IntervalStartMethod.ActivityStartedAt))
                     {
                         continue;
                     }
-                    if (inProcessActivity == null && eventsForGlanceItem.All(e => e.RecurringEventIntervalStartMethod == IntervalStartMethod.IntervalIsStartedFromDateOfActivityCompletion))
+                    if (inProcessActivity == null && eventsForGlanceItem.All(e => e.RecurringEventIntervalStartMethod == IntervalStartMethod.ActivityEndedAt))
                     {
                         continue;
                     }
@@ -837,7 +837,7 @@ namespace FenraVel.ViewModels.Main
 
             // The end time is shown only when intervals are measured from the end. A missing end
             // is estimated as the start plus the total session length.
-            if (_calcSettings.CalculateBreastFeedingIntervalMethod == CalculateActivityIntervalMethodEnum.IntervalIsCalculableFromNextAvailableStartDateOrEndDate)
+            if (_calcSettings.CalculateBreastFeedingIntervalMethod == CalculateActivityIntervalMethodEnum.PreviousEndToNextStart)
             {
                 item.EndedAt = last.EndedAt ?? last.OccurredDate.AddSeconds(last.TotalSessionLength);
             }
@@ -984,7 +984,7 @@ namespace FenraVel.ViewModels.Main
                 sleepingGlanceItem.NapLength = new TimeSpan(0, 0, napSeconds);
 
                 //overnights
-                var overnightsInRange = activities.Where(a => a.SleepType == SleepTypeEnum.Night)
+                var overnightsInRange = activities.Where(a => a.SleepType == SleepTypeEnum.NightSleep)
                                           .Where(a => a.EndedAt >= startDate && a.OccurredDate <= now)
                                           .ToList();
 
@@ -1007,7 +1007,7 @@ namespace FenraVel.ViewModels.Main
             sleepingGlanceItem.NapCount = activities.Where(a => a.OccurredDate >= startDate).Count(a => a.SleepType == SleepTypeEnum.Nap);
                 sleepingGlanceItem.NapLength = new TimeSpan(0, 0, activities.Where(a => a.OccurredDate >= startDate && a.SleepType == SleepTypeEnum.Nap).Sum(a => a.SessionLengthInSeconds));
             
-            sleepingGlanceItem.OvernightLength = new TimeSpan(0, 0, activities.Where(a => a.SleepType == SleepTypeEnum.Night && a.EndedAt >= startDate).Sum(a => a.SessionLengthInSeconds));
+            sleepingGlanceItem.OvernightLength = new TimeSpan(0, 0, activities.Where(a => a.SleepType == SleepTypeEnum.NightSleep && a.EndedAt >= startDate).Sum(a => a.SessionLengthInSeconds));
             }
 
             InProcessSleeping inProcessSleeping = null;
@@ -1424,7 +1424,7 @@ namespace FenraVel.ViewModels.Main
 
                 // Only the latest wet or dirty change that was not an open-air accident is shown
                 // beside the temperature.
-                var diapersNoNappyOrOpenAirAccident = diapers.Where(d => d.Type != DiaperChangeTypeEnum.Dry && d.Type != DiaperChangeTypeEnum.None && d.IsOpenAirAccident == false).ToList();
+                var diapersNoNappyOrOpenAirAccident = diapers.Where(d => d.Type != DiaperChangeTypeEnum.Dry && d.Type != DiaperChangeTypeEnum.Unknown && d.IsOpenAirAccident == false).ToList();
                 if (diapersNoNappyOrOpenAirAccident.Any())
                 {
                     DiaperChange lastDiaperChange = diapersNoNappyOrOpenAirAccident.OrderByDescending(a => a.OccurredDate).First();

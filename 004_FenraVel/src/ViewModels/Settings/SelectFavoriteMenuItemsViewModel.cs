@@ -139,11 +139,11 @@ namespace FenraVel.ViewModels.Settings
 													 (_availableMainPageTabs = new List<string>
 													 {
 														 EnumHelpers.MainPageTabTypeEnumToString(MainPageTabTypeEnum
-															 .Favorite),
+															 .Favorites),
 														 EnumHelpers.MainPageTabTypeEnumToString(MainPageTabTypeEnum
 															 .Glance),
 														 EnumHelpers.MainPageTabTypeEnumToString(MainPageTabTypeEnum
-															 .Stats)
+															 .StatSummary)
 													 });
 
 		#endregion
@@ -184,13 +184,13 @@ namespace FenraVel.ViewModels.Settings
 				switch (SelectedMainPageTabIndex)
 				{
 					case 0:
-						return MainPageTabTypeEnum.Favorite;
+						return MainPageTabTypeEnum.Favorites;
 
 					case 1:
 						return MainPageTabTypeEnum.Glance;
 
 					case 2:
-						return MainPageTabTypeEnum.Stats;
+						return MainPageTabTypeEnum.StatSummary;
 
 					default:
 						return MainPageTabTypeEnum.Unknown;
@@ -204,13 +204,13 @@ namespace FenraVel.ViewModels.Settings
 			{
 				switch (SelectedMainPageTab)
 				{
-					case MainPageTabTypeEnum.Favorite:
+					case MainPageTabTypeEnum.Favorites:
 						return SortedFavoriteItems;
 
 					case MainPageTabTypeEnum.Glance:
 						return SortedGlanceItems;
 
-					case MainPageTabTypeEnum.Stats:
+					case MainPageTabTypeEnum.StatSummary:
 						return SortedStatItems;
 
 					default:
@@ -480,7 +480,7 @@ namespace FenraVel.ViewModels.Settings
 			var selectedTab = SelectedMainPageTab;
 			switch (selectedTab)
 			{
-				case MainPageTabTypeEnum.Favorite:
+				case MainPageTabTypeEnum.Favorites:
 					for (int i = 0; i < SortedFavoriteItems.Count; i++)
 					{
 						SortedFavoriteItems[i].Rank = i + 1;
@@ -492,7 +492,7 @@ namespace FenraVel.ViewModels.Settings
 						SortedGlanceItems[i].Rank = i + 1;
 					}
 					break;
-				case MainPageTabTypeEnum.Stats:
+				case MainPageTabTypeEnum.StatSummary:
 					for (int i = 0; i < SortedStatItems.Count; i++)
 					{
 						SortedStatItems[i].Rank = i + 1;

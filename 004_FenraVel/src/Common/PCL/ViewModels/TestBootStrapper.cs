@@ -50,11 +50,11 @@ namespace FenraVel.Common.PCL.ViewModels
             };
 
             GlobalSettings.AppSettings.DoNotDisplayTipMessages = true;
-            GlobalSettings.AppSettings.MainPageTabToNavigateOnAddNewActivity = MainPageTabTypeEnum.Timeline;
+            GlobalSettings.AppSettings.MainPageTabToNavigateOnAddNewActivity = MainPageTabTypeEnum.Journal;
             // Combines Premium and Plus as flags, so features gated on either level are available
             // during tests.
-            GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = EnumFlagHelpers.Add<AppPurchaseLevelEnum>(AppPurchaseLevelEnum.Premium,
-                                                                  AppPurchaseLevelEnum.Plus);
+            GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = EnumFlagHelpers.Add<AppPurchaseLevelEnum>(AppPurchaseLevelEnum.ProFamily,
+                                                                  AppPurchaseLevelEnum.IAPPro);
 
             GlobalSettings.IsRunningTest = true;       
         }

@@ -38,7 +38,7 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
             // Fields are set directly so the property setters do not each start a load; one load
             // runs below.
             _selectedActivity = AvailableActivities[0];
-            _selectedDateRange = DateRangeEnum.Last3Days;
+            _selectedDateRange = DateRangeEnum.Hours72;
 
             RaisePropertyChanged(() => SelectedDateRange);
 
@@ -57,15 +57,15 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
         {
             get { return _dateRange ?? (_dateRange = new List<DateRangeEnum>
                 {
-                    DateRangeEnum.Last24Hours,
-                    DateRangeEnum.Last3Days,
-                    DateRangeEnum.Last7Days,
+                    DateRangeEnum.Hours24,
+                    DateRangeEnum.Hours72,
+                    DateRangeEnum.Week1,
                     DateRangeEnum.Last10Days,
-                    DateRangeEnum.Last15Days,
-                    DateRangeEnum.Last30Days,
-                    DateRangeEnum.Last60Days,
-                    DateRangeEnum.Last90Days,
-                    DateRangeEnum.AllTime
+                    DateRangeEnum.Week2,
+                    DateRangeEnum.Month1,
+                    DateRangeEnum.Month2,
+                    DateRangeEnum.Month3,
+                    DateRangeEnum.All
                 });
             }
         }
@@ -192,7 +192,7 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
             // the screen shows no items.
             var accessLevelEnum = GlobalServices.SecurityAccessService.GetAccessLevelForActivityTypeCurrentFamilyAndUser(typeof(T));
 
-            if (accessLevelEnum == ActivityAccessLevelEnum.NoAccess || accessLevelEnum == ActivityAccessLevelEnum.None)
+            if (accessLevelEnum == ActivityAccessLevelEnum.NoAccess || accessLevelEnum == ActivityAccessLevelEnum.Unknown)
                 return Observable.Empty<IActivity>();
 
             return store.LoadActivitiesByDateRange(start, end).Select(i => (IActivity)i);

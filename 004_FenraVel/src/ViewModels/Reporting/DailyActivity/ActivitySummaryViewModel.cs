@@ -49,7 +49,7 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
             LoadSettings();
             // Assigning through the property both sets the default range and triggers the first
             // load.
-            SelectedDateRange = DateRangeEnum.LastWeek;
+            SelectedDateRange = DateRangeEnum.Week1;
         }
 
         #region Properties
@@ -84,15 +84,15 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
             _dateRange ??
             (_dateRange = new List<DateRangeEnum>
             {
-                DateRangeEnum.LastTwoDays,
-                DateRangeEnum.LastWeek,
-                DateRangeEnum.TwoWeeks,
-                DateRangeEnum.ThreeWeeks,
-                DateRangeEnum.Month,
-                DateRangeEnum.TwoMonths,
-                DateRangeEnum.ThreeMonths,
-                DateRangeEnum.Year,
-                DateRangeEnum.LastTwentyYears
+                DateRangeEnum.Hours48,
+                DateRangeEnum.Week1,
+                DateRangeEnum.Week2,
+                DateRangeEnum.Week3,
+                DateRangeEnum.Month1,
+                DateRangeEnum.Month2,
+                DateRangeEnum.Month3,
+                DateRangeEnum.Year1,
+                DateRangeEnum.All
             });
 
         public DateRangeEnum SelectedDateRange
@@ -305,7 +305,7 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
                     // BasedOnDayEndTime, a sleep session counts on the day it ended. For example,
                     // a sleep from 21:00 Monday to 06:00 Tuesday lands on Tuesday. Every other
                     // activity, and every sleep under the other method, uses the day it occurred.
-                    var historyItem = newHistoryList.GroupBy(item => (calcSettings.CalculateOvernightSleepSessionMethod == CalculateOvernightSleepSessionMethodEnum.BasedOnDayEndTime && item is Sleeping sleeping) ? sleeping.EndedAt.Date : item.OccurredDate.Date)
+                    var historyItem = newHistoryList.GroupBy(item => (calcSettings.CalculateOvernightSleepSessionMethod == CalculateOvernightSleepSessionMethodEnum.EndDayTotal && item is Sleeping sleeping) ? sleeping.EndedAt.Date : item.OccurredDate.Date)
                                 .OrderByDescending(dateGroup => dateGroup.Key)
                                 .Select(dateGroup => new HistoryItem
                                 {
@@ -376,35 +376,35 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
 
             switch (SelectedDateRange)
             {
-                case DateRangeEnum.LastTwoDays:
+                case DateRangeEnum.Hours48:
                     // This is the only range measured from the current time rather than from
                     // midnight. It reaches 48 hours back from now, but still ends before today.
                     return DateTime.Now.AddHours(-48);
 
-                case DateRangeEnum.LastWeek:
+                case DateRangeEnum.Week1:
                     return todaysDate.AddDays(-7);
 
-                case DateRangeEnum.TwoWeeks:
+                case DateRangeEnum.Week2:
                     return todaysDate.AddDays(-14);
 
-                case DateRangeEnum.ThreeWeeks:
+                case DateRangeEnum.Week3:
                     return todaysDate.AddDays(-21);
 
-                case DateRangeEnum.Month:
+                case DateRangeEnum.Month1:
                     // AddMonths clamps to the end of the target month, so on 31 March this gives
                     // the last day of February.
                     return todaysDate.AddMonths(-1);
 
-                case DateRangeEnum.TwoMonths:
+                case DateRangeEnum.Month2:
                     return todaysDate.AddMonths(-2);
 
-                case DateRangeEnum.ThreeMonths:
+                case DateRangeEnum.Month3:
                     return todaysDate.AddMonths(-3);
 
-                case DateRangeEnum.Year:
+                case DateRangeEnum.Year1:
                     return todaysDate.AddYears(-1);
 
-                case DateRangeEnum.LastTwentyYears:
+                case DateRangeEnum.All:
                     return todaysDate.AddYears(-20);
             }
 
@@ -417,7 +417,7 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
             var activityAccessLevel = GlobalServices.SecurityAccessService.GetAccessLevelForActivityTypeCurrentFamilyAndUser(typeof(T));
             // Types the user may not read in full add nothing to the stream. Their columns stay
             // visible when included but always count zero.
-            if (activityAccessLevel == ActivityAccessLevelEnum.AllowedListLevel || activityAccessLevel == ActivityAccessLevelEnum.Denied)
+            if (activityAccessLevel == ActivityAccessLevelEnum.Unknown || activityAccessLevel == ActivityAccessLevelEnum.NoAccess)
             {
                 return Observable.Empty<IActivity>();
             }

@@ -30,7 +30,7 @@ namespace FenraVel.ViewModels.Reporting.Health
         /// <summary>
         /// Last week is the range selected when the view opens.
         /// </summary>
-        private DateRangeEnum _selectedDateRange = DateRangeEnum.LastWeek;
+        private DateRangeEnum _selectedDateRange = DateRangeEnum.Week1;
 
         private RangeObservableCollection<Illness> _illnesses;
         #endregion
@@ -62,13 +62,13 @@ namespace FenraVel.ViewModels.Reporting.Health
             // The order of this list is the order in which the ranges are offered to the user.
             get { return _dateRange ?? (_dateRange = new List<DateRangeEnum>()
                 {
-                    DateRangeEnum.LastForty8Hours,
-                    DateRangeEnum.LastWeek,
-                    DateRangeEnum.LastMonth,
-                    DateRangeEnum.LastThreeMonths,
+                    DateRangeEnum.Hours48,
+                    DateRangeEnum.Week1,
+                    DateRangeEnum.Month1,
+                    DateRangeEnum.Month3,
                     DateRangeEnum.LastSixMonths,
-                    DateRangeEnum.LastYear,
-                    DateRangeEnum.Full
+                    DateRangeEnum.Year1,
+                    DateRangeEnum.All
                 }); }
         }
 

@@ -70,8 +70,8 @@ namespace FenraVel.ViewModels.Reporting.Health
     {
       // With no birthdate the span stays at the 4-week default.
       var age = SelectedChild.BirthDate;
-      _selectedGrowthChartType = GrowthChartTypeEnum.Length;
-      var selectedTimeSpanEnum = TimeSpanEnum.Last4weeks;
+      _selectedGrowthChartType = GrowthChartTypeEnum.LengthForAge;
+      var selectedTimeSpanEnum = TimeSpanEnum.ZeroTo4Weeks;
       if (age != null)
       {
         // Whole weeks, rounded down; a 20-day-old child gives 2 and gets the 4-week span.
@@ -79,31 +79,31 @@ namespace FenraVel.ViewModels.Reporting.Health
         var ageInWeeks = (DateTime.Today - age.Value).Days / 7;
         if (ageInWeeks < 4)
         {
-          selectedTimeSpanEnum = TimeSpanEnum.Last4weeks;
+          selectedTimeSpanEnum = TimeSpanEnum.ZeroTo4Weeks;
         }
         else if (ageInWeeks < 8)
         {
-          selectedTimeSpanEnum = TimeSpanEnum.Last8weeks;
+          selectedTimeSpanEnum = TimeSpanEnum.ZeroTo8Weeks;
         }
         else if (ageInWeeks < 13)
         {
-          selectedTimeSpanEnum = TimeSpanEnum.Last13weeks;
+          selectedTimeSpanEnum = TimeSpanEnum.ZeroTo13Weeks;
         }
         else if (ageInWeeks < 26)
         {
-          selectedTimeSpanEnum = TimeSpanEnum.Last26weeks;
+          selectedTimeSpanEnum = TimeSpanEnum.ZeroTo6Months;
         }
         else if (ageInWeeks < 52)
         {
-          selectedTimeSpanEnum = TimeSpanEnum.Last52weeks;
+          selectedTimeSpanEnum = TimeSpanEnum.ZeroTo12Months;
         }
         else if (ageInWeeks < 78)
         {
-          selectedTimeSpanEnum = TimeSpanEnum.Last78Weeks;
+          selectedTimeSpanEnum = TimeSpanEnum.ZeroTo18Months;
         }
         else
         {
-          selectedTimeSpanEnum = TimeSpanEnum.Last104Weeks;
+          selectedTimeSpanEnum = TimeSpanEnum.ZeroTo24Months;
         }
       }
       _selectedTimeSpan = selectedTimeSpanEnum;
@@ -159,9 +159,9 @@ namespace FenraVel.ViewModels.Reporting.Health
       {
         return _availableChartTypes ?? (_availableChartTypes = new List<GrowthChartTypeEnum>
         {
-          GrowthChartTypeEnum.Length,
-          GrowthChartTypeEnum.Weight,
-          GrowthChartTypeEnum.Head
+          GrowthChartTypeEnum.LengthForAge,
+          GrowthChartTypeEnum.WeightForAge,
+          GrowthChartTypeEnum.HeadForAge
         });
       }
     }
@@ -186,14 +186,14 @@ namespace FenraVel.ViewModels.Reporting.Health
       {
         return _availableTimeSpans ?? (_availableTimeSpans = new List<TimeSpanEnum>
         {
-          TimeSpanEnum.Last4weeks,
-          TimeSpanEnum.Last8weeks,
-          TimeSpanEnum.Last13weeks,
-          TimeSpanEnum.Last26weeks,
-          TimeSpanEnum.Last39Weeks,
-          TimeSpanEnum.Last52weeks,
-          TimeSpanEnum.Last78Weeks,
-          TimeSpanEnum.Last104Weeks
+          TimeSpanEnum.ZeroTo4Weeks,
+          TimeSpanEnum.ZeroTo8Weeks,
+          TimeSpanEnum.ZeroTo13Weeks,
+          TimeSpanEnum.ZeroTo6Months,
+          TimeSpanEnum.ZeroTo9Months,
+          TimeSpanEnum.ZeroTo12Months,
+          TimeSpanEnum.ZeroTo18Months,
+          TimeSpanEnum.ZeroTo24Months
         });
       }
       set
@@ -224,8 +224,8 @@ namespace FenraVel.ViewModels.Reporting.Health
       {
         return _availableChartScales ?? (_availableChartScales = new List<GrowthChartScaleTypeEnum>
         {
-          GrowthChartScaleTypeEnum.WorldHealthOrganisation,
-          GrowthChartScaleTypeEnum.CenterForDiseaseControlAndPrevention
+          GrowthChartScaleTypeEnum.WHO,
+          GrowthChartScaleTypeEnum.CDC
         });
       }
     }
@@ -370,18 +370,18 @@ namespace FenraVel.ViewModels.Reporting.Health
     {
       var genderToUse = GetGenderToUse();
       var stringBuilder = new StringBuilder();
-      stringBuilder.Append(SelectedChartScaleType==GrowthChartScaleTypeEnum.WorldHealthOrganisation? "WHO_":"CDC_");
+      stringBuilder.Append(SelectedChartScaleType==GrowthChartScaleTypeEnum.WHO? "WHO_":"CDC_");
       // Anything other than Female, including an unset value, selects the boy file.
       stringBuilder.Append(genderToUse==GenderEnum.Female? "Girl_":"Boy_");
       switch (SelectedGrowthChartType)
       {
-        case GrowthChartTypeEnum.Length:
+        case GrowthChartTypeEnum.LengthForAge:
           stringBuilder.Append("Length_");
           break;
-        case GrowthChartTypeEnum.Weight:
+        case GrowthChartTypeEnum.WeightForAge:
           stringBuilder.Append("Weight_");
           break;
-        case GrowthChartTypeEnum.Head:
+        case GrowthChartTypeEnum.HeadForAge:
           stringBuilder.Append("Head_");
           break;
       }
@@ -413,9 +413,9 @@ namespace FenraVel.ViewModels.Reporting.Health
     //Returns true if we are supposed to show the x-axis in weeks
     public bool IsSelectedTimeSpanInWeeks()
     {
-      return SelectedTimeSpan == TimeSpanEnum.Last4weeks ||
-             SelectedTimeSpan == TimeSpanEnum.Last8weeks ||
-             SelectedTimeSpan == TimeSpanEnum.Last13weeks;
+      return SelectedTimeSpan == TimeSpanEnum.ZeroTo4Weeks ||
+             SelectedTimeSpan == TimeSpanEnum.ZeroTo8Weeks ||
+             SelectedTimeSpan == TimeSpanEnum.ZeroTo13Weeks;
     }
 
     public void RefreshHistory()
@@ -505,28 +505,28 @@ namespace FenraVel.ViewModels.Reporting.Health
       const int daysInMonth = 31;
       switch (selectedTimeSpan)
       {
-        case TimeSpanEnum.Last4weeks:
+        case TimeSpanEnum.ZeroTo4Weeks:
           limit = 4 * daysInWeek;
           break;
-        case TimeSpanEnum.Last8weeks:
+        case TimeSpanEnum.ZeroTo8Weeks:
           limit = 8 * daysInWeek;
           break;
-        case TimeSpanEnum.Last13weeks:
+        case TimeSpanEnum.ZeroTo13Weeks:
           limit = 13 * daysInWeek;
           break;
-        case TimeSpanEnum.Last26weeks:
+        case TimeSpanEnum.ZeroTo6Months:
           limit = 6 * daysInMonth;
           break;
-        case TimeSpanEnum.Last39Weeks:
+        case TimeSpanEnum.ZeroTo9Months:
           limit = 9 * daysInMonth;
           break;
-        case TimeSpanEnum.Last52weeks:
+        case TimeSpanEnum.ZeroTo12Months:
           limit = 365;
           break;
-        case TimeSpanEnum.Last78Weeks:
+        case TimeSpanEnum.ZeroTo18Months:
           limit = 18 * daysInMonth;
           break;
-        case TimeSpanEnum.Last104Weeks:
+        case TimeSpanEnum.ZeroTo24Months:
           limit = 730;
           break;
       }
@@ -557,13 +557,13 @@ namespace FenraVel.ViewModels.Reporting.Health
 
       switch (SelectedGrowthChartType)
       {
-        case GrowthChartTypeEnum.Length:
+        case GrowthChartTypeEnum.LengthForAge:
           YAxisLabel = IsMetric ? Locale_Reporting_Growth.CentimetersChartAxis_Label : Locale_Reporting_Growth.InchesChartAxis_Label;
           break;
-        case GrowthChartTypeEnum.Head:
+        case GrowthChartTypeEnum.HeadForAge:
           YAxisLabel = IsMetric ? Locale_Reporting_Growth.CentimetersChartAxis_Label : Locale_Reporting_Growth.InchesChartAxis_Label;
           break;
-        case GrowthChartTypeEnum.Weight:
+        case GrowthChartTypeEnum.WeightForAge:
           YAxisLabel = IsMetric ? Locale_Reporting_Growth.KiloGramsChartAxis_Label : Locale_Reporting_Growth.PoundsChartAxis_Label;
           break;
       }
@@ -580,30 +580,30 @@ namespace FenraVel.ViewModels.Reporting.Health
       DateTime endDate;
       switch (SelectedTimeSpan)
       {
-        case TimeSpanEnum.Last4weeks:
+        case TimeSpanEnum.ZeroTo4Weeks:
           endDate = birthdate.AddDays(28);
           break;
-        case TimeSpanEnum.Last8weeks:
+        case TimeSpanEnum.ZeroTo8Weeks:
           endDate = birthdate.AddDays(56);
           break;
-        case TimeSpanEnum.Last13weeks:
+        case TimeSpanEnum.ZeroTo13Weeks:
           endDate = birthdate.AddDays(91);
           break;
-        case TimeSpanEnum.Last26weeks:
+        case TimeSpanEnum.ZeroTo6Months:
           endDate = birthdate.AddMonths(6);
           break;
-        case TimeSpanEnum.Last39Weeks:
+        case TimeSpanEnum.ZeroTo9Months:
           endDate = birthdate.AddMonths(9);
           break;
-        case TimeSpanEnum.Last52weeks:
+        case TimeSpanEnum.ZeroTo12Months:
           endDate = birthdate.AddYears(1);
           break;
-        case TimeSpanEnum.Last78Weeks:
+        case TimeSpanEnum.ZeroTo18Months:
           // Last78Weeks ends at two years, the same as Last104Weeks, while its curves are cut at
           // 18 * 31 + 3 days.
           endDate = birthdate.AddYears(2);
           break;
-        case TimeSpanEnum.Last104Weeks:
+        case TimeSpanEnum.ZeroTo24Months:
           endDate = birthdate.AddYears(2);
           break;
         default:
@@ -622,7 +622,7 @@ namespace FenraVel.ViewModels.Reporting.Health
           decimal nonmetricValue = 0;
           switch (SelectedGrowthChartType)
           {
-            case GrowthChartTypeEnum.Length:
+            case GrowthChartTypeEnum.LengthForAge:
               // Each measurement keeps its own unit flag. Both units are computed so the view can
               // switch without reloading, with conversions rounded to 3 decimals.
               metricValue = vitalStat.IsLengthMetric
@@ -634,7 +634,7 @@ namespace FenraVel.ViewModels.Reporting.Health
                 : MathHelpers.CentimetersToInches(vitalStat.Length, 3);
 
               break;
-            case GrowthChartTypeEnum.Weight:
+            case GrowthChartTypeEnum.WeightForAge:
               metricValue = vitalStat.IsWeightMetric
                 ? vitalStat.Weight
                 : MathHelpers.PoundsToKilograms(vitalStat.Weight, 3);
@@ -645,7 +645,7 @@ namespace FenraVel.ViewModels.Reporting.Health
 
               break;
 
-            case GrowthChartTypeEnum.Head:
+            case GrowthChartTypeEnum.HeadForAge:
               metricValue = vitalStat.IsHeadMetric
                 ? vitalStat.HeadCircumference
                 : MathHelpers.InchesToCentimeters(vitalStat.HeadCircumference, 3);
@@ -722,13 +722,13 @@ namespace FenraVel.ViewModels.Reporting.Health
                 // Changing the type therefore needs a reload, which UpdatePercentiles does.
                 switch (SelectedGrowthChartType)
                 {
-                  case GrowthChartTypeEnum.Weight:
+                  case GrowthChartTypeEnum.WeightForAge:
                     nonMetricValue = MathHelpers.KilogramsToPounds(percentileValue, 3);
                     break;
-                  case GrowthChartTypeEnum.Length:
+                  case GrowthChartTypeEnum.LengthForAge:
                     nonMetricValue = MathHelpers.CentimetersToInches(percentileValue, 3);
                     break;
-                  case GrowthChartTypeEnum.Head:
+                  case GrowthChartTypeEnum.HeadForAge:
                     nonMetricValue = MathHelpers.CentimetersToInches(percentileValue, 3);
                     break;
                 }

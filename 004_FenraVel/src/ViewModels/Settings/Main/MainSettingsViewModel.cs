@@ -32,8 +32,8 @@ namespace FenraVel.ViewModels.Settings.Main
     {
         public List<MeasurementScaleEnum> AvailableMeasurementScales { get; } = new List<MeasurementScaleEnum>()
         {
-            MeasurementScaleEnum.USStandardAndCulinary_English,
-            MeasurementScaleEnum.Metric_Europe
+            MeasurementScaleEnum.English,
+            MeasurementScaleEnum.Metric
         };
 
         private readonly ConfigureBackgroundSettingsViewModel _configureBackgroundSettingsVm;
@@ -56,14 +56,14 @@ namespace FenraVel.ViewModels.Settings.Main
                 // The measurement scale is not stored. It is derived from UseMetric, so any scale
                 // other than Metric_Europe reads back as US standard.
                 return GlobalSettings.AppSettings.UserAccount.UseMetric
-                    ? MeasurementScaleEnum.Metric_Europe
-                    : MeasurementScaleEnum.USStandardAndCulinary_English;
+                    ? MeasurementScaleEnum.Metric
+                    : MeasurementScaleEnum.English;
             }
 
             set
             {
                 // Any value other than Metric_Europe turns metric off.
-                GlobalSettings.AppSettings.UserAccount.UseMetric = (value == MeasurementScaleEnum.Metric_Europe);
+                GlobalSettings.AppSettings.UserAccount.UseMetric = (value == MeasurementScaleEnum.Metric);
                 // The account is saved before notifying, and the display string is raised too
                 // because it depends on the same flag.
                 GlobalSettings.AppSettings.SaveUserAccount();
@@ -93,10 +93,10 @@ namespace FenraVel.ViewModels.Settings.Main
                 return _availableMainPageTabs ??
                        (_availableMainPageTabs = new List<MainPageTabTypeEnum>()
                        {
-                           MainPageTabTypeEnum.Food_FoodSummary,
-                           MainPageTabTypeEnum.Diaper_DiaperSummary,
-                           MainPageTabTypeEnum.Sleep_SleepSummary,
-                           MainPageTabTypeEnum.Education_Learning
+                           MainPageTabTypeEnum.StatSummary,
+                           MainPageTabTypeEnum.StatSummary,
+                           MainPageTabTypeEnum.StatSummary,
+                           MainPageTabTypeEnum.Glance
                        });
             }
         }
@@ -110,9 +110,9 @@ namespace FenraVel.ViewModels.Settings.Main
                 return _availableGlanceItemDetailActions ??
                        (_availableGlanceItemDetailActions = new List<GlanceItemDetailActionEnum>()
                        {
-                           GlanceItemDetailActionEnum.Copy,
-                           GlanceItemDetailActionEnum.Details,
-                           GlanceItemDetailActionEnum.Edit
+                           GlanceItemDetailActionEnum.AddNew,
+                           GlanceItemDetailActionEnum.ShowPopUp,
+                           GlanceItemDetailActionEnum.ViewHistory
                        });
             }
         }

@@ -200,7 +200,7 @@ namespace FenraVel.ViewModels.Settings.StartUp
             GlobalSettings.AppSettings.DisplayMainPageWelcomeStats = true;
             GlobalSettings.IsDemoVersion = true;
             GlobalSettings.IsDemoVersionOnboarding = true;
-            GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = AppPurchaseLevelEnum.IapPlus;
+            GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = AppPurchaseLevelEnum.IAPPro;
             // These flags are set before ConfigureUserFamilyChild, which writes the user, family
             // and child into the settings store that was just initialized.
             GlobalSettings.IsInitialized = true;
@@ -224,7 +224,7 @@ namespace FenraVel.ViewModels.Settings.StartUp
         {
             // remove all the demo stuff
             GlobalSettings.IsDemoVersion = false;
-            GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = AppPurchaseLevelEnum.Basic;
+            GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = AppPurchaseLevelEnum.Unknown;
             GlobalSettings.IsInitialized = false;
             ViewModelLocator.ClearMilkBankStateManagers();
 
@@ -471,11 +471,11 @@ namespace FenraVel.ViewModels.Settings.StartUp
                     FamilyId = familyId,
                     DepositAmount = MathHelpers.NormalizeAmount(200, false, UserAccount.UseMetric),
                     IsMetric = UserAccount.UseMetric,
-                    Type = InventoryTypeEnum.Freezer,
+                    Type = InventoryTypeEnum.Individual,
                     DepositedOn = initialMilkBankDepositDate,
                     ExpiresOn = initialMilkBankDepositDate.AddMonths(12),
                     CreatedByUserId = DemoVersionGuid,
-                    Location = InventoryLocationEnum.Storage
+                    Location = InventoryLocationEnum.Freezer
                 });
 
                 for (int i = 0; i < numberOfMilkBankDeposits; i++)
@@ -489,7 +489,7 @@ namespace FenraVel.ViewModels.Settings.StartUp
                             FamilyId = familyId,
                             DepositAmount = MathHelpers.NormalizeAmount(8, false, UserAccount.UseMetric),
                             IsMetric = UserAccount.UseMetric,
-                            Type = InventoryTypeEnum.Refrigerator,
+                            Type = InventoryTypeEnum.Individual,
                             DepositedOn = milkBankDepositDate,
                             ExpiresOn = milkBankDepositDate.AddMonths(6),
                             CreatedByUserId = DemoVersionGuid,
@@ -550,8 +550,8 @@ namespace FenraVel.ViewModels.Settings.StartUp
             var addEditVm = _locator.AddEditEventViewModel;
             var evt = addEditVm.Event;
             evt.MenuItem = ValidMenuItems.BottleFeeding;
-            evt.Type = EventType.FeedingIssues;
-            evt.EventVisibility = EventVisibility.Personal;
+            evt.Type = EventType.OneTime;
+            evt.EventVisibility = EventVisibility.JustMe;
             evt.FrequencyHours = 3;
             addEditVm.Save(false, true);
         }
@@ -629,7 +629,7 @@ namespace FenraVel.ViewModels.Settings.StartUp
                 ChildId = childId,
                 OccurredDate = occurredDate.AddDays(-1).AddHours(20).AddMinutes(28 + _randomizer.Next(0, 4)),
                 EndedAt = occurredDate.AddHours(6).AddMinutes(28 + _randomizer.Next(0, 4)),
-                SleepType = SleepTypeEnum.NightTime,
+                SleepType = SleepTypeEnum.NightSleep,
                 Interruptions = new ObservableCollection<SleepingInterruption>
                 {
                     new SleepingInterruption

@@ -79,7 +79,7 @@ namespace FenraVel.ViewModels.Settings.StartUp
             ChildAccount = new Child
             {
                   LastUpdatedOn   = DateTime.Now
-                 ,Gender          = GenderEnum.NotSet
+                 ,Gender          = GenderEnum.Unknown
                  ,Color           = DefaultColor
                  ,BirthVitalStat  = new VitalStat
                  {
@@ -127,10 +127,10 @@ namespace FenraVel.ViewModels.Settings.StartUp
             {
                 return _genderEnums ?? (_genderEnums = new List<GenderEnum>
                 {
-                      GenderEnum.NotSet
-                     ,GenderEnum.Girl
-                     ,GenderEnum.Boy
-                     ,GenderEnum.Intersex
+                      GenderEnum.Unknown
+                     ,GenderEnum.Female
+                     ,GenderEnum.Male
+                     ,GenderEnum.Unspecified
                 });
             }
         }
@@ -144,9 +144,9 @@ namespace FenraVel.ViewModels.Settings.StartUp
             {
                 return _unspecifiedGrowthChartGenders ?? (_unspecifiedGrowthChartGenders = new List<GenderEnum>()
                 {
-                    GenderEnum.Intersex,
-                    GenderEnum.NotSet,
-                    GenderEnum.Girl
+                    GenderEnum.Unspecified,
+                    GenderEnum.Unknown,
+                    GenderEnum.Female
                 });
             }
         }
@@ -158,10 +158,10 @@ namespace FenraVel.ViewModels.Settings.StartUp
                 return _bloodTypeEnums ?? (_bloodTypeEnums = new List<BloodTypeEnum>()
                 {
                      BloodTypeEnum.Unknown
-                    ,BloodTypeEnum.OPos, BloodTypeEnum.ONeg
-                    ,BloodTypeEnum.APos, BloodTypeEnum.ANeg
-                    ,BloodTypeEnum.BPos, BloodTypeEnum.BNeg
-                    ,BloodTypeEnum.ABPos,BloodTypeEnum.ABNeg
+                    ,BloodTypeEnum.O_Positive, BloodTypeEnum.O_Negative
+                    ,BloodTypeEnum.A_Positive, BloodTypeEnum.A_Negative
+                    ,BloodTypeEnum.B_Positive, BloodTypeEnum.B_Negative
+                    ,BloodTypeEnum.AB_Positive,BloodTypeEnum.AB_Negative
                 });
             }
         }

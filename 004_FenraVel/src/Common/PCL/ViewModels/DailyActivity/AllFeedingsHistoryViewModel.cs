@@ -96,7 +96,7 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
 	   {
 		   var accessLevel = GlobalServices.SecurityAccessService.GetAccessLevelForActivityTypeCurrentFamilyAndUser(typeof (T));
 
-		   if (accessLevel == ActivityAccessLevelEnum.Blocked || accessLevel == ActivityAccessLevelEnum.Private)
+		   if (accessLevel == ActivityAccessLevelEnum.NoAccess || accessLevel == ActivityAccessLevelEnum.Unknown)
 		   {
 			   return Observable.Empty<IActivity>();
 		   }

@@ -56,7 +56,7 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
 				// Created lazily and kept subscribed so timer changes reach TimerPropertyChanged.
 				if (_sessionTimer == null)
 				{
-					_sessionTimer = new ActivityTimer { IsAlive = true, TypeEnum = TimerTypeEnum.CryingSession };
+					_sessionTimer = new ActivityTimer { IsAlive = true, TypeEnum = TimerTypeEnum.Crying };
 					_sessionTimer.PropertyChanged += TimerPropertyChanged;
 				}
 
@@ -125,7 +125,7 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
 		{
 			// Cancelling is refused while the timer ticks; a recorded length asks for
 			// confirmation, an empty one discards at once.
-			if (SessionTimer.StateEnum == TimerStateEnum.Ticking)
+			if (SessionTimer.StateEnum == TimerStateEnum.Running)
 			{
 				GlobalServices.NotificationService.DisplayMessage(Locale_ActivityTimer.Notification_CancelWhileTimerRunning_Message, Locale_ActivityTimer.Notification_CancelWhileTimerRunning_Caption);
 				return;
@@ -154,7 +154,7 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
 		public override async Task SaveNewActivityAsync()
 		{
 			// Saving while running asks first; only the Save answer stops the timer and continues.
-			if (SessionTimer.StateEnum == TimerStateEnum.Ticking)
+			if (SessionTimer.StateEnum == TimerStateEnum.Running)
 			{
                 var resultToDisplay = await GlobalServices.NotificationService.DisplayMessageWithPromptAsync(Locale_ActivityTimer.Prompt_SaveWhileTimerRunning_Caption, Locale_ActivityTimer.Prompt_SaveWhileTimerRunning_Message,
                     new[] { Locale_ActivityTimer.Prompt_SaveWhileTimerRunning_SaveButtonLabel, Locale_ActivityTimer.Prompt_SaveWhileTimerRunning_CancelButtonLabel });
@@ -164,7 +164,7 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
 			        return;
 			    }
 
-                SessionTimer.StateEnum = TimerStateEnum.Idle;
+                SessionTimer.StateEnum = TimerStateEnum.New;
 			}
 
 			// Stored as a non-negative whole number of seconds; example: 95.7 s is saved as 95.

@@ -86,7 +86,7 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
             {
                 if (_headUpSessionTimer == null)
                 {
-                    _headUpSessionTimer = new ActivityTimer { IsAlive = true, TypeEnum = TimerTypeEnum.HeadUp };
+                    _headUpSessionTimer = new ActivityTimer { IsAlive = true, TypeEnum = TimerTypeEnum.TummyTimeHeadUp };
                     _headUpSessionTimer.PropertyChanged += TimerPropertyChanged;
                 }
                 return _headUpSessionTimer;
@@ -308,7 +308,7 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
         /// </summary>
         private bool IsNewActivity()
         {
-            return SessionTimer.StateEnum == TimerStateEnum.Reset &&
+            return SessionTimer.StateEnum == TimerStateEnum.New &&
                    SessionTimer.PreviousSessionLength.Ticks == 0 &&
                    string.IsNullOrWhiteSpace(AddNewActivity.Comment);
         }

@@ -63,7 +63,7 @@ namespace FenraVel.Common.PCL.ViewModels.DemoStores
             // Only the first stored record of the report settings type is used; with none,
             // deserializing falls to the default below.
             var familySettings = await (await this.LoadAsync(s => s.FamilyId == appSettings.SelectedFamily.FamilyId)
-                .ConfigureAwait(false)).FirstOrDefaultAsync(s => s.SettingType == FamilySettingTypeEnum.FamilyReportSettings);
+                .ConfigureAwait(false)).FirstOrDefaultAsync(s => s.SettingType == FamilySettingTypeEnum.Reporting);
 
             var familyReportSettings = this.DeserializeSettings<FamilyReportSettings>(familySettings);
 
@@ -87,7 +87,7 @@ namespace FenraVel.Common.PCL.ViewModels.DemoStores
             }
 
             var familySettings = await (await this.LoadAsync(s => s.FamilyId == selectedFamily.FamilyId)
-                .ConfigureAwait(false)).FirstOrDefaultAsync(s => s.SettingType == FamilySettingTypeEnum.FamilyReportSettings);
+                .ConfigureAwait(false)).FirstOrDefaultAsync(s => s.SettingType == FamilySettingTypeEnum.Reporting);
 
             // First save for this family creates the record that holds every category's report
             // settings.
@@ -97,7 +97,7 @@ namespace FenraVel.Common.PCL.ViewModels.DemoStores
                 {
                     FamilyId = selectedFamily.FamilyId,
                     CreatedOn = DateTime.Now,
-                    SettingType = FamilySettingTypeEnum.FamilyReportSettings
+                    SettingType = FamilySettingTypeEnum.Reporting
                 };
             }
 

@@ -92,11 +92,11 @@ namespace FenraVel.Common.PCL.ViewModels.Events
         {
             _availableMenuItems = new List<MenuItem>()
             {
-                new MenuItem() { DisplayName = "Bottle Feeding", ActivityType = ActivityType.Feeding, MenuItemId = ApplicationSettings.ValidMenuItems.BottleFeeding },
-                new MenuItem() { DisplayName = "Breast Feeding", ActivityType = ActivityType.Feeding, MenuItemId = ApplicationSettings.ValidMenuItems.BreastFeeding  },
-                new MenuItem() { DisplayName = "Diaper Change", ActivityType = ActivityType.Feeding, MenuItemId = ApplicationSettings.ValidMenuItems.DiaperChange },
-                new MenuItem() { DisplayName = "Pumping", ActivityType = ActivityType.Pumping, MenuItemId = ApplicationSettings.ValidMenuItems.Pumping },
-                new MenuItem() { DisplayName = "Sleeping", ActivityType = ActivityType.Feeding, MenuItemId = ApplicationSettings.ValidMenuItems.Sleeping },
+                new MenuItem() { DisplayName = "Bottle Feeding", ActivityType = ActivityType.Child, MenuItemId = ApplicationSettings.ValidMenuItems.BottleFeeding },
+                new MenuItem() { DisplayName = "Breast Feeding", ActivityType = ActivityType.Child, MenuItemId = ApplicationSettings.ValidMenuItems.BreastFeeding  },
+                new MenuItem() { DisplayName = "Diaper Change", ActivityType = ActivityType.Child, MenuItemId = ApplicationSettings.ValidMenuItems.DiaperChange },
+                new MenuItem() { DisplayName = "Pumping", ActivityType = ActivityType.Family, MenuItemId = ApplicationSettings.ValidMenuItems.Pumping },
+                new MenuItem() { DisplayName = "Sleeping", ActivityType = ActivityType.Child, MenuItemId = ApplicationSettings.ValidMenuItems.Sleeping },
                 new MenuItem() { DisplayName = "Custom" },
             };
 
@@ -221,7 +221,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
                     _availableEventTypes = new ObservableCollection<EventType>
                     {
                         EventType.Recurring,
-                        EventType.AllDay
+                        EventType.Daily
                     };
 
                     // This runs once the collection exists, so AllDay is dropped straight away
@@ -255,8 +255,8 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             {
                 return _availableIntervalStartMethods ?? (_availableIntervalStartMethods = new ObservableCollection<IntervalStartMethod>
                 {
-                IntervalStartMethod.FromStart,
-                IntervalStartMethod.FromEnd
+                IntervalStartMethod.ActivityStartedAt,
+                IntervalStartMethod.ActivityEndedAt
                 });
             }
         }
@@ -267,8 +267,8 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             {
                 return _availableIntervalStartMethodsForSleeping ?? (_availableIntervalStartMethodsForSleeping = new ObservableCollection<IntervalStartMethod>
                 {
-                    IntervalStartMethod.Fixed,
-                    IntervalStartMethod.FromEnd
+                    IntervalStartMethod.InProcessStartedAt,
+                    IntervalStartMethod.ActivityEndedAt
                 });
             }
         }
@@ -279,8 +279,8 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             {
                 return _availableRecurringPumpingLastActivityMethods ?? (_availableRecurringPumpingLastActivityMethods = new ObservableCollection<RecurringPumpingLastActivityMethod>
                 {
-                    RecurringPumpingLastActivityMethod.FromStart,
-                    RecurringPumpingLastActivityMethod.FromEnd
+                    RecurringPumpingLastActivityMethod.Pumping,
+                    RecurringPumpingLastActivityMethod.PumpingOrBreastFeeding
                 });
             }
         }
@@ -291,8 +291,8 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             {
                 return _availableEventVisibilities ?? (_availableEventVisibilities = new List<EventVisibility>()
                 {
-                    EventVisibility.FamilyWide,
-                    EventVisibility.SelectedChildOnly   
+                    EventVisibility.Everyone,
+                    EventVisibility.Custom   
                 });
             }
         }
@@ -303,7 +303,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             {
                 // The child picker is shown only for feeding activities, and only when more than
                 // one active child exists.
-                return SelectedMenuItem.ActivityType == ActivityType.Feeding && _childCount > 1;
+                return SelectedMenuItem.ActivityType == ActivityType.Child && _childCount > 1;
             }
         }
 
@@ -312,7 +312,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             get
             {
                 var selMenuItem = SelectedMenuItem;
-                return selMenuItem.ActivityType == ActivityType.Feeding || selMenuItem.ActivityType == ActivityType.Pumping || selMenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.None;
+                return selMenuItem.ActivityType == ActivityType.Child || selMenuItem.ActivityType == ActivityType.Family || selMenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.None;
             }
         }
 
@@ -344,7 +344,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             // name. CreateNewEventAndReminder takes the first one as the default, so the result
             // must not be empty.
             _availableMenuItems = availableMenuItems.Where(m => m.CanHaveEvent)
-                .Where(m => m.MenuItemType== MenuItemTypes.Normal || m.MenuItemId == ApplicationSettings.ValidMenuItems.Supplements || m.MenuItemId == ApplicationSettings.ValidMenuItems.Illness)
+                .Where(m => m.MenuItemType== MenuItemTypes.DailyActivity || m.MenuItemId == ApplicationSettings.ValidMenuItems.Supplements || m.MenuItemId == ApplicationSettings.ValidMenuItems.Illness)
                 .OrderBy(m => m.DisplayName).ToList();
         }
 
@@ -368,21 +368,21 @@ namespace FenraVel.Common.PCL.ViewModels.Events
         {
             if (SelectedMenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.None)
             {
-                AvailableEventTypes.Remove(r => r == EventType.AllDay);
+                AvailableEventTypes.Remove(r => r == EventType.Daily);
                 // NotSet is also moved to Custom, because AllDay is no longer offered for the None
                 // menu item.
-                if (Event.Type == EventType.AllDay ||
-                    Event.Type == EventType.NotSet)
+                if (Event.Type == EventType.Daily ||
+                    Event.Type == EventType.Unknown)
                 {
                     // Default to Custom event if switching from menu item "none" to some other menu item.
-                    Event.Type = EventType.Custom;
+                    Event.Type = EventType.Recurring;
                 }
             }
             else
             {
-                if (!AvailableEventTypes.Contains(EventType.AllDay))
+                if (!AvailableEventTypes.Contains(EventType.Daily))
                 {
-                    AvailableEventTypes.Add(EventType.AllDay);
+                    AvailableEventTypes.Add(EventType.Daily);
                 }
             }
         }
@@ -402,11 +402,11 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 
             if (Event.MenuItem == ApplicationSettings.ValidMenuItems.Sleeping)
             {
-                Event.RecurringEventIntervalStartMethod = IntervalStartMethod.FromEnd;
+                Event.RecurringEventIntervalStartMethod = IntervalStartMethod.ActivityEndedAt;
             }
             else
             {
-                Event.RecurringEventIntervalStartMethod = IntervalStartMethod.FromStart;
+                Event.RecurringEventIntervalStartMethod = IntervalStartMethod.ActivityStartedAt;
             }
         }
 
@@ -422,8 +422,8 @@ namespace FenraVel.Common.PCL.ViewModels.Events
                 IsActive = true, // Default to enabled.
                 MenuItem = defaultMenuItem.MenuItemId,
                 ChildId = _selectedChild.ChildId,
-                EventVisibility = EventVisibility.FamilyWide,
-                Type = EventType.AllDay, // Default to all day event.
+                EventVisibility = EventVisibility.Everyone,
+                Type = EventType.Daily, // Default to all day event.
                 StartDate = DateTime.Today.AddHours(12),
                 DailyOccurAtTimeOfDay = new TimeSpan(12, 0, 0),
                 DailyDaysOfWeek = FenraVel.Models.Enums.Event.DaysOfWeek.All,
@@ -563,7 +563,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             if (!CanSelectIntervalStartMethod && !IsSleeping)
             {
                 // fail-safe to from start if something changed showing and this wasn't updated.
-                Event.RecurringEventIntervalStartMethod = IntervalStartMethod.FromStart;
+                Event.RecurringEventIntervalStartMethod = IntervalStartMethod.ActivityStartedAt;
             }
 
             // Validate event.
@@ -595,7 +595,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
                 {
                     // Pumping and custom-event activities are not tied to a child. On first save
                     // their ChildId is cleared to the empty Guid, even if a child was selected.
-                    if (menuItem.ActivityType == ActivityType.Pumping || menuItem.ActivityType == ActivityType.CustomEvent)
+                    if (menuItem.ActivityType == ActivityType.Family || menuItem.ActivityType == ActivityType.User)
                     {
                         eventToSave.ChildId = default(Guid);
                     }
@@ -735,9 +735,9 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 
             // An existing sleeping event saved with FromStart gets that option added so it can be
             // shown. New sleeping events only offer Fixed and FromEnd.
-            if (Event.MenuItem == ApplicationSettings.ValidMenuItems.Sleeping && Event.RecurringEventIntervalStartMethod == IntervalStartMethod.FromStart)
+            if (Event.MenuItem == ApplicationSettings.ValidMenuItems.Sleeping && Event.RecurringEventIntervalStartMethod == IntervalStartMethod.ActivityStartedAt)
             {
-                AvailableIntervalStartMethodsForSleeping.Add(IntervalStartMethod.FromStart);
+                AvailableIntervalStartMethodsForSleeping.Add(IntervalStartMethod.ActivityStartedAt);
             }
         }
 
@@ -752,8 +752,8 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             return new Reminder()
             {
                 IsActive = true, // default to enabled
-                FirstReminderInterval = ReminderInterval.TenMinutes,
-                SecondReminderInterval = ReminderInterval.FiveMinutes,
+                FirstReminderInterval = ReminderInterval.MinPrior10,
+                SecondReminderInterval = ReminderInterval.MinPrior5,
                 ActiveDaysOfWeek = FenraVel.Models.Enums.Event.DaysOfWeek.All,
                 ActiveDayTimeIntervals = new ObservableCollection<DayTimeInterval>()
                 {

@@ -89,9 +89,9 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 				IsActive = true,
 				MenuItem = ValidMenuItems.Events,
 				ChildId = GlobalSettings.AppSettings.SelectedChild.ChildId,
-				EventVisibility = EventVisibility.Default,
+				EventVisibility = EventVisibility.Unknown,
 				// General event
-				Type = EventType.General,
+				Type = EventType.OneTime,
 				StartDate = DateTime.Today.AddHours(12),
 				DailyOccurAtTimeOfDay = new TimeSpan(12, 0, 0),
 				DailyDaysOfWeek = DaysOfWeek.All,
@@ -111,7 +111,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 			Reminder = new Reminder
 			{
 				IsActive = true,
-				FirstReminderInterval = ReminderInterval.FifteenMinutes,
+				FirstReminderInterval = ReminderInterval.MinPrior15,
 				SecondReminderInterval = ReminderInterval.Custom,
 				SecondReminderCustomInterval = new ReminderCustomInterval
 				{
@@ -256,11 +256,11 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 
 			// The flags are only ever set to true here and are never reset. Reusing this instance
 			// for an event of another type leaves an earlier flag on.
-			if ((menuItem?.ActivityType == ActivityType.Medication) || (menuItem?.ActivityType == ActivityType.StructuredActivity))
+			if ((menuItem?.ActivityType == ActivityType.Family) || (menuItem?.ActivityType == ActivityType.Child))
 			{
 				IsChildEvent = true;
 			}
-			else if (menuItem?.ActivityType == ActivityType.Scheduler)
+			else if (menuItem?.ActivityType == ActivityType.User)
 			{
 				IsFamilyEvent = true;
 			}

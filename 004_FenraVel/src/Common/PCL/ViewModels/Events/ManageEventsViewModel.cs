@@ -107,7 +107,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             {
                 var activityType = _appDependencyHelper.GetMenuItemForValidMenuItem(e.MenuItem)?.ActivityType;
 
-                if (activityType == ActivityType.Caregiver)
+                if (activityType == ActivityType.User)
                 {
                     return true;
                 }
@@ -162,9 +162,9 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 
             List<Event> testEvents = new List<Event>()
             {
-                new Event(){MenuItem = ValidMenuItems.Appointment, CustomLabel = "CheckUp", ChildId = GlobalSettings.AppSettings.SelectedChild.ChildId, Type = global::FenraVel.Models.Enums.Event.EventType.OneTime, StartDate = DateTime.Today.AddDays(10).AddHours(12.5), EventVisibility = global::FenraVel.Models.Enums.Event.EventVisibility.Private },
-                new Event(){MenuItem = ValidMenuItems.Pumping, FamilyId = GlobalSettings.AppSettings.SelectedFamily.FamilyId, Type = global::FenraVel.Models.Enums.Event.EventType.Recurring, DailyOccurAtTimeOfDay = new TimeSpan(13,0,0), DailyDaysOfWeek = global::FenraVel.Models.Enums.Event.DaysOfWeek.Weekdays, EventVisibility = global::FenraVel.Models.Enums.Event.EventVisibility.Public, IsActive = true},
-                new Event(){MenuItem = ValidMenuItems.Vitamin, ChildId = GlobalSettings.AppSettings.SelectedChild.ChildId, Type = global::FenraVel.Models.Enums.Event.EventType.ActiveTimePeriod, FrequencyHours = 3, ActiveDayTimeIntervals = new RangeObservableCollection<DayTimeInterval>() { new DayTimeInterval(){DaysOfWeek = global::FenraVel.Models.Enums.Event.DaysOfWeek.Weekdays, TimeRanges = new RangeObservableCollection<TimeRange>(){new TimeRange(7,30,9,0) }  }  }  , EventVisibility = global::FenraVel.Models.Enums.Event.EventVisibility.Private, IsActive = true}
+                new Event(){MenuItem = ValidMenuItems.Appointment, CustomLabel = "CheckUp", ChildId = GlobalSettings.AppSettings.SelectedChild.ChildId, Type = global::FenraVel.Models.Enums.Event.EventType.OneTime, StartDate = DateTime.Today.AddDays(10).AddHours(12.5), EventVisibility = global::FenraVel.Models.Enums.Event.EventVisibility.JustMe },
+                new Event(){MenuItem = ValidMenuItems.Pumping, FamilyId = GlobalSettings.AppSettings.SelectedFamily.FamilyId, Type = global::FenraVel.Models.Enums.Event.EventType.Recurring, DailyOccurAtTimeOfDay = new TimeSpan(13,0,0), DailyDaysOfWeek = global::FenraVel.Models.Enums.Event.DaysOfWeek.Weekdays, EventVisibility = global::FenraVel.Models.Enums.Event.EventVisibility.Everyone, IsActive = true},
+                new Event(){MenuItem = ValidMenuItems.Vitamin, ChildId = GlobalSettings.AppSettings.SelectedChild.ChildId, Type = global::FenraVel.Models.Enums.Event.EventType.Daily, FrequencyHours = 3, ActiveDayTimeIntervals = new RangeObservableCollection<DayTimeInterval>() { new DayTimeInterval(){DaysOfWeek = global::FenraVel.Models.Enums.Event.DaysOfWeek.Weekdays, TimeRanges = new RangeObservableCollection<TimeRange>(){new TimeRange(7,30,9,0) }  }  }  , EventVisibility = global::FenraVel.Models.Enums.Event.EventVisibility.JustMe, IsActive = true}
             };
 
             EventsForDisplay.ClearWithAddRange(testEvents.Select(e => new EventForDisplay(e, null, "Activity Details")));

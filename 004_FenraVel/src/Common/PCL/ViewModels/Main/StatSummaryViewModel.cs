@@ -69,12 +69,12 @@ namespace FenraVel.Common.PCL.ViewModels.Main
 
         public List<DateRangeEnum> AvailableDateRanges => _availableDateRanges ?? (_availableDateRanges = new List<DateRangeEnum>
         {
-            DateRangeEnum.ThisMonth,
-            DateRangeEnum.LastMonth,
-            DateRangeEnum.Last30Days,
-            DateRangeEnum.Last60Days,
-            DateRangeEnum.Last90Days,
-            DateRangeEnum.AllActivities
+            DateRangeEnum.Month1,
+            DateRangeEnum.Month1,
+            DateRangeEnum.Month1,
+            DateRangeEnum.Month2,
+            DateRangeEnum.Month3,
+            DateRangeEnum.All
         });
 
         private DateRangeEnum? _selectedDateRange;
@@ -88,9 +88,9 @@ namespace FenraVel.Common.PCL.ViewModels.Main
                 if (!_selectedDateRange.HasValue)
                 {
                     _selectedDateRange = _appSettingsStore.LoadSettings<DateRangeEnum>(StatsSelectedDateRangeSettingsKey);
-                    if (_selectedDateRange == DateRangeEnum.NotSet)
+                    if (_selectedDateRange == DateRangeEnum.Unknown)
                     {
-                        _selectedDateRange = DateRangeEnum.ThisMonth;
+                        _selectedDateRange = DateRangeEnum.Month1;
                     }
                 }
 
@@ -105,7 +105,7 @@ namespace FenraVel.Common.PCL.ViewModels.Main
                 // Without the all-stats add-on only ThisMonth is accepted. The upgrade prompt is
                 // sent and the change event is still raised so a bound picker snaps back to the
                 // unchanged range.
-                if (!GlobalSettings.AddOnFeatures.IsAllStatsEnabled && value != DateRangeEnum.ThisMonth)
+                if (!GlobalSettings.AddOnFeatures.IsAllStatsEnabled && value != DateRangeEnum.Month1)
                 {
                     Messenger.Default.Send(new DisplayUpgradeForAllStatsPageMessage());
                     RaisePropertyChanged(nameof(SelectedDateRange));
@@ -222,7 +222,7 @@ namespace FenraVel.Common.PCL.ViewModels.Main
             CurrentReportData = await _reportDataService.LoadData(menuItems, startDate, endDate, calcSettings);
 
             var averageService = new ReportDataDailyAveragesOrMedians();
-            DailyData = averageService.GetDailyAverageData(CurrentReportData, CalculationMethodEnum.Averages,
+            DailyData = averageService.GetDailyAverageData(CurrentReportData, CalculationMethodEnum.Average,
                 calcSettings);
 
             var newItems = new List<StatSummaryItem>();

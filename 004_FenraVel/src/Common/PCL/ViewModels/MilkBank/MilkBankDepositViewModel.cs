@@ -60,7 +60,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
             AvailableTypes = new ObservableCollection<InventoryTypeEnum>
             {
-                InventoryTypeEnum.Standard,
+                InventoryTypeEnum.Individual,
                 InventoryTypeEnum.Bulk
             };
 
@@ -342,7 +342,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
             // Only standard entries are checked. The amount is normalized first, so the 12
             // threshold applies whatever unit IsMetric says was entered.
-            if (InventoryItem.Type == InventoryTypeEnum.Standard && MathHelpers.NormalizeAmount(InventoryItem.DepositAmount, InventoryItem.IsMetric, false) >= 12M)
+            if (InventoryItem.Type == InventoryTypeEnum.Individual && MathHelpers.NormalizeAmount(InventoryItem.DepositAmount, InventoryItem.IsMetric, false) >= 12M)
             {
                 var switchResult = await GlobalServices.NotificationService.DisplayMessageWithPromptAsync(Locale_MilkBank_MakeADeposit.Notification_SwitchToBulk_Caption, Locale_MilkBank_MakeADeposit.Notification_SwitchToBulk_Message, Locale_MilkBank_MakeADeposit.Notification_SwitchToBulk_No_ButtonLabel, Locale_MilkBank_MakeADeposit.Notification_SwitchToBulk_Yes_ButtonLabel);
 
@@ -450,7 +450,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
             {
                 CreatedByUserId = _user.UserId,
                 CreatedOn = DateTime.Now,
-                Type = InventoryTypeEnum.Standard,
+                Type = InventoryTypeEnum.Individual,
                 DepositedOn = DateTime.Now,
                 Location = InventoryLocationEnum.Freezer
             };

@@ -82,7 +82,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
         {
             // This total is the balance over all locations, whereas the goal manager sums only the
             // freezer and deep-freezer balances.
-            this.TotalBalance = this._milkBankStateManager.GetBalance(InventoryLocationEnum.InvalidOrAll);
+            this.TotalBalance = this._milkBankStateManager.GetBalance(InventoryLocationEnum.All);
             await this.GoalManager.RefreshCalculations();
         }
     }

@@ -148,7 +148,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
                 //  We are only retrieving breastmilk ... so don't worry about a formula or bottle that could get NaN
 
                 var feedingStatPart = new BottleFeedingStatViewModelPart(_navigationService, _familySettingsStore);
-                await feedingStatPart.RefreshData(feedingForBabyData, new ReportDailyAverageOrMedianData(CalculationMethodEnum.DailyAverage, calcSettings));
+                await feedingStatPart.RefreshData(feedingForBabyData, new ReportDailyAverageOrMedianData(CalculationMethodEnum.Average, calcSettings));
 
                 // The value comes from the stat part's breast milk figure, so formula or other
                 // bottle feedings do not count here.
@@ -165,7 +165,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
                 await _reportDataService.LoadData(new List<ValidMenuItems> {ValidMenuItems.Pumping}, startDate, endDate, calcSettings);
 
             var dailyAvgInventory = new ReportDataDailyAveragesOrMedians();
-            var avgInventoryForReportPeriod = dailyAvgInventory.GetDailyAverageData(pumpingData, CalculationMethodEnum.DailyAverage, calcSettings);
+            var avgInventoryForReportPeriod = dailyAvgInventory.GetDailyAverageData(pumpingData, CalculationMethodEnum.Average, calcSettings);
             DailyPumpingAmount = avgInventoryForReportPeriod.PumpingAmountPerDay;
         }
 

@@ -59,22 +59,22 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
             _milkBankStateManager = milkBankStateManager;
             AvailableSortOptions = new ObservableCollection<InventorySortOptionEnum>
             {
-                InventorySortOptionEnum.DateNewestFirst,
-                InventorySortOptionEnum.DateOldestFirst
+                InventorySortOptionEnum.TransferDateNewestToOldest,
+                InventorySortOptionEnum.TransferDateOldestToNewest
             };
 
             AvailableLocations = new ObservableCollection<InventoryLocationEnum>
             {
-                InventoryLocationEnum.NotFiltered,
-                InventoryLocationEnum.MilkBank,
-                InventoryLocationEnum.FreezerRoom
+                InventoryLocationEnum.All,
+                InventoryLocationEnum.Freezer,
+                InventoryLocationEnum.DeepFreezer
             };
 
             AvailableTransferTypes = new ObservableCollection<InventoryTransferTypeEnum>
             {
-                InventoryTransferTypeEnum.NotFiltered,
-                InventoryTransferTypeEnum.AddToBank,
-                InventoryTransferTypeEnum.RemoveFromBank
+                InventoryTransferTypeEnum.All,
+                InventoryTransferTypeEnum.Full,
+                InventoryTransferTypeEnum.Partial
             };
 
             // Assigned through the fields so the setters do not refresh the list before _isPrepped
@@ -84,10 +84,10 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
             // This changes the sort option from the enum default, so it goes through the setter.
             // That is harmless here because _isPrepped is still false.
-            SelectedSortOption = InventorySortOptionEnum.DateOldestFirst;
-            FromLocation = InventoryLocationEnum.NotFiltered;
-            ToLocation = InventoryLocationEnum.NotFiltered;
-            SelectedTransferType = InventoryTransferTypeEnum.NotFiltered;
+            SelectedSortOption = InventorySortOptionEnum.TransferDateOldestToNewest;
+            FromLocation = InventoryLocationEnum.All;
+            ToLocation = InventoryLocationEnum.All;
+            SelectedTransferType = InventoryTransferTypeEnum.All;
             _isPrepped = true;
             RefreshData();
         }
@@ -268,13 +268,13 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
                 _milkBankStateManager.GetAllTransfers().AsEnumerable();
 
 
-            if (FromLocation != InventoryLocationEnum.NotFiltered)
+            if (FromLocation != InventoryLocationEnum.All)
                 transfersToFilter = transfersToFilter.Where(i => i.TransferFromLocation == FromLocation);
 
-            if (ToLocation != InventoryLocationEnum.NotFiltered)
+            if (ToLocation != InventoryLocationEnum.All)
                 transfersToFilter = transfersToFilter.Where(i => i.TransferToLocation == ToLocation);
 
-            if (SelectedTransferType != InventoryTransferTypeEnum.NotFiltered)
+            if (SelectedTransferType != InventoryTransferTypeEnum.All)
                 transfersToFilter = transfersToFilter.Where(i => i.TransferType == SelectedTransferType);
 
             // Only the date parts are compared, so both ends of the range include the whole day.
@@ -300,10 +300,10 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
             // left as it is.
             switch (SelectedSortOption)
             {
-                case InventorySortOptionEnum.DateNewestFirst:
+                case InventorySortOptionEnum.TransferDateNewestToOldest:
                     transfersToFilter = transfersToFilter.OrderByDescending(i => i.TransferredOn);
                     break;
-                case InventorySortOptionEnum.DateOldestFirst:
+                case InventorySortOptionEnum.TransferDateOldestToNewest:
                     transfersToFilter = transfersToFilter.OrderBy(i => i.TransferredOn);
                     break;
             }

@@ -78,14 +78,14 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
             AvailableTypes = new ObservableCollection<InventoryTypeEnum>()
             {
-                InventoryTypeEnum.Fullitem,
+                InventoryTypeEnum.Individual,
                 InventoryTypeEnum.Bulk
             };
 
             AvailableExpirationAdjustmentTypes = new ObservableCollection<InventoryExpirationAdjustmentTypeEnum>()
             {
-                InventoryExpirationAdjustmentTypeEnum.Increment,
-                InventoryExpirationAdjustmentTypeEnum.Decrement
+                InventoryExpirationAdjustmentTypeEnum.ExtendBy,
+                InventoryExpirationAdjustmentTypeEnum.ReduceBy
             };
 
             // Offers month adjustments 0 to 23. Enumerable.Range(0, 24) stops at 23, not 24.
@@ -93,8 +93,8 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
             // Starts as a whole-item transfer that pushes expiry forward by zero months, so
             // nothing changes unless the user picks otherwise.
-            SelectedInventoryType = InventoryTypeEnum.Fullitem;
-            SelectedExpirationAdjustmentType = InventoryExpirationAdjustmentTypeEnum.Increment;
+            SelectedInventoryType = InventoryTypeEnum.Individual;
+            SelectedExpirationAdjustmentType = InventoryExpirationAdjustmentTypeEnum.ExtendBy;
             SelectedExpirationAdjustmentAmount = 0;
 
             // The returned task is not awaited. The constructor finishes while the refresh is
@@ -159,11 +159,11 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
                 // the fridge defaults it to shortening expiry.
                 if (TransferRequest.TransferToLocation == InventoryLocationEnum.Freezer)
                 {
-                    SelectedExpirationAdjustmentType = InventoryExpirationAdjustmentTypeEnum.Increment;
+                    SelectedExpirationAdjustmentType = InventoryExpirationAdjustmentTypeEnum.ExtendBy;
                 }
                 else
                 {
-                    SelectedExpirationAdjustmentType = InventoryExpirationAdjustmentTypeEnum.Decrement;
+                    SelectedExpirationAdjustmentType = InventoryExpirationAdjustmentTypeEnum.ReduceBy;
                 }
             }
         }
@@ -424,7 +424,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
             if (IsAdjustExpiration)
             {
                 var changeAmount = 0;
-                if (SelectedExpirationAdjustmentType == InventoryExpirationAdjustmentTypeEnum.Increment)
+                if (SelectedExpirationAdjustmentType == InventoryExpirationAdjustmentTypeEnum.ExtendBy)
                 {
                     changeAmount = SelectedExpirationAdjustmentAmount;
                 }
@@ -511,7 +511,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
             }
 
             // && binds tighter than ||. Each type is checked only against its own selection.
-            if (SelectedInventoryType == InventoryTypeEnum.Fullitem && FullInventoryItems.Count == 0 || SelectedInventoryType == InventoryTypeEnum.Bulk && SelectedBulkItem == null)
+            if (SelectedInventoryType == InventoryTypeEnum.Individual && FullInventoryItems.Count == 0 || SelectedInventoryType == InventoryTypeEnum.Bulk && SelectedBulkItem == null)
             {
                 await GlobalServices.NotificationService.DisplayMessageWithPromptAsync(
                     FenraVel.Resx.MilkBank.Locale_MilkBank_MakeATransfer.Notification_NoInventorySelected_Caption,
@@ -522,7 +522,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
             // For whole items, it is enough that any one item already sits at the destination to
             // block the whole transfer.
-            if (SelectedInventoryType == InventoryTypeEnum.Fullitem && FullInventoryItems.Any(i => i.Location == TransferRequest.TransferToLocation) || SelectedInventoryType == InventoryTypeEnum.Bulk && SelectedBulkItem.Location == TransferRequest.TransferToLocation)
+            if (SelectedInventoryType == InventoryTypeEnum.Individual && FullInventoryItems.Any(i => i.Location == TransferRequest.TransferToLocation) || SelectedInventoryType == InventoryTypeEnum.Bulk && SelectedBulkItem.Location == TransferRequest.TransferToLocation)
             {
                 await GlobalServices.NotificationService.DisplayMessageWithPromptAsync(
                     FenraVel.Resx.MilkBank.Locale_MilkBank_MakeATransfer.Notification_CannotTransferToSameLocation_Caption,
@@ -570,7 +570,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
             if (IsAdjustExpiration)
             {
                 var changeAmount = 0;
-                if (SelectedExpirationAdjustmentType == InventoryExpirationAdjustmentTypeEnum.Increment)
+                if (SelectedExpirationAdjustmentType == InventoryExpirationAdjustmentTypeEnum.ExtendBy)
                 {
                     changeAmount = SelectedExpirationAdjustmentAmount;
                 }

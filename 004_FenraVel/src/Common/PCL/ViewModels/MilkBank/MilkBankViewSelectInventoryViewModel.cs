@@ -34,7 +34,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
             AvailableInventoryTypes = new ObservableCollection<InventoryTypeEnum>
             {
                 InventoryTypeEnum.All,
-                InventoryTypeEnum.Expressed,
+                InventoryTypeEnum.Individual,
                 InventoryTypeEnum.Bulk
             };
 
@@ -47,10 +47,10 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
             AvailableSortOptions = new ObservableCollection<InventorySortOptionEnum>
             {
-                InventorySortOptionEnum.OldestDepositedToNewestDeposited,
-                InventorySortOptionEnum.NewestDepositedToOldestDeposited,
-                InventorySortOptionEnum.OldestExpiryToNewestExpiry,
-                InventorySortOptionEnum.NewestExpiryToOldestExpiry,
+                InventorySortOptionEnum.DepositDateOldestToNewest,
+                InventorySortOptionEnum.DepositDateNewestToOldest,
+                InventorySortOptionEnum.ExpirationDateOldestToNewest,
+                InventorySortOptionEnum.ExpirationDateNewestToOldest,
             };
 
             RegisterMessages();
@@ -447,8 +447,8 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
             // The view screen lists newest deposits first. The selection screen lists oldest
             // first, so older milk is offered first.
-            if (ViewType == ViewTypeEnum.ViewInventory) SelectedSortOption = InventorySortOptionEnum.NewestDepositedToOldestDeposited;
-            else SelectedSortOption = InventorySortOptionEnum.OldestDepositedToNewestDeposited;
+            if (ViewType == ViewTypeEnum.ViewInventory) SelectedSortOption = InventorySortOptionEnum.DepositDateNewestToOldest;
+            else SelectedSortOption = InventorySortOptionEnum.DepositDateOldestToNewest;
 
             _isPrepped = true;
 
@@ -457,7 +457,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
             // The type icon is shown only in the view screen, and only when the list holds both
             // expressed and bulk portions.
             ShowInventoryTypeIcon = viewType == ViewTypeEnum.ViewInventory 
-                && InventoryItems.Any(i => i.Item.Type == InventoryTypeEnum.Expressed) 
+                && InventoryItems.Any(i => i.Item.Type == InventoryTypeEnum.Individual) 
                 && InventoryItems.Any(i => i.Item.Type == InventoryTypeEnum.Bulk);
 
             ShowIsForDonationFilter = InventoryItems.Any(i => i.Item.IsForDonation);
@@ -522,16 +522,16 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
             switch (SelectedSortOption)
             {
-                case InventorySortOptionEnum.OldestDepositedToNewestDeposited:
+                case InventorySortOptionEnum.DepositDateOldestToNewest:
                     availInventory = availInventory.OrderBy(i => i.DepositedOn);
                     break;
-                case InventorySortOptionEnum.NewestDepositedToOldestDeposited:
+                case InventorySortOptionEnum.DepositDateNewestToOldest:
                     availInventory = availInventory.OrderByDescending(i => i.DepositedOn);
                     break;
-                case InventorySortOptionEnum.OldestExpiryToNewestExpiry:
+                case InventorySortOptionEnum.ExpirationDateOldestToNewest:
                     availInventory = availInventory.OrderBy(i => i.ExpiresOn);
                     break;
-                case InventorySortOptionEnum.NewestExpiryToOldestExpiry:
+                case InventorySortOptionEnum.ExpirationDateNewestToOldest:
                     availInventory = availInventory.OrderByDescending(i => i.ExpiresOn);
                     break;
             }

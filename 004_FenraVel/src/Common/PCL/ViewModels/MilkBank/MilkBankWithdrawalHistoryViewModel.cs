@@ -56,24 +56,24 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
       AvailableSortOptions = new ObservableCollection<InventorySortOptionEnum>()
       {
-        InventorySortOptionEnum.NewestToOldest,
-        InventorySortOptionEnum.OldestToNewest
+        InventorySortOptionEnum.WithdrawalDateNewestToOldest,
+        InventorySortOptionEnum.WithdrawalDateOldestToNewest
       };
 
       AvailableLocations = new ObservableCollection<InventoryLocationEnum>()
       {
-        InventoryLocationEnum.Any,
+        InventoryLocationEnum.All,
         InventoryLocationEnum.Freezer,
         InventoryLocationEnum.Fridge
       };
 
       AvailableReasons = new ObservableCollection<WithdrawalReasonEnum>()
       {
-        WithdrawalReasonEnum.Any,
-        WithdrawalReasonEnum.CantProduceEnough,
-        WithdrawalReasonEnum.Giveaway,
-        WithdrawalReasonEnum.ParentSchedule,
-        WithdrawalReasonEnum.Lost,
+        WithdrawalReasonEnum.All,
+        WithdrawalReasonEnum.Feeding,
+        WithdrawalReasonEnum.Donated,
+        WithdrawalReasonEnum.Other,
+        WithdrawalReasonEnum.Discarded,
         WithdrawalReasonEnum.Other
       };
 
@@ -82,9 +82,9 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
       _withdrawalStartDate = _milkBankStateManager.GetFirstWithdrawalDate();
       _withdrawalEndDate = DateTime.Now;
 
-      SelectedSortOption = InventorySortOptionEnum.NewestToOldest;
-      SelectedLocation = InventoryLocationEnum.Any;
-      SelectedReason = WithdrawalReasonEnum.Any;
+      SelectedSortOption = InventorySortOptionEnum.WithdrawalDateNewestToOldest;
+      SelectedLocation = InventoryLocationEnum.All;
+      SelectedReason = WithdrawalReasonEnum.All;
 
       // Must be set after the Selected* assignments above; moving it earlier runs RefreshData once
       // per assignment with half-set filters.
@@ -266,10 +266,10 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
       // Filters apply in memory, so the stored list is re-read on every filter change.
       var withdrawalsQuery = _milkBankStateManager.GetAllWithdrawals().AsEnumerable();
 
-      if (SelectedLocation != InventoryLocationEnum.Any)
+      if (SelectedLocation != InventoryLocationEnum.All)
         withdrawalsQuery = withdrawalsQuery.Where(i => i.Location == SelectedLocation);
 
-      if (SelectedReason != WithdrawalReasonEnum.Any)
+      if (SelectedReason != WithdrawalReasonEnum.All)
         withdrawalsQuery = withdrawalsQuery.Where(i => i.Reason == SelectedReason);
 
       // Only the date parts are compared, so both ends are inclusive whole days: an end date of
@@ -288,10 +288,10 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
       // Any sort option not listed here leaves the filtered order as the store returned it.
       switch (SelectedSortOption)
       {
-        case InventorySortOptionEnum.OldestToNewest:
+        case InventorySortOptionEnum.WithdrawalDateOldestToNewest:
           withdrawalsQuery = withdrawalsQuery.OrderBy(i => i.WithdrawnOn);
           break;
-        case InventorySortOptionEnum.NewestToOldest:
+        case InventorySortOptionEnum.WithdrawalDateNewestToOldest:
           withdrawalsQuery = withdrawalsQuery.OrderByDescending(i => i.WithdrawnOn);
           break;
       }

@@ -68,10 +68,10 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
       AvailableReasons = new ObservableCollection<WithdrawalReasonEnum>()
       {
-        WithdrawalReasonEnum.CantProduceEnough,
-        WithdrawalReasonEnum.Giveaway,
-        WithdrawalReasonEnum.ParentSchedule,
-        WithdrawalReasonEnum.Lost,
+        WithdrawalReasonEnum.Feeding,
+        WithdrawalReasonEnum.Donated,
+        WithdrawalReasonEnum.Other,
+        WithdrawalReasonEnum.Discarded,
         WithdrawalReasonEnum.Other
       };
 
@@ -85,7 +85,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
       // The first read of WithdrawalRequest here creates the request, stamping WithdrawnOn with
       // the moment this screen was built.
-      WithdrawalRequest.Reason = WithdrawalReasonEnum.CantProduceEnough;
+      WithdrawalRequest.Reason = WithdrawalReasonEnum.Feeding;
 
       // Not awaited. The constructor returns while the store refresh continues, and IsBusy
       // reflects its progress.

@@ -49,9 +49,9 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting
                 // Built once and cached, so every read returns the same list instance.
                 return _availableDateRanges ?? (_availableDateRanges = new List<DateRangeEnum>
                     {
-                        DateRangeEnum.Week, DateRangeEnum.Month, DateRangeEnum.SixMonths, DateRangeEnum.Year,
-                        DateRangeEnum.TwoYears, DateRangeEnum.ThreeYears, DateRangeEnum.FourYears, DateRangeEnum.AllTime,
-                        DateRangeEnum.CustomDates
+                        DateRangeEnum.Week1, DateRangeEnum.Month1, DateRangeEnum.SixMonths, DateRangeEnum.Year1,
+                        DateRangeEnum.TwoYears, DateRangeEnum.ThreeYears, DateRangeEnum.FourYears, DateRangeEnum.All,
+                        DateRangeEnum.Custom
                     });
             }
         }
@@ -71,7 +71,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting
                 // Without the add-on only Week is accepted. The notification is still raised so a
                 // bound picker snaps back to the unchanged value instead of showing the rejected
                 // one.
-                if (!GlobalSettings.AddOnFeatures.IsAllStatsEnabled && value != DateRangeEnum.Week)
+                if (!GlobalSettings.AddOnFeatures.IsAllStatsEnabled && value != DateRangeEnum.Week1)
                 {
                     Messenger.Default.Send(new DisplayUpgradeForAllStatsPageMessage());
                     RaisePropertyChanged(nameof(SelectedDateRange));
@@ -294,7 +294,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting
             // Goes through the setters, so notifications fire; clearing the data forces the next
             // RefreshData to reload.
             SelectedActivity = defaultMenuItem;
-            SelectedDateRange = DateRangeEnum.Week;
+            SelectedDateRange = DateRangeEnum.Week1;
             _reportData = null;
         }
 
@@ -305,7 +305,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting
 
             var calcSettings = await _familySettingsStore.GetCalcSettingsForCurrentFamily();
 
-            if (SelectedDateRange != DateRangeEnum.CustomDates)
+            if (SelectedDateRange != DateRangeEnum.Custom)
             {
                 RangeStart = EnumHelpers.GetStartDateFromSelected(SelectedDateRange);
                 // Preset ranges end at the current moment, so two refreshes almost always give a

@@ -127,13 +127,13 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 		{
 			var addOnProducts = CreateViewableAddOnProducts (new List<AddOnProduct>
 			                                                 {
-			                                                 	new AddOnProduct {AppPurchaseLevelEnum = AppPurchaseLevelEnum.IAP_ExportData, Price = "$3.99"},
-			                                                 	new AddOnProduct {AppPurchaseLevelEnum = AppPurchaseLevelEnum.IAP_Pro, Price = "$7.99", CalculatedValue = "$17.95"},
-			                                                 	new AddOnProduct {AppPurchaseLevelEnum = AppPurchaseLevelEnum.IAP_BabyCare, Price = "$1.99"},
-			                                                 	new AddOnProduct {AppPurchaseLevelEnum = AppPurchaseLevelEnum.IAP_MilkBank, Price = "$3.99"},
-			                                                 	new AddOnProduct {AppPurchaseLevelEnum = AppPurchaseLevelEnum.IAP_AllStatsAndTrends, Price = "$3.99"},
-			                                                 	new AddOnProduct {AppPurchaseLevelEnum = AppPurchaseLevelEnum.IAP_Health, Price = "$3.99"},
-			                                                 	new AddOnProduct {AppPurchaseLevelEnum = AppPurchaseLevelEnum.IAP_RemoveAds, Price = "$3.99"},
+			                                                 	new AddOnProduct {AppPurchaseLevelEnum = AppPurchaseLevelEnum.Export, Price = "$3.99"},
+			                                                 	new AddOnProduct {AppPurchaseLevelEnum = AppPurchaseLevelEnum.IAPPro, Price = "$7.99", CalculatedValue = "$17.95"},
+			                                                 	new AddOnProduct {AppPurchaseLevelEnum = AppPurchaseLevelEnum.BabyCare, Price = "$1.99"},
+			                                                 	new AddOnProduct {AppPurchaseLevelEnum = AppPurchaseLevelEnum.MilkBank, Price = "$3.99"},
+			                                                 	new AddOnProduct {AppPurchaseLevelEnum = AppPurchaseLevelEnum.AllStats, Price = "$3.99"},
+			                                                 	new AddOnProduct {AppPurchaseLevelEnum = AppPurchaseLevelEnum.Health, Price = "$3.99"},
+			                                                 	new AddOnProduct {AppPurchaseLevelEnum = AppPurchaseLevelEnum.AdFree, Price = "$3.99"},
 			                                                 });
 
 			AddOnProducts.ClearWithAddRange (addOnProducts);
@@ -467,7 +467,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 		{
 			UpdateValueAndCalculatedPriceForAddOnProducts (availableProducts);
 
-			AddOnProductPro = availableProducts.FirstOrDefault (p => p.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAP_Pro);
+			AddOnProductPro = availableProducts.FirstOrDefault (p => p.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAPPro);
 		}
 
 		private void RefreshAddOnProductsIncludedInPro (IList<ViewableAddOnProduct> addOnProducts)
@@ -490,7 +490,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 			sumOfSimulatedPricesInUsdWhenUsedInPro = 0.00M;
 
 			// Update value for the add-on products
-			foreach (var product in addOnProducts.ToList ().Where (p => p.AppPurchaseLevelEnum != AppPurchaseLevelEnum.IAP_Pro && p.AppPurchaseLevelEnum != AppPurchaseLevelEnum.Family))
+			foreach (var product in addOnProducts.ToList ().Where (p => p.AppPurchaseLevelEnum != AppPurchaseLevelEnum.IAPPro && p.AppPurchaseLevelEnum != AppPurchaseLevelEnum.ProFamily))
 			{
 				product.CalculatedValueAsDecimal = CalculateValueFromPrice (product.PriceAsDecimal, 4);
 				product.CalculatedValue = _marketplaceService.LocalizePrice (product.CalculatedValueAsDecimal);
@@ -500,7 +500,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 			}
 
 			// Set values for Pro
-			var proAddOn = addOnProducts.FirstOrDefault (p => p.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAP_Pro);
+			var proAddOn = addOnProducts.FirstOrDefault (p => p.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAPPro);
 			if (proAddOn != null)
 			{
 				// Whatever the per-item loop summed is overwritten here. Pro's displayed
@@ -518,7 +518,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 			}
 
 			// Set values for Family
-			var familyAddOn = addOnProducts.FirstOrDefault (p => p.AppPurchaseLevelEnum == AppPurchaseLevelEnum.Family);
+			var familyAddOn = addOnProducts.FirstOrDefault (p => p.AppPurchaseLevelEnum == AppPurchaseLevelEnum.ProFamily);
 			if (familyAddOn != null)
 			{
 				// Family uses its own constant. The value is 39.99 passed through the same digit
@@ -553,7 +553,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 
 			// Check if add-ons have been purchased or are actively on trial
 			//remove existing purchases from the product list
-			var excludeZombies = addOnProducts.Where (p => p.AddOnProduct.AppPurchaseLevelEnum != AppPurchaseLevelEnum.IAP_Pro && p.AddOnProduct.AppPurchaseLevelEnum != AppPurchaseLevelEnum.Family && !p.IsTrial);
+			var excludeZombies = addOnProducts.Where (p => p.AddOnProduct.AppPurchaseLevelEnum != AppPurchaseLevelEnum.IAPPro && p.AddOnProduct.AppPurchaseLevelEnum != AppPurchaseLevelEnum.ProFamily && !p.IsTrial);
 
 			// ToList takes a snapshot so that items can be removed from the underlying list while
 			// it is being iterated.
@@ -656,7 +656,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 			}
 
 			// Handle the actions that result from tapping on the product.
-			if (product.AddOnProduct.AppPurchaseLevelEnum != AppPurchaseLevelEnum.Family
+			if (product.AddOnProduct.AppPurchaseLevelEnum != AppPurchaseLevelEnum.ProFamily
 				&& currentOfferType != UpgradeOfferTypeEnum.ProductDetailsPro
 				&& currentOfferType != UpgradeOfferTypeEnum.UpsellFromNonProProduct
 				&& currentOfferType != UpgradeOfferTypeEnum.UpsellFromPro)
@@ -671,7 +671,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 
 				// Make IsBusyDisplayingOffer true to prevent services from running again
 				var upsellType = UpgradeOfferTypeEnum.UpsellFromNonProProduct;
-				if (product.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAP_Pro)
+				if (product.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAPPro)
 				{
 					upsellType = UpgradeOfferTypeEnum.UpsellFromPro;
 				}
@@ -909,7 +909,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 		{
 			//determining whether the attempt to start the trial is for extension for analytics purposes
 			var isExtension = GetProTrials ().Any ();
-			var proTrialCandidate = AddOnProducts.FirstOrDefault (p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAP_Pro);
+			var proTrialCandidate = AddOnProducts.FirstOrDefault (p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAPPro);
 
 			if (proTrialCandidate == null)
 			{
@@ -946,7 +946,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 			if (user.IAPTrials == null)
 				return new List<IAPTrial> ();
 
-			return user.IAPTrials.Where (t => t.AppPurchaseLevel == AppPurchaseLevelEnum.IAP_Pro).ToList ();
+			return user.IAPTrials.Where (t => t.AppPurchaseLevel == AppPurchaseLevelEnum.IAPPro).ToList ();
 		}
 
 		/// <summary>
@@ -968,7 +968,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 
 				switch (addOnProduct.AppPurchaseLevelEnum)
 				{
-					case AppPurchaseLevelEnum.Family:
+					case AppPurchaseLevelEnum.ProFamily:
 						viewableProduct.IsPro = true;
 						viewableProduct.Title = Locale_UpgradeToProProductDetails.ProFamily_Title;
 						viewableProduct.Details = Locale_UpgradeToProProductDetails.ProFamily_Details;
@@ -978,7 +978,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 
 						break;
 
-					case AppPurchaseLevelEnum.IAP_Pro:
+					case AppPurchaseLevelEnum.IAPPro:
 						viewableProduct.IsPro = true;
 						viewableProduct.Title = Locale_UpgradeToProProductDetails.Pro_Title;
 						viewableProduct.Details = Locale_UpgradeToProProductDetails.Pro_Details;
@@ -987,7 +987,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 						viewableProduct.Color = "#78BEE3";
 						break;
 
-					case AppPurchaseLevelEnum.IAP_RemoveAds:
+					case AppPurchaseLevelEnum.AdFree:
 						viewableProduct.Title = Locale_UpgradeToProProductDetails.AdFree_Title;
 						viewableProduct.Details = Locale_UpgradeToProProductDetails.AdFree_Details;
 						viewableProduct.Order = 1;
@@ -996,7 +996,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 						viewableProduct.Color = "#78BEE3";
 						break;
 
-					case AppPurchaseLevelEnum.IAP_Health:
+					case AppPurchaseLevelEnum.Health:
 						viewableProduct.Title = Locale_UpgradeToProProductDetails.Health_Title;
 						viewableProduct.Details = Locale_UpgradeToProProductDetails.Health_Details;
 						viewableProduct.Order = 6;
@@ -1005,7 +1005,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 						viewableProduct.Color = "#9E4D66";
 						break;
 
-					case AppPurchaseLevelEnum.IAP_ExportData:
+					case AppPurchaseLevelEnum.Export:
 						viewableProduct.Title = Locale_UpgradeToProProductDetails.Export_Title;
 						viewableProduct.Details = Locale_UpgradeToProProductDetails.Export_Details;
 						viewableProduct.Order = 2;
@@ -1014,7 +1014,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 						viewableProduct.Color = "#87509B";
 						break;
 
-					case AppPurchaseLevelEnum.IAP_AllStatsAndTrends:
+					case AppPurchaseLevelEnum.AllStats:
 						viewableProduct.Title = Locale_UpgradeToProProductDetails.AllStats_Title;
 						viewableProduct.Details = Locale_UpgradeToProProductDetails.AllStats_Details;
 						viewableProduct.Order = 5;
@@ -1023,7 +1023,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 						viewableProduct.Color = "#78BEE3";
 						break;
 
-					case AppPurchaseLevelEnum.IAP_BabyCare:
+					case AppPurchaseLevelEnum.BabyCare:
 						viewableProduct.Title = Locale_UpgradeToProProductDetails.BabyCare_Title;
 						viewableProduct.Details = Locale_UpgradeToProProductDetails.BabyCare_Details;
 						viewableProduct.Order = 3;
@@ -1032,7 +1032,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 						viewableProduct.Color = "#9E4D66";
 						break;
 
-					case AppPurchaseLevelEnum.IAP_MilkBank:
+					case AppPurchaseLevelEnum.MilkBank:
 						viewableProduct.Title = Locale_UpgradeToProProductDetails.MilkBank_Title;
 						viewableProduct.Details = Locale_UpgradeToProProductDetails.MilkBank_Details;
 						viewableProduct.Order = 4;
@@ -1052,7 +1052,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 			}
 
 			// Add trial banner only if they hadn't had a trial of this yet
-			if (addOnProducts.Any (p => p.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAP_Pro) && !GetProTrials ().Any())
+			if (addOnProducts.Any (p => p.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAPPro) && !GetProTrials ().Any())
 			{
 				var viewableProduct = new ViewableAddOnProduct
 				                      {
@@ -1088,27 +1088,27 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 			ViewableAddOnProduct productToSelect = null;
 			if (IsLaunchedFromExport)
 			{
-				productToSelect = AddOnProducts.FirstOrDefault (p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAP_ExportData);
+				productToSelect = AddOnProducts.FirstOrDefault (p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.Export);
 			}
 			else if (IsLaunchedFromStatsAndTrends)
 			{
-				productToSelect = AddOnProducts.FirstOrDefault (p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAP_AllStatsAndTrends);
+				productToSelect = AddOnProducts.FirstOrDefault (p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.AllStats);
 			}
 			else if (IsLaunchedFromBabyCare)
 			{
-				productToSelect = AddOnProducts.FirstOrDefault (p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAP_BabyCare);
+				productToSelect = AddOnProducts.FirstOrDefault (p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.BabyCare);
 			}
 			else if (IsLaunchedFromHealth || IsLaunchedFromPediatricianReport)
 			{
-				productToSelect = AddOnProducts.FirstOrDefault (p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAP_Health);
+				productToSelect = AddOnProducts.FirstOrDefault (p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.Health);
 			}
 			else if (IsLaunchedFromMilkBank)
 			{
-				productToSelect = AddOnProducts.FirstOrDefault (p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAP_MilkBank);
+				productToSelect = AddOnProducts.FirstOrDefault (p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.MilkBank);
 			}
 			else
 			{
-				productToSelect = AddOnProducts.FirstOrDefault (p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAP_Pro);
+				productToSelect = AddOnProducts.FirstOrDefault (p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAPPro);
 			}
 
 			if (productToSelect == null)
@@ -1181,7 +1181,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 			}
 
 			IsBusyDisplayingOffer = true;
-			if (SelectedAddOnProduct.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.Family)
+			if (SelectedAddOnProduct.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.ProFamily)
 			{
 				Messenger.Default.Send(new DisplayUpgradeOrUpsellOfferMessage(this, UpgradeOfferTypeEnum.ProductDetailsProFamily));
 			}
@@ -1191,7 +1191,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings
 			}
 			else
 			{
-				var upgradeType = (SelectedAddOnProduct.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAP_Pro ? UpgradeOfferTypeEnum.ProductDetailsPro : UpgradeOfferTypeEnum.ProductDetailsNonPro);
+				var upgradeType = (SelectedAddOnProduct.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAPPro ? UpgradeOfferTypeEnum.ProductDetailsPro : UpgradeOfferTypeEnum.ProductDetailsNonPro);
 				Messenger.Default.Send(new DisplayUpgradeOrUpsellOfferMessage(this, upgradeType));
 			}
 			return Task.FromResult(true);

@@ -61,10 +61,10 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity.ActivityDetailParts
 				{
 					Date = DateHelpers.DateToStringShortWithDayOfWeek(dateGroup.Key, true).ToLowerInvariant(),
 					OverallTotal = dateGroup.Count(),
-					TotalDirty = dateGroup.Count(i => ((DiaperChange)i).Type == DiaperChangeTypeEnum.DiaperDirty),
-					TotalDry = dateGroup.Count(i => ((DiaperChange)i).Type == DiaperChangeTypeEnum.DiaperDry),
-					TotalWet = dateGroup.Count(i => ((DiaperChange)i).Type == DiaperChangeTypeEnum.DiaperWet) + dateGroup.Count(i => ((DiaperChange)i).IsOpenAirAccident),
-					TotalWetAndDirty = dateGroup.Count(i => ((DiaperChange)i).Type == DiaperChangeTypeEnum.DiaperWetAndDirty)
+					TotalDirty = dateGroup.Count(i => ((DiaperChange)i).Type == DiaperChangeTypeEnum.Dirty),
+					TotalDry = dateGroup.Count(i => ((DiaperChange)i).Type == DiaperChangeTypeEnum.Dry),
+					TotalWet = dateGroup.Count(i => ((DiaperChange)i).Type == DiaperChangeTypeEnum.Wet) + dateGroup.Count(i => ((DiaperChange)i).IsOpenAirAccident),
+					TotalWetAndDirty = dateGroup.Count(i => ((DiaperChange)i).Type == DiaperChangeTypeEnum.WetAndDirty)
 				});
 
 			// The total and average rows read HistoryList, so it has to be filled first.

@@ -75,7 +75,7 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity.ActivityDetailParts
             // starts at 21:00 on the 3rd and ends at 06:00 on the 4th falls under the 4th.
             // Otherwise it counts on the date it occurred. Days are listed newest first.
             var dateHistoryItems = from item in newHistoryList
-                                   group (Sleeping)item by calcSettings.CalculateOvernightSleepSessionMethod == CalculateOvernightSleepSessionMethodEnum.ByWakUpDate
+                                   group (Sleeping)item by calcSettings.CalculateOvernightSleepSessionMethod == CalculateOvernightSleepSessionMethodEnum.EndDayTotal
                                        ? (item is Sleeping ? ((Sleeping)item).EndedAt.Date : item.OccurredDate.Date)
                                        : item.OccurredDate.Date into dateGroup
                                    orderby dateGroup.Key descending
@@ -85,9 +85,9 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity.ActivityDetailParts
                                        // columns and only naps into the nap columns. Sessions of
                                        // any other type add nothing to either.
                                        Date = dateGroup.Key.DateToStringShortWithDayOfWeek(true).ToLowerInvariant(),
-                                       NightSleepSeconds = (from i in dateGroup where i.SleepType == SleepTypeEnum.OvernightSleep select i.SessionLengthInSeconds).Sum(),
-                                       NightSleepInterruptionCount = (from i in dateGroup where i.SleepType == SleepTypeEnum.OvernightSleep select i.Interruptions.Count).Sum(),
-                                       NightSleepInterruptionSeconds = (from i in dateGroup where i.SleepType == SleepTypeEnum.OvernightSleep select i.TotalInterruptionsInSeconds).Sum(),
+                                       NightSleepSeconds = (from i in dateGroup where i.SleepType == SleepTypeEnum.NightSleep select i.SessionLengthInSeconds).Sum(),
+                                       NightSleepInterruptionCount = (from i in dateGroup where i.SleepType == SleepTypeEnum.NightSleep select i.Interruptions.Count).Sum(),
+                                       NightSleepInterruptionSeconds = (from i in dateGroup where i.SleepType == SleepTypeEnum.NightSleep select i.TotalInterruptionsInSeconds).Sum(),
                                        NapSeconds = (from i in dateGroup where i.SleepType == SleepTypeEnum.Nap select i.SessionLengthInSeconds).Sum(),
                                        NapCount = (from i in dateGroup where i.SleepType == SleepTypeEnum.Nap select i).Count(),
                                    };

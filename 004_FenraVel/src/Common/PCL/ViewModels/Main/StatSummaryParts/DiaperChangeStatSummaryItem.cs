@@ -47,7 +47,7 @@ namespace FenraVel.Common.PCL.ViewModels.Main.StatSummaryParts
             // A leak counts as wet whatever its type, and a Both change counts in both the wet and
             // dirty series. Example: one Both and one Dirty leak on a day give wet 2, dirty 2,
             // total 2.
-            DailyWetCounts = reportData.DiaperChanges.Where(d => d.IsDiaperLeak || d.Type == DiaperChangeTypeEnum.Wet || d.Type == DiaperChangeTypeEnum.Both)
+            DailyWetCounts = reportData.DiaperChanges.Where(d => d.IsDiaperLeak || d.Type == DiaperChangeTypeEnum.Wet || d.Type == DiaperChangeTypeEnum.WetAndDirty)
                 .GroupBy(d => d.OccurredDate.Date)
                 .Select(g => new DailyStatChartItem()
                 {
@@ -58,7 +58,7 @@ namespace FenraVel.Common.PCL.ViewModels.Main.StatSummaryParts
                 .ToList();
 
             // Leaks are not counted here unless their type is Dirty or Both.
-            DailyDirtyCounts = reportData.DiaperChanges.Where(d => d.Type == DiaperChangeTypeEnum.Dirty || d.Type == DiaperChangeTypeEnum.Both)
+            DailyDirtyCounts = reportData.DiaperChanges.Where(d => d.Type == DiaperChangeTypeEnum.Dirty || d.Type == DiaperChangeTypeEnum.WetAndDirty)
                 .GroupBy(d => d.OccurredDate.Date)
                 .Select(g => new DailyStatChartItem()
                 {

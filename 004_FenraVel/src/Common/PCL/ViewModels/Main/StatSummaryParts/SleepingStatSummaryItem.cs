@@ -40,7 +40,7 @@ namespace FenraVel.Common.PCL.ViewModels.Main.StatSummaryParts
 
             // Only sessions marked Overnight; the daily totals series includes every sleep type,
             // so it can exceed overnight plus nap if other types exist.
-            OvernightSessions = reportData.Sleepings.Where(s => s.SleepType == SleepTypeEnum.Overnight)
+            OvernightSessions = reportData.Sleepings.Where(s => s.SleepType == SleepTypeEnum.NightSleep)
                 .GroupBy(c => c.OccurredDate.Date)
                 .Select(g => new DailyStatChartItem()
                 {

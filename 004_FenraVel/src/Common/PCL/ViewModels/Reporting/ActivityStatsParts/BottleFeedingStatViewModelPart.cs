@@ -547,7 +547,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
 			AmountPerBottleLabel = string.Format(Locale_ActivityStats.BottleFeeding_AvgMed_FormattedAmountPerBottle, MeasurementScale);
 
 			var appSservice = FenraVel.Common.Services.GlobalSettings.AppSettings;
-			var referenceData = await _familySettingsStore.GetReferenceDataReportSettingsForType(appSservice, ReferenceDataTypeEnum.BottleFeedingContent);
+			var referenceData = await _familySettingsStore.GetReferenceDataReportSettingsForType(appSservice, ReferenceDataTypeEnum.BottleContents);
 
 			ReferenceDataReportingGroup[] referenceGroups = referenceData.Groups.ToArray();
 

@@ -224,7 +224,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
             // once here but once in each of those two.
             this.TotalDailyCountChartItems = chartGenerator.GenerateDailyWeeklyMonthlyChartItems(
                 dayData =>
-                dayData.Count(d => (d.Type != DiaperChangeTypeEnum.OpenAir || d.IsOpenAirAccident)),
+                dayData.Count(d => (d.Type != DiaperChangeTypeEnum.Dry || d.IsOpenAirAccident)),
                 chartItems => this.CalcAvgOrMed(chartItems.Select(d => d.Value)));
 
             this.RefreshHourlyPattern();
@@ -245,7 +245,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
                 this.ReportData.DiaperChanges.Where(
                     a =>
                     a.Type == DiaperChangeTypeEnum.Wet
-                    || (a.Type == DiaperChangeTypeEnum.OpenAir && a.IsOpenAirAccident));
+                    || (a.Type == DiaperChangeTypeEnum.Dry && a.IsOpenAirAccident));
 
             // The start is minutes since midnight truncated to a whole minute, so 18:05:59 gives
             // 1085. No session length is set, unlike the crying points.

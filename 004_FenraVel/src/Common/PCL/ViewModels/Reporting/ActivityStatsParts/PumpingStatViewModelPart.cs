@@ -322,7 +322,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
             var bottleGenerator = new DayWeekMonthChartItemGenerator<global::FenraVel.Models.DailyActivity.BottleFeeding>(RangeStart, RangeEnd, ReportData);
 
             var applicationSettings = Services.GlobalSettings.AppSettings;
-            var referenceDataReportSettings = await _familySettingsStore.GetReferenceDataReportSettingsForType(applicationSettings, ReferenceDataTypeEnum.Contents);
+            var referenceDataReportSettings = await _familySettingsStore.GetReferenceDataReportSettingsForType(applicationSettings, ReferenceDataTypeEnum.BottleContents);
             var groups = referenceDataReportSettings.Groups;
             // If the settings have no breast-milk group, an empty list is used. Then no bottle
             // content matches, every breast-milk value is zero and IsAnyBreastMilk is false.

@@ -118,7 +118,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
                                                     c => CalcAvgOrMed(c.Select(d => d.Value)));
 
             OvernightDailyAmountChartItems = sleepingDwmGenerator.GenerateDailyWeeklyMonthlyChartItems(
-                                                    entities => entities.Where(a => a.SleepType == SleepTypeEnum.Overnight)
+                                                    entities => entities.Where(a => a.SleepType == SleepTypeEnum.NightSleep)
                                                     .Sum(a => a.SessionLengthInMinutes),
                                                     c => CalcAvgOrMed(c.Select(d => d.Value)));
 
@@ -142,8 +142,8 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
             foreach (var sleep in ReportData.Sleepings)
             {
                 var chartItemType = sleep.SleepType == SleepTypeEnum.Nap 
-                                        ? ChartItemTypeEnum.Nap 
-                                        : ChartItemTypeEnum.Overnight;
+                                        ? ChartItemTypeEnum.SleepingNap 
+                                        : ChartItemTypeEnum.SleepingOvernight;
 
                 CreateHourlyPatternChartItems(
                     sessions,

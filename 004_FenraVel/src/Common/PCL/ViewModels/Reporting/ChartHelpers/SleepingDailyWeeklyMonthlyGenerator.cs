@@ -25,7 +25,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ChartHelpers
         {
             // Any setting other than LeaveWithOriginalOccurredDate counts a sleep on the day it
             // ended. This matches how ReportData.LoadData computes Start.
-            if (_calcSettings.CalculateOvernightSleepSessionMethod == CalculateOvernightSleepSessionMethodEnum.LeaveWithOriginalOccurredDate)
+            if (_calcSettings.CalculateOvernightSleepSessionMethod == CalculateOvernightSleepSessionMethodEnum.StartDayTotal)
             {
                 return ReportData.Activities.OfType<Sleeping>().Where(s => s.OccurredDate.Date == d);
             }

@@ -60,7 +60,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Data
                 // With this setting an overnight sleep counts on the day it ended, so Start
                 // follows EndedAt for sleeps. A sleep from 22:00 on the 3rd to 06:00 on the 4th
                 // gives the 4th.
-                if (familyReportCalcSettings.CalculateOvernightSleepSessionMethod == CalculateOvernightSleepSessionMethodEnum.SetSessionDateAsSleepStart)
+                if (familyReportCalcSettings.CalculateOvernightSleepSessionMethod == CalculateOvernightSleepSessionMethodEnum.StartDayTotal)
                 {
                     this.Start = activities.Min(
                         a =>

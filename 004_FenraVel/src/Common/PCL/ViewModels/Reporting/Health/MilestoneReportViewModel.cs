@@ -32,7 +32,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Health
         {
             _milestoneStore = milestoneStore;
             // Defaults to every date, unlike the pediatrician report, which defaults to this week.
-            SelectedDateRange = DateRangeEnum.AllDates;
+            SelectedDateRange = DateRangeEnum.All;
         }
 
         public List<DateRangeEnum> DateRanges
@@ -41,12 +41,12 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Health
             {
                 return _dateRanges ?? (_dateRanges = new List<DateRangeEnum>
                 {
-                    DateRangeEnum.ThisWeek,
-                    DateRangeEnum.ThisMonth,
-                    DateRangeEnum.Last3Months,
-                    DateRangeEnum.ThisYear,
+                    DateRangeEnum.Week1,
+                    DateRangeEnum.Month1,
+                    DateRangeEnum.Month3,
+                    DateRangeEnum.Year1,
                     DateRangeEnum.From12To23Months,
-                    DateRangeEnum.AllDates
+                    DateRangeEnum.All
                 });
             }
         }

@@ -48,16 +48,16 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.PediatricianReport
             // Kept as separate item objects from SelectedMenuItems, so ticking an activity for
             // notes is independent of ticking it for the report body.
             _selectedMenuItemsForNotes = menuItems.Select(m => new SelectableMenuItem(m, true)).ToList();
-            SelectedDateRange = DateRangeEnum.ThisWeek;
+            SelectedDateRange = DateRangeEnum.Week1;
         }
 
         public List<DateRangeEnum> DateRange => _dateRange ?? (_dateRange = new List<DateRangeEnum>
         {
             DateRangeEnum.Today,
-            DateRangeEnum.ThisWeek,
-            DateRangeEnum.ThisMonth,
-            DateRangeEnum.Last3Months,
-            DateRangeEnum.AllDates,
+            DateRangeEnum.Week1,
+            DateRangeEnum.Month1,
+            DateRangeEnum.Month3,
+            DateRangeEnum.All,
         });
 
         public DateRangeEnum SelectedDateRange
@@ -234,7 +234,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.PediatricianReport
             }
 
             // Only night sleeps count; interruption reasons from naps are ignored.
-            var nightSleeps = sleeps.Where(s => s.SleepType == SleepTypeEnum.Night).ToList();
+            var nightSleeps = sleeps.Where(s => s.SleepType == SleepTypeEnum.NightSleep).ToList();
             if (nightSleeps.Any())
             {
                 // Reasons are de-duplicated; the property is left untouched when no night sleep

@@ -59,7 +59,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
                                   {
                                       OccurredDate = calcOccurredDate,
                                       EndedAt = wakeUpTime,
-                                      SleepType = SleepTypeEnum.Overnight
+                                      SleepType = SleepTypeEnum.NightSleep
                                   };
 
 

@@ -211,9 +211,9 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
 
             result.DiapersDailyWet =
                 CalcAvgOrMed(
-                    dailyDiaperList.Select(g => g.Count(c => c.Type == DiaperChangeTypeEnum.U || c.Type == DiaperChangeTypeEnum.Both) + g.Count(c => c.IsOpenAirAccident)));
+                    dailyDiaperList.Select(g => g.Count(c => c.Type == DiaperChangeTypeEnum.Wet || c.Type == DiaperChangeTypeEnum.WetAndDirty) + g.Count(c => c.IsOpenAirAccident)));
             result.DiapersDailyDirty =
-                CalcAvgOrMed(dailyDiaperList.Select(g => g.Count(c => c.Type == DiaperChangeTypeEnum.P || c.Type == DiaperChangeTypeEnum.Both)));
+                CalcAvgOrMed(dailyDiaperList.Select(g => g.Count(c => c.Type == DiaperChangeTypeEnum.Dirty || c.Type == DiaperChangeTypeEnum.WetAndDirty)));
             // The total counts every change once, so it can be smaller than wet plus dirty.
             result.DiapersDailyTotal =
                 CalcAvgOrMed(dailyDiaperList.Select(g => g.Count()));
@@ -244,7 +244,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
             }
 
             var nightSleepingList =
-                list.Where(a => a.SleepType == SleepTypeEnum.Night)
+                list.Where(a => a.SleepType == SleepTypeEnum.NightSleep)
                     .GroupBy(f => AdjustOccuredAtDate(f))
                     .ToList();
             if (nightSleepingList.Any())
@@ -260,7 +260,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
                 // Only interruptions with both a start and an end are counted, so per-interruption
                 // lengths come from timestamps and not from the stored interruption total.
                 result.SleepingDailyNightInterruptionLengthPerSessionInMinutes = (int)Math.Round(CalcAvgOrMed(
-                    list.Where(a => a.SleepType == SleepTypeEnum.Night && a.Interruptions != null).SelectMany(s => s.Interruptions).Where(
+                    list.Where(a => a.SleepType == SleepTypeEnum.NightSleep && a.Interruptions != null).SelectMany(s => s.Interruptions).Where(
                         i => i.Ended.HasValue && i.Began.HasValue)
                         .Select(i => (decimal)(i.Ended.Value - i.Began.Value).TotalMinutes)));
 
@@ -562,7 +562,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
         private DateTime AdjustOccuredAtDate(Sleeping s)
         {
             if (_calcSettings.CalculateOvernightSleepSessionMethod ==
-                CalculateOvernightSleepSessionMethodEnum.EndDateMethod)
+                CalculateOvernightSleepSessionMethodEnum.EndDayTotal)
                 return s.EndedAt.Date;
             return s.OccurredDate.Date;
         }

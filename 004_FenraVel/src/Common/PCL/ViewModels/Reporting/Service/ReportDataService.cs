@@ -103,7 +103,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
 							// ended on or after it is counted, so loading starts one day earlier
 							// and then drops sessions that both began and ended before startDate.
 							if (familyReportCalcSettings.CalculateOvernightSleepSessionMethod ==
-							    CalculateOvernightSleepSessionMethodEnum.CalculateFirstPastMidnight)
+							    CalculateOvernightSleepSessionMethodEnum.EndDayTotal)
 							{
 								var previousDay = LoadHistoryForActivity<Sleeping>(startDate.AddDays(-1), endDate,
 									GetChildActivityStore<Sleeping>());
@@ -203,7 +203,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
 
 			// Activity types the current user may not see contribute an empty sequence, so the
 			// report still completes, just without them.
-			if (access != ActivityAccessLevelEnum.OnlyMine && access != ActivityAccessLevelEnum.Everything)
+			if (access != ActivityAccessLevelEnum.ViewOnly && access != ActivityAccessLevelEnum.FullAccess)
 			{
 				//nothing to load if access not enough
 				return Observable.Empty<IActivity>();

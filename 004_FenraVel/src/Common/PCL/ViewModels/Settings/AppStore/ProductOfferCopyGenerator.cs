@@ -22,28 +22,28 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
         {
             switch (purchaseLevel)
             {
-                case AppPurchaseLevelEnum.PaProLevel:
+                case AppPurchaseLevelEnum.IAPPro:
                     return useShortVersion ? Locale_UpgradeOffer.Pro_Headline_Short_Html : Locale_UpgradeOffer.Pro_Headline_Html;
 
-                case AppPurchaseLevelEnum.PaAdFreeLevel:
+                case AppPurchaseLevelEnum.AdFree:
                     return Locale_UpgradeOffer.AdFree_Headline_Html;
 
-                case AppPurchaseLevelEnum.PaHealthLevel:
+                case AppPurchaseLevelEnum.Health:
                     return Locale_UpgradeOffer.Health_Headline_Html;
 
-                case AppPurchaseLevelEnum.PaExportToExcelLevel:
+                case AppPurchaseLevelEnum.Export:
                     return Locale_UpgradeOffer.Export_Headline_Html;
 
-                case AppPurchaseLevelEnum.PaAllStatsLevel:
+                case AppPurchaseLevelEnum.AllStats:
                     return Locale_UpgradeOffer.AllStats_Headline_Html;
 
-                case AppPurchaseLevelEnum.PaBabyCareLevel:
+                case AppPurchaseLevelEnum.BabyCare:
                     return Locale_UpgradeOffer.BabyCare_Headline_Html;
 
-                case AppPurchaseLevelEnum.PaMilkBankLevel:
+                case AppPurchaseLevelEnum.MilkBank:
                     return Locale_UpgradeOffer.MilkBank_Headline_Html;
 
-                case AppPurchaseLevelEnum.PaProFamilyLevel:
+                case AppPurchaseLevelEnum.ProFamily:
                     return Locale_UpgradeOffer.ProFamily_Headline_Html;
 
                 default:
@@ -65,7 +65,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
 
             switch (purchaseLevel)
             {
-                case AppPurchaseLevelEnum.PaProLevel:
+                case AppPurchaseLevelEnum.IAPPro:
                     // A cast zero means "not an upsell"; any other value names the product the
                     // user already owns, and that product's title is formatted into the intro and
                     // its section is left out of the Pro feature list.
@@ -81,31 +81,31 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
                     AppendProFeatureCopy(builder, upsellFromPurchaseLevel);
                     break;
 
-                case AppPurchaseLevelEnum.PaAdFreeLevel:
+                case AppPurchaseLevelEnum.AdFree:
                     AppendBody(builder, Locale_ProductFeatureCopy.AdFree_Benefits_Html);
                     break;
 
-                case AppPurchaseLevelEnum.PaHealthLevel:
+                case AppPurchaseLevelEnum.Health:
                     AppendHealthFeatureCopy(builder);
                     break;
 
-                case AppPurchaseLevelEnum.PaExportToExcelLevel:
+                case AppPurchaseLevelEnum.Export:
                     AppendBody(builder, Locale_ProductFeatureCopy.Export_Benefits_Html);
                     break;
 
-                case AppPurchaseLevelEnum.PaAllStatsLevel:
+                case AppPurchaseLevelEnum.AllStats:
                     AppendBody(builder, Locale_ProductFeatureCopy.AllStats_Benefits_Html);
                     break;
 
-                case AppPurchaseLevelEnum.PaBabyCareLevel:
+                case AppPurchaseLevelEnum.BabyCare:
                     AppendBabyCareFeatureCopy(builder);
                     break;
 
-                case AppPurchaseLevelEnum.PaMilkBankLevel:
+                case AppPurchaseLevelEnum.MilkBank:
                     AppendBody(builder, Locale_ProductFeatureCopy.MilkBank_Benefits_Html);
                     break;
 
-                case AppPurchaseLevelEnum.PaProFamilyLevel:
+                case AppPurchaseLevelEnum.ProFamily:
                     AppendBody(builder, Locale_ProductFeatureCopy.ProFamily_Benefits_Html);
 
                     // Only the Pro Family product-details screen repeats the full Pro feature list
@@ -128,8 +128,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
             // added to the switch for its position, not at the end.
             switch (purchaseLevel)
             {
-                case AppPurchaseLevelEnum.PaProFamilyLevel:
-                case AppPurchaseLevelEnum.PaProLevel:
+                case AppPurchaseLevelEnum.ProFamily:
+                case AppPurchaseLevelEnum.IAPPro:
                     builder.AppendReviewIntro(purchaseLevel);
                     builder.AppendReview(Locale_UpgradeOffer.Review01_Title, Locale_UpgradeOffer.Review01_UserName, Locale_UpgradeOffer.Review01_ShortBodyHtml, Locale_UpgradeOffer.Review01_BodyHtml);
                     builder.AppendReview(Locale_UpgradeOffer.Review02_Title, Locale_UpgradeOffer.Review02_UserName, Locale_UpgradeOffer.Review02_ShortBodyHtml, Locale_UpgradeOffer.Review02_BodyHtml);
@@ -137,7 +137,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
                     builder.AppendReview(Locale_UpgradeOffer.Review08_Title, Locale_UpgradeOffer.Review08_UserName, Locale_UpgradeOffer.Review08_ShortBodyHtml, Locale_UpgradeOffer.Review08_BodyHtml);
                     break;
 
-                case AppPurchaseLevelEnum.PaHealthLevel:
+                case AppPurchaseLevelEnum.Health:
                     builder.AppendSpacer();
                     builder.AppendReviewIntro(purchaseLevel);
                     builder.AppendReview(Locale_UpgradeOffer.Review_Health2_Title, Locale_UpgradeOffer.Review_Health2_UserName, Locale_UpgradeOffer.Review_Health2_ShortBodyHtml, Locale_UpgradeOffer.Review_Health2_BodyHtml);
@@ -147,7 +147,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
                     builder.AppendReview(Locale_UpgradeOffer.Review_Health1_Title, Locale_UpgradeOffer.Review_Health1_UserName, Locale_UpgradeOffer.Review_Health1_ShortBodyHtml, Locale_UpgradeOffer.Review_Health1_BodyHtml);
                     break;
 
-                case AppPurchaseLevelEnum.PaAllStatsLevel:
+                case AppPurchaseLevelEnum.AllStats:
                     builder.AppendSpacer();
                     builder.AppendReviewIntro(purchaseLevel);
                     builder.AppendReview(Locale_UpgradeOffer.Review_Stats1_Title, Locale_UpgradeOffer.Review_Stats1_UserName, Locale_UpgradeOffer.Review_Stats1_ShortBodyHtml, Locale_UpgradeOffer.Review_Stats1_BodyHtml);
@@ -157,7 +157,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
                     builder.AppendReview(Locale_UpgradeOffer.Review_Stats5_Title, Locale_UpgradeOffer.Review_Stats5_UserName, Locale_UpgradeOffer.Review_Stats5_ShortBodyHtml, Locale_UpgradeOffer.Review_Stats5_BodyHtml);
                     break;
 
-                case AppPurchaseLevelEnum.PaBabyCareLevel:
+                case AppPurchaseLevelEnum.BabyCare:
                     builder.AppendSpacer();
                     builder.AppendReviewIntro(purchaseLevel);
                     builder.AppendReview(Locale_UpgradeOffer.Review_BabyCare3_Title, Locale_UpgradeOffer.Review_BabyCare3_UserName, Locale_UpgradeOffer.Review_BabyCare3_ShortBodyHtml, Locale_UpgradeOffer.Review_BabyCare3_BodyHtml);
@@ -165,7 +165,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
                     builder.AppendReview(Locale_UpgradeOffer.Review_BabyCare2_Title, Locale_UpgradeOffer.Review_BabyCare2_UserName, Locale_UpgradeOffer.Review_BabyCare2_ShortBodyHtml, Locale_UpgradeOffer.Review_BabyCare2_BodyHtml);
                     break;
 
-                case AppPurchaseLevelEnum.PaMilkBankLevel:
+                case AppPurchaseLevelEnum.MilkBank:
                     builder.AppendSpacer();
                     builder.AppendReviewIntro(purchaseLevel);
                     builder.AppendReview(Locale_UpgradeOffer.Review_MilkBank1_Title, Locale_UpgradeOffer.Review_MilkBank1_UserName, Locale_UpgradeOffer.Review_MilkBank1_ShortBodyHtml, Locale_UpgradeOffer.Review_MilkBank1_BodyHtml);
@@ -175,8 +175,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
 
                 // Ad-free and export have no reviews, but they are listed so the default case
                 // still throws for unknown levels.
-                case AppPurchaseLevelEnum.PaAdFreeLevel:
-                case AppPurchaseLevelEnum.PaExportToExcelLevel:
+                case AppPurchaseLevelEnum.AdFree:
+                case AppPurchaseLevelEnum.Export:
                     break;
 
                 default:
@@ -185,15 +185,15 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
 
             switch (purchaseLevel)
             {
-                case AppPurchaseLevelEnum.PaAdFreeLevel:
-                case AppPurchaseLevelEnum.PaAllStatsLevel:
-                case AppPurchaseLevelEnum.PaMilkBankLevel:
+                case AppPurchaseLevelEnum.AdFree:
+                case AppPurchaseLevelEnum.AllStats:
+                case AppPurchaseLevelEnum.MilkBank:
                     builder.AppendSpacer();
                     builder.AppendLargeImage(GlobalConstants.IconPaths.Marketing.HandWithHeart);
                     builder.AppendHtmlBody(Locale_UpgradeOffer.NonPro_Feature_Body_Outro_Html);
                     break;
 
-                case AppPurchaseLevelEnum.PaHealthLevel:
+                case AppPurchaseLevelEnum.Health:
                     builder.AppendSpacer();
                     builder.AppendLargeImage(GlobalConstants.IconPaths.Marketing.HandWithHeart);
                     builder.AppendHtmlBody(Locale_ViewAvailableProductUpgrades.Health_OutroBody_Html);
@@ -201,11 +201,11 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
 
                 // Export gets the outro text without the spacer and image used for the other
                 // single add-ons.
-                case AppPurchaseLevelEnum.PaExportToExcelLevel:
+                case AppPurchaseLevelEnum.Export:
                     builder.AppendHtmlBody(Locale_UpgradeOffer.NonPro_Feature_Body_Outro_Html);
                     break;
 
-                case AppPurchaseLevelEnum.PaBabyCareLevel:
+                case AppPurchaseLevelEnum.BabyCare:
                     builder.AppendSpacer();
                     builder.AppendLargeImage(GlobalConstants.IconPaths.Marketing.HandWithHeart);
                     builder.AppendHtmlBody(Locale_ViewAvailableProductUpgrades.BabyCare_OutroBody_Html);
@@ -213,8 +213,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
 
                 // Pro and Pro Family share this closing; this switch has no default, so an
                 // unlisted level ends with no outro instead of throwing.
-                case AppPurchaseLevelEnum.PaProFamilyLevel:
-                case AppPurchaseLevelEnum.PaProLevel:
+                case AppPurchaseLevelEnum.ProFamily:
+                case AppPurchaseLevelEnum.IAPPro:
                     // Trial recommendations get neither the FAQ nor the price outro; upsells from
                     // Pro get the outro but not the FAQ.
                     if (offerType != UpgradeOfferTypeEnum.RecommendProTrial)
@@ -255,7 +255,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
 
             switch (purchaseLevel)
             {
-                case AppPurchaseLevelEnum.PaProLevel:
+                case AppPurchaseLevelEnum.IAPPro:
                     if (upsellFromPurchaseLevel != (AppPurchaseLevelEnum)0)
                     {
                         builder.Append(Locale_UpgradeOffer.Pro_Body_Upsell_Intro_Html);
@@ -271,29 +271,29 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
                     }
                     break;
 
-                case AppPurchaseLevelEnum.PaHealthLevel:
+                case AppPurchaseLevelEnum.Health:
                     // The health intro is cleaned on its own before the line breaks are added,
                     // then the whole string is cleaned again on return.
                     builder.Append(CopyItemBuilder.CleanBodyCopy(Locale_ViewAvailableProductUpgrades.Health_IntroBody_Html));
                     builder.Append(StandardDoubleLineBreak);
-                    builder.Append(string.Format(Locale_UpgradeOffer.Product_Multi_Feature_Intro_Html, GetProductTitle(AppPurchaseLevelEnum.PaHealthLevel)));
+                    builder.Append(string.Format(Locale_UpgradeOffer.Product_Multi_Feature_Intro_Html, GetProductTitle(AppPurchaseLevelEnum.Health)));
                     // A single break plus the indent separates the multi-feature intro from the
                     // list that follows.
                     builder.Append("<br>\u200E\u2003");
                     break;
 
-                case AppPurchaseLevelEnum.PaBabyCareLevel:
+                case AppPurchaseLevelEnum.BabyCare:
                     builder.Append(Locale_ViewAvailableProductUpgrades.BabyCare_IntroBody_Html);
                     builder.Append("<br>\u200E\u2003");
                     break;
 
                 // These products have no intro text, so an empty string is returned; this switch
                 // has no default either, so unknown levels also give an empty string.
-                case AppPurchaseLevelEnum.PaAdFreeLevel:
-                case AppPurchaseLevelEnum.PaExportToExcelLevel:
-                case AppPurchaseLevelEnum.PaAllStatsLevel:
-                case AppPurchaseLevelEnum.PaProFamilyLevel:
-                case AppPurchaseLevelEnum.PaMilkBankLevel:
+                case AppPurchaseLevelEnum.AdFree:
+                case AppPurchaseLevelEnum.Export:
+                case AppPurchaseLevelEnum.AllStats:
+                case AppPurchaseLevelEnum.ProFamily:
+                case AppPurchaseLevelEnum.MilkBank:
                     break;
             }
 
@@ -306,50 +306,50 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
         {
             // Each block is skipped only for the product being upsold from, so a user who owns one
             // add-on is not shown it again; with a zero upsell level every section is shown.
-            if (AppPurchaseLevelEnum.PaHealthLevel != upsellFromPurchaseLevel)
+            if (AppPurchaseLevelEnum.Health != upsellFromPurchaseLevel)
             {
-                AppendProductTitle(builder, GetProductTitle(AppPurchaseLevelEnum.PaHealthLevel));
+                AppendProductTitle(builder, GetProductTitle(AppPurchaseLevelEnum.Health));
                 AppendHealthFeatureCopy(builder);
                 builder.AppendSpacer();
             }
 
-            if (AppPurchaseLevelEnum.PaBabyCareLevel != upsellFromPurchaseLevel)
+            if (AppPurchaseLevelEnum.BabyCare != upsellFromPurchaseLevel)
             {
-                AppendProductTitle(builder, GetProductTitle(AppPurchaseLevelEnum.PaBabyCareLevel));
+                AppendProductTitle(builder, GetProductTitle(AppPurchaseLevelEnum.BabyCare));
                 AppendBabyCareFeatureCopy(builder);
                 builder.AppendSpacer();
             }
 
-            if (AppPurchaseLevelEnum.PaMilkBankLevel != upsellFromPurchaseLevel)
+            if (AppPurchaseLevelEnum.MilkBank != upsellFromPurchaseLevel)
             {
                 // Milk bank, stats, export and ad-free sections put their icon above the title,
                 // while health and baby care put an icon beside each feature instead.
                 builder.AppendImage(GlobalConstants.IconPaths.Settings.MilkBank);
-                AppendProductTitle(builder, GetProductTitle(AppPurchaseLevelEnum.PaMilkBankLevel));
+                AppendProductTitle(builder, GetProductTitle(AppPurchaseLevelEnum.MilkBank));
                 AppendBody(builder, Locale_ProductFeatureCopy.MilkBank_ShortBenefitsForPro_Html);
                 builder.AppendSpacer();
             }
 
-            if (AppPurchaseLevelEnum.PaAllStatsLevel != upsellFromPurchaseLevel)
+            if (AppPurchaseLevelEnum.AllStats != upsellFromPurchaseLevel)
             {
                 builder.AppendImage(GlobalConstants.IconPaths.Reporting.StatsAndTrends);
-                AppendProductTitle(builder, GetProductTitle(AppPurchaseLevelEnum.PaAllStatsLevel));
+                AppendProductTitle(builder, GetProductTitle(AppPurchaseLevelEnum.AllStats));
                 AppendBody(builder, Locale_ProductFeatureCopy.AllStats_Benefits_Html);
                 builder.AppendSpacer();
             }
 
-            if (AppPurchaseLevelEnum.PaExportToExcelLevel != upsellFromPurchaseLevel)
+            if (AppPurchaseLevelEnum.Export != upsellFromPurchaseLevel)
             {
                 builder.AppendImage(GlobalConstants.IconPaths.Reporting.Export);
-                AppendProductTitle(builder, GetProductTitle(AppPurchaseLevelEnum.PaExportToExcelLevel));
+                AppendProductTitle(builder, GetProductTitle(AppPurchaseLevelEnum.Export));
                 AppendBody(builder, Locale_ProductFeatureCopy.Export_Benefits_Html);
                 builder.AppendSpacer();
             }
 
-            if (AppPurchaseLevelEnum.PaAdFreeLevel != upsellFromPurchaseLevel)
+            if (AppPurchaseLevelEnum.AdFree != upsellFromPurchaseLevel)
             {
                 builder.AppendImage(GlobalConstants.IconPaths.Marketing.SmilingSun);
-                AppendProductTitle(builder, GetProductTitle(AppPurchaseLevelEnum.PaAdFreeLevel));
+                AppendProductTitle(builder, GetProductTitle(AppPurchaseLevelEnum.AdFree));
                 AppendBody(builder, Locale_ProductFeatureCopy.AdFree_Benefits_Html);
                 builder.AppendSpacer();
             }
@@ -410,28 +410,28 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
         {
             switch (upsellFromPurchaseLevel)
             {
-                case AppPurchaseLevelEnum.PaProLevel:
+                case AppPurchaseLevelEnum.IAPPro:
                     return Locale_UpgradeToProProductDetails.Pro_Title;
 
-                case AppPurchaseLevelEnum.PaAdFreeLevel:
+                case AppPurchaseLevelEnum.AdFree:
                     return Locale_UpgradeToProProductDetails.AdFree_Title;
 
-                case AppPurchaseLevelEnum.PaHealthLevel:
+                case AppPurchaseLevelEnum.Health:
                     return Locale_UpgradeToProProductDetails.Health_Title;
 
-                case AppPurchaseLevelEnum.PaExportToExcelLevel:
+                case AppPurchaseLevelEnum.Export:
                     return Locale_UpgradeToProProductDetails.Export_Title;
 
-                case AppPurchaseLevelEnum.PaAllStatsLevel:
+                case AppPurchaseLevelEnum.AllStats:
                     return Locale_UpgradeToProProductDetails.AllStats_Title;
 
-                case AppPurchaseLevelEnum.PaBabyCareLevel:
+                case AppPurchaseLevelEnum.BabyCare:
                     return Locale_UpgradeToProProductDetails.BabyCare_Title;
 
-                case AppPurchaseLevelEnum.PaMilkBankLevel:
+                case AppPurchaseLevelEnum.MilkBank:
                     return Locale_UpgradeToProProductDetails.MilkBank_Title;
 
-                case AppPurchaseLevelEnum.PaProFamilyLevel:
+                case AppPurchaseLevelEnum.ProFamily:
                     return Locale_UpgradeToProProductDetails.ProFamily_Title;
 
                 default:

@@ -277,7 +277,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
             // types do nothing and return null.
             switch (UpgradeOfferType)
             {
-                case UpgradeOfferTypeEnum.ProductDetailsOtherFamilyMember:
+                case UpgradeOfferTypeEnum.ProductDetailsProFamily:
                 case UpgradeOfferTypeEnum.ProductDetailsNonPro:
                 case UpgradeOfferTypeEnum.ProTrialExpired:
                     if (IsBusyDisplayingOffer)
@@ -321,7 +321,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
                 // against the product the user was viewing.
                 case UpgradeOfferTypeEnum.UpsellFromNonProProduct:
                     TitleText = ProProduct.Title;
-                    HeadlineText = ProductOfferCopyGenerator.GetHeadlineForProduct(AppPurchaseLevelEnum.BrimebexPro, false);
+                    HeadlineText = ProductOfferCopyGenerator.GetHeadlineForProduct(AppPurchaseLevelEnum.IAPPro, false);
                     IntroText = GetIntroForProduct(ProProduct.AddOnProduct.AppPurchaseLevelEnum, selectedProduct.AddOnProduct.AppPurchaseLevelEnum);
                     BodyCopyItems = this.GetBodyForProduct(ProProduct.AddOnProduct.AppPurchaseLevelEnum, selectedProduct.AddOnProduct.AppPurchaseLevelEnum).GetItems();
                     break;
@@ -335,14 +335,14 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
                     cib.AppendHtmlBody(Locale_ProductFeatureCopy.Trial_Benefits_Html);
                     // Pro feature body is reused inside the trial copy, sandwiched between
                     // trial-specific HTML blocks.
-                    cib.AppendCopyItemBuilder(this.GetBodyForProduct(AppPurchaseLevelEnum.BrimebexPro, AppPurchaseLevelEnum.Unknown, UpgradeOfferTypeEnum.RecommendProTrial));
+                    cib.AppendCopyItemBuilder(this.GetBodyForProduct(AppPurchaseLevelEnum.IAPPro, AppPurchaseLevelEnum.Unknown, UpgradeOfferTypeEnum.RecommendProTrial));
                     cib.AppendHtmlBody(Locale_UpgradeOffer.Trial_Outro_Html);
                     BodyCopyItems = cib.GetItems();
                     break;
                 case UpgradeOfferTypeEnum.ProTrialExpired:
                     TitleText = Locale_UpgradeOffer.TrialExpired_Title;
                     HeadlineText = Locale_UpgradeOffer.TrialExpired_Headline_Html;
-                    BodyCopyItems = this.GetBodyForProduct(AppPurchaseLevelEnum.BrimebexPro, AppPurchaseLevelEnum.Unknown, offerType).GetItems();
+                    BodyCopyItems = this.GetBodyForProduct(AppPurchaseLevelEnum.IAPPro, AppPurchaseLevelEnum.Unknown, offerType).GetItems();
                     IntroText = CopyItemBuilder.CleanBodyCopy(Locale_UpgradeOffer.TrialExpired_Intro_Html);
                     break;
                 default:
@@ -404,8 +404,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
             ProductImagePath = sourceVM.ProFamilyProduct.ImagePath;
 
             var upsellFromPurchaseLevelEnum = UpgradeOfferType == UpgradeOfferTypeEnum.UpsellFromPro
-                ? AppPurchaseLevelEnum.BrimebexProFamily
-                : AppPurchaseLevelEnum.BrimebexPro;
+                ? AppPurchaseLevelEnum.ProFamily
+                : AppPurchaseLevelEnum.IAPPro;
 
             // Copy is generated from the pre-upsell SelectedProduct, so it must run before the
             // swap below.
@@ -426,8 +426,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
         {
             var selectedProduct = mainVM.SelectedAddOnProduct;
             // Either lookup yields null when the store list lacks that product.
-            var upsellFromPro = mainVM.AddOnProducts.FirstOrDefault(p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.BrimebexPro);
-            var upsellFromProFamily = mainVM.AddOnProducts.FirstOrDefault(p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.BrimebexProFamily);
+            var upsellFromPro = mainVM.AddOnProducts.FirstOrDefault(p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.IAPPro);
+            var upsellFromProFamily = mainVM.AddOnProducts.FirstOrDefault(p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.ProFamily);
 
             // An Unknown offer type pauses an attached debugger; execution continues otherwise.
             if (offerType == UpgradeOfferTypeEnum.Unknown)
@@ -463,7 +463,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
                 {
                     CalculatedValue = "$99.99",
                     Price = "$9.99",
-                    AppPurchaseLevelEnum = AppPurchaseLevelEnum.BrimebexPro
+                    AppPurchaseLevelEnum = AppPurchaseLevelEnum.IAPPro
                 }
             };
 
@@ -475,7 +475,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
                 {
                     CalculatedValue = "$199.99",
                     Price = "$19.99",
-                    AppPurchaseLevelEnum = AppPurchaseLevelEnum.BrimebexProFamily
+                    AppPurchaseLevelEnum = AppPurchaseLevelEnum.ProFamily
                 }
             };
 

@@ -87,7 +87,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Main
         public List<BackgroundTypeEnum> AvailableBackgroundTypes
         {
             // Built on first read; LetMeChooseIt is not among the choices offered here.
-            get { return _availableBackgroundTypes ?? (_availableBackgroundTypes = new List<BackgroundTypeEnum>() { BackgroundTypeEnum.SingleImage, BackgroundTypeEnum.RandomFromAllObjectTypes }); }
+            get { return _availableBackgroundTypes ?? (_availableBackgroundTypes = new List<BackgroundTypeEnum>() { BackgroundTypeEnum.CustomImage, BackgroundTypeEnum.DefaultImage }); }
             set
             {
                 if (Equals(value, _availableBackgroundTypes)) return;
@@ -174,7 +174,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Main
 
             // Only the LetMeChooseIt type copies the picked image into app storage; other types
             // keep the previous ActualImagePath.
-            if (SelectedBackgroundType == BackgroundTypeEnum.LetMeChooseIt)
+            if (SelectedBackgroundType == BackgroundTypeEnum.CustomImage)
                 _backgroundModeSettings.ActualImagePath = await CopyImage(_imageFileStore, _backgroundMode, _childId, selectedImage.RelativeImagePath);
 
             _backgroundModeSettings.Theme = selectedImage.Theme;
@@ -230,7 +230,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Main
 
             // Path.Combine uses the platform separator, so the stored path differs by platform.
             string relativePath = Path.Combine(BackgroundImagesPath, childId.ToString(), imageName);
-            return await imageFileStore.CopyImage(ImageLocationEnum.App, selectedImagePath, relativePath);
+            return await imageFileStore.CopyImage(ImageLocationEnum.InApp, selectedImagePath, relativePath);
         }
 
         void TrackAnalytics(string action, Dictionary<string, string> properties = null)

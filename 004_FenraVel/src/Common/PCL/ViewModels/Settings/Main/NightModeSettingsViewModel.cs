@@ -20,9 +20,9 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Main
             Settings = GlobalSettings.AppSettings.NightModeSettings;
             // On devices whose OS lacks the night mode setting, any other mode is forced back to
             // day-only and saved at once, so the stored value matches what the device can do.
-            if (!SupportsPhoneNightModeSetting && Settings.ModeType != NightModeTypeEnum.AlwaysDay)
+            if (!SupportsPhoneNightModeSetting && Settings.ModeType != NightModeTypeEnum.CustomSettings)
             {
-                Settings.ModeType = NightModeTypeEnum.AlwaysDay;
+                Settings.ModeType = NightModeTypeEnum.CustomSettings;
                 GlobalSettings.AppSettings.SaveNightModeSettings();
             }
         }

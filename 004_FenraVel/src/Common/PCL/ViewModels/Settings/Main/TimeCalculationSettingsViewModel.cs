@@ -30,15 +30,15 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Main
 
             AvailableCalculateActivityIntervalMethods = new List<CalculateActivityIntervalMethodEnum>
             {
-                CalculateActivityIntervalMethodEnum.Simple,
-                CalculateActivityIntervalMethodEnum.AccountForOvernightContinousSpan
+                CalculateActivityIntervalMethodEnum.PreviousStartToNextStart,
+                CalculateActivityIntervalMethodEnum.PreviousEndToNextStart
             };
 
             // The two lists are in opposite orders; pickers show items in list order.
             AvailableCalculateOvernightSleepSessionMethods = new List<CalculateOvernightSleepSessionMethodEnum>
             {
-                CalculateOvernightSleepSessionMethodEnum.AccountForOvernightContinousSpan,
-                CalculateOvernightSleepSessionMethodEnum.Simple
+                CalculateOvernightSleepSessionMethodEnum.EndDayTotal,
+                CalculateOvernightSleepSessionMethodEnum.StartDayTotal
             };
 
             // Not awaited, so CalcSettings is null until the load finishes and the property change

@@ -42,13 +42,13 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
                     {
                         SectionNumber = 1,
                         Content = "Thank you for choosing DalbeTro!\r\n\r\nIt is our mission to providing the best baby companion app!\r\n\r\nTake a look at our short video to learn how to easily use dalbetro and know each other better!\r\n\r\nPlease feel free at any time to send us an email for any suggestion, question or problem you may have!",
-                        ButtonType = ButtonTypeEnum.EmailButton
+                        ButtonType = ButtonTypeEnum.EmailUs
                     },
                     new MessageSection
                     {
                         SectionNumber = 2,
                         Content = "If you like what we have done, please review our app and let others know how it has impacted your life.",
-                        ButtonType = ButtonTypeEnum.ReviewAppButton
+                        ButtonType = ButtonTypeEnum.ReviewApp
                     },
                     new MessageSection
                     {
@@ -95,18 +95,18 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
             var analyticsValues = new System.Collections.Generic.Dictionary<string, string> {{"ButtonType", section.ButtonType.ToString()}};
             switch (section.ButtonType)
             {
-                case ButtonTypeEnum.ReviewAppButton:
+                case ButtonTypeEnum.ReviewApp:
                     DisplayReviewApp();
                     break;
-                case ButtonTypeEnum.EmailButton:
+                case ButtonTypeEnum.EmailUs:
                     // The ticket id is the first 8 characters of the user id in "D" format,
                     // upper-cased; for example, an id starting with "1b4e28ba-" gives "1B4E28BA".
                     GlobalServices.CommunicationService.OpenNativeEmail("care@support.example", "DalbeTro Care - TicketId: " + GlobalSettings.AppSettings.UserAccount.UserId.ToString("D").Substring(0, 8).ToUpperInvariant(), string.Empty);
                     break;
-                case ButtonTypeEnum.OpenUrlButton:
+                case ButtonTypeEnum.NavigateToUrl:
                     GlobalServices.DeviceInfoService.NavigateToUrl(section.Url);
                     break;
-                case ButtonTypeEnum.UpgradeAppButton:
+                case ButtonTypeEnum.ViewUpgrades:
                     // When every product is already owned, only a notice is shown and the purchase
                     // page is not opened.
                     if (MainViewModel.PurchasedAllAvailableProducts)

@@ -179,7 +179,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 			var firstMessage = ((now - child.BirthDate.Value).Days) < 41 ? Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_Past_BirthDate_1st_0to40Days_Message : GetActivationPrompt1stMessageFor40PlusDays();
 			var firstMarketingNotificationData = new MarketingNotificationData()
 			{
-				MessageType = MessageTypeEnum.ActivationPrompt
+				MessageType = MessageTypeEnum.Activation
 			};
 			await ScheduleNotificationAsync(firstPromptAt, Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_Past_BirthDate_1st_Title, firstMessage, new DeviceNotificationData { Key = ActivationFirstKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(firstMarketingNotificationData) });
 
@@ -197,7 +197,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 				: Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_Past_BirthDate_2nd_5to40Days_Message;
 			var secondMarketingNotificationData = new MarketingNotificationData()
 			{
-				MessageType = MessageTypeEnum.ActivationPrompt,
+				MessageType = MessageTypeEnum.Activation,
 				ChildId = child.ChildId,
 				MenuItem = ValidMenuItems.DiaperChange
 			};
@@ -209,7 +209,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 			var thirdMessage = ((now - child.BirthDate.Value).Days) < 41 ? Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_Past_BirthDate_1st_0to40Days_Message : GetActivationPrompt1stMessageFor40PlusDays();
 			var thirdMarketingNotificationData = new MarketingNotificationData()
 			{
-				MessageType = MessageTypeEnum.ActivationPrompt
+				MessageType = MessageTypeEnum.Activation
 			};
 			await ScheduleNotificationAsync(thirdPromptAt, Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_Past_BirthDate_1st_Title, thirdMessage, new DeviceNotificationData { Key = ActivationThirdKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(thirdMarketingNotificationData) });
 
@@ -224,7 +224,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 				: Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_Past_BirthDate_2nd_5to40Days_Message;
 			var fourthMarketingNotificationData = new MarketingNotificationData()
 			{
-				MessageType = MessageTypeEnum.ActivationPrompt,
+				MessageType = MessageTypeEnum.Activation,
 				ChildId = child.ChildId,
 				MenuItem = ValidMenuItems.DiaperChange
 			};
@@ -249,7 +249,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
 				var data = new MarketingNotificationData
 				{
-					MessageType = MessageTypeEnum.ActivationPrompt
+					MessageType = MessageTypeEnum.Activation
 				};
 				await ScheduleNotificationAsync(promptAt, title, message, new DeviceNotificationData { Key = notificationKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(data) });
 			}
@@ -265,7 +265,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
 				var data = new MarketingNotificationData
 				{
-					MessageType = MessageTypeEnum.ActivationPrompt
+					MessageType = MessageTypeEnum.Activation
 				};
 				await ScheduleNotificationAsync(promptAt, title, message, new DeviceNotificationData { Key = notificationKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(data) });
 			}
@@ -280,7 +280,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
 				var data = new MarketingNotificationData
 				{
-					MessageType = MessageTypeEnum.ActivationPrompt
+					MessageType = MessageTypeEnum.Activation
 				};
 				await ScheduleNotificationAsync(promptAt, title, message, new DeviceNotificationData { Key = notificationKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(data) });
 			}
@@ -296,7 +296,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
 				var data = new MarketingNotificationData
 				{
-					MessageType = MessageTypeEnum.ActivationPrompt
+					MessageType = MessageTypeEnum.Activation
 				};
 				await ScheduleNotificationAsync(promptAt, title, message, new DeviceNotificationData { Key = notificationKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(data) });
 			}
@@ -312,7 +312,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 			var firstMessage = Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_NoBirthDate_And_No_DueDate_First_Message;
 			var firstMarketingNotificationData = new MarketingNotificationData
 			{
-				MessageType = MessageTypeEnum.ActivationPrompt
+				MessageType = MessageTypeEnum.Activation
 			};
 			await ScheduleNotificationAsync(firstPromptAt, Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_NoBirthDate_And_No_DueDate_First_Title, firstMessage, new DeviceNotificationData { Key = ActivationNoDatesFirstKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(firstMarketingNotificationData) });
 
@@ -321,7 +321,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 			var secondMessage = Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_NoBirthDate_And_No_DueDate_Second_Message;
 			var secondMarketingNotificationData = new MarketingNotificationData
 			{
-				MessageType = MessageTypeEnum.ActivationPrompt
+				MessageType = MessageTypeEnum.Activation
 			};
 			await ScheduleNotificationAsync(secondPromptAt, Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_NoBirthDate_And_No_DueDate_Second_Title, secondMessage, new DeviceNotificationData { Key = ActivationNoDatesSecondKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(secondMarketingNotificationData) });
 		}
@@ -460,7 +460,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 					}
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
+						MessageType = MessageTypeEnum.RecordActivity,
 						ChildId = child.ChildId
 					};
 					await ScheduleNotificationAsync(promptFeedingAt, Resx.Notifications.Locale_MarketingNotifications.RecordFirstActivityPrompt_Feeding_Title, string.Format(messageMessage, child.Name), new DeviceNotificationData { Key = RecordFirstFeedingKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(marketingData) });
@@ -494,7 +494,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 					}
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
+						MessageType = MessageTypeEnum.RecordActivity,
 						MenuItem = ValidMenuItems.DiaperChange,
 						ChildId = child.ChildId
 					};
@@ -529,7 +529,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 					}
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
+						MessageType = MessageTypeEnum.RecordActivity,
 						MenuItem = ValidMenuItems.Sleeping,
 						ChildId = child.ChildId
 					};
@@ -544,7 +544,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
+						MessageType = MessageTypeEnum.RecordActivity,
 						MenuItem = ValidMenuItems.TummyTime,
 						ChildId = child.ChildId
 					};
@@ -572,7 +572,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 					}
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
+						MessageType = MessageTypeEnum.RecordActivity,
 						MenuItem = ValidMenuItems.DoctorVist,
 						ChildId = child.ChildId
 					};
@@ -587,7 +587,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
+						MessageType = MessageTypeEnum.RecordActivity,
 						MenuItem = ValidMenuItems.Supplement,
 						ChildId = child.ChildId
 					};
@@ -615,7 +615,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 					}
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
+						MessageType = MessageTypeEnum.RecordActivity,
 						MenuItem = ValidMenuItems.BathTime,
 						ChildId = child.ChildId
 					};
@@ -670,7 +670,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 					var activityTypeAsString = EnumHelpers.ValidMenuItemsToString(menuItemId);
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
+						MessageType = MessageTypeEnum.RecordActivity,
 						MenuItem = menuItemId,
 						ChildId = child.ChildId
 					};

@@ -156,7 +156,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Reporting
         {
             var referenceTypes = new List<ReferenceDataTypeEnum>()
             {
-                ReferenceDataTypeEnum.Food
+                ReferenceDataTypeEnum.BottleContents
             };
             AvailableReferenceTypes.ClearWithAddRange(referenceTypes);
 

@@ -241,7 +241,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
       var comm = GlobalServices.CommunicationService;
       // Only children shared with View or ViewAndEdit are named, joined with ", ". Children at any
       // other level are left out of the message.
-      string childrenCsv = String.Join(", ", familyShare.ChildAccessList.Where(c => c.AccessLevel == ChildAccessLevelEnum.ViewAndEdit || c.AccessLevel == ChildAccessLevelEnum.View).Select(c => c.Name));
+      string childrenCsv = String.Join(", ", familyShare.ChildAccessList.Where(c => c.AccessLevel == ChildAccessLevelEnum.FullAccess || c.AccessLevel == ChildAccessLevelEnum.CustomAccess).Select(c => c.Name));
       // Format arguments are the share name, the children list, the link with the invite code on
       // the next line, and the owner's name. The resource string decides where each goes.
       string message = String.Format(Resource.InviteMember_Message, familyShare.Name, childrenCsv, branchLink + Environment.NewLine + Resource.InviteMember_InviteCodePrefix + " " + familyShare.InviteCode, appSettings.UserAccount.Name);
@@ -306,9 +306,9 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
     {
       var newFamilyShare = new FamilyShare
       {
-        ShareStatus = FamilyShareStatusEnum.Active,
+        ShareStatus = FamilyShareStatusEnum.Accepted,
         FamilyId = familyId,
-        MilkBankAccessLevel = FenraVel.Models.Enums.Setting.Sharing.MilkBankAccessLevelEnum.View
+        MilkBankAccessLevel = FenraVel.Models.Enums.Setting.Sharing.MilkBankAccessLevelEnum.ViewOnly
       };
 
       UpdateFamilyShareForUI(newFamilyShare);
@@ -336,8 +336,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
     {
 
       var childAccessList = FamilyShare.ChildAccessList.ToList();
-      if (childAccessList.All(c => c.AccessLevel != ChildAccessLevelEnum.View) &&
-          !childAccessList.Where(c => c.AccessLevel == ChildAccessLevelEnum.ViewAndEdit).Any(c => c.ChildActivityPermissions.Any(a => a.AccessLevel != ActivityAccessLevelEnum.View)))
+      if (childAccessList.All(c => c.AccessLevel != ChildAccessLevelEnum.CustomAccess) &&
+          !childAccessList.Where(c => c.AccessLevel == ChildAccessLevelEnum.FullAccess).Any(c => c.ChildActivityPermissions.Any(a => a.AccessLevel != ActivityAccessLevelEnum.ViewOnly)))
       {
         GlobalServices.NotificationService.DisplayMessage( Resource.Notification_NoChildShared_Message,
           Resource.Notification_NoChildShared_Caption);

@@ -97,7 +97,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
       }
 
       // A missing share and an inactive share get the same message and support option.
-      if (share == null || share.ShareStatus != global::FenraVel.Common.PCL.Models.Enums.Setting.Sharing.FamilyShareStatusEnum.Active)
+      if (share == null || share.ShareStatus != global::FenraVel.Common.PCL.Models.Enums.Setting.Sharing.FamilyShareStatusEnum.Accepted)
       {
         string contactUsLabel = Resource.Notify_AcceptInviteFailed_ContactUs_ButtonLabel;
         var resp = await GlobalServices.NotificationService.DisplayMessageWithPromptAsync(

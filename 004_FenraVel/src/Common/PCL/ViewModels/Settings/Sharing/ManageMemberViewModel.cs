@@ -177,13 +177,13 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
         private bool HasValidShareSettings()
         {
             var childAccessList = Share.ChildAccessList.ToList();
-            bool isNoChildFullyShared = childAccessList.All(c => c.AccessLevel != ChildAccessLevelEnum.Full);
+            bool isNoChildFullyShared = childAccessList.All(c => c.AccessLevel != ChildAccessLevelEnum.FullAccess);
 
             if (isNoChildFullyShared)
             {
                 bool isAnyActivityShared = childAccessList
-                    .Where(c => c.AccessLevel == ChildAccessLevelEnum.Activities)
-                    .Any(c => c.ChildActivityPermissions.Any(a => a.AccessLevel != ActivityAccessLevelEnum.None));
+                    .Where(c => c.AccessLevel == ChildAccessLevelEnum.CustomAccess)
+                    .Any(c => c.ChildActivityPermissions.Any(a => a.AccessLevel != ActivityAccessLevelEnum.Unknown));
                 if (!isAnyActivityShared)
                 {
                     GlobalServices.NotificationService.DisplayMessage(

@@ -34,8 +34,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
                 if (list == null)
                 {
                     list = new List<ChildAccessLevelEnum>();
-                    list.Add(ChildAccessLevelEnum.ReadOnly);
-                    list.Add(ChildAccessLevelEnum.ReadWrite);
+                    list.Add(ChildAccessLevelEnum.CustomAccess);
+                    list.Add(ChildAccessLevelEnum.FullAccess);
                     _availableChildAccessLevels = list;
                 }
                 return list;
@@ -53,8 +53,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
                 if (list == null)
                 {
                     list = new List<ActivityAccessLevelEnum>();
-                    list.Add(ActivityAccessLevelEnum.ReadOnly);
-                    list.Add(ActivityAccessLevelEnum.ReadWrite);
+                    list.Add(ActivityAccessLevelEnum.ViewOnly);
+                    list.Add(ActivityAccessLevelEnum.FullAccess);
                     _availableActivityAccessLevels = list;
                 }
                 return list;
@@ -72,8 +72,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
                 if (list == null)
                 {
                     list = new List<MilkBankAccessLevelEnum>();
-                    list.Add(MilkBankAccessLevelEnum.ReadOnly);
-                    list.Add(MilkBankAccessLevelEnum.ReadWrite);
+                    list.Add(MilkBankAccessLevelEnum.ViewOnly);
+                    list.Add(MilkBankAccessLevelEnum.FullAccess);
                     _availableMilkBankAccessLevels = list;
                 }
                 return list;
@@ -105,7 +105,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
                     {
                         Name = child.Name,
                         ChildId = child.ChildId,
-                        AccessLevel = isNew ? ChildAccessLevelEnum.ReadWrite : ChildAccessLevelEnum.ReadOnly
+                        AccessLevel = isNew ? ChildAccessLevelEnum.FullAccess : ChildAccessLevelEnum.CustomAccess
                     };
                     share.ChildAccessList.Add(childAccess);
                 }
@@ -129,7 +129,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
             // duplicates.
             var missing = ChildActivityMenuItems
                 .Where(a => childShare.ChildActivityPermissions.All(p => p.ActivityId != a))
-                .Select(a => new ActivityAccess { AccessLevel = ActivityAccessLevelEnum.ReadOnly, ActivityId = a });
+                .Select(a => new ActivityAccess { AccessLevel = ActivityAccessLevelEnum.ViewOnly, ActivityId = a });
 
             childShare.ChildActivityPermissions.AddRange(missing);
         }
@@ -145,7 +145,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
 
             var missing = FamilyActivityMenuItems
                 .Where(a => share.FamilyActivityPermissions.All(p => p.ActivityId != a))
-                .Select(m => new ActivityAccess { AccessLevel = isNew ? ActivityAccessLevelEnum.ReadWrite : ActivityAccessLevelEnum.ReadOnly, ActivityId = m });
+                .Select(m => new ActivityAccess { AccessLevel = isNew ? ActivityAccessLevelEnum.FullAccess : ActivityAccessLevelEnum.ViewOnly, ActivityId = m });
 
             share.FamilyActivityPermissions.AddRange(missing);
         }

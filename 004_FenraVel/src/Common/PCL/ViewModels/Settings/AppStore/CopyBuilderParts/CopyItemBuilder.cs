@@ -86,7 +86,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore.CopyBuilderParts
 		/// </summary>
 		public void AppendReviewIntro(AppPurchaseLevelEnum appPurchaseLevelEnum)
 		{
-			var copy = appPurchaseLevelEnum == AppPurchaseLevelEnum.Moms
+			var copy = appPurchaseLevelEnum == AppPurchaseLevelEnum.Unknown
 				? Locale_UpgradeOffer.ProveByMoms_HtmlLabel
 				: Locale_UpgradeOffer.ProveByParents_HtmlLabel;
 
