@@ -204,13 +204,13 @@ namespace FenraVel.ViewModels
                 // as the last alternative.
                 item.ShowUpgradeLock =
                     features.EffectivePurchaseLevel != Contracts.Enums.AppPurchaseLevelEnum.Unknown &&
-                    item.MenuItemId != ValidMenuItems.MainSettings &&
+                    item.MenuItemId != ValidMenuItems.Unknown &&
                     (((item.MenuItemType == Models.Enums.MenuItemTypes.Health ||
-                       item.MenuItemId == ValidMenuItems.CreateVitaminReminder ||
-                       item.MenuItemId == ValidMenuItems.ManageVitaminReminders) &&
-                      item.MenuItemId != ValidMenuItems.Doctors && !features.IsHealthEnabled) ||
+                       item.MenuItemId == ValidMenuItems.Supplement ||
+                       item.MenuItemId == ValidMenuItems.Supplement) &&
+                      item.MenuItemId != ValidMenuItems.DoctorVisit && !features.IsHealthEnabled) ||
                      (item.MenuItemType == Models.Enums.MenuItemTypes.BabyCare && !features.IsBabyCareEnabled) ||
-                     item.MenuItemId == ValidMenuItems.CreateMilkBankItem && !features.IsMilkBankEnabled
+                     item.MenuItemId == ValidMenuItems.MilkBank && !features.IsMilkBankEnabled
                     );
 
             }
@@ -227,7 +227,7 @@ namespace FenraVel.ViewModels
                     // The list is built once and cached. MainMenu, Upgrade and ManageSharing are
                     // removed so they can never appear among the favourites.
                     _allMenuItems = _locator.GetAllAvailableMenuItems().ToList();
-                    _allMenuItems.Remove(m => m.MenuItemId == ValidMenuItems.MainMenu || m.MenuItemId == ValidMenuItems.Upgrade ||  m.MenuItemId == ValidMenuItems.ManageSharing);
+                    _allMenuItems.Remove(m => m.MenuItemId == ValidMenuItems.Unknown || m.MenuItemId == ValidMenuItems.Unknown ||  m.MenuItemId == ValidMenuItems.ManageSharing);
                 }
                 return _allMenuItems;
             }
@@ -444,7 +444,7 @@ namespace FenraVel.ViewModels
                                           GoToPage = GlobalConstants.Pages.SelectFavoriteMenuItemsPage,
                                           DisplayImage = GlobalConstants.IconPaths.Favorites,
                                           ShowDisplayImage = true,
-                                          MenuItemId = ValidMenuItems.ManageFavorites,
+                                          MenuItemId = ValidMenuItems.Favorites,
                                           MenuItemAction= () => {_locator.SelectFavoriteMenuItemsViewModel = null;},
                                           Rank = 999
                                       });

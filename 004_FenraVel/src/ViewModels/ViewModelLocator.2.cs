@@ -419,7 +419,7 @@ namespace FenraVel.ViewModels
                 if (_healthMainViewModel == null)
                 {
                     // Setup Health Menu List
-                    var healthMenuItems = Main.AllMenuItems.Where(i => i.MenuItemType == MenuItemTypes.Health && i.MenuItemId != 802)
+                    var healthMenuItems = Main.AllMenuItems.Where(i => i.MenuItemType == MenuItemTypes.Health && i.MenuItemId != ValidMenuItems.AllHealth)
                                                            .ToList();     // Exclude the "Add More +" as it's dealt with differently
 
                     // Update the Lock Status

@@ -93,7 +93,7 @@ namespace FenraVel.ViewModels
                     // refreshed only on first creation, so a purchase made later is not reflected
                     // until this view model is replaced through the setter.
                     var menu = (from i in Main.AllMenuItems
-                                where i.MenuItemType == Models.Enums.MenuItemTypes.ChartsReports && i.MenuItemId != ApplicationSettings.ValidMenuItems.FreeTrial
+                                where i.MenuItemType == Models.Enums.MenuItemTypes.ChartsReports && i.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Unknown
                                 select i)
                         .ToList ();
 
@@ -265,16 +265,15 @@ namespace FenraVel.ViewModels
             {
                 if (_pediatricianReportViewModel == null)
                 {
-                    // Health activities go into the report, except doctor visits and the health
-                    // add-on entry. Two specific items are added by id: the teething item and the
-                    // daily activity view.
+                    // Child daily activities go into the report, except doctor visits and the health
+                    // add-on entry. Two health items are added by id: illness and supplements.
                     var menu = (from m in GetAllAvailableMenuItems ()
                                 where 
                                 (
-                                    (m.MenuItemType == Models.Enums.MenuItemTypes.Health && m.ActivityType == Models.Setting.ActivityType.Child &&
-                                     m.MenuItemId != ApplicationSettings.ValidMenuItems.DoctorVisit && m.MenuItemId != ApplicationSettings.ValidMenuItems.HealthAddOn) || 
-                                    m.MenuItemId == ApplicationSettings.ValidMenuItems.TeethingTooComplicated || 
-                                    m.MenuItemId == ApplicationSettings.ValidMenuItems.ViewDailyActivity
+                                    (m.MenuItemType == Models.Enums.MenuItemTypes.DailyActivity && m.ActivityType == Models.Setting.ActivityType.Child &&
+                                     m.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DoctorVisit && m.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllHealth) || 
+                                    m.MenuItemId == global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Illness || 
+                                    m.MenuItemId == global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Supplement
                                 )
                                 select m)
                             .ToList ();
@@ -307,7 +306,7 @@ namespace FenraVel.ViewModels
                     // The sleep timer entry is left out of the tools menu. As with reporting, lock
                     // status is computed only when the view model is first created.
                     var menu = (from i in Main.AllMenuItems
-                                where i.MenuItemType == Models.Enums.MenuItemTypes.Tools && i.MenuItemId != ApplicationSettings.ValidMenuItems.ViewSleepTimer
+                                where i.MenuItemType == Models.Enums.MenuItemTypes.Tools && i.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Unknown
                                 select i)
                         .ToList ();
 

@@ -136,7 +136,7 @@ namespace FenraVel.ViewModels
                         // result, including No, skips the prefill but still navigates below.
                         if (answer == Locale_Glance.AddNew_UpcomingEvent_Prompt_Yes)
                         {
-                            if (glanceItem.DisplayDetailsMenuItem == ValidMenuItems.SupplementLog)
+                            if (glanceItem.DisplayDetailsMenuItem == ValidMenuItems.Supplement)
                             {
                                 try
                                 {
@@ -173,11 +173,11 @@ namespace FenraVel.ViewModels
                     break;
                 case GlanceItemDetailActionEnum.ViewHistory:
 
-                    if (glanceItem.DisplayDetailsMenuItem == ValidMenuItems.BabyCareHistory)
+                    if (glanceItem.DisplayDetailsMenuItem == ValidMenuItems.AllBabyCare)
                     {
                         BabyCareMainViewModel.DisplayHistoryOnLoad = true;
                     }
-                    else if(glanceItem.DisplayDetailsMenuItem == ValidMenuItems.FeedingHistory)
+                    else if(glanceItem.DisplayDetailsMenuItem == ValidMenuItems.AllFeedings)
                     {
                         // Feeding history is not shown through a DisplayHistoryOnLoad flag; the
                         // view model is cleared instead.
@@ -219,10 +219,10 @@ namespace FenraVel.ViewModels
                 case ValidMenuItems.BreastFeeding:
                     returnVal = this.BreastFeedingViewModel;
                     break;
-                case ValidMenuItems.DiaperChange:
+                case ValidMenuItems.Diaper:
                     returnVal = this.DiaperChangeViewModel;
                     break;
-                case ValidMenuItems.SolidFood:
+                case ValidMenuItems.SolidFoodFeeding:
                     returnVal = this.SolidFoodFeedingViewModel;
                     break;
                 case ValidMenuItems.Sleeping:
@@ -237,7 +237,7 @@ namespace FenraVel.ViewModels
                 case ValidMenuItems.Crying:
                     returnVal = this.CryingViewModel;
                     break;
-                case ValidMenuItems.Allergies:
+                case ValidMenuItems.Allergy:
                     returnVal = this.AllergyViewModel;
                     break;
                 case ValidMenuItems.DoctorVisit:
@@ -246,37 +246,37 @@ namespace FenraVel.ViewModels
                 case ValidMenuItems.Illness:
                     returnVal = this.IllnessViewModel;
                     break;
-                case ValidMenuItems.SupplementLog:
+                case ValidMenuItems.Supplement:
                     returnVal = this.SupplementViewModel;
                     break;
-                case ValidMenuItems.Medication:
+                case ValidMenuItems.MedicineCabinet:
                     returnVal = this.MedicineCabinetViewModel;
                     break;
                 case ValidMenuItems.ManualVaccine:
                     returnVal = this.ManualVaccineViewModel;
                     break;
-                case ValidMenuItems.VitalManual:
+                case ValidMenuItems.ManualVitalStat:
                     returnVal = this.ManualVitalStatViewModel;
                     break;
                 case ValidMenuItems.Milestone:
                     returnVal = this.MilestoneViewModel;
                     break;
-                case ValidMenuItems.Vaccine:
+                case ValidMenuItems.Vaccines:
                     returnVal = ManualVaccineViewModel;
                     break;
-                case ValidMenuItems.BabyCareBathTime:
+                case ValidMenuItems.BathTime:
                     returnVal = BathTimeViewModel;
                     break;
-                case ValidMenuItems.BabyCareMassage:
+                case ValidMenuItems.Massage:
                     returnVal = MassageViewModel;
                     break;
                 case ValidMenuItems.NailClipping:
                     returnVal = NailClippingViewModel;
                     break;
-                case ValidMenuItems.BabyCarePlaytime:
+                case ValidMenuItems.Playtime:
                     returnVal = PlaytimeViewModel;
                     break;
-                case ValidMenuItems.MouthCare:
+                case ValidMenuItems.OralCare:
                     returnVal = OralCareViewModel;
                     break;
                 case ValidMenuItems.Outdoor:

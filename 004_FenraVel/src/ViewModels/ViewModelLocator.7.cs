@@ -38,7 +38,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Breast_Feeding,
                 GoToPage = GlobalConstants.Pages.DailyActivity.BreastFeedingPage,
                 MenuItemType = MenuItemTypes.DailyActivity,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_BreastFeeding,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BreastFeeding,
                 MenuItemAction = delegate
                 {
                     // Clearing happens when the menu item's action runs. Any state held in the old
@@ -59,7 +59,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Bottle_Feeding,
                 GoToPage = GlobalConstants.Pages.DailyActivity.BottleFeedingPage,
                 MenuItemType = MenuItemTypes.DailyActivity,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_BottleFeeding,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BottleFeeding,
                 MenuItemAction = delegate
                 {
                     BottleFeedingViewModel = null;
@@ -78,7 +78,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Diaper_Change,
                 GoToPage = GlobalConstants.Pages.DailyActivity.DiaperChangePage,
                 MenuItemType = MenuItemTypes.DailyActivity,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Diaper_Change,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Diaper,
                 MenuItemAction = delegate
                 {
                     DiaperChangeViewModel = null;
@@ -99,7 +99,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Pumping,
                 GoToPage = GlobalConstants.Pages.DailyActivity.PumpingPage,
                 MenuItemType = MenuItemTypes.DailyActivity,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Pumping,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Pumping,
                 MenuItemAction = delegate
                 {
                     PumpingViewModel = null;
@@ -119,7 +119,7 @@ namespace FenraVel.ViewModels
                 GoToPage = GlobalConstants.Pages.DailyActivity.SolidFoodFeedingPage,
                 MenuItemType = MenuItemTypes.DailyActivity,
                 MenuItemId =
-                    Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Solid_Food_Feeding,
+                    Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.SolidFoodFeeding,
                 MenuItemAction = delegate
                 {
                     // SolidFoodFeeding's MenuItemId is spread over two lines but follows the same
@@ -140,7 +140,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Sleeping,
                 GoToPage = GlobalConstants.Pages.DailyActivity.SleepingPage,
                 MenuItemType = MenuItemTypes.DailyActivity,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Sleeping,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Sleeping,
                 MenuItemAction = delegate
                 {
                     SleepingViewModel = null;
@@ -161,7 +161,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Crying,
                 GoToPage = GlobalConstants.Pages.DailyActivity.CryingPage,
                 MenuItemType = MenuItemTypes.DailyActivity,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Crying,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Crying,
                 MenuItemAction = delegate
                 {
                     CryingViewModel = null;
@@ -180,7 +180,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_TummyTime,
                 GoToPage = GlobalConstants.Pages.DailyActivity.TummyTimePage,
                 MenuItemType = MenuItemTypes.DailyActivity,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_TummyTime,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.TummyTime,
                 MenuItemAction = delegate
                 {
                     TummyTimeViewModel = null;
@@ -201,7 +201,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_AllFeedings,
                 MenuItemType = MenuItemTypes.DailyActivity,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_AllFeedings,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllFeedings,
                 ActivityType = ActivityType.Child,
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.AllFeedings,
                 GoToPage = GlobalConstants.Pages.DailyActivity.AllFeedingsHistoryPage,
@@ -223,7 +223,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_All,
                 GoToPage = GlobalConstants.Pages.Health.HealthMainPage,
                 MenuItemType = MenuItemTypes.Health,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_All,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllHealth,
                 MenuItemAction = delegate
                 {
                     // The hub's view model is cleared just like the individual pages, so the hub
@@ -243,7 +243,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Allergy,
                 GoToPage = GlobalConstants.Pages.Health.AllergyPage,
                 MenuItemType = MenuItemTypes.Health,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_Allergy,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Allergy,
                 MenuItemAction = delegate
                 {
                     AllergyViewModel = null;
@@ -261,7 +261,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Doctor_Visit,
                 GoToPage = GlobalConstants.Pages.Health.DoctorVisitPage,
                 MenuItemType = MenuItemTypes.Health,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_DoctorVisit,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DoctorVisit,
                 MenuItemAction = delegate
                 {
                     DoctorVisitViewModel = null;
@@ -280,7 +280,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Illness,
                 GoToPage = GlobalConstants.Pages.Health.IllnessPage,
                 MenuItemType = MenuItemTypes.Health,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_Illness,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Illness,
                 MenuItemAction = delegate
                 {
                     IllnessViewModel = null;
@@ -301,7 +301,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_MedicineCabinet,
                 GoToPage = GlobalConstants.Pages.Health.MedicineCabinetPage,
                 MenuItemType = MenuItemTypes.Health,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_MedicineCabinet,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MedicineCabinet,
                 MenuItemAction = delegate
                 {
                     MedicineCabinetViewModel = null;
@@ -321,7 +321,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Milestone,
                 GoToPage = GlobalConstants.Pages.Health.MilestonePage,
                 MenuItemType = MenuItemTypes.Health,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_Milestone,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Milestone,
                 MenuItemAction = delegate
                 {
                     MilestoneViewModel = null;
@@ -339,7 +339,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Supplement,
                 GoToPage = GlobalConstants.Pages.Health.SupplementPage,
                 MenuItemType = MenuItemTypes.Health,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_Supplement,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Supplement,
                 MenuItemAction = delegate
                 {
                     SupplementViewModel = null;
@@ -361,7 +361,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_ManualVaccine,
                 GoToPage = GlobalConstants.Pages.Health.ManualVaccinePage,
                 MenuItemType = MenuItemTypes.Health,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_ManualVaccine,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ManualVaccine,
                 MenuItemAction = delegate
                 {
                     ManualVaccineViewModel = null;
@@ -377,7 +377,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_ManualVitalStat,
                 GoToPage = GlobalConstants.Pages.Health.ManualVitalStatPage,
                 MenuItemType = MenuItemTypes.Health,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_ManualVitalStat,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ManualVitalStat,
                 MenuItemAction = delegate
                 {
                     ManualVitalStatViewModel = null;
@@ -399,7 +399,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_All,
                 GoToPage = GlobalConstants.Pages.BabyCare.BabyCareMainPage,
                 MenuItemType = MenuItemTypes.BabyCare,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_All,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllBabyCare,
                 MenuItemAction = delegate
                 {
                     BabyCareMainViewModel = null;
@@ -417,7 +417,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_BathTime,
                 GoToPage = GlobalConstants.Pages.BabyCare.BathTimePage,
                 MenuItemType = MenuItemTypes.BabyCare,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_BathTime,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BathTime,
                 MenuItemAction = delegate
                 {
                     BathTimeViewModel = null;
@@ -435,7 +435,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_Massage,
                 GoToPage = GlobalConstants.Pages.BabyCare.MassagePage,
                 MenuItemType = MenuItemTypes.BabyCare,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_Massage,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Massage,
                 MenuItemAction = delegate
                 {
                     MassageViewModel = null;
@@ -453,7 +453,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_NailClipping,
                 GoToPage = GlobalConstants.Pages.BabyCare.NailClippingPage,
                 MenuItemType = MenuItemTypes.BabyCare,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_NailClipping,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.NailClipping,
                 MenuItemAction = delegate
                 {
                     NailClippingViewModel = null;
@@ -471,7 +471,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_OralCare,
                 GoToPage = GlobalConstants.Pages.BabyCare.OralCarePage,
                 MenuItemType = MenuItemTypes.BabyCare,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_OralCare,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.OralCare,
                 MenuItemAction = delegate
                 {
                     OralCareViewModel = null;
@@ -489,7 +489,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_Outdoor,
                 GoToPage = GlobalConstants.Pages.BabyCare.OutdoorPage,
                 MenuItemType = MenuItemTypes.BabyCare,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_Outdoor,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Outdoor,
                 MenuItemAction = delegate
                 {
                     OutdoorViewModel = null;
@@ -507,7 +507,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_Playtime,
                 GoToPage = GlobalConstants.Pages.BabyCare.PlaytimePage,
                 MenuItemType = MenuItemTypes.BabyCare,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_Playtime,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Playtime,
                 MenuItemAction = delegate
                 {
                     PlaytimeViewModel = null;
@@ -525,7 +525,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_Reading,
                 GoToPage = GlobalConstants.Pages.BabyCare.ReadingPage,
                 MenuItemType = MenuItemTypes.BabyCare,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_Reading,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reading,
                 MenuItemAction = delegate
                 {
                     ReadingViewModel = null;
@@ -550,7 +550,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Events_Manage,
                 GoToPage = GlobalConstants.Pages.Events.ManageEventsPage,
                 MenuItemType = MenuItemTypes.Tools,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Events_Manage,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ManageEvents,
                 MenuItemAction = delegate
                 {
                     ManageEventsViewModel = null;
@@ -572,7 +572,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_All,
                 GoToPage = GlobalConstants.Pages.Reporting.ReportingMainPage,
                 MenuItemType = MenuItemTypes.ChartsReports,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_All,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllReporting,
                 MenuItemAction = delegate
                 {
                     // The reports hub resets only its own view model. Each report page is reset by
@@ -591,7 +591,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_Activity_Summary,
                 GoToPage = GlobalConstants.Pages.Reporting.ActivitySummaryPage,
                 MenuItemType = MenuItemTypes.ChartsReports,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_ActivitySummary,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivitySummary,
                 MenuItemAction = delegate
                 {
                     ActivitySummaryViewModel = null;
@@ -607,7 +607,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_Activity_Detail,
                 GoToPage = GlobalConstants.Pages.Reporting.ActivityDetailPage,
                 MenuItemType = MenuItemTypes.ChartsReports,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_ActivityDetail,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivityDetail,
                 MenuItemAction = delegate
                 {
                     ActivityDetailViewModel = null;
@@ -626,7 +626,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_Growth,
                 GoToPage = GlobalConstants.Pages.Reporting.GrowthPage,
                 MenuItemType = MenuItemTypes.Health,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_Growth,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Growth,
                 MenuItemAction = delegate
                 {
                     GrowthViewModel = null;
@@ -645,7 +645,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_Vaccines,
                 GoToPage = GlobalConstants.Pages.Reporting.VaccinesPage,
                 MenuItemType = MenuItemTypes.Health,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_Vaccines,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Vaccines,
                 MenuItemAction = delegate
                 {
                     VaccinesViewModel = null;
@@ -661,7 +661,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_PediatricianReport,
                 GoToPage = GlobalConstants.Pages.Reporting.PediatricianReportPage,
                 MenuItemType = MenuItemTypes.ChartsReports,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_PediatricianReport,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.PediatricianReport,
                 MenuItemAction = delegate
                 {
                     PediatricianReportViewModel = null;
@@ -677,7 +677,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_MilestoneReport,
                 GoToPage = GlobalConstants.Pages.Reporting.MilestoneReportPage,
                 MenuItemType = MenuItemTypes.ChartsReports,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_MilestoneReport,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MilestoneReport,
                 MenuItemAction = delegate
                 {
                     MilestoneReportViewModel = null;
@@ -695,7 +695,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_ActivityStats,
                 GoToPage = GlobalConstants.Pages.Reporting.ActivityStatsPage,
                 MenuItemType = MenuItemTypes.ChartsReports,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_ActivityStats,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ActivityStats,
                 MenuItemAction = delegate
                 {
                     // The view model is cleared first and the default report is applied
@@ -747,7 +747,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Tools_MilkBank,
                 GoToPage = GlobalConstants.Pages.MilkBank.MilkBankMainPage,
                 MenuItemType = MenuItemTypes.Tools,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Tools_MILKBANK,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MilkBank,
                 MenuItemAction = delegate
                 {
                     // Only the milk bank hub view model is cleared here.
@@ -768,7 +768,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Setting_Blog,
                 GoToPage = string.Empty,
                 MenuItemType = MenuItemTypes.Tools,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Setting_BLOG,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Blog,
                 MenuItemAction = async delegate
                 {
                     // The async delegate returns to the menu before OpenBlog finishes, so a caller
@@ -790,7 +790,7 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Tools_Training,
                 MenuItemType = MenuItemTypes.Tools,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Setting_TRAINING,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Training,
                 MenuItemAction = delegate
                 {
                     // Called without await. Whatever OpenTraining returns is not observed by this
@@ -810,7 +810,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Settings_LiveEvents,
                 GoToPage = GlobalConstants.Pages.Settings.Marketing.LiveEventsPage,
                 MenuItemType = MenuItemTypes.Tools,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Setting_LiveEvents,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.LiveEvents,
                 DisplayImage = GlobalConstants.IconPaths.Marketing.LiveEvent,
                 DisplayGlyph = "\uE042",
                 ShowDisplayImage = true,
@@ -828,7 +828,7 @@ namespace FenraVel.ViewModels
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Setting_Sharing,
                 GoToPage = GlobalConstants.Pages.Settings.Sharing.ManageSharingPage,
                 MenuItemType = MenuItemTypes.Tools,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Setting_Sharing,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ManageSharing,
                 MenuItemAction = delegate { ManageSharingViewModel = null; },
                 DisplayImage = GlobalConstants.IconPaths.Settings.ManageSharing,
                 DisplayGlyph = "\uE03F",

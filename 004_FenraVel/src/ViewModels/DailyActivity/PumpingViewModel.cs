@@ -311,7 +311,7 @@ namespace FenraVel.ViewModels.DailyActivity
                 // and the change is raised anyway so a bound toggle snaps back.
                 if (!GlobalSettings.AddOnFeatures.IsMilkBankEnabled)
                 {
-                    Messenger.Default.Send(new DisplayUpgradeOfferForMenuItemMessage(ValidMenuItems.FamilyMilkBank, false));
+                    Messenger.Default.Send(new DisplayUpgradeOfferForMenuItemMessage(ValidMenuItems.MilkBank, false));
 
                     //Resetting back to default value since this option is not available
                     RaisePropertyChanged("AddNewDepositIntoMilkBank");
@@ -334,7 +334,7 @@ namespace FenraVel.ViewModels.DailyActivity
                 // back and an upgrade offer is shown.
                 if (!GlobalSettings.AddOnFeatures.IsMilkBankEnabled)
                 {
-                    Messenger.Default.Send(new DisplayUpgradeOfferForMenuItemMessage(ValidMenuItems.FamilyMilkBank, false));
+                    Messenger.Default.Send(new DisplayUpgradeOfferForMenuItemMessage(ValidMenuItems.MilkBank, false));
 
                     //Resetting back to default value since this option is not available
                     RaisePropertyChanged("ViewEditDepositIntoMilkBank");

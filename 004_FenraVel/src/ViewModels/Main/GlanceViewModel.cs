@@ -414,7 +414,7 @@ namespace FenraVel.ViewModels.Main
             List<BreastFeeding> breastFeedingActivities = activities.OfType<BreastFeeding>().ToList();
             if (breastFeedingActivities.Any())
             {
-                inProcessBreastFeeding = _dependencyHelper.GetInProcessActivityIfExists(ValidMenuItems.DAILY_ACTIVITY_BREASTFEEDING, _currentFamilyId, _currentChildId);
+                inProcessBreastFeeding = _dependencyHelper.GetInProcessActivityIfExists(ValidMenuItems.BreastFeeding, _currentFamilyId, _currentChildId);
                 glanceItems.Add(GenerateBreastFeedingGlanceItem(breastFeedingActivities, inProcessBreastFeeding));
             }
 
@@ -542,20 +542,20 @@ namespace FenraVel.ViewModels.Main
             // grouped.
             glanceItems = glanceItems.OrderBy((i) => i.ActivityName).ToList();
 
-            List<GlanceItem> babyCareItems = glanceItems.Where(g => g.DisplayDetailsMenuItem == ValidMenuItems.BABYCARE_BATH_TIME
-                                                                 || g.DisplayDetailsMenuItem == ValidMenuItems.BABYCARE_MASSAGE
-                                                                 || g.DisplayDetailsMenuItem == ValidMenuItems.BABYCARE_NAIL_CLIPPING
-                                                                 || g.DisplayDetailsMenuItem == ValidMenuItems.BABYCARE_PLAYTIME
-                                                                 || g.DisplayDetailsMenuItem == ValidMenuItems.BABYCARE_ORAL_CARE
-                                                                 || g.DisplayDetailsMenuItem == ValidMenuItems.BABYCARE_OUTDOOR
-                                                                 || g.DisplayDetailsMenuItem == ValidMenuItems.BABYCARE_READING).ToList();
+            List<GlanceItem> babyCareItems = glanceItems.Where(g => g.DisplayDetailsMenuItem == ValidMenuItems.BathTime
+                                                                 || g.DisplayDetailsMenuItem == ValidMenuItems.Massage
+                                                                 || g.DisplayDetailsMenuItem == ValidMenuItems.NailClipping
+                                                                 || g.DisplayDetailsMenuItem == ValidMenuItems.Playtime
+                                                                 || g.DisplayDetailsMenuItem == ValidMenuItems.OralCare
+                                                                 || g.DisplayDetailsMenuItem == ValidMenuItems.Outdoor
+                                                                 || g.DisplayDetailsMenuItem == ValidMenuItems.Reading).ToList();
 
             if (babyCareItems.Any())
             {
                 BabyCareGlanceItem babyCareGlanceItem = new BabyCareGlanceItem
                 {
                     ActivityName = Locale_MenuItems.BabyCare_All,
-                    DisplayDetailsMenuItem = ValidMenuItems.BABYCARE_ITEMS,
+                    DisplayDetailsMenuItem = ValidMenuItems.AllBabyCare,
                     BabyCareActivityItems = babyCareItems.OrderByDescending(i => i.LastOccurredOn).ToList(),
                     IsEventReminderAvailable = false,
                 };
@@ -633,7 +633,7 @@ namespace FenraVel.ViewModels.Main
                 var activityEventHelper = _activityEventHelperFactory.GetHelperForMenuItemId(menuItem.MenuItemId);
 
                 //ILLNESS MEDICATION HANDLING ****BEGIN**** This bit of code will separate Illness Medication based on the specific medication
-                if (glanceItem.DisplayDetailsMenuItem == ValidMenuItems.HEALTH_ILLNESS &&
+                if (glanceItem.DisplayDetailsMenuItem == ValidMenuItems.Illness &&
                     glanceItem is IllnessMedicationGlanceItem)
                 {
                     //if the glance item type is illness medication then wew need to further filter the event based on the specific medication
@@ -772,7 +772,7 @@ namespace FenraVel.ViewModels.Main
             BottleFeedingGlanceItem item = new BottleFeedingGlanceItem
             {
                 ActivityName = Locale_MenuItems.DailyActivity_Bottle_Feeding,
-                DisplayDetailsMenuItem = ValidMenuItems.DAILY_ACTIVITY_BOTTLE_FEEDING,
+                DisplayDetailsMenuItem = ValidMenuItems.BottleFeeding,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate,
                 BottleFeedings = contents.OrderBy(a => a.Contents).GroupBy(a => a.Contents).Select(g => new GroupedBottleFeedingPart
@@ -806,7 +806,7 @@ namespace FenraVel.ViewModels.Main
             return new DiaperChangeGlanceItem
             {
                 ActivityName = Locale_MenuItems.DailyActivity_Diaper_Change,
-                DisplayDetailsMenuItem = ValidMenuItems.DAILY_ACTIVITY_DIAPER_CHANGE,
+                DisplayDetailsMenuItem = ValidMenuItems.Diaper,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate,
                 Dry = activities.Count(a => a.Type == DiaperChangeTypeEnum.Dry),
@@ -824,7 +824,7 @@ namespace FenraVel.ViewModels.Main
             BreastFeedingGlanceItem item = new BreastFeedingGlanceItem
             {
                 ActivityName = Locale_MenuItems.DailyActivity_Breast_Feeding,
-                DisplayDetailsMenuItem = ValidMenuItems.DAILY_ACTIVITY_BREASTFEEDING,
+                DisplayDetailsMenuItem = ValidMenuItems.BreastFeeding,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate,
                 Count = activities.Count,
@@ -850,14 +850,14 @@ namespace FenraVel.ViewModels.Main
             bool defaultMetric = GlobalSettings.AppSettings.UserAccount.UseMetric;
 
             // Pumping is a family activity, so the in-process lookup passes no child.
-            IActivity inProcessPumping = _dependencyHelper.GetInProcessActivityIfExists(ValidMenuItems.DAILY_ACTIVITY_PUMPING, _currentFamilyId, Guid.Empty);
+            IActivity inProcessPumping = _dependencyHelper.GetInProcessActivityIfExists(ValidMenuItems.Pumping, _currentFamilyId, Guid.Empty);
 
             Pumping last = activities.OrderByDescending(a => a.OccurredDate).First();
 
             PumpingGlanceItem item = new PumpingGlanceItem
             {
                 ActivityName = Locale_MenuItems.DailyActivity_Pumping,
-                DisplayDetailsMenuItem = ValidMenuItems.DAILY_ACTIVITY_PUMPING,
+                DisplayDetailsMenuItem = ValidMenuItems.Pumping,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate,
                 Count = activities.Count,
@@ -879,7 +879,7 @@ namespace FenraVel.ViewModels.Main
             SleepingGlanceItem sleepingGlanceItem = new SleepingGlanceItem
             {
                 ActivityName = Locale_MenuItems.DailyActivity_Sleeping,
-                DisplayDetailsMenuItem = ValidMenuItems.DAILY_ACTIVITY_SLEEPING,
+                DisplayDetailsMenuItem = ValidMenuItems.Sleeping,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate,
                 AwakeSince = last.EndedAt
@@ -1198,7 +1198,7 @@ namespace FenraVel.ViewModels.Main
             return new SolidFoodFeedingGlanceItem
             {
                 ActivityName = Locale_MenuItems.DailyActivity_Solid_Food_Feeding,
-                DisplayDetailsMenuItem = ValidMenuItems.DAILY_ACTIVITY_SOLIDFOODFEEDING,
+                DisplayDetailsMenuItem = ValidMenuItems.SolidFoodFeeding,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate,
                 Count = activities.Count
@@ -1207,14 +1207,14 @@ namespace FenraVel.ViewModels.Main
 
         private TummyTimeGlanceItem GenerateTummyTimeGlanceItem(IList<TummyTime> activities)
         {
-            IActivity inProcessTummyTime = _dependencyHelper.GetInProcessActivityIfExists(ValidMenuItems.DAILY_ACTIVITY_TUMMY_TIME, _currentFamilyId, _currentChildId);
+            IActivity inProcessTummyTime = _dependencyHelper.GetInProcessActivityIfExists(ValidMenuItems.TummyTime, _currentFamilyId, _currentChildId);
 
             TummyTime last = activities.OrderByDescending(a => a.OccurredDate).First();
             
             return new TummyTimeGlanceItem
             {
                 ActivityName = Locale_MenuItems.DailyActivity_TummyTime,
-                DisplayDetailsMenuItem = ValidMenuItems.DAILY_ACTIVITY_TUMMY_TIME,
+                DisplayDetailsMenuItem = ValidMenuItems.TummyTime,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate,
                 Count = activities.Count,
@@ -1226,14 +1226,14 @@ namespace FenraVel.ViewModels.Main
 
         private CryingGlanceItem GenerateCryingGlanceItem(IList<Crying> activities)
         {
-            IActivity inProcessCrying = _dependencyHelper.GetInProcessActivityIfExists(ValidMenuItems.DAILY_ACTIVITY_CRYING, _currentFamilyId, _currentChildId);
+            IActivity inProcessCrying = _dependencyHelper.GetInProcessActivityIfExists(ValidMenuItems.Crying, _currentFamilyId, _currentChildId);
 
             Crying last = activities.OrderByDescending(a => a.OccurredDate).First();
             
             return new CryingGlanceItem
             {
                 ActivityName = Locale_MenuItems.DailyActivity_Crying,
-                DisplayDetailsMenuItem = ValidMenuItems.DAILY_ACTIVITY_CRYING,
+                DisplayDetailsMenuItem = ValidMenuItems.Crying,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate,
                 Count = activities.Count,
@@ -1251,7 +1251,7 @@ namespace FenraVel.ViewModels.Main
             return new SupplementGlanceItem
             {
                 ActivityName = Locale_MenuItems.Health_Supplement,
-                DisplayDetailsMenuItem = ValidMenuItems.HEALTH_SUPPLEMENT,
+                DisplayDetailsMenuItem = ValidMenuItems.Supplement,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate,
                 SupplementUsages = activities.SelectMany(u => u.SupplementUsages)
@@ -1278,21 +1278,21 @@ namespace FenraVel.ViewModels.Main
 
             if (last is BottleFeedingGlanceItem)
             {
-                feedingType = FenraVel.Common.Helpers.EnumHelpers.ValidMenuItemsToString(ValidMenuItems.DAILY_ACTIVITY_BOTTLE_FEEDING);
+                feedingType = FenraVel.Common.Helpers.EnumHelpers.ValidMenuItemsToString(ValidMenuItems.BottleFeeding);
             }
             else if (last is BreastFeedingGlanceItem)
             {
-                feedingType = FenraVel.Common.Helpers.EnumHelpers.ValidMenuItemsToString(ValidMenuItems.DAILY_ACTIVITY_BREASTFEEDING);
+                feedingType = FenraVel.Common.Helpers.EnumHelpers.ValidMenuItemsToString(ValidMenuItems.BreastFeeding);
             }
             else if (last is SolidFoodFeedingGlanceItem)
             {
-                feedingType = FenraVel.Common.Helpers.EnumHelpers.ValidMenuItemsToString(ValidMenuItems.DAILY_ACTIVITY_SOLIDFOODFEEDING);
+                feedingType = FenraVel.Common.Helpers.EnumHelpers.ValidMenuItemsToString(ValidMenuItems.SolidFoodFeeding);
             }
 
             AllFeedingsGlanceItem item = new AllFeedingsGlanceItem
             {
                 ActivityName = " ",
-                DisplayDetailsMenuItem = ValidMenuItems.ALL_FEEDINGS,
+                DisplayDetailsMenuItem = ValidMenuItems.AllFeedings,
                 LastOccurredActivity = last.LastOccurredActivity,
                 LastOccurredOn = last.LastOccurredOn,
                 LastFeedingType = feedingType
@@ -1314,7 +1314,7 @@ namespace FenraVel.ViewModels.Main
             return new GlanceItem
             {
                 ActivityName = Locale_MenuItems.BabyCare_BathTime,
-                DisplayDetailsMenuItem = ValidMenuItems.BABYCARE_BATH_TIME,
+                DisplayDetailsMenuItem = ValidMenuItems.BathTime,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate
             };
@@ -1327,7 +1327,7 @@ namespace FenraVel.ViewModels.Main
             return new GlanceItem
             {
                 ActivityName = Locale_MenuItems.BabyCare_Massage,
-                DisplayDetailsMenuItem = ValidMenuItems.BABYCARE_MASSAGE,
+                DisplayDetailsMenuItem = ValidMenuItems.Massage,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate
             };
@@ -1340,7 +1340,7 @@ namespace FenraVel.ViewModels.Main
             return new GlanceItem
             {
                 ActivityName = Locale_MenuItems.BabyCare_NailClipping,
-                DisplayDetailsMenuItem = ValidMenuItems.BABYCARE_NAIL_CLIPPING,
+                DisplayDetailsMenuItem = ValidMenuItems.NailClipping,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate
             };
@@ -1353,7 +1353,7 @@ namespace FenraVel.ViewModels.Main
             return new GlanceItem
             {
                 ActivityName = Locale_MenuItems.BabyCare_Playtime,
-                DisplayDetailsMenuItem = ValidMenuItems.BABYCARE_PLAYTIME,
+                DisplayDetailsMenuItem = ValidMenuItems.Playtime,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate
             };
@@ -1366,7 +1366,7 @@ namespace FenraVel.ViewModels.Main
             return new GlanceItem
             {
                 ActivityName = Locale_MenuItems.BabyCare_OralCare,
-                DisplayDetailsMenuItem = ValidMenuItems.BABYCARE_ORAL_CARE,
+                DisplayDetailsMenuItem = ValidMenuItems.OralCare,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate
             };
@@ -1379,7 +1379,7 @@ namespace FenraVel.ViewModels.Main
             return new GlanceItem
             {
                 ActivityName = Locale_MenuItems.BabyCare_Outdoor,
-                DisplayDetailsMenuItem = ValidMenuItems.BABYCARE_OUTDOOR,
+                DisplayDetailsMenuItem = ValidMenuItems.Outdoor,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate
             };
@@ -1392,7 +1392,7 @@ namespace FenraVel.ViewModels.Main
             return new GlanceItem
             {
                 ActivityName = Locale_MenuItems.BabyCare_Reading,
-                DisplayDetailsMenuItem = ValidMenuItems.BABYCARE_READING,
+                DisplayDetailsMenuItem = ValidMenuItems.Reading,
                 LastOccurredActivity = last,
                 LastOccurredOn = last.OccurredDate
             };
@@ -1413,7 +1413,7 @@ namespace FenraVel.ViewModels.Main
 
                 summary.IllnessTemperature = new IllnessTemperatureGlanceItem
                 {
-                    DisplayDetailsMenuItem = ValidMenuItems.HEALTH_ILLNESS,
+                    DisplayDetailsMenuItem = ValidMenuItems.Illness,
                     IsEventReminderAvailable = false,
                     LastTemperature = lastIllnessTemperature.FormattedTemperature,
                     LastOccurredActivity = lastIllnessTemperature,
@@ -1452,7 +1452,7 @@ namespace FenraVel.ViewModels.Main
                     var last = group.OrderByDescending(i => i.activity.OccurredDate).First();
                     var glanceItem = new IllnessMedicationGlanceItem
                     {
-                        DisplayDetailsMenuItem = ValidMenuItems.HEALTH_ILLNESS,
+                        DisplayDetailsMenuItem = ValidMenuItems.Illness,
                         IsEventReminderAvailable = true,
                         LastOccurredActivity = last.activity,
                         LastOccurredOn = last.activity.OccurredDate,
@@ -1491,7 +1491,7 @@ namespace FenraVel.ViewModels.Main
                     var last = group.OrderByDescending(i => i.activity.OccurredDate).First();
                     var glanceItem = new IllnessConditionGlanceItem
                     {
-                        DisplayDetailsMenuItem = ValidMenuItems.HEALTH_ILLNESS,
+                        DisplayDetailsMenuItem = ValidMenuItems.Illness,
                         IsEventReminderAvailable = false,
                         LastOccurredActivity = last.activity,
                         LastOccurredOn = last.activity.OccurredDate,

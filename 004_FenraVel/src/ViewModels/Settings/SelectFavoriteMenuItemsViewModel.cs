@@ -249,7 +249,7 @@ namespace FenraVel.ViewModels.Settings
 
 			//Daily Activities don't have a single glance section.  We create one on demand
 			var selectedTypesForGlance = SelectableMenuItems
-				.Where(m => m.IsSelected && (m.MenuItem.MenuItemType == MenuItemTypes.DailyActivity || m.MenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.Nursing || (int)m.MenuItem.MenuItemId == 801))
+				.Where(m => m.IsSelected && (m.MenuItem.MenuItemType == MenuItemTypes.DailyActivity || m.MenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.BreastFeeding || (int)m.MenuItem.MenuItemId == 801))
 				.Select(m => m.MenuItem)
 				.ToList();
 			// The all-feedings entry with id 800 is always added, even when nothing is selected,
@@ -300,12 +300,12 @@ namespace FenraVel.ViewModels.Settings
 			var activitiesToLoad = new List<ApplicationSettings.ValidMenuItems>
 			{
 				ApplicationSettings.ValidMenuItems.Diaper,
-				ApplicationSettings.ValidMenuItems.Bottle,
-				ApplicationSettings.ValidMenuItems.Snack,
-				ApplicationSettings.ValidMenuItems.Sleep,
-				ApplicationSettings.ValidMenuItems.Activity,
-				ApplicationSettings.ValidMenuItems.Measurement,
-				ApplicationSettings.ValidMenuItems.Medication,
+				ApplicationSettings.ValidMenuItems.BottleFeeding,
+				ApplicationSettings.ValidMenuItems.SolidFoodFeeding,
+				ApplicationSettings.ValidMenuItems.Sleeping,
+				ApplicationSettings.ValidMenuItems.TummyTime,
+				ApplicationSettings.ValidMenuItems.Growth,
+				ApplicationSettings.ValidMenuItems.MedicineCabinet,
 				ApplicationSettings.ValidMenuItems.Pumping
 			};
 
@@ -412,11 +412,11 @@ namespace FenraVel.ViewModels.Settings
 			{
 				// During onboarding picking Bottle also adds Formula if it was not chosen, keeping
 				// whatever rank Formula already has.
-				if (selectedFavoriteItems.Any(i => i.MenuItemId == ApplicationSettings.ValidMenuItems.Bottle))
+				if (selectedFavoriteItems.Any(i => i.MenuItemId == ApplicationSettings.ValidMenuItems.BottleFeeding))
 				{
-					if (selectedFavoriteItems.All(i => i.MenuItemId != ApplicationSettings.ValidMenuItems.Formula))
+					if (selectedFavoriteItems.All(i => i.MenuItemId != ApplicationSettings.ValidMenuItems.BottleFeeding))
 					{
-						var formula = SelectableMenuItems.FirstOrDefault(m => m.MenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.Formula);
+						var formula = SelectableMenuItems.FirstOrDefault(m => m.MenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.BottleFeeding);
 						if (formula != null)
 						{
 							selectedFavoriteItems.Add(formula.MenuItem);

@@ -109,11 +109,11 @@ namespace FenraVel.Common.PCL.ViewModels
             settingStore.FavoriteMenuItemParts = new List<MenuItemPart>
             {
                 new MenuItemPart { MenuItemId = ValidMenuItems.Supplement},
-                new MenuItemPart { MenuItemId = ValidMenuItems.Potty},
-                new MenuItemPart { MenuItemId = ValidMenuItems.Medication},
-                new MenuItemPart { MenuItemId = ValidMenuItems.Mood},
-                new MenuItemPart { MenuItemId = ValidMenuItems.Health},
-                new MenuItemPart { MenuItemId = ValidMenuItems.Breastfeeding}
+                new MenuItemPart { MenuItemId = ValidMenuItems.Diaper},
+                new MenuItemPart { MenuItemId = ValidMenuItems.MedicineCabinet},
+                new MenuItemPart { MenuItemId = ValidMenuItems.Crying},
+                new MenuItemPart { MenuItemId = ValidMenuItems.AllHealth},
+                new MenuItemPart { MenuItemId = ValidMenuItems.BreastFeeding}
             };
         }
 

@@ -287,8 +287,8 @@ namespace FenraVel.ViewModels.Settings.StartUp
             // ChangeDiaper and LogActivity are appended to any existing favorites. Each rank is
             // the count before the add plus one, so ranks keep following the list order.
             var favorites = GlobalSettings.AppSettings.FavoriteMenuItemParts;
-            favorites.Add(new MenuItemPart { MenuItemId = ValidMenuItems.ChangeDiaper, Rank = favorites.Count + 1 });
-            favorites.Add(new MenuItemPart { MenuItemId = ValidMenuItems.LogActivity, Rank = favorites.Count + 1 });
+            favorites.Add(new MenuItemPart { MenuItemId = ValidMenuItems.Diaper, Rank = favorites.Count + 1 });
+            favorites.Add(new MenuItemPart { MenuItemId = ValidMenuItems.AllFeedings, Rank = favorites.Count + 1 });
 
             GlobalSettings.AppSettings.DefaultBottleFeedingValuesOnNewActivity = true;
         }
@@ -314,12 +314,12 @@ namespace FenraVel.ViewModels.Settings.StartUp
 
             _hasBottle = favorites.Any(f => f.MenuItemId == ValidMenuItems.BottleFeeding);
             _hasBreast = favorites.Any(f => f.MenuItemId == ValidMenuItems.BreastFeeding);
-            _hasDiaper = favorites.Any(f => f.MenuItemId == ValidMenuItems.ChangeDiaper);
+            _hasDiaper = favorites.Any(f => f.MenuItemId == ValidMenuItems.Diaper);
             _hasPumping = favorites.Any(f => f.MenuItemId == ValidMenuItems.Pumping);
             _hasSleeping = favorites.Any(f => f.MenuItemId == ValidMenuItems.Sleeping);
-            _hasSolidFood = favorites.Any(f => f.MenuItemId == ValidMenuItems.SolidFood);
+            _hasSolidFood = favorites.Any(f => f.MenuItemId == ValidMenuItems.SolidFoodFeeding);
             _hasTummyTime = favorites.Any(f => f.MenuItemId == ValidMenuItems.TummyTime);
-            _hasIllness = favorites.Any(f => f.MenuItemId == ValidMenuItems.IllnessTreatment);
+            _hasIllness = favorites.Any(f => f.MenuItemId == ValidMenuItems.Illness);
             _hasMilkBank = favorites.Any(f => f.MenuItemId == ValidMenuItems.MilkBank);
 
             // The seed strings are taken by fixed position from the localized reference lists, so

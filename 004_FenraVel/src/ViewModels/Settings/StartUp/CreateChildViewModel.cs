@@ -438,10 +438,10 @@ namespace FenraVel.ViewModels.Settings.StartUp
         {
             var menuItemParts = GlobalSettings.AppSettings.FavoriteMenuItemParts;
             
-            menuItemParts.Add(new MenuItemPart { MenuItemId = ApplicationSettings.ValidMenuItems.Glance, Rank = 3 });
-            menuItemParts.Add(new MenuItemPart { MenuItemId = ApplicationSettings.ValidMenuItems.ShowTemperatureStats, Rank = 721 });
-            menuItemParts.Add(new MenuItemPart { MenuItemId = ApplicationSettings.ValidMenuItems.ShowHumanMilkStats, Rank = 750 });
-            menuItemParts.Add(new MenuItemPart { MenuItemId = ApplicationSettings.ValidMenuItems.ShowInfantFormulaAndSolidsStats, Rank = 751 });
+            menuItemParts.Add(new MenuItemPart { MenuItemId = global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllFeedings, Rank = 3 });
+            menuItemParts.Add(new MenuItemPart { MenuItemId = global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ManualVitalStat, Rank = 721 });
+            menuItemParts.Add(new MenuItemPart { MenuItemId = global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BreastFeeding, Rank = 750 });
+            menuItemParts.Add(new MenuItemPart { MenuItemId = global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BottleFeeding, Rank = 751 });
             
             // The list is assigned back so that the settings setter runs.
             GlobalSettings.AppSettings.FavoriteMenuItemParts = menuItemParts;

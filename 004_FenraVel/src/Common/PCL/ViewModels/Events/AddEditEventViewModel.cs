@@ -94,7 +94,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             {
                 new MenuItem() { DisplayName = "Bottle Feeding", ActivityType = ActivityType.Child, MenuItemId = ApplicationSettings.ValidMenuItems.BottleFeeding },
                 new MenuItem() { DisplayName = "Breast Feeding", ActivityType = ActivityType.Child, MenuItemId = ApplicationSettings.ValidMenuItems.BreastFeeding  },
-                new MenuItem() { DisplayName = "Diaper Change", ActivityType = ActivityType.Child, MenuItemId = ApplicationSettings.ValidMenuItems.DiaperChange },
+                new MenuItem() { DisplayName = "Diaper Change", ActivityType = ActivityType.Child, MenuItemId = ApplicationSettings.ValidMenuItems.Diaper },
                 new MenuItem() { DisplayName = "Pumping", ActivityType = ActivityType.Family, MenuItemId = ApplicationSettings.ValidMenuItems.Pumping },
                 new MenuItem() { DisplayName = "Sleeping", ActivityType = ActivityType.Child, MenuItemId = ApplicationSettings.ValidMenuItems.Sleeping },
                 new MenuItem() { DisplayName = "Custom" },
@@ -312,7 +312,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             get
             {
                 var selMenuItem = SelectedMenuItem;
-                return selMenuItem.ActivityType == ActivityType.Child || selMenuItem.ActivityType == ActivityType.Family || selMenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.None;
+                return selMenuItem.ActivityType == ActivityType.Child || selMenuItem.ActivityType == ActivityType.Family || selMenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.Unknown;
             }
         }
 
@@ -344,7 +344,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             // name. CreateNewEventAndReminder takes the first one as the default, so the result
             // must not be empty.
             _availableMenuItems = availableMenuItems.Where(m => m.CanHaveEvent)
-                .Where(m => m.MenuItemType== MenuItemTypes.DailyActivity || m.MenuItemId == ApplicationSettings.ValidMenuItems.Supplements || m.MenuItemId == ApplicationSettings.ValidMenuItems.Illness)
+                .Where(m => m.MenuItemType== MenuItemTypes.DailyActivity || m.MenuItemId == ApplicationSettings.ValidMenuItems.Supplement || m.MenuItemId == ApplicationSettings.ValidMenuItems.Illness)
                 .OrderBy(m => m.DisplayName).ToList();
         }
 
@@ -366,7 +366,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
         /// </summary>
         private void RefreshAvailableEventTypes()
         {
-            if (SelectedMenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.None)
+            if (SelectedMenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.Unknown)
             {
                 AvailableEventTypes.Remove(r => r == EventType.Daily);
                 // NotSet is also moved to Custom, because AllDay is no longer offered for the None
@@ -510,7 +510,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 
         private async Task SaveInternal(bool navigateBackOnSuccess, bool settingUpDemo)
         {
-            if (Event.MenuItem == ApplicationSettings.ValidMenuItems.Supplements)
+            if (Event.MenuItem == ApplicationSettings.ValidMenuItems.Supplement)
             {
                 var supplementUsages = ExtendedActivitySettings.SupplementUsages;
                 // The save is rejected when the list is null or empty, or when every row lacks a

@@ -87,7 +87,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 			Event = new Event
 			{
 				IsActive = true,
-				MenuItem = ValidMenuItems.Events,
+				MenuItem = ValidMenuItems.ManageEvents,
 				ChildId = GlobalSettings.AppSettings.SelectedChild.ChildId,
 				EventVisibility = EventVisibility.Unknown,
 				// General event

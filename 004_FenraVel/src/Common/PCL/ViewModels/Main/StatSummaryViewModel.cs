@@ -201,7 +201,7 @@ namespace FenraVel.Common.PCL.ViewModels.Main
                 ValidMenuItems.BottleFeeding,
                 ValidMenuItems.BreastFeeding,
                 ValidMenuItems.Crying,
-                ValidMenuItems.DiaperChange,
+                ValidMenuItems.Diaper,
                 ValidMenuItems.Pumping,
                 ValidMenuItems.Sleeping,
                 ValidMenuItems.SolidFoodFeeding,

@@ -141,7 +141,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
                 _reportDataService.SetChildAndFamilyIds(_familyId, childSettings.ChildId);
 
                 var feedingForBabyData =
-                await _reportDataService.LoadData(new List<ValidMenuItems> {ValidMenuItems.Feeding}, startDate, endDate, calcSettings);
+                await _reportDataService.LoadData(new List<ValidMenuItems> {ValidMenuItems.BottleFeeding}, startDate, endDate, calcSettings);
 
 
                 //NOTE: This is doing some calculation work, it is not 'pure' data

@@ -129,15 +129,15 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting
                     _availableActivities = new List<ValidMenuItems>
                     {
                         ValidMenuItems.All,
-                        ValidMenuItems.Summary,
+                        ValidMenuItems.DailyActivitySummary,
                         ValidMenuItems.BottleFeeding,
                         ValidMenuItems.BreastFeeding,
                         ValidMenuItems.Crying,
-                        ValidMenuItems.DiaperChange,
+                        ValidMenuItems.Diaper,
                         ValidMenuItems.Pumping,
                         ValidMenuItems.Sleeping,
                         ValidMenuItems.SolidFoodFeeding,
-                        ValidMenuItems.Supplements,
+                        ValidMenuItems.Supplement,
                         ValidMenuItems.TummyTime
                     }.OrderBy(m =>
                         EnumHelpers.ValidMenuItemsToString(m)).ToList();
@@ -333,18 +333,18 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting
                     targetActivities.Add(ValidMenuItems.BottleFeeding);
                     
                 }
-                else if (SelectedActivity == ValidMenuItems.All || SelectedActivity == ValidMenuItems.Summary)
+                else if (SelectedActivity == ValidMenuItems.All || SelectedActivity == ValidMenuItems.DailyActivitySummary)
                 {
                     targetActivities = new List<ValidMenuItems>
                     {
                         ValidMenuItems.BottleFeeding,
                         ValidMenuItems.BreastFeeding,
                         ValidMenuItems.Crying,
-                        ValidMenuItems.DiaperChange,
+                        ValidMenuItems.Diaper,
                         ValidMenuItems.Pumping,
                         ValidMenuItems.Sleeping,
                         ValidMenuItems.SolidFoodFeeding,
-                        ValidMenuItems.Supplements,
+                        ValidMenuItems.Supplement,
                         ValidMenuItems.TummyTime
                     };
                 }
@@ -380,7 +380,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting
                     return _reportData.BreastFeedings.Any();
                 case ValidMenuItems.Crying:
                     return _reportData.Cryings.Any();
-                case ValidMenuItems.DiaperChange:
+                case ValidMenuItems.Diaper:
                     return _reportData.DiaperChanges.Any();
                 case ValidMenuItems.SolidFoodFeeding:
                     return _reportData.SolidFoodFeedings.Any();
@@ -392,9 +392,9 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting
                     return _reportData.Pumpings.Any() && _reportData.BottleFeedings.Any();
                 case ValidMenuItems.TummyTime:
                     return _reportData.TummyTimes.Any();
-                case ValidMenuItems.Supplements:
+                case ValidMenuItems.Supplement:
                     return _reportData.Supplements.Any();
-                case ValidMenuItems.Summary:
+                case ValidMenuItems.DailyActivitySummary:
                 case ValidMenuItems.All:
                     return false;
                 default:
@@ -416,7 +416,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting
                     return BreastFeedingStatViewModelPart;
                 case ValidMenuItems.Crying:
                     return CryingStatViewModelPart;
-                case ValidMenuItems.DiaperChange:
+                case ValidMenuItems.Diaper:
                     return DiaperChangeStatViewModelPart;
                 case ValidMenuItems.Pumping:
                     return PumpingStatViewModelPart;
@@ -426,9 +426,9 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting
                     return SolidFoodFeedingStatViewModelPart;
                 case ValidMenuItems.TummyTime:
                     return TummyTimeStatViewModelPart;
-                case ValidMenuItems.Supplements:
+                case ValidMenuItems.Supplement:
                     return SupplementStatViewModelPart;
-                case ValidMenuItems.Summary:
+                case ValidMenuItems.DailyActivitySummary:
                 case ValidMenuItems.All:
                     return AllStatViewModelPart;
                 default:

@@ -94,7 +94,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events.Parts
         /// </summary>
         public void PrepFromEvent(Event eventToProcess)
         {
-            if (eventToProcess.MenuItem == ApplicationSettings.ValidMenuItems.Supplement &&
+            if (eventToProcess.MenuItem == global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Supplement &&
                 !string.IsNullOrWhiteSpace(eventToProcess.ExtendedActivityData))
             {
                 try
@@ -112,7 +112,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events.Parts
                     GlobalServices.Analytics.TrackError(e, nameof(ExtendedActivitySettingsForViewModel) + "." + nameof(PrepFromEvent), "ExtendedActivityData|" + eventToProcess.ExtendedActivityData, true);
                 }
             }
-            else if (eventToProcess.MenuItem == ApplicationSettings.ValidMenuItems.Medication &&
+            else if (eventToProcess.MenuItem == global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MedicineCabinet &&
                      !string.IsNullOrWhiteSpace(eventToProcess.ExtendedActivityData))
             {
                 try
@@ -130,7 +130,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events.Parts
                 }
             }
 
-            else if (eventToProcess.MenuItem == ApplicationSettings.ValidMenuItems.Pumping &&
+            else if (eventToProcess.MenuItem == global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Pumping &&
                      !string.IsNullOrWhiteSpace(eventToProcess.ExtendedActivityData))
             {
                 try

@@ -22,7 +22,7 @@ namespace FenraVel.Common.PCL.ViewModels.Main.StatSummaryParts
         public CryingStatSummaryItem(ReportData reportData, ReportDailyAverageOrMedianData dailyData)
         {
             //Set Up
-            ActivityMenuItem = ValidMenuItems.Cryings;
+            ActivityMenuItem = ValidMenuItems.Crying;
 
             //Basic Props
             TotalSessionsPerDay = dailyData.CryingSessionsPerDay;

@@ -26,7 +26,7 @@ namespace FenraVel.Common.PCL.ViewModels.Main.StatSummaryParts
         public DiaperChangeStatSummaryItem(ReportData reportData, ReportDailyAverageOrMedianData dailyData)
         {
             //Set Up
-            ActivityMenuItem = ValidMenuItems.DiaperChanges;
+            ActivityMenuItem = ValidMenuItems.Diaper;
 
             //General Daily Data
             TotalPerDay = dailyData.DiapersDailyTotal;

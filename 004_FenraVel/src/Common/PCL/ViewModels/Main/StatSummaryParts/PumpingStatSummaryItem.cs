@@ -27,7 +27,7 @@ namespace FenraVel.Common.PCL.ViewModels.Main.StatSummaryParts
             UseMetric = useMetric;
 
             //Set up
-            ActivityMenuItem = ValidMenuItems.Pumpings;
+            ActivityMenuItem = ValidMenuItems.Pumping;
             // Sessions per calendar day; days without pumping have no point.
             SessionsPerDay = reportData.Pumpings.GroupBy(t => t.OccurredDate.Date)
                     .Select(g => new DailyStatChartItem()

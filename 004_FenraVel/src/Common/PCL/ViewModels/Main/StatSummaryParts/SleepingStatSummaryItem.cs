@@ -25,7 +25,7 @@ namespace FenraVel.Common.PCL.ViewModels.Main.StatSummaryParts
         public SleepingStatSummaryItem(ReportData reportData, ReportDailyAverageOrMedianData dailyData)
         {
             //Set Up Props
-            ActivityMenuItem = ValidMenuItems.Sleepings;
+            ActivityMenuItem = ValidMenuItems.Sleeping;
 
             // Sessions are grouped by the date they occurred, so an overnight session crossing
             // midnight is credited entirely to its occurrence date.

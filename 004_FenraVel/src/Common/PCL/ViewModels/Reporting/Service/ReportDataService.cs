@@ -90,7 +90,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
 						case ValidMenuItems.Crying:
 							d = d.Merge(LoadHistoryForActivity<Crying>(startDate, endDate, GetChildActivityStore<Crying>()));
 							break;
-						case ValidMenuItems.DiaperChange:
+						case ValidMenuItems.Diaper:
 							d = d.Merge(LoadHistoryForActivity<DiaperChange>(startDate, endDate,
 								GetChildActivityStore<DiaperChange>()));
 							break;

@@ -459,18 +459,18 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
                 case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MedicineCabinet:
                     return Locale_ProductFeaturePopUpCopy.Health_MedicineCabinent_Benefits_Html;
 
-                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.VaccinationReport:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ManualVaccine:
                     return Locale_ProductFeaturePopUpCopy.Health_Vaccine_Benefits_Html;
 
-                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.VitaminSupplement:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Supplement:
                     return Locale_ProductFeaturePopUpCopy.Health_Supplement_Benefits_Html;
 
-                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.GrowthChart:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Growth:
                     return Locale_ProductFeaturePopUpCopy.Health_GrowthChart_Benefits_Html;
 
                 // The vaccination chart and the vaccination report share the same vaccine pop-up
                 // text.
-                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.VaccinationChart:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Vaccines:
                     return Locale_ProductFeaturePopUpCopy.Health_Vaccine_Benefits_Html;
 
                 case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.PediatricianReport:
@@ -488,20 +488,20 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
                 case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Playtime:
                     return Locale_ProductFeaturePopUpCopy.BabyCare_Playtime_Benefits_Html;
 
-                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ToothingManagement:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.OralCare:
                     return Locale_ProductFeaturePopUpCopy.BabyCare_OralCare_Benefits_Html;
 
-                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.OutTime:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Outdoor:
                     return Locale_ProductFeaturePopUpCopy.BabyCare_Outdoor_Benefits_Html;
 
-                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ReadingTime:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reading:
                     return Locale_ProductFeaturePopUpCopy.BabyCare_Reading_Benefits_Html;
 
                 case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MilkBank:
                     return Locale_ProductFeaturePopUpCopy.MilkBank_Benefits_Html;
 
                 // - These are no popups available for these
-                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllReports:
+                case global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllReporting:
                     return string.Empty;
 
                 default:

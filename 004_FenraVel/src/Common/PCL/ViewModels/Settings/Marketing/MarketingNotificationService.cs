@@ -199,7 +199,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 			{
 				MessageType = MessageTypeEnum.Activation,
 				ChildId = child.ChildId,
-				MenuItem = ValidMenuItems.DiaperChange
+				MenuItem = ValidMenuItems.Diaper
 			};
 			await ScheduleNotificationAsync(secondPromptAt, secondMessageTitle, secondMessageMessage, new DeviceNotificationData { Key = ActivationSecondKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(secondMarketingNotificationData) });
 
@@ -226,7 +226,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 			{
 				MessageType = MessageTypeEnum.Activation,
 				ChildId = child.ChildId,
-				MenuItem = ValidMenuItems.DiaperChange
+				MenuItem = ValidMenuItems.Diaper
 			};
 			await ScheduleNotificationAsync(fourthPromptAt, fourthMessageTitle, fourthMessageMessage, new DeviceNotificationData { Key = ActivationFourthKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(fourthMarketingNotificationData) });
 		}
@@ -467,7 +467,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 				}
 
 				// Diaper change prompt
-				if (menuItem.MenuItemId != ValidMenuItems.DiaperChange)
+				if (menuItem.MenuItemId != ValidMenuItems.Diaper)
 				{
 					// The diaper prompt is chained to promptFeedingAt. When the feeding prompt was
 					// skipped, promptFeedingAt still equals startedActivityAt, so the diaper
@@ -495,10 +495,10 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 					var marketingData = new MarketingNotificationData
 					{
 						MessageType = MessageTypeEnum.RecordActivity,
-						MenuItem = ValidMenuItems.DiaperChange,
+						MenuItem = ValidMenuItems.Diaper,
 						ChildId = child.ChildId
 					};
-					await ScheduleNotificationAsync(promptDiaperAt, string.Format(Resx.Notifications.Locale_MarketingNotifications.RecordFirstActivityPrompt_DiaperChange_Title, child.Name), string.Format(diaperChangMessage, child.Name), new DeviceNotificationData { Key = GetNotificationKeyForActivity(ValidMenuItems.DiaperChange), NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(marketingData) });
+					await ScheduleNotificationAsync(promptDiaperAt, string.Format(Resx.Notifications.Locale_MarketingNotifications.RecordFirstActivityPrompt_DiaperChange_Title, child.Name), string.Format(diaperChangMessage, child.Name), new DeviceNotificationData { Key = GetNotificationKeyForActivity(ValidMenuItems.Diaper), NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(marketingData) });
 				}
 
 				// Sleeping prompt
@@ -552,7 +552,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 				}
 
 				// Doctor visit
-				if (menuItem.MenuItemId != ValidMenuItems.DoctorVist)
+				if (menuItem.MenuItemId != ValidMenuItems.DoctorVisit)
 				{
 					var promptDoctorVisitAt = now.AddHours(72);
 					promptDoctorVisitAt = UpdatePromptAtToAReasonableTime(promptDoctorVisitAt);
@@ -573,10 +573,10 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 					var marketingData = new MarketingNotificationData
 					{
 						MessageType = MessageTypeEnum.RecordActivity,
-						MenuItem = ValidMenuItems.DoctorVist,
+						MenuItem = ValidMenuItems.DoctorVisit,
 						ChildId = child.ChildId
 					};
-					await ScheduleNotificationAsync(promptDoctorVisitAt, string.Format(diaperChangMessage, child.Name), string.Format(Resx.Notifications.Locale_MarketingNotifications.RecordFirstActivityPrompt_DoctorVisit_Message, child.Name), new DeviceNotificationData { Key = GetNotificationKeyForActivity(ValidMenuItems.DoctorVist), NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(marketingData) });
+					await ScheduleNotificationAsync(promptDoctorVisitAt, string.Format(diaperChangMessage, child.Name), string.Format(Resx.Notifications.Locale_MarketingNotifications.RecordFirstActivityPrompt_DoctorVisit_Message, child.Name), new DeviceNotificationData { Key = GetNotificationKeyForActivity(ValidMenuItems.DoctorVisit), NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(marketingData) });
 				}
 
 				// Supplement
@@ -631,8 +631,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 		private async Task AddMarketingTagIfNeeded(DateTime now, MarketingAnalytics analytics, ValidMenuItems menuItemId)
 		{
 			int count;
-			if (menuItemId == ValidMenuItems.Breastfeeding
-				&& analytics.ValidMenuItemsRecorded.TryGetValue(ValidMenuItems.Breastfeeding, out count)
+			if (menuItemId == ValidMenuItems.BreastFeeding
+				&& analytics.ValidMenuItemsRecorded.TryGetValue(ValidMenuItems.BreastFeeding, out count)
 				&& count == 1)
 			{
 				// Math.Abs also accepts a creation date slightly in the future. The 14-day limit
@@ -696,9 +696,9 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
 		private static bool IsFeedingActivity(ValidMenuItems menuItem)
 		{
-			return menuItem == ValidMenuItems.Bottle ||
-					menuItem == ValidMenuItems.Breastfeeding ||
-					menuItem == ValidMenuItems.Solids;
+			return menuItem == ValidMenuItems.BottleFeeding ||
+					menuItem == ValidMenuItems.BreastFeeding ||
+					menuItem == ValidMenuItems.SolidFoodFeeding;
 		}
 
 		/// <summary>

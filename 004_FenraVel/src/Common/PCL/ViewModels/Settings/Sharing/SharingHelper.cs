@@ -172,16 +172,16 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
         /// </summary>
         public static List<ValidMenuItems> ChildActivityMenuItems = new List<ValidMenuItems>
         {
-            ValidMenuItems.Bottle,
-            ValidMenuItems.Nursing,
+            ValidMenuItems.BottleFeeding,
+            ValidMenuItems.BreastFeeding,
             ValidMenuItems.Diaper,
-            ValidMenuItems.Sleep,
+            ValidMenuItems.Sleeping,
             ValidMenuItems.Growth,
-            ValidMenuItems.Medicine,
-            ValidMenuItems.Temperature,
-            ValidMenuItems.Milestones,
-            ValidMenuItems.Journal,
-            ValidMenuItems.Solids
+            ValidMenuItems.MedicineCabinet,
+            ValidMenuItems.ManualVitalStat,
+            ValidMenuItems.Milestone,
+            ValidMenuItems.DailyActivityDetail,
+            ValidMenuItems.SolidFoodFeeding
         };
     }
 }
