@@ -442,6 +442,21 @@ namespace FenraVel.Common.Helpers
                     return todayDate.AddMonths(-3);
                 case DateRangeEnum.Year1:
                     return todayDate.AddYears(-1);
+                case DateRangeEnum.Days10:
+                    return todayDate.AddDays(-10);
+                case DateRangeEnum.Month6:
+                    return todayDate.AddMonths(-6);
+                case DateRangeEnum.Year2:
+                    return todayDate.AddYears(-2);
+                case DateRangeEnum.Year3:
+                    return todayDate.AddYears(-3);
+                case DateRangeEnum.Year4:
+                    return todayDate.AddYears(-4);
+                // Counted from the selected child's first birthday; without a birth date it is
+                // treated like Year1.
+                case DateRangeEnum.From12To23Months:
+                    var birthDate = global::FenraVel.Common.Services.GlobalSettings.AppSettings?.SelectedChild?.BirthDate;
+                    return birthDate == null ? todayDate.AddYears(-1) : ((DateTime)birthDate).Date.AddMonths(12);
                 // All has no real lower bound here. It is approximated as twenty years before
                 // today.
                 case DateRangeEnum.All:

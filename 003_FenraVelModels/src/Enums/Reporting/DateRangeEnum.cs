@@ -73,6 +73,18 @@ namespace FenraVel.Models.Enums.Reporting
 		/// </summary>
 		[EnumMember(Value = "12")]
 		Year1 = 12,
+		[EnumMember(Value = "13")]
+		Days10 = 13,
+		[EnumMember(Value = "14")]
+		Month6 = 14,
+		[EnumMember(Value = "15")]
+		Year2 = 15,
+		[EnumMember(Value = "16")]
+		Year3 = 16,
+		[EnumMember(Value = "17")]
+		Year4 = 17,
+		[EnumMember(Value = "18")]
+		From12To23Months = 18,
 		/// <summary>
 		/// All
 		/// </summary>

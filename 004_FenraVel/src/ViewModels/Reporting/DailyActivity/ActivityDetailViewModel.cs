@@ -60,7 +60,7 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
                     DateRangeEnum.Hours24,
                     DateRangeEnum.Hours72,
                     DateRangeEnum.Week1,
-                    DateRangeEnum.Last10Days,
+                    DateRangeEnum.Days10,
                     DateRangeEnum.Week2,
                     DateRangeEnum.Month1,
                     DateRangeEnum.Month2,

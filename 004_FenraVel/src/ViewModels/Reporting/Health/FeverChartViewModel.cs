@@ -66,7 +66,7 @@ namespace FenraVel.ViewModels.Reporting.Health
                     DateRangeEnum.Week1,
                     DateRangeEnum.Month1,
                     DateRangeEnum.Month3,
-                    DateRangeEnum.LastSixMonths,
+                    DateRangeEnum.Month6,
                     DateRangeEnum.Year1,
                     DateRangeEnum.All
                 }); }

@@ -49,8 +49,8 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting
                 // Built once and cached, so every read returns the same list instance.
                 return _availableDateRanges ?? (_availableDateRanges = new List<DateRangeEnum>
                     {
-                        DateRangeEnum.Week1, DateRangeEnum.Month1, DateRangeEnum.SixMonths, DateRangeEnum.Year1,
-                        DateRangeEnum.TwoYears, DateRangeEnum.ThreeYears, DateRangeEnum.FourYears, DateRangeEnum.All,
+                        DateRangeEnum.Week1, DateRangeEnum.Month1, DateRangeEnum.Month6, DateRangeEnum.Year1,
+                        DateRangeEnum.Year2, DateRangeEnum.Year3, DateRangeEnum.Year4, DateRangeEnum.All,
                         DateRangeEnum.Custom
                     });
             }
