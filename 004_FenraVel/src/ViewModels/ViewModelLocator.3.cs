@@ -199,7 +199,7 @@ namespace FenraVel.ViewModels
                 {
                     // ToList takes a snapshot. Menu items added to Main later are not picked up
                     // until this screen is replaced.
-                    var enabledMenuItems = Main.AllMenuItems.Where(i => i.MenuItemType == MenuItemTypes.BabyCare && i.MenuItemId != MenuItemId.App_HomePage_Care_Reading).ToList();
+                    var enabledMenuItems = Main.AllMenuItems.Where(i => i.MenuItemType == MenuItemTypes.BabyCare && i.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reading).ToList();
 
                     // The update runs before construction so the screen's first view of the items
                     // is already locked or unlocked. Running it afterward could show stale lock

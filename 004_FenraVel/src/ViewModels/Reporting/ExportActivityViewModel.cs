@@ -153,6 +153,17 @@ namespace FenraVel.ViewModels.Reporting
         }
 
         /// <summary>
+        /// Loads the activities between the two dates, oldest first, turns them into CSV rows and
+        /// hands the rows on; with no activities in the range the list is empty.
+        /// </summary>
+        private void GenerateList(DateTime startDate, DateTime endDate, Action<IList<string>> onListReady)
+        {
+            IsBusy = true;
+            var activities = _activityStore.LoadActivityByDateRange(startDate, endDate).OrderBy(a => a.OccurredDate).ToList();
+            onListReady(ConvertDataToExportList(activities) ?? new List<string>());
+        }
+
+        /// <summary>
         /// The header comes from the first item's ExportFields, so every row is assumed to share
         /// that field list. Returns null when the sequence is empty or T does not implement
         /// IExportable.

@@ -71,7 +71,7 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 				IChildActivityStore<Playtime> activityStore,
 				IInProcessChildActivityStore<InProcessPlaytime, Playtime> inProcessActivityStore,
 				PlaytimeTypeViewModel playtimeTypeViewModel) :
-			base(navigationService, activityStore, inProcessActivityStore, IconPaths.BabyCare.Playtime)
+			base(navigationService, activityStore, inProcessActivityStore, GlobalConstants.IconPaths.BabyCare.Playtime)
 		{
 			IsBabyCare = true;
 

@@ -71,7 +71,7 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 				IChildActivityStore<Reading> activityStore,
 				IInProcessChildActivityStore<InProcessReading, Reading> inProcessActivityStore,
 				ReadingBookTitleViewModel readingBookTitleViewModel) :
-			base(navigationService, activityStore, inProcessActivityStore, IconPaths.BabyCare.Reading)
+			base(navigationService, activityStore, inProcessActivityStore, GlobalConstants.IconPaths.BabyCare.Reading)
 		{
 			IsBabyCare = true;
 
