@@ -50,9 +50,13 @@ namespace FenraVel.Models.Enums.Event
 		/// </summary>
 		[EnumMemberAttribute]
 		Saturday = 64,
-		[EnumMemberAttribute]
-		Weekdays = 62,
-		[EnumMemberAttribute]
-		All = 127
+		/// <summary>
+		/// Every day of the week
+		/// </summary>
+		Daily = Sunday | Monday | Tuesday | Wednesday | Thursday | Friday | Saturday,
+		/// <summary>
+		/// Monday to Friday
+		/// </summary>
+		Weekdays = Monday | Tuesday | Wednesday | Thursday | Friday
 	}
 }
