@@ -13,6 +13,7 @@ namespace FenraVel.Common.PCL.Models.Setting.Sharing
         private Guid _childId;
         private string _nickName;
         private string _color;
+        private string _name;
 
         [DataMember]
         public Guid ChildId
@@ -47,6 +48,20 @@ namespace FenraVel.Common.PCL.Models.Setting.Sharing
                 if (_color == value) return;
                 _color = value;
                 RaisePropertyChanged(nameof(Color));
+            }
+        }
+
+        /// <summary>
+        /// The child's real name, refreshed from the family on each load; not stored.
+        /// </summary>
+        public string Name
+        {
+            get { return _name; }
+            set
+            {
+                if (_name == value) return;
+                _name = value;
+                RaisePropertyChanged(nameof(Name));
             }
         }
     }

@@ -1163,7 +1163,7 @@ namespace FenraVel.ViewModels.DailyActivity
 
                     _wasInProcessSaved = true;
                     // The save is local only. The base implementation handles anything further.
-                    InProcessActivityStore.Save(activityToSave, saveToCloud: false);
+                    InProcessActivityStore.Save(activityToSave, doNotStoreSyncRecord: true);
                     await base.SaveInProcessActivityAsync().ConfigureAwait(false);
                     Clear_saveIpaCtsIfNeeded(newSource, $"{TypeOfActivity}-SaveInProcessActivityAsync.CompareExchange-2");
                 }
@@ -1223,7 +1223,7 @@ namespace FenraVel.ViewModels.DailyActivity
             if (_inProcessActivity != null)
             {
                 await Task.Run(() =>
-                    InProcessActivityStore.Delete(_inProcessActivity, deleteFromCloud: false))
+                    InProcessActivityStore.Delete(_inProcessActivity, doNotStoreSyncRecord: true))
                     .ConfigureAwait(false);
             }
             await base.DeleteInProcessActivityAsync().ConfigureAwait(false);

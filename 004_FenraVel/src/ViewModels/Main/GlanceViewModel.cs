@@ -1409,7 +1409,7 @@ namespace FenraVel.ViewModels.Main
             {
                 // The highest temperature is found after converting every reading to the unit of
                 // the latest one.
-                var maxTempIllness = illnesses.OrderByDescending(i => MathHelpers.NormalizeTemperature(i.Temperature, i.IsMetric, lastIllnessTemperature.IsMetric)).First();
+                var maxTempIllness = illnesses.OrderByDescending(i => MathHelpers.NormalizeTemperature(i.Temperature.GetValueOrDefault(), i.IsMetric, lastIllnessTemperature.IsMetric)).First();
 
                 summary.IllnessTemperature = new IllnessTemperatureGlanceItem
                 {

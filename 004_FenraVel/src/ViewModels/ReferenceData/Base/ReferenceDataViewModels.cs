@@ -5,13 +5,23 @@ namespace FenraVel.ViewModels.ReferenceData.Base
     using System.Linq;
     using System.Reflection;
 
+    using Contracts.Services;
+    using Contracts.Services.Navigation;
+    using Contracts.Services.Stores.ReferenceData;
 
+    using DailyActivities;
 
+    using Health;
 
+    using Interfaces;
 
+    using Models.ReferenceData.String;
 
     using FenraVel.ViewModels.Base;
 
+    using Common.PCL.ViewModels.ReferenceData.DailyActivities;
+    using Common.PCL.ViewModels.ReferenceData.Health;
+    using Common.PCL.ViewModels.ReferenceData.BabyCare;
 
     #endregion
 

@@ -8,7 +8,6 @@ using FenraVel.Contracts.Models.Activity;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Enums;
 using FenraVel.Models.ReferenceData.String;
-using FenraVel.Models.ReferenceData.Complex;
 using FenraVel.Models.Setting.Reporting;
 using FenraVel.Resx.Shared.ReferenceData;
 using FenraVel.Resx.Reporting;

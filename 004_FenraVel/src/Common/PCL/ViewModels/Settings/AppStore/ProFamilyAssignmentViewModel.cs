@@ -233,7 +233,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
             Families = user.Families.Where(c => c.Children != null).ToObservableCollection();
 
             //Grab the local pro family key
-            var localPurchases = (await _localPurchaseStore.LoadAsync(p => p != null && (p.AppPurchaseLevelEnum == AppPurchaseLevelEnum.ProFamily))).ToEnumerable().ToList();
+            var localPurchases = (await _localPurchaseStore.LoadAsync(p => p != null && (p.AppPurchaseLevel == AppPurchaseLevelEnum.ProFamily))).ToEnumerable().ToList();
             //Search for a family assignment if there is one and select it
             if (localPurchases.Count > 0)
             {

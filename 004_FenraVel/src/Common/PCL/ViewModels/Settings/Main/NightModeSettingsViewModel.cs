@@ -4,7 +4,6 @@ using FenraVel.Models.Enums.NightMode;
 using FenraVel.Models.Setting;
 using FenraVel.ViewModels.Base;
 using GalaSoft.MvvmLight.Command;
-using GalaSoft.MvvmLight.Threading;
 
 
 namespace FenraVel.Common.PCL.ViewModels.Settings.Main

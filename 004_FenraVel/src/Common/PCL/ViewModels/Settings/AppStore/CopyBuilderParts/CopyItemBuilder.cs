@@ -43,7 +43,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore.CopyBuilderParts
 		/// <summary>
 		/// FAQ text is stored as given, without CleanBodyCopy.
 		/// </summary>
-		public void AppendFaq(String questionHtml, String answerHtml, bool showContactUsButton)
+		public void AppendFaq(String questionHtml, String answerHtml, bool showContactUsButton = false)
 		{
 			_items.Add(new CopyItem
 			{
