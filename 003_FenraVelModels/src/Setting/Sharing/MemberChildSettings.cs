@@ -52,7 +52,7 @@ namespace FenraVel.Common.PCL.Models.Setting.Sharing
         }
 
         /// <summary>
-        /// The child's real name, refreshed from the family on each load; not stored.
+        /// The child's real name, refreshed from the family each time; not stored.
         /// </summary>
         public string Name
         {
