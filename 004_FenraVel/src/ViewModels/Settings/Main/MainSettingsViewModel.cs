@@ -93,8 +93,8 @@ namespace FenraVel.ViewModels.Settings.Main
                 return _availableMainPageTabs ??
                        (_availableMainPageTabs = new List<MainPageTabTypeEnum>()
                        {
-                           MainPageTabTypeEnum.StatSummary,
-                           MainPageTabTypeEnum.StatSummary,
+                           MainPageTabTypeEnum.Favorites,
+                           MainPageTabTypeEnum.Journal,
                            MainPageTabTypeEnum.StatSummary,
                            MainPageTabTypeEnum.Glance
                        });

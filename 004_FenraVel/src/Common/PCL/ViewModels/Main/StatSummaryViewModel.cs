@@ -70,8 +70,6 @@ namespace FenraVel.Common.PCL.ViewModels.Main
         public List<DateRangeEnum> AvailableDateRanges => _availableDateRanges ?? (_availableDateRanges = new List<DateRangeEnum>
         {
             DateRangeEnum.Month1,
-            DateRangeEnum.Month1,
-            DateRangeEnum.Month1,
             DateRangeEnum.Month2,
             DateRangeEnum.Month3,
             DateRangeEnum.All

@@ -72,7 +72,6 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
         WithdrawalReasonEnum.All,
         WithdrawalReasonEnum.Feeding,
         WithdrawalReasonEnum.Donated,
-        WithdrawalReasonEnum.Other,
         WithdrawalReasonEnum.Discarded,
         WithdrawalReasonEnum.Other
       };

@@ -70,7 +70,6 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
       {
         WithdrawalReasonEnum.Feeding,
         WithdrawalReasonEnum.Donated,
-        WithdrawalReasonEnum.Other,
         WithdrawalReasonEnum.Discarded,
         WithdrawalReasonEnum.Other
       };
