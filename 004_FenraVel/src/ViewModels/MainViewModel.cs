@@ -71,6 +71,9 @@ namespace FenraVel.ViewModels
 
         public void ProcessLinkInvite(LinkInvite linkInvite)
         {
+            // The join page reads the invite code from the locator.
+            _locator.LinkInvite = linkInvite;
+
             // Message
             // ----------
             // Family [X] is using the app...etc...

@@ -322,6 +322,11 @@ namespace FenraVel.ViewModels
         public static IContainerLocator ContainerLocator { get; set; }
 
         /// <summary>
+        /// The family invite last received, kept until the join page takes its code.
+        /// </summary>
+        public global::FenraVel.Common.PCL.Models.Setting.Sharing.LinkInvite LinkInvite { get; set; }
+
+        /// <summary>
         /// Reads the static GlobalSettings, so it returns null until the constructor has assigned
         /// it.
         /// </summary>
