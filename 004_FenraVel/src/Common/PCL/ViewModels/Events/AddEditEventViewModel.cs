@@ -163,7 +163,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
                     Event.MenuItem = value.MenuItemId; // Update assicoated event as well.
                     RaisePropertyChanged("DisplayChildPicker");
                     RaisePropertyChanged("DisplayEventVisibilityPicker");
-                    // This can remove AllDay and switch the event to Custom when the menu item is
+                    // This can remove Daily and switch the event to Recurring when the menu item is
                     // None.
                     RefreshAvailableEventTypes();
                     RaisePropertyChanged("CanSelectIntervalStartMethod");
@@ -224,8 +224,8 @@ namespace FenraVel.Common.PCL.ViewModels.Events
                         EventType.Daily
                     };
 
-                    // This runs once the collection exists, so AllDay is dropped straight away
-                    // when the current menu item is None.
+                    // This runs once the collection exists, so Daily is dropped straight away
+                    // when the current menu item is Unknown.
                     RefreshAvailableEventTypes();
                 }
                 return _availableEventTypes;
@@ -362,19 +362,19 @@ namespace FenraVel.Common.PCL.ViewModels.Events
         }
 
         /// <summary>
-        ///     Custom events can occur at any time of day for any duration. All day events are fixed to when people are awake.
+        ///     Recurring events can occur at any time of day for any duration. All day events are fixed to when people are awake.
         /// </summary>
         private void RefreshAvailableEventTypes()
         {
             if (SelectedMenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.Unknown)
             {
                 AvailableEventTypes.Remove(r => r == EventType.Daily);
-                // NotSet is also moved to Custom, because AllDay is no longer offered for the None
+                // Unknown is also moved to Recurring, because Daily is no longer offered for the None
                 // menu item.
                 if (Event.Type == EventType.Daily ||
                     Event.Type == EventType.Unknown)
                 {
-                    // Default to Custom event if switching from menu item "none" to some other menu item.
+                    // Default to Recurring event if switching from menu item "none" to some other menu item.
                     Event.Type = EventType.Recurring;
                 }
             }
