@@ -132,6 +132,24 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity.Parts
             RefreshStartAndEndTime();
         }
 
+        /// <summary>
+        /// The split screen for one of the intervals; its result comes back by message.
+        /// </summary>
+        public BreastFeedingSplitIntervalViewModel CreateSplitIntervalViewModel(BreastFeedingIntervalForEdit interval)
+        {
+            return new BreastFeedingSplitIntervalViewModel(_navigationService, interval, StopReasons);
+        }
+
+        /// <summary>
+        /// The merge screen for one of the intervals, offering the other intervals of the same
+        /// side; its result comes back by message.
+        /// </summary>
+        public BreastFeedingMergeIntervalViewModel CreateMergeIntervalViewModel(BreastFeedingIntervalForEdit interval)
+        {
+            var others = Intervals.Where(i => i.Id != interval.Id && i.BreastSide == interval.BreastSide).ToList();
+            return new BreastFeedingMergeIntervalViewModel(_navigationService, interval, others);
+        }
+
         public RelayCommand SaveIntervalsCommand => _saveIntervalsCommand ?? (_saveIntervalsCommand = new RelayCommand(async () => await SaveIntervals()));
 
         /// <summary>
