@@ -200,7 +200,7 @@ namespace FenraVel.ViewModels.Settings.StartUp
             GlobalSettings.AppSettings.DisplayMainPageWelcomeStats = true;
             GlobalSettings.IsDemoVersion = true;
             GlobalSettings.IsDemoVersionOnboarding = true;
-            GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = AppPurchaseLevelEnum.IapPlus;
+            GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = AppPurchaseLevelEnum.IAPPro;
             // These flags are set before ConfigureUserFamilyChild, which writes the user, family
             // and child into the settings store that was just initialized.
             GlobalSettings.IsInitialized = true;
@@ -224,7 +224,7 @@ namespace FenraVel.ViewModels.Settings.StartUp
         {
             // remove all the demo stuff
             GlobalSettings.IsDemoVersion = false;
-            GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = AppPurchaseLevelEnum.Basic;
+            GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = AppPurchaseLevelEnum.Unknown;
             GlobalSettings.IsInitialized = false;
             ViewModelLocator.ClearMilkBankStateManagers();
 
@@ -287,8 +287,8 @@ namespace FenraVel.ViewModels.Settings.StartUp
             // ChangeDiaper and LogActivity are appended to any existing favorites. Each rank is
             // the count before the add plus one, so ranks keep following the list order.
             var favorites = GlobalSettings.AppSettings.FavoriteMenuItemParts;
-            favorites.Add(new MenuItemPart { MenuItemId = ValidMenuItems.ChangeDiaper, Rank = favorites.Count + 1 });
-            favorites.Add(new MenuItemPart { MenuItemId = ValidMenuItems.LogActivity, Rank = favorites.Count + 1 });
+            favorites.Add(new MenuItemPart { MenuItemId = ValidMenuItems.Diaper, Rank = favorites.Count + 1 });
+            favorites.Add(new MenuItemPart { MenuItemId = ValidMenuItems.AllFeedings, Rank = favorites.Count + 1 });
 
             GlobalSettings.AppSettings.DefaultBottleFeedingValuesOnNewActivity = true;
         }
@@ -314,12 +314,12 @@ namespace FenraVel.ViewModels.Settings.StartUp
 
             _hasBottle = favorites.Any(f => f.MenuItemId == ValidMenuItems.BottleFeeding);
             _hasBreast = favorites.Any(f => f.MenuItemId == ValidMenuItems.BreastFeeding);
-            _hasDiaper = favorites.Any(f => f.MenuItemId == ValidMenuItems.ChangeDiaper);
+            _hasDiaper = favorites.Any(f => f.MenuItemId == ValidMenuItems.Diaper);
             _hasPumping = favorites.Any(f => f.MenuItemId == ValidMenuItems.Pumping);
             _hasSleeping = favorites.Any(f => f.MenuItemId == ValidMenuItems.Sleeping);
-            _hasSolidFood = favorites.Any(f => f.MenuItemId == ValidMenuItems.SolidFood);
+            _hasSolidFood = favorites.Any(f => f.MenuItemId == ValidMenuItems.SolidFoodFeeding);
             _hasTummyTime = favorites.Any(f => f.MenuItemId == ValidMenuItems.TummyTime);
-            _hasIllness = favorites.Any(f => f.MenuItemId == ValidMenuItems.IllnessTreatment);
+            _hasIllness = favorites.Any(f => f.MenuItemId == ValidMenuItems.Illness);
             _hasMilkBank = favorites.Any(f => f.MenuItemId == ValidMenuItems.MilkBank);
 
             // The seed strings are taken by fixed position from the localized reference lists, so
@@ -471,11 +471,11 @@ namespace FenraVel.ViewModels.Settings.StartUp
                     FamilyId = familyId,
                     DepositAmount = MathHelpers.NormalizeAmount(200, false, UserAccount.UseMetric),
                     IsMetric = UserAccount.UseMetric,
-                    Type = InventoryTypeEnum.Freezer,
+                    Type = InventoryTypeEnum.Individual,
                     DepositedOn = initialMilkBankDepositDate,
                     ExpiresOn = initialMilkBankDepositDate.AddMonths(12),
                     CreatedByUserId = DemoVersionGuid,
-                    Location = InventoryLocationEnum.Storage
+                    Location = InventoryLocationEnum.Freezer
                 });
 
                 for (int i = 0; i < numberOfMilkBankDeposits; i++)
@@ -489,7 +489,7 @@ namespace FenraVel.ViewModels.Settings.StartUp
                             FamilyId = familyId,
                             DepositAmount = MathHelpers.NormalizeAmount(8, false, UserAccount.UseMetric),
                             IsMetric = UserAccount.UseMetric,
-                            Type = InventoryTypeEnum.Refrigerator,
+                            Type = InventoryTypeEnum.Individual,
                             DepositedOn = milkBankDepositDate,
                             ExpiresOn = milkBankDepositDate.AddMonths(6),
                             CreatedByUserId = DemoVersionGuid,
@@ -550,8 +550,8 @@ namespace FenraVel.ViewModels.Settings.StartUp
             var addEditVm = _locator.AddEditEventViewModel;
             var evt = addEditVm.Event;
             evt.MenuItem = ValidMenuItems.BottleFeeding;
-            evt.Type = EventType.FeedingIssues;
-            evt.EventVisibility = EventVisibility.Personal;
+            evt.Type = EventType.OneTime;
+            evt.EventVisibility = EventVisibility.JustMe;
             evt.FrequencyHours = 3;
             addEditVm.Save(false, true);
         }
@@ -629,7 +629,7 @@ namespace FenraVel.ViewModels.Settings.StartUp
                 ChildId = childId,
                 OccurredDate = occurredDate.AddDays(-1).AddHours(20).AddMinutes(28 + _randomizer.Next(0, 4)),
                 EndedAt = occurredDate.AddHours(6).AddMinutes(28 + _randomizer.Next(0, 4)),
-                SleepType = SleepTypeEnum.NightTime,
+                SleepType = SleepTypeEnum.NightSleep,
                 Interruptions = new ObservableCollection<SleepingInterruption>
                 {
                     new SleepingInterruption
