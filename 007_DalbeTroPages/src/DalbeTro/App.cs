@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 
 using DalbeTro.Common;
 using DalbeTro.Common.CustomControls;
+using DalbeTro.Common.CustomControls.Base;
+using DalbeTro.Common.Resources.Converters;
 using DalbeTro.Common.Messages;
 using DalbeTro.ThemeResources;
 using FenraVel.Common.Services;
@@ -40,6 +42,7 @@ namespace DalbeTro
             CommonBootStrapper = new CommonBootStrapper(containerLocator);
 
             InitializeComponent();
+            AddSharedResources();
 
             Locator = new AppViewModelLocator(containerLocator);
             Resources.Add("Locator", Locator);
@@ -153,6 +156,48 @@ namespace DalbeTro
             }
 
             await Device.InvokeOnMainThreadAsync(() => navigationPage.FadeTo(1, FadeInLength)).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// The keys that pages and panels across the app take from the application resources.
+        /// </summary>
+        private void AddSharedResources()
+        {
+            Setter DynamicSetter(BindableProperty property, string key) =>
+                new Setter { Property = property, Value = new Xamarin.Forms.Internals.DynamicResource(key) };
+
+            var valueLabelStyle = new Style(typeof(cLabel));
+            valueLabelStyle.Setters.Add(DynamicSetter(Label.FontSizeProperty, "FontSizeLarge"));
+            valueLabelStyle.Setters.Add(DynamicSetter(Label.FontFamilyProperty, "FontFamilyValueRegular"));
+            valueLabelStyle.Setters.Add(DynamicSetter(Label.TextColorProperty, "ColorValueText"));
+            Resources.Add("ValueLabelStyle", valueLabelStyle);
+
+            var smallerValueLabelStyle = new Style(typeof(cLabel)) { BasedOn = valueLabelStyle };
+            smallerValueLabelStyle.Setters.Add(DynamicSetter(Label.FontSizeProperty, "FontSizeMedium"));
+            Resources.Add("SmallerValueLabelStyle", smallerValueLabelStyle);
+
+            var timeLabelStyle = new Style(typeof(cLabel));
+            timeLabelStyle.Setters.Add(DynamicSetter(Label.FontSizeProperty, "FontSizeSmall"));
+            timeLabelStyle.Setters.Add(DynamicSetter(Label.FontFamilyProperty, "FontFamilyLabelMedium"));
+            timeLabelStyle.Setters.Add(DynamicSetter(Label.TextColorProperty, "ColorHeaderLabel"));
+            Resources.Add("TimeLabelStyle", timeLabelStyle);
+
+            var commentLabelStyle = new Style(typeof(cLabel));
+            commentLabelStyle.Setters.Add(DynamicSetter(Label.FontSizeProperty, "FontSizeMedium"));
+            commentLabelStyle.Setters.Add(DynamicSetter(Label.FontFamilyProperty, "FontFamilyLabelRegular"));
+            commentLabelStyle.Setters.Add(DynamicSetter(Label.TextColorProperty, "ColorBodyLabel"));
+            commentLabelStyle.Setters.Add(new Setter { Property = Label.FontAttributesProperty, Value = FontAttributes.Italic });
+            Resources.Add("CommentLabelStyle", commentLabelStyle);
+
+            var notesFieldHeaderLabelStyle = new Style(typeof(FieldHeaderLabel)) { BasedOn = (Style)Resources["BaseFieldHeaderLabelStyle"] };
+            notesFieldHeaderLabelStyle.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(0, 6, 0, 0) });
+            Resources.Add("NotesFieldHeaderLabelStyle", notesFieldHeaderLabelStyle);
+
+            Resources.Add("DetailsPanelPadding", new Thickness(0, 4, 0, 8));
+            Resources.Add("EditIcon", "DalbeTro.Images.Icons.Common.Edit.png");
+            Resources.Add("NotesIcon", GlobalConstants.IconPaths.Notes);
+            Resources.Add("EnumDefinedToBoolConverter", new EnumDefinedToBoolConverter());
+            Resources.Add("NumberZeroToBoolConverter", new NumberZeroToBoolConverter());
         }
 
         /// <summary>

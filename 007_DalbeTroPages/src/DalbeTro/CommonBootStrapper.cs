@@ -33,6 +33,7 @@ using FenraVel.Common.PCL.ViewModels.DemoStores;
 using FenraVel.Common.PCL.ViewModels.Reporting.Data;
 using FenraVel.Common.PCL.ViewModels.Reporting.Service;
 using FenraVel.Common.PCL.ViewModels.Settings.Marketing;
+using FenraVel.Common.Services;
 using FenraVel.Contracts.Models.Activity;
 using FenraVel.Contracts.Models.InProcessActivity;
 using FenraVel.Contracts.Models.ReferenceData;
@@ -75,6 +76,11 @@ namespace DalbeTro
     /// </summary>
     public class CommonBootStrapper
     {
+        /// <summary>
+        /// Icons and images are resources of this assembly (placeholders under Images/).
+        /// </summary>
+        private const string IconResourceRoot = "DalbeTro.Images.Icons.";
+
         private readonly IContainerLocator _platformContainerLocator;
 
         public Container Container { get; }
@@ -84,11 +90,89 @@ namespace DalbeTro
             _platformContainerLocator = platformContainerLocator;
             Container = platformContainerLocator.Container;
 
+            AssignImagePaths();
             RegisterCommonServices();
 
             // The locator reads the application settings and the purchase store as soon as it is
             // built, before any sign-in, so the stores are there from the start.
             RegisterDataStores();
+        }
+
+        /// <summary>
+        /// The resource names the pages load icons and images from.
+        /// </summary>
+        private static void AssignImagePaths()
+        {
+            GlobalConstants.IconPaths.Notes = IconResourceRoot + "Common.Notes.png";
+            GlobalConstants.IconPaths.NotesLight = IconResourceRoot + "Common.NotesLight.png";
+            GlobalConstants.IconPaths.Favorites = IconResourceRoot + "Common.Favorites.png";
+            GlobalConstants.IconPaths.AlarmClock = IconResourceRoot + "Common.AlarmClock.png";
+            GlobalConstants.IconPaths.PopupCloseButton = IconResourceRoot + "Common.PopupCloseButton.png";
+            GlobalConstants.IconPaths.PopupCloseButtonGrey = IconResourceRoot + "Common.PopupCloseButtonGrey.png";
+            GlobalConstants.IconPaths.Info = IconResourceRoot + "Common.Info.png";
+            GlobalConstants.IconPaths.Authentication.Facebook = IconResourceRoot + "Authentication.Facebook.png";
+            GlobalConstants.IconPaths.Authentication.Google = IconResourceRoot + "Authentication.Google.png";
+            GlobalConstants.IconPaths.Authentication.Apple = IconResourceRoot + "Authentication.Apple.png";
+            GlobalConstants.IconPaths.BabyCare.AllBabyCare = IconResourceRoot + "BabyCare.AllBabyCare.png";
+            GlobalConstants.IconPaths.BabyCare.BathTime = IconResourceRoot + "BabyCare.BathTime.png";
+            GlobalConstants.IconPaths.BabyCare.Massage = IconResourceRoot + "BabyCare.Massage.png";
+            GlobalConstants.IconPaths.BabyCare.NailClipping = IconResourceRoot + "BabyCare.NailClipping.png";
+            GlobalConstants.IconPaths.BabyCare.Playtime = IconResourceRoot + "BabyCare.Playtime.png";
+            GlobalConstants.IconPaths.BabyCare.OralCare = IconResourceRoot + "BabyCare.OralCare.png";
+            GlobalConstants.IconPaths.BabyCare.Outdoor = IconResourceRoot + "BabyCare.Outdoor.png";
+            GlobalConstants.IconPaths.BabyCare.Reading = IconResourceRoot + "BabyCare.Reading.png";
+            GlobalConstants.IconPaths.DailyActivities.AllFeedings = IconResourceRoot + "DailyActivities.AllFeedings.png";
+            GlobalConstants.IconPaths.DailyActivities.BottleFeeding = IconResourceRoot + "DailyActivities.BottleFeeding.png";
+            GlobalConstants.IconPaths.DailyActivities.SolidFoodFeeding = IconResourceRoot + "DailyActivities.SolidFoodFeeding.png";
+            GlobalConstants.IconPaths.DailyActivities.DiaperChange = IconResourceRoot + "DailyActivities.DiaperChange.png";
+            GlobalConstants.IconPaths.DailyActivities.BreastFeeding = IconResourceRoot + "DailyActivities.BreastFeeding.png";
+            GlobalConstants.IconPaths.DailyActivities.Pumping = IconResourceRoot + "DailyActivities.Pumping.png";
+            GlobalConstants.IconPaths.DailyActivities.Sleeping = IconResourceRoot + "DailyActivities.Sleeping.png";
+            GlobalConstants.IconPaths.DailyActivities.TummyTime = IconResourceRoot + "DailyActivities.TummyTime.png";
+            GlobalConstants.IconPaths.DailyActivities.Crying = IconResourceRoot + "DailyActivities.Crying.png";
+            GlobalConstants.IconPaths.Health.AllHealth = IconResourceRoot + "Health.AllHealth.png";
+            GlobalConstants.IconPaths.Health.DoctorVisit = IconResourceRoot + "Health.DoctorVisit.png";
+            GlobalConstants.IconPaths.Health.Illness = IconResourceRoot + "Health.Illness.png";
+            GlobalConstants.IconPaths.Health.Allergy = IconResourceRoot + "Health.Allergy.png";
+            GlobalConstants.IconPaths.Health.MedicineCabinet = IconResourceRoot + "Health.MedicineCabinet.png";
+            GlobalConstants.IconPaths.Health.Condition = IconResourceRoot + "Health.Condition.png";
+            GlobalConstants.IconPaths.Health.Thermometer = IconResourceRoot + "Health.Thermometer.png";
+            GlobalConstants.IconPaths.Health.Medicine = IconResourceRoot + "Health.Medicine.png";
+            GlobalConstants.IconPaths.Health.Milestone = IconResourceRoot + "Health.Milestone.png";
+            GlobalConstants.IconPaths.Health.Supplement = IconResourceRoot + "Health.Supplement.png";
+            GlobalConstants.IconPaths.Marketing.UpgradeToPro = IconResourceRoot + "Marketing.UpgradeToPro.png";
+            GlobalConstants.IconPaths.Marketing.TrialExpired = IconResourceRoot + "Marketing.TrialExpired.png";
+            GlobalConstants.IconPaths.Marketing.HandWithHeart = IconResourceRoot + "Marketing.HandWithHeart.png";
+            GlobalConstants.IconPaths.Marketing.StorkWithBaby = IconResourceRoot + "Marketing.StorkWithBaby.png";
+            GlobalConstants.IconPaths.Marketing.Feedback = IconResourceRoot + "Marketing.Feedback.png";
+            GlobalConstants.IconPaths.Marketing.UpgradeLock = IconResourceRoot + "Marketing.UpgradeLock.png";
+            GlobalConstants.IconPaths.Marketing.Award = IconResourceRoot + "Marketing.Award.png";
+            GlobalConstants.IconPaths.Marketing.ThumbUpWithHeart = IconResourceRoot + "Marketing.ThumbUpWithHeart.png";
+            GlobalConstants.IconPaths.Marketing.SmilingSun = IconResourceRoot + "Marketing.SmilingSun.png";
+            GlobalConstants.IconPaths.Marketing.SmileyWithHeartsInColors = IconResourceRoot + "Marketing.SmileyWithHeartsInColors.png";
+            GlobalConstants.IconPaths.Marketing.Faq = IconResourceRoot + "Marketing.Faq.png";
+            GlobalConstants.IconPaths.Marketing.TapIndicator = IconResourceRoot + "Marketing.TapIndicator.png";
+            GlobalConstants.IconPaths.Marketing.Blog = IconResourceRoot + "Marketing.Blog.png";
+            GlobalConstants.IconPaths.Marketing.LiveEvent = IconResourceRoot + "Marketing.LiveEvent.png";
+            GlobalConstants.IconPaths.Marketing.Logo = IconResourceRoot + "Marketing.Logo.png";
+            GlobalConstants.IconPaths.Reporting.AllReporting = IconResourceRoot + "Reporting.AllReporting.png";
+            GlobalConstants.IconPaths.Reporting.ActivitySummary = IconResourceRoot + "Reporting.ActivitySummary.png";
+            GlobalConstants.IconPaths.Reporting.ActivityDetail = IconResourceRoot + "Reporting.ActivityDetail.png";
+            GlobalConstants.IconPaths.Reporting.Growth = IconResourceRoot + "Reporting.Growth.png";
+            GlobalConstants.IconPaths.Reporting.Vaccines = IconResourceRoot + "Reporting.Vaccines.png";
+            GlobalConstants.IconPaths.Reporting.MilestoneReport = IconResourceRoot + "Reporting.MilestoneReport.png";
+            GlobalConstants.IconPaths.Reporting.PediatricianReport = IconResourceRoot + "Reporting.PediatricianReport.png";
+            GlobalConstants.IconPaths.Reporting.StatsAndTrends = IconResourceRoot + "Reporting.StatsAndTrends.png";
+            GlobalConstants.IconPaths.Reporting.Export = IconResourceRoot + "Reporting.Export.png";
+            GlobalConstants.IconPaths.Settings.Learn = IconResourceRoot + "Settings.Learn.png";
+            GlobalConstants.IconPaths.Settings.MilkBank = IconResourceRoot + "Settings.MilkBank.png";
+            GlobalConstants.IconPaths.Settings.ManageSharing = IconResourceRoot + "Settings.ManageSharing.png";
+            GlobalConstants.IconPaths.Settings.EventReminder = IconResourceRoot + "Settings.EventReminder.png";
+            GlobalConstants.IconPaths.Settings.EventReminderInactive = IconResourceRoot + "Settings.EventReminderInactive.png";
+            GlobalConstants.IconPaths.Settings.EventReminderActive = IconResourceRoot + "Settings.EventReminderActive.png";
+            GlobalConstants.IconPaths.TabIcons.Favorites = IconResourceRoot + "TabIcons.Favorites.png";
+
+            GlobalConstants.Images.DalbeTroLogo = "DalbeTro.Images.DalbeTroLogo.png";
         }
 
         private void RegisterCommonServices()
