@@ -31,14 +31,17 @@ namespace FenraVel.Common.Helpers
         }
 
         /// <summary>
-        /// Replaces the whole content with the given items.
+        /// Replaces the whole content with the given items; they are read before the clear, so
+        /// they may come from this collection.
         /// </summary>
         public void ClearWithAddRange(IEnumerable<T> items)
         {
+            var newItems = items == null ? new List<T>() : new List<T>(items);
             Items.Clear();
-            AddRange(items);
-            if (items == null)
-                RaiseReset();
+            foreach (var item in newItems)
+                Items.Add(item);
+
+            RaiseReset();
         }
 
         private void RaiseReset()
