@@ -1,26 +1,25 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.Serialization;
 
 namespace FenraVel.Common.PCL.Models.Setting
 {
     /// <summary>
-    /// What the device registers with the cloud to receive push messages: its installation, the
-    /// platform's channel and the message templates.
+    /// What the sync service needs to register this installation for push messages: sent
+    /// serialized in the PushRegistrationSettings request header.
     /// </summary>
-    [DataContract(Name = "PushRegistrationSettings", Namespace = "http://FenraVel.example/FenraVel")]
     public class PushRegistrationSettings
     {
-        [DataMember]
         public Guid PushInstallationId { get; set; }
-
-        [DataMember]
         public string Platform { get; set; }
-
-        [DataMember]
         public string PushChannel { get; set; }
-
-        [DataMember]
         public Dictionary<string, MessageTemplate> Templates { get; set; }
+    }
+
+    /// <summary>
+    /// A push message body with $(Name) placeholders that the service fills in per message.
+    /// </summary>
+    public class MessageTemplate
+    {
+        public string Body { get; set; }
     }
 }
