@@ -85,7 +85,7 @@ namespace System.Data.Services.Client.InProcessService
                     }
                     if (change.Kind == ChangeKind.Add)
                     {
-                        var row = (JObject)change.Row.DeepClone();
+                        var row = AsStored(change.Row);
                         if (row["Id"] != null && (row["Id"].Type == JTokenType.Null || (string)row["Id"] == Guid.Empty.ToString()))
                         {
                             row["Id"] = Guid.NewGuid().ToString();
@@ -121,7 +121,7 @@ namespace System.Data.Services.Client.InProcessService
                         var row = (JObject)stored.DeepClone();
                         if (change.Kind == ChangeKind.Update)
                         {
-                            foreach (var field in change.Row.Properties())
+                            foreach (var field in AsStored(change.Row).Properties())
                             {
                                 row[field.Name] = field.Value.DeepClone();
                             }
@@ -231,9 +231,9 @@ namespace System.Data.Services.Client.InProcessService
             {
                 row = store.Find(target.Set, target.Key);
             }
-            if (row != null && row["Id"] != null)
+            if (row != null)
             {
-                return row["Id"].DeepClone();
+                return new JValue(RowId(row));
             }
             return target.Id == null ? JValue.CreateNull() : new JValue(target.Id);
         }
@@ -269,7 +269,7 @@ namespace System.Data.Services.Client.InProcessService
                 if (elementType != null)
                 {
                     var foreignKey = ForeignKeyTo(elementType, type);
-                    var related = RowsOfType(store, elementType).Where(r => Same(Str(r, foreignKey), Str(row, "Id")));
+                    var related = RowsOfType(store, elementType).Where(r => Same(Str(r, foreignKey), RowId(row)));
                     copy[group.Key] = new JArray(related.Select(r => Expand(store, caller, r, elementType, rest)));
                 }
                 else if (EntityModel.IsReferenceNavigation(property))
@@ -277,12 +277,12 @@ namespace System.Data.Services.Client.InProcessService
                     JObject target = null;
                     if (row[group.Key + "Id"] != null)
                     {
-                        target = RowsOfType(store, property.PropertyType).FirstOrDefault(r => Same(Str(r, "Id"), Str(row, group.Key + "Id")));
+                        target = RowsOfType(store, property.PropertyType).FirstOrDefault(r => Same(RowId(r), Str(row, group.Key + "Id")));
                     }
                     else
                     {
                         var back = ForeignKeyTo(property.PropertyType, type);
-                        target = RowsOfType(store, property.PropertyType).FirstOrDefault(r => Same(Str(r, back), Str(row, "Id")));
+                        target = RowsOfType(store, property.PropertyType).FirstOrDefault(r => Same(Str(r, back), RowId(row)));
                     }
                     if (target != null)
                     {
@@ -306,6 +306,25 @@ namespace System.Data.Services.Client.InProcessService
             return store.OfType(type.Name);
         }
 
+        /// <summary>A row as it reads back from disk (ids and dates as text), so stored and new rows compare alike.</summary>
+        private static JObject AsStored(JObject row)
+        {
+            using (var reader = new Newtonsoft.Json.JsonTextReader(new System.IO.StringReader(row.ToString(Newtonsoft.Json.Formatting.None)))
+            {
+                DateParseHandling = Newtonsoft.Json.DateParseHandling.None,
+                FloatParseHandling = Newtonsoft.Json.FloatParseHandling.Decimal,
+            })
+            {
+                return JObject.Load(reader);
+            }
+        }
+
+        /// <summary>The row's Id; a row whose class has no Id is known by the key the service gave it.</summary>
+        internal static string RowId(JObject row)
+        {
+            return Str(row, "Id") ?? (string)row[EntityModel.KeyField];
+        }
+
         /// <summary>A field's value as text; null when it is missing, null, or the empty id.</summary>
         internal static string Str(JObject row, string field)
         {
@@ -314,7 +333,11 @@ namespace System.Data.Services.Client.InProcessService
             {
                 return null;
             }
-            var text = token.Type == JTokenType.String ? (string)token : token.ToString(Newtonsoft.Json.Formatting.None);
+            var value = token is JValue ? ((JValue)token).Value : null;
+            var text = value is string ? (string)value
+                : value is bool ? ((bool)value ? "true" : "false")
+                : value is IFormattable ? ((IFormattable)value).ToString(null, CultureInfo.InvariantCulture)
+                : token.ToString(Newtonsoft.Json.Formatting.None);
             // An empty id names nothing (a relation not set).
             return text == EmptyId ? null : text;
         }
