@@ -210,7 +210,7 @@ namespace System.Data.Services.Client
                 foreach (var property in EntityModel.Properties(entity.GetType()).Where(EntityModel.IsReferenceNavigation))
                 {
                     var target = property.GetValue(entity, null);
-                    if (target != null)
+                    if (target != null && (_entries.ContainsKey(target) || EntityModel.IdOf(target) != null))
                     {
                         links.Add(new Link { From = RefOf(entity, changeOf), ForeignKey = property.Name + "Id", To = RefOf(target, changeOf) });
                     }
@@ -245,7 +245,7 @@ namespace System.Data.Services.Client
                 }
                 else
                 {
-                    // An update answers no content, save the relations it set.
+                    // An update answers no content; only the relations it set are copied back.
                     foreach (var link in links.Where(l => ReferenceEquals(l.From.Change, change)))
                     {
                         EntityModel.CopyValues(new JObject(new JProperty(link.ForeignKey, result.Row[link.ForeignKey])), entity);
