@@ -92,18 +92,20 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity.Parts
         }
 
         /// <summary>
-        /// The first interval of the split keeps the Id of the one split, so it takes its place;
-        /// the rest are added after it.
+        /// The split screen sends pairs (the first part keeps the Id of the interval split); the
+        /// last pair is the split chosen. The first part takes the place of the interval split and
+        /// the second follows it.
         /// </summary>
         public void ApplySplit(ObservableCollection<BreastFeedingIntervalForEdit> splitIntervals)
         {
-            if (splitIntervals == null || splitIntervals.Count == 0) return;
+            if (splitIntervals == null || splitIntervals.Count < 2) return;
 
-            var original = Intervals.FirstOrDefault(i => i.Id == splitIntervals[0].Id);
+            var pair = splitIntervals.Skip(splitIntervals.Count - 2).ToList();
+            var original = Intervals.FirstOrDefault(i => i.Id == pair[0].Id);
             var index = original == null ? Intervals.Count : Intervals.IndexOf(original);
             if (original != null) Intervals.Remove(original);
 
-            foreach (var interval in splitIntervals)
+            foreach (var interval in pair)
             {
                 Intervals.Insert(index++, new BreastFeedingIntervalForEdit(interval));
             }
