@@ -6,6 +6,8 @@ using FenraVel.Common.Services;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.Activity;
 using FenraVel.Contracts.Services.Stores.InProcessActivity;
+using FenraVel.Models.Controls;
+using FenraVel.Models.Controls.Enums;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Enums;
 using FenraVel.Models.InProcessActivity;
@@ -18,9 +20,9 @@ using FenraVel.ViewModels.ReferenceData.DailyActivities;
 namespace FenraVel.ViewModels.DailyActivity
 {
     /// <summary>
-    /// View model for sleep sessions. An unfinished session is kept as an in-process record; a
-    /// session is saved only with an end time after its start and with every interruption inside
-    /// it.
+    /// View model for sleep sessions. An unfinished session is kept, with its timer, as an
+    /// in-process record; a session is saved only with an end time after its start and with every
+    /// interruption inside it.
     /// </summary>
     public class SleepingViewModel : ChildActivityWithInProcessViewModel<Sleeping, InProcessSleeping>
     {
@@ -36,6 +38,122 @@ namespace FenraVel.ViewModels.DailyActivity
         }
 
         public SleepingInterruptionReasonViewModel AvailableSleepingInterruptionReasons { get; set; }
+
+        private SleepTimer _sleepTimer;
+        private InProcessSleeping _inProcessActivity;
+
+        /// <summary>
+        /// Created lazily and kept subscribed, so the running timer moves the session's start.
+        /// </summary>
+        public SleepTimer SleepTimer
+        {
+            get
+            {
+                if (_sleepTimer == null)
+                {
+                    _sleepTimer = new SleepTimer { IsAlive = true, TypeEnum = TimerTypeEnum.Sleeping, SleepActivity = AddNewActivity };
+                    _sleepTimer.PropertyChanged += TimerPropertyChanged;
+                }
+
+                return _sleepTimer;
+            }
+            set
+            {
+                if (_sleepTimer == value) return;
+
+                if (_sleepTimer != null)
+                {
+                    _sleepTimer.PropertyChanged -= TimerPropertyChanged;
+                }
+
+                _sleepTimer = value;
+
+                if (_sleepTimer != null)
+                {
+                    _sleepTimer.IsAlive = true;
+                    _sleepTimer.SleepActivity = AddNewActivity;
+                    _sleepTimer.PropertyChanged += TimerPropertyChanged;
+                }
+
+                RaisePropertyChanged();
+            }
+        }
+
+        protected override bool ShouldTimerBeLinkedToNewActivityOccurredDate(BaseTimer timer)
+        {
+            return timer == SleepTimer;
+        }
+
+        /// <summary>
+        /// A fresh in-process record shares the current session and timer, so saving it keeps
+        /// live edits.
+        /// </summary>
+        public InProcessSleeping InProcessActivity
+        {
+            get
+            {
+                return _inProcessActivity ?? (_inProcessActivity = new InProcessSleeping
+                {
+                    Id = Guid.NewGuid(),
+                    Activity = AddNewActivity,
+                    SleepTimer = SleepTimer
+                });
+            }
+            set
+            {
+                if (value == _inProcessActivity) return;
+                _inProcessActivity = value;
+                RaisePropertyChanged();
+            }
+        }
+
+        public override async Task LoadInProcessActivityAsync()
+        {
+            var ip = await Task.Run(() => InProcessActivityStore.LoadByChildId(GlobalSettings.AppSettings.SelectedChild.ChildId));
+
+            if (ip != null)
+            {
+                InProcessActivity = ip;
+                AddNewActivity = ip.Activity;
+                SleepTimer = ip.SleepTimer;
+
+                ActiveInProcessActivityWasLoaded();
+            }
+
+            await base.LoadInProcessActivityAsync().ConfigureAwait(false);
+        }
+
+        public override async Task SaveInProcessActivityAsync()
+        {
+            var ipa = InProcessActivity;
+            await Task.Run(() => InProcessActivityStore.Save(ipa, false)).ConfigureAwait(false);
+            await base.SaveInProcessActivityAsync().ConfigureAwait(false);
+        }
+
+        public override async Task DeleteInProcessActivityAsync()
+        {
+            if (_inProcessActivity != null)
+            {
+                var ipa = _inProcessActivity;
+                await Task.Run(() => InProcessActivityStore.Delete(ipa, false)).ConfigureAwait(false);
+            }
+
+            await base.DeleteInProcessActivityAsync().ConfigureAwait(false);
+            InProcessActivity = null;
+        }
+
+        /// <summary>
+        /// Once a new session is saved the next one starts with a fresh timer and record.
+        /// </summary>
+        public override async Task SaveActivityCompleted(Sleeping activity, Guid id, bool wasNew)
+        {
+            await base.SaveActivityCompleted(activity, id, wasNew);
+            if (wasNew)
+            {
+                SleepTimer = null;
+                InProcessActivity = null;
+            }
+        }
 
         /// <summary>
         /// The sleep types the input panel offers; Unknown is not offered.
