@@ -576,8 +576,8 @@ namespace FenraVel.ViewModels
             get
             {
                 var purchaseLevel = GlobalSettings.AddOnFeatures.ActualPurchaseLevel;
-                // Because && binds tighter than ||, this is true when the level has SubPremium, or
-                // Premium, or all five Basic add-ons together with Share.
+                // Because && binds tighter than ||, this is true when the level has Pro, or Pro
+                // Family, or all six single add-ons.
                 return purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.IAPPro) ||
                        purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.ProFamily) || 
                        purchaseLevel.Has(Contracts.Enums.AppPurchaseLevelEnum.Health) && 
