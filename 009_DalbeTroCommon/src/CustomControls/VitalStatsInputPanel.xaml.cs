@@ -1,5 +1,4 @@
 using FenraVel.Resx.Shared;
-using FenraVel.Common.Common;
 
 using DalbeTro.Common.CustomControls;
 

@@ -1,6 +1,5 @@
 #region Using Directives
 
-using FenraVel.Common.Common;
 using Xamarin.Forms;
 
 #endregion

@@ -6,14 +6,12 @@ using Xamarin.Forms;
 
 using DalbeTro.Common.CustomControls.Base;
 using FenraVel.Contracts.Models.ReferenceData;
-using FenraVel.Contracts.Common.Helpers;
 using FenraVel.Common.Helpers;
 using FenraVel.Resx.Shared.ReferenceData;
 
 using FenraVel.ViewModels.ReferenceData.Base.Interfaces;
 using FenraVel.Common.PCL.ViewModels.Base;
 using FenraVel.Models.ReferenceData.String;
-using FenraVel.Common.PCL.Contracts.Commands;
 
 namespace DalbeTro.Common.CustomControls.ReferenceData
 {

@@ -1,5 +1,4 @@
 using FenraVel.Common.Helpers;
-using FenraVel.Helpers;
 using FenraVel.Models.Enums.Reporting;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.CustomControls.Reporting.DateTimeIntervalParts;

@@ -18,9 +18,9 @@ namespace DalbeTro.Common.Resources.Converters
             switch (value)
             {
                 case DoctorVisit _:
-                    return EnumHelpers.ValidMenuItemsToString(ValidMenuItems.Health_Doctor_Visit);
+                    return EnumHelpers.ValidMenuItemsToString(ValidMenuItems.DoctorVisit);
                 case ManualVaccine _:
-                    return EnumHelpers.ValidMenuItemsToString(ValidMenuItems.Health_ManualVaccine);
+                    return EnumHelpers.ValidMenuItemsToString(ValidMenuItems.ManualVaccine);
                 default:
                     return string.Empty;
             }

@@ -18,9 +18,9 @@ namespace DalbeTro.Common.Resources.Converters
             switch (value)
             {
                 case DoctorVisit _:
-                    return EnumHelpers.ValidMenuItemsToString(ValidMenuItems.Health_Doctor_Visit);
+                    return EnumHelpers.ValidMenuItemsToString(ValidMenuItems.DoctorVisit);
                 case ManualVitalStat _:
-                    return EnumHelpers.ValidMenuItemsToString(ValidMenuItems.Health_ManualVitalStat);
+                    return EnumHelpers.ValidMenuItemsToString(ValidMenuItems.ManualVitalStat);
                 default:
                     return string.Empty;
             }

@@ -1,8 +1,6 @@
-using FenraVel.Common.PCL.Models.Reporting;
 using FenraVel.Common.PCL.ViewModels.Reporting;
 using FenraVel.Common.PCL.ViewModels.Reporting.ChartHelpers;
 using FenraVel.Models.Enums.Reporting;
-using FenraVel.ViewModels.Common.Reporting.Chart;
 using System;
 using System.Collections.Generic;
 using System.Linq;
