@@ -64,34 +64,24 @@ namespace DalbeTro
 
             Messenger.Default.Send(new ApplicationResumingMessage(true));
 
-            try
+            await Task.Run(async () =>
             {
-                await Task.Run(async () =>
+                while (!GlobalSettings.AppSettings.IsStartUpDataPrepped)
                 {
-                    while (!GlobalSettings.AppSettings.IsStartUpDataPrepped)
-                    {
-                        await Task.Delay(10).ConfigureAwait(false);
-                    }
-
-                    Locator.InitDataRelatedObjects();
-                });
-
-                var isInitialized = await Locator.StartViewModel.InitializeSystem(true);
-
-                if (!isInitialized && NavigationPage.Navigation.NavigationStack.Count == 0)
-                {
-                    await Locator.StartViewModel.GoToWelcome();
+                    await Task.Delay(10).ConfigureAwait(false);
                 }
-            }
-            catch (Exception ex)
+
+                Locator.InitDataRelatedObjects();
+            });
+
+            var isInitialized = await Locator.StartViewModel.InitializeSystem(true);
+
+            if (!isInitialized && NavigationPage.Navigation.NavigationStack.Count == 0)
             {
-                GlobalServices.Analytics?.TrackError(ex, "App", "OnStart", false);
-                throw;
+                await Locator.StartViewModel.GoToWelcome();
             }
-            finally
-            {
-                _hasStarted = true;
-            }
+
+            _hasStarted = true;
         }
 
         protected override void OnSleep()

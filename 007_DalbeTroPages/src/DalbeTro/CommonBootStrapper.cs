@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using DalbeTro.Services;
-using DalbeTro.Services.ApplicationInsights;
 using DalbeTro.Services.Data;
 using DalbeTro.Services.Data.Activity;
 using DalbeTro.Services.Data.ApplicationSettings;
@@ -72,7 +71,8 @@ namespace DalbeTro
     /// bootstrapper built. Stores are registered in the shape their callers resolve them: child
     /// activity stores with the ChildActivityStoreSettings naming the child, family stores with the
     /// family id, everything else without an argument. A store that takes an argument is built anew
-    /// for each resolve; the others are built once.
+    /// for each resolve; the others are built once. IAnalytics is the platform's to register, since
+    /// only the platform holds the telemetry keys it is set up with (AnalyticsConfigurationShared).
     /// </summary>
     public class CommonBootStrapper
     {
@@ -178,7 +178,6 @@ namespace DalbeTro
         private void RegisterCommonServices()
         {
             Container.Register<INavigationService>(c => new NavigationService()).ReusedWithin(ReuseScope.Hierarchy);
-            Container.Register<IAnalytics>(c => new AnalyticsService(c.Resolve<IFirebaseAnalyticsService>(), new ApplicationInsightsTelemetryService(c.Resolve<IDeviceInfoService>()))).ReusedWithin(ReuseScope.Hierarchy);
             Container.Register<IPopupNotificationService>(c => new PopupNotificationService()).ReusedWithin(ReuseScope.Hierarchy);
             Container.Register<IRegistrationEngine>(c => new Registration(c.Resolve<IRegistrationService>())).ReusedWithin(ReuseScope.Hierarchy);
             Container.Register<IPurchaseLevelManager>(c => new PurchaseLevelManager(c.Resolve<IMarketplaceService>(), c.Resolve<IEntityStore<PurchaseDetail>>(), c.Resolve<IRegistrationEngine>())).ReusedWithin(ReuseScope.Hierarchy);
