@@ -105,7 +105,7 @@ namespace System.Data.Services.Client
         /// <summary>Sends the query and returns its results.</summary>
         public IEnumerable<TElement> Execute()
         {
-            return Context.RunQuery<TElement, IEnumerable<TElement>>(this, _expression);
+            return _provider.Execute<IEnumerable<TElement>>(_expression);
         }
 
         public IEnumerator<TElement> GetEnumerator()
