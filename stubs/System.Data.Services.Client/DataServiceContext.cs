@@ -262,7 +262,8 @@ namespace System.Data.Services.Client
                 RefreshCollections(changes, changeOf, results);
             }
 
-            var response = new DataServiceResponse(responses) { IsBatchResponse = (options & SaveChangesOptions.Batch) != 0 };
+            // Batched or not, the operations are applied all or none.
+            var response = new DataServiceResponse(responses);
             if (firstError != null)
             {
                 throw new DataServiceRequestException("An error occurred while processing this request.", firstError, response);

@@ -34,7 +34,7 @@ namespace System.Data.Services.Client
         public abstract IQueryProvider Provider { get; }
 
         /// <summary>The address the query stands for (the set or operation under the context's base).</summary>
-        public Uri RequestUri
+        internal Uri RequestUri
         {
             get
             {
@@ -53,11 +53,6 @@ namespace System.Data.Services.Client
         }
 
         internal abstract IEnumerable ExecuteUntyped();
-
-        public override string ToString()
-        {
-            return RequestUri.ToString();
-        }
     }
 
     public class DataServiceQuery<TElement> : DataServiceQuery, IOrderedQueryable<TElement>

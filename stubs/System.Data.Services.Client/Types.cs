@@ -20,9 +20,7 @@ namespace System.Data.Services.Client
     public enum SaveChangesOptions
     {
         None = 0,
-        Batch = 1,
-        ContinueOnError = 2,
-        ReplaceOnUpdate = 4
+        Batch = 1
     }
 
     /// <summary>Raised before each request; handlers add request headers.</summary>
@@ -62,8 +60,6 @@ namespace System.Data.Services.Client
         {
             _responses = responses;
         }
-
-        public bool IsBatchResponse { get; internal set; }
 
         public IEnumerator<OperationResponse> GetEnumerator()
         {
