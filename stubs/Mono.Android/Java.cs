@@ -86,6 +86,8 @@ namespace Java.IO
 
         public string Path { get; }
 
+        public string AbsolutePath => System.IO.Path.GetFullPath(Path);
+
         /// <summary>Every file the host can read stays readable; answers whether the file is there.</summary>
         public bool SetReadable(bool readable, bool ownerOnly) => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
 

@@ -161,7 +161,7 @@ namespace FenraVel.Common.PCL.Common.Services.Store.MilkBank
 
 		public decimal GetBalance(InventoryLocationEnum location)
 		{
-			// InvalidOrAll means every location. Fully withdrawn items are left out even if their
+			// All means every location. Fully withdrawn items are left out even if their
 			// balance is not exactly zero, and each balance is converted to the display unit
 			// before summing.
 			return _inventoryItems.Where(i =>
