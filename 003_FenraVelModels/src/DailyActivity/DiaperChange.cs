@@ -1,4 +1,7 @@
+using System.Linq;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using FenraVel.Contracts.Models;
 using FenraVel.Models.Base;
 using FenraVel.Models.Enums;
 using FenraVel.Models.Enums.BabyCare;
@@ -9,7 +12,7 @@ namespace FenraVel.Models.DailyActivity
     /// Represents a diaper change.
     /// </summary>
     [DataContract(Name = "DiaperChange", Namespace = "http://FenraVel.example/FenraVel")]
-    public class DiaperChange : BaseChildActivity, IBabyMoodActivity
+    public class DiaperChange : BaseChildActivity, IBabyMoodActivity, IExportable
     {
         private DiaperChangeTypeEnum _type;
         private bool _isOpenAirAccident;
@@ -115,5 +118,51 @@ namespace FenraVel.Models.DailyActivity
                 RaisePropertyChanged(nameof(Comment));
             }
         }
+
+        /// <summary>
+        /// The amount, color and consistency recorded, e.g. "Large, Yellow, Runny".
+        /// </summary>
+        public string AmountColorAndConsistency
+        {
+            get { return string.Join(", ", new[] { Amount, Color, Consistency }.Where(v => !string.IsNullOrWhiteSpace(v))); }
+        }
+
+        public bool HasDetailsRecorded
+        {
+            get { return IsOpenAirAccident || IsDiaperLeak || !string.IsNullOrEmpty(AmountColorAndConsistency); }
+        }
+
+        public override void PropertyChangedFinished(string propertyName)
+        {
+            base.PropertyChangedFinished(propertyName);
+            if (propertyName == nameof(Amount) || propertyName == nameof(Color) || propertyName == nameof(Consistency))
+                RaisePropertyChanged(nameof(AmountColorAndConsistency));
+            if (propertyName == nameof(AmountColorAndConsistency) || propertyName == nameof(IsOpenAirAccident) ||
+                propertyName == nameof(IsDiaperLeak))
+                RaisePropertyChanged(nameof(HasDetailsRecorded));
+        }
+
+        #region IExportable
+
+        /// <summary>
+        /// The export columns, in order; the list is built once per instance.
+        /// </summary>
+        public IEnumerable<string> ExportFields => _exportFields ??
+                                                   (_exportFields = new List<string>
+                                                       {
+                                                           nameof(OccurredDate),
+                                                           nameof(Type),
+                                                           nameof(Amount),
+                                                           nameof(Color),
+                                                           nameof(Consistency),
+                                                           nameof(IsOpenAirAccident),
+                                                           nameof(IsDiaperLeak),
+                                                           nameof(BabyMood),
+                                                           nameof(Comment),
+                                                       });
+
+        private IEnumerable<string> _exportFields;
+
+        #endregion
     }
 }
