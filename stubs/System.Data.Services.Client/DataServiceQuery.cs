@@ -34,7 +34,7 @@ namespace System.Data.Services.Client
         public abstract IQueryProvider Provider { get; }
 
         /// <summary>The address the query stands for (the set or operation under the context's base).</summary>
-        public Uri RequestUri
+        internal Uri RequestUri
         {
             get
             {
@@ -53,11 +53,6 @@ namespace System.Data.Services.Client
         }
 
         internal abstract IEnumerable ExecuteUntyped();
-
-        public override string ToString()
-        {
-            return RequestUri.ToString();
-        }
     }
 
     public class DataServiceQuery<TElement> : DataServiceQuery, IOrderedQueryable<TElement>
@@ -105,7 +100,7 @@ namespace System.Data.Services.Client
         /// <summary>Sends the query and returns its results.</summary>
         public IEnumerable<TElement> Execute()
         {
-            return Context.RunQuery<TElement, IEnumerable<TElement>>(this, _expression);
+            return _provider.Execute<IEnumerable<TElement>>(_expression);
         }
 
         public IEnumerator<TElement> GetEnumerator()
