@@ -1,7 +1,7 @@
 using System;
 using Xamarin.Forms;
 
-namespace DalbeTro.Common.CustomControls.Helpers
+namespace DalbeTro.Common.CustomControls.Base
 {
     public class ExpandingLabelContainer : ContentView
     {
