@@ -210,7 +210,7 @@ namespace System.Data.Services.Client
                 foreach (var property in EntityModel.Properties(entity.GetType()).Where(EntityModel.IsReferenceNavigation))
                 {
                     var target = property.GetValue(entity, null);
-                    if (target != null)
+                    if (target != null && (_entries.ContainsKey(target) || EntityModel.IdOf(target) != null))
                     {
                         links.Add(new Link { From = RefOf(entity, changeOf), ForeignKey = property.Name + "Id", To = RefOf(target, changeOf) });
                     }
@@ -245,7 +245,7 @@ namespace System.Data.Services.Client
                 }
                 else
                 {
-                    // An update answers no content, save the relations it set.
+                    // An update answers no content; only the relations it set are copied back.
                     foreach (var link in links.Where(l => ReferenceEquals(l.From.Change, change)))
                     {
                         EntityModel.CopyValues(new JObject(new JProperty(link.ForeignKey, result.Row[link.ForeignKey])), entity);
@@ -259,6 +259,7 @@ namespace System.Data.Services.Client
             {
                 _pending.Clear();
                 _links.Clear();
+                RefreshCollections(changes, changeOf, results);
             }
 
             var response = new DataServiceResponse(responses) { IsBatchResponse = (options & SaveChangesOptions.Batch) != 0 };
@@ -267,6 +268,50 @@ namespace System.Data.Services.Client
                 throw new DataServiceRequestException("An error occurred while processing this request.", firstError, response);
             }
             return response;
+        }
+
+        /// <summary>
+        /// Brings the navigation collections of tracked entities in line with what was saved: a
+        /// deleted entity leaves them, an added one joins its owner's (the tracked entity its
+        /// &lt;Owner&gt;Id names), as the service's answer would show them.
+        /// </summary>
+        private void RefreshCollections(List<Change> changes, Dictionary<object, Change> changeOf, Dictionary<Change, ChangeResult> results)
+        {
+            var deleted = new HashSet<object>(changes.Where(c => c.Kind == ChangeKind.Delete)
+                .Select(c => changeOf.First(p => ReferenceEquals(p.Value, c)).Key), ReferenceComparer.Instance);
+            var added = changes.Where(c => c.Kind == ChangeKind.Add)
+                .Select(c => new { Entity = changeOf.First(p => ReferenceEquals(p.Value, c)).Key, Row = results[c].Row })
+                .ToList();
+            foreach (var owner in _entries.Keys.ToList())
+            {
+                var ownerId = EntityModel.IdOf(owner);
+                foreach (var property in EntityModel.Properties(owner.GetType()))
+                {
+                    var elementType = EntityModel.CollectionElementType(property.PropertyType);
+                    var collection = elementType == null ? null : property.GetValue(owner, null) as IList;
+                    if (collection == null)
+                    {
+                        continue;
+                    }
+                    foreach (var item in collection.Cast<object>().Where(deleted.Contains).ToList())
+                    {
+                        collection.Remove(item);
+                    }
+                    if (ownerId == null)
+                    {
+                        continue;
+                    }
+                    var foreignKey = owner.GetType().Name + "Id";
+                    foreach (var item in added.Where(a => a.Entity.GetType() == elementType
+                        && string.Equals((string)a.Row[foreignKey], ownerId, StringComparison.OrdinalIgnoreCase)))
+                    {
+                        if (!collection.Cast<object>().Any(o => ReferenceEquals(o, item.Entity)))
+                        {
+                            collection.Add(item.Entity);
+                        }
+                    }
+                }
+            }
         }
 
         internal Uri ResolveUri(string resourceName)

@@ -37,6 +37,11 @@ namespace System.Data.Services.Client.InProcessService
                     return answer;
                 }
                 var caller = request.Caller;
+                if (caller.UserId == null && caller.Identity != null)
+                {
+                    // A signed-in account that has not registered yet: nothing is its own.
+                    return new List<JToken>();
+                }
                 if (caller.UserId == null)
                 {
                     throw new DataServiceQueryException("An error occurred while processing this request.",
@@ -80,14 +85,13 @@ namespace System.Data.Services.Client.InProcessService
                     }
                     if (change.Kind == ChangeKind.Add)
                     {
-                        var row = (JObject)change.Row.DeepClone();
+                        var row = AsStored(change.Row);
                         if (row["Id"] != null && (row["Id"].Type == JTokenType.Null || (string)row["Id"] == Guid.Empty.ToString()))
                         {
                             row["Id"] = Guid.NewGuid().ToString();
                         }
                         var key = row["Id"] != null ? (string)row["Id"] : Guid.NewGuid().ToString();
-                        if (store.Find(change.Set, key) != null || changes.Any(c => c != change && results.ContainsKey(c) && results[c].Row != null
-                                && c.Set == change.Set && (string)results[c].Row[EntityModel.KeyField] == key))
+                        if (ExistsAt(store, changes, results, change, key))
                         {
                             Fail(result, 409, "A row with key " + key + " already exists in " + change.Set + ".");
                             continue;
@@ -108,7 +112,7 @@ namespace System.Data.Services.Client.InProcessService
                     }
                     else
                     {
-                        var stored = store.Find(change.Set, change.Key);
+                        var stored = ExistsAt(store, changes, results, change, change.Key) ? store.Find(change.Set, change.Key) : null;
                         if (stored == null || !caller.CanSee(change.Set, stored))
                         {
                             Fail(result, 404, "Resource not found for the segment '" + change.Set + "'.");
@@ -117,7 +121,7 @@ namespace System.Data.Services.Client.InProcessService
                         var row = (JObject)stored.DeepClone();
                         if (change.Kind == ChangeKind.Update)
                         {
-                            foreach (var field in change.Row.Properties())
+                            foreach (var field in AsStored(change.Row).Properties())
                             {
                                 row[field.Name] = field.Value.DeepClone();
                             }
@@ -171,6 +175,24 @@ namespace System.Data.Services.Client.InProcessService
             }
         }
 
+        /// <summary>
+        /// Whether a row with the key is there when the change runs: the operations of a save run in
+        /// order, so a row deleted earlier in it is gone and one added earlier is there.
+        /// </summary>
+        private static bool ExistsAt(RowStore store, List<Change> changes, Dictionary<Change, ChangeResult> results, Change change, string key)
+        {
+            var exists = store.Find(change.Set, key) != null;
+            foreach (var earlier in changes.TakeWhile(c => c != change))
+            {
+                var result = results[earlier];
+                if (earlier.Set == change.Set && result.Row != null && (string)result.Row[EntityModel.KeyField] == key)
+                {
+                    exists = earlier.Kind != ChangeKind.Delete;
+                }
+            }
+            return exists;
+        }
+
         /// <summary>A new user becomes the owner of the identity it registered with, and gets its first session.</summary>
         private static void Register(RowStore store, Caller caller, JObject user)
         {
@@ -209,9 +231,9 @@ namespace System.Data.Services.Client.InProcessService
             {
                 row = store.Find(target.Set, target.Key);
             }
-            if (row != null && row["Id"] != null)
+            if (row != null)
             {
-                return row["Id"].DeepClone();
+                return new JValue(RowId(row));
             }
             return target.Id == null ? JValue.CreateNull() : new JValue(target.Id);
         }
@@ -247,7 +269,7 @@ namespace System.Data.Services.Client.InProcessService
                 if (elementType != null)
                 {
                     var foreignKey = ForeignKeyTo(elementType, type);
-                    var related = RowsOfType(store, elementType).Where(r => Same(Str(r, foreignKey), Str(row, "Id")));
+                    var related = RowsOfType(store, elementType).Where(r => Same(Str(r, foreignKey), RowId(row)));
                     copy[group.Key] = new JArray(related.Select(r => Expand(store, caller, r, elementType, rest)));
                 }
                 else if (EntityModel.IsReferenceNavigation(property))
@@ -255,12 +277,12 @@ namespace System.Data.Services.Client.InProcessService
                     JObject target = null;
                     if (row[group.Key + "Id"] != null)
                     {
-                        target = RowsOfType(store, property.PropertyType).FirstOrDefault(r => Same(Str(r, "Id"), Str(row, group.Key + "Id")));
+                        target = RowsOfType(store, property.PropertyType).FirstOrDefault(r => Same(RowId(r), Str(row, group.Key + "Id")));
                     }
                     else
                     {
                         var back = ForeignKeyTo(property.PropertyType, type);
-                        target = RowsOfType(store, property.PropertyType).FirstOrDefault(r => Same(Str(r, back), Str(row, "Id")));
+                        target = RowsOfType(store, property.PropertyType).FirstOrDefault(r => Same(Str(r, back), RowId(row)));
                     }
                     if (target != null)
                     {
@@ -284,6 +306,25 @@ namespace System.Data.Services.Client.InProcessService
             return store.OfType(type.Name);
         }
 
+        /// <summary>A row as it reads back from disk (ids and dates as text), so stored and new rows compare alike.</summary>
+        private static JObject AsStored(JObject row)
+        {
+            using (var reader = new Newtonsoft.Json.JsonTextReader(new System.IO.StringReader(row.ToString(Newtonsoft.Json.Formatting.None)))
+            {
+                DateParseHandling = Newtonsoft.Json.DateParseHandling.None,
+                FloatParseHandling = Newtonsoft.Json.FloatParseHandling.Decimal,
+            })
+            {
+                return JObject.Load(reader);
+            }
+        }
+
+        /// <summary>The row's Id; a row whose class has no Id is known by the key the service gave it.</summary>
+        internal static string RowId(JObject row)
+        {
+            return Str(row, "Id") ?? (string)row[EntityModel.KeyField];
+        }
+
         /// <summary>A field's value as text; null when it is missing, null, or the empty id.</summary>
         internal static string Str(JObject row, string field)
         {
@@ -292,7 +333,11 @@ namespace System.Data.Services.Client.InProcessService
             {
                 return null;
             }
-            var text = token.Type == JTokenType.String ? (string)token : token.ToString(Newtonsoft.Json.Formatting.None);
+            var value = token is JValue ? ((JValue)token).Value : null;
+            var text = value is string ? (string)value
+                : value is bool ? ((bool)value ? "true" : "false")
+                : value is IFormattable ? ((IFormattable)value).ToString(null, CultureInfo.InvariantCulture)
+                : token.ToString(Newtonsoft.Json.Formatting.None);
             // An empty id names nothing (a relation not set).
             return text == EmptyId ? null : text;
         }
