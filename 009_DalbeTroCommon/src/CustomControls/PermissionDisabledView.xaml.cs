@@ -63,7 +63,7 @@ namespace DalbeTro.Common.CustomControls
 
         /// <summary>
         /// Sets the title, message and action text from the MessageType and RequestTypeEnum pair.
-        /// If RequestTypeEnum is neither Display nor Schedule under Reminder or PumpingStopTimer,
+        /// If RequestTypeEnum is neither DisplayNotification nor ScheduleNotification under Reminder or PumpingStopTimer,
         /// the labels keep their previous text.
         /// </summary>
         private void RefreshCopy()
