@@ -8,7 +8,7 @@ using FenraVel.Common.Services;
 using FenraVel.Contracts.Services.Navigation;
 using Xamarin.Forms;
 
-using Pages = FenraVel.Common.Services.GlobalConstants.Pages;
+using PageKeys = FenraVel.Common.Services.GlobalConstants.Pages;
 
 namespace DalbeTro.Services
 {
@@ -22,68 +22,68 @@ namespace DalbeTro.Services
     {
         private static readonly Dictionary<string, string> PageTypeNames = new Dictionary<string, string>
         {
-            { Pages.MainPage, "DalbeTro.MainPage" },
-            { Pages.ProductUpgradeOptionsPage, "DalbeTro.Pages.Settings.AppStore.ProductUpgradeOptionsPage" },
-            { Pages.ProFamilyAssignmentPage, "DalbeTro.Pages.Settings.AppStore.ProFamilyAssignmentPage" },
+            { PageKeys.MainPage, "DalbeTro.MainPage" },
+            { PageKeys.ProductUpgradeOptionsPage, "DalbeTro.Pages.Settings.AppStore.ProductUpgradeOptionsPage" },
+            { PageKeys.ProFamilyAssignmentPage, "DalbeTro.Pages.Settings.AppStore.ProFamilyAssignmentPage" },
 
-            { Pages.Settings.StartUp.WelcomePage, "DalbeTro.Pages.Settings.StartUp.WelcomePage" },
-            { Pages.Settings.StartUp.SelectSignInMethodPage, "DalbeTro.Pages.Settings.StartUp.SelectSignInMethodPage" },
-            { Pages.Settings.StartUp.SelectSignInMethodPageAsRoot, "DalbeTro.Pages.Settings.StartUp.SelectSignInMethodPage" },
-            { Pages.Settings.StartUp.RegisterPage, "DalbeTro.Pages.Settings.StartUp.RegisterAccountPage" },
-            { Pages.Settings.StartUp.CreateFamilyPage, "DalbeTro.Pages.Settings.StartUp.CreateFamilyPage" },
-            { Pages.Settings.StartUp.CreateChildPage, "DalbeTro.Pages.Settings.StartUp.CreateChildPage" },
-            { Pages.Settings.StartUp.SelectFirstActivityPage, "DalbeTro.Pages.Settings.StartUp.SelectFirstActivityPage" },
+            { PageKeys.Settings.StartUp.WelcomePage, "DalbeTro.Pages.Settings.StartUp.WelcomePage" },
+            { PageKeys.Settings.StartUp.SelectSignInMethodPage, "DalbeTro.Pages.Settings.StartUp.SelectSignInMethodPage" },
+            { PageKeys.Settings.StartUp.SelectSignInMethodPageAsRoot, "DalbeTro.Pages.Settings.StartUp.SelectSignInMethodPage" },
+            { PageKeys.Settings.StartUp.RegisterPage, "DalbeTro.Pages.Settings.StartUp.RegisterAccountPage" },
+            { PageKeys.Settings.StartUp.CreateFamilyPage, "DalbeTro.Pages.Settings.StartUp.CreateFamilyPage" },
+            { PageKeys.Settings.StartUp.CreateChildPage, "DalbeTro.Pages.Settings.StartUp.CreateChildPage" },
+            { PageKeys.Settings.StartUp.SelectFirstActivityPage, "DalbeTro.Pages.Settings.StartUp.SelectFirstActivityPage" },
 
-            { Pages.Settings.Main.MainSettingsPage, "DalbeTro.Pages.Settings.Main.MainSettingsPage" },
-            { Pages.Settings.Main.BackgroundSettingsPage, "DalbeTro.Pages.Settings.Main.BackgroundSettingsPage" },
-            { Pages.Settings.Main.ConfigureBackgroundSettingsPage, "DalbeTro.Pages.Settings.Main.ConfigureBackgroundSettingsPage" },
-            { Pages.Settings.Main.DeleteProfilePage, "DalbeTro.Pages.Settings.Main.Parts.DeleteProfilePage" },
-            { Pages.Settings.Main.DeleteProfileAndDataCompletePage, "DalbeTro.Pages.Settings.Main.Parts.DeleteProfileAndDataCompletePage" },
+            { PageKeys.Settings.Main.MainSettingsPage, "DalbeTro.Pages.Settings.Main.MainSettingsPage" },
+            { PageKeys.Settings.Main.BackgroundSettingsPage, "DalbeTro.Pages.Settings.Main.BackgroundSettingsPage" },
+            { PageKeys.Settings.Main.ConfigureBackgroundSettingsPage, "DalbeTro.Pages.Settings.Main.ConfigureBackgroundSettingsPage" },
+            { PageKeys.Settings.Main.DeleteProfilePage, "DalbeTro.Pages.Settings.Main.Parts.DeleteProfilePage" },
+            { PageKeys.Settings.Main.DeleteProfileAndDataCompletePage, "DalbeTro.Pages.Settings.Main.Parts.DeleteProfileAndDataCompletePage" },
 
-            { Pages.Settings.Help.HelpMainPage, "DalbeTro.Pages.Settings.Help.HelpMainPage" },
-            { Pages.Settings.Help.HelpFaqPage, "DalbeTro.Pages.Settings.Help.HelpFaqPage" },
-            { Pages.Settings.Help.HelpVideosPage, "DalbeTro.Pages.Settings.Help.HelpVideosPage" },
+            { PageKeys.Settings.Help.HelpMainPage, "DalbeTro.Pages.Settings.Help.HelpMainPage" },
+            { PageKeys.Settings.Help.HelpFaqPage, "DalbeTro.Pages.Settings.Help.HelpFaqPage" },
+            { PageKeys.Settings.Help.HelpVideosPage, "DalbeTro.Pages.Settings.Help.HelpVideosPage" },
 
-            { Pages.Settings.Sharing.JoinExistingFamilyPage, "DalbeTro.Pages.Settings.Sharing.JoinExistingFamilyPage" },
-            { Pages.Settings.Sharing.DupChildJoinOptionsPage, "DalbeTro.Pages.Settings.Sharing.DupChildJoinOptionsPage" },
-            { Pages.Settings.Sharing.ManageSharingPage, "DalbeTro.Pages.Settings.Sharing.ManageSharingPage" },
-            { Pages.Settings.Sharing.InviteMemberPage, "DalbeTro.Pages.Settings.Sharing.InviteMemberPage" },
-            { Pages.Settings.Sharing.ManageMemberPage, "DalbeTro.Pages.Settings.Sharing.ManageMemberPage" },
-            { Pages.Settings.Sharing.ManageFamilyPage, "DalbeTro.Pages.Settings.Sharing.ManageFamilyPage" },
+            { PageKeys.Settings.Sharing.JoinExistingFamilyPage, "DalbeTro.Pages.Settings.Sharing.JoinExistingFamilyPage" },
+            { PageKeys.Settings.Sharing.DupChildJoinOptionsPage, "DalbeTro.Pages.Settings.Sharing.DupChildJoinOptionsPage" },
+            { PageKeys.Settings.Sharing.ManageSharingPage, "DalbeTro.Pages.Settings.Sharing.ManageSharingPage" },
+            { PageKeys.Settings.Sharing.InviteMemberPage, "DalbeTro.Pages.Settings.Sharing.InviteMemberPage" },
+            { PageKeys.Settings.Sharing.ManageMemberPage, "DalbeTro.Pages.Settings.Sharing.ManageMemberPage" },
+            { PageKeys.Settings.Sharing.ManageFamilyPage, "DalbeTro.Pages.Settings.Sharing.ManageFamilyPage" },
 
-            { Pages.Settings.Marketing.LiveEventsPage, "DalbeTro.Pages.Settings.Marketing.LiveEventsPage" },
-            { Pages.Settings.Reporting.EditReferenceDataReportingGroupPage, "DalbeTro.Pages.Settings.Reporting.EditReferenceDataReportingGroupPage" },
-            { Pages.Settings.Migration.MigrateUnassignedPumpingToFamilyPage, "DalbeTro.Pages.Settings.Migration.MigrateUnassignedPumpingToFamilyPage" },
+            { PageKeys.Settings.Marketing.LiveEventsPage, "DalbeTro.Pages.Settings.Marketing.LiveEventsPage" },
+            { PageKeys.Settings.Reporting.EditReferenceDataReportingGroupPage, "DalbeTro.Pages.Settings.Reporting.EditReferenceDataReportingGroupPage" },
+            { PageKeys.Settings.Migration.MigrateUnassignedPumpingToFamilyPage, "DalbeTro.Pages.Settings.Migration.MigrateUnassignedPumpingToFamilyPage" },
 
-            { Pages.DailyActivity.BreastFeedingPage, "DalbeTro.Pages.DailyActivities.BreastFeedingPage" },
-            { Pages.DailyActivity.AllFeedingsHistoryPage, "DalbeTro.Pages.DailyActivities.AllFeedingsHistoryPage" },
+            { PageKeys.DailyActivity.BreastFeedingPage, "DalbeTro.Pages.DailyActivities.BreastFeedingPage" },
+            { PageKeys.DailyActivity.AllFeedingsHistoryPage, "DalbeTro.Pages.DailyActivities.AllFeedingsHistoryPage" },
 
-            { Pages.BabyCare.BathTimePage, "DalbeTro.Pages.BabyCare.BathTimePage" },
-            { Pages.BabyCare.MassagePage, "DalbeTro.Pages.BabyCare.MassagePage" },
-            { Pages.BabyCare.NailClippingPage, "DalbeTro.Pages.BabyCare.NailClippingPage" },
+            { PageKeys.BabyCare.BathTimePage, "DalbeTro.Pages.BabyCare.BathTimePage" },
+            { PageKeys.BabyCare.MassagePage, "DalbeTro.Pages.BabyCare.MassagePage" },
+            { PageKeys.BabyCare.NailClippingPage, "DalbeTro.Pages.BabyCare.NailClippingPage" },
 
-            { Pages.Reporting.ActivityDetailPage, "DalbeTro.Pages.Reporting.DailyActivity.ActivityDetailPage" },
-            { Pages.Reporting.GrowthPage, "DalbeTro.Pages.Reporting.Health.GrowthPage" },
-            { Pages.Reporting.VaccinesPage, "DalbeTro.Pages.Reporting.Health.VaccinesPage" },
-            { Pages.Reporting.ExportActivityDataPage, "DalbeTro.Pages.Reporting.Export.ExportActivityDataPage" },
-            { Pages.Reporting.PediatricianReportPage, "DalbeTro.Pages.Reporting.PediatricianReport.PediatricianReportPage" },
-            { Pages.Reporting.MilestoneReportPage, "DalbeTro.Pages.Reporting.Health.MilestoneReportPage" },
+            { PageKeys.Reporting.ActivityDetailPage, "DalbeTro.Pages.Reporting.DailyActivity.ActivityDetailPage" },
+            { PageKeys.Reporting.GrowthPage, "DalbeTro.Pages.Reporting.Health.GrowthPage" },
+            { PageKeys.Reporting.VaccinesPage, "DalbeTro.Pages.Reporting.Health.VaccinesPage" },
+            { PageKeys.Reporting.ExportActivityDataPage, "DalbeTro.Pages.Reporting.Export.ExportActivityDataPage" },
+            { PageKeys.Reporting.PediatricianReportPage, "DalbeTro.Pages.Reporting.PediatricianReport.PediatricianReportPage" },
+            { PageKeys.Reporting.MilestoneReportPage, "DalbeTro.Pages.Reporting.Health.MilestoneReportPage" },
 
-            { Pages.Events.ManageEventsPage, "DalbeTro.Pages.Event.ManageEventsPage" },
-            { Pages.Events.AddEditEventPage, "DalbeTro.Pages.Event.AddEditEventPage" },
-            { Pages.Events.EventDetailsPage, "DalbeTro.Pages.Event.EventDetailsPage" },
-            { Pages.Events.EditReminderPage, "DalbeTro.Pages.Event.EditReminderPage" },
+            { PageKeys.Events.ManageEventsPage, "DalbeTro.Pages.Event.ManageEventsPage" },
+            { PageKeys.Events.AddEditEventPage, "DalbeTro.Pages.Event.AddEditEventPage" },
+            { PageKeys.Events.EventDetailsPage, "DalbeTro.Pages.Event.EventDetailsPage" },
+            { PageKeys.Events.EditReminderPage, "DalbeTro.Pages.Event.EditReminderPage" },
 
-            { Pages.MilkBank.MilkBankMainPage, "DalbeTro.Pages.MilkBank.MilkBankMainPage" },
-            { Pages.MilkBank.MilkBankSettingsPage, "DalbeTro.Pages.Settings.MilkBank.MilkBankMainSettingsPage" },
-            { Pages.MilkBank.MilkBankGoalPage, "DalbeTro.Pages.MilkBank.MilkBankGoalPage" },
-            { Pages.MilkBank.MilkBankDepositPage, "DalbeTro.Pages.MilkBank.MilkBankDepositPage" },
-            { Pages.MilkBank.MilkBankTransferPage, "DalbeTro.Pages.MilkBank.MilkBankTransferPage" },
-            { Pages.MilkBank.MilkBankTransferHistoryPage, "DalbeTro.Pages.MilkBank.MilkBankTransferHistoryPage" },
-            { Pages.MilkBank.MilkBankWithdrawalPage, "DalbeTro.Pages.MilkBank.MilkBankWithdrawalPage" },
-            { Pages.MilkBank.MilkBankWithdrawalHistoryPage, "DalbeTro.Pages.MilkBank.MilkBankWithdrawalHistoryPage" },
-            { Pages.MilkBank.MilkBankViewSelectInventoryPage, "DalbeTro.Pages.MilkBank.MilkBankViewSelectInventoryPage" },
-            { Pages.MilkBank.MilkBankTransferNewInventoryDetailsPage, "DalbeTro.Pages.MilkBank.MilkBankTransferNewInventoryDetailsPage" },
+            { PageKeys.MilkBank.MilkBankMainPage, "DalbeTro.Pages.MilkBank.MilkBankMainPage" },
+            { PageKeys.MilkBank.MilkBankSettingsPage, "DalbeTro.Pages.Settings.MilkBank.MilkBankMainSettingsPage" },
+            { PageKeys.MilkBank.MilkBankGoalPage, "DalbeTro.Pages.MilkBank.MilkBankGoalPage" },
+            { PageKeys.MilkBank.MilkBankDepositPage, "DalbeTro.Pages.MilkBank.MilkBankDepositPage" },
+            { PageKeys.MilkBank.MilkBankTransferPage, "DalbeTro.Pages.MilkBank.MilkBankTransferPage" },
+            { PageKeys.MilkBank.MilkBankTransferHistoryPage, "DalbeTro.Pages.MilkBank.MilkBankTransferHistoryPage" },
+            { PageKeys.MilkBank.MilkBankWithdrawalPage, "DalbeTro.Pages.MilkBank.MilkBankWithdrawalPage" },
+            { PageKeys.MilkBank.MilkBankWithdrawalHistoryPage, "DalbeTro.Pages.MilkBank.MilkBankWithdrawalHistoryPage" },
+            { PageKeys.MilkBank.MilkBankViewSelectInventoryPage, "DalbeTro.Pages.MilkBank.MilkBankViewSelectInventoryPage" },
+            { PageKeys.MilkBank.MilkBankTransferNewInventoryDetailsPage, "DalbeTro.Pages.MilkBank.MilkBankTransferNewInventoryDetailsPage" },
         };
 
         /// <summary>
@@ -91,9 +91,9 @@ namespace DalbeTro.Services
         /// </summary>
         private static readonly HashSet<string> RootPageKeys = new HashSet<string>
         {
-            Pages.MainPage,
-            Pages.Settings.StartUp.WelcomePage,
-            Pages.Settings.StartUp.SelectSignInMethodPageAsRoot,
+            PageKeys.MainPage,
+            PageKeys.Settings.StartUp.WelcomePage,
+            PageKeys.Settings.StartUp.SelectSignInMethodPageAsRoot,
         };
 
         /// <summary>
