@@ -68,9 +68,10 @@ namespace DalbeTro
 {
     /// <summary>
     /// Registers the services and data stores every platform shares, in the container the platform
-    /// bootstrapper built. Stores are registered in the shape their callers resolve them: child
-    /// activity stores with the ChildActivityStoreSettings naming the child, family stores with the
-    /// family id, everything else without an argument. A store that takes an argument is built anew
+    /// bootstrapper built. Stores are registered in the shapes their callers resolve them: child
+    /// activity stores with the ChildActivityStoreSettings naming the child or without (the selected
+    /// child), family stores with the family id or without (the selected family), everything else
+    /// without an argument. A store that takes an argument is built anew
     /// for each resolve; the others are built once. IAnalytics is the platform's to register, since
     /// only the platform holds the telemetry keys it is set up with (AnalyticsConfigurationShared).
     /// </summary>
@@ -339,14 +340,28 @@ namespace DalbeTro
             RegisterReferenceDataStores(true);
         }
 
+        /// <summary>
+        /// Resolved without settings, the store is for the child selected at that moment.
+        /// </summary>
         private void RegisterChildActivityStore<T>() where T : IChildActivity
         {
             Container.Register<IChildActivityStore<T>, ChildActivityStoreSettings>((c, settings) => new ChildActivityStore<T>(typeof(T).Name, settings, c.Resolve<IFileStore>())).ReusedWithin(ReuseScope.None);
+            Container.Register<IChildActivityStore<T>>(c => new ChildActivityStore<T>(typeof(T).Name, GetSelectedChildActivityStoreSettings(), c.Resolve<IFileStore>())).ReusedWithin(ReuseScope.None);
         }
 
+        /// <summary>
+        /// Resolved without a family id, the store follows the selected family (an empty id).
+        /// </summary>
         private void RegisterFamilyActivityStore<T>() where T : IFamilyActivity
         {
             Container.Register<IFamilyActivityStore<T>, Guid>((c, familyId) => new FamilyActivityStore<T>(typeof(T).Name, familyId, c.Resolve<IFileStore>())).ReusedWithin(ReuseScope.None);
+            Container.Register<IFamilyActivityStore<T>>(c => new FamilyActivityStore<T>(typeof(T).Name, Guid.Empty, c.Resolve<IFileStore>())).ReusedWithin(ReuseScope.None);
+        }
+
+        private static ChildActivityStoreSettings GetSelectedChildActivityStoreSettings()
+        {
+            var child = GlobalSettings.AppSettings.SelectedChild;
+            return new ChildActivityStoreSettings(child.ChildId, child.FamilyId);
         }
 
         private void RegisterInProcessChildActivityStore<T, TB>() where T : IInProcessActivity<TB> where TB : IChildActivity
@@ -367,12 +382,14 @@ namespace DalbeTro
         {
             var store = new DemoChildActivityStore<T>();
             Container.Register<IChildActivityStore<T>, ChildActivityStoreSettings>((c, settings) => store).ReusedWithin(ReuseScope.None);
+            Container.Register<IChildActivityStore<T>>(c => store).ReusedWithin(ReuseScope.None);
         }
 
         private void RegisterDemoFamilyActivityStore<T>() where T : IFamilyActivity
         {
             var store = new DemoFamilyActivityStore<T>();
             Container.Register<IFamilyActivityStore<T>, Guid>((c, familyId) => store).ReusedWithin(ReuseScope.None);
+            Container.Register<IFamilyActivityStore<T>>(c => store).ReusedWithin(ReuseScope.None);
         }
 
         private void RegisterDemoInProcessChildActivityStore<T, TB>() where T : IInProcessActivity<TB> where TB : IChildActivity
