@@ -96,18 +96,6 @@ namespace DalbeTro.Services
             PageKeys.Settings.StartUp.SelectSignInMethodPageAsRoot,
         };
 
-        /// <summary>
-        /// The page classes the keys name, for those that are part of this build.
-        /// </summary>
-        public static IDictionary<string, Type> GetPageTypes()
-        {
-            var assembly = typeof(NavigationService).GetTypeInfo().Assembly;
-
-            return PageTypeNames.Select(p => new { p.Key, Type = assembly.GetType(p.Value) })
-                                .Where(p => p.Type != null)
-                                .ToDictionary(p => p.Key, p => p.Type);
-        }
-
         public Task NavigateToAsync(string pageName)
         {
             if (!PageTypeNames.TryGetValue(pageName, out var typeName))
