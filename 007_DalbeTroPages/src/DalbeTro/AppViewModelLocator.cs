@@ -1,10 +1,13 @@
 using System.ComponentModel;
 using System.Threading.Tasks;
 
+using DalbeTro.ThemeResources;
+using FenraVel.Common.PCL.ViewModels.Messages;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Services;
 using FenraVel.Common.PCL.Models.Setting.Sharing;
 using FenraVel.ViewModels;
+using GalaSoft.MvvmLight.Messaging;
 using Xamarin.Forms;
 
 namespace DalbeTro
@@ -147,6 +150,10 @@ namespace DalbeTro
 
             RaisePropertyChanged(nameof(SelectedChildName));
             RaisePropertyChanged(nameof(SelectedChildColor));
+
+            // The accent colours and the background follow the selected child.
+            Device.BeginInvokeOnMainThread(ColorResourceManager.RefreshResources);
+            Messenger.Default.Send(new RefreshBackImageMessage());
         }
     }
 }
