@@ -23,6 +23,7 @@ namespace DalbeTro.Services
         private static readonly Dictionary<string, string> PageTypeNames = new Dictionary<string, string>
         {
             { PageKeys.MainPage, "DalbeTro.MainPage" },
+            { PageKeys.SelectFavoriteMenuItemsPage, "DalbeTro.Pages.Settings.EditFavoritesPage" },
             { PageKeys.ProductUpgradeOptionsPage, "DalbeTro.Pages.Settings.AppStore.ProductUpgradeOptionsPage" },
             { PageKeys.ProFamilyAssignmentPage, "DalbeTro.Pages.Settings.AppStore.ProFamilyAssignmentPage" },
 
