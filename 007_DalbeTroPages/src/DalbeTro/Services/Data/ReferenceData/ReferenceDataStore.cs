@@ -5,24 +5,37 @@ using System.Linq;
 
 using FenraVel.Common.Helpers;
 using FenraVel.Common.PCL.Contracts.Services.FileStore;
+using FenraVel.Common.Services;
 using FenraVel.Contracts.Models.ReferenceData;
 using FenraVel.Contracts.Services.Stores.ReferenceData;
 
 namespace DalbeTro.Services.Data.ReferenceData
 {
     /// <summary>
-    /// Reference data items (the pick lists) are stored one file each, named by id, in a folder
-    /// named after the type.
+    /// Reference data items (the pick lists) belong to a family: they are stored one file each,
+    /// named by id, in a folder named after the type under the selected family's folder.
     /// </summary>
     public class ReferenceDataStore<T> : IReferenceDataStore<T> where T : IReferenceData
     {
         protected readonly IFileStore FileStore;
-        protected readonly string StoreDirName;
 
         public ReferenceDataStore(IFileStore fileStore)
         {
             FileStore = fileStore;
-            StoreDirName = Path.Combine("ReferenceData", typeof(T).Name);
+        }
+
+        /// <summary>
+        /// Follows the selected family, so it is worked out on every call.
+        /// </summary>
+        protected string StoreDirName
+        {
+            get
+            {
+                var familyId = GlobalSettings.AppSettings?.SelectedFamily?.FamilyId;
+                var dirName = Path.Combine("ReferenceData", typeof(T).Name);
+
+                return familyId == null ? dirName : Path.Combine(familyId.ToString(), dirName);
+            }
         }
 
         /// <summary>
@@ -31,9 +44,11 @@ namespace DalbeTro.Services.Data.ReferenceData
         /// </summary>
         public Guid SaveItem(T referenceDataItem)
         {
-            if (!FileStore.DirectoryExists(StoreDirName))
+            var storeDirName = StoreDirName;
+
+            if (!FileStore.DirectoryExists(storeDirName))
             {
-                FileStore.CreateDirectory(StoreDirName);
+                FileStore.CreateDirectory(storeDirName);
             }
 
             if (referenceDataItem.Id == Guid.Empty)
@@ -41,20 +56,22 @@ namespace DalbeTro.Services.Data.ReferenceData
                 referenceDataItem.Id = Guid.NewGuid();
             }
 
-            FileStore.SaveObject(Path.Combine(StoreDirName, FileNameHelper.GetFileNameForGuid(referenceDataItem.Id)), referenceDataItem);
+            FileStore.SaveObject(Path.Combine(storeDirName, FileNameHelper.GetFileNameForGuid(referenceDataItem.Id)), referenceDataItem);
 
             return referenceDataItem.Id;
         }
 
         public ObservableCollection<T> LoadAll()
         {
-            if (!FileStore.DirectoryExists(StoreDirName))
+            var storeDirName = StoreDirName;
+
+            if (!FileStore.DirectoryExists(storeDirName))
             {
                 return new ObservableCollection<T>();
             }
 
-            var items = FileStore.GetFileNames(StoreDirName, null)
-                                 .Select(f => FileStore.LoadObject<T>(Path.Combine(StoreDirName, f)))
+            var items = FileStore.GetFileNames(storeDirName, null)
+                                 .Select(f => FileStore.LoadObject<T>(Path.Combine(storeDirName, f)))
                                  .Where(i => i != null);
 
             return new ObservableCollection<T>(items);
@@ -65,16 +82,18 @@ namespace DalbeTro.Services.Data.ReferenceData
         /// </summary>
         public bool DeleteItemById(Guid id)
         {
-            if (!FileStore.DirectoryExists(StoreDirName))
+            var storeDirName = StoreDirName;
+
+            if (!FileStore.DirectoryExists(storeDirName))
             {
                 return false;
             }
 
             var result = false;
 
-            foreach (var fileName in FileStore.GetFileNames(StoreDirName, id.ToString()).ToList())
+            foreach (var fileName in FileStore.GetFileNames(storeDirName, id.ToString()).ToList())
             {
-                FileStore.DeleteFile(Path.Combine(StoreDirName, fileName));
+                FileStore.DeleteFile(Path.Combine(storeDirName, fileName));
                 result = true;
             }
 
