@@ -4,7 +4,6 @@ using FenraVel.Common.PCL.ViewModels.Events;
 using FenraVel.Common.PCL.ViewModels.Main.GlanceParts.Health;
 using FenraVel.Common.PCL.ViewModels.Messages;
 using FenraVel.Common.Services;
-using FenraVel.Helpers;
 using FenraVel.Models.Enums.Setting;
 using FenraVel.Models.Event.ExtendedData;
 using FenraVel.Models.Setting;
@@ -14,7 +13,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using static FenraVel.Contracts.Services.Stores.ApplicationSettings;
+using FenraVel.Contracts.Services.Stores.ApplicationSettings;
 
 namespace FenraVel.ViewModels
 {
@@ -50,7 +49,7 @@ namespace FenraVel.ViewModels
 
             switch (message.Action)
             {
-                case GlanceItemDetailActionEnum.ViewEvents:
+                case GlanceItemDetailActionEnum.ViewEventDetail:
 
                     // The property is cleared and read straight back, and the result is used
                     // without a null check, so this relies on the getter to supply an instance.
@@ -76,11 +75,11 @@ namespace FenraVel.ViewModels
                             {
                                 return false;
                             }
-                            else if (activityType == ActivityType.BabyManaged)
+                            else if (activityType == ActivityType.Child)
                             {
                                 return e.Event.ChildId == childId;
                             }
-                            else if (activityType == ActivityType.FamilyManaged)
+                            else if (activityType == ActivityType.Family)
                             {
                                 return e.Event.FamilyId == familyId;
                             }
@@ -104,7 +103,7 @@ namespace FenraVel.ViewModels
                     }
 
                     break;
-                case GlanceItemDetailActionEnum.LogEvent:
+                case GlanceItemDetailActionEnum.AddNewEvent:
                     this.AddEditEventViewModel = null;
                     // As with the events view model, the cleared property is used directly after
                     // being read back.
@@ -137,7 +136,7 @@ namespace FenraVel.ViewModels
                         // result, including No, skips the prefill but still navigates below.
                         if (answer == Locale_Glance.AddNew_UpcomingEvent_Prompt_Yes)
                         {
-                            if (glanceItem.DisplayDetailsMenuItem == ValidMenuItems.SupplementLog)
+                            if (glanceItem.DisplayDetailsMenuItem == ValidMenuItems.Supplement)
                             {
                                 try
                                 {
@@ -174,11 +173,11 @@ namespace FenraVel.ViewModels
                     break;
                 case GlanceItemDetailActionEnum.ViewHistory:
 
-                    if (glanceItem.DisplayDetailsMenuItem == ValidMenuItems.BabyCareHistory)
+                    if (glanceItem.DisplayDetailsMenuItem == ValidMenuItems.AllBabyCare)
                     {
                         BabyCareMainViewModel.DisplayHistoryOnLoad = true;
                     }
-                    else if(glanceItem.DisplayDetailsMenuItem == ValidMenuItems.FeedingHistory)
+                    else if(glanceItem.DisplayDetailsMenuItem == ValidMenuItems.AllFeedings)
                     {
                         // Feeding history is not shown through a DisplayHistoryOnLoad flag; the
                         // view model is cleared instead.
@@ -220,10 +219,10 @@ namespace FenraVel.ViewModels
                 case ValidMenuItems.BreastFeeding:
                     returnVal = this.BreastFeedingViewModel;
                     break;
-                case ValidMenuItems.DiaperChange:
+                case ValidMenuItems.Diaper:
                     returnVal = this.DiaperChangeViewModel;
                     break;
-                case ValidMenuItems.SolidFood:
+                case ValidMenuItems.SolidFoodFeeding:
                     returnVal = this.SolidFoodFeedingViewModel;
                     break;
                 case ValidMenuItems.Sleeping:
@@ -238,7 +237,7 @@ namespace FenraVel.ViewModels
                 case ValidMenuItems.Crying:
                     returnVal = this.CryingViewModel;
                     break;
-                case ValidMenuItems.Allergies:
+                case ValidMenuItems.Allergy:
                     returnVal = this.AllergyViewModel;
                     break;
                 case ValidMenuItems.DoctorVisit:
@@ -247,37 +246,37 @@ namespace FenraVel.ViewModels
                 case ValidMenuItems.Illness:
                     returnVal = this.IllnessViewModel;
                     break;
-                case ValidMenuItems.SupplementLog:
+                case ValidMenuItems.Supplement:
                     returnVal = this.SupplementViewModel;
                     break;
-                case ValidMenuItems.Medication:
+                case ValidMenuItems.MedicineCabinet:
                     returnVal = this.MedicineCabinetViewModel;
                     break;
                 case ValidMenuItems.ManualVaccine:
                     returnVal = this.ManualVaccineViewModel;
                     break;
-                case ValidMenuItems.VitalManual:
+                case ValidMenuItems.ManualVitalStat:
                     returnVal = this.ManualVitalStatViewModel;
                     break;
                 case ValidMenuItems.Milestone:
                     returnVal = this.MilestoneViewModel;
                     break;
-                case ValidMenuItems.Vaccine:
+                case ValidMenuItems.Vaccines:
                     returnVal = ManualVaccineViewModel;
                     break;
-                case ValidMenuItems.BabyCareBathTime:
+                case ValidMenuItems.BathTime:
                     returnVal = BathTimeViewModel;
                     break;
-                case ValidMenuItems.BabyCareMassage:
+                case ValidMenuItems.Massage:
                     returnVal = MassageViewModel;
                     break;
                 case ValidMenuItems.NailClipping:
                     returnVal = NailClippingViewModel;
                     break;
-                case ValidMenuItems.BabyCarePlaytime:
+                case ValidMenuItems.Playtime:
                     returnVal = PlaytimeViewModel;
                     break;
-                case ValidMenuItems.MouthCare:
+                case ValidMenuItems.OralCare:
                     returnVal = OralCareViewModel;
                     break;
                 case ValidMenuItems.Outdoor:

@@ -37,15 +37,15 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Breast_Feeding,
                 GoToPage = GlobalConstants.Pages.DailyActivity.BreastFeedingPage,
-                MenuItemType = MenuItemTypes.MainMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_BreastFeeding,
+                MenuItemType = MenuItemTypes.DailyActivity,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BreastFeeding,
                 MenuItemAction = delegate
                 {
                     // Clearing happens when the menu item's action runs. Any state held in the old
                     // breast-feeding view model is dropped at that point.
                     BreastFeedingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.DailyActivity.BreastFeeding),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.BreastFeeding,
                 DisplayGlyph = "\uE014",
@@ -58,13 +58,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Bottle_Feeding,
                 GoToPage = GlobalConstants.Pages.DailyActivity.BottleFeedingPage,
-                MenuItemType = MenuItemTypes.MainMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_BottleFeeding,
+                MenuItemType = MenuItemTypes.DailyActivity,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BottleFeeding,
                 MenuItemAction = delegate
                 {
                     BottleFeedingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.DailyActivity.BottleFeeding),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.BottleFeeding,
                 DisplayGlyph = "\uE013",
@@ -77,13 +77,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Diaper_Change,
                 GoToPage = GlobalConstants.Pages.DailyActivity.DiaperChangePage,
-                MenuItemType = MenuItemTypes.MainMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Diaper_Change,
+                MenuItemType = MenuItemTypes.DailyActivity,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Diaper,
                 MenuItemAction = delegate
                 {
                     DiaperChangeViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.DailyActivity.DiaperChange),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.DiaperChange,
                 DisplayGlyph = "\uE017",
@@ -92,19 +92,19 @@ namespace FenraVel.ViewModels
                 Rank = 103
             });
 
-            // Pumping uses With_Additional_Field instead of With_Event, unlike the other daily
+            // Pumping is a Family activity type instead of Child, unlike the other daily
             // activities apart from AllFeedings.
             _allAvailableMenuItems.Add(new MenuItem
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Pumping,
                 GoToPage = GlobalConstants.Pages.DailyActivity.PumpingPage,
-                MenuItemType = MenuItemTypes.MainMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Pumping,
+                MenuItemType = MenuItemTypes.DailyActivity,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Pumping,
                 MenuItemAction = delegate
                 {
                     PumpingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Additional_Field,
+                ActivityType = ActivityType.Family,
                 TypeOfActivity = typeof(Models.DailyActivity.Pumping),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.Pumping,
                 DisplayGlyph = "\uE00E",
@@ -117,16 +117,16 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Solid_Food_Feeding,
                 GoToPage = GlobalConstants.Pages.DailyActivity.SolidFoodFeedingPage,
-                MenuItemType = MenuItemTypes.MainMenu,
+                MenuItemType = MenuItemTypes.DailyActivity,
                 MenuItemId =
-                    Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Solid_Food_Feeding,
+                    Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.SolidFoodFeeding,
                 MenuItemAction = delegate
                 {
                     // SolidFoodFeeding's MenuItemId is spread over two lines but follows the same
                     // pattern as its neighbours.
                     SolidFoodFeedingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.DailyActivity.SolidFoodFeeding),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.SolidFoodFeeding,
                 DisplayGlyph = "\uE034",
@@ -139,13 +139,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Sleeping,
                 GoToPage = GlobalConstants.Pages.DailyActivity.SleepingPage,
-                MenuItemType = MenuItemTypes.MainMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Sleeping,
+                MenuItemType = MenuItemTypes.DailyActivity,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Sleeping,
                 MenuItemAction = delegate
                 {
                     SleepingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.DailyActivity.Sleeping),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.Sleeping,
                 DisplayGlyph = "\uE025",
@@ -160,13 +160,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_Crying,
                 GoToPage = GlobalConstants.Pages.DailyActivity.CryingPage,
-                MenuItemType = MenuItemTypes.MainMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_Crying,
+                MenuItemType = MenuItemTypes.DailyActivity,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Crying,
                 MenuItemAction = delegate
                 {
                     CryingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.DailyActivity.Crying),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.Crying,
                 DisplayGlyph = "\uE035",
@@ -179,13 +179,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_TummyTime,
                 GoToPage = GlobalConstants.Pages.DailyActivity.TummyTimePage,
-                MenuItemType = MenuItemTypes.MainMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_TummyTime,
+                MenuItemType = MenuItemTypes.DailyActivity,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.TummyTime,
                 MenuItemAction = delegate
                 {
                     TummyTimeViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.DailyActivity.TummyTime),
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.TummyTime,
                 DisplayGlyph = "\uE00C",
@@ -200,9 +200,9 @@ namespace FenraVel.ViewModels
             _allAvailableMenuItems.Add(new MenuItem
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.DailyActivity_AllFeedings,
-                MenuItemType = MenuItemTypes.MainMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivity_AllFeedings,
-                ActivityType = ActivityType.With_Event,
+                MenuItemType = MenuItemTypes.DailyActivity,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllFeedings,
+                ActivityType = ActivityType.Child,
                 DisplayImage = GlobalConstants.IconPaths.DailyActivities.AllFeedings,
                 GoToPage = GlobalConstants.Pages.DailyActivity.AllFeedingsHistoryPage,
                 DisplayGlyph = "\uE03C",
@@ -222,8 +222,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_All,
                 GoToPage = GlobalConstants.Pages.Health.HealthMainPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_All,
+                MenuItemType = MenuItemTypes.Health,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllHealth,
                 MenuItemAction = delegate
                 {
                     // The hub's view model is cleared just like the individual pages, so the hub
@@ -242,13 +242,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Allergy,
                 GoToPage = GlobalConstants.Pages.Health.AllergyPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_Allergy,
+                MenuItemType = MenuItemTypes.Health,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Allergy,
                 MenuItemAction = delegate
                 {
                     AllergyViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.Health.Allergy),
                 DisplayImage = GlobalConstants.IconPaths.Health.Allergy,
                 DisplayGlyph = "\uE01F",
@@ -260,13 +260,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Doctor_Visit,
                 GoToPage = GlobalConstants.Pages.Health.DoctorVisitPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_DoctorVisit,
+                MenuItemType = MenuItemTypes.Health,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DoctorVisit,
                 MenuItemAction = delegate
                 {
                     DoctorVisitViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.Health.DoctorVisit),
                 DisplayImage = GlobalConstants.IconPaths.Health.DoctorVisit,
                 DisplayGlyph = "\uE016",
@@ -279,13 +279,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Illness,
                 GoToPage = GlobalConstants.Pages.Health.IllnessPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_Illness,
+                MenuItemType = MenuItemTypes.Health,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Illness,
                 MenuItemAction = delegate
                 {
                     IllnessViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.Health.Illness),
                 DisplayImage = GlobalConstants.IconPaths.Health.Illness,
                 DisplayGlyph = "\uE01D",
@@ -294,19 +294,19 @@ namespace FenraVel.ViewModels
                 Rank = 600
             });
 
-            // MedicineCabinet shares the With_Additional_Field type with Pumping and leaves
+            // MedicineCabinet shares the Family activity type with Pumping and leaves
             // CanHaveEvent at the MenuItem default.
             _allAvailableMenuItems.Add(new MenuItem
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_MedicineCabinet,
                 GoToPage = GlobalConstants.Pages.Health.MedicineCabinetPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_MedicineCabinet,
+                MenuItemType = MenuItemTypes.Health,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MedicineCabinet,
                 MenuItemAction = delegate
                 {
                     MedicineCabinetViewModel = null;
                 },
-                ActivityType = ActivityType.With_Additional_Field,
+                ActivityType = ActivityType.Family,
                 TypeOfActivity = typeof(Models.Health.MedicineCabinet),
                 DisplayImage = GlobalConstants.IconPaths.Health.MedicineCabinet,
                 DisplayGlyph = "\uE00B",
@@ -320,13 +320,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Milestone,
                 GoToPage = GlobalConstants.Pages.Health.MilestonePage,
-                MenuItemType = MenuItemTypes.HealthMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_Milestone,
+                MenuItemType = MenuItemTypes.Health,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Milestone,
                 MenuItemAction = delegate
                 {
                     MilestoneViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.Health.Milestone),
                 DisplayImage = GlobalConstants.IconPaths.Health.Milestone,
                 DisplayGlyph = "\uE026",
@@ -338,13 +338,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_Supplement,
                 GoToPage = GlobalConstants.Pages.Health.SupplementPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_Supplement,
+                MenuItemType = MenuItemTypes.Health,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Supplement,
                 MenuItemAction = delegate
                 {
                     SupplementViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.Health.Supplement),
                 DisplayImage = GlobalConstants.IconPaths.Health.Supplement,
                 DisplayGlyph = "\uE010",
@@ -360,13 +360,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_ManualVaccine,
                 GoToPage = GlobalConstants.Pages.Health.ManualVaccinePage,
-                MenuItemType = MenuItemTypes.HealthMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_ManualVaccine,
+                MenuItemType = MenuItemTypes.Health,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ManualVaccine,
                 MenuItemAction = delegate
                 {
                     ManualVaccineViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.Health.ManualVaccine),
                 ShowDisplayImage = false,
                 Rank = 600
@@ -376,13 +376,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Health_ManualVitalStat,
                 GoToPage = GlobalConstants.Pages.Health.ManualVitalStatPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health_ManualVitalStat,
+                MenuItemType = MenuItemTypes.Health,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ManualVitalStat,
                 MenuItemAction = delegate
                 {
                     ManualVitalStatViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.Health.ManualVitalStat),
                 ShowDisplayImage = false,
                 Rank = 600
@@ -398,8 +398,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_All,
                 GoToPage = GlobalConstants.Pages.BabyCare.BabyCareMainPage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_All,
+                MenuItemType = MenuItemTypes.BabyCare,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllBabyCare,
                 MenuItemAction = delegate
                 {
                     BabyCareMainViewModel = null;
@@ -416,13 +416,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_BathTime,
                 GoToPage = GlobalConstants.Pages.BabyCare.BathTimePage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_BathTime,
+                MenuItemType = MenuItemTypes.BabyCare,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BathTime,
                 MenuItemAction = delegate
                 {
                     BathTimeViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.BabyCare.BathTime),
                 DisplayImage = GlobalConstants.IconPaths.BabyCare.BathTime,
                 DisplayGlyph = "\uE023",
@@ -434,13 +434,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_Massage,
                 GoToPage = GlobalConstants.Pages.BabyCare.MassagePage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_Massage,
+                MenuItemType = MenuItemTypes.BabyCare,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Massage,
                 MenuItemAction = delegate
                 {
                     MassageViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.BabyCare.Massage),
                 DisplayImage = GlobalConstants.IconPaths.BabyCare.Massage,
                 DisplayGlyph = "\uE00F",
@@ -452,13 +452,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_NailClipping,
                 GoToPage = GlobalConstants.Pages.BabyCare.NailClippingPage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_NailClipping,
+                MenuItemType = MenuItemTypes.BabyCare,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.NailClipping,
                 MenuItemAction = delegate
                 {
                     NailClippingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.BabyCare.NailClipping),
                 DisplayImage = GlobalConstants.IconPaths.BabyCare.NailClipping,
                 DisplayGlyph = "\uE02D",
@@ -470,13 +470,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_OralCare,
                 GoToPage = GlobalConstants.Pages.BabyCare.OralCarePage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_OralCare,
+                MenuItemType = MenuItemTypes.BabyCare,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.OralCare,
                 MenuItemAction = delegate
                 {
                     OralCareViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.BabyCare.OralCare),
                 DisplayImage = GlobalConstants.IconPaths.BabyCare.OralCare,
                 DisplayGlyph = "\uE011",
@@ -488,13 +488,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_Outdoor,
                 GoToPage = GlobalConstants.Pages.BabyCare.OutdoorPage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_Outdoor,
+                MenuItemType = MenuItemTypes.BabyCare,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Outdoor,
                 MenuItemAction = delegate
                 {
                     OutdoorViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.BabyCare.Outdoor),
                 DisplayImage = GlobalConstants.IconPaths.BabyCare.Outdoor,
                 DisplayGlyph = "\uE030",
@@ -506,13 +506,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_Playtime,
                 GoToPage = GlobalConstants.Pages.BabyCare.PlaytimePage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_Playtime,
+                MenuItemType = MenuItemTypes.BabyCare,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Playtime,
                 MenuItemAction = delegate
                 {
                     PlaytimeViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.BabyCare.Playtime),
                 DisplayImage = GlobalConstants.IconPaths.BabyCare.Playtime,
                 DisplayGlyph = "\uE03A",
@@ -524,13 +524,13 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.BabyCare_Reading,
                 GoToPage = GlobalConstants.Pages.BabyCare.ReadingPage,
-                MenuItemType = MenuItemTypes.BabyCareMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyCare_Reading,
+                MenuItemType = MenuItemTypes.BabyCare,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reading,
                 MenuItemAction = delegate
                 {
                     ReadingViewModel = null;
                 },
-                ActivityType = ActivityType.With_Event,
+                ActivityType = ActivityType.Child,
                 TypeOfActivity = typeof(Models.BabyCare.Reading),
                 DisplayImage = GlobalConstants.IconPaths.BabyCare.Reading,
                 DisplayGlyph = "\uE01E",
@@ -549,8 +549,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Events_Manage,
                 GoToPage = GlobalConstants.Pages.Events.ManageEventsPage,
-                MenuItemType = MenuItemTypes.EventReminderMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Events_Manage,
+                MenuItemType = MenuItemTypes.Tools,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ManageEvents,
                 MenuItemAction = delegate
                 {
                     ManageEventsViewModel = null;
@@ -571,8 +571,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_All,
                 GoToPage = GlobalConstants.Pages.Reporting.ReportingMainPage,
-                MenuItemType = MenuItemTypes.StatsMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_All,
+                MenuItemType = MenuItemTypes.ChartsReports,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllReporting,
                 MenuItemAction = delegate
                 {
                     // The reports hub resets only its own view model. Each report page is reset by
@@ -590,8 +590,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_Activity_Summary,
                 GoToPage = GlobalConstants.Pages.Reporting.ActivitySummaryPage,
-                MenuItemType = MenuItemTypes.StatsMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_ActivitySummary,
+                MenuItemType = MenuItemTypes.ChartsReports,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivitySummary,
                 MenuItemAction = delegate
                 {
                     ActivitySummaryViewModel = null;
@@ -606,8 +606,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_Activity_Detail,
                 GoToPage = GlobalConstants.Pages.Reporting.ActivityDetailPage,
-                MenuItemType = MenuItemTypes.StatsMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_ActivityDetail,
+                MenuItemType = MenuItemTypes.ChartsReports,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DailyActivityDetail,
                 MenuItemAction = delegate
                 {
                     ActivityDetailViewModel = null;
@@ -625,8 +625,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_Growth,
                 GoToPage = GlobalConstants.Pages.Reporting.GrowthPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_Growth,
+                MenuItemType = MenuItemTypes.Health,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Growth,
                 MenuItemAction = delegate
                 {
                     GrowthViewModel = null;
@@ -644,8 +644,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_Vaccines,
                 GoToPage = GlobalConstants.Pages.Reporting.VaccinesPage,
-                MenuItemType = MenuItemTypes.HealthMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_Vaccines,
+                MenuItemType = MenuItemTypes.Health,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Vaccines,
                 MenuItemAction = delegate
                 {
                     VaccinesViewModel = null;
@@ -660,8 +660,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_PediatricianReport,
                 GoToPage = GlobalConstants.Pages.Reporting.PediatricianReportPage,
-                MenuItemType = MenuItemTypes.StatsMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_PediatricianReport,
+                MenuItemType = MenuItemTypes.ChartsReports,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.PediatricianReport,
                 MenuItemAction = delegate
                 {
                     PediatricianReportViewModel = null;
@@ -676,8 +676,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_MilestoneReport,
                 GoToPage = GlobalConstants.Pages.Reporting.MilestoneReportPage,
-                MenuItemType = MenuItemTypes.StatsMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_MilestoneReport,
+                MenuItemType = MenuItemTypes.ChartsReports,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MilestoneReport,
                 MenuItemAction = delegate
                 {
                     MilestoneReportViewModel = null;
@@ -694,8 +694,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Reporting_ActivityStats,
                 GoToPage = GlobalConstants.Pages.Reporting.ActivityStatsPage,
-                MenuItemType = MenuItemTypes.StatsMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reporting_ActivityStats,
+                MenuItemType = MenuItemTypes.ChartsReports,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ActivityStats,
                 MenuItemAction = delegate
                 {
                     // The view model is cleared first and the default report is applied
@@ -746,8 +746,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Tools_MilkBank,
                 GoToPage = GlobalConstants.Pages.MilkBank.MilkBankMainPage,
-                MenuItemType = MenuItemTypes.EventReminderMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Tools_MILKBANK,
+                MenuItemType = MenuItemTypes.Tools,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MilkBank,
                 MenuItemAction = delegate
                 {
                     // Only the milk bank hub view model is cleared here.
@@ -767,8 +767,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Setting_Blog,
                 GoToPage = string.Empty,
-                MenuItemType = MenuItemTypes.EventReminderMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Setting_BLOG,
+                MenuItemType = MenuItemTypes.Tools,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Blog,
                 MenuItemAction = async delegate
                 {
                     // The async delegate returns to the menu before OpenBlog finishes, so a caller
@@ -789,8 +789,8 @@ namespace FenraVel.ViewModels
             _allAvailableMenuItems.Add(new MenuItem
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Tools_Training,
-                MenuItemType = MenuItemTypes.EventReminderMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Setting_TRAINING,
+                MenuItemType = MenuItemTypes.Tools,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Training,
                 MenuItemAction = delegate
                 {
                     // Called without await. Whatever OpenTraining returns is not observed by this
@@ -809,8 +809,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Settings_LiveEvents,
                 GoToPage = GlobalConstants.Pages.Settings.Marketing.LiveEventsPage,
-                MenuItemType = MenuItemTypes.EventReminderMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Setting_LiveEvents,
+                MenuItemType = MenuItemTypes.Tools,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.LiveEvents,
                 DisplayImage = GlobalConstants.IconPaths.Marketing.LiveEvent,
                 DisplayGlyph = "\uE042",
                 ShowDisplayImage = true,
@@ -827,8 +827,8 @@ namespace FenraVel.ViewModels
             {
                 DisplayName = Resx.Settings.MenuItems.Locale_MenuItems.Setting_Sharing,
                 GoToPage = GlobalConstants.Pages.Settings.Sharing.ManageSharingPage,
-                MenuItemType = MenuItemTypes.EventReminderMenu,
-                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Setting_Sharing,
+                MenuItemType = MenuItemTypes.Tools,
+                MenuItemId = Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.ManageSharing,
                 MenuItemAction = delegate { ManageSharingViewModel = null; },
                 DisplayImage = GlobalConstants.IconPaths.Settings.ManageSharing,
                 DisplayGlyph = "\uE03F",

@@ -12,14 +12,12 @@ using FenraVel.Common.PCL.Common.Helpers;
 using FenraVel.Common.PCL.Common.Services.Event.Contracts;
 using FenraVel.Common.PCL.Contracts.Services.Analytics;
 using FenraVel.Common.PCL.Contracts.Services.LocaleDateTime;
-using FenraVel.Common.PCL.Models.Activity;
 using FenraVel.Common.PCL.ViewModels;
 using FenraVel.Common.PCL.ViewModels.Base.Interfaces;
 using FenraVel.Common.Services;
 using FenraVel.Common.Helpers;
 using FenraVel.Contracts.Models.Activity;
 using FenraVel.Contracts.Services.Navigation;
-using FenraVel.Contracts.Services.Settings;
 using FenraVel.Contracts.Services.Stores.Activity;
 using FenraVel.Contracts.Services.Stores.InProcessActivity;
 using FenraVel.Models.Base;
@@ -35,7 +33,6 @@ using FenraVel.Resx.Settings.MenuItems;
 using FenraVel.Resx.TipMessages;
 using FenraVel.Resx.Shared.Activity;
 using FenraVel.Resx.Shared.ActivityTimer;
-using FenraVel.Services;
 
 namespace FenraVel.ViewModels.DailyActivity
 {
@@ -194,7 +191,7 @@ namespace FenraVel.ViewModels.DailyActivity
 
             // The side from the last recorded session is copied only when the new session has no
             // side yet. A side restored from an in-process session is kept.
-            if (LastRecordedBreastFeeding != null && AddNewActivity.LastUsedBreast == BreastEnum.NotSpecified)
+            if (LastRecordedBreastFeeding != null && AddNewActivity.LastUsedBreast == BreastEnum.Unknown)
             {
                 AddNewActivity.LastUsedBreast = LastRecordedBreastFeeding.LastUsedBreast;
             }
@@ -717,7 +714,7 @@ namespace FenraVel.ViewModels.DailyActivity
                     _leftBreastTimer = new ActivityTimer
                     {
                         IsAlive = true,
-                        TypeEnum = TimerTypeEnum.LeftBreast
+                        TypeEnum = TimerTypeEnum.LeftBreastFeeding
                     };
                     _leftBreastTimer.PropertyChanged += BreastTimer_StateChanged;
                     _leftBreastTimer.SetCanChangeToRunningFunc(_canChangeToRunningFunc);
@@ -763,7 +760,7 @@ namespace FenraVel.ViewModels.DailyActivity
                     _rightBreastTimer = new ActivityTimer
                     {
                         IsAlive = true,
-                        TypeEnum = TimerTypeEnum.RightBreast
+                        TypeEnum = TimerTypeEnum.RightBreastFeeding
                     };
                     _rightBreastTimer.PropertyChanged += BreastTimer_StateChanged;
                     _rightBreastTimer.SetCanChangeToRunningFunc(_canChangeToRunningFunc);
@@ -1166,7 +1163,7 @@ namespace FenraVel.ViewModels.DailyActivity
 
                     _wasInProcessSaved = true;
                     // The save is local only. The base implementation handles anything further.
-                    InProcessActivityStore.Save(activityToSave, saveToCloud: false);
+                    InProcessActivityStore.Save(activityToSave, doNotStoreSyncRecord: true);
                     await base.SaveInProcessActivityAsync().ConfigureAwait(false);
                     Clear_saveIpaCtsIfNeeded(newSource, $"{TypeOfActivity}-SaveInProcessActivityAsync.CompareExchange-2");
                 }
@@ -1208,8 +1205,8 @@ namespace FenraVel.ViewModels.DailyActivity
         /// </summary>
         private bool IsNewActivity()
         {
-            if (LeftBreastTimer.StateEnum == TimerStateEnum.Reset &&
-                RightBreastTimer.StateEnum == TimerStateEnum.Reset &&
+            if (LeftBreastTimer.StateEnum == TimerStateEnum.New &&
+                RightBreastTimer.StateEnum == TimerStateEnum.New &&
                 RightBreastTimer.PreviousSessionLength.Ticks == 0 &&
                 LeftBreastTimer.PreviousSessionLength.Ticks == 0 &&
                 (!IsBreastFeedingIntervalEnabled || AddNewActivity.Intervals.Count == 0) &&
@@ -1226,7 +1223,7 @@ namespace FenraVel.ViewModels.DailyActivity
             if (_inProcessActivity != null)
             {
                 await Task.Run(() =>
-                    InProcessActivityStore.Delete(_inProcessActivity, deleteFromCloud: false))
+                    InProcessActivityStore.Delete(_inProcessActivity, doNotStoreSyncRecord: true))
                     .ConfigureAwait(false);
             }
             await base.DeleteInProcessActivityAsync().ConfigureAwait(false);
@@ -1298,7 +1295,7 @@ namespace FenraVel.ViewModels.DailyActivity
                 return true;
             }
 
-            var side = BreastEnum.NotSpecified;
+            var side = BreastEnum.Unknown;
             if (sessionType == "Left")
             {
                 side = BreastEnum.Left;
@@ -1308,7 +1305,7 @@ namespace FenraVel.ViewModels.DailyActivity
                 side = BreastEnum.Right;
             }
 
-            if (side == BreastEnum.NotSpecified)
+            if (side == BreastEnum.Unknown)
             {
                 await GlobalServices.NotificationService.DisplayMessageWithPromptAsync(
                     "Unknown interval type.", "Unknown interval type. Type:" + sessionType,

@@ -11,7 +11,6 @@ using FenraVel.Common.PCL.Contracts.Services.Analytics;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Models;
 using FenraVel.Contracts.Models.Activity;
-using FenraVel.Contracts.Services.Dialog;
 using FenraVel.Contracts.Services.Email;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.Activity;
@@ -151,6 +150,17 @@ namespace FenraVel.ViewModels.Reporting
         private void GenerateListAndSendEmail()
         {
             GenerateList(StartDate, EndDate, SendEmail);            
+        }
+
+        /// <summary>
+        /// Loads the activities between the two dates, oldest first, turns them into CSV rows and
+        /// hands the rows on; with no activities in the range the list is empty.
+        /// </summary>
+        private void GenerateList(DateTime startDate, DateTime endDate, Action<IList<string>> onListReady)
+        {
+            IsBusy = true;
+            var activities = _activityStore.LoadActivityByDateRange(startDate, endDate).OrderBy(a => a.OccurredDate).ToList();
+            onListReady(ConvertDataToExportList(activities) ?? new List<string>());
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 
 	using FenraVel.Common.PCL.ViewModels.ReferenceData.BabyCare;
 	using FenraVel.Common.Services;
-	using FenraVel.Common.Services.GlobalConstants;
 	using FenraVel.Contracts.Services.Navigation;
 	using FenraVel.Contracts.Services.Stores.Activity;
 	using FenraVel.Contracts.Services.Stores.InProcessActivity;
@@ -72,7 +71,7 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 				IChildActivityStore<Playtime> activityStore,
 				IInProcessChildActivityStore<InProcessPlaytime, Playtime> inProcessActivityStore,
 				PlaytimeTypeViewModel playtimeTypeViewModel) :
-			base(navigationService, activityStore, inProcessActivityStore, IconPaths.BabyCare.Playtime)
+			base(navigationService, activityStore, inProcessActivityStore, GlobalConstants.IconPaths.BabyCare.Playtime)
 		{
 			IsBabyCare = true;
 

@@ -9,7 +9,6 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 	using System.Threading.Tasks;
 
 	using FenraVel.Common.Services;
-	using FenraVel.Common.Services.GlobalConstants;
 	using FenraVel.Contracts.Services.Navigation;
 	using FenraVel.Contracts.Services.Stores.Activity;
 	using FenraVel.Contracts.Services.Stores.InProcessActivity;
@@ -72,7 +71,7 @@ namespace FenraVel.Common.PCL.ViewModels.BabyCare
 				IChildActivityStore<Reading> activityStore,
 				IInProcessChildActivityStore<InProcessReading, Reading> inProcessActivityStore,
 				ReadingBookTitleViewModel readingBookTitleViewModel) :
-			base(navigationService, activityStore, inProcessActivityStore, IconPaths.BabyCare.Reading)
+			base(navigationService, activityStore, inProcessActivityStore, GlobalConstants.IconPaths.BabyCare.Reading)
 		{
 			IsBabyCare = true;
 

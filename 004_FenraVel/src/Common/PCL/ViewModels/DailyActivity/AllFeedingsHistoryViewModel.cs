@@ -8,7 +8,6 @@ using FenraVel.Common.Helpers;
 using FenraVel.Common.PCL.Models.Enums.Setting.Sharing;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Models.Activity;
-using FenraVel.Contracts.Models.DailyActivity;
 using FenraVel.Contracts.Services;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.Activity;
@@ -97,7 +96,7 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
 	   {
 		   var accessLevel = GlobalServices.SecurityAccessService.GetAccessLevelForActivityTypeCurrentFamilyAndUser(typeof (T));
 
-		   if (accessLevel == ActivityAccessLevelEnum.Blocked || accessLevel == ActivityAccessLevelEnum.Private)
+		   if (accessLevel == ActivityAccessLevelEnum.NoAccess || accessLevel == ActivityAccessLevelEnum.Unknown)
 		   {
 			   return Observable.Empty<IActivity>();
 		   }

@@ -12,13 +12,10 @@ using FenraVel.Models.Setting;
 using ObservableViewModelBase = GalaSoft.MvvmLight.ViewModelBase;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using FenraVel.Common.PCL.Common.Extensions;
 using FenraVel.Common.PCL.Common.Messages;
 using FenraVel.Common.PCL.Common.Services;
 using FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelper.Contracts;
 using FenraVel.Common.PCL.Common.Services.Event.Contracts;
-using FenraVel.Common.PCL.Common.Services.Validations;
-using FenraVel.Common.PCL.Common.Validations;
 using FenraVel.Common.PCL.ViewModels;
 using FenraVel.ViewModels;
 using FenraVel.ViewModels.Base;
@@ -90,19 +87,19 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 			Event = new Event
 			{
 				IsActive = true,
-				MenuItem = ValidMenuItems.Events,
+				MenuItem = ValidMenuItems.ManageEvents,
 				ChildId = GlobalSettings.AppSettings.SelectedChild.ChildId,
-				EventVisibility = EventVisibility.Default,
+				EventVisibility = EventVisibility.Unknown,
 				// General event
-				Type = EventType.General,
+				Type = EventType.OneTime,
 				StartDate = DateTime.Today.AddHours(12),
 				DailyOccurAtTimeOfDay = new TimeSpan(12, 0, 0),
-				DailyDaysOfWeek = DaysOfWeek.All,
+				DailyDaysOfWeek = DaysOfWeek.Daily,
 				ActiveDayTimeIntervals = new ObservableCollection<DayTimeInterval>
 				{
 					new DayTimeInterval
 					{
-						DaysOfWeek = DaysOfWeek.All,
+						DaysOfWeek = DaysOfWeek.Daily,
 						TimeRanges = new RangeObservableCollection<TimeRange>
 						{
 							new TimeRange()
@@ -114,7 +111,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 			Reminder = new Reminder
 			{
 				IsActive = true,
-				FirstReminderInterval = ReminderInterval.FifteenMinutes,
+				FirstReminderInterval = ReminderInterval.MinPrior15,
 				SecondReminderInterval = ReminderInterval.Custom,
 				SecondReminderCustomInterval = new ReminderCustomInterval
 				{
@@ -126,7 +123,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 				{
 					new DayTimeInterval
 					{
-						DaysOfWeek = DaysOfWeek.All,
+						DaysOfWeek = DaysOfWeek.Daily,
 						TimeRanges = new RangeObservableCollection<TimeRange>
 						{
 							new TimeRange()
@@ -259,11 +256,11 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 
 			// The flags are only ever set to true here and are never reset. Reusing this instance
 			// for an event of another type leaves an earlier flag on.
-			if ((menuItem?.ActivityType == ActivityType.Medication) || (menuItem?.ActivityType == ActivityType.StructuredActivity))
+			if ((menuItem?.ActivityType == ActivityType.Family) || (menuItem?.ActivityType == ActivityType.Child))
 			{
 				IsChildEvent = true;
 			}
-			else if (menuItem?.ActivityType == ActivityType.Scheduler)
+			else if (menuItem?.ActivityType == ActivityType.User)
 			{
 				IsFamilyEvent = true;
 			}

@@ -30,15 +30,15 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Main
 
             AvailableCalculateActivityIntervalMethods = new List<CalculateActivityIntervalMethodEnum>
             {
-                CalculateActivityIntervalMethodEnum.Simple,
-                CalculateActivityIntervalMethodEnum.AccountForOvernightContinousSpan
+                CalculateActivityIntervalMethodEnum.PreviousStartToNextStart,
+                CalculateActivityIntervalMethodEnum.PreviousEndToNextStart
             };
 
             // The two lists are in opposite orders; pickers show items in list order.
             AvailableCalculateOvernightSleepSessionMethods = new List<CalculateOvernightSleepSessionMethodEnum>
             {
-                CalculateOvernightSleepSessionMethodEnum.AccountForOvernightContinousSpan,
-                CalculateOvernightSleepSessionMethodEnum.Simple
+                CalculateOvernightSleepSessionMethodEnum.EndDayTotal,
+                CalculateOvernightSleepSessionMethodEnum.StartDayTotal
             };
 
             // Not awaited, so CalcSettings is null until the load finishes and the property change
@@ -68,8 +68,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Main
                 await _familySettingsStore.SaveCalcSettings(_familyId, CalcSettings);
                 await _navigationService.GoBack();
                 await
-                    ViewModelLocator.CheckAndPeformInitialSyncingAsync(usingBackgroundService: false,
-                                                                       compressPostData: false);
+                    ViewModelLocator.CheckAndPeformInitialSyncingAsync(false, false);
             });
 
         async Task LoadSettings()

@@ -179,7 +179,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 			var firstMessage = ((now - child.BirthDate.Value).Days) < 41 ? Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_Past_BirthDate_1st_0to40Days_Message : GetActivationPrompt1stMessageFor40PlusDays();
 			var firstMarketingNotificationData = new MarketingNotificationData()
 			{
-				MessageType = MessageTypeEnum.ActivationPrompt
+				MessageType = MessageTypeEnum.Activation
 			};
 			await ScheduleNotificationAsync(firstPromptAt, Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_Past_BirthDate_1st_Title, firstMessage, new DeviceNotificationData { Key = ActivationFirstKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(firstMarketingNotificationData) });
 
@@ -197,9 +197,9 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 				: Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_Past_BirthDate_2nd_5to40Days_Message;
 			var secondMarketingNotificationData = new MarketingNotificationData()
 			{
-				MessageType = MessageTypeEnum.ActivationPrompt,
+				MessageType = MessageTypeEnum.Activation,
 				ChildId = child.ChildId,
-				MenuItem = ValidMenuItems.DiaperChange
+				MenuItem = ValidMenuItems.Diaper
 			};
 			await ScheduleNotificationAsync(secondPromptAt, secondMessageTitle, secondMessageMessage, new DeviceNotificationData { Key = ActivationSecondKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(secondMarketingNotificationData) });
 
@@ -209,7 +209,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 			var thirdMessage = ((now - child.BirthDate.Value).Days) < 41 ? Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_Past_BirthDate_1st_0to40Days_Message : GetActivationPrompt1stMessageFor40PlusDays();
 			var thirdMarketingNotificationData = new MarketingNotificationData()
 			{
-				MessageType = MessageTypeEnum.ActivationPrompt
+				MessageType = MessageTypeEnum.Activation
 			};
 			await ScheduleNotificationAsync(thirdPromptAt, Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_Past_BirthDate_1st_Title, thirdMessage, new DeviceNotificationData { Key = ActivationThirdKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(thirdMarketingNotificationData) });
 
@@ -224,9 +224,9 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 				: Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_Past_BirthDate_2nd_5to40Days_Message;
 			var fourthMarketingNotificationData = new MarketingNotificationData()
 			{
-				MessageType = MessageTypeEnum.ActivationPrompt,
+				MessageType = MessageTypeEnum.Activation,
 				ChildId = child.ChildId,
-				MenuItem = ValidMenuItems.DiaperChange
+				MenuItem = ValidMenuItems.Diaper
 			};
 			await ScheduleNotificationAsync(fourthPromptAt, fourthMessageTitle, fourthMessageMessage, new DeviceNotificationData { Key = ActivationFourthKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(fourthMarketingNotificationData) });
 		}
@@ -249,7 +249,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
 				var data = new MarketingNotificationData
 				{
-					MessageType = MessageTypeEnum.ActivationPrompt
+					MessageType = MessageTypeEnum.Activation
 				};
 				await ScheduleNotificationAsync(promptAt, title, message, new DeviceNotificationData { Key = notificationKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(data) });
 			}
@@ -265,7 +265,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
 				var data = new MarketingNotificationData
 				{
-					MessageType = MessageTypeEnum.ActivationPrompt
+					MessageType = MessageTypeEnum.Activation
 				};
 				await ScheduleNotificationAsync(promptAt, title, message, new DeviceNotificationData { Key = notificationKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(data) });
 			}
@@ -280,7 +280,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
 				var data = new MarketingNotificationData
 				{
-					MessageType = MessageTypeEnum.ActivationPrompt
+					MessageType = MessageTypeEnum.Activation
 				};
 				await ScheduleNotificationAsync(promptAt, title, message, new DeviceNotificationData { Key = notificationKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(data) });
 			}
@@ -296,7 +296,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
 				var data = new MarketingNotificationData
 				{
-					MessageType = MessageTypeEnum.ActivationPrompt
+					MessageType = MessageTypeEnum.Activation
 				};
 				await ScheduleNotificationAsync(promptAt, title, message, new DeviceNotificationData { Key = notificationKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(data) });
 			}
@@ -312,7 +312,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 			var firstMessage = Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_NoBirthDate_And_No_DueDate_First_Message;
 			var firstMarketingNotificationData = new MarketingNotificationData
 			{
-				MessageType = MessageTypeEnum.ActivationPrompt
+				MessageType = MessageTypeEnum.Activation
 			};
 			await ScheduleNotificationAsync(firstPromptAt, Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_NoBirthDate_And_No_DueDate_First_Title, firstMessage, new DeviceNotificationData { Key = ActivationNoDatesFirstKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(firstMarketingNotificationData) });
 
@@ -321,7 +321,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 			var secondMessage = Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_NoBirthDate_And_No_DueDate_Second_Message;
 			var secondMarketingNotificationData = new MarketingNotificationData
 			{
-				MessageType = MessageTypeEnum.ActivationPrompt
+				MessageType = MessageTypeEnum.Activation
 			};
 			await ScheduleNotificationAsync(secondPromptAt, Resx.Notifications.Locale_MarketingNotifications.ActivationPrompt_NoBirthDate_And_No_DueDate_Second_Title, secondMessage, new DeviceNotificationData { Key = ActivationNoDatesSecondKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(secondMarketingNotificationData) });
 		}
@@ -460,14 +460,14 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 					}
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
+						MessageType = MessageTypeEnum.RecordActivity,
 						ChildId = child.ChildId
 					};
 					await ScheduleNotificationAsync(promptFeedingAt, Resx.Notifications.Locale_MarketingNotifications.RecordFirstActivityPrompt_Feeding_Title, string.Format(messageMessage, child.Name), new DeviceNotificationData { Key = RecordFirstFeedingKey, NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(marketingData) });
 				}
 
 				// Diaper change prompt
-				if (menuItem.MenuItemId != ValidMenuItems.DiaperChange)
+				if (menuItem.MenuItemId != ValidMenuItems.Diaper)
 				{
 					// The diaper prompt is chained to promptFeedingAt. When the feeding prompt was
 					// skipped, promptFeedingAt still equals startedActivityAt, so the diaper
@@ -494,11 +494,11 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 					}
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
-						MenuItem = ValidMenuItems.DiaperChange,
+						MessageType = MessageTypeEnum.RecordActivity,
+						MenuItem = ValidMenuItems.Diaper,
 						ChildId = child.ChildId
 					};
-					await ScheduleNotificationAsync(promptDiaperAt, string.Format(Resx.Notifications.Locale_MarketingNotifications.RecordFirstActivityPrompt_DiaperChange_Title, child.Name), string.Format(diaperChangMessage, child.Name), new DeviceNotificationData { Key = GetNotificationKeyForActivity(ValidMenuItems.DiaperChange), NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(marketingData) });
+					await ScheduleNotificationAsync(promptDiaperAt, string.Format(Resx.Notifications.Locale_MarketingNotifications.RecordFirstActivityPrompt_DiaperChange_Title, child.Name), string.Format(diaperChangMessage, child.Name), new DeviceNotificationData { Key = GetNotificationKeyForActivity(ValidMenuItems.Diaper), NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(marketingData) });
 				}
 
 				// Sleeping prompt
@@ -529,7 +529,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 					}
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
+						MessageType = MessageTypeEnum.RecordActivity,
 						MenuItem = ValidMenuItems.Sleeping,
 						ChildId = child.ChildId
 					};
@@ -544,7 +544,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
+						MessageType = MessageTypeEnum.RecordActivity,
 						MenuItem = ValidMenuItems.TummyTime,
 						ChildId = child.ChildId
 					};
@@ -552,7 +552,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 				}
 
 				// Doctor visit
-				if (menuItem.MenuItemId != ValidMenuItems.DoctorVist)
+				if (menuItem.MenuItemId != ValidMenuItems.DoctorVisit)
 				{
 					var promptDoctorVisitAt = now.AddHours(72);
 					promptDoctorVisitAt = UpdatePromptAtToAReasonableTime(promptDoctorVisitAt);
@@ -572,11 +572,11 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 					}
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
-						MenuItem = ValidMenuItems.DoctorVist,
+						MessageType = MessageTypeEnum.RecordActivity,
+						MenuItem = ValidMenuItems.DoctorVisit,
 						ChildId = child.ChildId
 					};
-					await ScheduleNotificationAsync(promptDoctorVisitAt, string.Format(diaperChangMessage, child.Name), string.Format(Resx.Notifications.Locale_MarketingNotifications.RecordFirstActivityPrompt_DoctorVisit_Message, child.Name), new DeviceNotificationData { Key = GetNotificationKeyForActivity(ValidMenuItems.DoctorVist), NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(marketingData) });
+					await ScheduleNotificationAsync(promptDoctorVisitAt, string.Format(diaperChangMessage, child.Name), string.Format(Resx.Notifications.Locale_MarketingNotifications.RecordFirstActivityPrompt_DoctorVisit_Message, child.Name), new DeviceNotificationData { Key = GetNotificationKeyForActivity(ValidMenuItems.DoctorVisit), NotificationType = DeviceNotificationTypeEnum.Marketing, ExtendedData = _serializer.Serialize(marketingData) });
 				}
 
 				// Supplement
@@ -587,7 +587,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
+						MessageType = MessageTypeEnum.RecordActivity,
 						MenuItem = ValidMenuItems.Supplement,
 						ChildId = child.ChildId
 					};
@@ -615,7 +615,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 					}
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
+						MessageType = MessageTypeEnum.RecordActivity,
 						MenuItem = ValidMenuItems.BathTime,
 						ChildId = child.ChildId
 					};
@@ -631,8 +631,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 		private async Task AddMarketingTagIfNeeded(DateTime now, MarketingAnalytics analytics, ValidMenuItems menuItemId)
 		{
 			int count;
-			if (menuItemId == ValidMenuItems.Breastfeeding
-				&& analytics.ValidMenuItemsRecorded.TryGetValue(ValidMenuItems.Breastfeeding, out count)
+			if (menuItemId == ValidMenuItems.BreastFeeding
+				&& analytics.ValidMenuItemsRecorded.TryGetValue(ValidMenuItems.BreastFeeding, out count)
 				&& count == 1)
 			{
 				// Math.Abs also accepts a creation date slightly in the future. The 14-day limit
@@ -670,7 +670,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 					var activityTypeAsString = EnumHelpers.ValidMenuItemsToString(menuItemId);
 					var marketingData = new MarketingNotificationData
 					{
-						MessageType = MessageTypeEnum.ChildMenuItemRecordOfEachActivityNotRecordedIn24Hours,
+						MessageType = MessageTypeEnum.RecordActivity,
 						MenuItem = menuItemId,
 						ChildId = child.ChildId
 					};
@@ -696,9 +696,9 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
 		private static bool IsFeedingActivity(ValidMenuItems menuItem)
 		{
-			return menuItem == ValidMenuItems.Bottle ||
-					menuItem == ValidMenuItems.Breastfeeding ||
-					menuItem == ValidMenuItems.Solids;
+			return menuItem == ValidMenuItems.BottleFeeding ||
+					menuItem == ValidMenuItems.BreastFeeding ||
+					menuItem == ValidMenuItems.SolidFoodFeeding;
 		}
 
 		/// <summary>
