@@ -6,6 +6,7 @@ using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.Resources.Converters;
 using DalbeTro.Common.Messages;
+using DalbeTro.Pages.Base;
 using DalbeTro.ThemeResources;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Services;
@@ -191,18 +192,12 @@ namespace DalbeTro
         }
 
         /// <summary>
-        /// The header over each day of a history list: the group's key, the date text.
+        /// The header over each day of a history list, as the history lists' shared resources
+        /// define it.
         /// </summary>
         private static object LoadActivityGroupHeaderTemplate()
         {
-            var dateLabel = new SubtleLabel
-            {
-                Margin = new Thickness(16, 12, 16, 4),
-                VerticalOptions = LayoutOptions.End
-            };
-            dateLabel.SetBinding(Label.TextProperty, "Key");
-
-            return new ViewCell { View = dateLabel };
+            return ((DataTemplate)new ActivityHistorySharedResources()["ActivityGroupHeaderTemplate"]).CreateContent();
         }
     }
 }
