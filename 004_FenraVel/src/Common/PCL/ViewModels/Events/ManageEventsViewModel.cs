@@ -9,7 +9,6 @@ using FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelper.C
 using FenraVel.Common.PCL.Common.Services.Event.Contracts;
 using FenraVel.Common.PCL.Common.Services.Store.Event.Contracts;
 using FenraVel.Contracts.Services.Navigation;
-using FenraVel.Contracts.Services.Resources;
 using FenraVel.Models.Event;
 using FenraVel.Models.Setting;
 using FenraVel.ViewModels;
@@ -18,7 +17,6 @@ using FenraVel.Resx;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using System.Reactive.Linq;
-using FenraVel.Common.PCL.Common.Services.Store.Setting.Contracts;
 using ValidMenuItems = FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems;
 
 namespace FenraVel.Common.PCL.ViewModels.Events
@@ -164,9 +162,9 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 
             List<Event> testEvents = new List<Event>()
             {
-                new Event(){MenuItem = ValidMenuItems.Appointment, CustomLabel = "CheckUp", ChildId = GlobalSettings.AppSettings.SelectedChild.ChildId, Type = Models.Enums.Event.EventType.OneTime, StartDate = DateTime.Today.AddDays(10).AddHours(12.5), EventVisibility = Models.Enums.Event.EventVisibility.Private },
-                new Event(){MenuItem = ValidMenuItems.Pumping, FamilyId = GlobalSettings.AppSettings.SelectedFamily.FamilyId, Type = Models.Enums.Event.EventType.Recurring, DailyOccurAtTimeOfDay = new TimeSpan(13,0,0), DailyDaysOfWeek = Models.Enums.Event.DaysOfWeek.Weekdays, EventVisibility = Models.Enums.Event.EventVisibility.Public, IsActive = true},
-                new Event(){MenuItem = ValidMenuItems.Vitamin, ChildId = GlobalSettings.AppSettings.SelectedChild.ChildId, Type = Models.Enums.Event.EventType.ActiveTimePeriod, FrequencyHours = 3, ActiveDayTimeIntervals = new RangeObservableCollection<DayTimeInterval>() { new DayTimeInterval(){DaysOfWeek = Models.Enums.Event.DaysOfWeek.Weekdays, TimeRanges = new RangeObservableCollection<TimeRange>(){new TimeRange(7,30,9,0) }  }  }  , EventVisibility = Models.Enums.Event.EventVisibility.Private, IsActive = true}
+                new Event(){MenuItem = ValidMenuItems.Appointment, CustomLabel = "CheckUp", ChildId = GlobalSettings.AppSettings.SelectedChild.ChildId, Type = global::FenraVel.Models.Enums.Event.EventType.OneTime, StartDate = DateTime.Today.AddDays(10).AddHours(12.5), EventVisibility = global::FenraVel.Models.Enums.Event.EventVisibility.Private },
+                new Event(){MenuItem = ValidMenuItems.Pumping, FamilyId = GlobalSettings.AppSettings.SelectedFamily.FamilyId, Type = global::FenraVel.Models.Enums.Event.EventType.Recurring, DailyOccurAtTimeOfDay = new TimeSpan(13,0,0), DailyDaysOfWeek = global::FenraVel.Models.Enums.Event.DaysOfWeek.Weekdays, EventVisibility = global::FenraVel.Models.Enums.Event.EventVisibility.Public, IsActive = true},
+                new Event(){MenuItem = ValidMenuItems.Vitamin, ChildId = GlobalSettings.AppSettings.SelectedChild.ChildId, Type = global::FenraVel.Models.Enums.Event.EventType.ActiveTimePeriod, FrequencyHours = 3, ActiveDayTimeIntervals = new RangeObservableCollection<DayTimeInterval>() { new DayTimeInterval(){DaysOfWeek = global::FenraVel.Models.Enums.Event.DaysOfWeek.Weekdays, TimeRanges = new RangeObservableCollection<TimeRange>(){new TimeRange(7,30,9,0) }  }  }  , EventVisibility = global::FenraVel.Models.Enums.Event.EventVisibility.Private, IsActive = true}
             };
 
             EventsForDisplay.ClearWithAddRange(testEvents.Select(e => new EventForDisplay(e, null, "Activity Details")));

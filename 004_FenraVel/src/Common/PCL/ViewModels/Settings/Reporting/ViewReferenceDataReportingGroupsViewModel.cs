@@ -1,7 +1,6 @@
 using Funq;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using FenraVel.CloudService.Family;
 using FenraVel.Common.Helpers;
 using FenraVel.Common.PCL.Common.Services.Store.Settings;
 using FenraVel.Common.Services;
@@ -9,7 +8,6 @@ using FenraVel.Contracts.Services;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.Activity;
 using FenraVel.Contracts.Services.Stores.ApplicationSettings;
-using FenraVel.Helpers;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Enums.Reporting;
 using FenraVel.Models.Setting.DataStore;
@@ -36,12 +34,12 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Reporting
     {
         private readonly ViewModelLocator _viewModelLocator;
         private readonly IContainerLocator _locator;
-        private readonly Models.Setting.Family _family;
+        private readonly global::FenraVel.Models.Setting.Family _family;
         private readonly IFamilySettingsStore _familySettingsStore;
 
         private ReferenceDataReportSettings _settingsForSelectedReferenceType;
 
-        public ViewReferenceDataReportingGroupsViewModel(INavigationService navigationService, ViewModelLocator viewModelLocator, IContainerLocator locator, Models.Setting.Family family)
+        public ViewReferenceDataReportingGroupsViewModel(INavigationService navigationService, ViewModelLocator viewModelLocator, IContainerLocator locator, global::FenraVel.Models.Setting.Family family)
             : base(navigationService)
         {
             _viewModelLocator = viewModelLocator;
@@ -243,7 +241,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Reporting
             return otherGroup;
         }
 
-        private ChildActivityStoreSettings CreateStoreSettingsForChild(Models.Setting.Child child)
+        private ChildActivityStoreSettings CreateStoreSettingsForChild(global::FenraVel.Models.Setting.Child child)
         {
             var storeSettings = new ChildActivityStoreSettings(child.ChildId, child.FamilyId);
             return storeSettings;
