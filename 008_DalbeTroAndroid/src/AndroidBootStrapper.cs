@@ -107,7 +107,7 @@ namespace DalbeTro.Android
             this.Container.Register<IInProcessIndicatorService>(c => new InProcessIndicatorService(this.Container.Resolve<ISerializer>()));
             this.Container.Register<IRegistrationService>(c => new RegService(this.Container.Resolve<ISerializer>())).ReusedWithin(ReuseScope.Hierarchy);
             this.Container.Register<ISyncService>(c => new SyncService(this._serializer)).ReusedWithin(ReuseScope.Hierarchy);
-            this.Container.Register<IPushNotificationRegistrationService>(c => new PushNotificationRegistrationService()).ReusedWithin(ReuseScope.Hierarchy);
+            this.Container.Register<IPushNotificationRegistrationService>(c => new NotificationConfigService(this._mainActivityFunc)).ReusedWithin(ReuseScope.Hierarchy);
             this.Container.Register<IDevicePermissionService>(c => new DevicePermissionService(this._mainActivityFunc)).ReusedWithin(ReuseScope.Hierarchy);
             
             // The auth service and its providers are built on first resolve, then reused within
@@ -140,7 +140,7 @@ namespace DalbeTro.Android
                 {
                     try
                     {
-                        await deviceNotificationService.Init(synchronizeRemoteImmediately: false).ConfigureAwait(false);
+                        await deviceNotificationService.Init(isDeviceBooting: false).ConfigureAwait(false);
                     }
                     catch (Exception e) //Just log and not crash
                     {
@@ -181,14 +181,14 @@ namespace DalbeTro.Android
                 // Curvature is scaled against density 3.0; for example 12 at density 2.0 becomes
                 // Floor(12 * 0.667) = 8. It multiplies the current value, so every call shrinks or
                 // grows it again.
-                Constants.MenuItemCurvature = Math.Floor(Constants.MenuItemCurvature * (density / 3.0f));
+                DalbeTro.Common.Constants.MenuItemCurvature = Math.Floor(DalbeTro.Common.Constants.MenuItemCurvature * (density / 3.0f));
                 // Only when the default EditText has no left padding is the label padding changed.
                 if (editText.PaddingLeft == 0) {
                     // Converts bottom padding from pixels to density-independent units; for
                     // example 24 px at density 3.0 gives 8, so the label gets a vertical offset of
                     // -8.
                     var pBottom = (editText.PaddingBottom / density);
-                    Constants.SetLabelPadding(4.0f, (float)Math.Floor(-pBottom));
+                    DalbeTro.Common.Constants.SetLabelPadding(4.0f, (float)Math.Floor(-pBottom));
                 }
             }
 
@@ -224,8 +224,8 @@ namespace DalbeTro.Android
                     break;
             }
 
-            Constants.ReplyUrlHostName = replyHost;
-            Constants.AppTypeForAuthenticationDeepLink = appName2;
+            DalbeTro.Common.Constants.ReplyUrlHostName = replyHost;
+            DalbeTro.Common.Constants.AppTypeForAuthenticationDeepLink = appName2;
         }
     }
 }

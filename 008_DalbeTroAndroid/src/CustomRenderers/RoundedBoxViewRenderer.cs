@@ -32,7 +32,7 @@ namespace DalbeTro.Android.CustomRenderers
             if (!(Element is RoundedBoxView extendedBoxView))
                 return;
 
-            using (var baseRect = new Rect())
+            using (var baseRect = new global::Android.Graphics.Rect())
             {
                 GetDrawingRect(baseRect);
 

@@ -30,7 +30,7 @@ namespace DalbeTro.Android.CustomRenderers
             base.OnElementPropertyChanged(sender, e);
 
             // Check if the text ends with new lines
-            if (Control?.Text != null && Control.Text.EndsWith('\n'))
+            if (Control?.Text != null && Control.Text.EndsWith("\n"))
             {
                 // Remove the trailing new lines and update the control
                 Control.SetText(RemoveTrailingNewLines(Control.TextFormatted), global::Android.Widget.TextView.BufferType.Spannable);

@@ -18,7 +18,6 @@ namespace DalbeTro.Android.Services
     using Intent = global::Android.Content.Intent;
     using ActivityFlags = global::Android.Content.ActivityFlags;
     using Build = global::Android.OS.Build;
-    using PermissionStatus = FenraVel.Common.PCL.Contracts.Services.Notification.PermissionStatus;
     using GalaSoft.MvvmLight.Messaging;
 
     /// <summary>

@@ -278,7 +278,7 @@ namespace DalbeTro.Android.Services
                                                  , IList<FenraVel.Models.Setting.Family> families
                                                  , FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems activityType
                                                  , string runningMessage
-                                                 , string pausedMessage) where T : InProcessActivityBase<TA> where TA : FenraVel.Models.Base.BaseFamilyActivity
+                                                 , string pausedMessage) where T : InProcessActivityBase<TA> where TA : FenraVel.Contracts.Models.Activity.IFamilyActivity
         {
             var appSettings = FenraVel.Common.Services.GlobalSettings.AppSettings;
             var store = container.Resolve<IInProcessFamilyActivityStore<T, TA>>();
@@ -347,7 +347,7 @@ namespace DalbeTro.Android.Services
                                                     , Func<T, bool> pausedCountFunc
                                                     , FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems activityType
                                                     , string runningMessage
-                                                    , string pausedMessage) where T : InProcessActivityBase<TA> where TA : FenraVel.Models.Base.BaseUserActivity
+                                                    , string pausedMessage) where T : InProcessActivityBase<TA> where TA : FenraVel.Contracts.Models.Activity.IUserActivity
         {
             var store = container.Resolve<IInProcessUserActivityStore<T, TA>>();
             var inProcessItems = store.LoadAll() ?? new List<T>();

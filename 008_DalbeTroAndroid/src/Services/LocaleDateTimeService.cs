@@ -5,7 +5,6 @@ using Java.Text;
 using Java.Util;
 using FenraVel.Common.PCL.Common.Helpers;
 using FenraVel.Common.PCL.Contracts.Services.LocaleDateTime;
-using DalbeTro.Android.Helpers;
 
 namespace DalbeTro.Android.Services
 {
@@ -15,8 +14,8 @@ namespace DalbeTro.Android.Services
     /// </summary>
     public class LocaleDateTimeService : ILocaleDateTimeService
     {
-        private DateFormat _dateFormat;
-        private DateFormat _timeFormat;
+        private Java.Text.DateFormat _dateFormat;
+        private Java.Text.DateFormat _timeFormat;
         private readonly Context _applicationContext;
 
         public LocaleDateTimeService(Context applicationContext)

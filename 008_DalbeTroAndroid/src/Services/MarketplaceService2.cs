@@ -21,7 +21,6 @@ using Java.Math;
 using Java.Util;
 using Java.Text;
 using FenraVel.Contracts.Services.Marketplace;
-using FenraVel.Contracts.Services.Analytics;
 using FenraVel.Resx;
 using Android.BillingClient.Api;
 using Android.Runtime;
@@ -183,7 +182,7 @@ namespace DalbeTro.Android.Services
             {
                 _isServiceConnected = false;
                 _tcsConnectToBilling?.TrySetException(new MarketplaceServiceException($"Unable to connect. ResultCode: {result.ResponseCode} | Message: {result.DebugMessage}",
-                    Settings.Locale_PurchaseAddOns.AndroidMarketplace_UnableToConnect));
+                    FenraVel.Resx.Settings.Locale_PurchaseAddOns.AndroidMarketplace_UnableToConnect));
             }
             _tcsConnectToBilling = null;
         }

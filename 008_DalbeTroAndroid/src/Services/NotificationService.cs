@@ -185,6 +185,16 @@ namespace DalbeTro.Android.Services
                 response => { callback(response == FenraVel.Resx.Shared.Locale_Shared.OkButtonLabel); });
         }
 
+        public void DisplayDestructivePrompt(string caption, string message, string destructiveButtonLabel, string cancelButtonLabel, Action<string> callback)
+        {
+            DisplayMessageWithPrompt(caption, message, new[] { destructiveButtonLabel, cancelButtonLabel }, callback);
+        }
+
+        public Task<string> DisplayDestructivePromptAsync(string caption, string message, string destructiveButtonLabel, string cancelButtonLabel)
+        {
+            return DisplayMessageWithPromptAsync(caption, message, destructiveButtonLabel, cancelButtonLabel);
+        }
+
         public void DisplayToast(string message)
         {
             var baseView = _mainActivityFunc();

@@ -288,7 +288,7 @@ namespace DalbeTro.Android.CustomRenderers.AdBanner
 
                 // The null-conditional covers a reference removed on another thread since the
                 // check above.
-                _adMobAd?.NotifyOnError(message);
+                _adMobAd?.NotifyOnError(message, null);
             }
             catch (Exception ex)
             {

@@ -13,7 +13,7 @@ namespace DalbeTro.Android.CustomRenderers.AdBanner
     {
         private AdView _adView = null;
 
-        public FacebookAd(Context context, DalbeTro.Common.CustomControls.AdBanner adModel, Action<View> setViewAction) : base(context, adModel, setViewAction)
+        public FacebookAd(Context context, DalbeTro.Common.CustomControls.AdBanner adModel, Action<View, double> setViewAction) : base(context, adModel, setViewAction)
         {
         }
 
@@ -63,7 +63,7 @@ namespace DalbeTro.Android.CustomRenderers.AdBanner
 
         void _adView_Error(object sender, Xamarin.Facebook.Ads.ErrorEventArgs e)
         {
-            NotifyOnError(e.P1.ErrorMessage);
+            NotifyOnError(e.P1.ErrorMessage, null);
         }
 
         void AdViewAdLoaded(object sender, AdLoadedEventArgs e)

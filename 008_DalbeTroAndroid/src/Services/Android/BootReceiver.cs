@@ -41,11 +41,11 @@ namespace DalbeTro.Android.Services.Android
                 AnalyticsConfiguration.Initialize(deviceInfoService);
                 var telemetryService = new ApplicationInsightsTelemetryService(deviceInfoService);
 
-                var bootStrapper = new AndroidBootStrapper(applicationContext);
+                var bootStrapper = new AndroidBootStrapper(applicationContext, () => MainActivity.Current);
 
                 bootStrapper.Container.Register<IDispatcherService>(c => dispatcher).ReusedWithin(Funq.ReuseScope.Hierarchy);
                 bootStrapper.Container.Register<FenraVel.Common.PCL.Contracts.Services.Analytics.IAnalytics>(c => new DalbeTro.Services.AnalyticsService(bootStrapper.Container.Resolve<FenraVel.Common.PCL.Contracts.Services.Analytics.IFirebaseAnalyticsService>(), telemetryService)).ReusedWithin(Funq.ReuseScope.Hierarchy);
-                bootStrapper.Container.Register<IDeviceInfoService>(c => new DeviceInfoService(applicationContext)).ReusedWithin(Funq.ReuseScope.Hierarchy);
+                bootStrapper.Container.Register<IDeviceInfoService>(c => new DeviceInfoService(applicationContext, () => MainActivity.Current)).ReusedWithin(Funq.ReuseScope.Hierarchy);
 
                 // The file store is resolved before the settings store is registered, because the
                 // settings store factory captures it.

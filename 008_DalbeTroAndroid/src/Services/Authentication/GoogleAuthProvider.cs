@@ -1,6 +1,5 @@
 using Android.Gms.Auth.Api.SignIn;
 using GalaSoft.MvvmLight.Messaging;
-using FenraVel.Common.PCL.Common.Extensions;
 using FenraVel.Common.PCL.Contracts.Enums.Authentication;
 using FenraVel.Common.PCL.Contracts.Models.Authentication;
 using FenraVel.Common.PCL.Contracts.Services.Authentication;
