@@ -232,7 +232,7 @@ namespace DalbeTro.Android.Effects
 
             View.SetOutlineSpotShadowColor(androidColor);
 
-            if (elevation == ShadowElevation.SpotShadow)
+            if (elevation == ShadowElevation.Level1)
             {
                 View.SetElevation(8f);
             }

@@ -71,7 +71,7 @@ namespace DalbeTro.Android.Services
                         // Fire and forget: Update returns without waiting for this delay or the
                         // message, and an exception here is not observed.
                         await Task.Delay(4000).ConfigureAwait(false);
-                        Messenger.Default.Send(new ShowEnablePermissionMessage(PermissionRequestTypeEnum.AllowSchedulingAlarmsExact, true));
+                        Messenger.Default.Send(new ShowEnablePermissionMessage(PermissionRequestTypeEnum.ScheduleNotification, true));
                     });
                 }
             }

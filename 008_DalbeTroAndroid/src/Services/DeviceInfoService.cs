@@ -525,18 +525,18 @@ namespace DalbeTro.Android.Services
                         {
                             if (usbCharge2)
                             {
-                                return DevicePowerSource.USB;
+                                return DevicePowerSource.Usb;
                             }
                             else if (acCharge)
                             {
-                                return DevicePowerSource.AC;
+                                return DevicePowerSource.Ac;
                             }
                             else if (wirelessCharge)
                             {
                                 return DevicePowerSource.Wireless;
                             }
 
-                            return DevicePowerSource.Other;
+                            return DevicePowerSource.Unknown;
                         }
 
                         // Any plug value other than USB, AC or wireless, including the -1 default,
@@ -550,7 +550,7 @@ namespace DalbeTro.Android.Services
                 GlobalServices.Analytics.TrackError(exc, "Method", "DevicePowerSource", true);
             }
 
-            return DevicePowerSource.Other;
+            return DevicePowerSource.Unknown;
         }
 
         /// <summary>

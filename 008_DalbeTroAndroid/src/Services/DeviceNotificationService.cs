@@ -117,7 +117,7 @@ namespace DalbeTro.Android.Services
             {
                 // Only the general status bar type is shown here. Any other type does nothing and
                 // completes.
-                if (data.NotificationType == DeviceNotificationTypeEnum.GeneralStatusBarNotification)
+                if (data.NotificationType == DeviceNotificationTypeEnum.InProcessActivity)
                 {
                     string extraData = _serializer.Serialize(data);
 
@@ -213,7 +213,7 @@ namespace DalbeTro.Android.Services
                     var notificationChannelId = GetNotificationChannelForEventReminder(extendedDataItems.MenuItem, extendedDataItems.EventId, extendedDataItems.FamilyId, extendedDataItems.ChildId);
                     alarmIntent.PutExtra(CustomNotificationChannelIdKey, notificationChannelId);
                 }
-                else if (data.NotificationType == DeviceNotificationTypeEnum.PumpingStopReminder)
+                else if (data.NotificationType == DeviceNotificationTypeEnum.PumpingStopTimer)
                 {
                     // The pumping stop channel is created lazily. Recreating an existing channel
                     // is harmless, but it does not change settings the user has already altered.

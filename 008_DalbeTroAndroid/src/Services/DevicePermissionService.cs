@@ -44,7 +44,7 @@ namespace DalbeTro.Android.Services
         {
             switch (permissionType)
             {
-                case PermissionTypeEnum.Display:
+                case PermissionTypeEnum.DisplayNotification:
                     // Below API 33 there is no runtime notification permission to ask for, so the
                     // user can only be sent to settings.
                     if ((int)Build.VERSION.SdkInt < 33)
@@ -53,8 +53,8 @@ namespace DalbeTro.Android.Services
                     }
 
                     break;
-                case PermissionTypeEnum.Schedule:
-                case PermissionTypeEnum.Background:
+                case PermissionTypeEnum.ScheduleNotification:
+                case PermissionTypeEnum.BackgroundNotification:
                 default:
                     break;
             }
@@ -94,12 +94,12 @@ namespace DalbeTro.Android.Services
             var displayEnabled = await IsDisplayNotificationsEnabled();
             if (!displayEnabled)
             {
-                var canPromptInApp = await this.CanPromptInAppForPermission(PermissionTypeEnum.Display);
+                var canPromptInApp = await this.CanPromptInAppForPermission(PermissionTypeEnum.DisplayNotification);
                 if (canPromptInApp)
                 {
                     // Stored before the dialog is shown, so the next call opens settings even if
                     // the user leaves without answering.
-                    await this.SetWasPromptedFoPermissionToTrue(PermissionTypeEnum.Display);
+                    await this.SetWasPromptedFoPermissionToTrue(PermissionTypeEnum.DisplayNotification);
 
                     var tcs = new TaskCompletionSource<bool>();
 
@@ -227,10 +227,10 @@ namespace DalbeTro.Android.Services
         {
             switch (permissionType)
             {
-                case PermissionTypeEnum.Display:
+                case PermissionTypeEnum.DisplayNotification:
                     return WasPromptedForDisplayNotificationKey;
-                case PermissionTypeEnum.Schedule:
-                case PermissionTypeEnum.Background:
+                case PermissionTypeEnum.ScheduleNotification:
+                case PermissionTypeEnum.BackgroundNotification:
                 default:
                     return null;
             }

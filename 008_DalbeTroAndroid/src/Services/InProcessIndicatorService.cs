@@ -69,7 +69,7 @@ namespace DalbeTro.Android.Services
                                                                                                                                                        a.LeftBreastTimer.StateEnum == FenraVel.Models.Controls.Enums.TimerStateEnum.Paused,
                                                                                                                                                   a => a.RightBreastTimer.CurrentSessionLength + a.LeftBreastTimer.CurrentSessionLength,
                                                                                                                                                   helper, children,
-                                                                                                                                                  FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MenuBreastFeed,
+                                                                                                                                                  FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BreastFeeding,
                                                                                                                                                   Locale_InProcess.BreastFeeding_TimerRunning_NotificationMessage,
                                                                                                                                                   Locale_InProcess.BreastFeeding_TimerPaused_NotificationMessage).ConfigureAwait(false);
                                     await ProcessChildIPA<InProcessSleeping, FenraVel.Models.DailyActivity.Sleeping>(container,
@@ -84,7 +84,7 @@ namespace DalbeTro.Android.Services
                                                                                                                                                return a.SleepTimer.CurrentSessionLength;
                                                                                                                                            },
                                                                                                                                        helper, children,
-                                                                                                                                       FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MenuSleeping,
+                                                                                                                                       FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Sleeping,
                                                                                                                                        Locale_InProcess.Sleeping_TimerRunning_NotificationMessage,
                                                                                                                                        Locale_InProcess.Sleeping_TimerPaused_NotificationMessage).ConfigureAwait(false);
                                     await ProcessChildIPA<InProcessTummyTime, FenraVel.Models.DailyActivity.TummyTime>(container,
@@ -92,7 +92,7 @@ namespace DalbeTro.Android.Services
                                                                                                                                         a => a.SessionTimer.StateEnum == FenraVel.Models.Controls.Enums.TimerStateEnum.Paused,
                                                                                                                                         a => a.SessionTimer.CurrentSessionLength,
                                                                                                                                         helper, children,
-                                                                                                                                        FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MenuTummyTime,
+                                                                                                                                        FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.TummyTime,
                                                                                                                                         Locale_InProcess.TummyTime_TimerRunning_NotificationMessage,
                                                                                                                                         Locale_InProcess.TummyTime_TimerPaused_NotificationMessage).ConfigureAwait(false);
                                     await ProcessChildIPA<InProcessCrying, FenraVel.Models.DailyActivity.Crying>(container,
@@ -100,7 +100,7 @@ namespace DalbeTro.Android.Services
                                                                                                                                a => a.SessionTimer.StateEnum == FenraVel.Models.Controls.Enums.TimerStateEnum.Paused,
                                                                                                                                a => a.SessionTimer.CurrentSessionLength,
                                                                                                                                helper, children,
-                                                                                                                               FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MenuCrying,
+                                                                                                                               FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Crying,
                                                                                                                                Locale_InProcess.Crying_TimerRunning_NotificationMessage,
                                                                                                                                Locale_InProcess.Crying_TimerPaused_NotificationMessage).ConfigureAwait(false);
 
@@ -109,7 +109,7 @@ namespace DalbeTro.Android.Services
                                                                                             a => a.SessionTimer.StateEnum == FenraVel.Models.Controls.Enums.TimerStateEnum.Paused,
                                                                                             a => a.SessionTimer.CurrentSessionLength,
                                                                                             helper, children,
-                                                                                            FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MenuPlaytime,
+                                                                                            FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Playtime,
                                                                                             Locale_InProcess.Playtime_TimerRunning_NotificationMessage,
                                                                                             Locale_InProcess.Playtime_TimerPaused_NotificationMessage).ConfigureAwait(false);
                                     await ProcessChildIPA<InProcessOralCare, OralCare>(container,
@@ -117,7 +117,7 @@ namespace DalbeTro.Android.Services
                                                                                               a => a.SessionTimer.StateEnum == FenraVel.Models.Controls.Enums.TimerStateEnum.Paused,
                                                                                               a => a.SessionTimer.CurrentSessionLength,
                                                                                               helper, children,
-                                                                                              FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MenuOralCare,
+                                                                                              FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.OralCare,
                                                                                               Locale_InProcess.OralCare_TimerRunning_NotificationMessage,
                                                                                               Locale_InProcess.OralCare_TimerPaused_NotificationMessage).ConfigureAwait(false);
                                     await ProcessChildIPA<InProcessOutdoor, Outdoor>(container,
@@ -125,7 +125,7 @@ namespace DalbeTro.Android.Services
                                                                                           a => a.SessionTimer.StateEnum == FenraVel.Models.Controls.Enums.TimerStateEnum.Paused,
                                                                                           a => a.SessionTimer.CurrentSessionLength,
                                                                                           helper, children,
-                                                                                          FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MenuOutdoor,
+                                                                                          FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Outdoor,
                                                                                           Locale_InProcess.Outdoor_TimerRunning_NotificationMessage,
                                                                                           Locale_InProcess.Outdoor_TimerPaused_NotificationMessage).ConfigureAwait(false);
                                     await ProcessChildIPA<InProcessReading, Reading>(container,
@@ -133,7 +133,7 @@ namespace DalbeTro.Android.Services
                                                                                           a => a.SessionTimer.StateEnum == FenraVel.Models.Controls.Enums.TimerStateEnum.Paused,
                                                                                           a => a.SessionTimer.CurrentSessionLength,
                                                                                           helper, children,
-                                                                                          FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MenuReading,
+                                                                                          FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reading,
                                                                                           Locale_InProcess.Reading_TimerRunning_NotificationMessage,
                                                                                           Locale_InProcess.Reading_TimerPaused_NotificationMessage).ConfigureAwait(false);
 
@@ -151,14 +151,14 @@ namespace DalbeTro.Android.Services
                                                                                                                                                  // run one after the other and add up. For example,
                                                                                                                                                  // with left 10 min and right 12 min, dual gives 12
                                                                                                                                                  // and single gives 22.
-                                                                                                                                                 return timer.PumpingType == FenraVel.Models.Enums.PumpingTypeEnum.Dual 
+                                                                                                                                                 return timer.PumpingType == FenraVel.Models.Enums.PumpingTypeEnum.Both 
                                                                                                                                                             ? timer.LeftCurrentSessionLength > timer.RightCurrentSessionLength 
                                                                                                                                                                   ? timer.LeftCurrentSessionLength 
                                                                                                                                                                   : timer.RightCurrentSessionLength
                                                                                                                                                             : timer.LeftCurrentSessionLength + timer.RightCurrentSessionLength;
                                                                                                                                              },
                                                                                                                                          FenraVel.Common.Services.GlobalSettings.AppSettings.UserAccount.Families,
-                                                                                                                                         FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MenuPumping,
+                                                                                                                                         FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Pumping,
                                                                                                                                          Locale_InProcess.Pumping_TimerRunning_NotificationMessage,
                                                                                                                                          Locale_InProcess.Pumping_TimerPaused_NotificationMessage).ConfigureAwait(false);
                                 });
@@ -236,7 +236,7 @@ namespace DalbeTro.Android.Services
                     var pushData = new DeviceNotificationData
                                        {
                                            Key = notificationId,
-                                           NotificationType = FenraVel.Common.PCL.Contracts.Enums.DeviceNotificationTypeEnum.Recurring,
+                                           NotificationType = FenraVel.Common.PCL.Contracts.Enums.DeviceNotificationTypeEnum.InProcessActivity,
                                            ExtendedData = this._serializer.Serialize(notificationData)
                                        };
                     // The notification start time is the current time minus the elapsed session,
@@ -314,7 +314,7 @@ namespace DalbeTro.Android.Services
                         var pushData = new DeviceNotificationData
                                            {
                                                Key = key,
-                                               NotificationType = FenraVel.Common.PCL.Contracts.Enums.DeviceNotificationTypeEnum.Recurring,
+                                               NotificationType = FenraVel.Common.PCL.Contracts.Enums.DeviceNotificationTypeEnum.InProcessActivity,
                                                ExtendedData = this._serializer.Serialize(notificationData)
                                            };
                         await FenraVel.Common.Services.GlobalServices.DeviceNotificationService.GenerateNotificationAsync(nowTime - getSessionLength(item)
@@ -373,7 +373,7 @@ namespace DalbeTro.Android.Services
             var pushData = new DeviceNotificationData
                                {
                                    Key = key,
-                                   NotificationType = FenraVel.Common.PCL.Contracts.Enums.DeviceNotificationTypeEnum.Recurring,
+                                   NotificationType = FenraVel.Common.PCL.Contracts.Enums.DeviceNotificationTypeEnum.InProcessActivity,
                                    ExtendedData = this._serializer.Serialize(notificationData)
                                };
             // The start time comes from the first stored item's OccurredDate. The list is

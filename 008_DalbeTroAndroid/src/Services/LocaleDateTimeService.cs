@@ -36,7 +36,7 @@ namespace DalbeTro.Android.Services
         public string ConvertToDeviceShortDateFormat(DateTime inputDateTime)
         {
             long? androidDate = DateTimeHelpers.ConvertDateTimeToUnixTime(inputDateTime,
-                convertToMilliseconds:true);           
+                isDatarequiredInMilliSeconds:true);           
 
             // A null result means the date could not be converted, so an empty string is returned.
             if (!androidDate.HasValue)
@@ -55,7 +55,7 @@ namespace DalbeTro.Android.Services
         public string ConvertToDeviceTimeFormat(DateTime inputDateTime)
         {
             long? androidDate = DateTimeHelpers.ConvertDateTimeToUnixTime(inputDateTime,
-                convertToMilliseconds:true);           
+                isDatarequiredInMilliSeconds:true);           
 
             if (!androidDate.HasValue)
                 return string.Empty;

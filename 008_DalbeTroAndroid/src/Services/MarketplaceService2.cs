@@ -34,9 +34,9 @@ namespace DalbeTro.Android.Services
     public class MarketplaceService2 : Java.Lang.Object, IMarketplaceService, IRestorePreviousPurchases, IBillingClientStateListener, IPurchasesUpdatedListener, IAcknowledgePurchaseResponseListener
     {
         /// <summary>
-        /// Limits connection attempts to one every five seconds.
+        /// Runs connection attempts one at a time, with at most one more waiting.
         /// </summary>
-        private readonly FenraVel.Common.PCL.Common.Services.ThrottledRefreshTaskRunner _throttleRefreshTaskRunner = new FenraVel.Common.PCL.Common.Services.ThrottledRefreshTaskRunner(refreshIntervalInSeconds: 5);
+        private readonly FenraVel.Common.PCL.Common.Services.ThrottledRefreshTaskRunner _throttleRefreshTaskRunner = new FenraVel.Common.PCL.Common.Services.ThrottledRefreshTaskRunner(maxPendingQueueCount: 1);
 
         private readonly Func<MainActivity> _mainActivityFunc;
         private readonly BillingClient _billingClient;
@@ -71,14 +71,14 @@ namespace DalbeTro.Android.Services
 
             _productCodes = new ReadOnlyDictionary<string, AppPurchaseLevelEnum>(new Dictionary<string, AppPurchaseLevelEnum>
             {
-                { AllStatsStoreCode, AppPurchaseLevelEnum.AllStatsAccessEnabled },
-                { BabyCareStoreCode, AppPurchaseLevelEnum.BabyCareAccessEnabled },
-                { MilkBankStoreCode, AppPurchaseLevelEnum.MilkBankAccessEnabled },
-                { ExportStoreCode, AppPurchaseLevelEnum.DataExportEnabled },
-                { AdFreeStoreCode, AppPurchaseLevelEnum.AdFreeEnabled },
-                { HealthStoreCode, AppPurchaseLevelEnum.HealthStatsAccessEnabled },
-                { ProStoreCode, AppPurchaseLevelEnum.ProUpgrade },
-                { ProFamilyStoreCode, AppPurchaseLevelEnum.ProFamilyUpgrade },
+                { AllStatsStoreCode, AppPurchaseLevelEnum.AllStats },
+                { BabyCareStoreCode, AppPurchaseLevelEnum.BabyCare },
+                { MilkBankStoreCode, AppPurchaseLevelEnum.MilkBank },
+                { ExportStoreCode, AppPurchaseLevelEnum.Export },
+                { AdFreeStoreCode, AppPurchaseLevelEnum.AdFree },
+                { HealthStoreCode, AppPurchaseLevelEnum.Health },
+                { ProStoreCode, AppPurchaseLevelEnum.IAPPro },
+                { ProFamilyStoreCode, AppPurchaseLevelEnum.ProFamily },
             });
 
             // The listener passed here receives every purchase update, including ones that
@@ -761,7 +761,7 @@ namespace DalbeTro.Android.Services
         }
 
         /// <summary>
-        /// Returns None for ids that are not in the product table.
+        /// Returns Unknown for ids that are not in the product table.
         /// </summary>
         internal AppPurchaseLevelEnum GetPurchaseLevelForProductCode(string productId)
         {
@@ -769,7 +769,7 @@ namespace DalbeTro.Android.Services
             {
                 return _productCodes[productId];
             }
-            return AppPurchaseLevelEnum.None;
+            return AppPurchaseLevelEnum.Unknown;
         }
 
         /// <summary>

@@ -192,7 +192,7 @@ namespace DalbeTro.Android.Services
 
         public Task<string> DisplayDestructivePromptAsync(string caption, string message, string destructiveButtonLabel, string cancelButtonLabel)
         {
-            return DisplayMessageWithPromptAsync(caption, message, destructiveButtonLabel, cancelButtonLabel);
+            return DisplayMessageWithPromptAsync(caption, message, new[] { destructiveButtonLabel, cancelButtonLabel });
         }
 
         public void DisplayToast(string message)

@@ -10,5 +10,14 @@ namespace DalbeTro.Common.CustomControls
         Journal,
         Stats,
         StatsAndTrends,
+        // Ad unit shapes the Android ad providers pick their unit ids by.
+        Medium_Top,
+        Landscape_Bottom,
+        Large,
+        LargeAdaptive_Top,
+        MediumAdaptive_Top_Square,
+        Left,
+        Bottom,
+        Right,
     }
 }

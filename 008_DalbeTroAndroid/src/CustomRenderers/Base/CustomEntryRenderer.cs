@@ -45,7 +45,7 @@ namespace DalbeTro.Android.CustomRenderers.Base
             var entry = ((cEntry)this.Element);
             // Cap replaces the whole input type with word capitalization, so it takes priority
             // over a numeric keyboard.
-            if (entry.CustomKeyboardFlags == CustomKeyboardFlags.Cap)
+            if (entry.CustomKeyboardFlags == CustomKeyboardFlags.Name)
             {
                 this.Control.InputType = global::Android.Text.InputTypes.TextFlagCapWords;
             }

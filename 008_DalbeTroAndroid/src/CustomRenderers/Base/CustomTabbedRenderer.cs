@@ -60,12 +60,12 @@ namespace DalbeTro.Android.CustomRenderers.Base
         /// Primary colours from Blue through DarkBlue, plus Green, as hex strings; the badge turns
         /// green on these because a red badge is used otherwise.
         /// </summary>
-        static HashSet<string> NonRedBadgeColors => _nonRedBadgeColors ??= GlobalConstants.AvailableColors.Where(c => c.ColorEnum switch
+        static HashSet<string> NonRedBadgeColors => _nonRedBadgeColors ??= new HashSet<string>(GlobalConstants.AvailableColors.Where(c => c.ColorEnum switch
         {
-            var colorEnum when colorEnum >= ColorEnum.Blue && colorEnum <= ColorEnum.DarkBlue => true,
+            var colorEnum when colorEnum >= ColorEnum.Blue && colorEnum <= ColorEnum.DeepBlue => true,
             ColorEnum.Green => true,
             _ => false
-        }).Select(c => c.Color).ToHashSet();
+        }).Select(c => c.Color));
 
         protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.TabbedPage> e)
         {

@@ -44,12 +44,12 @@ namespace DalbeTro.Android.Services.Android
             AppOpenAdSettings adSettings = appSettings.AppOpenAdSettings;
 
             if (adSettings.AcceptedPrompt &&
-                !appSettings.DeviceInfo.AppPurchaseLevel.Has(AppPurchaseLevelEnum.IsAdsFree) &&
-                !appSettings.DeviceInfo.AppPurchaseLevel.Has(AppPurchaseLevelEnum.IsAppOwnerGold) &&
-                !appSettings.DeviceInfo.AppPurchaseLevel.Has(AppPurchaseLevelEnum.IsAppOwnerSilver)    &&
-                !GlobalSettings.AddOnFeatures.EffectivePurchaseLevel.Has(AppPurchaseLevelEnum.IsAdsFree) &&
-                !GlobalSettings.AddOnFeatures.EffectivePurchaseLevel.Has(AppPurchaseLevelEnum.IsAppOwnerGold) &&
-                !GlobalSettings.AddOnFeatures.EffectivePurchaseLevel.Has(AppPurchaseLevelEnum.IsAppOwnerSilver))
+                !appSettings.DeviceInfo.AppPurchaseLevel.Has(AppPurchaseLevelEnum.AdFree) &&
+                !appSettings.DeviceInfo.AppPurchaseLevel.Has(AppPurchaseLevelEnum.ProFamily) &&
+                !appSettings.DeviceInfo.AppPurchaseLevel.Has(AppPurchaseLevelEnum.IAPPro)    &&
+                !GlobalSettings.AddOnFeatures.EffectivePurchaseLevel.Has(AppPurchaseLevelEnum.AdFree) &&
+                !GlobalSettings.AddOnFeatures.EffectivePurchaseLevel.Has(AppPurchaseLevelEnum.ProFamily) &&
+                !GlobalSettings.AddOnFeatures.EffectivePurchaseLevel.Has(AppPurchaseLevelEnum.IAPPro))
             {
                 if (DateTime.Now > adSettings.NextDisplayAfter)
                 {

@@ -21,7 +21,7 @@ namespace DalbeTro.Android.Services.Data
             _serializer = serializer;
         }
 
-        private static string RootPath => global::Android.App.Application.Context.FilesDir.AbsolutePath;
+        private static string RootPath => global::Android.App.Application.Context.FilesDir.Path;
 
         public string GetFullFilePath(string relativePath)
         {

@@ -14,7 +14,7 @@ namespace DalbeTro.Android.Services.Data
     {
         public async Task<string> CopyImage(ImageLocationEnum sourceLocation, string sourcePath, string targetPath)
         {
-            var fullTargetPath = Path.Combine(global::Android.App.Application.Context.FilesDir.AbsolutePath, targetPath);
+            var fullTargetPath = Path.Combine(global::Android.App.Application.Context.FilesDir.Path, targetPath);
             Directory.CreateDirectory(Path.GetDirectoryName(fullTargetPath));
 
             using (var source = OpenSource(sourceLocation, sourcePath))
