@@ -1,0 +1,85 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using Android.BillingClient.Api;
+using Android.OS;
+using DalbeTro.Android;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DalbeTro.Tests.Android
+{
+    /// <summary>The stand-in device is one per process: tests that use it run one at a time.</summary>
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public class AndroidHostCollection
+    {
+        public const string Name = "Android host";
+    }
+
+    /// <summary>Does the host's part, as the example does: starts and stops MainActivity.</summary>
+    public static class AndroidHost
+    {
+        public static void UseFreshHome()
+        {
+            var home = Path.Combine(Path.GetTempPath(), "DalbeTroTests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("DALBETRO_HOME", home);
+            PlayStore.Clear();
+        }
+
+        public static MainActivity StartApp(bool freshHome = true)
+        {
+            if (freshHome)
+                UseFreshHome();
+            var activity = new MainActivity();
+            activity.PerformCreate(null);
+            activity.PerformStart();
+            activity.PerformResume();
+            Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(30));
+            return activity;
+        }
+
+        public static void Stop(MainActivity activity)
+        {
+            activity.PerformPause();
+            activity.PerformStop();
+            activity.PerformDestroy();
+            Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(30));
+        }
+
+        /// <summary>The page on screen once it has stayed the same for two seconds (at most a minute).</summary>
+        public static Page Settle(MainActivity activity)
+        {
+            var watch = Stopwatch.StartNew();
+            Page last = null;
+            var stableSince = TimeSpan.Zero;
+            while (watch.Elapsed < TimeSpan.FromMinutes(1))
+            {
+                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+                var current = Visible(activity.ShownPage);
+                if (current != last)
+                {
+                    last = current;
+                    stableSince = watch.Elapsed;
+                }
+                else if (current != null && watch.Elapsed - stableSince >= TimeSpan.FromSeconds(2))
+                {
+                    break;
+                }
+                Thread.Sleep(200);
+            }
+            return last;
+        }
+
+        private static Page Visible(Page page)
+        {
+            while (page is NavigationPage navigationPage && navigationPage.CurrentPage != null && navigationPage.CurrentPage != page)
+                page = navigationPage.CurrentPage;
+            var modal = page?.Navigation?.ModalStack?.LastOrDefault();
+            return modal != null && modal != page ? Visible(modal) : page;
+        }
+    }
+}
