@@ -202,17 +202,17 @@ namespace System.Data.Services.Client
                 AddLinkChange(links, changes, changeOf, link);
             }
             // A reference property set to an entity also relates the two (e.g. a new row pointing at
-            // another new row whose Id the service has yet to give).
+            // another new row whose Id the service has yet to give). The service keeps a relation as
+            // the row's <Navigation>Id field, whether or not the class has that property.
             foreach (var change in changes.Where(c => c.Kind != ChangeKind.Delete))
             {
                 var entity = changeOf.First(p => ReferenceEquals(p.Value, change)).Key;
                 foreach (var property in EntityModel.Properties(entity.GetType()).Where(EntityModel.IsReferenceNavigation))
                 {
                     var target = property.GetValue(entity, null);
-                    var fk = EntityModel.Property(entity.GetType(), property.Name + "Id");
-                    if (target != null && fk != null && fk.CanWrite)
+                    if (target != null)
                     {
-                        links.Add(new Link { From = RefOf(entity, changeOf), ForeignKey = fk.Name, To = RefOf(target, changeOf) });
+                        links.Add(new Link { From = RefOf(entity, changeOf), ForeignKey = property.Name + "Id", To = RefOf(target, changeOf) });
                     }
                 }
             }
@@ -259,6 +259,7 @@ namespace System.Data.Services.Client
             {
                 _pending.Clear();
                 _links.Clear();
+                RefreshCollections(changes, changeOf, results);
             }
 
             var response = new DataServiceResponse(responses) { IsBatchResponse = (options & SaveChangesOptions.Batch) != 0 };
@@ -267,6 +268,50 @@ namespace System.Data.Services.Client
                 throw new DataServiceRequestException("An error occurred while processing this request.", firstError, response);
             }
             return response;
+        }
+
+        /// <summary>
+        /// Brings the navigation collections of tracked entities in line with what was saved: a
+        /// deleted entity leaves them, an added one joins its owner's (the tracked entity its
+        /// &lt;Owner&gt;Id names), as the service's answer would show them.
+        /// </summary>
+        private void RefreshCollections(List<Change> changes, Dictionary<object, Change> changeOf, Dictionary<Change, ChangeResult> results)
+        {
+            var deleted = new HashSet<object>(changes.Where(c => c.Kind == ChangeKind.Delete)
+                .Select(c => changeOf.First(p => ReferenceEquals(p.Value, c)).Key), ReferenceComparer.Instance);
+            var added = changes.Where(c => c.Kind == ChangeKind.Add)
+                .Select(c => new { Entity = changeOf.First(p => ReferenceEquals(p.Value, c)).Key, Row = results[c].Row })
+                .ToList();
+            foreach (var owner in _entries.Keys.ToList())
+            {
+                var ownerId = EntityModel.IdOf(owner);
+                foreach (var property in EntityModel.Properties(owner.GetType()))
+                {
+                    var elementType = EntityModel.CollectionElementType(property.PropertyType);
+                    var collection = elementType == null ? null : property.GetValue(owner, null) as IList;
+                    if (collection == null)
+                    {
+                        continue;
+                    }
+                    foreach (var item in collection.Cast<object>().Where(deleted.Contains).ToList())
+                    {
+                        collection.Remove(item);
+                    }
+                    if (ownerId == null)
+                    {
+                        continue;
+                    }
+                    var foreignKey = owner.GetType().Name + "Id";
+                    foreach (var item in added.Where(a => a.Entity.GetType() == elementType
+                        && string.Equals((string)a.Row[foreignKey], ownerId, StringComparison.OrdinalIgnoreCase)))
+                    {
+                        if (!collection.Cast<object>().Any(o => ReferenceEquals(o, item.Entity)))
+                        {
+                            collection.Add(item.Entity);
+                        }
+                    }
+                }
+            }
         }
 
         internal Uri ResolveUri(string resourceName)
@@ -409,30 +454,26 @@ namespace System.Data.Services.Client
             var sourceType = link.Source.GetType();
             if (link.IsReference)
             {
-                var fk = EntityModel.Property(sourceType, link.Property + "Id");
-                if (fk == null || !_entries.ContainsKey(link.Source))
+                if (!_entries.ContainsKey(link.Source))
                 {
                     return;
                 }
                 EnsureChange(link.Source, changes, changeOf);
-                links.Add(new Link { From = RefOf(link.Source, changeOf), ForeignKey = fk.Name, To = link.Target == null ? null : RefOf(link.Target, changeOf) });
+                links.Add(new Link { From = RefOf(link.Source, changeOf), ForeignKey = link.Property + "Id", To = link.Target == null ? null : RefOf(link.Target, changeOf) });
                 return;
             }
             // A collection link is kept by the related row naming its owner: Target.<SourceType>Id,
             // or Target.<Nav>Id where Target's reference property Nav has the source's type.
+            // The service keeps that field whether or not the class has the property.
             var targetType = link.Target.GetType();
-            var foreignKey = EntityModel.Property(targetType, sourceType.Name + "Id");
-            if (foreignKey == null)
-            {
-                var back = EntityModel.Properties(targetType).FirstOrDefault(p => p.PropertyType == sourceType);
-                foreignKey = back == null ? null : EntityModel.Property(targetType, back.Name + "Id");
-            }
-            if (foreignKey == null || !_entries.ContainsKey(link.Target))
+            var back = EntityModel.Properties(targetType).FirstOrDefault(p => p.PropertyType == sourceType);
+            var foreignKey = EntityModel.Property(targetType, sourceType.Name + "Id") == null && back != null ? back.Name + "Id" : sourceType.Name + "Id";
+            if (!_entries.ContainsKey(link.Target))
             {
                 return;
             }
             EnsureChange(link.Target, changes, changeOf);
-            links.Add(new Link { From = RefOf(link.Target, changeOf), ForeignKey = foreignKey.Name, To = RefOf(link.Source, changeOf) });
+            links.Add(new Link { From = RefOf(link.Target, changeOf), ForeignKey = foreignKey, To = RefOf(link.Source, changeOf) });
         }
 
         /// <summary>A link changes the row that holds the foreign key: it goes out as an update if nothing else changed it.</summary>

@@ -54,9 +54,9 @@ namespace FenraVel.Models.Enums.Event
 		/// Every day of the week
 		/// </summary>
 		Daily = Sunday | Monday | Tuesday | Wednesday | Thursday | Friday | Saturday,
-		[EnumMemberAttribute]
-		Weekdays = 62,
-		[EnumMemberAttribute]
-		All = 127
+		/// <summary>
+		/// Monday to Friday
+		/// </summary>
+		Weekdays = Monday | Tuesday | Wednesday | Thursday | Friday
 	}
 }
