@@ -6,8 +6,6 @@ using Android.Content.PM;
 using Android.OS;
 using DalbeTro.Android.Services;
 using DalbeTro.Android.Services.Android;
-using DalbeTro.Services.ApplicationInsights;
-using FenraVel.Common.PCL.Contracts.Services.Analytics;
 using FenraVel.Common.PCL.Contracts.Services.Notification;
 using FenraVel.Common.PCL.Contracts.Services.Serializer;
 using FenraVel.Common.PCL.Models.Setting.Sharing;
@@ -50,16 +48,13 @@ namespace DalbeTro.Android
 
             var deviceInfoService = new DeviceInfoService(ApplicationContext, mainActivityFunc);
             AnalyticsConfiguration.Initialize(deviceInfoService);
-            RegisterActivityServices(deviceInfoService, mainActivityFunc);
+            RegisterActivityServices(mainActivityFunc);
             _androidBootStrapper.ConfigureContainerForApp(deviceInfoService);
 
-            // The shared registrations (stores, navigation, engines) come before the app, whose
-            // locator resolves them.
-            var commonBootStrapper = new CommonBootStrapper(_androidBootStrapper);
-            _androidBootStrapper.SetCommonBootStrapperReference(commonBootStrapper);
-            _androidBootStrapper.RegisterDataStores();
-
-            var app = new App(commonBootStrapper);
+            // The app builds the shared bootstrapper (common services and data stores) and then
+            // its view model locator, which resolves them.
+            var app = new App(_androidBootStrapper);
+            _androidBootStrapper.SetCommonBootStrapperReference(App.CommonBootStrapper);
             _androidBootStrapper.InitializeServices();
 
             AppOpenAdManager = new AppOpenAdManager(Application, mainActivityFunc);
@@ -73,13 +68,12 @@ namespace DalbeTro.Android
         /// <summary>
         /// The services the shared code resolves that need this activity or the app's main thread.
         /// </summary>
-        private void RegisterActivityServices(DeviceInfoService deviceInfoService, Func<MainActivity> mainActivityFunc)
+        private void RegisterActivityServices(Func<MainActivity> mainActivityFunc)
         {
             var container = _androidBootStrapper.Container;
-            var telemetryService = new ApplicationInsightsTelemetryService(deviceInfoService);
 
+            // IAnalytics comes with the shared bootstrapper the app builds.
             container.Register<IDispatcherService>(c => new DispatcherService()).ReusedWithin(Funq.ReuseScope.Hierarchy);
-            container.Register<IAnalytics>(c => new DalbeTro.Services.AnalyticsService(c.Resolve<IFirebaseAnalyticsService>(), telemetryService)).ReusedWithin(Funq.ReuseScope.Hierarchy);
             container.Register<INotificationService>(c => new NotificationService(mainActivityFunc)).ReusedWithin(Funq.ReuseScope.Hierarchy);
             container.Register<INotificationConfigService>(c => new NotificationConfigService(mainActivityFunc)).ReusedWithin(Funq.ReuseScope.Hierarchy);
         }

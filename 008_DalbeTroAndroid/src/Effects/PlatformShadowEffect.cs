@@ -126,7 +126,7 @@ namespace DalbeTro.Android.Effects
             }
 
             // No shadow is drawn in the dark theme, and one drawn earlier is not removed here.
-            if (ThemeManager.CurrentTheme == ThemeResources.ThemeEnum.Dark)
+            if (ThemeResources.ThemeManager.CurrentTheme == ThemeResources.ThemeEnum.Dark)
             {
                 return;
             }

@@ -222,7 +222,7 @@ namespace DalbeTro.Android.Services
             var confirmButton = dialog.GetButton((int)DialogButtonType.Positive);
             confirmButton.SetTextColor(colorConfirmButtonColor);
 
-            var greyColor = ThemeManager.CurrentTheme == DalbeTro.ThemeResources.ThemeEnum.Dark ? Color.LightGray : Color.Gray;
+            var greyColor = DalbeTro.ThemeResources.ThemeManager.CurrentTheme == DalbeTro.ThemeResources.ThemeEnum.Dark ? Color.LightGray : Color.Gray;
 
             var neutralButton = dialog.GetButton((int)DialogButtonType.Neutral);
             if (neutralButton != null)
