@@ -8,6 +8,10 @@ using Android.Content;
 using Android.OS;
 using DalbeTro.Android;
 using DalbeTro.Android.Models;
+using DalbeTro.Android.Services;
+using DalbeTro.Android.Services.Android;
+using FenraVel.Contracts.Services.Notification;
+using FenraVel.ViewModels;
 using FenraVel.Common.PCL.Contracts.Enums;
 using FenraVel.Common.PCL.Contracts.Services.FileStore;
 using FenraVel.Common.Services;
@@ -56,10 +60,13 @@ namespace DalbeTro.Tests.Android
         [Fact]
         public async Task ScheduledReminderIsPostedWhenItsAlarmIsDelivered()
         {
-            var activity = AndroidHost.StartApp();
-            var data = new DeviceNotificationData { Key = "reminder-feed", NotificationType = DeviceNotificationTypeEnum.PumpingStopTimer };
+            AndroidHost.UseFreshHome();
+            // The device has just started: the boot receiver builds the container as on a phone.
+            await PendingIntent.GetBroadcast(Application.Context, 0, new Intent(Application.Context, typeof(BootReceiver)), PendingIntentFlags.UpdateCurrent).SendAsync();
+            var notifications = ViewModelLocator.ContainerLocator.Container.Resolve<IDeviceNotificationService>();
+            var data = new DeviceNotificationData { Key = "reminder-pump", NotificationType = DeviceNotificationTypeEnum.PumpingStopTimer };
 
-            await GlobalServices.DeviceNotificationService.ScheduleNotificationAsync(DateTime.Now.AddMinutes(5), "Pumping", "Time to stop pumping", data);
+            await notifications.ScheduleNotificationAsync(DateTime.Now.AddMinutes(5), "Pumping", "Time to stop pumping", data);
             Assert.Equal(0, await HostDevice.AlarmManager.DeliverDueAlarmsAsync());
 
             Assert.Equal(1, await HostDevice.AlarmManager.DeliverDueAlarmsAsync(DateTimeOffset.Now.AddMinutes(6)));
@@ -68,25 +75,27 @@ namespace DalbeTro.Tests.Android
                                    .Single(n => n.Extras.GetString(Notification.ExtraTitle) == "Pumping");
             Assert.Equal("Time to stop pumping", posted.Extras.GetString(Notification.ExtraText));
             Assert.Equal("PumpingStopReminderNotificationChannelId", posted.ChannelId);
-            AndroidHost.Stop(activity);
         }
 
         [Fact]
         public async Task MarketplaceReportsOnlyTheStorePurchasesATestMade()
         {
-            var activity = AndroidHost.StartApp();
-            var service = GlobalServices.MarketplaceService;
+            AndroidHost.UseFreshHome();
+            // As MainActivity does before it configures the container.
+            Xamarin.Forms.Forms.Init(Application.Context, null);
+            var bootStrapper = new AndroidBootStrapper(Application.Context, () => MainActivity.Current);
+            bootStrapper.ConfigureContainerForApp(new DeviceInfoService(Application.Context, () => MainActivity.Current));
+            var marketplace = bootStrapper.Container.Resolve<IMarketplaceService>();
 
-            Assert.Empty(await service.GetAppStorePurchases());
+            Assert.Empty(await marketplace.GetAppStorePurchases());
 
             PlayStore.AddPurchase("pro");
             PlayStore.AddPurchase("not-a-product");
-            var purchases = await service.GetAppStorePurchases();
+            var purchases = await marketplace.GetAppStorePurchases();
 
             var purchase = Assert.Single(purchases);
             Assert.Equal(AppPurchaseLevelEnum.IAPPro, purchase.PurchaseLevel);
             Assert.Equal("pro", purchase.Sku);
-            AndroidHost.Stop(activity);
         }
     }
 }

@@ -1,4 +1,3 @@
-using DalbeTro.Pages.Settings.StartUp;
 using Xunit;
 
 namespace DalbeTro.Tests.Android
@@ -16,8 +15,8 @@ namespace DalbeTro.Tests.Android
             var page = AndroidHost.Settle(activity);
 
             Assert.NotNull(page);
-            Assert.Equal(typeof(WelcomePage).Namespace, page.GetType().Namespace);
-            Assert.IsNotType<MainPage>(page);
+            // The welcome and sign-in pages of the start flow.
+            Assert.Equal("DalbeTro.Pages.Settings.StartUp", page.GetType().Namespace);
             AndroidHost.Stop(activity);
         }
     }

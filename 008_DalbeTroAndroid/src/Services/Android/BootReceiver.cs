@@ -52,8 +52,8 @@ namespace DalbeTro.Android.Services.Android
                 var fileStore = bootStrapper.Container.Resolve<FenraVel.Common.PCL.Contracts.Services.FileStore.IFileStore>();
                 bootStrapper.Container.Register<FenraVel.Contracts.Services.Stores.ApplicationSettings.IApplicationSettingsStore>(c => new ApplicationSettingsStore(fileStore)).ReusedWithin(Funq.ReuseScope.Hierarchy);
 
-                var viewModelLocator = new ViewModelLocator(bootStrapper);
-                viewModelLocator.PostInit();
+                var viewModelLocator = new ViewModelLocator(bootStrapper, isCalledFromBootReceiver: true);
+                viewModelLocator.PostInit(isCalledFromBootReceiver: true);
 
                 containerLocator = ViewModelLocator.ContainerLocator;
             }
