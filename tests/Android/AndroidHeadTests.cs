@@ -61,8 +61,7 @@ namespace DalbeTro.Tests.Android
         public async Task ScheduledReminderIsPostedWhenItsAlarmIsDelivered()
         {
             AndroidHost.UseFreshHome();
-            // The device has just started: the boot receiver builds the container as on a phone.
-            await PendingIntent.GetBroadcast(Application.Context, 0, new Intent(Application.Context, typeof(BootReceiver)), PendingIntentFlags.UpdateCurrent).SendAsync();
+            await AndroidHost.BootAsync();
             var notifications = ViewModelLocator.ContainerLocator.Container.Resolve<IDeviceNotificationService>();
             var data = new DeviceNotificationData { Key = "reminder-pump", NotificationType = DeviceNotificationTypeEnum.PumpingStopTimer };
 
@@ -75,6 +74,30 @@ namespace DalbeTro.Tests.Android
                                    .Single(n => n.Extras.GetString(Notification.ExtraTitle) == "Pumping");
             Assert.Equal("Time to stop pumping", posted.Extras.GetString(Notification.ExtraText));
             Assert.Equal("PumpingStopReminderNotificationChannelId", posted.ChannelId);
+        }
+
+        [Fact]
+        public async Task TappingAReminderOpensTheAppShowingIt()
+        {
+            AndroidHost.UseFreshHome();
+            await AndroidHost.BootAsync();
+            var notifications = ViewModelLocator.ContainerLocator.Container.Resolve<IDeviceNotificationService>();
+            var data = new DeviceNotificationData { Key = "reminder-bottle", NotificationType = DeviceNotificationTypeEnum.PumpingStopTimer };
+            await notifications.ScheduleNotificationAsync(DateTime.Now.AddMinutes(-1), "Bottle", "Time for a bottle", data);
+            await HostDevice.AlarmManager.DeliverDueAlarmsAsync();
+            var posted = HostDevice.NotificationManager.GetActiveNotifications()
+                                   .Select(n => n.Notification)
+                                   .Single(n => n.Extras.GetString(Notification.ExtraTitle) == "Bottle");
+
+            // Android starts the activity with the notification's intent.
+            var activity = new MainActivity { Intent = posted.ContentIntent.Intent };
+            activity.PerformCreate(null);
+            Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(30));
+
+            var dialog = HostDevice.ShownDialogs.OfType<AndroidX.AppCompat.App.AlertDialog>().Last();
+            Assert.Equal("Bottle", dialog.Title);
+            Assert.Equal("Time for a bottle", dialog.Message);
+            activity.PerformDestroy();
         }
 
         [Fact]

@@ -30,6 +30,13 @@ namespace DalbeTro.Tests.Android
             PlayStore.Clear();
         }
 
+        /// <summary>The device has just started: the boot receiver builds the container as on a phone.</summary>
+        public static System.Threading.Tasks.Task BootAsync()
+        {
+            var boot = new global::Android.Content.Intent(global::Android.App.Application.Context, typeof(DalbeTro.Android.Services.Android.BootReceiver));
+            return PendingIntent.GetBroadcast(global::Android.App.Application.Context, 0, boot, PendingIntentFlags.UpdateCurrent).SendAsync();
+        }
+
         public static MainActivity StartApp(bool freshHome = true)
         {
             if (freshHome)
