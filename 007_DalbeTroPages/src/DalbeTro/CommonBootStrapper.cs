@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using DalbeTro.Services;
-using DalbeTro.Services.ApplicationInsights;
 using DalbeTro.Services.Data;
 using DalbeTro.Services.Data.Activity;
 using DalbeTro.Services.Data.ApplicationSettings;
@@ -33,6 +32,7 @@ using FenraVel.Common.PCL.ViewModels.DemoStores;
 using FenraVel.Common.PCL.ViewModels.Reporting.Data;
 using FenraVel.Common.PCL.ViewModels.Reporting.Service;
 using FenraVel.Common.PCL.ViewModels.Settings.Marketing;
+using FenraVel.Common.Services;
 using FenraVel.Contracts.Models.Activity;
 using FenraVel.Contracts.Models.InProcessActivity;
 using FenraVel.Contracts.Models.ReferenceData;
@@ -68,13 +68,20 @@ namespace DalbeTro
 {
     /// <summary>
     /// Registers the services and data stores every platform shares, in the container the platform
-    /// bootstrapper built. Stores are registered in the shape their callers resolve them: child
-    /// activity stores with the ChildActivityStoreSettings naming the child, family stores with the
-    /// family id, everything else without an argument. A store that takes an argument is built anew
-    /// for each resolve; the others are built once.
+    /// bootstrapper built. Stores are registered in the shapes their callers resolve them: child
+    /// activity stores with the ChildActivityStoreSettings naming the child or without (the selected
+    /// child), family stores with the family id or without (the selected family), everything else
+    /// without an argument. A store that takes an argument is built anew
+    /// for each resolve; the others are built once. IAnalytics is the platform's to register, since
+    /// only the platform holds the telemetry keys it is set up with (AnalyticsConfigurationShared).
     /// </summary>
     public class CommonBootStrapper
     {
+        /// <summary>
+        /// Icons and images are resources of this assembly (placeholders under Images/).
+        /// </summary>
+        private const string IconResourceRoot = "DalbeTro.Images.Icons.";
+
         private readonly IContainerLocator _platformContainerLocator;
 
         public Container Container { get; }
@@ -84,6 +91,7 @@ namespace DalbeTro
             _platformContainerLocator = platformContainerLocator;
             Container = platformContainerLocator.Container;
 
+            AssignImagePaths();
             RegisterCommonServices();
 
             // The locator reads the application settings and the purchase store as soon as it is
@@ -91,10 +99,86 @@ namespace DalbeTro
             RegisterDataStores();
         }
 
+        /// <summary>
+        /// The resource names the pages load icons and images from.
+        /// </summary>
+        private static void AssignImagePaths()
+        {
+            GlobalConstants.IconPaths.Notes = IconResourceRoot + "Common.Notes.png";
+            GlobalConstants.IconPaths.NotesLight = IconResourceRoot + "Common.NotesLight.png";
+            GlobalConstants.IconPaths.Favorites = IconResourceRoot + "Common.Favorites.png";
+            GlobalConstants.IconPaths.AlarmClock = IconResourceRoot + "Common.AlarmClock.png";
+            GlobalConstants.IconPaths.PopupCloseButton = IconResourceRoot + "Common.PopupCloseButton.png";
+            GlobalConstants.IconPaths.PopupCloseButtonGrey = IconResourceRoot + "Common.PopupCloseButtonGrey.png";
+            GlobalConstants.IconPaths.Info = IconResourceRoot + "Common.Info.png";
+            GlobalConstants.IconPaths.Authentication.Facebook = IconResourceRoot + "Authentication.Facebook.png";
+            GlobalConstants.IconPaths.Authentication.Google = IconResourceRoot + "Authentication.Google.png";
+            GlobalConstants.IconPaths.Authentication.Apple = IconResourceRoot + "Authentication.Apple.png";
+            GlobalConstants.IconPaths.BabyCare.AllBabyCare = IconResourceRoot + "BabyCare.AllBabyCare.png";
+            GlobalConstants.IconPaths.BabyCare.BathTime = IconResourceRoot + "BabyCare.BathTime.png";
+            GlobalConstants.IconPaths.BabyCare.Massage = IconResourceRoot + "BabyCare.Massage.png";
+            GlobalConstants.IconPaths.BabyCare.NailClipping = IconResourceRoot + "BabyCare.NailClipping.png";
+            GlobalConstants.IconPaths.BabyCare.Playtime = IconResourceRoot + "BabyCare.Playtime.png";
+            GlobalConstants.IconPaths.BabyCare.OralCare = IconResourceRoot + "BabyCare.OralCare.png";
+            GlobalConstants.IconPaths.BabyCare.Outdoor = IconResourceRoot + "BabyCare.Outdoor.png";
+            GlobalConstants.IconPaths.BabyCare.Reading = IconResourceRoot + "BabyCare.Reading.png";
+            GlobalConstants.IconPaths.DailyActivities.AllFeedings = IconResourceRoot + "DailyActivities.AllFeedings.png";
+            GlobalConstants.IconPaths.DailyActivities.BottleFeeding = IconResourceRoot + "DailyActivities.BottleFeeding.png";
+            GlobalConstants.IconPaths.DailyActivities.SolidFoodFeeding = IconResourceRoot + "DailyActivities.SolidFoodFeeding.png";
+            GlobalConstants.IconPaths.DailyActivities.DiaperChange = IconResourceRoot + "DailyActivities.DiaperChange.png";
+            GlobalConstants.IconPaths.DailyActivities.BreastFeeding = IconResourceRoot + "DailyActivities.BreastFeeding.png";
+            GlobalConstants.IconPaths.DailyActivities.Pumping = IconResourceRoot + "DailyActivities.Pumping.png";
+            GlobalConstants.IconPaths.DailyActivities.Sleeping = IconResourceRoot + "DailyActivities.Sleeping.png";
+            GlobalConstants.IconPaths.DailyActivities.TummyTime = IconResourceRoot + "DailyActivities.TummyTime.png";
+            GlobalConstants.IconPaths.DailyActivities.Crying = IconResourceRoot + "DailyActivities.Crying.png";
+            GlobalConstants.IconPaths.Health.AllHealth = IconResourceRoot + "Health.AllHealth.png";
+            GlobalConstants.IconPaths.Health.DoctorVisit = IconResourceRoot + "Health.DoctorVisit.png";
+            GlobalConstants.IconPaths.Health.Illness = IconResourceRoot + "Health.Illness.png";
+            GlobalConstants.IconPaths.Health.Allergy = IconResourceRoot + "Health.Allergy.png";
+            GlobalConstants.IconPaths.Health.MedicineCabinet = IconResourceRoot + "Health.MedicineCabinet.png";
+            GlobalConstants.IconPaths.Health.Condition = IconResourceRoot + "Health.Condition.png";
+            GlobalConstants.IconPaths.Health.Thermometer = IconResourceRoot + "Health.Thermometer.png";
+            GlobalConstants.IconPaths.Health.Medicine = IconResourceRoot + "Health.Medicine.png";
+            GlobalConstants.IconPaths.Health.Milestone = IconResourceRoot + "Health.Milestone.png";
+            GlobalConstants.IconPaths.Health.Supplement = IconResourceRoot + "Health.Supplement.png";
+            GlobalConstants.IconPaths.Marketing.UpgradeToPro = IconResourceRoot + "Marketing.UpgradeToPro.png";
+            GlobalConstants.IconPaths.Marketing.TrialExpired = IconResourceRoot + "Marketing.TrialExpired.png";
+            GlobalConstants.IconPaths.Marketing.HandWithHeart = IconResourceRoot + "Marketing.HandWithHeart.png";
+            GlobalConstants.IconPaths.Marketing.StorkWithBaby = IconResourceRoot + "Marketing.StorkWithBaby.png";
+            GlobalConstants.IconPaths.Marketing.Feedback = IconResourceRoot + "Marketing.Feedback.png";
+            GlobalConstants.IconPaths.Marketing.UpgradeLock = IconResourceRoot + "Marketing.UpgradeLock.png";
+            GlobalConstants.IconPaths.Marketing.Award = IconResourceRoot + "Marketing.Award.png";
+            GlobalConstants.IconPaths.Marketing.ThumbUpWithHeart = IconResourceRoot + "Marketing.ThumbUpWithHeart.png";
+            GlobalConstants.IconPaths.Marketing.SmilingSun = IconResourceRoot + "Marketing.SmilingSun.png";
+            GlobalConstants.IconPaths.Marketing.SmileyWithHeartsInColors = IconResourceRoot + "Marketing.SmileyWithHeartsInColors.png";
+            GlobalConstants.IconPaths.Marketing.Faq = IconResourceRoot + "Marketing.Faq.png";
+            GlobalConstants.IconPaths.Marketing.TapIndicator = IconResourceRoot + "Marketing.TapIndicator.png";
+            GlobalConstants.IconPaths.Marketing.Blog = IconResourceRoot + "Marketing.Blog.png";
+            GlobalConstants.IconPaths.Marketing.LiveEvent = IconResourceRoot + "Marketing.LiveEvent.png";
+            GlobalConstants.IconPaths.Marketing.Logo = IconResourceRoot + "Marketing.Logo.png";
+            GlobalConstants.IconPaths.Reporting.AllReporting = IconResourceRoot + "Reporting.AllReporting.png";
+            GlobalConstants.IconPaths.Reporting.ActivitySummary = IconResourceRoot + "Reporting.ActivitySummary.png";
+            GlobalConstants.IconPaths.Reporting.ActivityDetail = IconResourceRoot + "Reporting.ActivityDetail.png";
+            GlobalConstants.IconPaths.Reporting.Growth = IconResourceRoot + "Reporting.Growth.png";
+            GlobalConstants.IconPaths.Reporting.Vaccines = IconResourceRoot + "Reporting.Vaccines.png";
+            GlobalConstants.IconPaths.Reporting.MilestoneReport = IconResourceRoot + "Reporting.MilestoneReport.png";
+            GlobalConstants.IconPaths.Reporting.PediatricianReport = IconResourceRoot + "Reporting.PediatricianReport.png";
+            GlobalConstants.IconPaths.Reporting.StatsAndTrends = IconResourceRoot + "Reporting.StatsAndTrends.png";
+            GlobalConstants.IconPaths.Reporting.Export = IconResourceRoot + "Reporting.Export.png";
+            GlobalConstants.IconPaths.Settings.Learn = IconResourceRoot + "Settings.Learn.png";
+            GlobalConstants.IconPaths.Settings.MilkBank = IconResourceRoot + "Settings.MilkBank.png";
+            GlobalConstants.IconPaths.Settings.ManageSharing = IconResourceRoot + "Settings.ManageSharing.png";
+            GlobalConstants.IconPaths.Settings.EventReminder = IconResourceRoot + "Settings.EventReminder.png";
+            GlobalConstants.IconPaths.Settings.EventReminderInactive = IconResourceRoot + "Settings.EventReminderInactive.png";
+            GlobalConstants.IconPaths.Settings.EventReminderActive = IconResourceRoot + "Settings.EventReminderActive.png";
+            GlobalConstants.IconPaths.TabIcons.Favorites = IconResourceRoot + "TabIcons.Favorites.png";
+
+            GlobalConstants.Images.DalbeTroLogo = "DalbeTro.Images.DalbeTroLogo.png";
+        }
+
         private void RegisterCommonServices()
         {
             Container.Register<INavigationService>(c => new NavigationService()).ReusedWithin(ReuseScope.Hierarchy);
-            Container.Register<IAnalytics>(c => new AnalyticsService(c.Resolve<IFirebaseAnalyticsService>(), new ApplicationInsightsTelemetryService(c.Resolve<IDeviceInfoService>()))).ReusedWithin(ReuseScope.Hierarchy);
             Container.Register<IPopupNotificationService>(c => new PopupNotificationService()).ReusedWithin(ReuseScope.Hierarchy);
             Container.Register<IRegistrationEngine>(c => new Registration(c.Resolve<IRegistrationService>())).ReusedWithin(ReuseScope.Hierarchy);
             Container.Register<IPurchaseLevelManager>(c => new PurchaseLevelManager(c.Resolve<IMarketplaceService>(), c.Resolve<IEntityStore<PurchaseDetail>>(), c.Resolve<IRegistrationEngine>())).ReusedWithin(ReuseScope.Hierarchy);
@@ -256,14 +340,28 @@ namespace DalbeTro
             RegisterReferenceDataStores(true);
         }
 
+        /// <summary>
+        /// Resolved without settings, the store is for the child selected at that moment.
+        /// </summary>
         private void RegisterChildActivityStore<T>() where T : IChildActivity
         {
             Container.Register<IChildActivityStore<T>, ChildActivityStoreSettings>((c, settings) => new ChildActivityStore<T>(typeof(T).Name, settings, c.Resolve<IFileStore>())).ReusedWithin(ReuseScope.None);
+            Container.Register<IChildActivityStore<T>>(c => new ChildActivityStore<T>(typeof(T).Name, GetSelectedChildActivityStoreSettings(), c.Resolve<IFileStore>())).ReusedWithin(ReuseScope.None);
         }
 
+        /// <summary>
+        /// Resolved without a family id, the store follows the selected family (an empty id).
+        /// </summary>
         private void RegisterFamilyActivityStore<T>() where T : IFamilyActivity
         {
             Container.Register<IFamilyActivityStore<T>, Guid>((c, familyId) => new FamilyActivityStore<T>(typeof(T).Name, familyId, c.Resolve<IFileStore>())).ReusedWithin(ReuseScope.None);
+            Container.Register<IFamilyActivityStore<T>>(c => new FamilyActivityStore<T>(typeof(T).Name, Guid.Empty, c.Resolve<IFileStore>())).ReusedWithin(ReuseScope.None);
+        }
+
+        private static ChildActivityStoreSettings GetSelectedChildActivityStoreSettings()
+        {
+            var child = GlobalSettings.AppSettings.SelectedChild;
+            return new ChildActivityStoreSettings(child.ChildId, child.FamilyId);
         }
 
         private void RegisterInProcessChildActivityStore<T, TB>() where T : IInProcessActivity<TB> where TB : IChildActivity
@@ -284,12 +382,14 @@ namespace DalbeTro
         {
             var store = new DemoChildActivityStore<T>();
             Container.Register<IChildActivityStore<T>, ChildActivityStoreSettings>((c, settings) => store).ReusedWithin(ReuseScope.None);
+            Container.Register<IChildActivityStore<T>>(c => store).ReusedWithin(ReuseScope.None);
         }
 
         private void RegisterDemoFamilyActivityStore<T>() where T : IFamilyActivity
         {
             var store = new DemoFamilyActivityStore<T>();
             Container.Register<IFamilyActivityStore<T>, Guid>((c, familyId) => store).ReusedWithin(ReuseScope.None);
+            Container.Register<IFamilyActivityStore<T>>(c => store).ReusedWithin(ReuseScope.None);
         }
 
         private void RegisterDemoInProcessChildActivityStore<T, TB>() where T : IInProcessActivity<TB> where TB : IChildActivity
