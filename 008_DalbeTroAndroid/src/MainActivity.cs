@@ -6,6 +6,8 @@ using Android.Content.PM;
 using Android.OS;
 using DalbeTro.Android.Services;
 using DalbeTro.Android.Services.Android;
+using DalbeTro.Services.ApplicationInsights;
+using FenraVel.Common.PCL.Contracts.Services.Analytics;
 using FenraVel.Common.PCL.Contracts.Services.Notification;
 using FenraVel.Common.PCL.Contracts.Services.Serializer;
 using FenraVel.Common.PCL.Models.Setting.Sharing;
@@ -48,7 +50,7 @@ namespace DalbeTro.Android
 
             var deviceInfoService = new DeviceInfoService(ApplicationContext, mainActivityFunc);
             AnalyticsConfiguration.Initialize(deviceInfoService);
-            RegisterActivityServices(mainActivityFunc);
+            RegisterActivityServices(deviceInfoService, mainActivityFunc);
             _androidBootStrapper.ConfigureContainerForApp(deviceInfoService);
 
             // The app builds the shared bootstrapper (common services and data stores) and then
@@ -68,12 +70,13 @@ namespace DalbeTro.Android
         /// <summary>
         /// The services the shared code resolves that need this activity or the app's main thread.
         /// </summary>
-        private void RegisterActivityServices(Func<MainActivity> mainActivityFunc)
+        private void RegisterActivityServices(DeviceInfoService deviceInfoService, Func<MainActivity> mainActivityFunc)
         {
             var container = _androidBootStrapper.Container;
+            var telemetryService = new ApplicationInsightsTelemetryService(deviceInfoService);
 
-            // IAnalytics comes with the shared bootstrapper the app builds.
             container.Register<IDispatcherService>(c => new DispatcherService()).ReusedWithin(Funq.ReuseScope.Hierarchy);
+            container.Register<IAnalytics>(c => new DalbeTro.Services.AnalyticsService(c.Resolve<IFirebaseAnalyticsService>(), telemetryService)).ReusedWithin(Funq.ReuseScope.Hierarchy);
             container.Register<INotificationService>(c => new NotificationService(mainActivityFunc)).ReusedWithin(Funq.ReuseScope.Hierarchy);
             container.Register<INotificationConfigService>(c => new NotificationConfigService(mainActivityFunc)).ReusedWithin(Funq.ReuseScope.Hierarchy);
         }
