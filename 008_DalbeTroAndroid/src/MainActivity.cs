@@ -117,7 +117,7 @@ namespace DalbeTro.Android
 
         /// <summary>
         /// A tapped notification shows its reminder in full; a family-sharing link hands its
-        /// invite to the main view model.
+        /// invite to the start flow and the main view model.
         /// </summary>
         private void ProcessIntent(Intent intent)
         {
@@ -134,6 +134,9 @@ namespace DalbeTro.Android
             var linkInvite = ReadLinkInvite(intent.Data?.ToString());
             if (linkInvite != null)
             {
+                // The welcome flow shows the invite kept on the locator; a main page already up
+                // takes it from the message.
+                App.Locator.LinkInvite = linkInvite;
                 Messenger.Default.Send(new LinkInviteReceivedMessage(linkInvite));
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -13,7 +14,9 @@ using DalbeTro.Android.Services.Android;
 using FenraVel.Contracts.Services.Notification;
 using FenraVel.ViewModels;
 using FenraVel.Common.PCL.Contracts.Enums;
+using FenraVel.Common.PCL.Contracts.Services.DeepLinking;
 using FenraVel.Common.PCL.Contracts.Services.FileStore;
+using FenraVel.Common.PCL.Models.Setting.Sharing;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Enums;
 using FenraVel.Contracts.Services.Marketplace;
@@ -97,6 +100,26 @@ namespace DalbeTro.Tests.Android
             var dialog = HostDevice.ShownDialogs.OfType<AndroidX.AppCompat.App.AlertDialog>().Last();
             Assert.Equal("Bottle", dialog.Title);
             Assert.Equal("Time for a bottle", dialog.Message);
+            activity.PerformDestroy();
+        }
+
+        [Fact]
+        public async Task AnInviteLinkOpensTheAppWithTheInvite()
+        {
+            AndroidHost.UseFreshHome();
+            var inviter = new MainActivity();
+            inviter.PerformCreate(null);
+            var deepLinks = App.CommonBootStrapper.Container.Resolve<IDeepLinkingService>();
+            var invite = new LinkInvite { OwnerOfFamily = "Dana", InviteeName = "Grandma", InviteCode = "K7Q2" };
+            var link = await deepLinks.CreateDeepLink(new Dictionary<string, object> { { "Invite", invite } });
+            inviter.PerformDestroy();
+
+            // Android starts the activity with the link the invitee tapped.
+            var activity = new MainActivity { Intent = new Intent(Intent.ActionView, global::Android.Net.Uri.Parse(link)) };
+            activity.PerformCreate(null);
+
+            Assert.Equal("Dana", App.Locator.LinkInvite.OwnerOfFamily);
+            Assert.Equal("K7Q2", App.Locator.LinkInvite.InviteCode);
             activity.PerformDestroy();
         }
 
