@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -59,7 +58,12 @@ namespace DalbeTro.Android
             _androidBootStrapper.SetCommonBootStrapperReference(App.CommonBootStrapper);
             _androidBootStrapper.InitializeServices();
 
-            AppOpenAdManager = new AppOpenAdManager(Application, mainActivityFunc);
+            // One manager for the process: an activity created again (rotation, a tapped
+            // notification) keeps it rather than registering its callbacks twice.
+            if (AppOpenAdManager == null)
+            {
+                AppOpenAdManager = new AppOpenAdManager(Application, mainActivityFunc);
+            }
 
             LoadApplication(app);
             _isAppLoaded = true;
