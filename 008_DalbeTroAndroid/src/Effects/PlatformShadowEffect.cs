@@ -126,7 +126,7 @@ namespace DalbeTro.Android.Effects
             }
 
             // No shadow is drawn in the dark theme, and one drawn earlier is not removed here.
-            if (ThemeManager.CurrentTheme == ThemeResources.ThemeEnum.Dark)
+            if (ThemeResources.ThemeManager.CurrentTheme == ThemeResources.ThemeEnum.Dark)
             {
                 return;
             }
@@ -232,7 +232,7 @@ namespace DalbeTro.Android.Effects
 
             View.SetOutlineSpotShadowColor(androidColor);
 
-            if (elevation == ShadowElevation.SpotShadow)
+            if (elevation == ShadowElevation.Level1)
             {
                 View.SetElevation(8f);
             }

@@ -5,7 +5,6 @@ using Java.Text;
 using Java.Util;
 using FenraVel.Common.PCL.Common.Helpers;
 using FenraVel.Common.PCL.Contracts.Services.LocaleDateTime;
-using DalbeTro.Android.Helpers;
 
 namespace DalbeTro.Android.Services
 {
@@ -15,8 +14,8 @@ namespace DalbeTro.Android.Services
     /// </summary>
     public class LocaleDateTimeService : ILocaleDateTimeService
     {
-        private DateFormat _dateFormat;
-        private DateFormat _timeFormat;
+        private Java.Text.DateFormat _dateFormat;
+        private Java.Text.DateFormat _timeFormat;
         private readonly Context _applicationContext;
 
         public LocaleDateTimeService(Context applicationContext)
@@ -37,7 +36,7 @@ namespace DalbeTro.Android.Services
         public string ConvertToDeviceShortDateFormat(DateTime inputDateTime)
         {
             long? androidDate = DateTimeHelpers.ConvertDateTimeToUnixTime(inputDateTime,
-                convertToMilliseconds:true);           
+                isDatarequiredInMilliSeconds:true);           
 
             // A null result means the date could not be converted, so an empty string is returned.
             if (!androidDate.HasValue)
@@ -56,7 +55,7 @@ namespace DalbeTro.Android.Services
         public string ConvertToDeviceTimeFormat(DateTime inputDateTime)
         {
             long? androidDate = DateTimeHelpers.ConvertDateTimeToUnixTime(inputDateTime,
-                convertToMilliseconds:true);           
+                isDatarequiredInMilliSeconds:true);           
 
             if (!androidDate.HasValue)
                 return string.Empty;

@@ -7,14 +7,12 @@ using Xamarin.Forms.Platform.Android;
 using App = Xamarin.Forms.Application;
 using Android.Text;
 using Exception = System.Exception;
-using FenraVel.Common.CustomControls.Base;
 using DalbeTro.Common.CustomControls.Base;
 using FenraVel.Common.Services;
 using Android.OS;
 using Java.Util;
 using Java.Lang;
 using Class = Java.Lang.Class;
-using FenraVel.Common.CustomControls.Views.Base;
 using FenraVel.Common.PCL.Contracts;
 using Android.Graphics;
 using Android.Util;
@@ -47,7 +45,7 @@ namespace DalbeTro.Android.CustomRenderers.Base
             var entry = ((cEntry)this.Element);
             // Cap replaces the whole input type with word capitalization, so it takes priority
             // over a numeric keyboard.
-            if (entry.CustomKeyboardFlags == CustomKeyboardFlags.Cap)
+            if (entry.CustomKeyboardFlags == CustomKeyboardFlags.Name)
             {
                 this.Control.InputType = global::Android.Text.InputTypes.TextFlagCapWords;
             }
