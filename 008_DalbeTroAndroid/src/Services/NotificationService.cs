@@ -185,6 +185,16 @@ namespace DalbeTro.Android.Services
                 response => { callback(response == FenraVel.Resx.Shared.Locale_Shared.OkButtonLabel); });
         }
 
+        public void DisplayDestructivePrompt(string caption, string message, string destructiveButtonLabel, string cancelButtonLabel, Action<string> callback)
+        {
+            DisplayMessageWithPrompt(caption, message, new[] { destructiveButtonLabel, cancelButtonLabel }, callback);
+        }
+
+        public Task<string> DisplayDestructivePromptAsync(string caption, string message, string destructiveButtonLabel, string cancelButtonLabel)
+        {
+            return DisplayMessageWithPromptAsync(caption, message, new[] { destructiveButtonLabel, cancelButtonLabel });
+        }
+
         public void DisplayToast(string message)
         {
             var baseView = _mainActivityFunc();
@@ -212,7 +222,7 @@ namespace DalbeTro.Android.Services
             var confirmButton = dialog.GetButton((int)DialogButtonType.Positive);
             confirmButton.SetTextColor(colorConfirmButtonColor);
 
-            var greyColor = ThemeManager.CurrentTheme == DalbeTro.ThemeResources.ThemeEnum.Dark ? Color.LightGray : Color.Gray;
+            var greyColor = DalbeTro.ThemeResources.ThemeManager.CurrentTheme == DalbeTro.ThemeResources.ThemeEnum.Dark ? Color.LightGray : Color.Gray;
 
             var neutralButton = dialog.GetButton((int)DialogButtonType.Neutral);
             if (neutralButton != null)
