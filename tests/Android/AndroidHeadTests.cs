@@ -120,6 +120,8 @@ namespace DalbeTro.Tests.Android
 
             Assert.Equal("Dana", App.Locator.LinkInvite.OwnerOfFamily);
             Assert.Equal("K7Q2", App.Locator.LinkInvite.InviteCode);
+            // The main view model keeps an invite through the shared locator; the pages read it here.
+            Assert.Same(App.Locator.LinkInvite, ((ViewModelLocator)App.Locator).LinkInvite);
             activity.PerformDestroy();
         }
 

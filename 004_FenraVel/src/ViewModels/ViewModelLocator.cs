@@ -324,7 +324,7 @@ namespace FenraVel.ViewModels
         /// <summary>
         /// The family invite last received, kept until the join page takes its code.
         /// </summary>
-        public global::FenraVel.Common.PCL.Models.Setting.Sharing.LinkInvite LinkInvite { get; set; }
+        public virtual global::FenraVel.Common.PCL.Models.Setting.Sharing.LinkInvite LinkInvite { get; set; }
 
         /// <summary>
         /// Reads the static GlobalSettings, so it returns null until the constructor has assigned

@@ -48,7 +48,7 @@ namespace DalbeTro
         /// <summary>
         /// An invite received through a link, kept until the join page uses it.
         /// </summary>
-        public LinkInvite LinkInvite
+        public override LinkInvite LinkInvite
         {
             get => _linkInvite;
             set
