@@ -22,7 +22,11 @@ namespace Android.App
 
     public class Application : ContextWrapper
     {
-        static readonly Lazy<Application> Instance = new Lazy<Application>(() => new Application());
+        static readonly Lazy<Application> Instance = new Lazy<Application>(() =>
+        {
+            HostDevice.UseFilesAsProcessHome();
+            return new Application();
+        });
         readonly List<IActivityLifecycleCallbacks> _callbacks = new List<IActivityLifecycleCallbacks>();
 
         /// <summary>The one application context of the process.</summary>

@@ -119,6 +119,20 @@ namespace Android.Content
             return path;
         }
 
+        /// <summary>
+        /// As on a device, the process's home is the app's files folder, so the special folders .NET reads
+        /// from HOME and the XDG variables lie inside $DALBETRO_HOME/files: Personal and MyDocuments at
+        /// files, LocalApplicationData at files/.local/share, ApplicationData at files/.config.
+        /// </summary>
+        internal static void UseFilesAsProcessHome()
+        {
+            var files = Folder("files");
+            Environment.SetEnvironmentVariable("HOME", files);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", files);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder(Path.Combine("files", ".local", "share")));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder(Path.Combine("files", ".config")));
+        }
+
         internal static Java.Lang.Object GetSystemService(string name)
             => name != null && Services.Value.TryGetValue(name, out var service) ? service : null;
 
