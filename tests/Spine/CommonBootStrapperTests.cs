@@ -1,18 +1,42 @@
 using System;
 using System.Reflection;
-using DalbeTro.Android.Services.Data;
+using DalbeTro.Android;
+using DalbeTro.Tests.Android;
+using FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelper.Contracts;
+using FenraVel.Common.PCL.Common.Services.Event.Contracts;
+using FenraVel.Common.PCL.Common.Services.Marketplace;
+using FenraVel.Common.PCL.Common.Services.Security;
 using FenraVel.Common.PCL.Common.Services.Store.Event.Contracts;
 using FenraVel.Common.PCL.Common.Services.Store.MilkBank;
 using FenraVel.Common.PCL.Common.Services.Store.Settings;
+using FenraVel.Common.PCL.Contracts.Services.Analytics;
+using FenraVel.Common.PCL.Contracts.Services.Authentication;
+using FenraVel.Common.PCL.Contracts.Services.DeepLinking;
 using FenraVel.Common.PCL.Contracts.Services.FileStore;
+using FenraVel.Common.PCL.Contracts.Services.LocaleDateTime;
+using FenraVel.Common.PCL.Contracts.Services.LocaleService;
+using FenraVel.Common.PCL.Contracts.Services.LongRunningTask;
+using FenraVel.Common.PCL.Contracts.Services.MarketingNotification;
+using FenraVel.Common.PCL.Contracts.Services.Marketplace;
+using FenraVel.Common.PCL.Contracts.Services.Notification;
 using FenraVel.Common.PCL.Contracts.Services.Serializer;
 using FenraVel.Common.PCL.Contracts.Services.Stores;
-using FenraVel.Contracts.Services;
+using FenraVel.Common.PCL.Contracts.Services.UpdateManager;
+using FenraVel.Common.PCL.ViewModels.Reporting.Data;
+using FenraVel.Common.PCL.ViewModels.Reporting.Service;
+using FenraVel.Contracts.Services.DeviceInfo;
+using FenraVel.Contracts.Services.Dispatcher;
+using FenraVel.Contracts.Services.Email;
+using FenraVel.Contracts.Services.Marketplace;
+using FenraVel.Contracts.Services.Navigation;
+using FenraVel.Contracts.Services.Notification;
 using FenraVel.Contracts.Services.Stores;
 using FenraVel.Contracts.Services.Stores.Activity;
 using FenraVel.Contracts.Services.Stores.ApplicationSettings;
 using FenraVel.Contracts.Services.Stores.InProcessActivity;
 using FenraVel.Contracts.Services.Stores.ReferenceData;
+using FenraVel.DataServiceClient;
+using FenraVel.DataServiceClient.Contracts;
 using FenraVel.Models.BabyCare;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Health;
@@ -24,36 +48,44 @@ using FenraVel.Models.Setting.DataStore;
 using FenraVel.Models.Setting.Marketing;
 using FenraVel.Models.Setting.Marketplace;
 using FenraVel.Models.Setting.MilkBank;
+using FenraVel.ViewModels;
+using FenraVel.ViewModels.Settings.StartUp;
 using Funq;
 using Xunit;
 
 namespace DalbeTro.Tests.Spine
 {
     /// <summary>
-    /// The stores CommonBootStrapper registers, resolved in the shapes the view models and the sync
-    /// engine ask for. The container holds what the Android bootstrapper registers for the stores
-    /// (its file store and serializer) until DalbeTro.Android builds here.
+    /// The stores and services the view model locator resolves, as the start joins them: MainActivity
+    /// builds the Android bootstrapper, whose container CommonBootStrapper shares and fills.
     /// </summary>
-    public class CommonBootStrapperTests
+    [Collection(AndroidHostCollection.Name)]
+    public class CommonBootStrapperTests : IDisposable
     {
-        private sealed class PlatformContainer : IContainerLocator
+        private readonly MainActivity _activity;
+        private readonly Container _container;
+
+        /// <summary>The app started and settled on its first page, with the data objects the start builds.</summary>
+        public CommonBootStrapperTests()
         {
-            public Container Container { get; } = new Container { DefaultReuse = ReuseScope.None };
-
-            public PlatformContainer()
-            {
-                var serializer = new SerializerService();
-                Container.Register<ISerializer>(c => serializer).ReusedWithin(ReuseScope.Hierarchy);
-                Container.Register<IFileStore>(c => new FileStoreService(serializer)).ReusedWithin(ReuseScope.Hierarchy);
-            }
-
-            public void Dispose() { }
-            public void RegisterDataStores() { }
-            public void RegisterDemoDataStores() { }
-            public void RegisterDeviceNotificationService() { }
+            _activity = AndroidHost.StartApp();
+            AndroidHost.Settle(_activity);
+            _container = App.CommonBootStrapper.Container;
         }
 
-        private readonly Container _container = new CommonBootStrapper(new PlatformContainer()).Container;
+        public void Dispose() => AndroidHost.Stop(_activity);
+
+        /// <summary>Registered by the Android bootstrapper, MainActivity, CommonBootStrapper and the locator itself.</summary>
+        private static readonly Type[] ServiceTypes =
+        {
+            typeof(INavigationService), typeof(IFileStore), typeof(ISerializer), typeof(IAppDependencyHelper), typeof(IDevicePermissionService),
+            typeof(IActivityEventHelperFactory), typeof(IReportDataService<ReportData>), typeof(IDeviceInfoService), typeof(IAnalytics),
+            typeof(IRegistrationEngine), typeof(IRegistrationService), typeof(IMarketplaceService), typeof(IPurchaseLevelManager), typeof(ITrialService),
+            typeof(IEventStore), typeof(IDeviceNotificationService), typeof(INotificationService), typeof(IPopupNotificationService),
+            typeof(IMarketingNotificationService), typeof(ISecurityAccessService), typeof(IUpdateManager), typeof(IPlatformUpdateManager),
+            typeof(ILongRunningTaskService), typeof(ILocaleService), typeof(ILocaleDateTimeService), typeof(IInProcessIndicatorService),
+            typeof(IDeepLinkingService), typeof(ICommunicationService), typeof(IAuthenticationService), typeof(IDispatcherService)
+        };
 
         private static readonly Type[] ChildActivityTypes =
         {
@@ -91,6 +123,17 @@ namespace DalbeTro.Tests.Spine
         }
 
         [Fact]
+        public void EveryServiceTheLocatorAsksForResolvesInThePlatformContainer()
+        {
+            Assert.Same(ViewModelLocator.ContainerLocator.Container, _container);
+
+            foreach (var serviceType in ServiceTypes)
+            {
+                Assert.True(Resolve(serviceType) != null, serviceType.Name);
+            }
+        }
+
+        [Fact]
         public void EveryStoreResolvesInTheShapeItsCallersAskFor()
         {
             var settings = new ChildActivityStoreSettings(Guid.NewGuid(), Guid.NewGuid());
@@ -106,6 +149,8 @@ namespace DalbeTro.Tests.Spine
 
             Assert.NotNull(_container.Resolve<IFamilyActivityStore<Pumping>, Guid>(settings.FamilyId));
             Assert.NotNull(_container.Resolve<IFamilyActivityStore<MedicineCabinet>, Guid>(settings.FamilyId));
+            Assert.NotNull(_container.Resolve<IFamilyActivityStore<Pumping>>());
+            Assert.NotNull(_container.Resolve<IFamilyActivityStore<MedicineCabinet>>());
             Assert.NotNull(_container.Resolve<IFamilyEntityStore<InventoryItem>, Guid>(settings.FamilyId));
             Assert.NotNull(_container.Resolve<IFamilyEntityStore<Transfer>, Guid>(settings.FamilyId));
             Assert.NotNull(_container.Resolve<IFamilyEntityStore<Withdrawal>, Guid>(settings.FamilyId));
