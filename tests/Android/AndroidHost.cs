@@ -57,6 +57,16 @@ namespace DalbeTro.Tests.Android
             Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(30));
         }
 
+        /// <summary>
+        /// Waits on the test's thread for work the app finishes on the main thread (navigation), so the test
+        /// goes on off the main thread, where it can drive the activity.
+        /// </summary>
+        public static void WaitFor(System.Threading.Tasks.Task work)
+        {
+            if (!work.Wait(TimeSpan.FromSeconds(30)))
+                throw new TimeoutException("The main thread did not finish the work in time.");
+        }
+
         /// <summary>The page on screen once it has stayed the same for two seconds (at most a minute).</summary>
         public static Page Settle(MainActivity activity)
         {
