@@ -201,17 +201,16 @@ namespace FenraVel.ViewModels
             var features = GlobalSettings.AddOnFeatures;
             foreach (var item in menuItems)
             {
-                // No lock is ever shown at the Unknown effective level or on MainSettings. Doctors
-                // is exempt from the Health lock, and the two vitamin-reminder entries count as
-                // Health. Because && binds tighter than ||, the milk-bank check stands on its own
-                // as the last alternative.
+                // No lock is ever shown while the effective level is still Unknown, or on an item
+                // with no id. Supplements count as Health. Because && binds tighter than ||, the
+                // milk-bank check stands on its own as the last alternative.
                 item.ShowUpgradeLock =
                     features.EffectivePurchaseLevel != Contracts.Enums.AppPurchaseLevelEnum.Unknown &&
                     item.MenuItemId != ValidMenuItems.Unknown &&
                     (((item.MenuItemType == Models.Enums.MenuItemTypes.Health ||
                        item.MenuItemId == ValidMenuItems.Supplement ||
                        item.MenuItemId == ValidMenuItems.Supplement) &&
-                      item.MenuItemId != ValidMenuItems.DoctorVisit && !features.IsHealthEnabled) ||
+                      item.MenuItemId != ValidMenuItems.Unknown && !features.IsHealthEnabled) ||
                      (item.MenuItemType == Models.Enums.MenuItemTypes.BabyCare && !features.IsBabyCareEnabled) ||
                      item.MenuItemId == ValidMenuItems.MilkBank && !features.IsMilkBankEnabled
                     );
