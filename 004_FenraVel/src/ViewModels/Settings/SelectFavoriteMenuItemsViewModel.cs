@@ -139,11 +139,11 @@ namespace FenraVel.ViewModels.Settings
 													 (_availableMainPageTabs = new List<string>
 													 {
 														 EnumHelpers.MainPageTabTypeEnumToString(MainPageTabTypeEnum
-															 .Favorite),
+															 .Favorites),
 														 EnumHelpers.MainPageTabTypeEnumToString(MainPageTabTypeEnum
 															 .Glance),
 														 EnumHelpers.MainPageTabTypeEnumToString(MainPageTabTypeEnum
-															 .Stats)
+															 .StatSummary)
 													 });
 
 		#endregion
@@ -184,13 +184,13 @@ namespace FenraVel.ViewModels.Settings
 				switch (SelectedMainPageTabIndex)
 				{
 					case 0:
-						return MainPageTabTypeEnum.Favorite;
+						return MainPageTabTypeEnum.Favorites;
 
 					case 1:
 						return MainPageTabTypeEnum.Glance;
 
 					case 2:
-						return MainPageTabTypeEnum.Stats;
+						return MainPageTabTypeEnum.StatSummary;
 
 					default:
 						return MainPageTabTypeEnum.Unknown;
@@ -204,13 +204,13 @@ namespace FenraVel.ViewModels.Settings
 			{
 				switch (SelectedMainPageTab)
 				{
-					case MainPageTabTypeEnum.Favorite:
+					case MainPageTabTypeEnum.Favorites:
 						return SortedFavoriteItems;
 
 					case MainPageTabTypeEnum.Glance:
 						return SortedGlanceItems;
 
-					case MainPageTabTypeEnum.Stats:
+					case MainPageTabTypeEnum.StatSummary:
 						return SortedStatItems;
 
 					default:
@@ -249,7 +249,7 @@ namespace FenraVel.ViewModels.Settings
 
 			//Daily Activities don't have a single glance section.  We create one on demand
 			var selectedTypesForGlance = SelectableMenuItems
-				.Where(m => m.IsSelected && (m.MenuItem.MenuItemType == MenuItemTypes.DailyActivity || m.MenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.Nursing || (int)m.MenuItem.MenuItemId == 801))
+				.Where(m => m.IsSelected && (m.MenuItem.MenuItemType == MenuItemTypes.DailyActivity || m.MenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.BreastFeeding || (int)m.MenuItem.MenuItemId == 801))
 				.Select(m => m.MenuItem)
 				.ToList();
 			// The all-feedings entry with id 800 is always added, even when nothing is selected,
@@ -300,12 +300,12 @@ namespace FenraVel.ViewModels.Settings
 			var activitiesToLoad = new List<ApplicationSettings.ValidMenuItems>
 			{
 				ApplicationSettings.ValidMenuItems.Diaper,
-				ApplicationSettings.ValidMenuItems.Bottle,
-				ApplicationSettings.ValidMenuItems.Snack,
-				ApplicationSettings.ValidMenuItems.Sleep,
-				ApplicationSettings.ValidMenuItems.Activity,
-				ApplicationSettings.ValidMenuItems.Measurement,
-				ApplicationSettings.ValidMenuItems.Medication,
+				ApplicationSettings.ValidMenuItems.BottleFeeding,
+				ApplicationSettings.ValidMenuItems.SolidFoodFeeding,
+				ApplicationSettings.ValidMenuItems.Sleeping,
+				ApplicationSettings.ValidMenuItems.TummyTime,
+				ApplicationSettings.ValidMenuItems.Growth,
+				ApplicationSettings.ValidMenuItems.MedicineCabinet,
 				ApplicationSettings.ValidMenuItems.Pumping
 			};
 
@@ -412,11 +412,11 @@ namespace FenraVel.ViewModels.Settings
 			{
 				// During onboarding picking Bottle also adds Formula if it was not chosen, keeping
 				// whatever rank Formula already has.
-				if (selectedFavoriteItems.Any(i => i.MenuItemId == ApplicationSettings.ValidMenuItems.Bottle))
+				if (selectedFavoriteItems.Any(i => i.MenuItemId == ApplicationSettings.ValidMenuItems.BottleFeeding))
 				{
-					if (selectedFavoriteItems.All(i => i.MenuItemId != ApplicationSettings.ValidMenuItems.Formula))
+					if (selectedFavoriteItems.All(i => i.MenuItemId != ApplicationSettings.ValidMenuItems.BottleFeeding))
 					{
-						var formula = SelectableMenuItems.FirstOrDefault(m => m.MenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.Formula);
+						var formula = SelectableMenuItems.FirstOrDefault(m => m.MenuItem.MenuItemId == ApplicationSettings.ValidMenuItems.BottleFeeding);
 						if (formula != null)
 						{
 							selectedFavoriteItems.Add(formula.MenuItem);
@@ -480,7 +480,7 @@ namespace FenraVel.ViewModels.Settings
 			var selectedTab = SelectedMainPageTab;
 			switch (selectedTab)
 			{
-				case MainPageTabTypeEnum.Favorite:
+				case MainPageTabTypeEnum.Favorites:
 					for (int i = 0; i < SortedFavoriteItems.Count; i++)
 					{
 						SortedFavoriteItems[i].Rank = i + 1;
@@ -492,7 +492,7 @@ namespace FenraVel.ViewModels.Settings
 						SortedGlanceItems[i].Rank = i + 1;
 					}
 					break;
-				case MainPageTabTypeEnum.Stats:
+				case MainPageTabTypeEnum.StatSummary:
 					for (int i = 0; i < SortedStatItems.Count; i++)
 					{
 						SortedStatItems[i].Rank = i + 1;

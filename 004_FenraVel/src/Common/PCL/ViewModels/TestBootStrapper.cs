@@ -50,11 +50,11 @@ namespace FenraVel.Common.PCL.ViewModels
             };
 
             GlobalSettings.AppSettings.DoNotDisplayTipMessages = true;
-            GlobalSettings.AppSettings.MainPageTabToNavigateOnAddNewActivity = MainPageTabTypeEnum.Timeline;
+            GlobalSettings.AppSettings.MainPageTabToNavigateOnAddNewActivity = MainPageTabTypeEnum.Journal;
             // Combines Premium and Plus as flags, so features gated on either level are available
             // during tests.
-            GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = EnumFlagHelpers.Add<AppPurchaseLevelEnum>(AppPurchaseLevelEnum.Premium,
-                                                                  AppPurchaseLevelEnum.Plus);
+            GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = EnumFlagHelpers.Add<AppPurchaseLevelEnum>(AppPurchaseLevelEnum.ProFamily,
+                                                                  AppPurchaseLevelEnum.IAPPro);
 
             GlobalSettings.IsRunningTest = true;       
         }
@@ -109,11 +109,11 @@ namespace FenraVel.Common.PCL.ViewModels
             settingStore.FavoriteMenuItemParts = new List<MenuItemPart>
             {
                 new MenuItemPart { MenuItemId = ValidMenuItems.Supplement},
-                new MenuItemPart { MenuItemId = ValidMenuItems.Potty},
-                new MenuItemPart { MenuItemId = ValidMenuItems.Medication},
-                new MenuItemPart { MenuItemId = ValidMenuItems.Mood},
-                new MenuItemPart { MenuItemId = ValidMenuItems.Health},
-                new MenuItemPart { MenuItemId = ValidMenuItems.Breastfeeding}
+                new MenuItemPart { MenuItemId = ValidMenuItems.Diaper},
+                new MenuItemPart { MenuItemId = ValidMenuItems.MedicineCabinet},
+                new MenuItemPart { MenuItemId = ValidMenuItems.Crying},
+                new MenuItemPart { MenuItemId = ValidMenuItems.AllHealth},
+                new MenuItemPart { MenuItemId = ValidMenuItems.BreastFeeding}
             };
         }
 

@@ -141,14 +141,14 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
                 _reportDataService.SetChildAndFamilyIds(_familyId, childSettings.ChildId);
 
                 var feedingForBabyData =
-                await _reportDataService.LoadData(new List<ValidMenuItems> {ValidMenuItems.Feeding}, startDate, endDate, calcSettings);
+                await _reportDataService.LoadData(new List<ValidMenuItems> {ValidMenuItems.BottleFeeding}, startDate, endDate, calcSettings);
 
 
                 //NOTE: This is doing some calculation work, it is not 'pure' data
                 //  We are only retrieving breastmilk ... so don't worry about a formula or bottle that could get NaN
 
                 var feedingStatPart = new BottleFeedingStatViewModelPart(_navigationService, _familySettingsStore);
-                await feedingStatPart.RefreshData(feedingForBabyData, new ReportDailyAverageOrMedianData(CalculationMethodEnum.DailyAverage, calcSettings));
+                await feedingStatPart.RefreshData(feedingForBabyData, new ReportDailyAverageOrMedianData(CalculationMethodEnum.Average, calcSettings));
 
                 // The value comes from the stat part's breast milk figure, so formula or other
                 // bottle feedings do not count here.
@@ -165,7 +165,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
                 await _reportDataService.LoadData(new List<ValidMenuItems> {ValidMenuItems.Pumping}, startDate, endDate, calcSettings);
 
             var dailyAvgInventory = new ReportDataDailyAveragesOrMedians();
-            var avgInventoryForReportPeriod = dailyAvgInventory.GetDailyAverageData(pumpingData, CalculationMethodEnum.DailyAverage, calcSettings);
+            var avgInventoryForReportPeriod = dailyAvgInventory.GetDailyAverageData(pumpingData, CalculationMethodEnum.Average, calcSettings);
             DailyPumpingAmount = avgInventoryForReportPeriod.PumpingAmountPerDay;
         }
 
