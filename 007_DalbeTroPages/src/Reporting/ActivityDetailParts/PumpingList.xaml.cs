@@ -7,6 +7,22 @@ using FenraVel.Resx.Shared;
 namespace DalbeTro.Pages.Reporting.ActivityDetailParts {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PumpingList : Grid {
+		// Named elements that the hand-written InitializeComponent (PumpingList.2) assigns.
+		private DalbeTro.Common.CustomControls.SubtleLabel DateLabel;
+		private Grid AmountPanel;
+		private DalbeTro.Common.CustomControls.SubtleLabel AmountHeaderLabel;
+
+		// State of the compiled item templates that InitializeComponent creates.
+		private sealed partial class rx {
+			internal object[] parentValues;
+			internal PumpingList root;
+		}
+
+		private sealed partial class ry {
+			internal object[] parentValues;
+			internal PumpingList root;
+		}
+
 		public PumpingList() {
 			InitializeComponent();
 			// Runs after InitializeComponent, which creates AmountHeaderLabel. The unit is read
