@@ -12,13 +12,8 @@ using Xamarin.Forms.Xaml;
 
 namespace DalbeTro.Pages.MilkBank
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class MilkBankWithdrawalHistoryPage : cBasePage
 	{
-		public MilkBankWithdrawalHistoryPage()
-		{
-			InitializeComponent();
-		}
 
 		private sealed partial class tb
 		{

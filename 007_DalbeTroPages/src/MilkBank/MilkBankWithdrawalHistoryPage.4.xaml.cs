@@ -8,7 +8,7 @@ namespace DalbeTro.Pages.MilkBank
 {
 	public partial class MilkBankWithdrawalHistoryPage : DalbeTro.Common.CustomControls.Base.cBasePage
 	{
-		private DataTemplate CreateWithdrawalItemTemplate()
+		private DataTemplate CreateWithdrawalItemTemplate(string amountPath = "InventoryItemForDisplay.DepositAmount")
 		{
 			// The factory runs once per realized cell, so every element and binding here is
 			// created fresh for each entry.
@@ -50,7 +50,7 @@ namespace DalbeTro.Pages.MilkBank
 				var metricAmountLabel = CreateValueLabel();
 				// Same source value as the imperial label; only the converter parameter (true
 				// here, false below) picks the unit format.
-				metricAmountLabel.SetBinding(Label.TextProperty, new Binding("InventoryItemForDisplay.DepositAmount",
+				metricAmountLabel.SetBinding(Label.TextProperty, new Binding(amountPath,
 					converter: (IValueConverter)FindStaticResource("LiquidAmountToFormattedStringConverter"),
 					converterParameter: Constants.TrueValue));
 				// The metric and imperial labels share one cell and stay mutually exclusive: this
@@ -60,7 +60,7 @@ namespace DalbeTro.Pages.MilkBank
 				amountContent.Children.Add(metricAmountLabel);
 
 				var imperialAmountLabel = CreateValueLabel();
-				imperialAmountLabel.SetBinding(Label.TextProperty, new Binding("InventoryItemForDisplay.DepositAmount",
+				imperialAmountLabel.SetBinding(Label.TextProperty, new Binding(amountPath,
 					converter: (IValueConverter)FindStaticResource("LiquidAmountToFormattedStringConverter"),
 					converterParameter: Constants.FalseValue));
 				imperialAmountLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("InventoryItemForDisplay.IsMetric",

@@ -4,8 +4,41 @@ using FenraVel.Common.Services;
 
 namespace DalbeTro.Pages.MilkBank
 {
+	[Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	public partial class MilkBankWithdrawalHistoryPage : cBasePage
 	{
+		// Named elements that the hand-written InitializeComponent (MilkBankWithdrawalHistoryPage.2) assigns.
+		private MilkBankWithdrawalHistoryPage thisPage;
+		private cCheckBox ShowNotesCheckbox;
+		private cListView WithdrawalsListView;
+
+		// One withdrawal row (MilkBankWithdrawalHistoryPage.3), with its individual and bulk item rows.
+		private object LoadItemDataTemplate() => new tb { parentValues = new object[] { this }, root = this }.LoadDataTemplate();
+
+		private sealed partial class tb
+		{
+			internal object[] parentValues;
+			internal MilkBankWithdrawalHistoryPage root;
+		}
+
+		// An individual item withdrawn whole: its deposited amount (MilkBankWithdrawalHistoryPage.4).
+		private sealed class tc
+		{
+			internal object[] parentValues;
+			internal MilkBankWithdrawalHistoryPage root;
+
+			internal object LoadDataTemplate() => root.CreateWithdrawalItemTemplate().CreateContent();
+		}
+
+		// A bulk item: the amount taken from it.
+		private sealed class td
+		{
+			internal object[] parentValues;
+			internal MilkBankWithdrawalHistoryPage root;
+
+			internal object LoadDataTemplate() => root.CreateWithdrawalItemTemplate("Amount").CreateContent();
+		}
+
 		/// <summary>
 		/// The getter always returns null, and any non-null value clears the list's selection, so
 		/// no row stays selected.
