@@ -18,13 +18,8 @@ using FenraVel.Resx.Shared;
 
 namespace DalbeTro.Pages.MilkBank
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MilkBankTransferHistoryPage : cBasePage
     {
-        public MilkBankTransferHistoryPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// A key in the page's own Resources takes priority over the application-wide dictionary.

@@ -8,6 +8,29 @@ namespace DalbeTro.Pages.MilkBank
     [XamlFilePath("Pages\\MilkBank\\MilkBankTransferHistoryPage.xaml")]
     public partial class MilkBankTransferHistoryPage : cBasePage
     {
+        // The row the hand-written InitializeComponent (MilkBankTransferHistoryPage.2) lists
+        // transfers with (MilkBankTransferHistoryPage.3), and its full and partial item rows.
+        private object LoadItemDataTemplate() => CreateTransferHistoryCell();
+
+        private DataTemplate CreateFullInventoryItemTemplate() =>
+            new DataTemplate(new sq.sr { parentValues = new object[] { this } }.LoadDataTemplate);
+
+        private DataTemplate CreatePartialInventoryItemTemplate() =>
+            new DataTemplate(new sq.ss { parentValues = new object[] { this } }.LoadDataTemplate);
+
+        private sealed partial class sq
+        {
+            internal sealed partial class sr
+            {
+                internal object[] parentValues;
+            }
+
+            internal sealed partial class ss
+            {
+                internal object[] parentValues;
+            }
+        }
+
         public MilkBankTransferHistoryPage()
         {
             InitializeComponent();
