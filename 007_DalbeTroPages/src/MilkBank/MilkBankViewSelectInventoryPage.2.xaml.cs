@@ -5,8 +5,6 @@ using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.Resources.Converters;
 using DalbeTro.Common.Resources.Converters.Enums;
-using DalbeTro.Common.Services.iOS;
-using DalbeTro.FeatureServices.MilkBank;
 
 using Syncfusion.XForms.Border;
 using Syncfusion.XForms.Expander;
@@ -26,51 +24,12 @@ namespace DalbeTro.Pages.MilkBank
         private cCheckBox ShowNotesCheckbox;
         private cListView InventoryItemsListView;
 
-        public MilkBankViewSelectInventoryPage()
-        {
-            this.InitializeComponent();
-
-            // thisPage is assigned inside InitializeComponent, so these adjustments must run after
-            // it or they receive null.
-            cIOS11.AdjustForMinPageSpacing( thisPage);
-            cIOS11.AdjustForPickerEntryAppearance( thisPage);
-            cIOS11.AdjustForToolbarItems( thisPage, this);
-        }
-
-        public event EventHandler<MilkBankSelectInventoryDialogCloseArguments> SelectInventoryTap;
-
         protected override void OnAppearing()
         {
             // These must be done here because we cannot guarantee the ViewModel will be populated before this page appears.
             SelectInventoryButton.Command = ((MilkBankViewSelectInventoryViewModel)this.BindingContext).SelectInventoryCommand;
 
             base.OnAppearing();
-        }
-
-        private void SelectedInventoryChanged(object sender, SelectedItemChangedEventArgs e)
-        {
-            ((MilkBankViewSelectInventoryViewModel)this.BindingContext).SelectedInventoryCommand.Execute(e);
-        }
-
-        /// <summary>
-        /// Hands the view model's close arguments to the subscriber; nothing happens when no
-        /// handler is attached.
-        /// </summary>
-        private void SelectInventoryButton_Clicked(object sender, EventArgs e)
-        {
-            var args = ((MilkBankViewSelectInventoryViewModel)this.BindingContext).DialogCloseArgs;
-
-            SelectInventoryTap?.Invoke(this, args);
-        }
-
-        private void ShowNotes_Changed(object sender, EventArgs e)
-        {
-            // Only a cCheckBox sender carries IsChecked, so other senders are ignored.
-            if (sender.GetType() == typeof(cCheckBox))
-            {
-                var command = ((MilkBankViewSelectInventoryViewModel)this.BindingContext).ShowNotesSettingChanged;
-                command.Execute(((cCheckBox)sender).IsChecked);
-            }
         }
 
         /// <summary>

@@ -18,6 +18,10 @@ namespace DalbeTro.Pages.MilkBank
     {
         private MilkBankViewSelectInventoryViewModel _vm;
 
+        // The inventory row (MilkBankViewSelectInventoryPage.3) that the hand-written
+        // InitializeComponent (MilkBankViewSelectInventoryPage.2) lists items with.
+        private object LoadInventoryItemTemplate() => LoadDataTemplate();
+
         public MilkBankViewSelectInventoryPage()
         {
             // The field is set directly so no change notification fires before InitializeComponent
