@@ -14,18 +14,7 @@ namespace DalbeTro.Pages.MainPage
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StatSummaryPanel : Grid
     {
-        public StatSummaryPanel()
-        {
-            InitializeComponent();
-
-
-            // The template is built in code after InitializeComponent, so it replaces any
-            // ItemTemplate set in XAML.
-            DailyAverageItems.ItemTemplate = LoadDataTemplate();
-
-        }
-
-        private DataTemplate LoadDataTemplate()
+        private DataTemplate LoadStatItemTemplate()
         {
 
 

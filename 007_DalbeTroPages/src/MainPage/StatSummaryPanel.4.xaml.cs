@@ -93,19 +93,5 @@ namespace DalbeTro.Pages.MainPage
                 return new ViewCell { View = itemView };
             });
         }
-
-        /// <summary>
-        /// Looks in this panel's resources first, then the application's, so a local key shadows an
-        /// app-wide one. A missing key returns null, and the casts above then set a null style or
-        /// template rather than throw.
-        /// </summary>
-        private object FindStaticResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
-            return null;
-        }
     }
 }

@@ -11,28 +11,8 @@ using Xamarin.Forms.Xaml;
 
 namespace DalbeTro.Pages.MainPage
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StatSummaryPanel : Grid
     {
-        public StatSummaryPanel()
-        {
-            InitializeComponent();
-            // The panel binds to itself, so bindings declared in XAML resolve against members of
-            // this class rather than an inherited context.
-            BindingContext = this;
-        }
-
-        /// <summary>
-        /// Looks in the panel's own resources first and falls back to the application dictionary; a
-        /// key found in neither makes the indexer throw.
-        /// </summary>
-        private object GetStaticResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
-
         private DataTemplate CreateTummyTimeItemTemplate()
         {
             // The factory runs once per cell the list creates, so each cell gets its own view tree

@@ -5,7 +5,7 @@ using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.Resources.Converters.Enums;
 using DalbeTro.Pages.MainPage.Parts;
 using DalbeTro.Pages.MainPage.Parts.StatParts;
-using DalbeTro.ViewModels.Main;
+using FenraVel.Common.PCL.ViewModels.Main.StatSummaryParts;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -136,6 +136,173 @@ namespace DalbeTro.Pages.MainPage
             }
 
             return Application.Current.Resources[key];
+        }
+
+        /// <summary>
+        /// Always reads back null, so a tapped card does not stay selected.
+        /// </summary>
+        public object SelectedStatItem
+        {
+            get => null;
+            set
+            {
+                if (value != null)
+                    DailyAverageItems.SelectedItem = null;
+            }
+        }
+
+        #region Templates the hand-written InitializeComponent loads
+
+        // The card frame with the activity icon (StatSummaryPanel.2).
+        private sealed class StatItemTemplateLoader
+        {
+            internal StatSummaryPanel root;
+            internal object LoadDataTemplate() => root.LoadStatItemTemplate().CreateContent();
+        }
+
+        // StatSummaryPanel.3
+        private sealed class BottleFeedingStatTemplateLoader
+        {
+            internal StatSummaryPanel root;
+            internal object LoadDataTemplate() => root.CreateBottleFeedingStatTemplate().CreateContent();
+        }
+
+        // StatSummaryPanel.4
+        private sealed class BreastFeedingStatTemplateLoader
+        {
+            internal StatSummaryPanel root;
+            internal object LoadDataTemplate() => root.CreateBreastFeedingStatTemplate().CreateContent();
+        }
+
+        // StatSummaryPanel.5
+        private sealed partial class xa
+        {
+            internal object[] parentValues;
+        }
+
+        private sealed class CryingStatTemplateLoader
+        {
+            internal StatSummaryPanel root;
+            internal object LoadDataTemplate() => new xa { parentValues = new object[] { root } }.LoadDataTemplate();
+        }
+
+        // StatSummaryPanel.xaml.xmap
+        private sealed partial class xb
+        {
+            internal object[] parentValues;
+        }
+
+        private sealed class DiaperChangeStatTemplateLoader
+        {
+            internal StatSummaryPanel root;
+            internal object LoadDataTemplate() => new xb { parentValues = new object[] { root } }.LoadDataTemplate();
+        }
+
+        // StatSummaryPanel.6
+        private sealed class PumpingStatTemplateLoader
+        {
+            internal StatSummaryPanel root;
+            internal object LoadDataTemplate() => ((DataTemplate)root.LoadDataTemplate()).CreateContent();
+        }
+
+        // StatSummaryPanel.7
+        private sealed class SolidFoodFeedingStatTemplateLoader
+        {
+            internal StatSummaryPanel root;
+            internal object LoadDataTemplate() => new SolidFoodFeedingStatTemplate { parentValues = new object[] { root } }.LoadDataTemplate();
+        }
+
+        // StatSummaryPanel.9
+        private sealed class TummyTimeStatTemplateLoader
+        {
+            internal StatSummaryPanel root;
+            internal object LoadDataTemplate() => root.CreateTummyTimeItemTemplate().CreateContent();
+        }
+
+        /// <summary>
+        /// The sleeping card: total, overnight and nap sleep per day, each over its daily chart.
+        /// </summary>
+        private sealed class SleepingStatTemplateLoader
+        {
+            internal StatSummaryPanel root;
+
+            internal object LoadDataTemplate()
+            {
+                var itemView = new StatSummaryItemView
+                {
+                    ControlTemplate = (ControlTemplate)root.GetStaticResource("StatItemTemplate"),
+                    BP_IconSource = (ImageSource)new ImageResourceExtension { Source = FenraVel.Common.Services.GlobalConstants.IconPaths.DailyActivities.Sleeping }.ProvideValue(null)
+                };
+                itemView.SetBinding(StatSummaryItemView.BP_StatItemProperty, ".");
+
+                var grid = new Grid { ColumnSpacing = 0, RowSpacing = 0 };
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(75) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+
+                AddColumn(grid, 0, "DailySleepLength", FenraVel.Resx.Main.Locale_StatSummary.Sleeping_Total, "DailyTotals");
+                AddColumn(grid, 1, "OvernightSleepLength", FenraVel.Resx.Main.Locale_StatSummary.Sleeping_Overnight, "OvernightSessions");
+                AddColumn(grid, 2, "NapSleepLength", FenraVel.Resx.Main.Locale_StatSummary.Sleeping_Nap, "NapSessions");
+
+                itemView.Content = grid;
+                return new ViewCell { View = itemView };
+            }
+
+            private void AddColumn(Grid grid, int column, string lengthPath, string caption, string chartPath)
+            {
+                var value = new cLabel { Style = (Style)root.GetStaticResource("ValueLabelStyle") };
+                value.SetBinding(Label.TextProperty, new Binding(lengthPath, stringFormat: "{0:h\\:mm}"));
+                Grid.SetColumn(value, column);
+                grid.Children.Add(value);
+
+                var header = new FieldHeaderLabel { Text = caption, Style = (Style)root.GetStaticResource("CardLabelStyle") };
+                Grid.SetRow(header, 1);
+                Grid.SetColumn(header, column);
+                grid.Children.Add(header);
+
+                var chart = new StatChartView();
+                Grid.SetRow(chart, 2);
+                Grid.SetColumn(chart, column);
+                chart.SetDynamicResource(TemplatedView.ControlTemplateProperty, "StatChartTemplate");
+                chart.SetBinding(StatChartView.ItemSourceProperty, chartPath);
+                grid.Children.Add(chart);
+            }
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// Picks each stat card's template by the type of its summary item.
+    /// </summary>
+    public class StatSummaryTemplateSelector : DataTemplateSelector
+    {
+        public DataTemplate BottleFeedingTemplate { get; set; }
+        public DataTemplate BreastFeedingTemplate { get; set; }
+        public DataTemplate CryingTemplate { get; set; }
+        public DataTemplate DiaperChangeTemplate { get; set; }
+        public DataTemplate PumpingTemplate { get; set; }
+        public DataTemplate SolidFoodFeedingTemplate { get; set; }
+        public DataTemplate SleepingTemplate { get; set; }
+        public DataTemplate TummyTimeTemplate { get; set; }
+
+        protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
+        {
+            switch (item)
+            {
+                case BottleFeedingStatSummaryItem _: return BottleFeedingTemplate;
+                case BreastFeedingStatSummaryItem _: return BreastFeedingTemplate;
+                case CryingStatSummaryItem _: return CryingTemplate;
+                case DiaperChangeStatSummaryItem _: return DiaperChangeTemplate;
+                case PumpingStatSummaryItem _: return PumpingTemplate;
+                case SolidFoodFeedingStatSummaryItem _: return SolidFoodFeedingTemplate;
+                case SleepingStatSummaryItem _: return SleepingTemplate;
+                case TummyTimeStatSummaryItem _: return TummyTimeTemplate;
+                default: throw new ArgumentException("No stat template for " + item?.GetType().Name);
+            }
         }
     }
 }
