@@ -426,12 +426,12 @@ namespace FenraVel.Common.PCL.ViewModels.Events
                 Type = EventType.Daily, // Default to all day event.
                 StartDate = DateTime.Today.AddHours(12),
                 DailyOccurAtTimeOfDay = new TimeSpan(12, 0, 0),
-                DailyDaysOfWeek = FenraVel.Models.Enums.Event.DaysOfWeek.All,
+                DailyDaysOfWeek = FenraVel.Models.Enums.Event.DaysOfWeek.Daily,
                 ActiveDayTimeIntervals = new ObservableCollection<DayTimeInterval>()
                 {
                     new DayTimeInterval()
                     {
-                        DaysOfWeek = FenraVel.Models.Enums.Event.DaysOfWeek.All,
+                        DaysOfWeek = FenraVel.Models.Enums.Event.DaysOfWeek.Daily,
                         TimeRanges = new RangeObservableCollection<TimeRange>() { new TimeRange() }
                     }
                 },
@@ -754,12 +754,12 @@ namespace FenraVel.Common.PCL.ViewModels.Events
                 IsActive = true, // default to enabled
                 FirstReminderInterval = ReminderInterval.MinPrior10,
                 SecondReminderInterval = ReminderInterval.MinPrior5,
-                ActiveDaysOfWeek = FenraVel.Models.Enums.Event.DaysOfWeek.All,
+                ActiveDaysOfWeek = FenraVel.Models.Enums.Event.DaysOfWeek.Daily,
                 ActiveDayTimeIntervals = new ObservableCollection<DayTimeInterval>()
                 {
                     new DayTimeInterval()
                     {
-                        DaysOfWeek = FenraVel.Models.Enums.Event.DaysOfWeek.All,
+                        DaysOfWeek = FenraVel.Models.Enums.Event.DaysOfWeek.Daily,
                         TimeRanges = new ObservableCollection<TimeRange>() { new TimeRange() }
                     }
                 }

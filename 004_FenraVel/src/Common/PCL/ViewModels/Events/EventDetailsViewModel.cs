@@ -94,12 +94,12 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 				Type = EventType.OneTime,
 				StartDate = DateTime.Today.AddHours(12),
 				DailyOccurAtTimeOfDay = new TimeSpan(12, 0, 0),
-				DailyDaysOfWeek = DaysOfWeek.All,
+				DailyDaysOfWeek = DaysOfWeek.Daily,
 				ActiveDayTimeIntervals = new ObservableCollection<DayTimeInterval>
 				{
 					new DayTimeInterval
 					{
-						DaysOfWeek = DaysOfWeek.All,
+						DaysOfWeek = DaysOfWeek.Daily,
 						TimeRanges = new RangeObservableCollection<TimeRange>
 						{
 							new TimeRange()
@@ -123,7 +123,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 				{
 					new DayTimeInterval
 					{
-						DaysOfWeek = DaysOfWeek.All,
+						DaysOfWeek = DaysOfWeek.Daily,
 						TimeRanges = new RangeObservableCollection<TimeRange>
 						{
 							new TimeRange()
