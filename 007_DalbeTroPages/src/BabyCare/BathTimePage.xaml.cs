@@ -3,7 +3,6 @@ using DalbeTro.Pages.Base;
 using DalbeTro.Pages.BabyCare.InputPanels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using FenraVel.Common.Enums;
 
 namespace DalbeTro.Pages.BabyCare
 {

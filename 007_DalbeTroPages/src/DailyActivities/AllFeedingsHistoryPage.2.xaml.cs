@@ -3,12 +3,8 @@ using Xamarin.Forms.Xaml;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Pages.Base;
-using FenraVel.Common.Contracts;
-using FenraVel.Common.Contracts.DataService;
-using FenraVel.Common.Models;
 using FenraVel.Common.PCL.Models;
 using FenraVel.Common.Services;
-using FenraVel.Common.ViewModels;
 using FenraVel.Resx.DailyActivity.BottleFeeding;
 using Syncfusion.XForms.Border;
 

@@ -1,10 +1,7 @@
 using System;
-using FenraVel.Common.Contracts.Localization.Resources;
 using FenraVel.Resx.DailyActivity.BreastFeeding;
-using DalbeTro.Common.Helpers;
 using DalbeTro.Common.Resources.GroupingDescriptors;
 using DalbeTro.Pages.Base;
-using DalbeTro.ViewModels.DailyActivities;
 using Xamarin.Forms;
 
 namespace DalbeTro.Pages.DailyActivities

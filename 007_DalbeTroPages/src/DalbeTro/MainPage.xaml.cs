@@ -3,7 +3,6 @@ using DalbeTro.Common;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.Effects;
-using DalbeTro.ViewModels.MainPage;
 using System;
 using Xamarin.Forms;
 

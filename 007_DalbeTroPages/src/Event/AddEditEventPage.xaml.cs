@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Xamarin.Forms;
-using FenraVel.Common.PCL.Constants;
 using FenraVel.Common.PCL.Models;
-using FenraVel.Common.PCL.Model;
 using FenraVel.Common.PCL.ViewModels.Events;
 using DalbeTro.Common.CustomControls.Base;
 

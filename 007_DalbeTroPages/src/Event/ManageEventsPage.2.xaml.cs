@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FenraVel.DataServiceClient;
-using FenraVel.DataServiceClient.Controller;
 using DalbeTro.Common.CustomControls.Base;
 
 namespace DalbeTro.Pages.Event

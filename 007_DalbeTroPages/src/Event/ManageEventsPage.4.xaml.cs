@@ -2,10 +2,8 @@
 #pragma warning disable IDE1006 // Naming Styles
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using FenraVel.Localization;
 using DalbeTro.Common;
 using FenraVel.Contracts.Services.Stores.ApplicationSettings;
-using DalbeTro.Common.Events;
 using DalbeTro.Common.CustomControls;
 using FenraVel.Models.Enums.Event;
 using FenraVel.Resx.Shared.DayTimeInterval;

@@ -1,4 +1,3 @@
-using FenraVel.Common.Infrastructure;
 using FenraVel.Common.PCL.Contracts;
 using FenraVel.Common.PCL.ViewModels.Events;
 using DalbeTro.Common.CustomControls.Base;
@@ -8,7 +7,6 @@ using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FenraVel.Common.Services;
-using FenraVel.Common.Enum;
 
 namespace DalbeTro.Pages.Event
 {

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.Command;
 
-using FenraVel.Common.PCL.Models.API;
 using FenraVel.Common.Services;
 using FenraVel.Resx.BabyCare.Playtime;
 using FenraVel.Resx.Shared;

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using DalbeTro.Pages.MainPage.Parts;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.CustomControls;
-using DalbeTro.Common.Services;
 using FenraVel.Common.Services;
 using FenraVel.Resx.Main;
 using FenraVel.Resx.Health.Illness;

@@ -1,11 +1,6 @@
-using FenraVel.Annotations.Mvvm;
 using FenraVel.Common.PCL.Models;
-using FenraVel.Common.PCL.Models.Fetch.Responses;
-using FenraVel.Common.PCL.Models.Settings;
 using FenraVel.Common.PCL.ViewModels;
-using FenraVel.Common.PCL.ViewModels.MainPage;
 using FenraVel.Common.Services;
-using DalbeTro.Annotations.Mvvm;
 using DalbeTro.Common;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Pages.MainPage.Parts;

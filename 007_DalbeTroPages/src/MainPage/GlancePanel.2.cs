@@ -2,21 +2,16 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using Syncfusion.XForms.Buttons;
-using Syncfusion.XForms.RangeSlider;
 using FenraVel.Common.Services;
 using FenraVel.DataServiceClient;
 using FenraVel.Resx.Main;
 using FenraVel.Resx.Reporting;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Validation;
 using DalbeTro.Pages.MainPage.Parts;
-using FenraVel.Common.Extensions;
 using DalbeTro.Common.Resources.Converters;
 using DalbeTro.Common.Resources.Converters.Enums;
 using DalbeTro.Pages.Base;
-using DalbeTro.Pages.Health.Detail.DiaperingDetailPage;
-using DalbeTro.Pages.SettingsNs.Modify.ChildModify;
 using DalbeTro.Common;
 
 namespace DalbeTro.Pages.MainPage

@@ -1,6 +1,5 @@
 using Syncfusion.XForms.Buttons;
 using FenraVel.Common.PCL.Models.Enums;
-using FenraVel.Common.PCL.Models.Models.Core;
 using FenraVel.Common.Services;
 using FenraVel.Resx.DailyActivity;
 using FenraVel.Resx.Main;

@@ -1,10 +1,6 @@
-using FenraVel.Common.BusinessLogicLayer;
-using FenraVel.Common.ViewModel.Main;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Common.Resources.ApplicationStyle;
 using DalbeTro.Common.Resources.Converters.Enums;
-using DalbeTro.Common.Templates;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;

@@ -1,4 +1,3 @@
-using FenraVel.Common.CommonClasses.ViewModels;
 using FenraVel.Common.Services;
 using FenraVel.Resx.Main;
 using DalbeTro.Common.CustomControls;

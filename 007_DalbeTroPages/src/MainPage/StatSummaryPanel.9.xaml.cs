@@ -1,10 +1,8 @@
-using FenraVel.Common.Models.Common.Stat;
 using FenraVel.Common.Services;
 using FenraVel.Resx.Main;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.Resources.Converters.Enums;
-using DalbeTro.Common.Util;
 using DalbeTro.Pages.MainPage.Parts.StatParts;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,17 +1,11 @@
-using FenraVel.Common.PCL.ViewModel;
-using FenraVel.Common.PCL.ViewModel.DataAccess;
 using FenraVel.Resx.MilkBank;
 using DalbeTro.Common;
 using DalbeTro.Common.Constants;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Common.Gestures;
-using DalbeTro.Forms.Templates.MilkBank;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using FenraVel.Common.PCL.Models.MilkBank;
-using DalbeTro.Forms.PopUp.Behaviors;
 using DalbeTro.Common.Effects;
 using DalbeTro.Common.Resources.Converters.Enums;
 using FenraVel.Resx.Shared;

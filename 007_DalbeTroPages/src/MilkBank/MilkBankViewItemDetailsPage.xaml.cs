@@ -7,7 +7,6 @@ using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.Resources.Converters;
 using DalbeTro.Common.Resources.Converters.Enums;
 using FenraVel.Common.PCL.ViewModels.MilkBank;
-using FenraVel.Common.PCL.Contracts.Sync;
 using FenraVel.Common.PCL.Common;
 using FenraVel.Common.Services;
 using FenraVel.Resx.MilkBank;

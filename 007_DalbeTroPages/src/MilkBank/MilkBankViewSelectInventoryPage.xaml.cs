@@ -1,14 +1,11 @@
 using FenraVel.Common.Services;
 using GalaSoft.MvvmLight.Messaging;
-using FenraVel.Common.PCL.Interfaces;
 using FenraVel.Common.PCL.ViewModels.MilkBank;
 using FenraVel.Common.PCL.ViewModels.Base;
 using FenraVel.Common.PCL.ViewModels.Messages;
 using FenraVel.Models.MilkBank;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using FenraVel.Models.Contracts.MilkBank;
-using FenraVel.Common.PCL.Extensions;
 using DalbeTro.Common.CustomControls.Base;
 
 namespace DalbeTro.Pages.MilkBank

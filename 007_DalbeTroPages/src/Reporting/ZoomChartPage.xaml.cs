@@ -2,7 +2,6 @@ using System;
 using DalbeTro.Common.Constants;
 using DalbeTro.Common.CustomControls.Base;
 using FenraVel.Resx.Reporting;
-using DalbeTro.Common.Visual;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

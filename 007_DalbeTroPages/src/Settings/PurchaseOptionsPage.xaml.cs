@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using FenraVel.Common.CodeWrapper.Events;
-using FenraVel.Common.Comparer;
-using FenraVel.Common.Extensions;
 using FenraVel.Common.PCL.Models;
 using FenraVel.Common.PCL.ViewModels;
 using FenraVel.Common.Services;

@@ -1,15 +1,7 @@
-using FenraVel.Common.Interfaces;
-using FenraVel.Common.Utils;
-using FenraVel.Events;
 using FenraVel.Models.Controls;
-using FenraVel.Models.Entities;
 using FenraVel.Resx;
 using DalbeTro.Common.CustomControls;
-using DalbeTro.Common.LovePopups;
 using DalbeTro.Common.Resources;
-using DalbeTro.Controllers.DailyActivities;
-using DalbeTro.PopupDialogs;
-using DalbeTro.ViewModels.DailyActivities;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,9 +1,7 @@
 using FenraVel.Common.Services;
-using FenraVel.Common.Utilities;
 using FenraVel.Resx.DailyActivity.Sleeping;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Pages.DailyActivities.BaseClasses;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using FenraVel.Models.Timeline;
 using FenraVel.Common.Services;
 
 namespace DalbeTro.Pages.Health.InputPanels

@@ -1,8 +1,6 @@
-using Common.ViewModels.Health.ManualVaccine.InputPanelViewModels;
 using DalbeTro.Common;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.ReferenceData;
-using FenraVel.Keys;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,9 +1,6 @@
-using Base.UI;
-using Common.ViewModels.Health.ManualVitalStat.InputPanelViewModels;
 using DalbeTro.Common;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
-using FenraVel.Keys;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using DalbeTro.Common.CustomControls;
-using DalbeTro.Common.CustomControls.Support;
 
 using common = DalbeTro.Common;
 using resx = FenraVel.Resx.Health;

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 using FenraVel.Models.ReferenceData;
 using DalbeTro.Common.CustomControls;
-using DalbeTro.Common.CustomControls.Support;
 using pm = FenraVel.Models;
 using resx = FenraVel.Resx.Health;
 

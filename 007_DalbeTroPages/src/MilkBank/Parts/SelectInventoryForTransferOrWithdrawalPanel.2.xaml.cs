@@ -1,5 +1,4 @@
 using FenraVel.Common.Helpers;
-using FenraVel.Common.Models;
 using FenraVel.Models.Enums.MilkBank;
 using FenraVel.Models.MilkBank;
 using Syncfusion.ListView.XForms;

@@ -1,5 +1,4 @@
 using FenraVel.Resx.MilkBank;
-using FenraVel.ViewModels.MilkBank.Parts.SelectInventoryForTransferOrWithdrawalPanelVM;
 using DalbeTro.Common;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.Resources.Converters;
-using DalbeTro.Common.Utils.NativePlatform;
 
 namespace DalbeTro.Pages.Reporting.ActivityDetailParts
 {

@@ -1,14 +1,7 @@
 using System;
-using FenraVel.Common.Models.Reporting.Feedings;
-using FenraVel.Common.Models.Reporting.Other;
-using FenraVel.Common.ViewModels.Navigation;
-using FenraVel.Common.ViewModels.Reporting.RootPanel;
 using DalbeTro.Common;
 using DalbeTro.Pages.Reporting.ActivityStatsParts.PanelParts.AllFeedings;
-using DalbeTro.UserControls.Reporting.All;
-using DalbeTro.UserControls.Reporting.ReportingPanels;
 using Syncfusion.SfChart.XForms;
-using Syncfusion.SfPopupLayout.XForms;
 using Xamarin.Forms;
 using PopupLayout = Syncfusion.SfPopupLayout.XForms.PopupLayout;
 using PopupLayoutAnimationMode = Syncfusion.SfPopupLayout.XForms.AnimationMode;

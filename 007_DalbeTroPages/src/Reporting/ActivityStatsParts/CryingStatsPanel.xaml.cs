@@ -1,13 +1,10 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using DalbeTro.Common.Base;
 using DalbeTro.Common.CustomControls;
-using DalbeTro.Common.Interfaces.ShareSheets;
 using DalbeTro.Pages.Reporting.ActivityStatsParts.Base;
 using DalbeTro.Pages.Reporting.ActivityStatsParts.PanelParts.Crying;
 using Xamarin.Forms.Internals;
-using FenraVel.Common.CustomRenderer;
 using cLabel = DalbeTro.Common.CustomControls.Base.cLabel;
 
 namespace DalbeTro.Pages.Reporting.ActivityStatsParts {

@@ -1,13 +1,9 @@
 using Branch.Abstractions;
-using FenraVel.Common.Contracts.Reporting;
-using FenraVel.Common.Models;
-using FenraVel.DataServiceClient.DataClientProxy;
 using FenraVel.Resx.Reporting;
 using FenraVel.Resx.Shared;
 using DalbeTro.Common;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Common.Helpers;
 using DalbeTro.Common.Resources.Converters;
 using DalbeTro.Common.Resources.Converters.Enums;
 using DalbeTro.Pages.Base;

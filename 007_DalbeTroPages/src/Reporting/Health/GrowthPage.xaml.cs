@@ -7,7 +7,6 @@ using FenraVel.ViewModels.Base.Interfaces;
 using FenraVel.Common.Services;
 using FenraVel.Resx;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Pages.Reporting.Base;
 using DalbeTro.Pages.Base;
 using DalbeTro.Pages.Health.InputPanels;
 using GalaSoft.MvvmLight.Messaging;

@@ -7,7 +7,6 @@ using FenraVel.Common.Helpers;
 using FenraVel.Common.PCL.ViewModels.Reporting.Health;
 using FenraVel.Common.PCL.ViewModels.Base;
 using FenraVel.Common.Services;
-using FenraVel.Globalization;
 using FenraVel.Models.Enums.Reporting;
 using FenraVel.Models.Health;
 using FenraVel.Resx.Reporting;

@@ -26,7 +26,6 @@ using FenraVel.Models.Setting;
 using GlobalMenuItems = FenraVel.Resx.Settings.MenuItems.Locale_MenuItems;
 
 using GlobalResources = FenraVel.Resx.Settings.MenuItems.Locale_MenuItems;
-using FenraVel.Contracts.ViewModels;
 using FenraVel.ViewModels;
 using Xamarin.Forms.Internals;
 using VmLocator = FenraVel.ViewModels.ViewModelLocator;

@@ -1,7 +1,5 @@
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;
-using Syncfusion.Pdf.Interactive;
-using Syncfusion.Pdf.Security;
 using Syncfusion.Pdf.Tables;
 
 using FenraVel.Resx.Reporting.Documents;

@@ -3,7 +3,6 @@ using System.Reflection;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;
 using Syncfusion.Pdf.Tables;
-using Syncfusion.Pdf.Interactive;
 using System.Linq;
 using System.Collections.Generic;
 using DalbeTro.Common;

@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using FenraVel.Common.PCL.Common.Extensions;
 using FenraVel.Common.PCL.Common.Services;
 using FenraVel.Common.PCL.ViewModels.Settings.AppStore;
 using FenraVel.Common.Services;

@@ -1,11 +1,7 @@
 using System.Reactive.Linq;
-using FenraVel.Common.PCL.Enums;
-using FenraVel.Services.Contracts;
 using Funq;
 using DalbeTro.Common.CustomControls.Base;
 using FenraVel.Resx.Settings.AppStore;
-using DalbeTro.Common.Enums;
-using DalbeTro.Common.Events;
 using Syncfusion.XForms.Border;
 
 using Xamarin.Forms;

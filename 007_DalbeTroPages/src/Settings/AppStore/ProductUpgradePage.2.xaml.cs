@@ -1,17 +1,10 @@
 using FenraVel;
 using FenraVel.Common;
-using FenraVel.CustomControls.Buttons;
 using FenraVel.Resx.Settings.AppStore;
-using FenraVel.Contracts.Messages;
-using FenraVel.PCL.Models.Products;
-using DalbeTro.Common.VisualAssets;
 using DalbeTro.Common;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Common.Helpers;
 using DalbeTro.Common.Resources.Converters;
 using DalbeTro.Common.Resources.Extensions;
-using DalbeTro.Common.Services.BaseClasses;
-using DalbeTro.ViewModels;
 using Xamarin.Forms;
 using MessagingCenterConstants = FenraVel.Common.MessagingCenterConstants;
 

@@ -2,14 +2,9 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Common.Utils.Diagnostics;
 using GalaSoft.MvvmLight.Command;
-using DalbeTro.Common.Attributes;
-using DalbeTro.Common.Utils.Logging;
 using DalbeTro.Common;
 using FenraVel.Common.PCL.Models;
-using DalbeTro.Pages.Shared;
-using DalbeTro.Common.ViewModels.Scroll;
 using Syncfusion.XForms.Border;
 
 namespace DalbeTro.Pages.Settings.AppStore

@@ -1,4 +1,3 @@
-using FenraVel.Common.Extensions;
 using FenraVel.Common.PCL.Models;
 using FenraVel.Common.PCL.ViewModels.Settings.AppStore;
 using FenraVel.Common.Services;

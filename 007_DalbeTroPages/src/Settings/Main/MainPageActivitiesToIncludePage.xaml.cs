@@ -1,4 +1,3 @@
-using FenraVel.Common.Api;
 using FenraVel.Common.Helpers;
 using FenraVel.Common.Services;
 using FenraVel.Resx.Settings.Main;

@@ -13,7 +13,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using FenraVel.Common.Services;
 using FenraVel.Common.PCL.Contracts.Services.Stores;
-using FenraVel.ViewModels.ViewModels.Settings.Marketing;
 using FenraVel.Models.Setting.Marketing;
 
 namespace DalbeTro.Pages.Settings.Marketing

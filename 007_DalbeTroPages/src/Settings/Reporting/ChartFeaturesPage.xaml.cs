@@ -2,12 +2,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Common.Helpers.Devices;
-using DalbeTro.Common.Services;
-using DalbeTro.Common.Util;
-using FenraVel.Common.PCL.Models.Children;
 using FenraVel.Common.Services;
-using DalbeTro.Common.Settings;
 using DalbeTro.Common.Constants;
 
 namespace DalbeTro.Pages.Settings.Reporting

@@ -5,7 +5,6 @@ using DalbeTro.Common;
 using DalbeTro.Common.Constants;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Common.Helpers.Extensions;
 using FenraVel.Resx.Settings.Reporting;
 using Xamarin.Forms;
 namespace DalbeTro.Pages.Settings.Reporting

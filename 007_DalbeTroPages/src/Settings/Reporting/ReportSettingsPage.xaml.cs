@@ -1,7 +1,6 @@
 using FenraVel.Common.Services;
 using DalbeTro.Common;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Pages.Settings.Reporting.ProductReporting;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Messaging;
-using FenraVel.Common.PCL.Enums;
 using FenraVel.Common.PCL.ViewModels.Messages;
 using FenraVel.Common.PCL.ViewModels.Settings.Sharing;
 using FenraVel.ViewModels.Base;

@@ -1,14 +1,9 @@
 using Xamarin.Forms;
 
-using FenraVel.Common.DTOs;
 
 using DalbeTro.Common;
 using DalbeTro.Common.CustomControls.Base;
 
-using DalbeTro.Database.Interfaces;
-using DalbeTro.Helpers.Interfaces;
-using DalbeTro.Helpers.Services;
-using DalbeTro.Models.Interfaces;
 
 using Funq;
 

@@ -1,7 +1,5 @@
 using FenraVel.Common.Services;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Common.CustomControls.DataDisplay;
-using DalbeTro.Common.CustomControls.Panels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

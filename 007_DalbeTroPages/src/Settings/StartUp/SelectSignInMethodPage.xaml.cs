@@ -1,5 +1,4 @@
 using FenraVel;
-using FenraVel.Services;
 using DalbeTro.Common;
 using DalbeTro.ThemeResources;
 using DalbeTro.Common.CustomControls;
@@ -10,7 +9,6 @@ using System;
 using System.Threading.Tasks;
 using FenraVel.Common.PCL.Contracts.Enums.Authentication;
 using FenraVel.Common.Services;
-using FenraVel.Messages;
 using FenraVel.ViewModels.Settings.StartUp;
 using DalbeTro.Common.Resources;
 using DalbeTro.ThemeResources;

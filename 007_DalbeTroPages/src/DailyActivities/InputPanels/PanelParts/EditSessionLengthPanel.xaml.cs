@@ -1,4 +1,3 @@
-using FenraVel.Extensions;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 
 using FenraVel.Common;
-using FenraVel.Common.Health;
 using FenraVel.Models.Health;
 using FenraVel.ViewModels;
 

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using FenraVel.Common.PCL.Logic.Health.Illness;
 using FenraVel.Common.PCL.Common;
 
 namespace DalbeTro.Pages.Health.InputPanels.PanelParts

@@ -1,15 +1,11 @@
 using FenraVel.Common;
 using FenraVel.Common.Services;
-using FenraVel.Models.Log;
-using FenraVel.Models.Stories;
-using FenraVel.Models.UI;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Xamarin.Forms;
-using Xamarin.Forms.ExpressionParser;
 using Xamarin.Forms.Xaml;
 using static FenraVel.Models.Setting;
 

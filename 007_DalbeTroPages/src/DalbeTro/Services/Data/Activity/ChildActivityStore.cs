@@ -9,10 +9,7 @@ using FenraVel.Common.Services;
 using FenraVel.Contracts.Enums;
 using FenraVel.Contracts.Models.Activity;
 using FenraVel.Contracts.Services.Stores.Activity;
-using FenraVel.Contracts.Services.Stores.Child;
-using FenraVel.Contracts.Services.Stores.Family;
 using FenraVel.Models.Setting.DataStore;
-using DalbeTro.Services.Data.Child;
 
 namespace DalbeTro.Services.Data.Activity
 {

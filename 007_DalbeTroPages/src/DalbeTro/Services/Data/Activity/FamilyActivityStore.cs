@@ -12,8 +12,6 @@ using FenraVel.Common.Services;
 using FenraVel.Contracts.Enums;
 using FenraVel.Contracts.Models.Activity;
 using FenraVel.Contracts.Services.Stores.Activity;
-using FenraVel.Contracts.Services.Stores.Child;
-using FenraVel.Contracts.Services.Stores.Family;
 
 namespace DalbeTro.Services.Data.Activity
 {

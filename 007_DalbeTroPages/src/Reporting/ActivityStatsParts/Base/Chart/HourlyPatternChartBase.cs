@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using FenraVel.Common.Constants;
-using FenraVel.Common.PCL.Models.Stats;
 using FenraVel.Common.PCL.ViewModels.Reporting;
 using FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts.Base;
 using DalbeTro.Pages.Reporting.ActivityStatsParts.PanelParts;

@@ -5,12 +5,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using Syncfusion.RangeNavigator.XForms;
 using Syncfusion.SfChart.XForms;
-using FenraVel.Common.PCL.Interfaces;
 using FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts.Base;
 using DalbeTro.Pages.Reporting.ActivityStatsParts.PanelParts;
 using Xamarin.Forms;
 using FenraVel.Common.Services;
-using FenraVel.Common.Interfaces;
 
 namespace DalbeTro.Pages.Reporting.ActivityStatsParts.Base.Chart
 {

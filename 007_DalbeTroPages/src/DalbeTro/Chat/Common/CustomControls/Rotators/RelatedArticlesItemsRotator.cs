@@ -1,4 +1,3 @@
-using FenraVel.Common.Models;
 using DalbeTro.Common.CustomControls.Rotators;
 using Xamarin.Forms;
 
