@@ -12,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DalbeTro.Pages.MainPage
 {
-    [XamlFilePath("Pages\\MainPage\\GlancePanel.xaml")]
     public partial class GlancePanel : Grid
     {
         public GlancePanel()

@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml.Internals;
 
 namespace DalbeTro.Pages.MainPage
 {
-    [XamlFilePath("Pages\\MainPage\\StatSummaryPanel.xaml")]
     public partial class StatSummaryPanel : Grid
     {
         private sealed partial class xa

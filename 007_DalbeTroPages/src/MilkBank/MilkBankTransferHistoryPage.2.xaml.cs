@@ -1,5 +1,5 @@
 using FenraVel.Resx.Shared;
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 using DalbeTro.Common.Resources.Converters.Enums;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

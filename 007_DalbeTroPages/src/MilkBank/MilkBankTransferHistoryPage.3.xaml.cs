@@ -1,6 +1,6 @@
 using FenraVel.Resx.MilkBank;
 using DalbeTro.Common;
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
 using Xamarin.Forms;

@@ -1,5 +1,5 @@
 using FenraVel.Resx.MilkBank;
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.Resources.Converters;

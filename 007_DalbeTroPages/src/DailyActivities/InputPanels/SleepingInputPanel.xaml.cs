@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DalbeTro.Pages.DailyActivities.InputPanels;
 
-[XamlFilePath("Pages\\DailyActivities\\InputPanels\\SleepingInputPanel.xaml")]
 public partial class SleepingInputPanel : ScrollView
 {
     public SleepingInputPanel()

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DalbeTro.Pages.DailyActivities.InputPanels
 {
-    [XamlFilePath("Pages\\DailyActivities\\InputPanels\\SolidFoodFeedingInputPanel.xaml")]
     public partial class SolidFoodFeedingInputPanel : ScrollView
     {
         public SolidFoodFeedingInputPanel()

@@ -1,6 +1,6 @@
 using GalaSoft.MvvmLight.Command;
 using FenraVel.Common.Services;
-using FenraVel.Common.Services.GlobalSettings;
+using static FenraVel.Common.Services.GlobalSettings;
 using FenraVel.Contracts.Services.Stores.ApplicationSettings;
 using FenraVel.Models.Enums.BabyCare;
 using FenraVel.Resx.Shared;

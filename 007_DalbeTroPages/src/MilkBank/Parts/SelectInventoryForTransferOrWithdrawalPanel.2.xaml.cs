@@ -3,6 +3,7 @@ using FenraVel.Models.Enums.MilkBank;
 using FenraVel.Models.MilkBank;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Internals;
 using CommonModels = FenraVel.Common.Models;
 

@@ -1,6 +1,6 @@
 using FenraVel.Resx.Reporting;
 using Xamarin.Forms;
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 
 namespace DalbeTro.Pages.Reporting.ActivityDetailParts
 {

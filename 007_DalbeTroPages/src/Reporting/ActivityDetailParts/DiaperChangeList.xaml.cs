@@ -1,7 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 
 using SubtleLabel = DalbeTro.Common.CustomControls.SubtleLabel;
 

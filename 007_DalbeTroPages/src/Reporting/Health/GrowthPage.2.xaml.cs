@@ -10,7 +10,7 @@ namespace DalbeTro.Pages.Reporting.Health
     using FenraVel.Resx.Reporting;
     using FenraVel.Resx.Shared.ReferenceData;
 
-    using DalbeTro.Common.Constants;
+    using static DalbeTro.Common.Constants;
     using DalbeTro.Common.CustomControls;
     using DalbeTro.Common.CustomControls.Base;
     using DalbeTro.Common.Resources.Converters;

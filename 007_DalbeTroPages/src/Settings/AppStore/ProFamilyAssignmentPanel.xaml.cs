@@ -1,5 +1,5 @@
 using System.Linq;
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 using FenraVel.Models.Setting;
 using FenraVel.Common.PCL.ViewModels.Settings.AppStore;
 using Syncfusion.XForms.Buttons;

@@ -1,5 +1,5 @@
 using FenraVel.Resx.Settings.AppStore;
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Pages.Settings.AppStore.Parts;

@@ -1,4 +1,4 @@
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 using DalbeTro.Common.CustomControls.Base;
 using Syncfusion.XForms.Border;
 using Xamarin.Forms;

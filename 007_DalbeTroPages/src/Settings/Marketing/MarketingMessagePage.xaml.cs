@@ -1,5 +1,5 @@
 using System;
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.CustomControls.Buttons;

@@ -3,7 +3,7 @@ using Xamarin.Forms.Xaml;
 
 using DalbeTro.Common.CustomControls.Base;
 using FenraVel.Common.Services;
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 
 namespace DalbeTro.Pages.Settings.Reporting
 {

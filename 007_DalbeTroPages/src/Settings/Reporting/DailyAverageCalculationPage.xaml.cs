@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DalbeTro.Pages.Settings.Reporting
 {
-    [XamlFilePath("Pages\\Settings\\Reporting\\DailyAverageCalculationPage.xaml")]
     public partial class DailyAverageCalculationPage : cBasePage
     {
         /// <summary>

@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 using Microsoft.ApplicationInsights.Extensibility;
 using FenraVel.Common.Services;
 using DalbeTro.Common;
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
 using FenraVel.Resx.Settings.Reporting;

@@ -1,7 +1,8 @@
 using FenraVel.Common.PCL.ViewModels.Settings.Reporting;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using FenraVel.Resx.Settings.Reporting;
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 using DalbeTro.Common.CustomControls.Base;
 using CCLabel = DalbeTro.Common.CustomControls.Base.cLabel;
 using FenraVel.Common.Services;

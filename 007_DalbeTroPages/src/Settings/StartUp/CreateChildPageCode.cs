@@ -2,7 +2,7 @@ using DalbeTro.Common.CustomControls;
 using Xamarin.Forms;
 using FenraVel.ViewModels.Settings.StartUp;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 using DalbeTro.Helpers;
 using FenraVel.Resx.Settings.StartUp;
 

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static FenraVel.Models.Setting;
+using FenraVel.Models.Setting;
 
 namespace DalbeTro.Pages.Health.InputPanels.PanelParts
 {

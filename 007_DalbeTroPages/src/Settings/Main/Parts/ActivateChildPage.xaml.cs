@@ -6,7 +6,6 @@ namespace DalbeTro.Pages.Settings.Main.Parts
 
     using Xamarin.Forms.Xaml;
 
-    [XamlFilePath("Pages\\Settings\\Main\\Parts\\ActivateChildPage.xaml")]
     public partial class ActivateChildPage : cBasePage
     {
         public ActivateChildPage()

@@ -3,6 +3,7 @@ using FenraVel.Resx;
 using DalbeTro.Common;
 using DalbeTro.Common.Resources.Converters;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using DalbeTro.Common.Resources.Converters.Enums;
 using DalbeTro.Common.Resources.Extensions;
 using DalbeTro.Common.CustomControls;

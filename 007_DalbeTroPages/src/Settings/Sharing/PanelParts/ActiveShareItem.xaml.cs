@@ -1,7 +1,7 @@
 using FenraVel.Resx.Settings.Sharing;
 
 using DalbeTro.Common;
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 
 using Xamarin.Forms;
 

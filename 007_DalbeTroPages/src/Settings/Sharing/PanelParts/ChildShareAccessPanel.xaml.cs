@@ -7,7 +7,6 @@ using GalaSoft.MvvmLight.Command;
 namespace DalbeTro.Pages.Settings.Sharing.PanelParts
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Pages\\Settings\\Sharing\\PanelParts\\ChildShareAccessPanel.xaml")]
     public partial class ChildShareAccessPanel : Grid
     {
 		private RelayCommand _manageChildActivityPermissionsCommand;

@@ -7,7 +7,6 @@ using DalbeTro.Pages.Settings.Common;
 
 namespace DalbeTro.Pages.Settings.Sharing.PanelParts
 {
-    [XamlFilePath("Pages\\Settings\\Sharing\\PanelParts\\ChildShareAccessPanelSimple.xaml")]
     public partial class ChildShareAccessPanelSimple : SettingRowPicker
     {
         /// <summary>
