@@ -20,8 +20,6 @@ using DalbeTro.Common.CustomControls.Base;
 
 namespace DalbeTro.Pages.Event
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
-
 	public partial class ManageEventsPage : cBasePage
     {
         private sealed partial class EventCellTemplate

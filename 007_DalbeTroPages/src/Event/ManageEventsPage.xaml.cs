@@ -16,11 +16,25 @@ namespace DalbeTro.Pages.Event
         public ManageEventsPage()
         {
             InitializeComponent();
+            // The event rows are built in code (ManageEventsPage.3).
+            EventsListView.ItemTemplate = new DataTemplate(new EventCellTemplate { root = this }.LoadDataTemplate);
 
             // Remove the back button text
             NavigationPage.SetBackButtonTitle(this, "");
 
             GlobalServices.Analytics.TrackPageNavigation("ManageEventsPage");
+        }
+
+        private sealed partial class EventCellTemplate
+        {
+            internal ManageEventsPage root;
+        }
+
+        // One day-and-time interval of an event's schedule (ManageEventsPage.4).
+        private sealed class DayTimeIntervalTemplate
+        {
+            internal ManageEventsPage root;
+            internal object LoadDataTemplate() => root.CreateScheduleTemplate().CreateContent();
         }
 
         private bool _firstAppearing = true;
