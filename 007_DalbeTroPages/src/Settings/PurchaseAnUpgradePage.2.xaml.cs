@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DalbeTro.Pages.Settings
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PurchaseAnUpgradePage : cBasePage
     {
     }

@@ -5,7 +5,7 @@ using FenraVel.Common.PCL.Common;
 using DalbeTro.Common.CustomControls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static DalbeTro.ViewModels.BabyCare.MassageViewModel;
+using FenraVel.Common.PCL.ViewModels.BabyCare;
 
 namespace DalbeTro.Pages.BabyCare.InputPanels
 {

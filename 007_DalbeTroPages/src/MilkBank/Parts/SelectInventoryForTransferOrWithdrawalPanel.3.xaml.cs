@@ -10,16 +10,6 @@ namespace DalbeTro.Pages.MilkBank.Parts
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SelectInventoryForTransferOrWithdrawalPanel : ContentView
 	{
-		#region Constructors
-
-		public SelectInventoryForTransferOrWithdrawalPanel ()
-		{
-			InitializeComponent();
-		}
-
-		#endregion
-
-
 		#region Methods
 
 		/// <summary>

@@ -17,6 +17,9 @@ namespace DalbeTro.Pages.MilkBank.Parts
         public SelectInventoryForTransferOrWithdrawalPanel()
         {
             this.InitializeComponent();
+            // Each selected item, and the bulk item, shows as an inventory row (SelectInventoryForTransferOrWithdrawalPanel.3).
+            BindableLayout.SetItemTemplate(SelectedItemsLayout, new DataTemplate(CreateInventoryItemView));
+            BulkItemLayout.Children.Add(CreateInventoryItemView());
         }
 
         public SelectInventoryPanelTypeEnum BP_PanelType

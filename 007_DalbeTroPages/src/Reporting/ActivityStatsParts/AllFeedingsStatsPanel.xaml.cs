@@ -3,9 +3,6 @@ using DalbeTro.Common;
 using DalbeTro.Pages.Reporting.ActivityStatsParts.PanelParts.AllFeedings;
 using Syncfusion.SfChart.XForms;
 using Xamarin.Forms;
-using PopupLayout = Syncfusion.SfPopupLayout.XForms.PopupLayout;
-using PopupLayoutAnimationMode = Syncfusion.SfPopupLayout.XForms.AnimationMode;
-using PopupLayoutAnimationType = Syncfusion.SfPopupLayout.XForms.AnimationType;
 
 namespace DalbeTro.Pages.Reporting.ActivityStatsParts
 {

@@ -13,7 +13,7 @@ using DalbeTro.Common.CustomControls;
 namespace DalbeTro.Pages.Settings.Main
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class MainPageActivitiesToIncludePage : Common.CustomControls.Base.cBasePage
+    public partial class MainPageActivitiesToIncludePage : global::DalbeTro.Common.CustomControls.Base.cBasePage
     {
         #region Constructors
         public MainPageActivitiesToIncludePage()

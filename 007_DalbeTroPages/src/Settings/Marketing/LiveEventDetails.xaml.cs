@@ -6,7 +6,7 @@ using Xamarin.Forms.Xaml;
 namespace DalbeTro.Pages.Settings.Marketing
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class LiveEventDetails : Common.CustomControls.Base.cBasePage
+    public partial class LiveEventDetails : global::DalbeTro.Common.CustomControls.Base.cBasePage
     {
         LiveEvent _liveEvent;
         public LiveEvent LiveEvent

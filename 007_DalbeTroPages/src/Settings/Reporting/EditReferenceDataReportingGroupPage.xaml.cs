@@ -7,7 +7,7 @@ using FenraVel.Resx.Settings.Reporting;
 namespace DalbeTro.Pages.Settings.Reporting
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class EditReferenceDataReportingGroupPage : Common.CustomControls.Base.cBasePage
+    public partial class EditReferenceDataReportingGroupPage : global::DalbeTro.Common.CustomControls.Base.cBasePage
     {
         /// <summary>
         /// Binding context comes from the Locator resource in XAML, so this constructor does no
