@@ -31,8 +31,6 @@ namespace DalbeTro
 		public MainPage()
 		{
 			InitializeComponent();
-
-			VisualStateManager.SetCurrentState(Frame_Header, GlobalSettings.IsDemoVersion ? "Demo" : "Normal");
 		}
 
 		#endregion
@@ -57,21 +55,6 @@ namespace DalbeTro
 
 		#endregion
 
-		#region Overrides
-
-		protected override bool OnBackButtonPressed()
-		{
-			// Back never leaves the main page. It switches to the LoveTimer tab and returns true
-			// to consume the press. If no such tab exists, FirstOrDefault passes null to
-			// NavigateToTab.
-			var vm = ((MainViewModel)_vm);
-			vm.Tabs.NavigateToTab(vm.Tabs.Items.OfType<LoveTimerTabPageViewModel>().FirstOrDefault());
-
-			return true;
-		}
-
-		#endregion
-
 		#region Protected Methods
 
 		/// <summary>
@@ -79,7 +62,7 @@ namespace DalbeTro
 		/// version notice, then the baby profile request, then the contact-support invitation. Demo
 		/// and test runs never see any of them.
 		/// </summary>
-		protected override async Task OnViewModelFinishedInitialization()
+		private async Task OnViewModelFinishedInitialization()
 		{
 			if (GlobalSettings.IsDemoVersion || GlobalSettings.IsRunningTest)
 			{
@@ -96,32 +79,9 @@ namespace DalbeTro
 				GlobalSettings.AppSettings.DisplayMainPageWelcomeStats = true;
 				await GlobalServices.MarketingNotificationService.RegistrationComplete();                                                      // MARKETING SERVICE
 
-				// Show Permission Popup
-				if (Device.RuntimePlatform == Device.iOS)
-				{
-					// On iOS, a sharing user without background notifications gets the permission
-					// prompt instead of the favourites page. Returning here means the connect flow
-					// starts from the callback when the prompt closes, and
-					// SelectFavoriteMenuItemsPage is not reached.
-					if (appSettings.IsUsingSharing() &&
-						!await GlobalServices.DevicePermissionService.IsBackgroundNotificationsEnabled())
-					{
-						// Register for prompt finished Callback
-						Messenger.Default.Register<ShowEnablePermissionFinishedMessage>(this, (m) =>
-						{
-							var connect = new ConnectInviteCodeFlowViewModel();
-							// DeviceToken may be null, in which case Phone is set to null.
-							connect.ConnectServices.Phone = m.DeviceToken?.Phone;
-							((VirtualParentMainViewModel)_vm).RunConnectFlow(connect, () => { }, true);
-						});
-						Messenger.Default.Send(new ShowEnablePermissionMessage(PermissionRequestTypeEnum.NotificationSettings, false));
-						return;
-					}
-				}
-
 				// ConfigureAwait(false) means anything after this await could resume off the UI
 				// thread, and nothing follows it in this method.
-				await ((BrimebexViewModelBase)_vm).NavigationService.NavigateToAsync(GlobalConstants.Pages.SelectFavoriteMenuItemsPage).ConfigureAwait(false);
+				await ((BrimebexViewModelBase)BindingContext).NavigationService.NavigateToAsync(GlobalConstants.Pages.SelectFavoriteMenuItemsPage).ConfigureAwait(false);
 			}
 			else if (GlobalSettings.DisplayVersion10Notification)
 			{
@@ -150,8 +110,7 @@ namespace DalbeTro
 				{
 					if (analyticsDetail != null)
 					{
-						GlobalServices.CloudAnalyticsService.TrackDynamicEvent(this, null,
-							CloudAnalyticsService.EventNameByAction.Success, analyticsDetail);
+						GlobalServices.Analytics.TrackEvent("StartUpPrompt", "Success", new System.Collections.Generic.Dictionary<string, string> { { "Prompt", analyticsDetail } });
 					}
 					Device.OpenUri(new Uri(GlobalConstants.Urls.ReleaseInfoWhatsNew));
 					prompt.Dismiss();
@@ -164,8 +123,7 @@ namespace DalbeTro
 				{
 					if (analyticsDetail != null)
 					{
-						GlobalServices.CloudAnalyticsService.TrackDynamicEvent(this, null,
-							CloudAnalyticsService.EventNameByAction.Maybe, analyticsDetail);
+						GlobalServices.Analytics.TrackEvent("StartUpPrompt", "Maybe", new System.Collections.Generic.Dictionary<string, string> { { "Prompt", analyticsDetail } });
 					}
 					prompt.Dismiss();
 				});
@@ -193,7 +151,7 @@ namespace DalbeTro
 				};
 				var command = new Command(() =>
 				{
-					((VirtualParentMainViewModel)_vm).NavigationService.NavigateToAsync(GlobalConstants.Pages.ProfilePage);
+					Messenger.Default.Send(new EditChildMessage(appSettings.SelectedChild));
 					prompt.Dismiss();
 				});
 				prompt.BP_ActionCommand = command;
@@ -228,7 +186,7 @@ namespace DalbeTro
 				};
 				var command = new Command(() =>
 				{
-					((VirtualParentMainViewModel)_vm).NavigationService.NavigateToAsync(GlobalConstants.Pages.ContactUsPage);
+					App.Locator.MainSettingsViewModel.OpenContactSupportEmail();
 					prompt.Dismiss();
 				});
 				prompt.BP_ActionCommand = command;

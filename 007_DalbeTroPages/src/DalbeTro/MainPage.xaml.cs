@@ -21,6 +21,34 @@ namespace DalbeTro
         private Grid JournalGrid;
         private cBasePage StatsTab;
         private Grid StatsGrid;
+        private Pages.MainPage.GlancePanel GlancePanel;
+        private Pages.MainPage.DailyJournalPanel DailyJournalPanel;
+        private Pages.MainPage.StatSummaryPanel StatSummaryPanel;
+        private bool _hasAppeared;
+
+        // A favorite tile (MainPage.2).
+        private object LoadFavoriteMenuItemTemplate() => FavoriteMenuItemTemplate.CreateContent();
+
+        /// <summary>
+        /// The first time the page shows, its view model has finished loading: the start-up
+        /// prompts run then (MainPage.2).
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            if (_hasAppeared)
+                return;
+            _hasAppeared = true;
+            _ = OnViewModelFinishedInitialization();
+        }
+
+        public void Dispose()
+        {
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Unregister(this);
+            (GlancePanel as IDisposable)?.Dispose();
+            (DailyJournalPanel as IDisposable)?.Dispose();
+            (StatSummaryPanel as IDisposable)?.Dispose();
+        }
 
         private void InitializeComponent()
         {
@@ -140,6 +168,8 @@ namespace DalbeTro
             GlanceGrid = new Grid { RowSpacing = 0 };
             GlanceGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
             GlanceGrid.Children.Add(CreateBackImage());
+            GlancePanel = new Pages.MainPage.GlancePanel();
+            GlanceGrid.Children.Add(GlancePanel);
             GlanceTab.Content = GlanceGrid;
             Children.Add(GlanceTab);
 
@@ -153,6 +183,8 @@ namespace DalbeTro
             JournalGrid = new Grid();
             JournalGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
             JournalGrid.Children.Add(CreateBackImage());
+            DailyJournalPanel = new Pages.MainPage.DailyJournalPanel();
+            JournalGrid.Children.Add(DailyJournalPanel);
             JournalTab.Content = JournalGrid;
             Children.Add(JournalTab);
 
@@ -166,6 +198,8 @@ namespace DalbeTro
             StatsGrid = new Grid();
             StatsGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
             StatsGrid.Children.Add(CreateBackImage());
+            StatSummaryPanel = new Pages.MainPage.StatSummaryPanel();
+            StatsGrid.Children.Add(StatSummaryPanel);
             StatsTab.Content = StatsGrid;
             Children.Add(StatsTab);
         }
