@@ -16,14 +16,8 @@ using DalbeTro.Common;
 
 namespace DalbeTro.Pages.MainPage
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GlancePanel : Grid
     {
-        /// <summary>
-        /// Only the constructor is exposed; CreateSleepingGlanceItemCell is private and is not
-        /// called anywhere in this class.
-        /// </summary>
-        public GlancePanel() => InitializeComponent();
 
         /// <summary>
         /// Builds in code the sleep summary cell: a header row that switches between an awake pair

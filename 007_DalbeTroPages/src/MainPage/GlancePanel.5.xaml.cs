@@ -14,11 +14,6 @@ namespace DalbeTro.Pages.MainPage
 {
     public partial class GlancePanel : Grid
     {
-        public GlancePanel()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the breastfeeding tile in code: a three-column grid with the count under its
         /// label in column 0 and the left and right totals under headers in columns 1 and 2.
