@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DalbeTro.Pages.MainPage
 {
-	[XamlFilePath("Pages\\MainPage\\DailyJournalPanel.xaml")]
 	public partial class DailyJournalPanel : Grid
 	{
 		/// <summary>

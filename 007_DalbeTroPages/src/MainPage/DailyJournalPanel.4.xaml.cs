@@ -10,14 +10,8 @@ using Xamarin.Forms.Xaml;
 
 namespace DalbeTro.Pages.MainPage
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DailyJournalPanel : Grid
     {
-        public DailyJournalPanel()
-        {
-            InitializeComponent();
-        }
-
         private sealed partial class DiaperChangeItemTemplate
         {
             internal object LoadDataTemplate()

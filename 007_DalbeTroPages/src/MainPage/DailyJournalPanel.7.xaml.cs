@@ -10,14 +10,8 @@ using Xamarin.Forms.Xaml;
 namespace DalbeTro.Pages.MainPage
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Pages\\MainPage\\DailyJournalPanel.xaml")]
     public partial class DailyJournalPanel : Grid
     {
-        public DailyJournalPanel()
-        {
-            InitializeComponent();
-        }
-
         private object GetResource(string key)
         {
             // Local resources win over application-wide ones with the same key. A key missing from

@@ -19,14 +19,6 @@ namespace DalbeTro.Pages.MainPage
 	public partial class DailyJournalPanel : Grid
 	{
 		/// <summary>
-		/// Default constructor to populate the view.
-		/// </summary>
-		public DailyJournalPanel ()
-		{
-			InitializeComponent ();
-		}
-
-		/// <summary>
 		/// Template that shows an illness entry of the journal.
 		/// </summary>
 		private DataTemplate CreateIllnessJournalItemTemplate ()

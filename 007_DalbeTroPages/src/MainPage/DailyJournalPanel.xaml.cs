@@ -1,3 +1,10 @@
+using System;
+using System.Linq;
+using DalbeTro.Common.CustomControls.Base;
+using FenraVel.Models.BabyCare;
+using FenraVel.Models.DailyActivity;
+using FenraVel.Models.Health;
+using FenraVel.ViewModels.Main;
 using Xamarin.Forms;
 
 namespace DalbeTro.Pages.MainPage
@@ -6,8 +13,94 @@ namespace DalbeTro.Pages.MainPage
     {
         public DailyJournalPanel()
         {
-            // Loads the XAML, so BottleFeedingTemplate exists only after this call.
             InitializeComponent();
+
+            SetBinding(BindingContextProperty, new Binding("DailyJournalViewModel", source: Application.Current.Resources["Locator"]));
+            Resources.Add("JournalItemTemplate", new ControlTemplate(new tp { parentValues = new object[] { this } }.LoadDataTemplate));
+
+            var selector = new JournalItemTemplateSelector();
+            selector.Add<BottleFeeding>(FromResource("BottleFeedingTemplate"));
+            selector.Add<BreastFeeding>(LoadBreastFeedingJournalItem);
+            selector.Add<DiaperChange>(new DiaperChangeItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
+            selector.Add<Crying>(new CryingItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
+            selector.Add<Pumping>(new tw { parentValues = new object[] { this } }.LoadDataTemplate);
+            selector.Add<Sleeping>(new tx { parentValues = new object[] { this } }.LoadDataTemplate);
+            selector.Add<SolidFoodFeeding>(CreateSolidFoodFeedingTemplate().CreateContent);
+            selector.Add<TummyTime>(FromResource("TummyTimeJournalItemTemplate"));
+            selector.Add<BathTime>(CreateBathTimeJournalItem);
+            selector.Add<Massage>(FromResource("MassageTemplate"));
+            selector.Add<NailClipping>(new uf { parentValues = new object[] { this } }.LoadDataTemplate);
+            selector.Add<Playtime>(LoadPlaytimeJournalItem);
+            selector.Add<OralCare>(LoadOralCareJournalItemTemplate);
+            selector.Add<Outdoor>(new ui { parentValues = new object[] { this } }.LoadDataTemplate);
+            selector.Add<Reading>(FromResource("ReadingTemplate"));
+            selector.Add<Illness>(CreateIllnessJournalItemTemplate().CreateContent);
+            selector.Add<Supplement>(LoadSupplementJournalTemplate);
+
+            // The journal: one group per day (its header from DailyJournalPanel.2), one card per
+            // activity of that day.
+            JournalItems = new cListView
+            {
+                IsGroupingEnabled = true,
+                HasUnevenRows = true,
+                SeparatorVisibility = SeparatorVisibility.None,
+                BackgroundColor = Color.Transparent,
+                GroupHeaderTemplate = new DataTemplate(() => AsCell(new uk { parentValues = new object[] { this } }.LoadDataTemplate())),
+                ItemTemplate = selector
+            };
+            JournalItems.SetBinding(ListView.ItemsSourceProperty, "JournalDayGroupItems");
+            JournalItems.ItemTapped += (sender, e) => JournalItems.SelectedItem = null;
+            Children.Add(JournalItems);
+        }
+
+        private cListView JournalItems;
+
+        /// <summary>
+        /// A tapped card opens its activity's page, where the entry can be viewed and edited.
+        /// </summary>
+        public Command<FenraVel.Contracts.Models.Activity.IActivity> EditActivityCommand => new Command<FenraVel.Contracts.Models.Activity.IActivity>(activity =>
+        {
+            if (activity == null)
+                return;
+            var menuItem = App.Locator.GetAllAvailableMenuItems().FirstOrDefault(m => m.TypeOfActivity == activity.GetType());
+            if (menuItem != null)
+                App.Locator.ExecuteMenuItem.Execute(menuItem);
+        });
+
+        private Func<object> FromResource(string key)
+        {
+            var template = (DataTemplate)Resources[key];
+            return template.CreateContent;
+        }
+
+        private static object AsCell(object content) => content is Cell ? content : new ViewCell { View = (View)content };
+
+        // State of the compiled templates (DailyJournalPanel.cs, .2, .3, .4, .5, .6, .12, .15).
+        private sealed partial class tp { internal object[] parentValues; }
+        private sealed partial class uk { internal object[] parentValues; }
+        private sealed partial class CryingItemTemplate { internal object[] parentValues; }
+        private sealed partial class DiaperChangeItemTemplate { internal object[] parentValues; }
+        private sealed partial class tw { internal object[] parentValues; }
+        private sealed partial class tx { internal object[] parentValues; }
+        private sealed partial class uf { internal object[] parentValues; }
+        private sealed partial class ui { internal object[] parentValues; }
+
+        /// <summary>
+        /// Picks each journal card's template by the type of its activity; every card is a cell.
+        /// </summary>
+        private sealed class JournalItemTemplateSelector : DataTemplateSelector
+        {
+            private readonly System.Collections.Generic.Dictionary<Type, DataTemplate> _templates = new System.Collections.Generic.Dictionary<Type, DataTemplate>();
+
+            public void Add<T>(Func<object> load) => _templates[typeof(T)] = new DataTemplate(() => AsCell(load()));
+
+            protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
+            {
+                var activity = (item as JournalActivityItem)?.Activity;
+                if (activity != null && _templates.TryGetValue(activity.GetType(), out var template))
+                    return template;
+                throw new ArgumentException("No journal template for " + activity?.GetType().Name);
+            }
         }
     }
 }
