@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DalbeTro.Pages.Reporting.ActivityStatsParts
 {
-    [XamlFilePath("Pages\\Reporting\\ActivityStatsParts\\AllStatsPanel.xaml")]
     public partial class AllStatsPanel : StackLayout
     {
         public AllStatsPanel()

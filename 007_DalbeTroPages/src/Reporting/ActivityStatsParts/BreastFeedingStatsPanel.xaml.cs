@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DalbeTro.Pages.Reporting.ActivityStatsParts
 {
-    [XamlFilePath("Pages\\Reporting\\ActivityStatsParts\\BreastFeedingStatsPanel.xaml")]
     public partial class BreastFeedingStatsPanel : StackLayout
     {
         public BreastFeedingStatsPanel()
