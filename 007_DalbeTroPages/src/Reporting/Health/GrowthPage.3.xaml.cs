@@ -1,4 +1,3 @@
-using Branch.Abstractions;
 using FenraVel.Resx.Reporting;
 using FenraVel.Resx.Shared;
 using DalbeTro.Common;

@@ -7,7 +7,6 @@ using Syncfusion.SfRotator.XForms;
 using DalbeTro.Common.Messages;
 using FenraVel.Common.PCL.ViewModels.Messages;
 using GalaSoft.MvvmLight.Messaging;
-using Branch;
 using FenraVel.Models.Setting;
 using System.Globalization;
 

@@ -148,17 +148,5 @@ namespace DalbeTro.Pages.Settings.AppStore
 
             return grid;
         }
-
-        /// <summary>
-        /// Looks in the page resources first and then in the application resources; returns null
-        /// when neither has the key, so the casts above only fail for a resource of another type.
-        /// </summary>
-        private object FindStaticResource(string key)
-        {
-            if (Resources.TryGetValue(key, out var value))
-                return value;
-            Application.Current.Resources.TryGetValue(key, out value);
-            return value;
-        }
     }
 }

@@ -6,7 +6,6 @@ using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.Resources.Converters;
 using DalbeTro.Common.Resources.Extensions;
 using Xamarin.Forms;
-using MessagingCenterConstants = FenraVel.Common.MessagingCenterConstants;
 
 namespace DalbeTro.Pages.Settings.AppStore
 {
