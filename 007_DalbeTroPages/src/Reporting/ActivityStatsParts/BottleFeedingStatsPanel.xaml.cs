@@ -6,6 +6,9 @@ namespace DalbeTro.Pages.Reporting.ActivityStatsParts
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BottleFeedingStatsPanel : StackLayout
     {
+        // Named element that the hand-written InitializeComponent (BottleFeedingStatsPanel.2) assigns.
+        private BottleFeedingStatsPanel thisPanel;
+
         public BottleFeedingStatsPanel()
         {
             // Creates the markup-declared children; without it the panel shows nothing.

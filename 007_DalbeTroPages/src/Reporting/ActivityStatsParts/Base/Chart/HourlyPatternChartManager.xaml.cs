@@ -228,6 +228,17 @@ namespace DalbeTro.Pages.Reporting.ActivityStatsParts.Base.Chart
             this._firstRefreshComplete = true;
             _isRefreshing = false;
         }
+        /// <summary>
+        /// The date axis shows the days the range navigator selects, or every day when the
+        /// navigator is hidden; the chart then zooms along the time of day only.
+        /// </summary>
+        private void RefreshHourlyPatternZoom(DateTimeAxis dateAxis, ChartZoomPanBehavior zoomPanBehavior, bool isRangeNavigatorVisible)
+        {
+            dateAxis.Minimum = isRangeNavigatorVisible ? _lastRangeStart : null;
+            dateAxis.Maximum = isRangeNavigatorVisible ? _lastRangeEnd : null;
+            zoomPanBehavior.ZoomMode = ZoomMode.Y;
+        }
+
         public override void EnableFullScreenMode(object bindingContext)
         {
             base.EnableFullScreenMode(bindingContext);

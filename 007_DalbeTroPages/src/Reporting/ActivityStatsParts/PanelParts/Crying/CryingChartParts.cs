@@ -1,4 +1,5 @@
 using DalbeTro.Pages.Reporting.ActivityStatsParts.Base.Chart;
+using Xamarin.Forms;
 
 namespace DalbeTro.Pages.Reporting.ActivityStatsParts.PanelParts.Crying
 {

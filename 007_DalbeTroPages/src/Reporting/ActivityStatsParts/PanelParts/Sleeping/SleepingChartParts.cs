@@ -1,4 +1,5 @@
 using DalbeTro.Pages.Reporting.ActivityStatsParts.Base.Chart;
+using Xamarin.Forms;
 using FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts;
 using Syncfusion.SfChart.XForms;
 
