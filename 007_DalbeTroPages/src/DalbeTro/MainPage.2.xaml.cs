@@ -112,7 +112,6 @@ namespace DalbeTro
 					{
 						GlobalServices.Analytics.TrackEvent("StartUpPrompt", "Success", new System.Collections.Generic.Dictionary<string, string> { { "Prompt", analyticsDetail } });
 					}
-					Device.OpenUri(new Uri(GlobalConstants.Urls.ReleaseInfoWhatsNew));
 					prompt.Dismiss();
 				});
 				prompt.BP_ActionCommand = command;

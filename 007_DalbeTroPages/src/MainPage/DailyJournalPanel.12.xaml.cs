@@ -118,11 +118,11 @@ namespace DalbeTro.Pages.MainPage
                 // shadows another with the same key.
                 foreach (var parent in parentValues)
                 {
-                    var provider = parent as IResourcesProvider;
+                    var provider = parent as VisualElement;
                     // A provider whose Resources were never created is skipped, not forced to
                     // allocate an empty dictionary; a bare ResourceDictionary entry is searched
                     // directly.
-                    var resources = provider != null && provider.IsResourcesCreated ? provider.Resources : parent as ResourceDictionary;
+                    var resources = provider != null ? provider.Resources : parent as ResourceDictionary;
                     if (resources != null && resources.TryGetValue(key, out value))
                     {
                         return value;
@@ -130,7 +130,7 @@ namespace DalbeTro.Pages.MainPage
                 }
 
                 var application = Application.Current;
-                if (application != null && ((IResourcesProvider)application).IsResourcesCreated && application.Resources.TryGetValue(key, out value))
+                if (application != null && application.Resources != null && application.Resources.TryGetValue(key, out value))
                 {
                     return value;
                 }

@@ -1,3 +1,5 @@
+using Xamarin.Forms;
+
 namespace DalbeTro.Pages.MainPage
 {
 	public partial class DailyJournalPanel : global::Xamarin.Forms.Grid

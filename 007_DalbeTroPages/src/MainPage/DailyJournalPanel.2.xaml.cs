@@ -1,3 +1,4 @@
+using DalbeTro.Common.Resources.Converters;
 using FenraVel.Common.PCL.ViewModels.Base;
 using FenraVel.Common.Services;
 using DalbeTro.Common.CustomControls;
@@ -152,6 +153,35 @@ namespace DalbeTro.Pages.MainPage
 
             journalItemView.Content = detailsPanel;
             return journalItemView;
+        }
+
+        /// <summary>
+        /// One row of the paused intervals: how often the feeding paused for a reason, the reason
+        /// and how long those pauses took.
+        /// </summary>
+        private object LoadPausedIntervalItem()
+        {
+            var row = new Grid
+            {
+                ColumnDefinitions =
+                {
+                    new ColumnDefinition { Width = new GridLength(15) },
+                    new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) },
+                    new ColumnDefinition { Width = new GridLength(1.5, GridUnitType.Star) }
+                }
+            };
+            var count = new cLabel();
+            count.SetBinding(Label.TextProperty, "Count");
+            row.Children.Add(count);
+            var reason = new cLabel();
+            reason.SetBinding(Label.TextProperty, "Reason");
+            Grid.SetColumn(reason, 1);
+            row.Children.Add(reason);
+            var length = new cLabel();
+            length.SetBinding(Label.TextProperty, new Binding("TotalLength", converter: new TimeSpanToShortFormattedStringConverter()));
+            Grid.SetColumn(length, 2);
+            row.Children.Add(length);
+            return row;
         }
 
         private object FindStaticResource(VisualElement scope, string key)

@@ -206,8 +206,7 @@ namespace DalbeTro.Pages.MainPage
             private static bool TryGetResource(object candidate, string key, out object value)
             {
                 value = null;
-                return candidate is IResourcesProvider provider
-                    && provider.IsResourcesCreated
+                return candidate is VisualElement provider
                     && provider.Resources.TryGetValue(key, out value);
             }
         }

@@ -98,6 +98,16 @@ namespace DalbeTro.Pages.MainPage
         }
 
         /// <summary>
+        /// One supplement given: its name with the amount and dosage type.
+        /// </summary>
+        private object LoadSupplementUsageTemplate()
+        {
+            var usage = new Common.CustomControls.Base.cLabel();
+            usage.SetBinding(Label.TextProperty, "SupplementDosageAmountAndType");
+            return usage;
+        }
+
+        /// <summary>
         /// Page-local resources take precedence over application-wide ones with the same key.
         /// </summary>
         private object GetStaticResource(string key)

@@ -64,7 +64,7 @@ namespace DalbeTro.Pages.MainPage
                     Binding = new TemplateBinding("BP_Activity.IsLast"),
                     Value = "True"
                 };
-                isLastTrigger.Setters.Add(new Setter { Property = Layout.PaddingProperty, Value = new Thickness(13d, 10d, 13d, 1d) });
+                isLastTrigger.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(13d, 10d, 13d, 1d) });
                 containingGrid.Triggers.Add(isLastTrigger);
 
                 var inverseBooleanConverter = (IValueConverter)FindResource("InverseBooleanConverter");

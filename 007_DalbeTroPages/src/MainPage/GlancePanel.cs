@@ -120,7 +120,7 @@ namespace DalbeTro.Pages.MainPage {
                 foreach (var parent in parentValues) {
                     // Checks IsResourcesCreated before reading Resources, so scopes that never
                     // created a dictionary are skipped.
-                    if (parent is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var value)) {
+                    if (parent is VisualElement provider && provider.Resources.TryGetValue(key, out var value)) {
                         return value;
                     }
                     if (parent is ResourceDictionary dictionary && dictionary.TryGetValue(key, out value)) {
