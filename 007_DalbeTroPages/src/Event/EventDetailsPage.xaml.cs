@@ -7,6 +7,7 @@ namespace DalbeTro.Pages.Event {
     public partial class EventDetailsPage : cBasePage {
         public EventDetailsPage() {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(DayTimeIntervals, CreateDayTimeIntervalTemplate());
             // SetBackButtonTitle on this page sets the back button text shown on pages pushed
             // after it.
             NavigationPage.SetBackButtonTitle(this, "");

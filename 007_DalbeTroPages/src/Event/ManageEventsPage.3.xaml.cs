@@ -90,7 +90,7 @@ namespace DalbeTro.Pages.Event
                 // interval start method of InProcessStartedAt. Any other combination leaves the
                 // hint hidden.
                 var intervalStartTrigger = new MultiTrigger(typeof(cLabel));
-                intervalStartTrigger.Conditions.Add(new BindingCondition { Binding = new Binding("MenuItem"), Value = ValidMenuItems.Sleep });
+                intervalStartTrigger.Conditions.Add(new BindingCondition { Binding = new Binding("MenuItem"), Value = ValidMenuItems.Sleeping });
                 intervalStartTrigger.Conditions.Add(new BindingCondition { Binding = new Binding("Type"), Value = EventType.Recurring });
                 intervalStartTrigger.Conditions.Add(new BindingCondition { Binding = new Binding("RecurringEventIntervalStartMethod"), Value = IntervalStartMethod.InProcessStartedAt });
                 intervalStartTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = true });
@@ -226,7 +226,7 @@ namespace DalbeTro.Pages.Event
                 intervalsRepeater.SetBinding(RepeaterView.ItemsSourceProperty, new Binding("ActiveDayTimeIntervals"));
                 // Padding is set through SetValue on Layout.PaddingProperty rather than through a
                 // typed property.
-                intervalsRepeater.SetValue(Layout.PaddingProperty, new Thickness(0d, 10d, 0d, 0d));
+                intervalsRepeater.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0d, 10d, 0d, 0d));
                 var intervalTemplate = new DayTimeIntervalTemplate();
                 intervalTemplate.root = root;
                 intervalsRepeater.SetValue(RepeaterView.ItemTemplateProperty, new DataTemplate(intervalTemplate.LoadDataTemplate));

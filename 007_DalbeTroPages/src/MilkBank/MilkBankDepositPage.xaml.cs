@@ -47,7 +47,7 @@ namespace DalbeTro.Pages.MilkBank
 				var milkBankAccessLevel = GlobalSettings.AppSettings.GetMilkBankAccessLevel();
 				// Only ReadWrite and Administrator may deposit or edit; every other level,
 				// including read-only, is sent back.
-				if (milkBankAccessLevel != MilkBankAccessLevelEnum.ReadWrite && milkBankAccessLevel != MilkBankAccessLevelEnum.Administrator)
+				if (milkBankAccessLevel != MilkBankAccessLevelEnum.FullAccess && milkBankAccessLevel != MilkBankAccessLevelEnum.FullAccess)
 				{
 					// This user does not have access to this. Kick back and display a notification.
 					Content = null;

@@ -21,7 +21,7 @@ namespace DalbeTro.Pages.MilkBank
 		{
 			InitializeComponent();
 			_accessLevel = GlobalSettings.AppSettings.GetMilkBankAccessLevel();
-			if (_accessLevel != MilkBankAccessLevelEnum.ReadWrite && _accessLevel != MilkBankAccessLevelEnum.ReadBalanceOnly)
+			if (_accessLevel != MilkBankAccessLevelEnum.FullAccess && _accessLevel != MilkBankAccessLevelEnum.ViewOnly)
 			{
 				// Without access the page shows no content and skips analytics. OnAppearing tells
 				// the user and leaves the page.
@@ -42,7 +42,7 @@ namespace DalbeTro.Pages.MilkBank
 			{
 				_firstAppear = false;
 				
-				if (_accessLevel != MilkBankAccessLevelEnum.ReadWrite && _accessLevel != MilkBankAccessLevelEnum.ReadBalanceOnly)
+				if (_accessLevel != MilkBankAccessLevelEnum.FullAccess && _accessLevel != MilkBankAccessLevelEnum.ViewOnly)
 				{
 					// The prompt and the pop are queued onto the main thread instead of awaited
 					// here, because OnAppearing is synchronous and the page is still being shown.
@@ -62,7 +62,7 @@ namespace DalbeTro.Pages.MilkBank
 				// requested through the messenger. The page stays open in this case.
 				if (!GlobalSettings.AddOnFeatures.IsMilkBankEnabled)
 				{
-					GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new DisplayUpgradeOfferForMenuItemMessage(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MilkBank, useLimitedOffer: true));
+					GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new DisplayUpgradeOfferForMenuItemMessage(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.MilkBank, false));
 				}
 			}
 		}
@@ -98,7 +98,7 @@ namespace DalbeTro.Pages.MilkBank
 		{
 			App.Locator.MilkBankViewSelectInventoryViewModel = null;
 			App.Locator.MilkBankViewSelectInventoryViewModel.PrepData
-				(ViewTypeEnum.Inventory, InventoryTypeEnum.ALL, location
+				(ViewTypeEnum.ViewInventory, InventoryTypeEnum.All, location
 				, null);
 			await App.Locator.MilkBankMainViewModel.NavigationService.NavigateToAsync(GlobalConstants.Pages.MilkBank.MilkBankViewSelectInventoryPage);
 		}

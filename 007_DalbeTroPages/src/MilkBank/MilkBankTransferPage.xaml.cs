@@ -50,15 +50,15 @@ namespace DalbeTro.Pages.MilkBank {
 					InventoryLocationEnum loc;
 
 					//if the transfer to location is set to FREEZER
-					if (viewModel.TransferRequest.TransferToLocation == InventoryLocationEnum.FREEZER) {
+					if (viewModel.TransferRequest.TransferToLocation == InventoryLocationEnum.Freezer) {
 
 						//set the location to REFERENCE
-						loc = InventoryLocationEnum.REFERENCE;
+						loc = InventoryLocationEnum.DeepFreezer;
 					}
 					else {
 
 						//otherwise, set the location to FREEZER
-						loc = InventoryLocationEnum.FREEZER;
+						loc = InventoryLocationEnum.Freezer;
 					}
 
 					//prep it
@@ -68,7 +68,7 @@ namespace DalbeTro.Pages.MilkBank {
 					// carries into PrepData. The picker shows the location other than the
 					// destination: a FREEZER destination lists REFERENCE, any other destination
 					// lists FREEZER.
-					App.Locator.MilkBankViewSelectInventoryViewModel.PrepData(ViewTypeEnum.INVENTORY,
+					App.Locator.MilkBankViewSelectInventoryViewModel.PrepData(ViewTypeEnum.SelectForTransfer,
 																			viewModel.SelectedInventoryType,
 																			loc,
 																			viewModel.FullInventoryItems.ToList());

@@ -283,7 +283,7 @@ namespace DalbeTro.Pages.MilkBank
             var selectionSummaryTrigger = new DataTrigger(typeof(Grid))
             {
                 Binding = new Binding("SelectedInventoryType"),
-                Value = InventoryTypeEnum.Frozen,
+                Value = InventoryTypeEnum.Individual,
             };
             selectionSummaryTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = true });
             selectionSummaryGrid.Triggers.Add(selectionSummaryTrigger);
@@ -327,7 +327,7 @@ namespace DalbeTro.Pages.MilkBank
             var displaySummaryTrigger = new DataTrigger(typeof(Grid))
             {
                 Binding = new Binding("ViewType"),
-                Value = ViewTypeEnum.View,
+                Value = ViewTypeEnum.ViewInventory,
             };
             displaySummaryTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = true });
             displaySummaryGrid.Triggers.Add(displaySummaryTrigger);

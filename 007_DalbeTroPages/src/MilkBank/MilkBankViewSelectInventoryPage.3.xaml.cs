@@ -114,7 +114,7 @@ namespace DalbeTro.Pages.MilkBank
             inventoryTypeIconLabel.Triggers.Add(new DataTrigger(typeof(cLabel))
             {
                 Binding = new Binding("Item.Type"),
-                Value = InventoryTypeEnum.DonationMilk,
+                Value = InventoryTypeEnum.Bulk,
                 Setters = { new Setter { Property = Label.TextProperty, Value = "\uF1B2" } }
             });
 

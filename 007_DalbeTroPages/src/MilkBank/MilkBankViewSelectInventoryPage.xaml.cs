@@ -29,7 +29,7 @@ namespace DalbeTro.Pages.MilkBank
             // is skipped.
             _vm = BindingContext as MilkBankViewSelectInventoryViewModel;
 
-            if (_vm != null && _vm.ViewType == ViewTypeEnum.Thaw)
+            if (_vm != null && _vm.ViewType == ViewTypeEnum.ViewInventory)
             {
                 ShowSelectCheckBox = false;
                 ToolbarItems.Clear();
@@ -63,7 +63,7 @@ namespace DalbeTro.Pages.MilkBank
                 value.Selected = !value.Selected;
                 InventoryItemsListView.SelectedItem = null;
 
-                if (_vm != null && _vm.ViewType == ViewTypeEnum.Thaw)
+                if (_vm != null && _vm.ViewType == ViewTypeEnum.ViewInventory)
                 {
                     // In thaw mode the cast assumes every row is a SelectableItem of
                     // InventoryItem; any other ISelectableItem would throw here.

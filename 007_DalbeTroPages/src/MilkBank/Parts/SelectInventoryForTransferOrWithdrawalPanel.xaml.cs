@@ -218,21 +218,18 @@ namespace DalbeTro.Pages.MilkBank.Parts
                 return;
             }
 
-            var selectInventoyLocation = myBindingContext.GetSelectInventoryLocation();
-            // Any location other than Withdraw is treated as Transfer.
-            var inventoryLocation = selectInventoyLocation == InventoryLocationEnum.Withdraw
-                ? InventoryLocationEnum.Withdraw
-                : InventoryLocationEnum.Transfer;
+            // The picker lists the items of the location the transfer or withdrawal takes from.
+            var inventoryLocation = myBindingContext.GetSelectInventoryLocation();
 
             // ToList takes a snapshot, so the selection handed to the next page stays as it is
             // when the live collection is later refilled by ClearWithAddRange. This line requires
             // BP_SelectedInventoryItems to be bound.
             var previouslySelectedItems = this.BP_SelectedInventoryItems.ToList();
 
-            // Any panel type other than BulkStock opens the frozen and thawed view.
-            var viewType = this.BP_PanelType == SelectInventoryPanelTypeEnum.BulkStock
-                ? ViewTypeEnum.ViewBulk
-                : ViewTypeEnum.ViewFrozenAndThawed;
+            // A withdrawal panel selects for the withdrawal; the others select for a transfer.
+            var viewType = this.BP_PanelType == SelectInventoryPanelTypeEnum.ForWithdrawal
+                ? ViewTypeEnum.SelectForWithdrawal
+                : ViewTypeEnum.SelectForTransfer;
 
             // The reset must come before PrepData. Reversing the two would throw away the prepared
             // data along with the instance.
