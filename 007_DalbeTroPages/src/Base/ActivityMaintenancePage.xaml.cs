@@ -56,7 +56,7 @@ namespace DalbeTro.Pages.Base
 
 		protected ActivityAccessLevelEnum ActivityAccessLevel { get; private set; }
 		
-		protected bool CanViewPage => ActivityAccessLevel != ActivityAccessLevelEnum.CannotView && ActivityAccessLevel != ActivityAccessLevelEnum.Unknown;
+		protected bool CanViewPage => ActivityAccessLevel != ActivityAccessLevelEnum.NoAccess && ActivityAccessLevel != ActivityAccessLevelEnum.Unknown;
 		
 		public Type InputPanelType { get; set; }
 

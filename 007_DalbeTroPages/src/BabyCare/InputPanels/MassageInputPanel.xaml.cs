@@ -20,7 +20,7 @@ namespace DalbeTro.Pages.BabyCare.InputPanels
 
         public MassageInputPanel()
         {
-            IsMoodHidden = FenraVel.Common.Services.GlobalSettings.AppSettings.ActivitiesToHideMood.Contains(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyMassage);
+            IsMoodHidden = FenraVel.Common.Services.GlobalSettings.AppSettings.ActivitiesToHideMood.Contains(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Massage);
 
             // The flag is set before InitializeComponent so bindings created during XAML loading
             // see its value.

@@ -18,7 +18,7 @@ namespace DalbeTro.Pages.BabyCare.InputPanels
         {
             // Must be set before InitializeComponent: the XAML binds IsMoodHidden with OneTime
             // mode, so later changes are never seen.
-            IsMoodHidden = GlobalSettings.AppSettings.ActivitiesToHideMood.Contains(ApplicationSettings.ValidMenuItems.Baby_NailClipping);
+            IsMoodHidden = GlobalSettings.AppSettings.ActivitiesToHideMood.Contains(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.NailClipping);
 
             this.InitializeComponent();
         }

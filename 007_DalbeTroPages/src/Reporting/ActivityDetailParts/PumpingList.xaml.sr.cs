@@ -141,7 +141,7 @@ namespace DalbeTro.Pages.Reporting.ActivityDetailParts
                     // key wins and app-level resources are only a fallback. A parent counts only
                     // once its resource dictionary has been created, which avoids forcing an empty
                     // one into existence.
-                    if (parent is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var value))
+                    if (parent is VisualElement provider && provider.Resources.TryGetValue(key, out var value))
                         return value;
                 }
 

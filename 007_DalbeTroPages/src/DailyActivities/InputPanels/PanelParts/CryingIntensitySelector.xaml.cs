@@ -18,9 +18,9 @@ namespace DalbeTro.Pages.DailyActivities.InputPanels.PanelParts
             set => SetValue(BP_IntensityProperty, value);
         }
         /// <summary>
-        /// Starts as None, which none of the four toggles selects; TwoWay by default so a page
+        /// Starts as Unknown, which none of the four toggles selects; TwoWay by default so a page
         /// binding receives the level the toggles set.
         /// </summary>
-        public static readonly BindableProperty BP_IntensityProperty = BindableProperty.Create(nameof(BP_Intensity), typeof(CryingIntensityEnum), typeof(CryingIntensitySelector), CryingIntensityEnum.None, BindingMode.TwoWay);
+        public static readonly BindableProperty BP_IntensityProperty = BindableProperty.Create(nameof(BP_Intensity), typeof(CryingIntensityEnum), typeof(CryingIntensitySelector), CryingIntensityEnum.Unknown, BindingMode.TwoWay);
     }
 }

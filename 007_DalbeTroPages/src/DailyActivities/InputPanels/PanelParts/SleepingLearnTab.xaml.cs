@@ -12,6 +12,9 @@ namespace DalbeTro.Pages.DailyActivities.InputPanels.PanelParts
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SleepingLearnTab : Grid
     {
+        // Set by the hand-written InitializeComponent.
+        private SleepingLearnTab thisView;
+
         /// <summary>
         /// Kept as a field because AddBody assigns it directly rather than looking it up by key.
         /// </summary>
