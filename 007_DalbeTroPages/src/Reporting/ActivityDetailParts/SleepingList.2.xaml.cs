@@ -45,7 +45,7 @@ namespace DalbeTro.Pages.Reporting.ActivityDetailParts
 			Resources.Add("Detail_ItemTemplate", detailItemTemplate);
 			Resources.Add("Summary_ItemTemplate", summaryItemTemplate);
 
-			SetBinding(BindingContextProperty, "SleepingViewModelPart");
+			SetBinding(BindingContextProperty, new Binding("SleepingViewModelPart"));
 			RowDefinitions = new RowDefinitionCollection
 			{
 				new RowDefinition { Height = GridLength.Auto },
