@@ -19,7 +19,7 @@ namespace DalbeTro.Pages.Health.InputPanels
             // Must be set before InitializeComponent, since the XAML reads IsMoodHidden through a
             // OneTime binding; the mood section hides only when this is true and no mood is
             // chosen.
-            IsMoodHidden = GlobalSettings.AppSettings.ActivitiesToHideMood.Contains(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyHealth);
+            IsMoodHidden = GlobalSettings.AppSettings.ActivitiesToHideMood.Contains(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DoctorVisit);
 
             InitializeComponent();
 

@@ -35,8 +35,6 @@ namespace DalbeTro.Pages.Reporting.Health
         public GrowthPage()
         {
             InitializeComponent();
-
-			this.FloatHeaderView();
         }
 
         private void InitializeComponent()

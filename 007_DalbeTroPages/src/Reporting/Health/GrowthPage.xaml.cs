@@ -19,6 +19,14 @@ namespace DalbeTro.Pages.Reporting.Health
 {
     public partial class GrowthPage : cTabbedPage
     {
+        // The page's view model, and the activity view model of an entry opened for editing.
+        private GrowthViewModel _viewModel => BindingContext as GrowthViewModel;
+        private IActivityViewModel _currentActivityViewModel;
+        private Command _addItemCommand;
+
+        // A history row (GrowthPage.3) for the hand-written InitializeComponent (GrowthPage.2).
+        private object LoadHistoryItemTemplate() => CreateHistoryItemTemplate().CreateContent();
+
         #region Private Methods
 
         private void EditActivity(IActivity activity)

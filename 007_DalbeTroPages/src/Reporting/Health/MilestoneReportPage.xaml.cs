@@ -91,7 +91,7 @@ namespace DalbeTro.Pages.Reporting.Health
 
                 // All Time keeps the subtitle format but drops the range label; the start and end
                 // dates are still printed.
-                if (_vm.SelectedDateRange == DateRangeEnum.AllTime)
+                if (_vm.SelectedDateRange == DateRangeEnum.All)
                 {
                     selectedDateRangeString = string.Empty; // Empty the date range string here instead of modifying the description
                 }

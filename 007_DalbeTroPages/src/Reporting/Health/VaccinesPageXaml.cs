@@ -68,7 +68,7 @@ namespace DalbeTro.Pages.Reporting.Health
 			// upgrade offer to be displayed.
 			if(GlobalSettings.AddOnFeatures.IsHealthEnabled == false)
 			{
-				Messenger.Default.Send(new DisplayUpgradeOfferForMenuItemMessage(ValidMenuItems.Health_Vaccinations, true));
+				Messenger.Default.Send(new DisplayUpgradeOfferForMenuItemMessage(ValidMenuItems.Vaccines, true));
 			}
 
 			_firstOnAppearing = false;

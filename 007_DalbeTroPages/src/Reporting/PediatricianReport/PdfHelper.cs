@@ -117,7 +117,7 @@ namespace DalbeTro.Pages.Reporting.PediatricianReport
             topTemplate.Graphics.DrawString(bodyString, new PdfStandardFont(FontFamily, _bodyFontSize), PdfBrushes.DimGray, 0, 20);
 
             //Display Branding
-            var assembly = typeof(StartPage).GetTypeInfo().Assembly;
+            var assembly = typeof(PdfHelper).GetTypeInfo().Assembly;
             // The resource name must match the embedded resource path exactly, or the stream comes
             // back null and creating the bitmap fails.
             var logoStream = assembly.GetManifestResourceStream("DalbeTro.Images.ReportLogo.png");
@@ -205,7 +205,7 @@ namespace DalbeTro.Pages.Reporting.PediatricianReport
 
         #region Page Inner Content
 
-        public PdfLayoutResult DrawTable(PdfPage page, float yPosition, string title, IEnumerable<string> headers, List<object[]> rows, bool totalRowIncluded = false, float? customWidth = null, bool useAlternatingRowStyle = false)
+        public PdfLayoutResult DrawTable(PdfPage page, float yPosition, string title, IEnumerable<string> headers, List<object[]> rows, bool totalRowIncluded = false, float? customWidth = null, bool useAlternatingRowStyle = false, bool useDashAsNone = false)
         {
             var tableTitle = (new PdfTextElement(title)
             {
@@ -251,7 +251,10 @@ namespace DalbeTro.Pages.Reporting.PediatricianReport
 
             foreach (var row in rows)
             {
-                pdfLightTable.Rows.Add(row);
+                // With useDashAsNone an empty value shows as a dash.
+                pdfLightTable.Rows.Add(useDashAsNone
+                    ? row.Select(v => v == null || (v is string text && text.Length == 0) ? "-" : v).ToArray()
+                    : row);
             }
 
             float elementY = tableTitle.Bounds.Bottom + _tableVerticalSpacing;

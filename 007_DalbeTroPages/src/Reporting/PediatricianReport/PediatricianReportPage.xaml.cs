@@ -128,11 +128,11 @@ namespace DalbeTro.Pages.Reporting.PediatricianReport
                 pdfHelper.DrawHeader(doc, page, Locale_PediatricianReportDoc.Report_Type_HeaderLabel);
                 pdfHelper.DrawFooter(doc, page);
 
-                var enumString = vm.SelectedDateRange.DateRangeEnumToString();
+                var enumString = FenraVel.Common.Helpers.EnumHelpers.DateRangeEnumToString(vm.SelectedDateRange);
 
                 // A custom range has no named label, so only the start and end dates fill the
                 // subtitle.
-                if (vm.SelectedDateRange == DateRangeEnum.CustomRange)
+                if (vm.SelectedDateRange == DateRangeEnum.Custom)
                     enumString = string.Empty;
 
                 PdfLayoutResult lastResult = pdfHelper.DrawTitle(page, reportTitle, string.Format(Locale_PediatricianReportDoc.Report_SubTitle, enumString,
@@ -169,7 +169,7 @@ namespace DalbeTro.Pages.Reporting.PediatricianReport
                     // section begins; taking the other would overlap text.
                     lastResult = consistencyResult.Bounds.Height > colorsResult.Bounds.Height ? consistencyResult : colorsResult;
 
-                    if (vm.DisplayNotesForMenuItem(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Diapers))
+                    if (vm.DisplayNotesForMenuItem(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Diaper))
                         lastResult = pdfHelper.DrawFieldWithValues(doc.LastPage(), 0, lastResult.Bounds.Bottom,
                             Locale_PediatricianReportDoc.Notes_Label,
                             reportData.DiaperChanges.Where(a => !string.IsNullOrWhiteSpace(a.Comment))
@@ -236,7 +236,7 @@ namespace DalbeTro.Pages.Reporting.PediatricianReport
                             Locale_PediatricianReportDoc.BottleFeeding_Count_ColumnLabel,
                             string.Format(Locale_PediatricianReportDoc.BottleFeeding_Bottle_Amt_ColumnLabel, vol),
                             string.Format(Locale_PediatricianReportDoc.BottleFeeding_Day_Amt_ColumnLabel, vol)
-                        }, data, useDashAsNone: true, width: width / 2);
+                        }, data, useDashAsNone: true, customWidth: width / 2);
 
                     // Reactions are listed once each, in the order of the first feeding that
                     // reported them.
@@ -257,7 +257,7 @@ namespace DalbeTro.Pages.Reporting.PediatricianReport
 
                 // Night sleep and naps are reported in separate tables, each only when entries of
                 // that type exist.
-                if (reportData.Sleepings.Any(s => s.SleepType == SleepTypeEnum.Night))
+                if (reportData.Sleepings.Any(s => s.SleepType == SleepTypeEnum.NightSleep))
                 {
                     lastResult = pdfHelper.DrawTable(doc.LastPage(), lastResult.Bounds.Bottom,
                         Locale_PediatricianReportDoc.Sleeping_Night_TableLabel,
@@ -268,12 +268,12 @@ namespace DalbeTro.Pages.Reporting.PediatricianReport
                                 dailyAverageOrMedians.SleepingDailyNightInterruptionsCount.ToString(),
                                 TimeSpanHelpers.TimeSpanToLongFormattedString(new TimeSpan(0, dailyAverageOrMedians.SleepingDailyNightInterruptionLengthInMinutes, 0)),
                                 string.Join(Environment.NewLine, reportData.SleepingNightInterruptionReasons)},
-                        }, useDashAsNone: false, width: width);
+                        }, useDashAsNone: false, customWidth: width);
 
-                    if (vm.DisplayNotesForMenuItem(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.NightSleep))
+                    if (vm.DisplayNotesForMenuItem(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Sleeping))
                         lastResult = pdfHelper.DrawFieldWithValues(doc.LastPage(), 0, lastResult.Bounds.Bottom,
                             Locale_PediatricianReportDoc.Notes_Label,
-                            reportData.Sleepings.Where(a => a.SleepType == SleepTypeEnum.Night && !string.IsNullOrWhiteSpace(a.Comment))
+                            reportData.Sleepings.Where(a => a.SleepType == SleepTypeEnum.NightSleep && !string.IsNullOrWhiteSpace(a.Comment))
                                 .OrderBy(a => a.OccurredDate)
                                 .Select(a => FormatNote(a.OccurredDate, a.Comment))
                                 .ToArray(), lastResult);
@@ -289,11 +289,11 @@ namespace DalbeTro.Pages.Reporting.PediatricianReport
                         new object[]{dailyAverageOrMedians.SleepingDailyNapCount.ToString(),
                             TimeSpanHelpers.TimeSpanToLongFormattedString(new TimeSpan(0, dailyAverageOrMedians.SleepingDailyNapTotalSessionsLengthMinutes, 0)),
                             TimeSpanHelpers.TimeSpanToLongFormattedString(new TimeSpan(0, dailyAverageOrMedians.SleepingDailyNapSessionLengthInMinutes, 0))},
-                    }, useDashAsNone: false, width: width * 2 / 3);
+                    }, useDashAsNone: false, customWidth: width * 2 / 3);
 
                     // Nap notes are gated by the night sleep menu item, the same switch as night
                     // sleep notes.
-                    if (vm.DisplayNotesForMenuItem(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.NightSleep))
+                    if (vm.DisplayNotesForMenuItem(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Sleeping))
                         lastResult = pdfHelper.DrawFieldWithValues(doc.LastPage(), 0, lastResult.Bounds.Bottom,
                             Locale_PediatricianReportDoc.Notes_Label,
                             reportData.Sleepings.Where(a => a.SleepType == SleepTypeEnum.Nap && !string.IsNullOrWhiteSpace(a.Comment))
@@ -321,7 +321,7 @@ namespace DalbeTro.Pages.Reporting.PediatricianReport
                             Locale_PediatricianReportDoc.Supplement_CountPerDay_ColumnLabel,
                             Locale_PediatricianReportDoc.Supplement_AmountPerDay_ColumnLabel
 
-                        }, data, useDashAsNone: true, width: width / 1.5f);
+                        }, data, useDashAsNone: true, customWidth: width / 1.5f);
 
                     lastResult = pdfHelper.DrawFieldWithValues(doc.LastPage(), 0, lastResult.Bounds.Bottom,
                         Locale_PediatricianReportDoc.Reactions_Label,
@@ -358,7 +358,7 @@ namespace DalbeTro.Pages.Reporting.PediatricianReport
                             Locale_PediatricianReportDoc.IllnessMedication_AmountPerDose_ColumnLabel,
                             Locale_PediatricianReportDoc.IllnessMedication_CountPerDay_ColumnLabel,
                             Locale_PediatricianReportDoc.IllnessMedication_AmountPerDay_ColumnLabel
-                        }, data, useDashAsNone: true, width: width / 1.5f);
+                        }, data, useDashAsNone: true, customWidth: width / 1.5f);
 
                     // Only illness notes that also record a named medication are listed.
                     if (vm.DisplayNotesForMenuItem(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Illness))
@@ -530,7 +530,7 @@ namespace DalbeTro.Pages.Reporting.PediatricianReport
 
         private void DisplayUpgradeToUnlockHealth(bool hideCloseButton)
         {
-            Messenger.Default.Send(new DisplayUpgradeOfferForMenuItemMessage(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Health, hideCloseButton));
+            Messenger.Default.Send(new DisplayUpgradeOfferForMenuItemMessage(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllHealth, hideCloseButton));
         }
 
         private bool _isFirstAppearing = true;

@@ -155,32 +155,32 @@ namespace DalbeTro.Pages.Health.InputPanels.PanelParts
 
             switch (vm.SelectedDateRange)
             {
-                case FenraVel.Models.Enums.Reporting.DateRangeEnum.TwelveHours:
+                case FenraVel.Models.Enums.Reporting.DateRangeEnum.Hours12:
                     intervalType = DateTimeIntervalType.Hours;
                     interval = 2;
                     minimum = DateTime.Now.AddHours(-12);
                     break;
-                case FenraVel.Models.Enums.Reporting.DateRangeEnum.OneDay:
+                case FenraVel.Models.Enums.Reporting.DateRangeEnum.Hours24:
                     intervalType = DateTimeIntervalType.Hours;
                     interval = 4;
                     minimum = DateTime.Now.AddHours(-24);
                     break;
-                case FenraVel.Models.Enums.Reporting.DateRangeEnum.TwoDays:
+                case FenraVel.Models.Enums.Reporting.DateRangeEnum.Hours48:
                     intervalType = DateTimeIntervalType.Hours;
                     interval = 8;
                     minimum = DateTime.Now.AddHours(-48);
                     break;
-                case FenraVel.Models.Enums.Reporting.DateRangeEnum.ThreeDays:
+                case FenraVel.Models.Enums.Reporting.DateRangeEnum.Hours72:
                     intervalType = DateTimeIntervalType.Days;
                     interval = 1;
                     minimum = DateTime.Now.AddHours(-72);
                     break;
-                case FenraVel.Models.Enums.Reporting.DateRangeEnum.SevenDays:
+                case FenraVel.Models.Enums.Reporting.DateRangeEnum.Week1:
                     intervalType = DateTimeIntervalType.Days;
                     interval = 1;
                     minimum = DateTime.Now.AddDays(-7);
                     break;
-                case FenraVel.Models.Enums.Reporting.DateRangeEnum.FourteenDays:
+                case FenraVel.Models.Enums.Reporting.DateRangeEnum.Week2:
                     intervalType = DateTimeIntervalType.Days;
                     interval = 2;
                     minimum = DateTime.Now.AddDays(-14);
