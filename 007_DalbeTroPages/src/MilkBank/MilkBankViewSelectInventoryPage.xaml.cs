@@ -1,14 +1,11 @@
 using FenraVel.Common.Services;
 using GalaSoft.MvvmLight.Messaging;
-using FenraVel.Common.PCL.Interfaces;
 using FenraVel.Common.PCL.ViewModels.MilkBank;
 using FenraVel.Common.PCL.ViewModels.Base;
 using FenraVel.Common.PCL.ViewModels.Messages;
 using FenraVel.Models.MilkBank;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using FenraVel.Models.Contracts.MilkBank;
-using FenraVel.Common.PCL.Extensions;
 using DalbeTro.Common.CustomControls.Base;
 
 namespace DalbeTro.Pages.MilkBank
@@ -17,6 +14,10 @@ namespace DalbeTro.Pages.MilkBank
     public partial class MilkBankViewSelectInventoryPage : cBasePage
     {
         private MilkBankViewSelectInventoryViewModel _vm;
+
+        // The inventory row (MilkBankViewSelectInventoryPage.3) that the hand-written
+        // InitializeComponent (MilkBankViewSelectInventoryPage.2) lists items with.
+        private object LoadInventoryItemTemplate() => LoadDataTemplate();
 
         public MilkBankViewSelectInventoryPage()
         {
@@ -28,7 +29,7 @@ namespace DalbeTro.Pages.MilkBank
             // is skipped.
             _vm = BindingContext as MilkBankViewSelectInventoryViewModel;
 
-            if (_vm != null && _vm.ViewType == ViewTypeEnum.Thaw)
+            if (_vm != null && _vm.ViewType == ViewTypeEnum.ViewInventory)
             {
                 ShowSelectCheckBox = false;
                 ToolbarItems.Clear();
@@ -62,7 +63,7 @@ namespace DalbeTro.Pages.MilkBank
                 value.Selected = !value.Selected;
                 InventoryItemsListView.SelectedItem = null;
 
-                if (_vm != null && _vm.ViewType == ViewTypeEnum.Thaw)
+                if (_vm != null && _vm.ViewType == ViewTypeEnum.ViewInventory)
                 {
                     // In thaw mode the cast assumes every row is a SelectableItem of
                     // InventoryItem; any other ISelectableItem would throw here.

@@ -5,7 +5,7 @@ using FenraVel.Common.PCL.Common;
 using DalbeTro.Common.CustomControls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static DalbeTro.ViewModels.BabyCare.MassageViewModel;
+using FenraVel.Common.PCL.ViewModels.BabyCare;
 
 namespace DalbeTro.Pages.BabyCare.InputPanels
 {
@@ -20,7 +20,7 @@ namespace DalbeTro.Pages.BabyCare.InputPanels
 
         public MassageInputPanel()
         {
-            IsMoodHidden = FenraVel.Common.Services.GlobalSettings.AppSettings.ActivitiesToHideMood.Contains(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.BabyMassage);
+            IsMoodHidden = FenraVel.Common.Services.GlobalSettings.AppSettings.ActivitiesToHideMood.Contains(FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Massage);
 
             // The flag is set before InitializeComponent so bindings created during XAML loading
             // see its value.

@@ -1,5 +1,4 @@
 using FenraVel.Resx.MilkBank;
-using FenraVel.ViewModels.MilkBank.Parts.SelectInventoryForTransferOrWithdrawalPanelVM;
 using DalbeTro.Common;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
@@ -11,16 +10,6 @@ namespace DalbeTro.Pages.MilkBank.Parts
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SelectInventoryForTransferOrWithdrawalPanel : ContentView
 	{
-		#region Constructors
-
-		public SelectInventoryForTransferOrWithdrawalPanel ()
-		{
-			InitializeComponent();
-		}
-
-		#endregion
-
-
 		#region Methods
 
 		/// <summary>

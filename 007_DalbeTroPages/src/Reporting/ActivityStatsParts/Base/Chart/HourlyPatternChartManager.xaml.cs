@@ -5,12 +5,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using Syncfusion.RangeNavigator.XForms;
 using Syncfusion.SfChart.XForms;
-using FenraVel.Common.PCL.Interfaces;
 using FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts.Base;
 using DalbeTro.Pages.Reporting.ActivityStatsParts.PanelParts;
 using Xamarin.Forms;
 using FenraVel.Common.Services;
-using FenraVel.Common.Interfaces;
 
 namespace DalbeTro.Pages.Reporting.ActivityStatsParts.Base.Chart
 {
@@ -230,6 +228,17 @@ namespace DalbeTro.Pages.Reporting.ActivityStatsParts.Base.Chart
             this._firstRefreshComplete = true;
             _isRefreshing = false;
         }
+        /// <summary>
+        /// The date axis shows the days the range navigator selects, or every day when the
+        /// navigator is hidden; the chart then zooms along the time of day only.
+        /// </summary>
+        private void RefreshHourlyPatternZoom(DateTimeAxis dateAxis, ChartZoomPanBehavior zoomPanBehavior, bool isRangeNavigatorVisible)
+        {
+            dateAxis.Minimum = isRangeNavigatorVisible ? _lastRangeStart : null;
+            dateAxis.Maximum = isRangeNavigatorVisible ? _lastRangeEnd : null;
+            zoomPanBehavior.ZoomMode = ZoomMode.Y;
+        }
+
         public override void EnableFullScreenMode(object bindingContext)
         {
             base.EnableFullScreenMode(bindingContext);
