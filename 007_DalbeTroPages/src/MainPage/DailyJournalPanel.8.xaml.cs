@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using DalbeTro.Pages.MainPage.Parts;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.CustomControls;
-using DalbeTro.Common.Services;
 using FenraVel.Common.Services;
 using FenraVel.Resx.Main;
 using FenraVel.Resx.Health.Illness;
@@ -19,14 +18,6 @@ namespace DalbeTro.Pages.MainPage
 	/// </summary>
 	public partial class DailyJournalPanel : Grid
 	{
-		/// <summary>
-		/// Default constructor to populate the view.
-		/// </summary>
-		public DailyJournalPanel ()
-		{
-			InitializeComponent ();
-		}
-
 		/// <summary>
 		/// Template that shows an illness entry of the journal.
 		/// </summary>

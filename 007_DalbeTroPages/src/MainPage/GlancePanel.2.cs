@@ -2,33 +2,22 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using Syncfusion.XForms.Buttons;
-using Syncfusion.XForms.RangeSlider;
 using FenraVel.Common.Services;
 using FenraVel.DataServiceClient;
 using FenraVel.Resx.Main;
 using FenraVel.Resx.Reporting;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Validation;
 using DalbeTro.Pages.MainPage.Parts;
-using FenraVel.Common.Extensions;
 using DalbeTro.Common.Resources.Converters;
 using DalbeTro.Common.Resources.Converters.Enums;
 using DalbeTro.Pages.Base;
-using DalbeTro.Pages.Health.Detail.DiaperingDetailPage;
-using DalbeTro.Pages.SettingsNs.Modify.ChildModify;
 using DalbeTro.Common;
 
 namespace DalbeTro.Pages.MainPage
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GlancePanel : Grid
     {
-        /// <summary>
-        /// Only the constructor is exposed; CreateSleepingGlanceItemCell is private and is not
-        /// called anywhere in this class.
-        /// </summary>
-        public GlancePanel() => InitializeComponent();
 
         /// <summary>
         /// Builds in code the sleep summary cell: a header row that switches between an awake pair

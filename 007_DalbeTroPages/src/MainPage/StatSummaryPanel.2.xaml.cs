@@ -1,10 +1,6 @@
-using FenraVel.Common.BusinessLogicLayer;
-using FenraVel.Common.ViewModel.Main;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Common.Resources.ApplicationStyle;
 using DalbeTro.Common.Resources.Converters.Enums;
-using DalbeTro.Common.Templates;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
@@ -14,18 +10,7 @@ namespace DalbeTro.Pages.MainPage
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StatSummaryPanel : Grid
     {
-        public StatSummaryPanel()
-        {
-            InitializeComponent();
-
-
-            // The template is built in code after InitializeComponent, so it replaces any
-            // ItemTemplate set in XAML.
-            DailyAverageItems.ItemTemplate = LoadDataTemplate();
-
-        }
-
-        private DataTemplate LoadDataTemplate()
+        private DataTemplate LoadStatItemTemplate()
         {
 
 

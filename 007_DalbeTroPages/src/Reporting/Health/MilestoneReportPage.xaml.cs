@@ -7,7 +7,6 @@ using FenraVel.Common.Helpers;
 using FenraVel.Common.PCL.ViewModels.Reporting.Health;
 using FenraVel.Common.PCL.ViewModels.Base;
 using FenraVel.Common.Services;
-using FenraVel.Globalization;
 using FenraVel.Models.Enums.Reporting;
 using FenraVel.Models.Health;
 using FenraVel.Resx.Reporting;
@@ -92,7 +91,7 @@ namespace DalbeTro.Pages.Reporting.Health
 
                 // All Time keeps the subtitle format but drops the range label; the start and end
                 // dates are still printed.
-                if (_vm.SelectedDateRange == DateRangeEnum.AllTime)
+                if (_vm.SelectedDateRange == DateRangeEnum.All)
                 {
                     selectedDateRangeString = string.Empty; // Empty the date range string here instead of modifying the description
                 }

@@ -26,7 +26,6 @@ using FenraVel.Models.Setting;
 using GlobalMenuItems = FenraVel.Resx.Settings.MenuItems.Locale_MenuItems;
 
 using GlobalResources = FenraVel.Resx.Settings.MenuItems.Locale_MenuItems;
-using FenraVel.Contracts.ViewModels;
 using FenraVel.ViewModels;
 using Xamarin.Forms.Internals;
 using VmLocator = FenraVel.ViewModels.ViewModelLocator;
@@ -69,7 +68,7 @@ namespace DalbeTro.Pages.Reporting.Health
 			// upgrade offer to be displayed.
 			if(GlobalSettings.AddOnFeatures.IsHealthEnabled == false)
 			{
-				Messenger.Default.Send(new DisplayUpgradeOfferForMenuItemMessage(ValidMenuItems.Health_Vaccinations, true));
+				Messenger.Default.Send(new DisplayUpgradeOfferForMenuItemMessage(ValidMenuItems.Vaccines, true));
 			}
 
 			_firstOnAppearing = false;
