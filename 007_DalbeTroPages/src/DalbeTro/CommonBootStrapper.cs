@@ -443,6 +443,9 @@ namespace DalbeTro
             {
                 Container.Register<IReferenceDataStore<T>>(c => new ReferenceDataStore<T>(c.Resolve<IFileStore>())).ReusedWithin(ReuseScope.Hierarchy);
             }
+
+            // The sync engine asks for a family's store: the items carry their FamilyId, so it is the same store.
+            Container.Register<IReferenceDataStore<T>, Guid>((c, familyId) => c.Resolve<IReferenceDataStore<T>>());
         }
     }
 }
