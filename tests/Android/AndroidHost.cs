@@ -10,6 +10,10 @@ using DalbeTro.Android;
 using Xamarin.Forms;
 using Xunit;
 
+// $DALBETRO_HOME (the host's files and the cloud's rows) and the app's settings are process-wide:
+// a test that starts the app with a home of its own would move the files of any test beside it.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DalbeTro.Tests.Android
 {
     /// <summary>The stand-in device is one per process: tests that use it run one at a time.</summary>
