@@ -43,6 +43,7 @@ namespace DalbeTro.Tests.Android
             _family.Children = new ObservableCollection<Child>();
             user.Families = new ObservableCollection<Family> { _family };
             GlobalSettings.AppSettings.UserAccount = user;
+            GlobalSettings.AppSettings.DeviceInfo.InstanceId = Guid.NewGuid().ToString();
             GlobalServices.RegistrationService.UserSessionId = user.SessionId;
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
@@ -48,6 +49,8 @@ namespace DalbeTro.Tests.Android
             family.Children = new ObservableCollection<Child> { _child };
             _user.Families = new ObservableCollection<Family> { family };
             GlobalSettings.AppSettings.UserAccount = _user;
+            // As the start view model does for a signed-in account.
+            GlobalSettings.AppSettings.DeviceInfo.InstanceId = Guid.NewGuid().ToString();
         }
 
         private IChildActivityStore<BathTime> BathTimeStore() =>
@@ -79,6 +82,23 @@ namespace DalbeTro.Tests.Android
 
             Assert.True(await GlobalServices.SyncEngine.SyncActivities());
             Assert.Equal("short bath", BathTimeStore().LoadActivity(id).Comment);
+        }
+
+        [Fact]
+        public async Task ADeleteGoesUpAndClears()
+        {
+            await SignInAsync();
+            var id = SaveBath("warm water");
+            ViewModelLocator.CreateSyncEngine();
+            await GlobalServices.SyncEngine.SyncActivities();
+
+            Assert.True(BathTimeStore().DeleteActivityById(id));
+            Assert.Contains(id, BathTimeStore().GetDeleteActivityIdsToSync());
+            await GlobalServices.SyncEngine.SyncActivities();
+
+            Assert.DoesNotContain(id, BathTimeStore().GetDeleteActivityIdsToSync() ?? new List<Guid>());
+            var onServer = await new SyncService(Container.Resolve<ISerializer>()).GetChildActivities<BathTime>(_user.SessionId, "device-2", null, _child.ChildId);
+            Assert.Empty(onServer.Entities);
         }
 
         [Fact]
