@@ -31,6 +31,12 @@ namespace DalbeTro.Tests.Android
         private readonly global::DalbeTro.Android.MainActivity _activity = AndroidHost.StartApp();
         private Family _family;
 
+        public PurchaseLevelTests()
+        {
+            // The start flow has run (the welcome page is up) before the account signs in.
+            AndroidHost.Settle(_activity);
+        }
+
         public void Dispose() => AndroidHost.Stop(_activity);
 
         private async Task SignInAsync()

@@ -33,6 +33,12 @@ namespace DalbeTro.Tests.Android
         private User _user;
         private Child _child;
 
+        public SyncEngineTests()
+        {
+            // The start flow has run (the welcome page is up) before the account signs in.
+            AndroidHost.Settle(_activity);
+        }
+
         public void Dispose() => AndroidHost.Stop(_activity);
 
         private static Funq.Container Container => ViewModelLocator.ContainerLocator.Container;
