@@ -53,10 +53,10 @@ namespace DalbeTro.Tests.Android
             GlobalServices.RegistrationService.UserSessionId = user.SessionId;
         }
 
-        private Task<AppPurchaseLevelEnum> LevelAsync(bool hasMultipleFamilies = false)
+        private Task<AppPurchaseLevelEnum> LevelAsync()
         {
             var settings = GlobalSettings.AppSettings;
-            return GlobalServices.PurchaseLevelManager.GetAppPurchaseLevel(settings.UserAccount.UserId, hasMultipleFamilies, _family.FamilyId, settings.DeviceInfo.InstanceId);
+            return GlobalServices.PurchaseLevelManager.GetAppPurchaseLevel(settings.UserAccount.UserId, false, _family.FamilyId, settings.DeviceInfo.InstanceId);
         }
 
         [Fact]
@@ -79,6 +79,23 @@ namespace DalbeTro.Tests.Android
             var kept = (await ViewModelLocator.ContainerLocator.Container.Resolve<IEntityStore<PurchaseDetail>>().LoadAllAsync()).ToEnumerable();
             Assert.Equal(PurchaseStateEnum.Purchased, Assert.Single(kept).State);
             Assert.Equal(AppPurchaseLevelEnum.Health, await LevelAsync());
+        }
+
+        [Fact]
+        public async Task AKeptPurchaseCountsOnlyOnItsOwnInstallAndWhilePurchased()
+        {
+            await SignInAsync();
+            var settings = GlobalSettings.AppSettings;
+            var kept = ViewModelLocator.ContainerLocator.Container.Resolve<IEntityStore<PurchaseDetail>>();
+            async Task Keep(AppPurchaseLevelEnum level, string instanceId, PurchaseStateEnum state) =>
+                await kept.SaveAsync(new PurchaseDetail { Id = Guid.NewGuid(), UserId = settings.UserAccount.UserId, AppPurchaseLevel = level,
+                                                          InstanceId = instanceId, State = state, TransactionId = Guid.NewGuid().ToString() }, true);
+
+            await Keep(AppPurchaseLevelEnum.Health, "another-install", PurchaseStateEnum.Purchased);
+            await Keep(AppPurchaseLevelEnum.Export, settings.DeviceInfo.InstanceId, PurchaseStateEnum.Cancelled);
+            await Keep(AppPurchaseLevelEnum.AllStats, settings.DeviceInfo.InstanceId, PurchaseStateEnum.Purchased);
+
+            Assert.Equal(AppPurchaseLevelEnum.AllStats, await LevelAsync());
         }
 
         [Fact]
