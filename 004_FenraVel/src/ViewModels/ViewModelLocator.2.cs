@@ -285,6 +285,28 @@ namespace FenraVel.ViewModels
                 // Display
                 await _navigationService.NavigateToAsync(FenraVel.Common.Services.GlobalConstants.Pages.MilkBank.MilkBankDepositPage);
             });
+
+            // Refresh Add-On Status Message: the level bought, plus a running trial, is put in force.
+            // While an upgrade page is up the refresh waits for the page's own message when it closes;
+            // the demo keeps the level it set.
+            Messenger.Default.Register<RefreshAddOnStatusMessage>(this, async message =>
+            {
+                var appSettings = GlobalSettings.AppSettings;
+                var user = appSettings?.UserAccount;
+                if ((GlobalSettings.IsUpgradePageDisplayed && !message.IgnoreIsUpgradePageDisplayedFlag) || GlobalSettings.IsDemoVersion ||
+                    user == null || user.UserId == Guid.Empty)
+                    return;
+
+                var bought = await GlobalServices.PurchaseLevelManager.GetAppPurchaseLevel(user.UserId, user.Families?.Count > 1,
+                                                                                           appSettings.SelectedFamily?.FamilyId ?? Guid.Empty,
+                                                                                           appSettings.DeviceInfo.InstanceId);
+                var trial = await ContainerLocator.Container.Resolve<FenraVel.Common.PCL.Contracts.Services.Marketplace.ITrialService>().GetActiveTrialPurchaseLevel();
+
+                var features = GlobalSettings.AddOnFeatures;
+                features.ActualPurchaseLevel = bought;
+                features.EffectivePurchaseLevel = trial;    // in force: the trial's level along with what was bought
+                GlobalServices.DispatcherService.BeginInvoke(() => Messenger.Default.Send(new Messages.PaidStatusChangedMessage(features)));
+            });
         }
 
 		#endregion

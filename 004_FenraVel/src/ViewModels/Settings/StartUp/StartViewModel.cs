@@ -315,6 +315,9 @@ namespace FenraVel.ViewModels.Settings.StartUp
             // The main view model is built off the calling thread before the main page is shown.
             await Task.Run(() => _locator.Main);
 
+            // The main view model listens now: the level bought and any running trial are put in force.
+            Messenger.Default.Send(new RefreshAddOnStatusMessage());
+
             await _navigationService.NavigateToAsync(Common.Services.GlobalConstants.Pages.MainPage);
 
             // Reset so a later start-up that fails to find a family goes to the neutral
