@@ -362,6 +362,18 @@ namespace FenraVel.Common.Helpers
                     return Locale_Reporting_Enums.DateRange_Month3;
                 case DateRangeEnum.Year1:
                     return Locale_Reporting_Enums.DateRange_Year1;
+                case DateRangeEnum.Days10:
+                    return Locale_Reporting_Enums.DateRange_Days10;
+                case DateRangeEnum.Month6:
+                    return Locale_Reporting_Enums.DateRange_Month6;
+                case DateRangeEnum.Year2:
+                    return Locale_Reporting_Enums.DateRange_Year2;
+                case DateRangeEnum.Year3:
+                    return Locale_Reporting_Enums.DateRange_Year3;
+                case DateRangeEnum.Year4:
+                    return Locale_Reporting_Enums.DateRange_Year4;
+                case DateRangeEnum.From12To23Months:
+                    return Locale_Reporting_Enums.DateRange_From12To23Months;
                 case DateRangeEnum.All:
                     return Locale_Reporting_Enums.DateRange_All;
                 case DateRangeEnum.Custom:

@@ -58,6 +58,18 @@ namespace FenraVel.Resx.Reporting {
             }
         }
         
+        public static string DateRange_Days10 {
+            get {
+                return ResourceManager.GetString("DateRange_Days10", resourceCulture);
+            }
+        }
+        
+        public static string DateRange_From12To23Months {
+            get {
+                return ResourceManager.GetString("DateRange_From12To23Months", resourceCulture);
+            }
+        }
+        
         public static string DateRange_Hours12 {
             get {
                 return ResourceManager.GetString("DateRange_Hours12", resourceCulture);
@@ -100,6 +112,12 @@ namespace FenraVel.Resx.Reporting {
             }
         }
         
+        public static string DateRange_Month6 {
+            get {
+                return ResourceManager.GetString("DateRange_Month6", resourceCulture);
+            }
+        }
+        
         public static string DateRange_Today {
             get {
                 return ResourceManager.GetString("DateRange_Today", resourceCulture);
@@ -127,6 +145,24 @@ namespace FenraVel.Resx.Reporting {
         public static string DateRange_Year1 {
             get {
                 return ResourceManager.GetString("DateRange_Year1", resourceCulture);
+            }
+        }
+        
+        public static string DateRange_Year2 {
+            get {
+                return ResourceManager.GetString("DateRange_Year2", resourceCulture);
+            }
+        }
+        
+        public static string DateRange_Year3 {
+            get {
+                return ResourceManager.GetString("DateRange_Year3", resourceCulture);
+            }
+        }
+        
+        public static string DateRange_Year4 {
+            get {
+                return ResourceManager.GetString("DateRange_Year4", resourceCulture);
             }
         }
         

@@ -58,6 +58,18 @@ namespace FenraVel.Resx.DailyActivity.TummyTime {
             }
         }
         
+        public static string History_RolledLeft {
+            get {
+                return ResourceManager.GetString("History_RolledLeft", resourceCulture);
+            }
+        }
+        
+        public static string History_RolledRight {
+            get {
+                return ResourceManager.GetString("History_RolledRight", resourceCulture);
+            }
+        }
+        
         public static string History_SessionLength {
             get {
                 return ResourceManager.GetString("History_SessionLength", resourceCulture);
