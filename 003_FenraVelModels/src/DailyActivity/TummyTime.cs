@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using FenraVel.Contracts.Models;
+using FenraVel.Resx.DailyActivity.TummyTime;
 using FenraVel.Models.Base;
 using FenraVel.Models.Enums.BabyCare;
 
@@ -117,11 +118,25 @@ namespace FenraVel.Models.DailyActivity
                 RaisePropertyChanged(nameof(SessionLengthInMinutes));
             if (propertyName == nameof(PushedUpOnForearm) || propertyName == nameof(RolledLeft) || propertyName == nameof(RolledRight))
                 RaisePropertyChanged(nameof(HasDetailsRecorded));
+            if (propertyName == nameof(RolledLeft) || propertyName == nameof(RolledRight))
+                RaisePropertyChanged(nameof(FormattedRolled));
         }
 
         public bool HasDetailsRecorded
         {
             get { return PushedUpOnForearm || RolledLeft || RolledRight; }
+        }
+
+        /// <summary>
+        /// The rolls seen, for the journal (left first); empty when there were none.
+        /// </summary>
+        public string FormattedRolled
+        {
+            get
+            {
+                if (RolledLeft && RolledRight) return Locale_TummyTime.History_RolledLeft + ", " + Locale_TummyTime.History_RolledRight;
+                return RolledLeft ? Locale_TummyTime.History_RolledLeft : RolledRight ? Locale_TummyTime.History_RolledRight : string.Empty;
+            }
         }
 
         #region IExportable
