@@ -13,6 +13,7 @@ using FenraVel.Contracts.Enums;
 using FenraVel.Contracts.Services.Stores.ApplicationSettings;
 using FenraVel.DataServiceClient.Contracts;
 using FenraVel.Models.Setting;
+using FenraVel.Common.PCL.Models.Setting;
 using FenraVel.Common.PCL.ViewModels.Messages;
 using FenraVel.ViewModels;
 using GalaSoft.MvvmLight.Messaging;
@@ -41,6 +42,12 @@ namespace DalbeTro.Tests.Android
         public void Dispose()
         {
             AndroidHost.Stop(_activity);
+            ForgetLevel();
+        }
+
+        /// <summary>The levels are process-wide; a new process starts with none worked out.</summary>
+        private static void ForgetLevel()
+        {
             GlobalSettings.AddOnFeatures.ActualPurchaseLevel = AppPurchaseLevelEnum.Unknown;
             GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = AppPurchaseLevelEnum.Unknown;
         }
@@ -49,7 +56,7 @@ namespace DalbeTro.Tests.Android
         /// An account with a child and Illness among its favourites is signed in and the main menu is up;
         /// then the app refreshes its add-on status, as it does after a purchase.
         /// </summary>
-        private FenraVel.Models.Setting.MenuItem IllnessAfterTheRefresh()
+        private FenraVel.Models.Setting.MenuItem IllnessAfterTheRefresh(List<IAPTrial> trials = null)
         {
             var registration = ViewModelLocator.ContainerLocator.Container.Resolve<IRegistrationService>();
             var auth = new AuthResult(AuthProviderTypeEnum.Google) { IsSuccess = true, Token = "token-" + Guid.NewGuid() };
@@ -61,6 +68,7 @@ namespace DalbeTro.Tests.Android
                 new Child { ChildId = Guid.NewGuid(), FamilyId = family.FamilyId, Name = "Bo", BirthDate = DateTime.Today.AddMonths(-2) }
             };
             user.Families = new ObservableCollection<Family> { family };
+            user.IAPTrials = trials;
             var settings = GlobalSettings.AppSettings;
             settings.UserAccount = user;
             settings.DeviceInfo.InstanceId = Guid.NewGuid().ToString();
@@ -70,6 +78,7 @@ namespace DalbeTro.Tests.Android
             settings.FavoriteMenuItemParts = new List<MenuItemPart> { new MenuItemPart { MenuItemId = ValidMenuItems.Illness, Rank = 1 } };
             var illness = App.Locator.Main.FavoriteMenuItems.Single(i => i.MenuItemId == ValidMenuItems.Illness);
 
+            ForgetLevel();
             Messenger.Default.Send(new RefreshAddOnStatusMessage(false));
             var watch = Stopwatch.StartNew();
             while (GlobalSettings.AddOnFeatures.ActualPurchaseLevel == AppPurchaseLevelEnum.Unknown && watch.Elapsed < TimeSpan.FromSeconds(30))
@@ -92,6 +101,15 @@ namespace DalbeTro.Tests.Android
         {
             Assert.True(IllnessAfterTheRefresh().ShowUpgradeLock);
             Assert.Equal(AppPurchaseLevelEnum.Free, GlobalSettings.AddOnFeatures.EffectivePurchaseLevel);
+        }
+
+        [Fact]
+        public void ARunningTrialUnlocksWhileItRunsButCountsAsNothingBought()
+        {
+            var trial = new IAPTrial { Id = Guid.NewGuid(), AppPurchaseLevel = AppPurchaseLevelEnum.Health, StartedOn = DateTime.Now.AddDays(-1) };
+
+            Assert.False(IllnessAfterTheRefresh(new List<IAPTrial> { trial }).ShowUpgradeLock);
+            Assert.Equal(AppPurchaseLevelEnum.Free, GlobalSettings.AddOnFeatures.ActualPurchaseLevel);
         }
     }
 }
