@@ -397,12 +397,20 @@ namespace FenraVel.Common.Helpers
         }
 
         /// <summary>
+        /// True when the purchase level holds every flag of the given level.
+        /// </summary>
+        public static bool Has(this global::FenraVel.Contracts.Enums.AppPurchaseLevelEnum purchaseLevel, global::FenraVel.Contracts.Enums.AppPurchaseLevelEnum flag)
+        {
+            return (purchaseLevel & flag) == flag;
+        }
+
+        /// <summary>
         /// Works out the start of a reporting window that ends now. The hour-based ranges count
         /// back from the current time of day. The week, month and year ranges count back from
         /// today's midnight, so they cover whole days. For example, at 15:00 on the 10th, Hours24
         /// starts at 15:00 on the 9th, while Week1 starts at 00:00 on the 3rd.
         /// </summary>
-        public static DateTime GetStartDateFromSelected(DateRangeEnum dateRangeEnum)
+        public static DateTime GetStartDateFromSelected(this DateRangeEnum dateRangeEnum)
         {
             // This value is truncated to midnight. Only the day-based ranges use it; the
             // hour-based cases read DateTime.Now again.
@@ -434,6 +442,21 @@ namespace FenraVel.Common.Helpers
                     return todayDate.AddMonths(-3);
                 case DateRangeEnum.Year1:
                     return todayDate.AddYears(-1);
+                case DateRangeEnum.Days10:
+                    return todayDate.AddDays(-10);
+                case DateRangeEnum.Month6:
+                    return todayDate.AddMonths(-6);
+                case DateRangeEnum.Year2:
+                    return todayDate.AddYears(-2);
+                case DateRangeEnum.Year3:
+                    return todayDate.AddYears(-3);
+                case DateRangeEnum.Year4:
+                    return todayDate.AddYears(-4);
+                // Counted from the selected child's first birthday; without a birth date it is
+                // treated like Year1.
+                case DateRangeEnum.From12To23Months:
+                    var birthDate = global::FenraVel.Common.Services.GlobalSettings.AppSettings?.SelectedChild?.BirthDate;
+                    return birthDate == null ? todayDate.AddYears(-1) : ((DateTime)birthDate).Date.AddMonths(12);
                 // All has no real lower bound here. It is approximated as twenty years before
                 // today.
                 case DateRangeEnum.All:

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Linq;
-using FenraVel.Common.PCL.Contracts.Models.User;
 using FenraVel.Common.PCL.Contracts.Services.Notification;
 using FenraVel.Common.PCL.Contracts.Services.Serializer;
-using FenraVel.Common.PCL.Contracts.Services.Sync;
 using FenraVel.Common.PCL.ViewModels.BabyCare;
 using FenraVel.Common.PCL.ViewModels.DailyActivity;
 using FenraVel.Common.PCL.ViewModels.Events;
@@ -19,28 +17,13 @@ using FenraVel.Common.PCL.Contracts.Services.Stores;
 using FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelper.Contracts;
 using FenraVel.Common.PCL.Common.Services.Event.Contracts;
 using FenraVel.Common.PCL.Common.Services.Store.Event.Contracts;
-using FenraVel.Common.PCL.Common.Services.Store.Family.Contracts;
 using FenraVel.Common.PCL.Common.Services.Store.MilkBank;
 using FenraVel.Common.PCL.Common.Services.Store.Settings;
-using FenraVel.Common.PCL.Common.Services.Store.User;
-using FenraVel.Common.PCL.ViewModels.Authorization;
-using FenraVel.ViewModels.Account;
 using FenraVel.ViewModels.BabyCare;
 using FenraVel.ViewModels.DailyActivity;
-using FenraVel.Common.PCL.ViewModels.Family;
-using FenraVel.Common.PCL.ViewModels.Guide;
-using FenraVel.Common.PCL.ViewModels.HomePage;
-using FenraVel.Common.PCL.ViewModels.License;
-using FenraVel.Common.PCL.ViewModels.MoreInformation;
-using FenraVel.Common.PCL.ViewModels.Setup;
-using FenraVel.Contracts.Resx;
-using FenraVel.Contracts.Models.Constants;
 using FenraVel.Models.Enums;
-using FenraVel.Contracts.Models.Setting;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.Activity;
-using FenraVel.Contracts.Services.Stores.Setting;
-using FenraVel.Contracts.Services.Utility;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Setting.DataStore;
 using MenuItem = FenraVel.Models.Setting.MenuItem;
@@ -216,7 +199,7 @@ namespace FenraVel.ViewModels
                 {
                     // ToList takes a snapshot. Menu items added to Main later are not picked up
                     // until this screen is replaced.
-                    var enabledMenuItems = Main.AllMenuItems.Where(i => i.MenuItemType == MenuItemTypes.Care && i.MenuItemId != MenuItemId.App_HomePage_Care_Reading).ToList();
+                    var enabledMenuItems = Main.AllMenuItems.Where(i => i.MenuItemType == MenuItemTypes.BabyCare && i.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Reading).ToList();
 
                     // The update runs before construction so the screen's first view of the items
                     // is already locked or unlocked. Running it afterward could show stale lock

@@ -11,36 +11,11 @@ using FenraVel.Common.PCL.Common.Services.Store.Settings;
 using FenraVel.Common.PCL.ViewModels.Reporting;
 using FenraVel.Common.PCL.ViewModels.Settings;
 using FenraVel.Common.PCL.ViewModels.Settings.Help;
-using FenraVel.Common.PCL.Common.Services.UpdateManager;
 using FenraVel.Common.PCL.Common.Services.Marketplace;
-using FenraVel.Marketing.Campaigns;
 using FenraVel.ViewModels.Settings;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.Base;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.Stages;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.Sizes;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.Mixtures;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.Meals;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.Vaccines;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.Diapers;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.Milestones;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.Doctors;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.Topics;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.Pumping;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.Teething;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.Medicine;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.Fitness;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.JournalNote;
-using FenraVel.ViewModels.Settings.ReferenceDataMenuItems.StickerLegends;
 using FenraVel.Common.PCL.ViewModels.Settings.Sharing;
-using FenraVel.Common.PCL.Common.Services.IAPs;
-using FenraVel.Contracts.Services.DataAccess;
-using FenraVel.Common.PCL.Common.Logger;
-using FenraVel.DataService.Contracts.Model.Look;
-using FenraVel.DataService.Contracts.Model.Configuration;
-using FenraVel.Common.PCL.Resources;
 using FenraVel.ViewModels.Settings.Main;
 using FenraVel.Common.PCL.ViewModels.Settings.Sharing;
-using FenraVel.DataService.Fakes;
 using FenraVel.Common.PCL.ViewModels.Settings.AppStore;
 using FenraVel.Common.PCL.Contracts.Services.FileStore;
 using FenraVel.Common.PCL.ViewModels.Settings.Main;
@@ -48,9 +23,7 @@ using FenraVel.Common.PCL.ViewModels.Settings.Reporting;
 using FenraVel.Common.PCL.ViewModels.Settings.Sharing;
 using FenraVel.Common.PCL.ViewModels.Settings.Migration;
 using FenraVel.ViewModels.ReferenceData.Base;
-using FenraVel.DataService.Contracts.Model.Child;
 using FenraVel.Common.PCL.ViewModels.Reporting.PediatricianReport;
-using FenraVel.DataService.Contracts.Model.Configuration.FetchRequest;
 using FenraVel.Models.Setting.Marketing;
 using FenraVel.ViewModels.Reporting.Health;
 using FenraVel.Models.Health;
@@ -60,57 +33,21 @@ using FenraVel.Contracts.Services.Stores;
 using FenraVel.ViewModels.Reporting;
 using FenraVel.ViewModels.Reporting.DailyActivity.ActivityDetailParts;
 using FenraVel.ViewModels.Base.Interfaces;
-using FenraVel.Models.Activity;
 using FenraVel.Common.PCL.Common.Services.Marketplace;
 using FenraVel.ViewModels.Base;
 using FenraVel.ViewModels.Reporting.DailyActivity;
-using FenraVel.DataService.Contracts.Model.Activity;
 using FenraVel.Resx.Settings.Reporting;
-using FenraVel.Contracts.Services.SearchFilter;
-using FenraVel.Common.PCL.Common.Services.Store.Mixtures;
-using FenraVel.Common.PCL.Common.Services.Store.Sizes;
-using FenraVel.Contracts.ReferenceData.Store;
-using FenraVel.Common.PCL.Common.Services.Store.Stages;
-using FenraVel.Contracts.ReferenceData.Doctors;
-using FenraVel.Contracts.ReferenceData.JournalNote;
-using FenraVel.Contracts.ReferenceData.Medicine;
-using FenraVel.Contracts.ReferenceData.Meals;
-using FenraVel.Contracts.ReferenceData.Teething;
-using FenraVel.Contracts.ReferenceData.Topics;
-using FenraVel.Contracts.ReferenceData.Diapers;
-using FenraVel.Contracts.ReferenceData.Fitness;
-using FenraVel.Contracts.ReferenceData.Pumping;
-using FenraVel.Contracts.ReferenceData.Milestones;
-using FenraVel.Contracts.ReferenceData.Vaccines;
 using FenraVel.Common.PCL.Contracts.Services.Stores;
 using System.Diagnostics.Contracts;using FenraVel.Common.Services;
 using Funq;
-using FenraVel.Common.PCL.Locale;
 using FenraVel.Contracts.Services.Navigation;
-using FenraVel.DataService.Contracts.Model.Family;
-using FenraVel.DataService.Contracts.DataAccess;
-using FenraVel.DataService.Contracts.Model.Setting;
-using FenraVel.DataService.Contracts.Model.Setting.Warehouse;
 using FenraVel.Resx;
 using FenraVel.Resx.Settings.Help;
 using FenraVel.Resx.Settings.Marketing;
 using FenraVel.Resx.Settings.Main;
-using FenraVel.Common.PCL.Common.Syncing;
 using FenraVel.Common.PCL.Contracts.Services.DeepLinking;
-using FenraVel.Common.PCL.ViewModels.Marketing;
-using FenraVel.Common.PCL.ViewModels.Child;
-using FenraVel.DataService.Contracts.Model.Tools;
-using FenraVel.Common.PCL.Contracts.Services.Email;
-using FenraVel.Common.PCL.Common.Services.IAPs.Reminders;
-using FenraVel.Contracts.Services.Tools;
 using FenraVel.Common.PCL.Common.Services;
-using DataServiceFamily = FenraVel.DataService.Contracts.Model.Family.Family;
-using FenraVel.Common.PCL.Contracts.Services.Email;
-using FenraVel.Common.PCL.Common.Services.Tools.InAppPurchases;
 using FenraVel.Common.PCL.ViewModels.Reporting.Service;
-using FenraVel.Common.PCL.ViewModels.Settings.Marketplace;
-using FenraVel.ViewModels.Settings.Setting;
-using FenraVel.Common.PCL.ViewModels.Marketing;
 using FenraVel.Common.PCL.ViewModels.Reporting.Data;
 using FenraVel.Common.PCL.Contracts.Services.Marketplace;
 using FenraVel.Contracts.Services.Email;
@@ -156,7 +93,7 @@ namespace FenraVel.ViewModels
                     // refreshed only on first creation, so a purchase made later is not reflected
                     // until this view model is replaced through the setter.
                     var menu = (from i in Main.AllMenuItems
-                                where i.MenuItemType == Models.Enums.MenuItemTypes.Reporting && i.MenuItemId != ApplicationSettings.ValidMenuItems.FreeTrial
+                                where i.MenuItemType == Models.Enums.MenuItemTypes.ChartsReports && i.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Unknown
                                 select i)
                         .ToList ();
 
@@ -328,16 +265,15 @@ namespace FenraVel.ViewModels
             {
                 if (_pediatricianReportViewModel == null)
                 {
-                    // Health activities go into the report, except doctor visits and the health
-                    // add-on entry. Two specific items are added by id: the teething item and the
-                    // daily activity view.
+                    // Child daily activities go into the report, except doctor visits and the health
+                    // add-on entry. Two health items are added by id: illness and supplements.
                     var menu = (from m in GetAllAvailableMenuItems ()
                                 where 
                                 (
-                                    (m.MenuItemType == Models.Enums.MenuItemTypes.Activity && m.ActivityType == Models.Setting.ActivityType.Health &&
-                                     m.MenuItemId != ApplicationSettings.ValidMenuItems.DoctorVisit && m.MenuItemId != ApplicationSettings.ValidMenuItems.HealthAddOn) || 
-                                    m.MenuItemId == ApplicationSettings.ValidMenuItems.TeethingTooComplicated || 
-                                    m.MenuItemId == ApplicationSettings.ValidMenuItems.ViewDailyActivity
+                                    (m.MenuItemType == Models.Enums.MenuItemTypes.DailyActivity && m.ActivityType == Models.Setting.ActivityType.Child &&
+                                     m.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DoctorVisit && m.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllHealth) || 
+                                    m.MenuItemId == global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Illness || 
+                                    m.MenuItemId == global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Supplement
                                 )
                                 select m)
                             .ToList ();
@@ -370,7 +306,7 @@ namespace FenraVel.ViewModels
                     // The sleep timer entry is left out of the tools menu. As with reporting, lock
                     // status is computed only when the view model is first created.
                     var menu = (from i in Main.AllMenuItems
-                                where i.MenuItemType == Models.Enums.MenuItemTypes.Tools && i.MenuItemId != ApplicationSettings.ValidMenuItems.ViewSleepTimer
+                                where i.MenuItemType == Models.Enums.MenuItemTypes.Tools && i.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Unknown
                                 select i)
                         .ToList ();
 
@@ -972,6 +908,7 @@ namespace FenraVel.ViewModels
 
         static async Task CheckAndPerformInitialSyncing_LongRunningLogic (bool displayError, bool doNotSyncActivityData)
         {
+            await CheckAndPerformInitialSyncing(displayError, doNotSyncActivityData).ConfigureAwait(false);
         }
 
         /// <summary>

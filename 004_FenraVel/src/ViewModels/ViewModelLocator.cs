@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using FenraVel.Common.ExtensionMethods;
 using Funq;
 using GalaSoft.MvvmLight.Command;
 using FenraVel.Common.PCL;
@@ -10,17 +9,9 @@ using FenraVel.Common.PCL.Common.Services.Event.Components;
 using FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelper;
 using FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelper.Contracts;
 using FenraVel.Common.PCL.Common.Services.Event.Contracts;
-using FenraVel.Common.PCL.Common.Services.Favorites;
-using FenraVel.Common.PCL.Common.Services.Manager.Notification.Device.UserMessage.Alert;
-using FenraVel.Common.PCL.Common.Services.Manager.Notification.Device.UserMessage.Confirm;
-using FenraVel.Common.PCL.Common.Services.Manager.Notification.Device.UserMessage.Help;
-using FenraVel.Common.PCL.Common.Services.Manager.Notification.Device.UserMessage.Help.Base;
 using FenraVel.Common.PCL.Common.Services.Marketing;
 using FenraVel.Common.PCL.Common.Services.Security;
-using FenraVel.Common.PCL.Common.Services.Store.Activity;
-using FenraVel.Syncing.Common.Services.Serializer;
 using FenraVel.Common.PCL.Common.Services.Marketplace;
-using FenraVel.Common.PCL.Common.Services.Sharing;
 using FenraVel.Common.PCL.Common.Services.Store.Event;
 using FenraVel.Common.PCL.Common.Services.Store.Event.Contracts;
 using FenraVel.Common.PCL.Common.Services.Store.Settings;
@@ -31,43 +22,23 @@ using FenraVel.Common.PCL.Contracts.Services.LocaleDateTime;
 using FenraVel.Common.PCL.Contracts.Services.LongRunningTask;
 using FenraVel.Models;
 using FenraVel.Common.PCL.Common.Services.Authentication;
-using FenraVel.Models.Activity.BabyCare;
-using FenraVel.Models.Activity.Health;
 using FenraVel.Models.Event;
 using FenraVel.Models.Enums;
 using FenraVel.Models.Enums.Event;
-using FenraVel.Models.Enums.Marketplace;
-using FenraVel.Models.FamilyMember;
 using FenraVel.Models.Setting;
 using FenraVel.Models.Setting.Marketing;
-using FenraVel.Models.Setting.Notification;
 using FenraVel.Models.Setting.Reporting;
-using FenraVel.Models.Setting.Share;
-using FenraVel.Models.Setting.ShareData;
-using FenraVel.Models.Setting.Tool;
 using FenraVel.ViewModels.Main;
-using FenraVel.GlobalVariables.ReferenceNames;
-using FenraVel.GlobalVariables.Constants.App;
 using FenraVel.Common.PCL.Contracts.Services.Stores;
 using FenraVel.Contracts.Services;
 using FenraVel.Contracts.Services.Email;
 using FenraVel.Contracts.Services.Marketplace;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.ApplicationSettings;
-using FenraVel.Contracts.Services.Details;
-using FenraVel.Common.PCL.Common.Services.LocaleDateTime;
-using FenraVel.Common.PCL.Common.Services.Field;
-using FenraVel.Common.PCL.Common.Services.Language;
-using FenraVel.Common.PCL.Common.Services.LongRunningTask;
-using FenraVel.Common.PCL.Common.Services.Widget;
 using FenraVel.Common.PCL.Contracts.Services.Notification;
 using FenraVel.Common.PCL.Contracts.Services.MarketingNotification;
-using FenraVel.Common.PCL.Contracts.Services.PhoneCallLinkBuilder;
 using FenraVel.Common.Services;
-using FenraVel.Common.PCL.Common.Services.Reminder;
-using FenraVel.Common.PCL.ViewModels.Sharing;
 using FenraVel.Common.PCL.ViewModels.DemoStores;
-using FenraVel.Models.Svc.Requests;
 using FenraVel.Common.PCL.ViewModels.DailyActivity;
 using FenraVel.Common.PCL.ViewModels.Health;
 using FenraVel.Common.PCL.ViewModels.BabyCare;
@@ -88,61 +59,27 @@ using FenraVel.Common.PCL.ViewModels.Settings.Sharing;
 using FenraVel.Common.PCL.ViewModels.Settings.Migration;
 using FenraVel.ViewModels.DailyActivity;
 using FenraVel.ViewModels.Health;
-using FenraVel.ViewModels.DailyActivity.ActivityHistoryFilters;
-using FenraVel.ViewModels.MilkBank;
 using FenraVel.ViewModels.Reporting;
 using FenraVel.ViewModels.ReferenceData;
 using FenraVel.ViewModels.ReferenceData.Base;
 using FenraVel.ViewModels.Reporting.DailyActivity;
 using FenraVel.ViewModels.Reporting.DailyActivity.ActivityDetailParts;
 using FenraVel.ViewModels.Reporting.Health;
-using FenraVel.ViewModels.Reporting.Native;
-using FenraVel.ViewModels.Reporting.Pro;
 using FenraVel.ViewModels.BabyCare;
-using FenraVel.ViewModels.Settings.AppStore;
-using FenraVel.ViewModels.Settings.AppStore.PlanInfos;
-using FenraVel.ViewModels.Settings.Help;
-using FenraVel.ViewModels.Settings.Reporting;
-using FenraVel.ViewModels.Settings.Sharing;
 using FenraVel.ViewModels.Settings.StartUp;
-using FenraVel.Common.PCL.Common.Services.Navigation;
 using FenraVel.ViewModels.Settings;
-using FenraVel.ViewModels.Events;
-using FenraVel.Common.PCL.Common.Services.Sound;
-using FenraVel.Common.PCL.Common.Services.LinkToView;
-using FenraVel.Common.PCL.Contracts.Services.MediaPlayer;
-using FenraVel.Common.PCL.Contracts.Services.Salesforce;
 using FenraVel.DataServiceClient;
-using FenraVel.Common.PCL.Common.Services.UserEmail;
-using FenraVel.Common.PCL.Common.Services.Device;
-using FenraVel.Common.PCL.Contracts.Services.PreferenceStore;
 using FenraVel.ViewModels.Settings.Main;
-using FenraVel.ViewModels.Settings.SyncingHelp;
-using FenraVel.Common.PCL.ViewModels.Settings.SyncingHelp;
-using FenraVel.ViewModels.Settings.Tools;
-using FenraVel.Common.PCL.ViewModels.Settings.Diagnostics;
-using FenraVel.Common.PCL.Common.Services.Manager.Notification;
-using FenraVel.Common.PCL.Common.Services.Manager.Notification.Device;
-using FenraVel.Common.PCL.Common.Services.Manager.Notification.Device.Seizure;
-using FenraVel.Common.PCL.Common.Services.Manager.Notification.Device.BackgroundLocation;
 using FenraVel.Contracts.Services.Notification;
 using FenraVel.Common.PCL.ViewModels.Base.Interfaces;
 using FenraVel.ViewModels.Base.Interfaces;
 using FenraVel.Common.PCL.Common.Services.Store;
-using FenraVel.Common.PCL.ViewModels.Reporting.Native;
 using FenraVel.Common.PCL.ViewModels.Reporting.Health;
 using FenraVel.Common.PCL.ViewModels.Base;
-using FenraVel.Common.PCL.ViewModels.Base.ActivityViewer;
-using FenraVel.Common.PCL.ViewModels.Settings.Help.HelpCenter;
-using FenraVel.ViewModels.Reporting.Health.Events;
-using FenraVel.ViewModels.Settings.StartUp.InitialData;
 using FenraVel.Contracts.Services.DeviceInfo;
-using FenraVel.Common.PCL.Common.Services.Migration;
 using FenraVel.DataServiceClient.Contracts;
 using FenraVel.Common.PCL.Common.Services;
 using FenraVel.Common.PCL.Contracts.Services.Authentication;
-using FenraVel.Common.PCL.Contracts.Services.Email;
-using FenraVel.Common.PCL.Common.Services.Authentication.Alarm;
 
 namespace FenraVel.ViewModels
 {
@@ -383,6 +320,11 @@ namespace FenraVel.ViewModels
         /// Static, so the last locator built replaces it for every class that reads it.
         /// </summary>
         public static IContainerLocator ContainerLocator { get; set; }
+
+        /// <summary>
+        /// The family invite last received, kept until the join page takes its code.
+        /// </summary>
+        public global::FenraVel.Common.PCL.Models.Setting.Sharing.LinkInvite LinkInvite { get; set; }
 
         /// <summary>
         /// Reads the static GlobalSettings, so it returns null until the constructor has assigned

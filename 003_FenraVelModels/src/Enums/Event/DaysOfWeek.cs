@@ -53,6 +53,10 @@ namespace FenraVel.Models.Enums.Event
 		/// <summary>
 		/// Every day of the week
 		/// </summary>
-		Daily = Sunday | Monday | Tuesday | Wednesday | Thursday | Friday | Saturday
+		Daily = Sunday | Monday | Tuesday | Wednesday | Thursday | Friday | Saturday,
+		/// <summary>
+		/// Monday to Friday
+		/// </summary>
+		Weekdays = Monday | Tuesday | Wednesday | Thursday | Friday
 	}
 }

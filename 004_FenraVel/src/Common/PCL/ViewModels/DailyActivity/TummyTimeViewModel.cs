@@ -6,10 +6,7 @@ using System.Runtime.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
 using FenraVel.Common.Services;
-using FenraVel.Contracts.Services.Analytics;
-using FenraVel.Contracts.Services.ErrorHandling;
 using FenraVel.Contracts.Services.Navigation;
-using FenraVel.Contracts.Services.Notifications;
 using FenraVel.Contracts.Services.Stores.Activity;
 using FenraVel.Contracts.Services.Stores.InProcessActivity;
 using FenraVel.Models.Controls;
@@ -89,7 +86,7 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
             {
                 if (_headUpSessionTimer == null)
                 {
-                    _headUpSessionTimer = new ActivityTimer { IsAlive = true, TypeEnum = TimerTypeEnum.HeadUp };
+                    _headUpSessionTimer = new ActivityTimer { IsAlive = true, TypeEnum = TimerTypeEnum.TummyTimeHeadUp };
                     _headUpSessionTimer.PropertyChanged += TimerPropertyChanged;
                 }
                 return _headUpSessionTimer;
@@ -311,7 +308,7 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
         /// </summary>
         private bool IsNewActivity()
         {
-            return SessionTimer.StateEnum == TimerStateEnum.Reset &&
+            return SessionTimer.StateEnum == TimerStateEnum.New &&
                    SessionTimer.PreviousSessionLength.Ticks == 0 &&
                    string.IsNullOrWhiteSpace(AddNewActivity.Comment);
         }

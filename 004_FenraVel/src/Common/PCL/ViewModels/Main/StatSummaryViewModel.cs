@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Messaging;
 using FenraVel.Common.PCL.Common.Services.Store.Settings;
 
-using FenraVel.Common.PCL.Contracts.Constants.App;
-using FenraVel.Common.PCL.Models.Reporting;
 using FenraVel.Common.PCL.ViewModels.Base;
 using FenraVel.Common.PCL.ViewModels.Main.StatSummaryParts;
 using FenraVel.Common.PCL.ViewModels.Main.StatSummaryParts.Base;
@@ -15,7 +13,6 @@ using FenraVel.Common.PCL.ViewModels.Reporting.Data;
 using FenraVel.Common.PCL.ViewModels.Reporting.PediatricianReport;
 using FenraVel.Common.PCL.ViewModels.Reporting.Service;
 using FenraVel.Common.Services;
-using FenraVel.Common.Services.Constants;
 using FenraVel.ViewModels.Base;
 
 using FenraVel.Common.Helpers;
@@ -24,7 +21,6 @@ using FenraVel.Contracts.Services.Stores.ApplicationSettings;
 using FenraVel.Models.Enums.Reporting;
 using FenraVel.Models.Setting;
 using FenraVel.Models.Setting.Reporting;
-using FenraVel.Services;
 
 
 namespace FenraVel.Common.PCL.ViewModels.Main
@@ -73,12 +69,10 @@ namespace FenraVel.Common.PCL.ViewModels.Main
 
         public List<DateRangeEnum> AvailableDateRanges => _availableDateRanges ?? (_availableDateRanges = new List<DateRangeEnum>
         {
-            DateRangeEnum.ThisMonth,
-            DateRangeEnum.LastMonth,
-            DateRangeEnum.Last30Days,
-            DateRangeEnum.Last60Days,
-            DateRangeEnum.Last90Days,
-            DateRangeEnum.AllActivities
+            DateRangeEnum.Month1,
+            DateRangeEnum.Month2,
+            DateRangeEnum.Month3,
+            DateRangeEnum.All
         });
 
         private DateRangeEnum? _selectedDateRange;
@@ -92,9 +86,9 @@ namespace FenraVel.Common.PCL.ViewModels.Main
                 if (!_selectedDateRange.HasValue)
                 {
                     _selectedDateRange = _appSettingsStore.LoadSettings<DateRangeEnum>(StatsSelectedDateRangeSettingsKey);
-                    if (_selectedDateRange == DateRangeEnum.NotSet)
+                    if (_selectedDateRange == DateRangeEnum.Unknown)
                     {
-                        _selectedDateRange = DateRangeEnum.ThisMonth;
+                        _selectedDateRange = DateRangeEnum.Month1;
                     }
                 }
 
@@ -109,7 +103,7 @@ namespace FenraVel.Common.PCL.ViewModels.Main
                 // Without the all-stats add-on only ThisMonth is accepted. The upgrade prompt is
                 // sent and the change event is still raised so a bound picker snaps back to the
                 // unchanged range.
-                if (!GlobalSettings.AddOnFeatures.IsAllStatsEnabled && value != DateRangeEnum.ThisMonth)
+                if (!GlobalSettings.AddOnFeatures.IsAllStatsEnabled && value != DateRangeEnum.Month1)
                 {
                     Messenger.Default.Send(new DisplayUpgradeForAllStatsPageMessage());
                     RaisePropertyChanged(nameof(SelectedDateRange));
@@ -205,7 +199,7 @@ namespace FenraVel.Common.PCL.ViewModels.Main
                 ValidMenuItems.BottleFeeding,
                 ValidMenuItems.BreastFeeding,
                 ValidMenuItems.Crying,
-                ValidMenuItems.DiaperChange,
+                ValidMenuItems.Diaper,
                 ValidMenuItems.Pumping,
                 ValidMenuItems.Sleeping,
                 ValidMenuItems.SolidFoodFeeding,
@@ -226,7 +220,7 @@ namespace FenraVel.Common.PCL.ViewModels.Main
             CurrentReportData = await _reportDataService.LoadData(menuItems, startDate, endDate, calcSettings);
 
             var averageService = new ReportDataDailyAveragesOrMedians();
-            DailyData = averageService.GetDailyAverageData(CurrentReportData, CalculationMethodEnum.Averages,
+            DailyData = averageService.GetDailyAverageData(CurrentReportData, CalculationMethodEnum.Average,
                 calcSettings);
 
             var newItems = new List<StatSummaryItem>();

@@ -5,19 +5,12 @@ using System.Linq;
 using FenraVel.Common.Helpers;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Models.Activity;
-using FenraVel.Contracts.ViewModels;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Enums;
-using FenraVel.Models.Location;
 using FenraVel.Models.ReferenceData.String;
-using FenraVel.Models.ReferenceData.Complex;
 using FenraVel.Models.Setting.Reporting;
-using FenraVel.Models.Statistics;
 using FenraVel.Resx.Shared.ReferenceData;
 using FenraVel.Resx.Reporting;
-using FenraVel.ServiceProxies.Activity;
-using FenraVel.ServiceProxies.ReferenceData;
-using FenraVel.ServiceProxies.Statistics;
 using FenraVel.ViewModels.Base;
 using FenraVel.Models.Enums.Reporting;
 
@@ -81,7 +74,7 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity.ActivityDetailParts
             // starts at 21:00 on the 3rd and ends at 06:00 on the 4th falls under the 4th.
             // Otherwise it counts on the date it occurred. Days are listed newest first.
             var dateHistoryItems = from item in newHistoryList
-                                   group (Sleeping)item by calcSettings.CalculateOvernightSleepSessionMethod == CalculateOvernightSleepSessionMethodEnum.ByWakUpDate
+                                   group (Sleeping)item by calcSettings.CalculateOvernightSleepSessionMethod == CalculateOvernightSleepSessionMethodEnum.EndDayTotal
                                        ? (item is Sleeping ? ((Sleeping)item).EndedAt.Date : item.OccurredDate.Date)
                                        : item.OccurredDate.Date into dateGroup
                                    orderby dateGroup.Key descending
@@ -91,9 +84,9 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity.ActivityDetailParts
                                        // columns and only naps into the nap columns. Sessions of
                                        // any other type add nothing to either.
                                        Date = dateGroup.Key.DateToStringShortWithDayOfWeek(true).ToLowerInvariant(),
-                                       NightSleepSeconds = (from i in dateGroup where i.SleepType == SleepTypeEnum.OvernightSleep select i.SessionLengthInSeconds).Sum(),
-                                       NightSleepInterruptionCount = (from i in dateGroup where i.SleepType == SleepTypeEnum.OvernightSleep select i.Interruptions.Count).Sum(),
-                                       NightSleepInterruptionSeconds = (from i in dateGroup where i.SleepType == SleepTypeEnum.OvernightSleep select i.TotalInterruptionsInSeconds).Sum(),
+                                       NightSleepSeconds = (from i in dateGroup where i.SleepType == SleepTypeEnum.NightSleep select i.SessionLengthInSeconds).Sum(),
+                                       NightSleepInterruptionCount = (from i in dateGroup where i.SleepType == SleepTypeEnum.NightSleep select i.Interruptions.Count).Sum(),
+                                       NightSleepInterruptionSeconds = (from i in dateGroup where i.SleepType == SleepTypeEnum.NightSleep select i.TotalInterruptionsInSeconds).Sum(),
                                        NapSeconds = (from i in dateGroup where i.SleepType == SleepTypeEnum.Nap select i.SessionLengthInSeconds).Sum(),
                                        NapCount = (from i in dateGroup where i.SleepType == SleepTypeEnum.Nap select i).Count(),
                                    };

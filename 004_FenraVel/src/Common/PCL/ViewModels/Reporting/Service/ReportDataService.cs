@@ -7,7 +7,6 @@ using Funq;
 using FenraVel.Contracts.Models.Activity;
 using FenraVel.Contracts.Services.Stores.ApplicationSettings;
 using FenraVel.Contracts.Services.Stores.Activity;
-using FenraVel.DataServiceClient.Activities;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Enums.Reporting;
 using FenraVel.Models.Health;
@@ -91,7 +90,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
 						case ValidMenuItems.Crying:
 							d = d.Merge(LoadHistoryForActivity<Crying>(startDate, endDate, GetChildActivityStore<Crying>()));
 							break;
-						case ValidMenuItems.DiaperChange:
+						case ValidMenuItems.Diaper:
 							d = d.Merge(LoadHistoryForActivity<DiaperChange>(startDate, endDate,
 								GetChildActivityStore<DiaperChange>()));
 							break;
@@ -104,7 +103,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
 							// ended on or after it is counted, so loading starts one day earlier
 							// and then drops sessions that both began and ended before startDate.
 							if (familyReportCalcSettings.CalculateOvernightSleepSessionMethod ==
-							    CalculateOvernightSleepSessionMethodEnum.CalculateFirstPastMidnight)
+							    CalculateOvernightSleepSessionMethodEnum.EndDayTotal)
 							{
 								var previousDay = LoadHistoryForActivity<Sleeping>(startDate.AddDays(-1), endDate,
 									GetChildActivityStore<Sleeping>());
@@ -204,7 +203,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
 
 			// Activity types the current user may not see contribute an empty sequence, so the
 			// report still completes, just without them.
-			if (access != ActivityAccessLevelEnum.OnlyMine && access != ActivityAccessLevelEnum.Everything)
+			if (access != ActivityAccessLevelEnum.ViewOnly && access != ActivityAccessLevelEnum.FullAccess)
 			{
 				//nothing to load if access not enough
 				return Observable.Empty<IActivity>();

@@ -3,17 +3,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using FenraVel.Common.Contracts.Services;
 using FenraVel.Contracts.Services.Email;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Common.PCL.Models.Setting.Sharing;
-using FenraVel.Common.PCL.Models.Setting.Sharing.Cloud;
 using FenraVel.Common.PCL.ViewModels.Messages;
-using FenraVel.Common.PCL.ViewModels.Settings.Sharing.Joiner;
 using FenraVel.Common.Services;
-using FenraVel.Common.Services.Sharing;
 using FenraVel.Models.Setting;
-using FenraVel.Sharing;
 using FenraVel.ViewModels;
 using FenraVel.ViewModels.Base;
 using Resource = FenraVel.Resx.Settings.Sharing.Locale_JoinExistingFamily;
@@ -98,11 +93,11 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
       {
         // A lookup failure is logged and then treated like an unknown code, because share stays
         // null.
-        GlobalServices.Analytics.TrackError(ex, "Invite Code", inviteCode, reportToGA: true);
+        GlobalServices.Analytics.TrackError(ex, "Invite Code", inviteCode, isWarning: false);
       }
 
       // A missing share and an inactive share get the same message and support option.
-      if (share == null || share.ShareStatus != Common.PCL.Models.Enums.Setting.Sharing.FamilyShareStatusEnum.Active)
+      if (share == null || share.ShareStatus != global::FenraVel.Common.PCL.Models.Enums.Setting.Sharing.FamilyShareStatusEnum.Accepted)
       {
         string contactUsLabel = Resource.Notify_AcceptInviteFailed_ContactUs_ButtonLabel;
         var resp = await GlobalServices.NotificationService.DisplayMessageWithPromptAsync(
@@ -167,7 +162,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
       }
       catch (Exception ex)
       {
-        GlobalServices.Analytics.TrackError(ex, "Accept ShareId", share.Id.ToString(), reportToGA: true);
+        GlobalServices.Analytics.TrackError(ex, "Accept ShareId", share.Id.ToString(), isWarning: false);
 
         GlobalServices.NotificationService.DisplayMessage(Resource.Notification_AcceptInviteError_Message,
           Resource.Notification_AcceptInviteError_Caption);
@@ -186,7 +181,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
         }
         catch (Exception ex1)
         {
-          GlobalServices.Analytics.TrackError(ex1, "Accept ShareId Unable To Reactive Child", share.Id.ToString(), reportToGA: true);
+          GlobalServices.Analytics.TrackError(ex1, "Accept ShareId Unable To Reactive Child", share.Id.ToString(), isWarning: false);
         }
 
         return;
