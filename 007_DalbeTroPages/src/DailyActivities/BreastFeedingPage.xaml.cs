@@ -8,8 +8,20 @@ using Xamarin.Forms;
 
 namespace DalbeTro.Pages.DailyActivities
 {
+	[Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	public partial class BreastFeedingPage : ActivityMaintenancePage
 	{
+		public BreastFeedingPage()
+		{
+			InitializeComponent();
+
+			// The history row is built in code; both it and InputPanelType must be set before
+			// PostInit.
+			HistoryItemTemplate = new DataTemplate(CreateHistoryViewCell);
+
+			PostInit();
+		}
+
 		/// <summary>
 		/// Builds the history row template. The outer grid has the start column on the left and a
 		/// three-star-wide right column that holds either the single-session grid or the interval

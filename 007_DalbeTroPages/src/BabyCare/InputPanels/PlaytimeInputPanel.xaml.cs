@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+
+namespace DalbeTro.Pages.BabyCare.InputPanels
+{
+    /// <summary>
+    /// The add and edit panel of a playtime session: its time, a timer for a new session (the length of
+    /// an existing one), what was played, the baby's mood and notes. Bound to the activity being added or
+    /// edited; the timer is the view model's SessionTimer, which its save reads.
+    /// </summary>
+    public partial class PlaytimeInputPanel : ScrollView
+    {
+        public PlaytimeInputPanel()
+        {
+            InitializeComponent();
+        }
+    }
+}
