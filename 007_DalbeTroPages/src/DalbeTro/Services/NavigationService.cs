@@ -25,6 +25,7 @@ namespace DalbeTro.Services
             { Pages.MainPage, "DalbeTro.MainPage" },
             { Pages.ProductUpgradeOptionsPage, "DalbeTro.Pages.Settings.AppStore.ProductUpgradeOptionsPage" },
             { Pages.ProFamilyAssignmentPage, "DalbeTro.Pages.Settings.AppStore.ProFamilyAssignmentPage" },
+            { Pages.SelectFavoriteMenuItemsPage, "DalbeTro.Pages.Settings.EditFavoritesPage" },
 
             { Pages.Settings.StartUp.WelcomePage, "DalbeTro.Pages.Settings.StartUp.WelcomePage" },
             { Pages.Settings.StartUp.SelectSignInMethodPage, "DalbeTro.Pages.Settings.StartUp.SelectSignInMethodPage" },
@@ -33,6 +34,9 @@ namespace DalbeTro.Services
             { Pages.Settings.StartUp.CreateFamilyPage, "DalbeTro.Pages.Settings.StartUp.CreateFamilyPage" },
             { Pages.Settings.StartUp.CreateChildPage, "DalbeTro.Pages.Settings.StartUp.CreateChildPage" },
             { Pages.Settings.StartUp.SelectFirstActivityPage, "DalbeTro.Pages.Settings.StartUp.SelectFirstActivityPage" },
+            { Pages.Settings.StartUp.StartPage, "DalbeTro.Pages.Settings.StartUp.StartPage" },
+            { Pages.Settings.StartUp.ConfigureDemoPage, "DalbeTro.Pages.Settings.StartUp.ConfigureDemoPage" },
+            { Pages.Settings.StartUp.CreateOrJoinFamilyPage, "DalbeTro.Pages.Settings.StartUp.CreateOrJoinFamilyPage" },
 
             { Pages.Settings.Main.MainSettingsPage, "DalbeTro.Pages.Settings.Main.MainSettingsPage" },
             { Pages.Settings.Main.BackgroundSettingsPage, "DalbeTro.Pages.Settings.Main.BackgroundSettingsPage" },
@@ -52,22 +56,51 @@ namespace DalbeTro.Services
             { Pages.Settings.Sharing.ManageFamilyPage, "DalbeTro.Pages.Settings.Sharing.ManageFamilyPage" },
 
             { Pages.Settings.Marketing.LiveEventsPage, "DalbeTro.Pages.Settings.Marketing.LiveEventsPage" },
+            { Pages.Settings.Marketing.MarketingMessagesPage, "DalbeTro.Pages.Settings.Marketing.MarketingMessagesPage" },
             { Pages.Settings.Reporting.EditReferenceDataReportingGroupPage, "DalbeTro.Pages.Settings.Reporting.EditReferenceDataReportingGroupPage" },
             { Pages.Settings.Migration.MigrateUnassignedPumpingToFamilyPage, "DalbeTro.Pages.Settings.Migration.MigrateUnassignedPumpingToFamilyPage" },
+            { Pages.Settings.Tools.ToolsMainPage, "DalbeTro.Pages.Settings.Tools.ToolsMainPage" },
+            
+            { Pages.Health.HealthMainPage, "DalbeTro.Pages.Health.HealthMainPage" },
+            { Pages.Health.AllergyPage, "DalbeTro.Pages.Health.AllergyPage" },
+            { Pages.Health.DoctorVisitPage, "DalbeTro.Pages.Health.DoctorVisitPage" },
+            { Pages.Health.IllnessPage, "DalbeTro.Pages.Health.IllnessPage" },
+            { Pages.Health.MedicineCabinetPage, "DalbeTro.Pages.Health.MedicineCabinetPage" },
+            { Pages.Health.GrowthPercentilePage, "DalbeTro.Pages.Reporting.Health.GrowthPage" },
+            { Pages.Health.ManualVaccinePage, "DalbeTro.Pages.Health.ManualVaccinePage" },
+            { Pages.Health.ManualVitalStatPage, "DalbeTro.Pages.Health.ManualVitalStatPage" },
+            { Pages.Health.MilestonePage, "DalbeTro.Pages.Health.MilestonePage" },
+            { Pages.Health.SupplementPage, "DalbeTro.Pages.Health.SupplementPage" },
 
+            { Pages.DailyActivity.DailyActivityMainPage, "DalbeTro.Pages.DailyActivities.DailyActivityMainPage" },
             { Pages.DailyActivity.BreastFeedingPage, "DalbeTro.Pages.DailyActivities.BreastFeedingPage" },
+            { Pages.DailyActivity.BottleFeedingPage, "DalbeTro.Pages.DailyActivities.AddBottleFeedingPage" },
+            { Pages.DailyActivity.DiaperChangePage, "DalbeTro.Pages.DailyActivities.DiaperChangePage" },
+            { Pages.DailyActivity.PumpingPage, "DalbeTro.Pages.DailyActivities.PumpingPage" },
+            { Pages.DailyActivity.SolidFoodFeedingPage, "DalbeTro.Pages.DailyActivities.AddSolidFoodFeedingPage" },
+            { Pages.DailyActivity.SleepingPage, "DalbeTro.Pages.DailyActivities.SleepingPage" },
+            { Pages.DailyActivity.TummyTimePage, "DalbeTro.Pages.DailyActivities.TummyTimePage" },
+            { Pages.DailyActivity.CryingPage, "DalbeTro.Pages.DailyActivities.CryingPage" },
             { Pages.DailyActivity.AllFeedingsHistoryPage, "DalbeTro.Pages.DailyActivities.AllFeedingsHistoryPage" },
 
+            { Pages.BabyCare.BabyCareMainPage, "DalbeTro.Pages.BabyCare.BabyCareMainPage" },
             { Pages.BabyCare.BathTimePage, "DalbeTro.Pages.BabyCare.BathTimePage" },
             { Pages.BabyCare.MassagePage, "DalbeTro.Pages.BabyCare.MassagePage" },
             { Pages.BabyCare.NailClippingPage, "DalbeTro.Pages.BabyCare.NailClippingPage" },
+            { Pages.BabyCare.PlaytimePage, "DalbeTro.Pages.BabyCare.PlaytimePage" },
+            { Pages.BabyCare.OralCarePage, "DalbeTro.Pages.BabyCare.OralCarePage" },
+            { Pages.BabyCare.OutdoorPage, "DalbeTro.Pages.BabyCare.OutdoorPage" },
+            { Pages.BabyCare.ReadingPage, "DalbeTro.Pages.BabyCare.ReadingPage" },
 
+            { Pages.Reporting.ReportingMainPage, "DalbeTro.Pages.Reporting.ReportingMainPage" },
+            { Pages.Reporting.ActivitySummaryPage, "DalbeTro.Pages.Reporting.DailyActivity.ActivitySummaryPage" },
             { Pages.Reporting.ActivityDetailPage, "DalbeTro.Pages.Reporting.DailyActivity.ActivityDetailPage" },
             { Pages.Reporting.GrowthPage, "DalbeTro.Pages.Reporting.Health.GrowthPage" },
             { Pages.Reporting.VaccinesPage, "DalbeTro.Pages.Reporting.Health.VaccinesPage" },
             { Pages.Reporting.ExportActivityDataPage, "DalbeTro.Pages.Reporting.Export.ExportActivityDataPage" },
             { Pages.Reporting.PediatricianReportPage, "DalbeTro.Pages.Reporting.PediatricianReport.PediatricianReportPage" },
             { Pages.Reporting.MilestoneReportPage, "DalbeTro.Pages.Reporting.Health.MilestoneReportPage" },
+            { Pages.Reporting.ActivityStatsPage, "DalbeTro.Pages.Reporting.ActivityStatsPage" },
 
             { Pages.Events.ManageEventsPage, "DalbeTro.Pages.Event.ManageEventsPage" },
             { Pages.Events.AddEditEventPage, "DalbeTro.Pages.Event.AddEditEventPage" },
@@ -92,6 +125,7 @@ namespace DalbeTro.Services
         private static readonly HashSet<string> RootPageKeys = new HashSet<string>
         {
             Pages.MainPage,
+            Pages.Settings.StartUp.StartPage,
             Pages.Settings.StartUp.WelcomePage,
             Pages.Settings.StartUp.SelectSignInMethodPageAsRoot,
         };
