@@ -264,6 +264,45 @@ namespace DalbeTro.Pages.DailyActivities
 		}
 
 		/// <summary>
+		/// One row of the interruptions summary (a BreastFeedingPauseSummary): the count, the
+		/// reason and the total paused length, in the columns of the summary header above it.
+		/// </summary>
+		private View CreateInterruptionSummaryItemView()
+		{
+			var row = new Grid
+			{
+				ColumnSpacing = 0,
+				RowSpacing = 0,
+				ColumnDefinitions =
+				{
+					new ColumnDefinition { Width = new GridLength(19) },
+					new ColumnDefinition { Width = new GridLength(75) },
+					new ColumnDefinition { Width = GridLength.Star },
+					new ColumnDefinition { Width = GridLength.Star },
+					new ColumnDefinition { Width = GridLength.Star }
+				}
+			};
+
+			var count = new cLabel();
+			count.SetBinding(Label.TextProperty, "Count");
+			row.Children.Add(count);
+
+			var reason = new cLabel();
+			reason.SetBinding(Label.TextProperty, "Reason");
+			Grid.SetColumn(reason, 1);
+			Grid.SetColumnSpan(reason, 2);
+			row.Children.Add(reason);
+
+			var length = new cLabel();
+			length.SetBinding(Label.TextProperty, new Binding("TotalLength", converter: GetConverter("TimeSpanToShortFormattedStringConverter")));
+			Grid.SetColumn(length, 3);
+			Grid.SetColumnSpan(length, 2);
+			row.Children.Add(length);
+
+			return row;
+		}
+
+		/// <summary>
 		/// The column argument places the header in the caller's grid. The breast argument must be
 		/// exactly the value LastUsedBreast takes for that side, such as "Left" or "Right", or the
 		/// icon never appears.
