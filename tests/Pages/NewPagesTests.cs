@@ -23,7 +23,7 @@ namespace DalbeTro.Tests.Pages
     /// <summary>
     /// The pages jobs open: every page key opens its page, and an entry logged on an activity page
     /// is saved and listed in the page's history. The app is started as Android starts it and set
-    /// up through its own demo flow (Try Demo on the start page), which gives it a family and child.
+    /// up through its own demo flow (Try Demo on the welcome page), which gives it a family and child.
     /// </summary>
     [Collection(AndroidHostCollection.Name)]
     public class NewPagesTests
@@ -35,24 +35,18 @@ namespace DalbeTro.Tests.Pages
             type.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(null))
                 .Concat(type.GetNestedTypes().SelectMany(PageKeys));
 
-        /// <summary>Starts the app and tries the demo: its set-up page, then the favourites picker.</summary>
+        /// <summary>Starts the app and taps Try Demo: the demo is set up and the favourites picker opens.</summary>
         private static MainActivity StartDemo()
         {
             var activity = AndroidHost.StartApp();
             AndroidHost.Settle(activity);
 
             App.Locator.StartViewModel.ConfigureDemoCommand.Execute(null);
-            var setUp = AndroidHost.Settle(activity);
-            Assert.Equal("DalbeTro.Pages.Settings.StartUp.ConfigureDemoPage", setUp.GetType().FullName);
-
-            var demo = App.Locator.ConfigureDemoViewModel;
-            Assert.Same(demo, setUp.BindingContext);
-            demo.Child.Name = "Ava";
-            demo.ConfigureDemoCommand.Execute(null);
 
             var favourites = AndroidHost.Settle(activity);
             Assert.Equal("DalbeTro.Pages.Settings.EditFavoritesPage", favourites.GetType().FullName);
-            Assert.Equal("Ava", GlobalSettings.AppSettings.SelectedChild.Name);
+            Assert.Same(App.Locator.SelectFavoriteMenuItemsViewModel, favourites.BindingContext);
+            Assert.NotNull(GlobalSettings.AppSettings.SelectedChild);
             return activity;
         }
 
