@@ -20,17 +20,26 @@ namespace DalbeTro.Pages.Reporting
         {
             InitializeComponent();
 
-            var vm = (ActivityStatsViewModel)BindingContext;
-            vm.PropertyChanged += ViewModelPropertyChanged;
-
-            ShowPanelForSelectedActivity(vm);
+            ShowPanelForSelectedActivity((ActivityStatsViewModel)BindingContext);
         }
 
         protected override async void OnAppearing()
         {
             base.OnAppearing();
 
-            await ((ActivityStatsViewModel)BindingContext).RefreshData();
+            // The view model outlives the page (the locator keeps it), so the page listens only
+            // while it is shown.
+            var vm = (ActivityStatsViewModel)BindingContext;
+            vm.PropertyChanged += ViewModelPropertyChanged;
+
+            await vm.RefreshData();
+        }
+
+        protected override void OnDisappearing()
+        {
+            ((ActivityStatsViewModel)BindingContext).PropertyChanged -= ViewModelPropertyChanged;
+
+            base.OnDisappearing();
         }
 
         async void ViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
