@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.OS;
 using DalbeTro.Android;
-using DalbeTro.Services;
 using DalbeTro.Tests.Android;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Services.Navigation;
@@ -56,19 +55,30 @@ namespace DalbeTro.Tests.Pages
             return AndroidHost.Settle(activity);
         }
 
+        /// <summary>
+        /// The keys whose page has another name; every other key names its page class.
+        /// </summary>
+        private static readonly Dictionary<string, string> PagesUnderAnotherName = new Dictionary<string, string>
+        {
+            { GlobalConstants.Pages.SelectFavoriteMenuItemsPage, "EditFavoritesPage" },
+            { GlobalConstants.Pages.Settings.StartUp.SelectSignInMethodPageAsRoot, "SelectSignInMethodPage" },
+            { GlobalConstants.Pages.Settings.StartUp.RegisterPage, "RegisterAccountPage" },
+            { GlobalConstants.Pages.Health.GrowthPercentilePage, "GrowthPage" },
+            { GlobalConstants.Pages.MilkBank.MilkBankSettingsPage, "MilkBankMainSettingsPage" },
+            { GlobalConstants.Pages.DailyActivity.DailyActivityMainPage, "DailyActivityMainPage" },
+            { GlobalConstants.Pages.BabyCare.BabyCareMainPage, "BabyCareMainPage" },
+        };
+
         [Fact]
         public void EveryPageKeyOpensItsPageWithItsViewModel()
         {
             var activity = StartDemo();
-            var pageTypes = NavigationService.GetPageTypes();
 
             foreach (var key in PageKeys(typeof(GlobalConstants.Pages)).Distinct())
             {
-                Assert.True(pageTypes.ContainsKey(key), key + " has no page");
-
                 var page = Open(activity, key);
 
-                Assert.IsType(pageTypes[key], page);
+                Assert.Equal(PagesUnderAnotherName.TryGetValue(key, out var name) ? name : key, page.GetType().Name);
                 // The start page's panel holds its view model; every other page binds its own.
                 if (page.GetType().Name != "StartPage")
                 {

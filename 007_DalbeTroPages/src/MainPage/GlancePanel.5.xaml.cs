@@ -12,14 +12,8 @@ using Xamarin.Forms.Xaml;
 
 namespace DalbeTro.Pages.MainPage
 {
-    [XamlFilePath("Pages\\MainPage\\GlancePanel.xaml")]
     public partial class GlancePanel : Grid
     {
-        public GlancePanel()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the breastfeeding tile in code: a three-column grid with the count under its
         /// label in column 0 and the left and right totals under headers in columns 1 and 2.

@@ -1,30 +1,19 @@
-using FenraVel.Common.PCL.ViewModel;
-using FenraVel.Common.PCL.ViewModel.DataAccess;
 using FenraVel.Resx.MilkBank;
 using DalbeTro.Common;
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Common.Gestures;
-using DalbeTro.Forms.Templates.MilkBank;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using FenraVel.Common.PCL.Models.MilkBank;
-using DalbeTro.Forms.PopUp.Behaviors;
 using DalbeTro.Common.Effects;
 using DalbeTro.Common.Resources.Converters.Enums;
 using FenraVel.Resx.Shared;
 
 namespace DalbeTro.Pages.MilkBank
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MilkBankTransferHistoryPage : cBasePage
     {
-        public MilkBankTransferHistoryPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// A key in the page's own Resources takes priority over the application-wide dictionary.

@@ -1,15 +1,12 @@
 using FenraVel.Common.Services;
-using FenraVel.Common.Utilities;
 using FenraVel.Resx.DailyActivity.Sleeping;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Pages.DailyActivities.BaseClasses;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace DalbeTro.Pages.DailyActivities.InputPanels;
 
-[XamlFilePath("Pages\\DailyActivities\\InputPanels\\SleepingInputPanel.xaml")]
 public partial class SleepingInputPanel : ScrollView
 {
     public SleepingInputPanel()

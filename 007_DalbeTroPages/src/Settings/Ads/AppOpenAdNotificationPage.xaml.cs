@@ -4,14 +4,9 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using FenraVel.Common.Services;
 using Syncfusion.SfRotator.XForms;
-using FenraVel.Common.Constants;
-using DalbeTro.Common.Helpers;
 using DalbeTro.Common.Messages;
 using FenraVel.Common.PCL.ViewModels.Messages;
-using FenraVel.Constants.Logging;
 using GalaSoft.MvvmLight.Messaging;
-using FenraVel.Models.Analytics;
-using Branch;
 using FenraVel.Models.Setting;
 using System.Globalization;
 

@@ -1,4 +1,3 @@
-using FenraVel.Common.Api;
 using FenraVel.Common.Helpers;
 using FenraVel.Common.Services;
 using FenraVel.Resx.Settings.Main;
@@ -14,7 +13,7 @@ using DalbeTro.Common.CustomControls;
 namespace DalbeTro.Pages.Settings.Main
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class MainPageActivitiesToIncludePage : Common.CustomControls.Base.cBasePage
+    public partial class MainPageActivitiesToIncludePage : global::DalbeTro.Common.CustomControls.Base.cBasePage
     {
         #region Constructors
         public MainPageActivitiesToIncludePage()

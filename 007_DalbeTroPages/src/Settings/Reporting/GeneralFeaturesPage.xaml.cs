@@ -2,10 +2,9 @@ using System.Runtime.CompilerServices;
 using Microsoft.ApplicationInsights.Extensibility;
 using FenraVel.Common.Services;
 using DalbeTro.Common;
-using DalbeTro.Common.Constants;
+using static DalbeTro.Common.Constants;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
-using DalbeTro.Common.Helpers.Extensions;
 using FenraVel.Resx.Settings.Reporting;
 using Xamarin.Forms;
 namespace DalbeTro.Pages.Settings.Reporting
