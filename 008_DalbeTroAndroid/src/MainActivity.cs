@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -59,7 +58,12 @@ namespace DalbeTro.Android
             _androidBootStrapper.SetCommonBootStrapperReference(App.CommonBootStrapper);
             _androidBootStrapper.InitializeServices();
 
-            AppOpenAdManager = new AppOpenAdManager(Application, mainActivityFunc);
+            // One manager for the process: an activity created again (rotation, a tapped
+            // notification) keeps it rather than registering its callbacks twice.
+            if (AppOpenAdManager == null)
+            {
+                AppOpenAdManager = new AppOpenAdManager(Application, mainActivityFunc);
+            }
 
             LoadApplication(app);
             _isAppLoaded = true;
@@ -117,7 +121,7 @@ namespace DalbeTro.Android
 
         /// <summary>
         /// A tapped notification shows its reminder in full; a family-sharing link hands its
-        /// invite to the main view model.
+        /// invite to the start flow and the main view model.
         /// </summary>
         private void ProcessIntent(Intent intent)
         {
@@ -134,6 +138,9 @@ namespace DalbeTro.Android
             var linkInvite = ReadLinkInvite(intent.Data?.ToString());
             if (linkInvite != null)
             {
+                // The welcome flow shows the invite kept on the locator; a main page already up
+                // takes it from the message.
+                App.Locator.LinkInvite = linkInvite;
                 Messenger.Default.Send(new LinkInviteReceivedMessage(linkInvite));
             }
         }
