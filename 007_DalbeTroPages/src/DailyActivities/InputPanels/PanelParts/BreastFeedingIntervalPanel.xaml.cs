@@ -1,6 +1,7 @@
 using FenraVel.Common.PCL.ViewModels.DailyActivity.Parts;
 using FenraVel.Common.Services;
 using FenraVel.Models.DailyActivity;
+using DalbeTro.Pages.DailyActivities.InputPanels.EditDetailPages;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
