@@ -26,7 +26,6 @@ namespace DalbeTro.Services
             { PageKeys.SelectFavoriteMenuItemsPage, "DalbeTro.Pages.Settings.EditFavoritesPage" },
             { PageKeys.ProductUpgradeOptionsPage, "DalbeTro.Pages.Settings.AppStore.ProductUpgradeOptionsPage" },
             { PageKeys.ProFamilyAssignmentPage, "DalbeTro.Pages.Settings.AppStore.ProFamilyAssignmentPage" },
-            { PageKeys.SelectFavoriteMenuItemsPage, "DalbeTro.Pages.Settings.EditFavoritesPage" },
 
             { PageKeys.Settings.StartUp.WelcomePage, "DalbeTro.Pages.Settings.StartUp.WelcomePage" },
             { PageKeys.Settings.StartUp.SelectSignInMethodPage, "DalbeTro.Pages.Settings.StartUp.SelectSignInMethodPage" },
