@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.OS;
+using DalbeTro.Android;
+using DalbeTro.Tests.Android;
+using FenraVel.Common.Services;
+using FenraVel.Contracts.Services.Navigation;
+using FenraVel.Models.DailyActivity;
+using FenraVel.Models.Enums;
+using FenraVel.Models.Health;
+using FenraVel.ViewModels;
+using FenraVel.ViewModels.Base.Interfaces;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DalbeTro.Tests.Pages
+{
+    /// <summary>
+    /// The app as Android starts it, set up through its own demo flow (Try Demo on the welcome page),
+    /// which gives it a family and a child to log for.
+    /// </summary>
+    internal static class DemoApp
+    {
+        public static INavigationService Navigation => ViewModelLocator.ContainerLocator.Container.Resolve<INavigationService>();
+
+        public static MainActivity Start()
+        {
+            var activity = AndroidHost.StartApp();
+            AndroidHost.Settle(activity);
+
+            // As a tap on Try Demo runs it.
+            Device.BeginInvokeOnMainThread(() => App.Locator.StartViewModel.ConfigureDemoCommand.Execute(null));
+            AndroidHost.Settle(activity);
+
+            Assert.True(GlobalSettings.IsDemoVersion);
+            Assert.NotNull(GlobalSettings.AppSettings.SelectedChild);
+            return activity;
+        }
+
+        public static Page Open(MainActivity activity, string key)
+        {
+            Assert.True(Navigation.NavigateToAsync(key).Wait(TimeSpan.FromSeconds(30)), key + " did not open");
+            return AndroidHost.Settle(activity);
+        }
+
+    }
+
+    /// <summary>
+    /// An entry logged on each activity page is saved to its store and listed in the page's history.
+    /// </summary>
+    [Collection(AndroidHostCollection.Name)]
+    public class ActivityPagesTests
+    {
+        /// <summary>What each activity needs before it saves (its required fields).</summary>
+        private static readonly Dictionary<string, Action<dynamic>> ActivityKeys = new Dictionary<string, Action<dynamic>>
+        {
+            { GlobalConstants.Pages.DailyActivity.BreastFeedingPage, a => a.LeftBreastSessionLengthInSeconds = 300 },
+            { GlobalConstants.Pages.DailyActivity.BottleFeedingPage, a => { if (a.ContentItems.Count == 0) a.ContentItems.Add(new BottleFeedingContent()); foreach (var c in a.ContentItems) { c.Amount = 4m; c.Contents = "Formula"; } } },
+            { GlobalConstants.Pages.DailyActivity.DiaperChangePage, a => a.Type = DiaperChangeTypeEnum.Wet },
+            { GlobalConstants.Pages.DailyActivity.PumpingPage, a => a.LeftAmount = 2m },
+            { GlobalConstants.Pages.DailyActivity.SolidFoodFeedingPage, a => a.TypesOfFood.Add("Carrot") },
+            { GlobalConstants.Pages.DailyActivity.SleepingPage, a => a.EndedAt = a.OccurredDate.AddMinutes(30) },
+            { GlobalConstants.Pages.DailyActivity.TummyTimePage, a => a.PushedUpOnForearm = true },
+            { GlobalConstants.Pages.DailyActivity.CryingPage, a => a.PotentialReasons.Add("Hungry") },
+            { GlobalConstants.Pages.BabyCare.PlaytimePage, a => a.PlaytimeTypes.Add("Blocks") },
+            { GlobalConstants.Pages.BabyCare.OralCarePage, a => a.UsedToothbrush = true },
+            { GlobalConstants.Pages.BabyCare.OutdoorPage, a => a.WasAsleep = true },
+            { GlobalConstants.Pages.BabyCare.ReadingPage, a => a.BookTitles.Add("Goodnight Moon") },
+            { GlobalConstants.Pages.Health.AllergyPage, a => a.AllergyTo = "Peanuts" },
+            { GlobalConstants.Pages.Health.DoctorVisitPage, a => a.Diagnosis = "Cold" },
+            { GlobalConstants.Pages.Health.IllnessPage, a => a.Conditions.Add("Fever") },
+            { GlobalConstants.Pages.Health.MedicineCabinetPage, a => a.Medication = "Paracetamol" },
+            { GlobalConstants.Pages.Health.ManualVaccinePage, a => a.Vaccines.Add("DTaP") },
+            { GlobalConstants.Pages.Health.ManualVitalStatPage, a => a.VitalStat.Weight = 5.2m },
+            { GlobalConstants.Pages.Health.MilestonePage, a => a.Description = "Rolled over" },
+            { GlobalConstants.Pages.Health.SupplementPage, a => a.SupplementUsages.Add(new SupplementUsage { SupplementName = "Vitamin D", DosageAmount = 1m }) },
+        };
+
+        [Fact]
+        public void LoggingAnEntryOnEachActivityPageSavesItAndShowsItInHistory()
+        {
+            var activity = DemoApp.Start();
+
+            foreach (var entry in ActivityKeys)
+            {
+                var page = DemoApp.Open(activity, entry.Key);
+                var vm = (IActivityViewModel)page.BindingContext;
+                dynamic dynamicVm = vm;
+                var countBefore = Count(vm);
+
+                dynamic newActivity = dynamicVm.AddNewActivity;
+                entry.Value(newActivity);
+                newActivity.Comment = "Logged from " + entry.Key;
+
+                // As a tap on the add tab's save button runs it.
+                Device.InvokeOnMainThreadAsync(() => ((System.Windows.Input.ICommand)dynamicVm.SaveNewActivityCommand).Execute(null)).Wait();
+
+                var saved = WaitFor(() => Count(vm) == countBefore + 1);
+                Assert.True(saved, entry.Key + ": the entry was not saved to its store");
+
+                var listed = WaitFor(() => ((IEnumerable<dynamic>)dynamicVm.History).Any(h => (string)h.Activity.Comment == "Logged from " + entry.Key));
+                Assert.True(listed, entry.Key + ": the entry is not in the page's history");
+            }
+
+            AndroidHost.Stop(activity);
+        }
+
+        /// <summary>The entries in the page's store, counted off the main thread as the store reads are.</summary>
+        private static int Count(IActivityViewModel vm) => Task.Run(() => vm.GetActivityCount()).Result;
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 100; i++)
+            {
+                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+                if (condition())
+                    return true;
+                Thread.Sleep(100);
+            }
+            return false;
+        }
+    }
+}
