@@ -8,8 +8,20 @@ using Xamarin.Forms;
 
 namespace DalbeTro.Pages.DailyActivities
 {
+	[Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	public partial class BreastFeedingPage : ActivityMaintenancePage
 	{
+		public BreastFeedingPage()
+		{
+			InitializeComponent();
+
+			// The history row is built in code; both it and InputPanelType must be set before
+			// PostInit.
+			HistoryItemTemplate = new DataTemplate(CreateHistoryViewCell);
+
+			PostInit();
+		}
+
 		/// <summary>
 		/// Builds the history row template. The outer grid has the start column on the left and a
 		/// three-star-wide right column that holds either the single-session grid or the interval
@@ -249,6 +261,45 @@ namespace DalbeTro.Pages.DailyActivities
 
 			theViewCell.View = grid;
 			return theViewCell;
+		}
+
+		/// <summary>
+		/// One row of the interruptions summary (a BreastFeedingPauseSummary): the count, the
+		/// reason and the total paused length, in the columns of the summary header above it.
+		/// </summary>
+		private View CreateInterruptionSummaryItemView()
+		{
+			var row = new Grid
+			{
+				ColumnSpacing = 0,
+				RowSpacing = 0,
+				ColumnDefinitions =
+				{
+					new ColumnDefinition { Width = new GridLength(19) },
+					new ColumnDefinition { Width = new GridLength(75) },
+					new ColumnDefinition { Width = GridLength.Star },
+					new ColumnDefinition { Width = GridLength.Star },
+					new ColumnDefinition { Width = GridLength.Star }
+				}
+			};
+
+			var count = new cLabel();
+			count.SetBinding(Label.TextProperty, "Count");
+			row.Children.Add(count);
+
+			var reason = new cLabel();
+			reason.SetBinding(Label.TextProperty, "Reason");
+			Grid.SetColumn(reason, 1);
+			Grid.SetColumnSpan(reason, 2);
+			row.Children.Add(reason);
+
+			var length = new cLabel();
+			length.SetBinding(Label.TextProperty, new Binding("TotalLength", converter: GetConverter("TimeSpanToShortFormattedStringConverter")));
+			Grid.SetColumn(length, 3);
+			Grid.SetColumnSpan(length, 2);
+			row.Children.Add(length);
+
+			return row;
 		}
 
 		/// <summary>
