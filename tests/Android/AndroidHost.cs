@@ -32,6 +32,13 @@ namespace DalbeTro.Tests.Android
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("DALBETRO_HOME", home);
             PlayStore.Clear();
+            // A fresh home is a fresh install: the app's process-wide flags start as in a new process.
+            FenraVel.Common.Services.GlobalSettings.IsDemoVersion = false;
+            FenraVel.Common.Services.GlobalSettings.IsDemoVersionOnboarding = false;
+            FenraVel.Common.Services.GlobalSettings.IsOnboarding = false;
+            FenraVel.Common.Services.GlobalSettings.IsInitialized = false;
+            FenraVel.Common.Services.GlobalSettings.AddOnFeatures.ActualPurchaseLevel = FenraVel.Contracts.Enums.AppPurchaseLevelEnum.Unknown;
+            FenraVel.Common.Services.GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = FenraVel.Contracts.Enums.AppPurchaseLevelEnum.Unknown;
         }
 
         /// <summary>The device has just started: the boot receiver builds the container as on a phone.</summary>
