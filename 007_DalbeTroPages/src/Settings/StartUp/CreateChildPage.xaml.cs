@@ -161,7 +161,7 @@ namespace DalbeTro.Pages.Settings.StartUp
                 return;
             }
 
-            if (e.PropertyName == nameof(vm.ScrollToTop))
+            if (e.PropertyName == CreateChildViewModel.ScrollToTopINPC)
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {

@@ -43,16 +43,8 @@ namespace DalbeTro.Pages.Settings.StartUp
 
         private void RefreshFavoriteMenuItems()
         {
-            // Drops assessments, profiles and help content, which are not valid first activities.
-            // An empty result leaves both columns empty.
-            var main = App.Locator.Main.FavoriteMenuItems
-                            .Where(m => m.MenuItemId != ApplicationSettings.ValidMenuItems.TroubleshootMind 
-                                        && m.MenuItemId != ApplicationSettings.ValidMenuItems.WeeklyAssessment 
-                                        && m.MenuItemId != ApplicationSettings.ValidMenuItems.ChildPersonalProfile 
-                                        && m.MenuItemId != ApplicationSettings.ValidMenuItems.EncourageFavorite 
-                                        && m.MenuItemType != MenuItemTypes.HelpCenter
-                                        && m.MenuItemType != MenuItemTypes.LearnMore
-                                        && m.MenuItemType != MenuItemTypes.LearnMoreCrisis).ToList();
+            // An empty list leaves both columns empty.
+            var main = App.Locator.Main.FavoriteMenuItems.ToList();
 
             var odd = new ObservableCollection<MenuItem>();
             var even = new ObservableCollection<MenuItem>();

@@ -142,8 +142,8 @@ namespace DalbeTro.Pages.Settings.StartUp
                 if (App.Locator.LinkInvite == null)
                 {
                     App.Locator.StartViewModel.StartUpFlowMode = value
-                        ? StartUpFlowMode.Registration_JoinFamily
-                        : StartUpFlowMode.Registration_CreateNewFamily;
+                        ? StartUpFlowMode.JoinFamily
+                        : StartUpFlowMode.CreateFamily;
                 }
             }
         }

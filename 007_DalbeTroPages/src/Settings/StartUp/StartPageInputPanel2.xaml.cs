@@ -177,7 +177,7 @@ namespace DalbeTro.Pages.Settings.StartUp
         {
             App.Locator.SetSelectedChildColorForOnboardingAndEditChild(color);
             ColorResourceManager.RefreshResources();
-            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new Common.Messages.AccentColorChangingMessage());
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new global::DalbeTro.Common.Messages.AccentColorChangingMessage());
         }
     }
 }
