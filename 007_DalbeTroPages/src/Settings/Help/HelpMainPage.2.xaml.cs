@@ -208,7 +208,7 @@ namespace DalbeTro.Pages.Settings.Help
 			};
 			// The font family is set explicitly, since the page-level icon style only supplies the
 			// size.
-			iconLabel.FontAwesomeFontFamily = FontAwesomeFontFamilyEnum.SolidIcons;
+			iconLabel.FontAwesomeFontFamily = FontAwesomeFontFamilyEnum.Solid;
 			Grid.SetColumn(iconLabel, 1);
 			// The icon spans both rows and sits in the Auto column, so the title and intro share
 			// the Star column and wrap beside it.

@@ -42,7 +42,7 @@ namespace DalbeTro.Pages.Settings.Main
                     // On resume the permission is rechecked, since it may have been changed in
                     // system settings while the app was in the background. Unlike the request
                     // flow, this path does not refresh reminders before closing.
-                    bool isPermissionEnabled = await _devicePermissionService.IsSchedulingOfNotificationsEnabled(suppressConversionToInactiveFlag: true);
+                    bool isPermissionEnabled = await _devicePermissionService.IsSchedulingOfNotificationsEnabled(true);
 
                     if (isPermissionEnabled)
                     {
@@ -70,7 +70,7 @@ namespace DalbeTro.Pages.Settings.Main
             // method returns.
             Device.BeginInvokeOnMainThread(async () =>
             {
-                CanPromptInAppForPermission = await _devicePermissionService.CanPromptInAppForPermission(PermissionTypeEnum.Notifications);
+                CanPromptInAppForPermission = await _devicePermissionService.CanPromptInAppForPermission(PermissionTypeEnum.ScheduleNotification);
             });
         }
 
@@ -124,7 +124,7 @@ namespace DalbeTro.Pages.Settings.Main
 
         private async Task CheckIfPermissionIsEnabled()
         {
-            if (await _devicePermissionService.IsSchedulingOfNotificationsEnabled(suppressConversionToInactiveFlag: true))
+            if (await _devicePermissionService.IsSchedulingOfNotificationsEnabled(true))
             {
                 await GlobalServices.ReminderEngine.RefreshReminderNotificationsAsync().ConfigureAwait(false);
 

@@ -63,11 +63,11 @@ namespace DalbeTro.Pages.Settings.Main
 
             switch (settings.ModeType)
             {
-                case NightModeTypeEnum.NightMode_UsePhoneSettings:
+                case NightModeTypeEnum.UsePhoneSettings:
                     UsePhoneSettings.IsChecked = true;
                     break;
 
-                case NightModeTypeEnum.NightMode_Custom:
+                case NightModeTypeEnum.CustomSettings:
                     CustomSettings.IsChecked = true;
                     break;
             }
@@ -106,10 +106,10 @@ namespace DalbeTro.Pages.Settings.Main
                 var settings = _vm.Settings;
 
                 if (sender.Equals(UsePhoneSettings))
-                    settings.ModeType = NightModeTypeEnum.NightMode_UsePhoneSettings;
+                    settings.ModeType = NightModeTypeEnum.UsePhoneSettings;
                 
                 else if (sender.Equals(CustomSettings))
-                    settings.ModeType = NightModeTypeEnum.NightMode_Custom;
+                    settings.ModeType = NightModeTypeEnum.CustomSettings;
                 
                 else if (sender.Equals(AlwaysOff))
                     settings.CustomSettingsType = NightModeCustomSettingsTypeEnum.AlwaysOff;
@@ -216,7 +216,7 @@ namespace DalbeTro.Pages.Settings.Main
 
             // CustomSettings and the times are sent only when they are in effect. The times are
             // sent only for a custom schedule.
-            if (settings.ModeType == NightModeTypeEnum.NightMode_Custom)
+            if (settings.ModeType == NightModeTypeEnum.CustomSettings)
             {
                 modeDict.Add("CustomSettings", settings.CustomSettingsType.ToString());
                 if (settings.CustomSettingsType == NightModeCustomSettingsTypeEnum.CustomSchedule)
