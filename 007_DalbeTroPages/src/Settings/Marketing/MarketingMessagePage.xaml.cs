@@ -106,9 +106,9 @@ namespace DalbeTro.Pages.Settings.Marketing
             {
                 case ButtonTypeEnum.ReviewApp:
                     return Locale_MarketingMessagesShared.ReviewApp_ButtonLabel;
-                case ButtonTypeEnum.EmailSupport:
+                case ButtonTypeEnum.EmailUs:
                     return Locale_MarketingMessagesShared.EmailUs_ButtonLabel;
-                case ButtonTypeEnum.Custom:
+                case ButtonTypeEnum.NavigateToUrl:
                     // Only reached when CustomTitle is null, so a Custom section without a title
                     // returns null, which differs from String.Empty and still creates a button.
                     return section.CustomTitle;

@@ -40,7 +40,7 @@ namespace DalbeTro.Pages.Settings.Sharing
                 var AppSettings = GlobalSettings.AppSettings;
                 var user = AppSettings.UserAccount;
 
-                if (await GlobalServices.PurchaseLevelManager.HasUserPurchased(AppPurchaseLevelEnum.ProFamilyAssignment, user.UserId))
+                if (await GlobalServices.PurchaseLevelManager.HasUserPurchased(AppPurchaseLevelEnum.ProFamily, user.UserId))
                 {
                     // Only families with at least one child that is not inactive count; families
                     // with null Children are skipped. Two or more such families are needed for the
