@@ -47,7 +47,7 @@ namespace DalbeTro.Pages.Settings.Ads
 				// ready, so the Upgrade path has something to buy.
 				await Task.Delay(10000).ConfigureAwait(false);
 				if (!App.Locator.PurchaseAddOnsViewModel.AreAddOnProductsLoadedAndReadyForUse())
-					await App.Locator.PurchaseAddOnsViewModel.RefreshAddOns();
+					await App.Locator.PurchaseAddOnsViewModel.RefreshAddOns(false);
 			} );
 
 			TrackAnalytics("PageDisplayed");

@@ -68,21 +68,16 @@ namespace DalbeTro.Pages.Settings.Main
         #region Methods
         void LoadData()
         {
-            // Earn is included whatever its type, while KidWhispAdults, Schedule and Challenges
-            // are always left out, even when their type is Activity or CoolKid.
+            // The daily activities and baby care activities can show on the main page.
             List<GroupableSelectableMenuItem> ActivitiesToSelect =
                 App.Locator.GetAllAvailableMenuItems()
-                    .Where(m => (m.MenuItemType == FenraVel.Models.Enums.MenuItemTypes.Activity
-                        || m.MenuItemType == FenraVel.Models.Enums.MenuItemTypes.CoolKid
-                        || m.MenuItemId == ApplicationSettings.ValidMenuItems.Earn)
-                        && m.MenuItemId != ApplicationSettings.ValidMenuItems.KidWhispAdults
-                        && m.MenuItemId != ApplicationSettings.ValidMenuItems.Schedule
-                        && m.MenuItemId != ApplicationSettings.ValidMenuItems.Challenges)
+                    .Where(m => m.MenuItemType == FenraVel.Models.Enums.MenuItemTypes.DailyActivity
+                        || m.MenuItemType == FenraVel.Models.Enums.MenuItemTypes.BabyCare)
                     .OrderBy(m => m.DisplayName)
                         .Select(m => new GroupableSelectableMenuItem()
                         {
                             MenuItem = m,
-                            GroupName = m.MenuItemType.GetMenuItemTypeNameFromEnum()
+                            GroupName = FenraVel.Common.Helpers.EnumHelpers.GetMenuItemTypeNameFromEnum(m.MenuItemType)
                         }).ToList();
 
             var ActivitiesToRemove = GlobalSettings.AppSettings.MainPageActivitiesToExclude;

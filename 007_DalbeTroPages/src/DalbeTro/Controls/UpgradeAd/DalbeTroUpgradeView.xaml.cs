@@ -39,7 +39,7 @@ namespace DalbeTro.Controls.UpgradeAd
 				new Dictionary<string, string> { { "Headline", _headline }, { "Location", _location.ToString("G") } });
 
 			Messenger.Default.Send(
-				new DisplayUpgradeForProMessage(AppStore.UpgradeOfferSourceEnum.WordOfTheDay));
+				new DisplayUpgradeForProMessage(FenraVel.Common.PCL.ViewModels.Settings.AppStore.UpgradeOfferSourceEnum.Ad));
 		}
 	}
 }
