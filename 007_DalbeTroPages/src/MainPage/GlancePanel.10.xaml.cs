@@ -66,7 +66,7 @@ namespace DalbeTro.Pages.MainPage
                 DiaperChangeTemplate = (DataTemplate)Resources["DiaperChangeTemplate"],
                 BottleFeedingTemplate = new DataTemplate(new GlanceItemTemplateLoader { parentValues = new object[] { this } }.LoadDataTemplate),
                 BreastFeedingTemplate = new DataTemplate(LoadBreastFeedingGlanceTemplate),
-                CryingTemplate = (DataTemplate)LoadDataTemplate(),
+                CryingTemplate = new DataTemplate(LoadDataTemplate),
                 PumpingTemplate = LoadDataTemplate(this),
                 SleepingTemplate = new DataTemplate(CreateSleepingGlanceItemCell),
                 TummyTimeTemplate = new DataTemplate(LoadTummyTimeGlanceTemplate),
