@@ -10,6 +10,10 @@ using DalbeTro.Android;
 using Xamarin.Forms;
 using Xunit;
 
+// $DALBETRO_HOME (the host's files and the cloud's rows) and the app's settings are process-wide:
+// a test that starts the app with a home of its own would move the files of any test beside it.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DalbeTro.Tests.Android
 {
     /// <summary>The stand-in device is one per process: tests that use it run one at a time.</summary>
@@ -55,6 +59,16 @@ namespace DalbeTro.Tests.Android
             activity.PerformStop();
             activity.PerformDestroy();
             Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(30));
+        }
+
+        /// <summary>
+        /// Waits on the test's thread for work the app finishes on the main thread (navigation), so the test
+        /// goes on off the main thread, where it can drive the activity.
+        /// </summary>
+        public static void WaitFor(System.Threading.Tasks.Task work)
+        {
+            if (!work.Wait(TimeSpan.FromSeconds(30)))
+                throw new TimeoutException("The main thread did not finish the work in time.");
         }
 
         /// <summary>The page on screen once it has stayed the same for two seconds (at most a minute).</summary>
