@@ -44,6 +44,16 @@ namespace DalbeTro.Tests.Pages
             { GlobalConstants.Pages.BabyCare.BabyCareMainPage, "BabyCareMainPage" },
         };
 
+        /// <summary>
+        /// Pages that bind no view model of their own: the start page's panel holds its view model,
+        /// the help and farewell pages show fixed text, and the export page takes the view model of
+        /// the activity page that opens it.
+        /// </summary>
+        private static readonly HashSet<string> PagesWithoutOwnViewModel = new HashSet<string>
+        {
+            "StartPage", "HelpMainPage", "HelpVideosPage", "DeleteProfileAndDataCompletePage", "ExportActivityDataPage"
+        };
+
         [Fact]
         public void EveryPageKeyOpensItsPageWithItsViewModel()
         {
@@ -54,8 +64,7 @@ namespace DalbeTro.Tests.Pages
                 var page = DemoApp.Open(activity, key);
 
                 Assert.Equal(PagesUnderAnotherName.TryGetValue(key, out var name) ? name : key, page.GetType().Name);
-                // The start page's panel holds its view model; every other page binds its own.
-                if (page.GetType().Name != "StartPage")
+                if (!PagesWithoutOwnViewModel.Contains(page.GetType().Name))
                 {
                     Assert.True(page.BindingContext != null, key + " opened with no view model");
                 }
