@@ -39,11 +39,10 @@ namespace DalbeTro.Pages.Settings
                 App.Locator.SelectFavoriteMenuItemsViewModel.RefreshSortingItems();
 
             GlobalServices.Analytics.TrackEvent("panelname_switch_tab_within_window",
-                nameof(Resx.AnalyticsLocale.ContentPanelName_EditFavoriteItems), Resx.AnalyticsLocale.ComponentType_TabMenu, InteractionTypes.Navigation, null,
-                InteractionActions.MenuOptionSelect, "navigating_to_tab_name", CurrentPage.Title);
+                "EditFavoriteItems", new Dictionary<string, string> { { "navigating_to_tab_name", CurrentPage.Title } });
 
             // Sends the same tab switch to the onboarding funnel, keyed by the tab's title.
-            GlobalServices.Analytics.TrackEventDuringOnboarding(nameof(Resx.AnalyticsLocale.NavigatingToTab), new Dictionary<string, string> { { "Tab", CurrentPage.Title } });
+            GlobalServices.Analytics.TrackEventDuringOnboarding("NavigatingToTab", new Dictionary<string, string> { { "Tab", CurrentPage.Title } });
 
             base.OnCurrentPageChanged();
         }

@@ -215,7 +215,7 @@ namespace DalbeTro.Pages.Settings.Main
 			syncingStack.Children.Add(syncDescriptionLabel);
 
 			lastSyncContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MainSettings.Device_LastSuccessfulSyncOnLabel);
-			lastSyncContent.Spacing = (double)GetStaticResource("ValueLabeledContentSpacing");
+			lastSyncContent.Spacing = (OnPlatform<double>)GetStaticResource("ValueLabeledContentSpacing");
 			lastSyncContent.Margin = new Thickness(0d, 5d, 0d, 13d);
 			lastSyncLabel.SetBinding(Label.TextProperty, new Binding("ApplicationSettings.LastSuccessfulSyncOnMessage"));
 			lastSyncLabel.FontFamily = (string)GetStaticResource("FontFamilyValueRegular");

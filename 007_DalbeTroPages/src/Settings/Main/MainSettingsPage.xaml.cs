@@ -24,6 +24,14 @@ namespace DalbeTro.Pages.Settings.Main
 		/// </summary>
 		private bool _firstLoad = true;
 
+		// Named elements that the hand-written InitializeComponent (MainSettingsPage.2) assigns.
+		private MainSettingsPage thisPage;
+		private SettingsGroupView ChildrenSettingsGroupView;
+		private StackLayout ChildrenSettingsStackLayout;
+		private SettingsGroupView FamilySettingsGroupView;
+		private SettingRowSwitch TimePickerIntervalSwitchSettingRow;
+		private SettingsGroupView PurchasesSettingsGroup;
+
 		#endregion Private Fields
 
         #region Public Constructors
@@ -41,7 +49,7 @@ namespace DalbeTro.Pages.Settings.Main
 			}
 
 			// Purchase options are hidden once everything is unlocked.
-			if (GlobalSettings.AddOnFeatures.ActualPurchaseLevel == AppPurchaseLevelEnum.UnlockedEverything)
+			if (FenraVel.ViewModels.MainViewModel.PurchasedAllAvailableProducts)
 			{
 				PurchasesSettingsGroup.IsVisible = false;
 			}

@@ -11,6 +11,7 @@ namespace DalbeTro.Pages.Settings.Main
     using FenraVel.Common.Services;
 
     using DalbeTro.Common;
+    using DalbeTro.ThemeResources;
 
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
