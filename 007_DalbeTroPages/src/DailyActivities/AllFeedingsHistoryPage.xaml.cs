@@ -65,18 +65,15 @@ namespace DalbeTro.Pages.DailyActivities
 
             Resources.Add("BreastFeeding_Template", new DataTemplate(() =>
             {
-                return new BreastFeedingCell();
+                return LoadBreastFeedingTemplate();
             }));
 
             Resources.Add("BottleFeeding_Template", new DataTemplate(() =>
             {
-                return new BottleFeedingCell();
+                return CreateBottleFeedingCell();
             }));
 
-            Resources.Add("SolidFoodFeeding_Template", new DataTemplate(() =>
-            {
-                return new SolidFoodFeedingCell();
-            }));
+            Resources.Add("SolidFoodFeeding_Template", LoadDataTemplate());
 
             //add all child view controls to the grid
             var gridForm = new Grid()
@@ -100,7 +97,7 @@ namespace DalbeTro.Pages.DailyActivities
             HistoryList.SetDynamicResource(ListView.SeparatorColorProperty, "ColorSecondaryUnselected");
             HistoryList.SetValue(ListView.SeparatorVisibilityProperty, SeparatorVisibility.Default);
             HistoryList.SetValue(ListView.IsGroupingEnabledProperty, true);
-            HistoryList.GroupHeaderTemplate = (DataTemplate)Resources["ActivityGroupHeaderTemplate"];
+            HistoryList.GroupHeaderTemplate = (DataTemplate)GetTemplateResource("ActivityGroupHeaderTemplate");
             HistoryList.SetBinding(ListView.SelectedItemProperty, new Binding("SelectedHistoryItem", BindingMode.TwoWay, source: thisPage));
 
 
