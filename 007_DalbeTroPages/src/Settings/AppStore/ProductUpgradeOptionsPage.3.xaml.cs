@@ -74,7 +74,7 @@ namespace DalbeTro.Pages.Settings.AppStore
             var pageTitle = new cHtmlLabel
             {
                 StyleId = "PageTitle",
-                FontFamily = (string)FindStaticResource("TitleFontFamily"),
+                FontFamily = (OnPlatform<string>)FindStaticResource("TitleFontFamily"),
                 FontSize = 50d,
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center,
@@ -90,7 +90,7 @@ namespace DalbeTro.Pages.Settings.AppStore
             };
             // Top padding follows the safe-area inset, so on devices with a notch the title moves
             // down inside its 135-unit box.
-            titleContainer.SetDynamicResource(Layout.PaddingProperty, "TopSafeAreaInsets");
+            titleContainer.SetDynamicResource(Xamarin.Forms.Layout.PaddingProperty, "TopSafeAreaInsets");
             grid.Children.Add(titleContainer);
 
             var headline = new cHtmlLabel

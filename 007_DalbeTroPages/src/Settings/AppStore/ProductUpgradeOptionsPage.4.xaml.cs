@@ -72,7 +72,7 @@ namespace DalbeTro.Pages.Settings.AppStore
             var titleLabel = new cLabel();
             Grid.SetColumn(titleLabel, 1);
             titleLabel.SetBinding(Label.TextProperty, new TemplateBinding("BP_Title"));
-            titleLabel.FontFamily = (string)FindStaticResource("TitleFontFamily");
+            titleLabel.FontFamily = (OnPlatform<string>)FindStaticResource("TitleFontFamily");
             // Per-platform padding and line height pull the compressed title lines into the cell.
             // Other platforms keep the default padding, and a line height of -1 leaves the
             // platform spacing unchanged.

@@ -81,13 +81,13 @@ namespace DalbeTro.Pages.Settings.AppStore
             var offerGrid = new Grid();
             Grid.SetRow(offerGrid, 1);
             offerGrid.Margin = new Thickness(0, 8, 0, 8);
-            offerGrid.SetDynamicResource(Layout.PaddingProperty, "BottomSafeAreaInsets");
+            offerGrid.SetDynamicResource(Xamarin.Forms.Layout.PaddingProperty, "BottomSafeAreaInsets");
             offerGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             offerGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
             var lifetimeAccessLabel = new cLabel();
             lifetimeAccessLabel.Text = Locale_UpgradeOffer.OneTimeFeeLifeTimeAccess_Label;
-            lifetimeAccessLabel.FontFamily = (string)Application.Current.Resources["TitleFontFamily"];
+            lifetimeAccessLabel.FontFamily = (OnPlatform<string>)Application.Current.Resources["TitleFontFamily"];
             lifetimeAccessLabel.FontSize = FontSize.MarketingBalooLarge;
             lifetimeAccessLabel.TextColor = Color.White;
             lifetimeAccessLabel.FontAttributes = FontAttributes.Bold;
@@ -116,6 +116,8 @@ namespace DalbeTro.Pages.Settings.AppStore
             productCarouselView.HorizontalScrollBarVisibility = ScrollBarVisibility.Never;
             productCarouselView.BackgroundColor = Color.Transparent;
             productCarouselView.Margin = new Thickness(-1);
+            productCarouselView.SetBinding(ItemsView.ItemsSourceProperty, new Binding("AddOnProducts"));
+            productCarouselView.SetBinding(CarouselView.PositionProperty, new Binding("SelectedProductIndex", BindingMode.TwoWay));
             carouselView = productCarouselView;
             rootGrid.Children.Add(productCarouselView);
 
@@ -130,7 +132,7 @@ namespace DalbeTro.Pages.Settings.AppStore
             rootGrid.Children.Add(indicatorView);
 
             var closeButtonView = new CloseButtonView();
-            closeButtonView.SetDynamicResource(Layout.PaddingProperty, "SafeAreaInsets");
+            closeButtonView.SetDynamicResource(Xamarin.Forms.Layout.PaddingProperty, "SafeAreaInsets");
             closeButtonView.HorizontalOptions = LayoutOptions.End;
             closeButtonView.VerticalOptions = LayoutOptions.Start;
             closeButtonView.SetBinding(CloseButtonView.CloseCommandProperty, new Binding("ClosePageCommand", source: this));

@@ -44,7 +44,7 @@ namespace DalbeTro.Pages.Settings.AppStore
             #region BP_Title
             var titleLabel = new cLabel
             {
-                FontFamily = (string)FindStaticResource("TitleFontFamily"),
+                FontFamily = (OnPlatform<string>)FindStaticResource("TitleFontFamily"),
                 Padding = Device.RuntimePlatform == Device.Android
                     ? new Thickness(0, -2)
                     : Device.RuntimePlatform == Device.iOS ? new Thickness(0, 16, 0, 0) : new Thickness(0),

@@ -25,13 +25,21 @@ namespace DalbeTro.Pages.Settings.AppStore.Parts
             set => SetValue(BP_CopyItemsProperty, value);
         }
         
+        /// <summary>
+        /// The list re-measures for the new items (the bindable layout rebuilds the rows themselves).
+        /// </summary>
+        private void CopyItemsChanged(List<CopyItem> oldItems, List<CopyItem> newItems)
+        {
+            InvalidateMeasure();
+        }
+
         public Command<object> ExpanderHeaderTappedCommand => new Command<object>(v => ExpanderHeaderTapped(v));
 
         public object ContactUsCommand => new Command(ContactUs);
 
         private void ContactUs()
         {
-            GlobalServices.CommunicationService.OpenNativeEmail("support@app.example", "DalbeTro Care");
+            GlobalServices.CommunicationService.OpenNativeEmail("support@app.example", "DalbeTro Care", string.Empty);
         }
 
         //Adjust height to fit in the sfExpander view
