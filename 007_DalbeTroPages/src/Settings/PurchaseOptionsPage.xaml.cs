@@ -123,6 +123,8 @@ namespace DalbeTro.Pages.Settings
                 BackgroundColor = Color.Transparent,
                 EnableLooping = false
             };
+            Rotator.SetBinding(SfRotator.ItemsSourceProperty, new Binding("AddOnProducts"));
+            Rotator.SetBinding(SfRotator.SelectedIndexProperty, new Binding("SelectedProductIndex", BindingMode.TwoWay));
             Grid.SetRow(Rotator, 0);
             rootGrid.Children.Add(Rotator);
 
