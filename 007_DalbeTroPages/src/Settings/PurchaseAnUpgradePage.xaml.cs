@@ -53,8 +53,8 @@ namespace DalbeTro.Pages.Settings
                         {
                             GlobalServices.Analytics.TrackError(
                                 exception: new KeyNotFoundException("No AddOn Products returned. Unable to display page."),
-                                paramName: "Method",
-                                param: "PurchaseAnUpgradePage.CTOR");
+                                key: "Method",
+                                value: "PurchaseAnUpgradePage.CTOR");
                             await PopPage();
                         }
                     });
@@ -76,7 +76,7 @@ namespace DalbeTro.Pages.Settings
                     TrackAnalytics("NavigatingToViewAllUpgrades");
 
                     _vm.DefaultSelectedItem();
-                    PurchaseOptionsPage page = new PurchaseOptionsPage(isLaunchedFromUpsell: true, navigation: Navigation);
+                    PurchaseOptionsPage page = new PurchaseOptionsPage();
                     await Navigation.PushModalAsync(page);
                 });
             }
@@ -188,7 +188,7 @@ namespace DalbeTro.Pages.Settings
             AddOnProduct product = _vm.AddOnProductPro;
             if (product == null)
             {
-                GlobalServices.Analytics.TrackError(exception: new KeyNotFoundException("_vm.AddOnProductPro was null"), paramName: "method", param: "PurchasePro");
+                GlobalServices.Analytics.TrackError(exception: new KeyNotFoundException("_vm.AddOnProductPro was null"), key: "method", value: "PurchasePro");
                 return;
             }
 
@@ -204,7 +204,7 @@ namespace DalbeTro.Pages.Settings
 
                 // Sent after the page has closed so the screen underneath refreshes its add-on
                 // status. A pending transaction is treated as a purchase here too.
-                Messenger.Default.Send(new RefreshAddOnStatusMessage(hideMessages:false));
+                Messenger.Default.Send(new RefreshAddOnStatusMessage(false));
             }
             else
             {
@@ -299,7 +299,7 @@ namespace DalbeTro.Pages.Settings
                 if (_analyticsFlow == FlowForAnalyticsEnum.FirstExpiredPrompt)
                 {
                     var answer = await GlobalServices.NotificationService.DisplayMessageWithPromptAsync(
-                        title: Locale_UpgradeToPro.ProTrialExpired_RenewalPrompt_Caption,
+                        caption: Locale_UpgradeToPro.ProTrialExpired_RenewalPrompt_Caption,
                         message: string.Format(Locale_UpgradeToPro.ProTrialExpired_RenewalPrompt_Message, EXTEND_TRIAL_BY_X_DAYS),
                         buttons: new[] { Locale_UpgradeToPro.ProTrialExpired_ExtendTrial_ButtonLabel, Locale_UpgradeToPro.ProTrialExpired_NoThanks_ButtonLabel });
 
@@ -335,7 +335,7 @@ namespace DalbeTro.Pages.Settings
                 }
                 else
                 {
-                    Messenger.Default.Send(new RefreshAddOnStatusMessage(hideMessages:false));
+                    Messenger.Default.Send(new RefreshAddOnStatusMessage(false));
                     analytics.LastDisplayedTrialExpiredFromTile = null;
                     analytics.LastClosedTrialExpiredTile = null;
                 }
@@ -359,8 +359,8 @@ namespace DalbeTro.Pages.Settings
 
             // DaysOfUsage counts whole days since the account was created. For example, 10 days
             // and 20 hours gives "10".
-            GlobalServices.Analytics.TrackEvent(category: "InAppPurchase",
-                action: action,
+            GlobalServices.Analytics.TrackEvent(eventName: "InAppPurchase",
+                detail: action,
                 properties: new Dictionary<string, string>
                 {
                     {"Flow", _analyticsFlow.ToString()},
