@@ -41,6 +41,27 @@ namespace DalbeTro.Tests.Pages
             return activity;
         }
 
+        /// <summary>
+        /// Leaves the demo as the app does (UnConfigureDemo), then stops the app. The demo flags are
+        /// process-wide, and the next start in this process must find the app signed out.
+        /// </summary>
+        public static void Stop(MainActivity activity)
+        {
+            Device.InvokeOnMainThreadAsync(() => App.Locator.ConfigureDemoViewModel.UnConfigureDemo()).Wait();
+            AndroidHost.Stop(activity);
+        }
+
+        /// <summary>
+        /// Opens a page through the menu item that names it, as a tap on the item does (the item's
+        /// action gives the page a fresh view model).
+        /// </summary>
+        public static Page OpenMenuItem(MainActivity activity, string key)
+        {
+            var menuItem = App.Locator.GetAllAvailableMenuItems().Single(m => m.GoToPage == key);
+            Device.BeginInvokeOnMainThread(() => App.Locator.ExecuteMenuItem.Execute(menuItem));
+            return AndroidHost.Settle(activity);
+        }
+
         public static Page Open(MainActivity activity, string key)
         {
             Assert.True(Navigation.NavigateToAsync(key).Wait(TimeSpan.FromSeconds(30)), key + " did not open");
@@ -84,29 +105,33 @@ namespace DalbeTro.Tests.Pages
         public void LoggingAnEntryOnEachActivityPageSavesItAndShowsItInHistory()
         {
             var activity = DemoApp.Start();
-
-            foreach (var entry in ActivityKeys)
+            try
             {
-                var page = DemoApp.Open(activity, entry.Key);
-                var vm = (IActivityViewModel)page.BindingContext;
-                dynamic dynamicVm = vm;
-                var countBefore = Count(vm);
+                foreach (var entry in ActivityKeys)
+                {
+                    var page = DemoApp.OpenMenuItem(activity, entry.Key);
+                    var vm = (IActivityViewModel)page.BindingContext;
+                    dynamic dynamicVm = vm;
+                    var countBefore = Count(vm);
 
-                dynamic newActivity = dynamicVm.AddNewActivity;
-                entry.Value(newActivity);
-                newActivity.Comment = "Logged from " + entry.Key;
+                    dynamic newActivity = dynamicVm.AddNewActivity;
+                    entry.Value(newActivity);
+                    newActivity.Comment = "Logged from " + entry.Key;
 
-                // As a tap on the add tab's save button runs it.
-                Device.InvokeOnMainThreadAsync(() => ((System.Windows.Input.ICommand)dynamicVm.SaveNewActivityCommand).Execute(null)).Wait();
+                    // As a tap on the add tab's save button runs it.
+                    Device.InvokeOnMainThreadAsync(() => ((System.Windows.Input.ICommand)dynamicVm.SaveNewActivityCommand).Execute(null)).Wait();
 
-                var saved = WaitFor(() => Count(vm) == countBefore + 1);
-                Assert.True(saved, entry.Key + ": the entry was not saved to its store");
+                    var saved = WaitFor(() => Count(vm) == countBefore + 1);
+                    Assert.True(saved, entry.Key + ": the entry was not saved to its store");
 
-                var listed = WaitFor(() => ((IEnumerable<dynamic>)dynamicVm.History).Any(h => (string)h.Activity.Comment == "Logged from " + entry.Key));
-                Assert.True(listed, entry.Key + ": the entry is not in the page's history");
+                    var listed = WaitFor(() => ((IEnumerable<dynamic>)dynamicVm.History).Any(h => (string)h.Activity.Comment == "Logged from " + entry.Key));
+                    Assert.True(listed, entry.Key + ": the entry is not in the page's history");
+                }
             }
-
-            AndroidHost.Stop(activity);
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
         }
 
         /// <summary>The entries in the page's store, counted off the main thread as the store reads are.</summary>

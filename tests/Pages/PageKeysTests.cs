@@ -58,19 +58,23 @@ namespace DalbeTro.Tests.Pages
         public void EveryPageKeyOpensItsPageWithItsViewModel()
         {
             var activity = DemoApp.Start();
-
-            foreach (var key in PageKeys(typeof(GlobalConstants.Pages)).Distinct())
+            try
             {
-                var page = DemoApp.Open(activity, key);
-
-                Assert.Equal(PagesUnderAnotherName.TryGetValue(key, out var name) ? name : key, page.GetType().Name);
-                if (!PagesWithoutOwnViewModel.Contains(page.GetType().Name))
+                foreach (var key in PageKeys(typeof(GlobalConstants.Pages)).Distinct())
                 {
-                    Assert.True(page.BindingContext != null, key + " opened with no view model");
+                    var page = DemoApp.Open(activity, key);
+
+                    Assert.Equal(PagesUnderAnotherName.TryGetValue(key, out var name) ? name : key, page.GetType().Name);
+                    if (!PagesWithoutOwnViewModel.Contains(page.GetType().Name))
+                    {
+                        Assert.True(page.BindingContext != null, key + " opened with no view model");
+                    }
                 }
             }
-
-            AndroidHost.Stop(activity);
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
         }
 
     }

@@ -16,18 +16,23 @@ namespace DalbeTro.Tests.Pages
         public void TappingAnItemOfTheHealthHubOpensItsPage()
         {
             var activity = DemoApp.Start();
+            try
+            {
+                var hub = DemoApp.Open(activity, GlobalConstants.Pages.Health.HealthMainPage);
+                var list = hub.FindByName<ListView>("MenuItemsList");
+                var items = list.ItemsSource.Cast<MenuItem>().ToList();
+                Assert.Contains(items, i => i.GoToPage == GlobalConstants.Pages.Health.AllergyPage);
+                Assert.All(items, i => Assert.Equal(MenuItemTypes.Health, i.MenuItemType));
 
-            var hub = DemoApp.Open(activity, GlobalConstants.Pages.Health.HealthMainPage);
-            var list = hub.FindByName<ListView>("MenuItemsList");
-            var items = list.ItemsSource.Cast<MenuItem>().ToList();
-            Assert.Contains(items, i => i.GoToPage == GlobalConstants.Pages.Health.AllergyPage);
-            Assert.All(items, i => Assert.Equal(MenuItemTypes.Health, i.MenuItemType));
+                // As a tap on the allergy row raises it.
+                Device.InvokeOnMainThreadAsync(() => list.NotifyRowTapped(items.FindIndex(i => i.GoToPage == GlobalConstants.Pages.Health.AllergyPage))).Wait();
 
-            // As a tap on the allergy row raises it.
-            Device.InvokeOnMainThreadAsync(() => list.NotifyRowTapped(items.FindIndex(i => i.GoToPage == GlobalConstants.Pages.Health.AllergyPage))).Wait();
-
-            Assert.Equal("AllergyPage", AndroidHost.Settle(activity).GetType().Name);
-            AndroidHost.Stop(activity);
+                Assert.Equal("AllergyPage", AndroidHost.Settle(activity).GetType().Name);
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
         }
     }
 }
