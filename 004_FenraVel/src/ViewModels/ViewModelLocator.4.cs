@@ -265,13 +265,15 @@ namespace FenraVel.ViewModels
             {
                 if (_pediatricianReportViewModel == null)
                 {
-                    // Child daily activities go into the report, except doctor visits and the health
-                    // add-on entry. Two health items are added by id: illness and supplements.
+                    // Child daily activities go into the report, except doctor visits, the health
+                    // add-on entry and the all-feedings history view (its feedings come in under their
+                    // own items). Two health items are added by id: illness and supplements.
                     var menu = (from m in GetAllAvailableMenuItems ()
                                 where 
                                 (
                                     (m.MenuItemType == Models.Enums.MenuItemTypes.DailyActivity && m.ActivityType == Models.Setting.ActivityType.Child &&
-                                     m.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DoctorVisit && m.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllHealth) || 
+                                     m.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.DoctorVisit && m.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllHealth &&
+                                     m.MenuItemId != global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.AllFeedings) || 
                                     m.MenuItemId == global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Illness || 
                                     m.MenuItemId == global::FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Supplement
                                 )

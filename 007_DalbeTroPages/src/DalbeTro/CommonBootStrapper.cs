@@ -31,6 +31,7 @@ using FenraVel.Common.PCL.Contracts.Services.UpdateManager;
 using FenraVel.Common.PCL.ViewModels.DemoStores;
 using FenraVel.Common.PCL.ViewModels.Reporting.Data;
 using FenraVel.Common.PCL.ViewModels.Reporting.Service;
+using FenraVel.Common.PCL.ViewModels.Reporting.PediatricianReport;
 using FenraVel.Common.PCL.ViewModels.Settings.Marketing;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Models.Activity;
@@ -187,6 +188,7 @@ namespace DalbeTro
             Container.Register<ISecurityAccessService>(c => new SecurityAccessService(c.Resolve<IAppDependencyHelper>())).ReusedWithin(ReuseScope.Hierarchy);
             Container.Register<IActivityEventHelperFactory>(c => CreateActivityEventHelperFactory(c.Resolve<IAppDependencyHelper>())).ReusedWithin(ReuseScope.Hierarchy);
             Container.Register<IReportDataService<ReportData>>(c => new ReportDataService<ReportData>(c)).ReusedWithin(ReuseScope.None);
+            Container.Register<IReportDataService<PediatricianReportData>>(c => new ReportDataService<PediatricianReportData>(c)).ReusedWithin(ReuseScope.None);
             Container.Register<IUpdateManager>(c => new UpdateManager(c.Resolve<IPlatformUpdateManager>())).ReusedWithin(ReuseScope.Hierarchy);
             Container.Register<IDeepLinkingService>(c => new DeepLinkingService(c.Resolve<ISerializer>())).ReusedWithin(ReuseScope.Hierarchy);
         }
