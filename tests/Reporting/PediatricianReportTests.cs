@@ -1,21 +1,28 @@
 using System;
 using System.IO;
-using System.Linq;
+using Android.App;
 using Android.Content;
 using Android.OS;
+using DalbeTro.Android;
 using DalbeTro.Pages.Reporting.PediatricianReport;
 using DalbeTro.Tests.Android;
+using FenraVel.Common.PCL.ViewModels.Messages;
 using FenraVel.Common.PCL.ViewModels.Reporting.PediatricianReport;
 using FenraVel.Common.Services;
+using FenraVel.Contracts.Enums;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.Activity;
+using FenraVel.Contracts.Services.Stores.ApplicationSettings;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Enums;
 using FenraVel.Models.Health;
+using FenraVel.Models.Setting;
 using FenraVel.Resx.Reporting.Documents;
+using GalaSoft.MvvmLight.Messaging;
 using PdfSharpCore.Pdf.IO;
 using Xamarin.Forms;
 using Xunit;
+using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 
 namespace DalbeTro.Tests.Reporting
 {
@@ -23,42 +30,65 @@ namespace DalbeTro.Tests.Reporting
     [Collection(AndroidHostCollection.Name)]
     public class PediatricianReportTests
     {
-        [Fact]
-        public void AFewDaysOfEntriesAreEmailedAsAPdfWhoseLongTableRunsOntoASecondPage()
+        private static (MainActivity activity, PediatricianReportPage page) OpenReportForDemoChild(Action<Funq.Container, Child> addEntries)
         {
             var activity = AndroidHost.StartApp();
             AndroidHost.Settle(activity);
             App.Locator.StartViewModel.ConfigureDemoCommand.Execute(null);
             AndroidHost.Settle(activity);
-            var child = GlobalSettings.AppSettings.SelectedChild;
-
-            // Three days of diapers, each day with one supplement entry of thirty supplements.
             var container = App.CommonBootStrapper.Container;
-            var diapers = container.Resolve<IChildActivityStore<DiaperChange>>();
-            var supplements = container.Resolve<IChildActivityStore<Supplement>>();
-            for (var day = 1; day <= 3; day++)
-            {
-                var date = DateTime.Today.AddDays(-day);
-                diapers.SaveActivity(new DiaperChange { ChildId = child.ChildId, OccurredDate = date.AddHours(8), Type = DiaperChangeTypeEnum.Wet });
-                diapers.SaveActivity(new DiaperChange { ChildId = child.ChildId, OccurredDate = date.AddHours(14), Type = DiaperChangeTypeEnum.Dirty, Color = "Yellow" });
-                var supplement = new Supplement { ChildId = child.ChildId, OccurredDate = date.AddHours(9) };
-                for (var i = 1; i <= 30; i++)
-                    supplement.SupplementUsages.Add(new SupplementUsage { SupplementName = "Supplement " + i, DosageAmount = i, DosageType = "ml" });
-                supplements.SaveActivity(supplement);
-            }
+            addEntries(container, GlobalSettings.AppSettings.SelectedChild);
 
             AndroidHost.WaitFor(container.Resolve<INavigationService>().NavigateToAsync(GlobalConstants.Pages.Reporting.PediatricianReportPage));
-            var page = Assert.IsType<PediatricianReportPage>(App.NavigationPage.CurrentPage);
             while (HostDevice.StartedActivities.TryDequeue(out _)) { }
+            while (HostDevice.ShownDialogs.TryDequeue(out _)) { }
+            return (activity, Assert.IsType<PediatricianReportPage>(App.NavigationPage.CurrentPage));
+        }
 
+        /// <summary>Leaves the demo, as its own exit does, so the next start in this process is a first launch again.</summary>
+        private static void Close(MainActivity activity)
+        {
+            Device.InvokeOnMainThreadAsync(() => App.Locator.ConfigureDemoViewModel.UnConfigureDemo()).Wait();
+            AndroidHost.Stop(activity);
+        }
+
+        /// <summary>Taps the page's email button; returns the email the app then opens, if any.</summary>
+        private static Intent Email(PediatricianReportPage page, int waits = 100)
+        {
             Device.InvokeOnMainThreadAsync(() => page.GenerateReportCommand.Execute("Email")).Wait();
             Intent email = null;
-            for (var i = 0; i < 100 && email == null; i++)
+            for (var i = 0; i < waits && email == null; i++)
             {
                 Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
                 if (!HostDevice.StartedActivities.TryDequeue(out email))
                     System.Threading.Thread.Sleep(100);
             }
+            return email;
+        }
+
+        [Fact]
+        public void AFewDaysOfEntriesAreEmailedAsAPdfWhoseLongTableRunsOntoASecondPage()
+        {
+            Child child = null;
+            // Three days of diapers, each day with one supplement entry of thirty supplements.
+            var (activity, page) = OpenReportForDemoChild((container, selected) =>
+            {
+                child = selected;
+                var diapers = container.Resolve<IChildActivityStore<DiaperChange>>();
+                var supplements = container.Resolve<IChildActivityStore<Supplement>>();
+                for (var day = 1; day <= 3; day++)
+                {
+                    var date = DateTime.Today.AddDays(-day);
+                    diapers.SaveActivity(new DiaperChange { ChildId = child.ChildId, OccurredDate = date.AddHours(8), Type = DiaperChangeTypeEnum.Wet });
+                    diapers.SaveActivity(new DiaperChange { ChildId = child.ChildId, OccurredDate = date.AddHours(14), Type = DiaperChangeTypeEnum.Dirty, Color = "Yellow" });
+                    var supplement = new Supplement { ChildId = child.ChildId, OccurredDate = date.AddHours(9) };
+                    for (var i = 1; i <= 30; i++)
+                        supplement.SupplementUsages.Add(new SupplementUsage { SupplementName = "Supplement " + i, DosageAmount = i, DosageType = "ml" });
+                    supplements.SaveActivity(supplement);
+                }
+            });
+
+            var email = Email(page);
 
             Assert.NotNull(email);
             Assert.Equal(Intent.ActionSend, email.Action);
@@ -73,7 +103,29 @@ namespace DalbeTro.Tests.Reporting
                 Assert.Equal(2, pages.Length);
                 Assert.All(pages, content => Assert.Contains(PdfHelperTests.HeaderFill, content));
             }
-            AndroidHost.Stop(activity);
+            Close(activity);
+        }
+
+        [Fact]
+        public void NoReportIsMadeWithoutTheHealthAddOnOrWithoutEntries()
+        {
+            var (activity, page) = OpenReportForDemoChild((container, child) => { });
+
+            // Nothing in the report's days: the user is told, and nothing is sent.
+            Assert.Null(Email(page, waits: 20));
+            Assert.True(HostDevice.ShownDialogs.TryDequeue(out var dialog));
+            Assert.Equal(FenraVel.Resx.Reporting.Locale_PediatricianReport.Notification_NoActivities_Message, ((AlertDialog)dialog).Message);
+            Looper.MainLooper.Invoke(() => dialog.GetButton((int)DialogButtonType.Positive).PerformClick());
+
+            // Without the health add-on the upgrade offer is shown instead.
+            GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = AppPurchaseLevelEnum.Free;
+            DisplayUpgradeOfferForMenuItemMessage offer = null;
+            Messenger.Default.Register<DisplayUpgradeOfferForMenuItemMessage>(this, m => offer = m);
+            Assert.Null(Email(page, waits: 5));
+            Messenger.Default.Unregister(this);
+            Assert.Equal(ValidMenuItems.AllHealth, offer?.ValidMenuItem);
+            Assert.False(offer.HideCloseButton);
+            Close(activity);
         }
     }
 }
