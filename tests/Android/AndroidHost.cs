@@ -10,6 +10,10 @@ using DalbeTro.Android;
 using Xamarin.Forms;
 using Xunit;
 
+// $DALBETRO_HOME (the host's files and the cloud's rows) and the app's settings are process-wide:
+// a test that starts the app with a home of its own would move the files of any test beside it.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DalbeTro.Tests.Android
 {
     /// <summary>The stand-in device is one per process: tests that use it run one at a time.</summary>
@@ -28,6 +32,13 @@ namespace DalbeTro.Tests.Android
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("DALBETRO_HOME", home);
             PlayStore.Clear();
+            // A fresh home is a fresh install: the app's process-wide flags start as in a new process.
+            FenraVel.Common.Services.GlobalSettings.IsDemoVersion = false;
+            FenraVel.Common.Services.GlobalSettings.IsDemoVersionOnboarding = false;
+            FenraVel.Common.Services.GlobalSettings.IsOnboarding = false;
+            FenraVel.Common.Services.GlobalSettings.IsInitialized = false;
+            FenraVel.Common.Services.GlobalSettings.AddOnFeatures.ActualPurchaseLevel = FenraVel.Contracts.Enums.AppPurchaseLevelEnum.Unknown;
+            FenraVel.Common.Services.GlobalSettings.AddOnFeatures.EffectivePurchaseLevel = FenraVel.Contracts.Enums.AppPurchaseLevelEnum.Unknown;
         }
 
         /// <summary>The device has just started: the boot receiver builds the container as on a phone.</summary>
