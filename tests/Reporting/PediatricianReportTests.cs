@@ -45,13 +45,6 @@ namespace DalbeTro.Tests.Reporting
             return (activity, Assert.IsType<PediatricianReportPage>(App.NavigationPage.CurrentPage));
         }
 
-        /// <summary>Leaves the demo, as its own exit does, so the next start in this process is a first launch again.</summary>
-        private static void Close(MainActivity activity)
-        {
-            Device.InvokeOnMainThreadAsync(() => App.Locator.ConfigureDemoViewModel.UnConfigureDemo()).Wait();
-            AndroidHost.Stop(activity);
-        }
-
         /// <summary>Taps the page's email button; returns the email the app then opens, if any.</summary>
         private static Intent Email(PediatricianReportPage page, int waits = 100)
         {
@@ -103,7 +96,7 @@ namespace DalbeTro.Tests.Reporting
                 Assert.Equal(2, pages.Length);
                 Assert.All(pages, content => Assert.Contains(PdfHelperTests.HeaderFill, content));
             }
-            Close(activity);
+            AndroidHost.Stop(activity);
         }
 
         [Fact]
@@ -125,7 +118,7 @@ namespace DalbeTro.Tests.Reporting
             Messenger.Default.Unregister(this);
             Assert.Equal(ValidMenuItems.AllHealth, offer?.ValidMenuItem);
             Assert.False(offer.HideCloseButton);
-            Close(activity);
+            AndroidHost.Stop(activity);
         }
     }
 }
