@@ -53,11 +53,14 @@ namespace DalbeTro.Pages.MainPage
         {
             Resources.Add("GlanceItemTemplate", CreateGlanceTileTemplate());
             Resources.Add("GlanceHealthItemTemplate", new ControlTemplate(new HealthTileTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
-            Resources.Add("GlanceItemLastOccurredPanelTemplate", new ControlTemplate(new vw { parentValues = new object[] { this } }.LoadDataTemplate));
+            var lastOccurredPanelTemplate = new ControlTemplate(new vw { parentValues = new object[] { this } }.LoadDataTemplate);
+            Resources.Add("GlanceItemLastOccurredPanelTemplate", lastOccurredPanelTemplate);
             var reminderPanelTemplate = new ControlTemplate(new vv { parentValues = new object[] { this } }.LoadDataTemplate);
             Resources.Add("GlanceItemEventReminderPanelTemplate", reminderPanelTemplate);
-            // The tile template (GlancePanel.2) looks the reminder panel template up among the
-            // application resources.
+            // The tile template (GlancePanel.2) looks the last-occurred and reminder panel templates
+            // up among the application resources.
+            if (!Application.Current.Resources.ContainsKey("GlanceItemLastOccurredPanelTemplate"))
+                Application.Current.Resources.Add("GlanceItemLastOccurredPanelTemplate", lastOccurredPanelTemplate);
             if (!Application.Current.Resources.ContainsKey("GlanceItemEventReminderPanelTemplate"))
                 Application.Current.Resources.Add("GlanceItemEventReminderPanelTemplate", reminderPanelTemplate);
 
@@ -66,7 +69,7 @@ namespace DalbeTro.Pages.MainPage
                 DiaperChangeTemplate = (DataTemplate)Resources["DiaperChangeTemplate"],
                 BottleFeedingTemplate = new DataTemplate(new GlanceItemTemplateLoader { parentValues = new object[] { this } }.LoadDataTemplate),
                 BreastFeedingTemplate = new DataTemplate(LoadBreastFeedingGlanceTemplate),
-                CryingTemplate = (DataTemplate)LoadDataTemplate(),
+                CryingTemplate = new DataTemplate(LoadDataTemplate),
                 PumpingTemplate = LoadDataTemplate(this),
                 SleepingTemplate = new DataTemplate(CreateSleepingGlanceItemCell),
                 TummyTimeTemplate = new DataTemplate(LoadTummyTimeGlanceTemplate),

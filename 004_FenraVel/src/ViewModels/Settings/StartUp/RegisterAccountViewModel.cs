@@ -84,6 +84,8 @@ namespace FenraVel.ViewModels.Settings.StartUp
 
                 var user = await GlobalServices.RegistrationService.RegisterUser(UserAccount);
                 GlobalSettings.AppSettings.UserAccount = user;
+                // The family below is created in the new account's session.
+                GlobalServices.RegistrationService.UserSessionId = user.SessionId;
 
                 await _privacyAndTosViewModel.AcceptPolicies();
 
