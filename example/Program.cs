@@ -9,6 +9,9 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using DalbeTro.Android;
+using DalbeTro.Pages.Settings.StartUp;
+using FenraVel.Common.PCL.Contracts.Enums.Authentication;
+using FenraVel.ViewModels.Settings.StartUp;
 using Xamarin.Forms;
 
 namespace DalbeTro.Example
@@ -27,6 +30,9 @@ namespace DalbeTro.Example
             activity.PerformResume();
 
             var page = Settle(activity, TimeSpan.FromSeconds(60));
+            // With an account to sign in and no profile yet, the start flow sets one up; a second run shows MainPage.
+            if (Environment.GetEnvironmentVariable("DALBETRO_ACCOUNT") != null && page is WelcomePage)
+                page = SetUp(activity);
             Console.WriteLine("Page shown: " + Describe(page));
             foreach (var posted in HostDevice.NotificationManager.GetActiveNotifications())
             {
@@ -39,6 +45,48 @@ namespace DalbeTro.Example
             Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(30));
             return failed ? 1 : 0;
         }
+
+        /// <summary>
+        /// Taps through the start flow as a person would: sign in with Google (the stand-in signs in
+        /// DALBETRO_ACCOUNT), create the account and family on the form the Google profile fills, name
+        /// the first child and decline to pick its colours first. Returns the page the flow ends on.
+        /// </summary>
+        private static Page SetUp(MainActivity activity)
+        {
+            Tap(() => App.Locator.StartViewModel.SelectSignInMethodCommand.Execute(null));
+            Settle(activity, TimeSpan.FromSeconds(60));
+            Tap(() => App.Locator.SelectSignInMethodViewModel.AuthenticateUser(AuthProviderTypeEnum.Google));
+            var page = Settle(activity, TimeSpan.FromSeconds(60));
+            if (page?.BindingContext is RegisterAccountViewModel register)
+            {
+                Tap(() => register.RegisterAccountCommand.Execute(null));
+                page = Settle(activity, TimeSpan.FromSeconds(60));
+            }
+            if (page?.BindingContext is CreateChildViewModel child)
+            {
+                Tap(() => { child.ChildAccount.Name = "Baby"; child.AllDoneCommand.Execute(null); });
+                var prompt = NextDialog();
+                if (prompt != null)
+                    Tap(() => prompt.GetButton((int)DialogButtonType.Negative).PerformClick());
+                page = Settle(activity, TimeSpan.FromSeconds(60));
+            }
+            return page;
+        }
+
+        /// <summary>The next dialog the app shows (within ten seconds), or null.</summary>
+        private static Dialog NextDialog()
+        {
+            for (var i = 0; i < 50; i++)
+            {
+                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+                if (HostDevice.ShownDialogs.TryDequeue(out var dialog))
+                    return dialog;
+                Thread.Sleep(200);
+            }
+            return null;
+        }
+
+        private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
 
         /// <summary>
         /// Waits until the main thread is idle and the page on screen has stayed the same for two
