@@ -32,7 +32,12 @@ namespace DalbeTro.Tests.Android
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("DALBETRO_HOME", home);
             PlayStore.Clear();
-            // A fresh home is a fresh install: the app's process-wide flags start as in a new process.
+            NewProcess();
+        }
+
+        /// <summary>The app's process-wide flags start as in a new process (a fresh home is a fresh install).</summary>
+        public static void NewProcess()
+        {
             FenraVel.Common.Services.GlobalSettings.IsDemoVersion = false;
             FenraVel.Common.Services.GlobalSettings.IsDemoVersionOnboarding = false;
             FenraVel.Common.Services.GlobalSettings.IsOnboarding = false;

@@ -1,3 +1,12 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using FenraVel.Common.PCL.Contracts.Enums.Authentication;
+using FenraVel.ViewModels.Settings.StartUp;
+using Xamarin.Forms;
 using Xunit;
 
 namespace DalbeTro.Tests.Android
@@ -18,6 +27,61 @@ namespace DalbeTro.Tests.Android
             // The welcome and sign-in pages of the start flow.
             Assert.Equal("DalbeTro.Pages.Settings.StartUp", page.GetType().Namespace);
             AndroidHost.Stop(activity);
+        }
+
+        [Fact]
+        public void ASetUpProfileLandsOnMainPage()
+        {
+            var account = Environment.GetEnvironmentVariable("DALBETRO_ACCOUNT");
+            Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", "ann.lee@example.com");
+            try
+            {
+                // The start flow, as a person taps through it: sign in with Google, register the account
+                // and family on the form the Google profile fills, name the first child.
+                var activity = AndroidHost.StartApp();
+                AndroidHost.Settle(activity);
+                Tap(() => App.Locator.StartViewModel.SelectSignInMethodCommand.Execute(null));
+                AndroidHost.Settle(activity);
+                Tap(() => App.Locator.SelectSignInMethodViewModel.AuthenticateUser(AuthProviderTypeEnum.Google));
+                var register = Assert.IsType<RegisterAccountViewModel>(AndroidHost.Settle(activity).BindingContext);
+                Assert.Equal("Lee", register.FamilyAccount.Name);
+                Tap(() => register.RegisterAccountCommand.Execute(null));
+                var child = Assert.IsType<CreateChildViewModel>(AndroidHost.Settle(activity).BindingContext);
+                Tap(() => { child.ChildAccount.Name = "Baby"; child.AllDoneCommand.Execute(null); });
+                // Pick the baby's colour and background first? No.
+                var prompt = NextDialog();
+                Assert.NotNull(prompt);
+                Tap(() => prompt.GetButton((int)DialogButtonType.Negative).PerformClick());
+                Assert.IsType<MainPage>(AndroidHost.Settle(activity));
+                AndroidHost.Stop(activity);
+
+                // The next start finds the profile in the home and lands on MainPage with its tabs.
+                AndroidHost.NewProcess();
+                activity = AndroidHost.StartApp(freshHome: false);
+                var mainPage = Assert.IsType<MainPage>(AndroidHost.Settle(activity));
+                Assert.Equal("Baby", mainPage.Title);
+                Assert.Equal(4, mainPage.Children.Count(c => !string.IsNullOrEmpty(c.Title)));
+                AndroidHost.Stop(activity);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", account);
+            }
+        }
+
+        private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
+
+        /// <summary>The next dialog the app shows (within ten seconds), or null.</summary>
+        private static Dialog NextDialog()
+        {
+            for (var i = 0; i < 50; i++)
+            {
+                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+                if (HostDevice.ShownDialogs.TryDequeue(out var dialog))
+                    return dialog;
+                Thread.Sleep(200);
+            }
+            return null;
         }
     }
 }
