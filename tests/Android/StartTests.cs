@@ -52,7 +52,8 @@ namespace DalbeTro.Tests.Android
                 var prompt = NextDialog();
                 Assert.NotNull(prompt);
                 Tap(() => prompt.GetButton((int)DialogButtonType.Negative).PerformClick());
-                Assert.IsType<MainPage>(AndroidHost.Settle(activity));
+                // MainPage opens, and during onboarding it opens the favourites picker over itself.
+                Assert.IsType<DalbeTro.Pages.Settings.EditFavoritesPage>(AndroidHost.Settle(activity));
                 AndroidHost.Stop(activity);
 
                 // The next start finds the profile in the home and lands on MainPage with its tabs.
