@@ -16,6 +16,7 @@ using FenraVel.Models.Setting;
 using FenraVel.Common.PCL.Models.Setting;
 using FenraVel.Common.PCL.ViewModels.Messages;
 using FenraVel.ViewModels;
+using FenraVel.ViewModels.Messages;
 using GalaSoft.MvvmLight.Messaging;
 using Xunit;
 
@@ -79,10 +80,17 @@ namespace DalbeTro.Tests.Android
             var illness = App.Locator.Main.FavoriteMenuItems.Single(i => i.MenuItemId == ValidMenuItems.Illness);
 
             ForgetLevel();
+            // The menu's locks are set when the app's PaidStatusChangedMessage for this refresh arrives.
+            var paidStatusChanged = new ManualResetEventSlim();
+            var waiter = new object();
+            Messenger.Default.Register<PaidStatusChangedMessage>(waiter, m =>
+            {
+                if (GlobalSettings.AddOnFeatures.ActualPurchaseLevel != AppPurchaseLevelEnum.Unknown)
+                    paidStatusChanged.Set();
+            });
             Messenger.Default.Send(new RefreshAddOnStatusMessage(false));
-            var watch = Stopwatch.StartNew();
-            while (GlobalSettings.AddOnFeatures.ActualPurchaseLevel == AppPurchaseLevelEnum.Unknown && watch.Elapsed < TimeSpan.FromSeconds(30))
-                Thread.Sleep(100);
+            paidStatusChanged.Wait(TimeSpan.FromSeconds(30));
+            Messenger.Default.Unregister<PaidStatusChangedMessage>(waiter);
             Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(10));
             return illness;
         }
