@@ -34,7 +34,10 @@ namespace DalbeTro.Tests.Pages
 
             // As a tap on Try Demo runs it.
             Device.BeginInvokeOnMainThread(() => App.Locator.StartViewModel.ConfigureDemoCommand.Execute(null));
-            AndroidHost.Settle(activity);
+            // The demo's family and child are made in the background: the page may hold still a while before.
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            do AndroidHost.Settle(activity);
+            while (GlobalSettings.AppSettings.SelectedChild == null && watch.Elapsed < TimeSpan.FromMinutes(1));
 
             Assert.True(GlobalSettings.IsDemoVersion);
             Assert.NotNull(GlobalSettings.AppSettings.SelectedChild);

@@ -8,6 +8,7 @@ using Android.OS;
 using DalbeTro.Android;
 using DalbeTro.Tests.Android;
 using FenraVel.Common.Services;
+using FenraVel.Contracts.Enums;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Enums;
@@ -62,7 +63,7 @@ namespace DalbeTro.Tests.Pages
             {
                 foreach (var key in PageKeys(typeof(GlobalConstants.Pages)).Distinct())
                 {
-                    var page = DemoApp.Open(activity, key);
+                    var page = key == GlobalConstants.Pages.ProFamilyAssignmentPage ? OpenFamilyAssignment(activity) : DemoApp.Open(activity, key);
 
                     Assert.Equal(PagesUnderAnotherName.TryGetValue(key, out var name) ? name : key, page.GetType().Name);
                     if (!PagesWithoutOwnViewModel.Contains(page.GetType().Name))
@@ -77,5 +78,14 @@ namespace DalbeTro.Tests.Pages
             }
         }
 
+        /// <summary>
+        /// The family-assignment page needs its view model's data first: the app opens it through
+        /// the message a family-wide purchase sends, which prepares the view model and navigates.
+        /// </summary>
+        private static Page OpenFamilyAssignment(MainActivity activity)
+        {
+            Device.BeginInvokeOnMainThread(() => GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new FenraVel.Common.PCL.Common.Messages.SelectFamilyForFamilyIAPMessage(AppPurchaseLevelEnum.ProFamily)));
+            return AndroidHost.Settle(activity);
+        }
     }
 }

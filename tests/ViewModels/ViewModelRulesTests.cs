@@ -8,6 +8,7 @@ using Android.Content;
 using Android.OS;
 using DalbeTro.Android;
 using DalbeTro.Tests.Android;
+using DalbeTro.Tests.Pages;
 using FenraVel.Common.PCL.ViewModels.DailyActivity.Parts;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Enums;
@@ -31,11 +32,7 @@ namespace DalbeTro.Tests.ViewModels
     {
         private static MainActivity StartDemo()
         {
-            var activity = AndroidHost.StartApp();
-            AndroidHost.Settle(activity);
-            App.Locator.StartViewModel.ConfigureDemoCommand.Execute(null);
-            AndroidHost.Settle(activity);
-            Assert.NotNull(GlobalSettings.AppSettings.SelectedChild);
+            var activity = DemoApp.Start();
             ClearDialogs();
             return activity;
         }
@@ -83,19 +80,24 @@ namespace DalbeTro.Tests.ViewModels
         public async Task AnActivityIsRefusedWithoutItsRequiredFieldAndSavedWithIt()
         {
             var activity = StartDemo();
-            var cases = new List<(IActivityViewModel vm, Action<dynamic> fill, string refusal)>
+            // Each case: what makes the new entry invalid, what makes it valid, and the refusal shown.
+            var cases = new List<(string key, Action<dynamic> spoil, Action<dynamic> fill, string refusal)>
             {
-                (App.Locator.DiaperChangeViewModel, a => a.Type = DiaperChangeTypeEnum.Wet,
+                (GlobalConstants.Pages.DailyActivity.DiaperChangePage, a => { }, a => a.Type = DiaperChangeTypeEnum.Wet,
                     FenraVel.Resx.DailyActivity.DiaperChange.Locale_DiaperChange.Notification_TypeRequired_Message),
-                (App.Locator.SleepingViewModel, a => a.EndedAt = ((DateTime)a.OccurredDate).AddMinutes(30),
+                // A sleep that ends when it starts (times as the pickers give them, in whole minutes).
+                (GlobalConstants.Pages.DailyActivity.SleepingPage, a => { a.OccurredDate = DateTime.Today.AddHours(1); a.EndedAt = a.OccurredDate; }, a => a.EndedAt = ((DateTime)a.OccurredDate).AddMinutes(30),
                     FenraVel.Resx.DailyActivity.Sleeping.Locale_Sleeping.Notification_NoEndTime_Message),
             };
 
-            foreach (var (vm, fill, refusal) in cases)
+            foreach (var (key, spoil, fill, refusal) in cases)
             {
+                // The page opens from its menu item as a tap opens it, with a new entry to fill.
+                var vm = (IActivityViewModel)DemoApp.OpenMenuItem(activity, key).BindingContext;
                 dynamic dynamicVm = vm;
                 var countBefore = await vm.GetActivityCount();
 
+                spoil(dynamicVm.AddNewActivity);
                 Run((ICommand)dynamicVm.SaveNewActivityCommand);
                 var dialog = NextDialog();
                 Assert.NotNull(dialog);
@@ -108,7 +110,7 @@ namespace DalbeTro.Tests.ViewModels
                 Assert.True(await WaitFor(async () => await vm.GetActivityCount() == countBefore + 1), vm.GetType().Name + ": the entry was not saved");
             }
 
-            AndroidHost.Stop(activity);
+            DemoApp.Stop(activity);
         }
 
         [Fact]
@@ -159,7 +161,7 @@ namespace DalbeTro.Tests.ViewModels
             Assert.Equal(10 * 60, session.RightBreastSessionLengthInSeconds);
             Assert.Equal(start.AddMinutes(37), session.EndedAt);
 
-            AndroidHost.Stop(activity);
+            DemoApp.Stop(activity);
         }
 
         [Fact]
@@ -188,7 +190,7 @@ namespace DalbeTro.Tests.ViewModels
             App.Locator.Main.UpdateMenuItemLockStatus(items);
             Assert.DoesNotContain(items, i => i.ShowUpgradeLock);
 
-            AndroidHost.Stop(activity);
+            DemoApp.Stop(activity);
         }
     }
 }

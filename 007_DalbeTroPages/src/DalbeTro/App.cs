@@ -187,8 +187,12 @@ namespace DalbeTro
             Resources.Add("DetailsPanelPadding", new Thickness(0, 4, 0, 8));
             Resources.Add("EditIcon", "DalbeTro.Images.Icons.Common.Edit.png");
             Resources.Add("NotesIcon", GlobalConstants.IconPaths.Notes);
+            Resources.Add("MessagingIcon", "DalbeTro.Images.Icons.Sharing.Messaging.png");
+            Resources.Add("EmailIcon", "DalbeTro.Images.Icons.Sharing.Email.png");
+            Resources.Add("CopyToClipboardIcon", "DalbeTro.Images.Icons.Sharing.CopyToClipboard.png");
             Resources.Add("EnumDefinedToBoolConverter", new EnumDefinedToBoolConverter());
             Resources.Add("NumberZeroToBoolConverter", new NumberZeroToBoolConverter());
+            Resources.Add("DateTimeToDateConverter", new DateTimeToDateConverter());
         }
 
         /// <summary>

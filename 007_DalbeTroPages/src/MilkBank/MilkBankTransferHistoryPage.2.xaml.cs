@@ -204,7 +204,7 @@ namespace DalbeTro.Pages.MilkBank
 
             var totalTransferredContent = new LabeledContent();
             totalTransferredContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_TransferHistory.TotalTransferred_Label);
-            totalTransferredContent.Spacing = (double)Application.Current.Resources["ValueLabeledContentSpacing"];
+            totalTransferredContent.Spacing = (double)(OnPlatform<double>)Application.Current.Resources["ValueLabeledContentSpacing"];
             Grid.SetColumn(totalTransferredContent, 1);
             totalTransferredContent.HorizontalOptions = LayoutOptions.End;
             var totalTransferredLabel = new cLabel();

@@ -97,7 +97,7 @@ namespace DalbeTro.Pages.MilkBank
 
             var inventoryTypeContent = new LabeledContent
             {
-                Spacing = (double)GetResource("ValueLabeledContentSpacing")
+                Spacing = (double)(OnPlatform<double>)GetResource("ValueLabeledContentSpacing")
             };
             inventoryTypeContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_TransferHistory.TransferType_Label);
             inventoryTypeContent.Children.Add(inventoryTypeLabel);
@@ -114,7 +114,7 @@ namespace DalbeTro.Pages.MilkBank
 
             var adjustmentContent = new LabeledContent
             {
-                Spacing = (double)GetResource("ValueLabeledContentSpacing")
+                Spacing = (double)(OnPlatform<double>)GetResource("ValueLabeledContentSpacing")
             };
             Grid.SetColumn(adjustmentContent, 1);
             adjustmentContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_TransferHistory.ExpirationAdjustedAmount_Label);
@@ -130,7 +130,7 @@ namespace DalbeTro.Pages.MilkBank
 
             var totalAmountContent = new LabeledContent
             {
-                Spacing = (double)GetResource("ValueLabeledContentSpacing")
+                Spacing = (double)(OnPlatform<double>)GetResource("ValueLabeledContentSpacing")
             };
             Grid.SetColumn(totalAmountContent, 2);
             totalAmountContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_Shared.TotalAmount_ShortLabel);
@@ -183,7 +183,7 @@ namespace DalbeTro.Pages.MilkBank
             var notesContent = new LabeledContent
             {
                 IsVisible = false,
-                Spacing = (double)GetResource("ValueLabeledContentSpacing"),
+                Spacing = (double)(OnPlatform<double>)GetResource("ValueLabeledContentSpacing"),
                 Margin = new Thickness(0, 14, 0, 0)
             };
             notesContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_Shared.NotesCommentsLabel);

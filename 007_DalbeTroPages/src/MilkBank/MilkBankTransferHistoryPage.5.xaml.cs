@@ -72,7 +72,7 @@ namespace DalbeTro.Pages.MilkBank
                     LabeledContent labeledContent1 = new LabeledContent();
                     Grid.SetRow(labeledContent1, 1);
                     labeledContent1.SetValue(LabeledContent.HeaderLabelProperty, amountLabelLocValue);
-                    labeledContent1.Spacing = (double)GetStaticResource("ValueLabeledContentSpacing");
+                    labeledContent1.Spacing = (double)(OnPlatform<double>)GetStaticResource("ValueLabeledContentSpacing");
                     labeledContent1.Margin = new Thickness(0, 10, 0, 0);
 
                     // Both amount labels share one cell of this inner grid; only one is visible at
@@ -120,7 +120,7 @@ namespace DalbeTro.Pages.MilkBank
                     Grid.SetRow(label3LabeledContent, 1);
                     Grid.SetColumn(label3LabeledContent, 1);
                     label3LabeledContent.SetValue(LabeledContent.HeaderLabelProperty, depositOnLocValue);
-                    label3LabeledContent.Spacing = (double)GetStaticResource("ValueLabeledContentSpacing");
+                    label3LabeledContent.Spacing = (double)(OnPlatform<double>)GetStaticResource("ValueLabeledContentSpacing");
                     label3LabeledContent.Margin = new Thickness(0, 10, 0, 0);
 
                     cLabel label3 = new cLabel();
@@ -136,7 +136,7 @@ namespace DalbeTro.Pages.MilkBank
                     Grid.SetRow(label4LabeledContent, 1);
                     Grid.SetColumn(label4LabeledContent, 2);
                     label4LabeledContent.SetValue(LabeledContent.HeaderLabelProperty, adjustedExpiresOnLocValue);
-                    label4LabeledContent.Spacing = (double)GetStaticResource("ValueLabeledContentSpacing");
+                    label4LabeledContent.Spacing = (double)(OnPlatform<double>)GetStaticResource("ValueLabeledContentSpacing");
                     label4LabeledContent.Margin = new Thickness(0, 10, 0, 0);
 
                     cLabel label4 = new cLabel();
@@ -156,7 +156,7 @@ namespace DalbeTro.Pages.MilkBank
                     Grid.SetRow(label5LabeledContent, 2);
                     Grid.SetColumnSpan(label5LabeledContent, 3);
                     label5LabeledContent.SetValue(LabeledContent.HeaderLabelProperty, itemLabelLocalizedValue);
-                    label5LabeledContent.Spacing = (double)GetStaticResource("ValueLabeledContentSpacing");
+                    label5LabeledContent.Spacing = (double)(OnPlatform<double>)GetStaticResource("ValueLabeledContentSpacing");
                     // Hides the whole label block, header included, when the item's Label is
                     // empty, so rows without a label don't show an empty header.
                     label5LabeledContent.SetBinding(VisualElement.IsVisibleProperty,

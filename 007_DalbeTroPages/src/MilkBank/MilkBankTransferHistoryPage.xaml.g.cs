@@ -39,7 +39,7 @@ namespace DalbeTro.Pages.MilkBank {
                     LabeledContent amountContent = new LabeledContent();
                     Grid.SetRow(amountContent, 1);
                     amountContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_Shared.Amount_Label);
-                    amountContent.Spacing = (double)GetStaticResource("ValueLabeledContentSpacing");
+                    amountContent.Spacing = (double)(OnPlatform<double>)GetStaticResource("ValueLabeledContentSpacing");
                     amountContent.Margin = new Thickness(0, 10, 0, 0);
                     
                     Grid amountGrid = new Grid();
@@ -70,7 +70,7 @@ namespace DalbeTro.Pages.MilkBank {
                     Grid.SetRow(depositDateContent, 1);
                     Grid.SetColumn(depositDateContent, 1);
                     depositDateContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_Shared.DepositDate_ShortLabel);
-                    depositDateContent.Spacing = (double)GetStaticResource("ValueLabeledContentSpacing");
+                    depositDateContent.Spacing = (double)(OnPlatform<double>)GetStaticResource("ValueLabeledContentSpacing");
                     depositDateContent.Margin = new Thickness(0, 10, 0, 0);
                     
                     cLabel depositDateLabel = new cLabel();
@@ -85,7 +85,7 @@ namespace DalbeTro.Pages.MilkBank {
                     Grid.SetRow(expiresOnContent, 1);
                     Grid.SetColumn(expiresOnContent, 2);
                     expiresOnContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_TransferHistory.AdjustedExpiresOn_Label);
-                    expiresOnContent.Spacing = (double)GetStaticResource("ValueLabeledContentSpacing");
+                    expiresOnContent.Spacing = (double)(OnPlatform<double>)GetStaticResource("ValueLabeledContentSpacing");
                     expiresOnContent.Margin = new Thickness(0, 10, 0, 0);
                     
                     cLabel expiresOnLabel = new cLabel();
@@ -100,7 +100,7 @@ namespace DalbeTro.Pages.MilkBank {
                     Grid.SetRow(itemLabelContent, 2);
                     Grid.SetColumnSpan(itemLabelContent, 3);
                     itemLabelContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_Shared.ItemLabel_Label);
-                    itemLabelContent.Spacing = (double)GetStaticResource("ValueLabeledContentSpacing");
+                    itemLabelContent.Spacing = (double)(OnPlatform<double>)GetStaticResource("ValueLabeledContentSpacing");
                     itemLabelContent.SetBinding(VisualElement.IsVisibleProperty, new Binding("InventoryItemForDisplay.Label",
                         converter: (IValueConverter)GetStaticResource("StringEmptyToBoolConverter")));
                     itemLabelContent.Margin = new Thickness(0, 10, 0, 0);

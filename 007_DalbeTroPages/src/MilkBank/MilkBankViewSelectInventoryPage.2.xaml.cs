@@ -70,7 +70,7 @@ namespace DalbeTro.Pages.MilkBank
             Resources.Add("InventoryItemDataTemplate", inventoryItemDataTemplate);
 
             var liquidAmountConverter = (IValueConverter)Application.Current.Resources["LiquidAmountToFormattedStringConverter"];
-            var valueLabeledContentSpacing = (double)Application.Current.Resources["ValueLabeledContentSpacing"];
+            var valueLabeledContentSpacing = (double)(OnPlatform<double>)Application.Current.Resources["ValueLabeledContentSpacing"];
 
             // Filter and sort options
             var headerLabel = new cLabel

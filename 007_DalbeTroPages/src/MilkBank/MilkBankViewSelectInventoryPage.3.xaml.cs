@@ -24,7 +24,7 @@ namespace DalbeTro.Pages.MilkBank
 
             // Resources are resolved once per template creation and reused by every label in the
             // row.
-            var spacing = (double)FindStaticResource("ValueLabeledContentSpacing");
+            var spacing = (double)(OnPlatform<double>)FindStaticResource("ValueLabeledContentSpacing");
             var dateConverter = (IValueConverter)FindStaticResource("DateTimeToDateConverter");
             var amountConverter = (IValueConverter)FindStaticResource("LiquidAmountToFormattedStringConverter");
             var stringEmptyToBoolConverter = (IValueConverter)FindStaticResource("StringEmptyToBoolConverter");

@@ -201,7 +201,7 @@ namespace DalbeTro.Pages.MilkBank
 
             var totalContent = new LabeledContent
             {
-                Spacing = (double)Application.Current.Resources["ValueLabeledContentSpacing"],
+                Spacing = (double)(OnPlatform<double>)Application.Current.Resources["ValueLabeledContentSpacing"],
                 HorizontalOptions = LayoutOptions.End
             };
             totalContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_WithdrawalHistory.TotalWithdrawn_Label);

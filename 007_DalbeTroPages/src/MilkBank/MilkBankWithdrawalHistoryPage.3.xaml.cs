@@ -78,7 +78,7 @@ namespace DalbeTro.Pages.MilkBank
 
 				var reasonContent = new LabeledContent();
 				reasonContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_Shared.Reason_Label);
-				reasonContent.Spacing = (double)FindResource("ValueLabeledContentSpacing");
+				reasonContent.Spacing = (double)(OnPlatform<double>)FindResource("ValueLabeledContentSpacing");
 				var reasonLabel = new cLabel();
 				reasonLabel.SetBinding(Label.TextProperty, new Binding("Reason", converter: (IValueConverter)FindResource("WithdrawalReasonEnumToStringConverter")));
 				reasonLabel.SetDynamicResource(Label.FontFamilyProperty, "FontFamilyValueRegular");
@@ -89,7 +89,7 @@ namespace DalbeTro.Pages.MilkBank
 				var typeContent = new LabeledContent();
 				Grid.SetColumn(typeContent, 1);
 				typeContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_WithdrawalHistory.WithdrawalType_Label);
-				typeContent.Spacing = (double)FindResource("ValueLabeledContentSpacing");
+				typeContent.Spacing = (double)(OnPlatform<double>)FindResource("ValueLabeledContentSpacing");
 				var typeLabel = new cLabel
 				{
 					Text = Locale_MilkBankEnums.Type_Individual
@@ -111,7 +111,7 @@ namespace DalbeTro.Pages.MilkBank
 				var totalContent = new LabeledContent();
 				Grid.SetColumn(totalContent, 2);
 				totalContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_Shared.TotalAmount_ShortLabel);
-				totalContent.Spacing = (double)FindResource("ValueLabeledContentSpacing");
+				totalContent.Spacing = (double)(OnPlatform<double>)FindResource("ValueLabeledContentSpacing");
 				var totalLabel = new cLabel();
 				totalLabel.SetBinding(Label.TextProperty, new Binding("TotalAmount", converter: (IValueConverter)FindResource("LiquidAmountToFormattedStringConverter")));
 				totalLabel.SetDynamicResource(Label.FontFamilyProperty, "FontFamilyValueRegular");
@@ -159,7 +159,7 @@ namespace DalbeTro.Pages.MilkBank
 					IsVisible = false
 				};
 				notesContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_Shared.NotesCommentsLabel);
-				notesContent.Spacing = (double)FindResource("ValueLabeledContentSpacing");
+				notesContent.Spacing = (double)(OnPlatform<double>)FindResource("ValueLabeledContentSpacing");
 				notesContent.Margin = new Thickness(0, 14, 0, 0);
 				// Both conditions must hold at the same time: the page's ShowNotesCheckbox is
 				// ticked and Notes passes StringEmptyToBoolConverter. When either one stops

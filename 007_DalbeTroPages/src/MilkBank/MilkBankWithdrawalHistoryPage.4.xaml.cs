@@ -115,7 +115,7 @@ namespace DalbeTro.Pages.MilkBank
 			content.SetValue(LabeledContent.HeaderLabelProperty, header);
 			// The resource must hold a boxed double; any other type makes this unboxing cast
 			// throw.
-			content.Spacing = (double)FindStaticResource("ValueLabeledContentSpacing");
+			content.Spacing = (double)(OnPlatform<double>)FindStaticResource("ValueLabeledContentSpacing");
 			content.Margin = new Thickness(0, 10, 0, 0);
 			return content;
 		}

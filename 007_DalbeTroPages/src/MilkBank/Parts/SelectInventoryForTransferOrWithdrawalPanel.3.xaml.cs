@@ -35,7 +35,7 @@ namespace DalbeTro.Pages.MilkBank.Parts
 			// Amount
 			var amountContent = new LabeledContent
 			{
-				Spacing = (double)FindResource("ValueLabeledContentSpacing"),
+				Spacing = (double)(OnPlatform<double>)FindResource("ValueLabeledContentSpacing"),
 				Margin = new Thickness(0, 0, 0, 5)
 			};
 			amountContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_Shared.Amount_Label);
@@ -68,7 +68,7 @@ namespace DalbeTro.Pages.MilkBank.Parts
 			// Deposit date
 			var depositDateContent = new LabeledContent();
 			depositDateContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_Shared.DepositDate_ShortLabel);
-			depositDateContent.Spacing = (double)FindResource("ValueLabeledContentSpacing");
+			depositDateContent.Spacing = (double)(OnPlatform<double>)FindResource("ValueLabeledContentSpacing");
 			depositDateContent.Margin = new Thickness(0, 0, 0, 5);
 			Grid.SetColumn(depositDateContent, 1);
 
@@ -83,7 +83,7 @@ namespace DalbeTro.Pages.MilkBank.Parts
 			// Item label
 			var itemLabelContent = new LabeledContent();
 			Grid.SetRow(itemLabelContent, 1);
-			itemLabelContent.Spacing = (double)FindResource("ValueLabeledContentSpacing");
+			itemLabelContent.Spacing = (double)(OnPlatform<double>)FindResource("ValueLabeledContentSpacing");
 			itemLabelContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_Shared.ItemLabel_Label);
 			// The label block hides itself according to the Label text, so items without a label
 			// leave row 1, column 0 empty, while the expiry date still shows in column 1.
@@ -101,7 +101,7 @@ namespace DalbeTro.Pages.MilkBank.Parts
 			var expiresOnContent = new LabeledContent();
 			Grid.SetRow(expiresOnContent, 1);
 			Grid.SetColumn(expiresOnContent, 1);
-			expiresOnContent.Spacing = (double)FindResource("ValueLabeledContentSpacing");
+			expiresOnContent.Spacing = (double)(OnPlatform<double>)FindResource("ValueLabeledContentSpacing");
 			expiresOnContent.SetValue(LabeledContent.HeaderLabelProperty, Locale_MilkBank_Shared.ExpiresOn_ShortLabel);
 
 			var expiresOnLabel = new cLabel();
