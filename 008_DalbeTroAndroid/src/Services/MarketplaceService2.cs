@@ -168,23 +168,23 @@ namespace DalbeTro.Android.Services
         }
 
         /// <summary>
-        /// Completes any pending connect task. The field is then cleared, so the next connect
-        /// builds a fresh task.
+        /// Completes any pending connect task. The field is cleared first, so a connect that the
+        /// completion lets start keeps its own fresh task.
         /// </summary>
         public void OnBillingSetupFinished(BillingResult result)
         {
+            var tcsConnectToBilling = System.Threading.Interlocked.Exchange(ref _tcsConnectToBilling, null);
             if (result.ResponseCode == BillingResponseCode.Ok)
             {
                 _isServiceConnected = true;
-                _tcsConnectToBilling?.TrySetResult(true);
+                tcsConnectToBilling?.TrySetResult(true);
             }
             else
             {
                 _isServiceConnected = false;
-                _tcsConnectToBilling?.TrySetException(new MarketplaceServiceException($"Unable to connect. ResultCode: {result.ResponseCode} | Message: {result.DebugMessage}",
+                tcsConnectToBilling?.TrySetException(new MarketplaceServiceException($"Unable to connect. ResultCode: {result.ResponseCode} | Message: {result.DebugMessage}",
                     FenraVel.Resx.Settings.Locale_PurchaseAddOns.AndroidMarketplace_UnableToConnect));
             }
-            _tcsConnectToBilling = null;
         }
 
         /// <summary>
