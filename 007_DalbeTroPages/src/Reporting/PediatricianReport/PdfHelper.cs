@@ -273,13 +273,13 @@ namespace DalbeTro.Pages.Reporting.PediatricianReport
         }
 
         /// <summary>
-        /// Draws a bold "Name:" label and the value on one line, the value starting 4 points right
-        /// of the label.
+        /// Draws a bold "Name:" label (the report's label strings end with their colon) and the value
+        /// on one line, the value starting 4 points right of the label.
         /// </summary>
         public PdfLayoutResult DrawFieldWithValue(PdfPage page, float xPosition, float yPosition, string fieldName, string value, PdfBrush brush = null)
         {
             //Draw Field Label
-            PdfTextElement fieldLabel = new PdfTextElement(fieldName + ":")
+            PdfTextElement fieldLabel = new PdfTextElement(fieldName)
             {
                 Font = _bodyFontBold
             };
@@ -315,7 +315,7 @@ namespace DalbeTro.Pages.Reporting.PediatricianReport
             }
 
             //Draw Field Label
-            PdfTextElement fieldLabel = new PdfTextElement(fieldName + ":")
+            PdfTextElement fieldLabel = new PdfTextElement(fieldName)
             {
                 Font = _bodyFontBold
             };
