@@ -105,7 +105,7 @@ namespace DalbeTro.Tests.Pages
         };
 
         [Fact]
-        public void LoggingAnEntryOnEachActivityPageSavesItAndShowsItInHistory()
+        public void LoggingAnEntryOnEachActivityPageSavesItAndShowsItInHistoryAndTheJournal()
         {
             var activity = DemoApp.Start();
             try
@@ -130,6 +130,18 @@ namespace DalbeTro.Tests.Pages
                     var listed = WaitFor(() => ((IEnumerable<dynamic>)dynamicVm.History).Any(h => (string)h.Activity.Comment == "Logged from " + entry.Key));
                     Assert.True(listed, entry.Key + ": the entry is not in the page's history");
                 }
+
+                // Back on the main page (saving returns there), the daily journal lists the entries,
+                // each on the card of its kind, as the journal's list makes its cells.
+                Assert.IsType<MainPage>(AndroidHost.Settle(activity));
+                var journal = App.Locator.DailyJournalViewModel;
+                Assert.True(WaitFor(() => !journal.IsBusy && journal.JournalDayGroupItems.SelectMany(d => d).Count() >= 14), "the journal did not load the entries");
+                Device.InvokeOnMainThreadAsync(() =>
+                {
+                    var list = new DalbeTro.Pages.MainPage.DailyJournalPanel().Children.OfType<ListView>().Single();
+                    foreach (var item in journal.JournalDayGroupItems.SelectMany(d => d))
+                        Assert.IsAssignableFrom<Cell>(((DataTemplateSelector)list.ItemTemplate).SelectTemplate(item, list).CreateContent());
+                }).Wait();
             }
             finally
             {

@@ -5,6 +5,7 @@ using DalbeTro.Common;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.Resources.Converters;
+using DalbeTro.Common.Resources.Converters.Enums;
 using DalbeTro.Common.Messages;
 using DalbeTro.Pages.Base;
 using DalbeTro.ThemeResources;
@@ -167,6 +168,31 @@ namespace DalbeTro
             smallerValueLabelStyle.Setters.Add(DynamicSetter(Label.FontSizeProperty, "FontSizeMedium"));
             Resources.Add("SmallerValueLabelStyle", smallerValueLabelStyle);
 
+            // The smaller values of a journal card: a bath's method, a reaction list.
+            var subValueLabelStyle = new Style(typeof(cLabel)) { BasedOn = valueLabelStyle };
+            subValueLabelStyle.Setters.Add(DynamicSetter(Label.FontSizeProperty, "FontSizeSmall"));
+            Resources.Add("SubValueLabelStyle", subValueLabelStyle);
+            Resources.Add("ReactionLabelStyle", subValueLabelStyle);
+            Resources.Add("FieldHeaderLabelMarginMediumFontValueSize", new Thickness(0, 4, 0, 0));
+
+            // The mood or crying-intensity icon at a journal card's side.
+            var babyMoodAndCryingIntensityLabelStyle = new Style(typeof(cLabel));
+            babyMoodAndCryingIntensityLabelStyle.Setters.Add(DynamicSetter(Label.FontFamilyProperty, "FontAwesomeLight"));
+            babyMoodAndCryingIntensityLabelStyle.Setters.Add(DynamicSetter(Label.FontSizeProperty, "FontSizeExtraLarge"));
+            babyMoodAndCryingIntensityLabelStyle.Setters.Add(DynamicSetter(Label.TextColorProperty, "ColorSecondaryStroke"));
+            babyMoodAndCryingIntensityLabelStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.End });
+            babyMoodAndCryingIntensityLabelStyle.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Start });
+            Resources.Add("BabyMoodAndCryingIntensityLabelStyle", babyMoodAndCryingIntensityLabelStyle);
+
+            // The dot beside the breast used last, on the breast-feeding glance tile.
+            var lastBreastUsedCircleStyle = new Style(typeof(RoundedBoxView));
+            lastBreastUsedCircleStyle.Setters.Add(new Setter { Property = VisualElement.WidthRequestProperty, Value = 8d });
+            lastBreastUsedCircleStyle.Setters.Add(new Setter { Property = VisualElement.HeightRequestProperty, Value = 8d });
+            lastBreastUsedCircleStyle.Setters.Add(new Setter { Property = RoundedBoxView.CustomCornerRadiusProperty, Value = 4f });
+            lastBreastUsedCircleStyle.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Center });
+            lastBreastUsedCircleStyle.Setters.Add(DynamicSetter(BoxView.ColorProperty, "SelectedChildColor"));
+            Resources.Add("LastBreastUsedCircleStyle", lastBreastUsedCircleStyle);
+
             var timeLabelStyle = new Style(typeof(cLabel));
             timeLabelStyle.Setters.Add(DynamicSetter(Label.FontSizeProperty, "FontSizeSmall"));
             timeLabelStyle.Setters.Add(DynamicSetter(Label.FontFamilyProperty, "FontFamilyLabelMedium"));
@@ -185,6 +211,8 @@ namespace DalbeTro
             Resources.Add("NotesFieldHeaderLabelStyle", notesFieldHeaderLabelStyle);
 
             Resources.Add("DetailsPanelPadding", new Thickness(0, 4, 0, 8));
+            Resources.Add("HealthDetailsPanelPadding", new Thickness(8, 4, 8, 8));
+            Resources.Add("SeparatorMargin", new Thickness(16, 0, 0, 0));
             Resources.Add("EditIcon", "DalbeTro.Images.Icons.Common.Edit.png");
             Resources.Add("NotesIcon", GlobalConstants.IconPaths.Notes);
             Resources.Add("MessagingIcon", "DalbeTro.Images.Icons.Sharing.Messaging.png");
@@ -193,6 +221,22 @@ namespace DalbeTro
             Resources.Add("EnumDefinedToBoolConverter", new EnumDefinedToBoolConverter());
             Resources.Add("NumberZeroToBoolConverter", new NumberZeroToBoolConverter());
             Resources.Add("DateTimeToDateConverter", new DateTimeToDateConverter());
+            Resources.Add("NumberToHalfConverter", new NumberToHalfConverter());
+            Resources.Add("BabyMoodEnumToIconStringConverter", new BabyMoodEnumToIconStringConverter());
+            Resources.Add("BathTimeMethodEnumToStringConverter", new BathTimeMethodEnumToStringConverter());
+            Resources.Add("BathTimeTypeEnumToStringConverter", new BathTimeTypeEnumToStringConverter());
+            Resources.Add("BreastFeedingEnumToStringConverter", new BreastFeedingEnumToStringConverter());
+            Resources.Add("BreastFeedingToStartAndEndStringConverter", new BreastFeedingToStartAndEndStringConverter());
+            Resources.Add("CryingIntensityEnumToIconStringConverter", new CryingIntensityEnumToIconStringConverter());
+            Resources.Add("DiaperChangeTypeEnumToStringConverter", new DiaperChangeTypeEnumToStringConverter());
+            Resources.Add("ListToCommaSeperatedStringConverter", new ListToCommaSeperatedStringConverter());
+            Resources.Add("MassageTypeToStringConverter", new MassageTypeToStringConverter());
+            Resources.Add("NailClippingMethodToStringConverter", new NailClippingMethodToStringConverter());
+            Resources.Add("NailClippingTypeToStringConverter", new NailClippingTypeToStringConverter());
+            Resources.Add("SecondsToFormattedStringConverter", new SecondsToFormattedStringConverter());
+            Resources.Add("SleepInterruptionsToReasonsStringConverter", new SleepInterruptionsToReasonsStringConverter());
+            Resources.Add("SleepTypeEnumToStringConverter", new SleepTypeEnumToStringConverter());
+            Resources.Add("SleepingToStartAndEndStringConverter", new SleepingToStartAndEndStringConverter());
         }
 
         /// <summary>

@@ -30,12 +30,17 @@ namespace DalbeTro
         private object LoadFavoriteMenuItemTemplate() => FavoriteMenuItemTemplate.CreateContent();
 
         /// <summary>
-        /// The first time the page shows, its view model has finished loading: the start-up
-        /// prompts run then (MainPage.2).
+        /// Each time the page shows (at start, and back from logging an entry) the glance, journal
+        /// and stats tabs load afresh; the journal loads all history, as the all-feedings history
+        /// does. The first time, its view model has finished loading: the start-up prompts run
+        /// then (MainPage.2).
         /// </summary>
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            App.Locator.GlanceViewModel.RefreshGlanceItems();
+            App.Locator.DailyJournalViewModel.LoadHistory(DateTime.MinValue, DateTime.MaxValue);
+            _ = App.Locator.StatSummaryViewModel.RefreshData();
             if (_hasAppeared)
                 return;
             _hasAppeared = true;

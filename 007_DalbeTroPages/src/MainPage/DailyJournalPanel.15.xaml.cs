@@ -120,7 +120,7 @@ namespace DalbeTro.Pages.MainPage
 
 				var itemView = new JournalItemView
 				{
-					ControlTemplate = (ControlTemplate)Application.Current.Resources["JournalItemTemplate"],
+					ControlTemplate = (ControlTemplate)((VisualElement)parentValues[0]).Resources["JournalItemTemplate"],
 					BP_IconSource = (ImageSource)((IMarkupExtension)new ImageResourceExtension { Source = GlobalConstants.IconPaths.BabyCare.Outdoor }).ProvideValue(null)
 				};
 				// "." hands the whole item to the view, unlike the grid's children, which see only

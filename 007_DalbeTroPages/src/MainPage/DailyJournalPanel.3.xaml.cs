@@ -206,8 +206,8 @@ namespace DalbeTro.Pages.MainPage
             private static bool TryGetResource(object candidate, string key, out object value)
             {
                 value = null;
-                return candidate is VisualElement provider
-                    && provider.Resources.TryGetValue(key, out value);
+                return candidate is VisualElement provider && provider.Resources.TryGetValue(key, out value)
+                    || candidate is Application application && application.Resources.TryGetValue(key, out value);
             }
         }
     }

@@ -88,7 +88,7 @@ namespace DalbeTro.Pages.MainPage
                 Grid.SetColumn(cardLabelTotalAmountNonMetric, 1);
                 // The non-metric caption shares the metric caption's cell and is shown through the
                 // inverse of UseMetric, so exactly one amount caption is visible at a time.
-                cardLabelTotalAmountNonMetric.SetBinding(Label.IsVisibleProperty, new Binding("UseMetric", converter: Resources["InverseBooleanConverter"] as IValueConverter));
+                cardLabelTotalAmountNonMetric.SetBinding(Label.IsVisibleProperty, new Binding("UseMetric", converter: GetStaticResource("InverseBooleanConverter") as IValueConverter));
                 grid.Children.Add(cardLabelTotalAmountNonMetric);
 
 
