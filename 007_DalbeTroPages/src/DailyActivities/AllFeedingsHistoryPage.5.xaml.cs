@@ -59,38 +59,10 @@ namespace DalbeTro.Pages.DailyActivities
         }
 
         /// <summary>
-        /// One row of the interruptions summary: the count, the reason and the total paused length,
-        /// in the columns of the summary header above it.
+        /// One row of the interruptions summary, as the breast-feeding page shows it.
         /// </summary>
-        private object LoadInterruptionTemplate()
-        {
-            var row = new Grid
-            {
-                ColumnSpacing = 0,
-                ColumnDefinitions =
-                {
-                    new ColumnDefinition { Width = new GridLength(19) },
-                    new ColumnDefinition { Width = new GridLength(75) },
-                    new ColumnDefinition { Width = GridLength.Star },
-                    new ColumnDefinition { Width = GridLength.Star },
-                    new ColumnDefinition { Width = GridLength.Star }
-                }
-            };
-            var count = new cLabel();
-            count.SetBinding(Label.TextProperty, "Count");
-            row.Children.Add(count);
-            var reason = new cLabel();
-            reason.SetBinding(Label.TextProperty, "Reason");
-            Grid.SetColumn(reason, 1);
-            Grid.SetColumnSpan(reason, 2);
-            row.Children.Add(reason);
-            var length = new cLabel();
-            length.SetBinding(Label.TextProperty, new Binding("TotalLength", converter: (IValueConverter)GetTemplateResource("TimeSpanToShortFormattedStringConverter")));
-            Grid.SetColumn(length, 3);
-            Grid.SetColumnSpan(length, 2);
-            row.Children.Add(length);
-            return row;
-        }
+        private object LoadInterruptionTemplate() =>
+            BreastFeedingPage.CreateInterruptionSummaryItemView((IValueConverter)GetTemplateResource("TimeSpanToShortFormattedStringConverter"));
 
         protected override void OnAppearing()
         {

@@ -263,11 +263,14 @@ namespace DalbeTro.Pages.DailyActivities
 			return theViewCell;
 		}
 
+		private View CreateInterruptionSummaryItemView() => CreateInterruptionSummaryItemView(GetConverter("TimeSpanToShortFormattedStringConverter"));
+
 		/// <summary>
 		/// One row of the interruptions summary (a BreastFeedingPauseSummary): the count, the
 		/// reason and the total paused length, in the columns of the summary header above it.
+		/// The all-feedings history shows its breast-feeding interruptions with it too.
 		/// </summary>
-		private View CreateInterruptionSummaryItemView()
+		internal static View CreateInterruptionSummaryItemView(IValueConverter timeSpanToShortFormattedStringConverter)
 		{
 			var row = new Grid
 			{
@@ -294,7 +297,7 @@ namespace DalbeTro.Pages.DailyActivities
 			row.Children.Add(reason);
 
 			var length = new cLabel();
-			length.SetBinding(Label.TextProperty, new Binding("TotalLength", converter: GetConverter("TimeSpanToShortFormattedStringConverter")));
+			length.SetBinding(Label.TextProperty, new Binding("TotalLength", converter: timeSpanToShortFormattedStringConverter));
 			Grid.SetColumn(length, 3);
 			Grid.SetColumnSpan(length, 2);
 			row.Children.Add(length);
