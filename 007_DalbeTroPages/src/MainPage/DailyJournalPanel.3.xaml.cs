@@ -199,9 +199,8 @@ namespace DalbeTro.Pages.MainPage
             }
 
             /// <summary>
-            /// A provider whose resource dictionary was never created is skipped. Checking
-            /// IsResourcesCreated first means a lookup never reads Resources on an element that has
-            /// no dictionary yet.
+            /// An element's or the application's resources are searched; any other candidate is
+            /// skipped.
             /// </summary>
             private static bool TryGetResource(object candidate, string key, out object value)
             {
