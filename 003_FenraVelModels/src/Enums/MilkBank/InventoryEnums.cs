@@ -40,8 +40,6 @@ namespace FenraVel.Models.Enums.MilkBank
 		/// </summary>
 		[EnumMember(Value = "2")]
 		DeepFreezer = 2,
-		[EnumMember(Value = "3")]
-		Fridge = 3,
 
 		/// <summary>
 		/// All - reporting purposes only

@@ -1,14 +1,17 @@
 namespace DalbeTro.Pages.Reporting.Health
 {
     using System;
+    using System.ComponentModel;
     using System.Reflection;
 
     using Xamarin.Forms;
 
+    using Syncfusion.SfChart.XForms;
     using Syncfusion.XForms.Border;
 
     using FenraVel.Resx.Reporting;
     using FenraVel.Resx.Shared.ReferenceData;
+    using FenraVel.ViewModels.Reporting.Health;
 
     using static DalbeTro.Common.Constants;
     using DalbeTro.Common.CustomControls;
@@ -30,6 +33,8 @@ namespace DalbeTro.Pages.Reporting.Health
         private Grid ChartLayoutRoot;
         private SfBorder ChartLegend;
         private Grid ChartGrid;
+        private SfChart GrowthChart;
+        private GrowthViewModel _chartViewModel;
         private cBasePage historyPage;
 
         public GrowthPage()
@@ -206,6 +211,19 @@ namespace DalbeTro.Pages.Reporting.Health
             xAxisLabel.Margin = PlatformThickness(new Thickness(0, 5, 0, 1), new Thickness(0, 2, 0, 1));
             ChartGrid.Children.Add(xAxisLabel);
 
+            // The chart between the axis labels: a line per percentile curve and one for the child's
+            // own measurements, rebuilt whenever the view model loads other curves or units.
+            GrowthChart = new SfChart
+            {
+                BackgroundColor = Color.Transparent,
+                PrimaryAxis = new DateTimeAxis { ShowMajorGridLines = false },
+                SecondaryAxis = new NumericalAxis(),
+            };
+            Grid.SetColumn(GrowthChart, 1);
+            ChartGrid.Children.Add(GrowthChart);
+            BindingContextChanged += (sender, args) => WatchChartViewModel();
+            WatchChartViewModel();
+
             ChartLayoutRoot.Children.Add(ChartGrid);
 
             chartPage.Content = ChartLayoutRoot;
@@ -243,6 +261,68 @@ namespace DalbeTro.Pages.Reporting.Health
 
             historyPage.Resources = LoadResources("Pages/Base/ActivityHistorySharedResources.xaml");
             Children.Add(historyPage);
+        }
+
+        private void WatchChartViewModel()
+        {
+            if (_chartViewModel != null)
+            {
+                _chartViewModel.PropertyChanged -= ChartViewModel_PropertyChanged;
+            }
+
+            _chartViewModel = BindingContext as GrowthViewModel;
+            if (_chartViewModel != null)
+            {
+                _chartViewModel.PropertyChanged += ChartViewModel_PropertyChanged;
+            }
+
+            UpdateChartSeries();
+        }
+
+        private void ChartViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(GrowthViewModel.Percentiles) || e.PropertyName == nameof(GrowthViewModel.IsMetric))
+            {
+                UpdateChartSeries();
+            }
+        }
+
+        /// <summary>
+        /// Points are placed by date (a curve's points at birthdate plus their age in days) and plotted
+        /// in the view model's units. The curves take the legend's colours.
+        /// </summary>
+        private void UpdateChartSeries()
+        {
+            GrowthChart.Series.Clear();
+            if (_chartViewModel == null)
+            {
+                return;
+            }
+
+            var valuePath = _chartViewModel.IsMetric ? "MetricValue" : "NonMetricValue";
+            if (_chartViewModel.Percentiles != null)
+            {
+                foreach (var percentile in _chartViewModel.Percentiles)
+                {
+                    GrowthChart.Series.Add(new LineSeries
+                    {
+                        ItemsSource = percentile.Value,
+                        XBindingPath = "OccurredDate",
+                        YBindingPath = valuePath,
+                        Label = percentile.Key.ToString(),
+                        StrokeWidth = 1.25,
+                        Color = percentile.Key == 50 ? LegendMedianColor : percentile.Key <= 3 || percentile.Key >= 97 ? LegendOuterColor : LegendInnerColor,
+                    });
+                }
+            }
+
+            GrowthChart.Series.Add(new LineSeries
+            {
+                ItemsSource = _chartViewModel.ActualGrowth,
+                XBindingPath = "OccurredDate",
+                YBindingPath = valuePath,
+                DataMarker = new ChartDataMarker { ShowMarker = true, ShowLabel = false },
+            });
         }
 
         private static ResourceDictionary LoadResources(string resourcePath)

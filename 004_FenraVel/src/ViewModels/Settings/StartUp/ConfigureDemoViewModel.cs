@@ -464,7 +464,7 @@ namespace FenraVel.ViewModels.Settings.StartUp
             {
                 int numberOfMilkBankDeposits = 10;
                 // The freezer deposit is placed (10 + 1) * 3 = 33 days ago, before the oldest
-                // refrigerator deposit.
+                // deep freezer deposit.
                 var initialMilkBankDepositDate = today.AddDays((numberOfMilkBankDeposits + 1) * -3);
                 await milkBankManager.DepositItem(new InventoryItem
                 {
@@ -480,7 +480,7 @@ namespace FenraVel.ViewModels.Settings.StartUp
 
                 for (int i = 0; i < numberOfMilkBankDeposits; i++)
                 {
-                    // Refrigerator deposits fall every third day: today, 3 days ago, and so on
+                    // Deep freezer deposits fall every third day: today, 3 days ago, and so on
                     // back to 27 days ago.
                     var milkBankDepositDate = today.AddDays(-i * 3);
                     await
@@ -493,7 +493,7 @@ namespace FenraVel.ViewModels.Settings.StartUp
                             DepositedOn = milkBankDepositDate,
                             ExpiresOn = milkBankDepositDate.AddMonths(6),
                             CreatedByUserId = DemoVersionGuid,
-                            Location = InventoryLocationEnum.Fridge
+                            Location = InventoryLocationEnum.DeepFreezer
                         });
                 }
 

@@ -90,7 +90,7 @@ namespace DalbeTro.Pages.Health.InputPanels.PanelParts
             var series = new LineSeries
             {
                 ItemsSource = vm.Illnesses,
-                XBindingPath = "RecordedOn",
+                XBindingPath = "OccurredDate",
                 YBindingPath = "Temperature",
                 StrokeWidth = 3,
                 Color = themeColours.TertiaryLabel.MultiplyAlpha(0.8),

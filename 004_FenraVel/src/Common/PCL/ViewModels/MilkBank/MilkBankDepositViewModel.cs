@@ -500,6 +500,10 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
             {
                 GoodForMonths = _milkBankSettings.DefaultDeepFreezerExpirationMonths;
             }
+
+            // The setter pushes the expiry only when the months change: a new item gets its storage
+            // type's expiry even when the months already hold that value.
+            UpdateExpirationFromGoodForMonths();
         }
 
         private void UpdateExpirationFromGoodForMonths()

@@ -21,7 +21,7 @@ using FenraVel.Resx;
 namespace FenraVel.Common.PCL.ViewModels.MilkBank
 {
     /// <summary>
-    /// Screen state for moving inventory between fridge and freezer. A transfer covers either a set
+    /// Screen state for moving inventory between freezer and deep freezer. A transfer covers either a set
     /// of whole items or one bulk container, and the bulk container can be moved in full or in
     /// part.
     /// </summary>
@@ -72,7 +72,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
             AvailableLocations = new ObservableCollection<InventoryLocationEnum>()
             {
-                InventoryLocationEnum.Fridge,
+                InventoryLocationEnum.DeepFreezer,
                 InventoryLocationEnum.Freezer
             };
 
@@ -142,21 +142,21 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
 
         void TransferRequest_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // From and to must always differ, and only fridge and freezer exist, so setting one
+            // From and to must always differ, and only freezer and deep freezer exist, so setting one
             // side forces the other. That write raises this handler again for the other side,
             // which sets the first side back to the value it already holds.
             if (e.PropertyName == "TransferToLocation")
             {
-                TransferRequest.TransferFromLocation = TransferRequest.TransferToLocation == InventoryLocationEnum.Fridge ? InventoryLocationEnum.Freezer : InventoryLocationEnum.Fridge;
+                TransferRequest.TransferFromLocation = TransferRequest.TransferToLocation == InventoryLocationEnum.DeepFreezer ? InventoryLocationEnum.Freezer : InventoryLocationEnum.DeepFreezer;
             }
             else if (e.PropertyName == "TransferFromLocation")
             {
                 // Only a change to the source side picks the expiry direction. A change made to
                 // the destination side does not.
-                TransferRequest.TransferToLocation = TransferRequest.TransferFromLocation == InventoryLocationEnum.Fridge ? InventoryLocationEnum.Freezer : InventoryLocationEnum.Fridge;
+                TransferRequest.TransferToLocation = TransferRequest.TransferFromLocation == InventoryLocationEnum.DeepFreezer ? InventoryLocationEnum.Freezer : InventoryLocationEnum.DeepFreezer;
 
                 // Moving into the freezer defaults the adjustment to extending expiry. Moving into
-                // the fridge defaults it to shortening expiry.
+                // the deep freezer defaults it to shortening expiry.
                 if (TransferRequest.TransferToLocation == InventoryLocationEnum.Freezer)
                 {
                     SelectedExpirationAdjustmentType = InventoryExpirationAdjustmentTypeEnum.ExtendBy;
@@ -373,7 +373,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
             return new Transfer()
             {
                 TransferredOn = DateTime.Now,
-                TransferFromLocation = InventoryLocationEnum.Fridge,
+                TransferFromLocation = InventoryLocationEnum.DeepFreezer,
                 TransferToLocation = InventoryLocationEnum.Freezer,
                 CreatedOn = DateTime.Now
             };
@@ -658,7 +658,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
             // Setting the source also flips the destination and picks the expiry direction through
             // the request handler. The next line sets the same destination explicitly.
             TransferRequest.TransferFromLocation = itemToTransfer.Location;
-            TransferRequest.TransferToLocation = itemToTransfer.Location == InventoryLocationEnum.Fridge ? InventoryLocationEnum.Freezer : InventoryLocationEnum.Fridge;
+            TransferRequest.TransferToLocation = itemToTransfer.Location == InventoryLocationEnum.DeepFreezer ? InventoryLocationEnum.Freezer : InventoryLocationEnum.DeepFreezer;
         }
 
         public override void Dispose()

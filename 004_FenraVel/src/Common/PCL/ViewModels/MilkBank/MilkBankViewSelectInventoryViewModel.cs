@@ -41,7 +41,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
             AvailableLocations = new ObservableCollection<InventoryLocationEnum>
             {
                 InventoryLocationEnum.All,
-                InventoryLocationEnum.Fridge,
+                InventoryLocationEnum.DeepFreezer,
                 InventoryLocationEnum.Freezer
             };
 

@@ -64,7 +64,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
       {
         InventoryLocationEnum.All,
         InventoryLocationEnum.Freezer,
-        InventoryLocationEnum.Fridge
+        InventoryLocationEnum.DeepFreezer
       };
 
       AvailableReasons = new ObservableCollection<WithdrawalReasonEnum>()

@@ -63,7 +63,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
       AvailableLocations = new ObservableCollection<InventoryLocationEnum>()
       {
         InventoryLocationEnum.Freezer,
-        InventoryLocationEnum.Fridge
+        InventoryLocationEnum.DeepFreezer
       };
 
       AvailableReasons = new ObservableCollection<WithdrawalReasonEnum>()

@@ -37,14 +37,14 @@ namespace FenraVel.ViewModels.Reporting.Health.Parts
     /// </summary>
     public class PercentilePoint
     {
-            public int Category;
+            public int Category { get; set; }
 
-            public DateTime OccurredDate;
+            public DateTime OccurredDate { get; set; }
 
-            public decimal MetricValue;
+            public decimal MetricValue { get; set; }
 
-            public decimal NonMetricValue;
+            public decimal NonMetricValue { get; set; }
 
-            public VitalStat VitalStat;
+            public VitalStat VitalStat { get; set; }
     }
 }

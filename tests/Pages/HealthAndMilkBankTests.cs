@@ -1,0 +1,243 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Windows.Input;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using DalbeTro.Android;
+using DalbeTro.Pages.Health.InputPanels.PanelParts;
+using DalbeTro.Tests.Android;
+using FenraVel.Common.PCL.ViewModels.MilkBank;
+using FenraVel.Common.Services;
+using FenraVel.Models.Enums.MilkBank;
+using FenraVel.Models.Enums.Reporting;
+using FenraVel.Models.Health;
+using FenraVel.ViewModels.Reporting.Health;
+using FenraVel.ViewModels.Reporting.Health.Parts;
+using Syncfusion.SfChart.XForms;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DalbeTro.Tests.Pages
+{
+    /// <summary>
+    /// The health charts (fever, growth) and the milk bank (transfer, withdrawal, deposit expiry), used
+    /// from the demo's start as a person would.
+    /// </summary>
+    [Collection(AndroidHostCollection.Name)]
+    public class HealthAndMilkBankTests
+    {
+        [Fact]
+        public void ThreeTemperatureReadingsGiveAFeverChartWhosePointsCarryTheirTimes()
+        {
+            var activity = DemoApp.Start();
+            try
+            {
+                var times = new[] { DateTime.Now.AddHours(-5), DateTime.Now.AddHours(-3), DateTime.Now.AddHours(-1) };
+                foreach (var time in times)
+                {
+                    dynamic vm = DemoApp.OpenMenuItem(activity, GlobalConstants.Pages.Health.IllnessPage).BindingContext;
+                    dynamic illness = vm.AddNewActivity;
+                    illness.OccurredDate = time;
+                    illness.Temperature = 101.2m;
+                    Run((ICommand)vm.SaveNewActivityCommand);
+                    AndroidHost.Settle(activity);
+                }
+
+                // The chart over the illness page's readings (its view model fresh, as the menu gives it).
+                SfChart chart = null;
+                DemoApp.OpenMenuItem(activity, GlobalConstants.Pages.Health.IllnessPage);
+                var feverChart = Device.InvokeOnMainThreadAsync(() => new IllnessFeverChart()).Result;
+                Assert.True(WaitFor(() => (chart = feverChart.Children.OfType<SfChart>().SingleOrDefault()) != null && Items(chart.Series[0]).Count >= 3));
+
+                // Each point's X is the time its reading was taken.
+                var series = chart.Series[0];
+                var xs = Items(series).Cast<Illness>().Select(i => i.GetType().GetProperty(series.XBindingPath)?.GetValue(i)).ToList();
+                foreach (var time in times)
+                    Assert.Contains(time, xs);
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
+        }
+
+        [Fact]
+        public void AGirlsGrowthChartHoldsThePercentileCurvesAndHerPoints()
+        {
+            var activity = DemoApp.Start();
+            try
+            {
+                // Three measurements of the demo's girl (born 46 days ago).
+                var birth = GlobalSettings.AppSettings.SelectedChild.BirthDate.Value;
+                foreach (var (days, length) in new[] { (10, 52m), (25, 54m), (40, 56m) })
+                {
+                    dynamic vm = DemoApp.OpenMenuItem(activity, GlobalConstants.Pages.Health.ManualVitalStatPage).BindingContext;
+                    dynamic stat = vm.AddNewActivity;
+                    stat.OccurredDate = birth.AddDays(days);
+                    stat.VitalStat.Length = length;
+                    stat.VitalStat.IsLengthMetric = true;
+                    ClearDialogs();
+                    Run((ICommand)vm.SaveNewActivityCommand);
+                    // Yes, save it in the past.
+                    Press(NextDialog(), DialogButtonType.Positive);
+                    AndroidHost.Settle(activity);
+                }
+
+                var page = DemoApp.OpenMenuItem(activity, GlobalConstants.Pages.Reporting.GrowthPage);
+                var growth = (GrowthViewModel)page.BindingContext;
+                var chart = Descendants(((ContentPage)((TabbedPage)page).Children[0]).Content).OfType<SfChart>().Single();
+                Assert.True(WaitFor(() => growth.ActualGrowth.Count == 3));
+
+                // The WHO curves the legend names (3rd to 97th), each a line, and her three points.
+                Assert.Equal(new[] { 3, 25, 50, 75, 97 }, growth.Percentiles.Keys.OrderBy(k => k));
+                Assert.Equal(6, chart.Series.Count);
+                Assert.All(chart.Series.Take(5), s => Assert.True(Items(s).Count >= 2));
+                Assert.Same(growth.ActualGrowth, chart.Series[5].ItemsSource);
+                var median = (PercentilePoint)Items(chart.Series[2])[0];
+                Assert.Equal(49.148m, median.MetricValue);
+                Assert.Equal(growth.IsMetric ? median.MetricValue : median.NonMetricValue, median.GetType().GetProperty(chart.Series[2].YBindingPath).GetValue(median));
+
+                // CDC curves and the other units (the demo's are imperial) reload the chart.
+                Device.InvokeOnMainThreadAsync(() => growth.SelectedChartScaleType = GrowthChartScaleTypeEnum.CDC).Wait();
+                Assert.Equal(49.286m, ((PercentilePoint)Items(chart.Series[2])[0]).MetricValue);
+                Device.InvokeOnMainThreadAsync(() => growth.IsMetric = !growth.IsMetric).Wait();
+                Assert.All(chart.Series, s => Assert.Equal(growth.IsMetric ? "MetricValue" : "NonMetricValue", s.YBindingPath));
+                Assert.Equal(6, chart.Series.Count);
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
+        }
+
+        [Fact]
+        public void ATransferFromTheFreezerReachesTheDeepFreezerAndAWithdrawalFromItLowersIt()
+        {
+            var activity = DemoApp.Start();
+            try
+            {
+                var item = Deposit(activity, InventoryLocationEnum.Freezer, 4m);
+                var withdrawn = Deposit(activity, InventoryLocationEnum.DeepFreezer, 5m);
+                var state = FenraVel.ViewModels.ViewModelLocator.GetMilkBankStateManager(GlobalSettings.AppSettings.SelectedFamily.FamilyId);
+                var freezer = state.GetBalance(InventoryLocationEnum.Freezer);
+                var deepFreezer = state.GetBalance(InventoryLocationEnum.DeepFreezer);
+
+                // Transfer the freezer's item to the deep freezer.
+                App.Locator.MilkBankTransferViewModel = null;
+                var transfer = (MilkBankTransferViewModel)DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankTransferPage).BindingContext;
+                Device.InvokeOnMainThreadAsync(() => transfer.PrepSingleItemForTransfer(item)).Wait();
+                Assert.Equal(InventoryLocationEnum.DeepFreezer, transfer.TransferRequest.TransferToLocation);
+                ClearDialogs();
+                Run(transfer.PerformTransferCommand);
+                Press(NextDialog(), DialogButtonType.Positive);
+                Assert.True(WaitFor(() => state.GetBalance(InventoryLocationEnum.Freezer) == freezer - 4m));
+                Assert.Equal(deepFreezer + 4m, state.GetBalance(InventoryLocationEnum.DeepFreezer));
+
+                // Withdraw one deep freezer item.
+                App.Locator.MilkBankWithdrawalViewModel = null;
+                var withdrawal = (MilkBankWithdrawalViewModel)DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankWithdrawalPage).BindingContext;
+                Assert.Contains(InventoryLocationEnum.DeepFreezer, withdrawal.AvailableLocations);
+                Device.InvokeOnMainThreadAsync(() => withdrawal.PrepSingleItemForWithdraw(withdrawn)).Wait();
+                ClearDialogs();
+                Run(withdrawal.PerformWithdrawalCommand);
+                Press(NextDialog(), DialogButtonType.Positive);
+                Assert.True(WaitFor(() => state.GetBalance(InventoryLocationEnum.DeepFreezer) == deepFreezer + 4m - 5m));
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
+        }
+
+        [Fact]
+        public void ADepositRightAfterChangingTheExpiryRulesExpiresByTheNewRule()
+        {
+            var activity = DemoApp.Start();
+            try
+            {
+                // Expiration Settings: freezer 4 months, deep freezer 9, saved.
+                var settingsPage = (DalbeTro.Pages.Settings.MilkBank.MilkBankMainSettingsPage)DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankSettingsPage);
+                Device.BeginInvokeOnMainThread(() => settingsPage.ExpirationSettingsCommand.Execute(null));
+                var settings = (MilkBankSettingsViewModel)AndroidHost.Settle(activity).BindingContext;
+                settings.SettingsForEdit.DefaultFreezerExpirationMonths = 4;
+                settings.SettingsForEdit.DefaultDeepFreezerExpirationMonths = 9;
+                Run(settings.SaveSettingsCommand);
+                AndroidHost.Settle(activity);
+
+                // The next deposit, into the freezer.
+                var item = Deposit(activity, InventoryLocationEnum.Freezer, 4m);
+                var state = FenraVel.ViewModels.ViewModelLocator.GetMilkBankStateManager(GlobalSettings.AppSettings.SelectedFamily.FamilyId);
+                Assert.Equal(item.DepositedOn.AddMonths(4), state.GetInventoryItem(item.Id).ExpiresOn);
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
+        }
+
+        /// <summary>A deposit made on the deposit page, as the milk bank's Make a Deposit opens it.</summary>
+        private static FenraVel.Models.MilkBank.InventoryItem Deposit(MainActivity activity, InventoryLocationEnum location, decimal amount)
+        {
+            App.Locator.MilkBankDepositViewModel = null;
+            var deposit = (MilkBankDepositViewModel)DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankDepositPage).BindingContext;
+            Assert.True(WaitFor(() => !deposit.IsBusy));
+            Device.InvokeOnMainThreadAsync(() => { deposit.InventoryItem.Location = location; deposit.InventoryItem.DepositAmount = amount; }).Wait();
+            ClearDialogs();
+            Run(deposit.SaveInventoryItemCommand);
+            Press(NextDialog(), DialogButtonType.Positive);
+            AndroidHost.Settle(activity);
+            return deposit.InventoryItem;
+        }
+
+        private static void Run(ICommand command) => Device.InvokeOnMainThreadAsync(() => command.Execute(null)).Wait();
+
+        private static IList Items(ChartSeries series) => ((IEnumerable)series.ItemsSource).Cast<object>().ToList();
+
+        private static IEnumerable<Element> Descendants(Element element)
+        {
+            yield return element;
+            foreach (var child in ((IElementController)element).LogicalChildren.SelectMany(Descendants))
+                yield return child;
+        }
+
+        private static void ClearDialogs()
+        {
+            while (HostDevice.ShownDialogs.TryDequeue(out _)) { }
+        }
+
+        /// <summary>The next dialog the app shows (waits up to ten seconds), or null.</summary>
+        private static Dialog NextDialog()
+        {
+            for (var i = 0; i < 100; i++)
+            {
+                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+                if (HostDevice.ShownDialogs.TryDequeue(out var dialog))
+                    return dialog;
+                Thread.Sleep(100);
+            }
+            return null;
+        }
+
+        private static void Press(Dialog dialog, DialogButtonType button)
+        {
+            Looper.MainLooper.Invoke(() => dialog.GetButton((int)button).PerformClick());
+            Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+        }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 100; i++)
+            {
+                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+                if (condition())
+                    return true;
+                Thread.Sleep(100);
+            }
+            return false;
+        }
+    }
+}
