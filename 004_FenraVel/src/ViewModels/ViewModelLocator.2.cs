@@ -307,6 +307,9 @@ namespace FenraVel.ViewModels
                 features.EffectivePurchaseLevel = trial;    // in force: the trial's level along with what was bought
                 GlobalServices.DispatcherService.BeginInvoke(() => Messenger.Default.Send(new Messages.PaidStatusChangedMessage(features)));
             });
+
+            // A purchase the store completed: the level bought is put in force.
+            Messenger.Default.Register<PurchaseCompleteMessage>(this, message => Messenger.Default.Send(new RefreshAddOnStatusMessage(false)));
         }
 
 		#endregion

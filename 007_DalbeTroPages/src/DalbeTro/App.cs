@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 using DalbeTro.Common;
@@ -8,10 +9,21 @@ using DalbeTro.Common.Resources.Converters;
 using DalbeTro.Common.Resources.Converters.Enums;
 using DalbeTro.Common.Messages;
 using DalbeTro.Pages.Base;
+using DalbeTro.Pages.MilkBank;
+using DalbeTro.Pages.Settings;
+using DalbeTro.Pages.Settings.Main;
+using DalbeTro.Pages.Settings.Main.Parts;
 using DalbeTro.ThemeResources;
+using FenraVel.Common.PCL.Common.Messages;
+using FenraVel.Common.PCL.ViewModels.Messages;
+using FenraVel.Common.PCL.ViewModels.Settings;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Services;
+using FenraVel.Contracts.Services.Stores.ApplicationSettings;
+using FenraVel.Models.Enums;
+using FenraVel.Resx.Settings.Main;
 using FenraVel.ViewModels;
+using FenraVel.ViewModels.Base;
 using GalaSoft.MvvmLight.Messaging;
 using Xamarin.Forms;
 
@@ -54,6 +66,8 @@ namespace DalbeTro
 
             NavigationPage = new AppNavigationPage();
             MainPage = NavigationPage;
+
+            RegisterMessages();
         }
 
         /// <summary>
@@ -148,6 +162,84 @@ namespace DalbeTro
             }
 
             await Device.InvokeOnMainThreadAsync(() => navigationPage.FadeTo(1, FadeInLength)).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// The pages the app's messages ask for: the upgrade prompt for a feature not bought, a milk
+        /// bank item's details, the child editor, and the device permission prompts.
+        /// </summary>
+        private void RegisterMessages()
+        {
+            // The upgrade prompt; the product of the feature it was opened from is the one picked
+            // when the user goes on to view all upgrades.
+            Messenger.Default.Register<DisplayUpgradeOfferForActivityMessage>(this, message =>
+            {
+                var area = message.ActivityType?.GetType().Namespace;
+                DisplayUpgradeOffer(vm =>
+                {
+                    vm.IsLaunchedFromHealth = area == typeof(FenraVel.Models.Health.Illness).Namespace;
+                    vm.IsLaunchedFromBabyCare = area == typeof(FenraVel.Models.BabyCare.BathTime).Namespace;
+                });
+            });
+            Messenger.Default.Register<DisplayUpgradeOfferForMenuItemMessage>(this, message =>
+            {
+                var menuItemType = Locator.GetAllAvailableMenuItems().FirstOrDefault(i => i.MenuItemId == message.ValidMenuItem)?.MenuItemType;
+                DisplayUpgradeOffer(vm =>
+                {
+                    vm.IsLaunchedFromMilkBank = message.ValidMenuItem == ValidMenuItems.MilkBank;
+                    vm.IsLaunchedFromHealth = menuItemType == MenuItemTypes.Health;
+                    vm.IsLaunchedFromBabyCare = menuItemType == MenuItemTypes.BabyCare;
+                });
+            });
+            Messenger.Default.Register<DisplayUpgradeForExportPageMessage>(this, message => DisplayUpgradeOffer(vm => vm.IsLaunchedFromExport = true));
+            Messenger.Default.Register<DisplayUpgradeForAllStatsPageMessage>(this, message => DisplayUpgradeOffer(vm => vm.IsLaunchedFromStatsAndTrends = true));
+            Messenger.Default.Register<DisplayUpgradeForMilkBankPageMessage>(this, message => DisplayUpgradeOffer(vm => vm.IsLaunchedFromMilkBank = true));
+            // Pro, which also takes the ads away, is the prompt's own product.
+            Messenger.Default.Register<DisplayUpgradeForProMessage>(this, message => DisplayUpgradeOffer(null));
+            Messenger.Default.Register<DisplayUpgradeForAdFreeMessage>(this, message => DisplayUpgradeOffer(null));
+
+            Messenger.Default.Register<DisplayMilkBankInventoryItemMessage>(this, message =>
+                Device.BeginInvokeOnMainThread(() => MainPage.Navigation.PushAsync(new MilkBankViewItemDetailsPage(message.InventoryItem))));
+
+            // As the settings page opens a child's row.
+            Messenger.Default.Register<EditChildMessage>(this, message => Device.BeginInvokeOnMainThread(() =>
+            {
+                Locator.MainSettingsViewModel.SelectChildToEdit(message.Child);
+                MainPage.Navigation.PushAsync(new EditChildPage { Title = Locale_MainSettings.EditChild_PageTitle });
+            }));
+
+            // The sender waits for ShowEnablePermissionFinishedMessage: the schedule page sends it
+            // when it closes; the display permission is asked for at once.
+            Messenger.Default.Register<ShowEnablePermissionMessage>(this, message => Device.BeginInvokeOnMainThread(async () =>
+            {
+                if (message.PermissionRequestTypeEnum == PermissionRequestTypeEnum.ScheduleNotification)
+                {
+                    var page = new EnableScheduleNotificationForAndroidPage();
+                    if (message.CalledFromUpdate)
+                        page.CalledFromUpdate();
+                    await MainPage.Navigation.PushModalAsync(page);
+                }
+                else if (message.PermissionRequestTypeEnum == PermissionRequestTypeEnum.DisplayNotification)
+                {
+                    var permissions = GlobalServices.DevicePermissionService;
+                    await permissions.RequestDisplayNotificationPermission();
+                    Messenger.Default.Send(new ShowEnablePermissionFinishedMessage(await permissions.IsDisplayNotificationsEnabled()));
+                }
+            }));
+        }
+
+        /// <summary>
+        /// Shows the upgrade prompt over the page on screen, on a fresh purchase view model marked
+        /// with where it was opened from.
+        /// </summary>
+        private void DisplayUpgradeOffer(Action<PurchaseAddOnsViewModel> launchedFrom)
+        {
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                Locator.PurchaseAddOnsViewModel = null;
+                launchedFrom?.Invoke(Locator.PurchaseAddOnsViewModel);
+                await MainPage.Navigation.PushModalAsync(new PurchaseAnUpgradePage());
+            });
         }
 
         /// <summary>

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using Android.BillingClient.Api;
+using Android.Content;
+using Android.OS;
+using DalbeTro.Android;
+using DalbeTro.Pages.MilkBank;
+using DalbeTro.Pages.Settings;
+using DalbeTro.Tests.Android;
+using FenraVel.Common.PCL.Common.Helpers;
+using FenraVel.Common.PCL.Contracts.Enums.Authentication;
+using FenraVel.Common.PCL.ViewModels.Settings;
+using FenraVel.Common.Services;
+using FenraVel.Contracts.Enums;
+using FenraVel.ViewModels.DailyActivity;
+using FenraVel.ViewModels.Settings.StartUp;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DalbeTro.Tests.Pages
+{
+    /// <summary>
+    /// Taps that the app answers through a message: a locked feature's upgrade prompt, a milk bank
+    /// inventory row's details.
+    /// </summary>
+    [Collection(AndroidHostCollection.Name)]
+    public class MessageReceiverTests
+    {
+        [Fact]
+        public void AFreeUsersLearnMoreOnIllnessAndExportOnBottleFeedingOpenTheUpgradePromptForTheirProduct()
+        {
+            var activity = SignUp();
+            PlayStore.AddProduct(new ProductDetails("pro", "Pro", "Every add-on", 4_990_000, "USD", "$4.99"));
+            PlayStore.AddProduct(new ProductDetails("health", "Health", "Health records", 1_990_000, "USD", "$1.99"));
+            PlayStore.AddProduct(new ProductDetails("export", "Export", "Export to a spreadsheet", 990_000, "USD", "$0.99"));
+
+            // Illness is locked: its first showing offers the upgrade; declined, its Learn More offers it again.
+            var offer = Assert.IsType<PurchaseAnUpgradePage>(DemoApp.OpenMenuItem(activity, GlobalConstants.Pages.Health.IllnessPage));
+            Tap(() => offer.FirstPromptNoThanksCommand.Execute(null));
+            var illness = AndroidHost.Settle(activity);
+            Tap(() => illness.FindByName<Button>("SaveNewActivityButton").Command.Execute(null));
+            offer = Assert.IsType<PurchaseAnUpgradePage>(AndroidHost.Settle(activity));
+            // Viewing all upgrades from there picks the Health add-on.
+            Tap(() => offer.ViewAllUpgradesCommand.Execute(null));
+            var options = Assert.IsType<PurchaseOptionsPage>(AndroidHost.Settle(activity));
+            Assert.Equal(AppPurchaseLevelEnum.Health, ((PurchaseAddOnsViewModel)options.BindingContext).SelectedAddOnProduct.AddOnProduct.AppPurchaseLevelEnum);
+            Tap(() => options.ClosePageCommand.Execute(null));
+            Tap(() => offer.FirstPromptNoThanksCommand.Execute(null));
+
+            // Export on Bottle Feeding offers the upgrade, for the Export add-on.
+            var bottle = (BottleFeedingViewModel)DemoApp.OpenMenuItem(activity, GlobalConstants.Pages.DailyActivity.BottleFeedingPage).BindingContext;
+            Tap(() => bottle.ExportActivityCommand.Execute(null));
+            Assert.IsType<PurchaseAnUpgradePage>(AndroidHost.Settle(activity));
+            Assert.True(App.Locator.PurchaseAddOnsViewModel.IsLaunchedFromExport);
+            Assert.False(GlobalSettings.AddOnFeatures.IsExportEnabled);
+            AndroidHost.Stop(activity);
+        }
+
+        [Fact]
+        public void APaidUsersTapOnAMilkBankInventoryRowOpensThatItemsDetails()
+        {
+            var activity = DemoApp.Start();
+            try
+            {
+                // A deposit made on the deposit page, confirmed.
+                var milkBank = Assert.IsType<MilkBankMainPage>(DemoApp.OpenMenuItem(activity, GlobalConstants.Pages.MilkBank.MilkBankMainPage));
+                Tap(() => milkBank.MakeADepositCommand.Execute(null));
+                AndroidHost.Settle(activity);
+                var deposit = App.Locator.MilkBankDepositViewModel;
+                Tap(() => { deposit.InventoryItem.DepositAmount = 4m; deposit.SaveInventoryItemCommand.Execute(null); });
+                var confirm = NextDialog();
+                Tap(() => confirm.GetButton((int)DialogButtonType.Positive).PerformClick());
+                Assert.IsType<MilkBankMainPage>(AndroidHost.Settle(activity));
+
+                // The freezer's inventory, and a tap on its row.
+                Tap(() => milkBank.ViewFreezerInventoryCommand.Execute(null));
+                var inventory = Assert.IsType<MilkBankViewSelectInventoryPage>(AndroidHost.Settle(activity));
+                var row = Assert.Single(App.Locator.MilkBankViewSelectInventoryViewModel.InventoryItems);
+                Tap(() => inventory.SelectedItem = row);
+
+                var details = Assert.IsType<MilkBankViewItemDetailsPage>(AndroidHost.Settle(activity));
+                Assert.Same(row.Item, details.Item);
+                Assert.Equal(4m, details.Item.DepositAmount);
+                var texts = Texts(details).ToList();
+                Assert.Contains(texts, t => t.Contains("4"));
+                Assert.Contains(details.Item.DepositedOn.ToDeviceShortDateString(), texts);
+                Assert.Contains(details.Item.ExpiresOn.ToDeviceShortDateString(), texts);
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
+        }
+
+        /// <summary>The start flow as a new user taps through it (as StartTests does): a free account with a child.</summary>
+        private static MainActivity SignUp()
+        {
+            var account = Environment.GetEnvironmentVariable("DALBETRO_ACCOUNT");
+            Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", "ann.lee@example.com");
+            try
+            {
+                var activity = AndroidHost.StartApp();
+                AndroidHost.Settle(activity);
+                Tap(() => App.Locator.StartViewModel.SelectSignInMethodCommand.Execute(null));
+                AndroidHost.Settle(activity);
+                Tap(() => App.Locator.SelectSignInMethodViewModel.AuthenticateUser(AuthProviderTypeEnum.Google));
+                var register = Assert.IsType<RegisterAccountViewModel>(AndroidHost.Settle(activity).BindingContext);
+                Tap(() => register.RegisterAccountCommand.Execute(null));
+                var child = Assert.IsType<CreateChildViewModel>(AndroidHost.Settle(activity).BindingContext);
+                Tap(() => { child.ChildAccount.Name = "Baby"; child.AllDoneCommand.Execute(null); });
+                var prompt = NextDialog();
+                Tap(() => prompt.GetButton((int)DialogButtonType.Negative).PerformClick());
+                AndroidHost.Settle(activity);
+                return activity;
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", account);
+            }
+        }
+
+        private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
+
+        /// <summary>The next dialog the app shows (within ten seconds).</summary>
+        private static Dialog NextDialog()
+        {
+            for (var i = 0; i < 50; i++)
+            {
+                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+                if (HostDevice.ShownDialogs.TryDequeue(out var dialog))
+                    return dialog;
+                Thread.Sleep(200);
+            }
+            throw new TimeoutException("No dialog was shown.");
+        }
+
+        /// <summary>The text of every label shown on the page.</summary>
+        private static IEnumerable<string> Texts(Element element) =>
+            (element is Label label && label.IsVisible && label.Text != null ? new[] { label.Text } : Array.Empty<string>())
+                .Concat(((IElementController)element).LogicalChildren.SelectMany(Texts));
+    }
+}
