@@ -51,6 +51,10 @@ namespace DalbeTro
 
         public App(IContainerLocator containerLocator)
         {
+            // The receivers of RegisterMessages are the running app's: an app the activity, made
+            // anew in the same process, replaced stops receiving.
+            if (Constants.App != null)
+                Messenger.Default.Unregister(Constants.App);
             Constants.App = this;
 
             CommonBootStrapper = new CommonBootStrapper(containerLocator);
