@@ -70,8 +70,7 @@ namespace DalbeTro.Tests.Pages
                 Tap(() => milkBank.MakeADepositCommand.Execute(null));
                 AndroidHost.Settle(activity);
                 var deposit = App.Locator.MilkBankDepositViewModel;
-                Tap(() => { deposit.InventoryItem.DepositAmount = 4m; deposit.SaveInventoryItemCommand.Execute(null); });
-                var confirm = NextDialog();
+                var confirm = DialogAfter(() => { deposit.InventoryItem.DepositAmount = 4m; deposit.SaveInventoryItemCommand.Execute(null); });
                 Tap(() => confirm.GetButton((int)DialogButtonType.Positive).PerformClick());
                 Assert.IsType<MilkBankMainPage>(AndroidHost.Settle(activity));
 
@@ -110,8 +109,7 @@ namespace DalbeTro.Tests.Pages
                 var register = Assert.IsType<RegisterAccountViewModel>(AndroidHost.Settle(activity).BindingContext);
                 Tap(() => register.RegisterAccountCommand.Execute(null));
                 var child = Assert.IsType<CreateChildViewModel>(AndroidHost.Settle(activity).BindingContext);
-                Tap(() => { child.ChildAccount.Name = "Baby"; child.AllDoneCommand.Execute(null); });
-                var prompt = NextDialog();
+                var prompt = DialogAfter(() => { child.ChildAccount.Name = "Baby"; child.AllDoneCommand.Execute(null); });
                 Tap(() => prompt.GetButton((int)DialogButtonType.Negative).PerformClick());
                 AndroidHost.Settle(activity);
                 return activity;
@@ -124,9 +122,11 @@ namespace DalbeTro.Tests.Pages
 
         private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
 
-        /// <summary>The next dialog the app shows (within ten seconds).</summary>
-        private static Dialog NextDialog()
+        /// <summary>The dialog the tap makes the app show (within ten seconds); the host's list holds earlier tests' too.</summary>
+        private static Dialog DialogAfter(Action tap)
         {
+            while (HostDevice.ShownDialogs.TryDequeue(out _)) { }
+            Tap(tap);
             for (var i = 0; i < 50; i++)
             {
                 Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));

@@ -18,10 +18,13 @@ using FenraVel.Common.PCL.Common.Messages;
 using FenraVel.Common.PCL.ViewModels.Messages;
 using FenraVel.Common.PCL.ViewModels.Settings;
 using FenraVel.Common.Services;
+using FenraVel.Contracts.Enums;
 using FenraVel.Contracts.Services;
 using FenraVel.Contracts.Services.Stores.ApplicationSettings;
 using FenraVel.Models.Enums;
+using FenraVel.Resx.Settings.AppStore;
 using FenraVel.Resx.Settings.Main;
+using FenraVel.Resx.Shared;
 using FenraVel.ViewModels;
 using FenraVel.ViewModels.Base;
 using GalaSoft.MvvmLight.Messaging;
@@ -201,6 +204,21 @@ namespace DalbeTro
             // Pro, which also takes the ads away, is the prompt's own product.
             Messenger.Default.Register<DisplayUpgradeForProMessage>(this, message => DisplayUpgradeOffer(null));
             Messenger.Default.Register<DisplayUpgradeForAdFreeMessage>(this, message => DisplayUpgradeOffer(null));
+
+            // A trial started or a purchase made from the upgrade pages is confirmed.
+            Messenger.Default.Register<DisplayTrialStartedMessage>(this, message => GlobalServices.DeviceNotificationService.DisplayToast(
+                message.IsExtension ? Locale_UpgradeOffer.Started_ProTrial_Extended_Message : Locale_UpgradeOffer.Started_ProTrial_FirstTime_Message));
+            Messenger.Default.Register<DisplayPurchaseCompleteMessage>(this, message => Device.BeginInvokeOnMainThread(() =>
+            {
+                CustomPopupView prompt = null;
+                prompt = new CustomPopupView
+                {
+                    BP_BodyHtmlText = message.PurchaseLevel == AppPurchaseLevelEnum.ProFamily ? Locale_UpgradeOffer.Purchased_ProFamily_Prompt_Html : Locale_UpgradeOffer.Purchased_Pro_Prompt_Html,
+                    BP_ActionLabel = Locale_Shared.OkButtonLabel,
+                    BP_ActionCommand = new Command(() => prompt.Dismiss()),
+                };
+                prompt.Show();
+            }));
 
             Messenger.Default.Register<DisplayMilkBankInventoryItemMessage>(this, message =>
                 Device.BeginInvokeOnMainThread(() => MainPage.Navigation.PushAsync(new MilkBankViewItemDetailsPage(message.InventoryItem))));
