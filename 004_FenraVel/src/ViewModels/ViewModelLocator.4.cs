@@ -335,6 +335,7 @@ namespace FenraVel.ViewModels
                     _activityStatsViewModel = new ActivityStatsViewModel (ContainerLocator.Container.Resolve<INavigationService> (),
                                                                           ContainerLocator.Container.Resolve<IReportDataService<ReportData>> (),
                                                                           ContainerLocator.Container.Resolve<IFamilySettingsStore> ());
+                    _activityStatsViewModel.DefaultReportSettings();
                 }
 
                 return _activityStatsViewModel;

@@ -348,7 +348,9 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting
                         ValidMenuItems.TummyTime
                     };
                 }
-                _reportData = await _reportDataService.LoadData(targetActivities, RangeStart, RangeEnd, calcSettings);
+                // A newer load cancels this one; that load shows its own data.
+                try { _reportData = await _reportDataService.LoadData(targetActivities, RangeStart, RangeEnd, calcSettings); }
+                catch (TaskCanceledException) { return; }
 
                 var reportDataDailyAveragesService = new ReportDataDailyAveragesOrMedians();
                 // Daily figures always use Average here, whatever the family settings hold.

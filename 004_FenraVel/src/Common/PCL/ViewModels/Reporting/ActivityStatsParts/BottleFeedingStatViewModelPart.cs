@@ -73,17 +73,17 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.ActivityStatsParts
 		/// </summary>
 		public bool IsAnyBreastMilk
 		{
-			get { return BreastMilkDailyAmountChartItems.DailyItems.Any(c => c.Value > 0M); }
+			get { return BreastMilkDailyAmountChartItems?.DailyItems.Any(c => c.Value > 0M) == true; }
 		}
 
 		public bool IsAnyFormula
 		{
-			get { return FormulaDailyAmountChartItems.DailyItems.Any(c => c.Value > 0M); }
+			get { return FormulaDailyAmountChartItems?.DailyItems.Any(c => c.Value > 0M) == true; }
 		}
 
 		public bool IsAnyOther
 		{
-			get { return OtherDailyAmountChartItems.DailyItems.Any(c => c.Value > 0M); }
+			get { return OtherDailyAmountChartItems?.DailyItems.Any(c => c.Value > 0M) == true; }
 		}
 
 		public bool IsAnyBottleFeeding
