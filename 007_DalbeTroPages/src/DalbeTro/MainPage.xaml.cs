@@ -3,6 +3,8 @@ using DalbeTro.Common;
 using DalbeTro.Common.CustomControls;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Common.Effects;
+using FenraVel.Common.PCL.Models.Enums.Setting;
+using FenraVel.Common.Services;
 using System;
 using Xamarin.Forms;
 
@@ -207,6 +209,15 @@ namespace DalbeTro
             StatsGrid.Children.Add(StatSummaryPanel);
             StatsTab.Content = StatsGrid;
             Children.Add(StatsTab);
+
+            // The page opens on the tab the main page settings chose.
+            CurrentPage = GlobalSettings.AppSettings.MainPageTabToNavigateOnStartup switch
+            {
+                MainPageTabTypeEnum.Glance => GlanceTab,
+                MainPageTabTypeEnum.Journal => JournalTab,
+                MainPageTabTypeEnum.StatSummary => StatsTab,
+                _ => FavoritesTab
+            };
         }
 
         /// <summary>

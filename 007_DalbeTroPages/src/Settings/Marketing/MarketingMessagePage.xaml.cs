@@ -26,6 +26,8 @@ namespace DalbeTro.Pages.Settings.Marketing
             // Set before building sections so the bound title resolves from the same view model
             // used for the buttons.
             this.BindingContext = viewModel;
+            // Shown: the message counts as read, kept and synced like a button tap.
+            FenraVel.Common.Services.GlobalServices.LongRunningTaskService.Run(viewModel.MarkMessageAsRead());
 
             // build the display with the sections
             foreach (MessageSection section in viewModel.Message.Sections)

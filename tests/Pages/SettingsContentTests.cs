@@ -1,0 +1,119 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using DalbeTro.Android;
+using DalbeTro.Pages.Settings.Marketing;
+using DalbeTro.Tests.Android;
+using DalbeTro.XDataService;
+using FenraVel.Common.PCL.Contracts.Enums.Authentication;
+using FenraVel.Common.PCL.Contracts.Services.Serializer;
+using FenraVel.Common.PCL.Models.Enums.Setting;
+using FenraVel.Common.PCL.ViewModels.Settings.Marketing;
+using FenraVel.Common.Services;
+using FenraVel.Models.Setting.Marketing;
+using FenraVel.Resx;
+using FenraVel.ViewModels;
+using FenraVel.ViewModels.Settings.StartUp;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DalbeTro.Tests.Pages
+{
+    /// <summary>
+    /// Settings and content a signed-up user meets from the start: the main page's start tab and
+    /// the marketing inbox.
+    /// </summary>
+    [Collection(AndroidHostCollection.Name)]
+    public class SettingsContentTests
+    {
+        [Fact]
+        public void TheStartTabSettingOpensMainPageOnThatTab()
+        {
+            var activity = SignUp();
+            // As the main page settings' start tab picker sets it.
+            Tap(() => App.Locator.MainSettingsViewModel.ApplicationSettings.MainPageTabToNavigateOnStartup = MainPageTabTypeEnum.Glance);
+            activity = Restart(activity);
+
+            var mainPage = Assert.IsType<MainPage>(AndroidHost.Settle(activity));
+            Assert.Equal(Locale_Main.SectionLabel_Glance, mainPage.CurrentPage.Title);
+            AndroidHost.Stop(activity);
+        }
+
+        [Fact]
+        public void AnOpenedMarketingMessageStaysRead()
+        {
+            var activity = Restart(SignUp());
+            // A tap on the main menu's messages item, then on the new account's Getting Started message.
+            Tap(() => App.Locator.ExecuteMenuItem.Execute(App.Locator.Main.MainMenu_MenuItems.Single(m => m.GoToPage == GlobalConstants.Pages.Settings.Marketing.MarketingMessagesPage)));
+            var inbox = Assert.IsType<MarketingMessagesPage>(AndroidHost.Settle(activity));
+            Assert.True(WaitFor(() => ((MarketingMessagesViewModel)inbox.BindingContext).Messages.Count == 1), "the inbox lists no message");
+            Assert.Equal(1, GlobalServices.MarketingEngine.GetCountOfNewMessages().Result);
+            Tap(() => inbox.FindByName<ListView>("MessagesList").NotifyRowTapped(0, null));
+            Assert.IsType<MarketingMessagePage>(AndroidHost.Settle(activity));
+            Assert.True(WaitFor(() => GlobalServices.MarketingEngine.GetCountOfNewMessages().Result == 0), "the opened message is still unread");
+
+            // Kept on the device and in the cloud: the next start, which syncs the states, finds it read.
+            activity = Restart(activity);
+            Assert.Equal(0, GlobalServices.MarketingEngine.GetCountOfNewMessages().Result);
+            var user = GlobalSettings.AppSettings.UserAccount;
+            var onServer = new SyncService(ViewModelLocator.ContainerLocator.Container.Resolve<ISerializer>())
+                .GetGlobalEntities<MarketingCampaignState>(user.SessionId, "device-2", null, user.UserId).Result;
+            Assert.NotNull(onServer.Entities.Single().ReadOn);
+            AndroidHost.Stop(activity);
+        }
+
+        /// <summary>The start flow on a fresh home, as StartTests taps through it; ends on the favourites picker.</summary>
+        private static MainActivity SignUp()
+        {
+            var account = Environment.GetEnvironmentVariable("DALBETRO_ACCOUNT");
+            Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", "ann.lee@example.com");
+            try
+            {
+                var activity = AndroidHost.StartApp();
+                AndroidHost.Settle(activity);
+                Tap(() => App.Locator.StartViewModel.SelectSignInMethodCommand.Execute(null));
+                AndroidHost.Settle(activity);
+                Tap(() => App.Locator.SelectSignInMethodViewModel.AuthenticateUser(AuthProviderTypeEnum.Google));
+                var register = Assert.IsType<RegisterAccountViewModel>(AndroidHost.Settle(activity).BindingContext);
+                Tap(() => register.RegisterAccountCommand.Execute(null));
+                var child = Assert.IsType<CreateChildViewModel>(AndroidHost.Settle(activity).BindingContext);
+                Tap(() => { child.ChildAccount.Name = "Baby"; child.AllDoneCommand.Execute(null); });
+                Dialog prompt = null;
+                Assert.True(WaitFor(() => HostDevice.ShownDialogs.TryDequeue(out prompt)), "no colours prompt");
+                Tap(() => prompt.GetButton((int)DialogButtonType.Negative).PerformClick());
+                Assert.IsType<DalbeTro.Pages.Settings.EditFavoritesPage>(AndroidHost.Settle(activity));
+                return activity;
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", account);
+            }
+        }
+
+        private static MainActivity Restart(MainActivity activity)
+        {
+            AndroidHost.Stop(activity);
+            AndroidHost.NewProcess();
+            activity = AndroidHost.StartApp(freshHome: false);
+            AndroidHost.Settle(activity);
+            return activity;
+        }
+
+        private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 100; i++)
+            {
+                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+                if (condition())
+                    return true;
+                Thread.Sleep(100);
+            }
+            return false;
+        }
+    }
+}
