@@ -46,22 +46,25 @@ namespace DalbeTro.Tests.Pages
         public void AnOpenedMarketingMessageStaysRead()
         {
             var activity = Restart(SignUp());
-            // A tap on the main menu's messages item, then on the new account's Getting Started message.
+            var engine = GlobalServices.MarketingEngine;
+            // The start's sync gives the new account its Getting Started message (unread).
+            Assert.True(WaitFor(() => !GlobalSettings.AppSettings.IsBusySyncing && engine.GetCountOfNewMessages().Result > 0), "no new message");
+            var unread = engine.GetCountOfNewMessages().Result;
+            // A tap on the main menu's messages item, then on the message.
             Tap(() => App.Locator.ExecuteMenuItem.Execute(App.Locator.Main.MainMenu_MenuItems.Single(m => m.GoToPage == GlobalConstants.Pages.Settings.Marketing.MarketingMessagesPage)));
             var inbox = Assert.IsType<MarketingMessagesPage>(AndroidHost.Settle(activity));
-            Assert.True(WaitFor(() => ((MarketingMessagesViewModel)inbox.BindingContext).Messages.Count == 1), "the inbox lists no message");
-            Assert.Equal(1, GlobalServices.MarketingEngine.GetCountOfNewMessages().Result);
+            Assert.True(WaitFor(() => ((MarketingMessagesViewModel)inbox.BindingContext).Messages.Count == unread), "the inbox does not list the messages");
             Tap(() => inbox.FindByName<ListView>("MessagesList").NotifyRowTapped(0, null));
             Assert.IsType<MarketingMessagePage>(AndroidHost.Settle(activity));
-            Assert.True(WaitFor(() => GlobalServices.MarketingEngine.GetCountOfNewMessages().Result == 0), "the opened message is still unread");
+            Assert.True(WaitFor(() => engine.GetCountOfNewMessages().Result == unread - 1), "the opened message is still unread");
 
             // Kept on the device and in the cloud: the next start, which syncs the states, finds it read.
             activity = Restart(activity);
-            Assert.Equal(0, GlobalServices.MarketingEngine.GetCountOfNewMessages().Result);
+            Assert.Equal(unread - 1, GlobalServices.MarketingEngine.GetCountOfNewMessages().Result);
             var user = GlobalSettings.AppSettings.UserAccount;
             var onServer = new SyncService(ViewModelLocator.ContainerLocator.Container.Resolve<ISerializer>())
                 .GetGlobalEntities<MarketingCampaignState>(user.SessionId, "device-2", null, user.UserId).Result;
-            Assert.NotNull(onServer.Entities.Single().ReadOn);
+            Assert.Single(onServer.Entities, s => s.ReadOn.HasValue);
             AndroidHost.Stop(activity);
         }
 
@@ -80,6 +83,7 @@ namespace DalbeTro.Tests.Pages
                 var register = Assert.IsType<RegisterAccountViewModel>(AndroidHost.Settle(activity).BindingContext);
                 Tap(() => register.RegisterAccountCommand.Execute(null));
                 var child = Assert.IsType<CreateChildViewModel>(AndroidHost.Settle(activity).BindingContext);
+                HostDevice.ShownDialogs.Clear(); // dialogs left by earlier tests
                 Tap(() => { child.ChildAccount.Name = "Baby"; child.AllDoneCommand.Execute(null); });
                 Dialog prompt = null;
                 Assert.True(WaitFor(() => HostDevice.ShownDialogs.TryDequeue(out prompt)), "no colours prompt");
