@@ -107,6 +107,11 @@ namespace System.Data.Services.Client.InProcessService
                         row[EntityModel.KeyField] = key;
                         row[EntityModel.SetField] = change.Set;
                         row[EntityModel.TypeField] = change.TypeName;
+                        if (change.Set == "ShareFamilyUsers" && Str(row, "InviteCode") == null)
+                        {
+                            // The service gives a new invite its code, the one the invited user joins by.
+                            row["InviteCode"] = NewInviteCode(store);
+                        }
                         result.Row = row;
                         result.StatusCode = 201;
                     }
@@ -204,6 +209,15 @@ namespace System.Data.Services.Client.InProcessService
             {
                 user["SessionId"] = NewSession(store, userId, caller.Identity);
             }
+        }
+
+        /// <summary>A short code that no stored share holds yet.</summary>
+        private static string NewInviteCode(RowStore store)
+        {
+            string code;
+            do code = Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+            while (store.Set("ShareFamilyUsers").Any(s => Same(Str(s, "InviteCode"), code)));
+            return code;
         }
 
         internal static string NewSession(RowStore store, string userId, string identity)

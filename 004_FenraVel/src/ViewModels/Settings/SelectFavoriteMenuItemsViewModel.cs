@@ -379,6 +379,8 @@ namespace FenraVel.ViewModels.Settings
 			{
 				// Navigation is awaited before the favorites are copied to the other children.
 				await _navigationService.NavigateToAsync(GlobalConstants.Pages.Settings.StartUp.SelectFirstActivityPage);
+				// Onboarding ends here: the next MainPage is the plain one.
+				GlobalSettings.IsOnboarding = false;
 
 				//see if the other kids need the same menu items
 				var children = appSettings.OwnerOfFamily.Children;

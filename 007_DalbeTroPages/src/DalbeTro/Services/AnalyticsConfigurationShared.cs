@@ -29,7 +29,9 @@ namespace DalbeTro.Services
             var configuration = new TelemetryConfiguration { InstrumentationKey = appInsightsKey };
             var telemetryClient = new TelemetryClient(configuration);
 
-            var dataDir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            // The app's no_backup folder, beside the files folder (the process's home): deleting the
+            // profile's data removes the whole files folder while this store stays open.
+            var dataDir = Path.Combine(Path.GetDirectoryName(Environment.GetFolderPath(Environment.SpecialFolder.Personal)), "no_backup");
             Directory.CreateDirectory(dataDir);
 
             configuration.TelemetryChannel = new ReflectionEnvelopeTelemetryChannel(null, deviceInfoService, telemetryClient, Path.Combine(dataDir, EnvelopeDbFileName));

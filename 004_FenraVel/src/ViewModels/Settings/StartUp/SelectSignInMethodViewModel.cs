@@ -77,6 +77,10 @@ namespace FenraVel.ViewModels.Settings.StartUp
                 // The start-up checks pick the family and child, or the page that is missing.
                 Messenger.Default.Send(new InitSystemMessage(true));
             }
+            catch (OperationCanceledException)
+            {
+                // The user canceled the provider's sign-in: back to the choice of method, quietly.
+            }
             catch (Exception ex)
             {
                 GlobalServices.Analytics.TrackError(ex, "SignIn", authProviderType.ToString(), isWarning: false);

@@ -329,15 +329,15 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
     }
 
     /// <summary>
-    /// Rejects a share that grants nothing: no child at View, and no ViewAndEdit child with any
-    /// activity permission other than View. After that, a non-blank name is required.
+    /// Rejects a share that grants nothing, as ManageMemberViewModel does: no child with Full access,
+    /// and no Custom-access child with any activity permission set. After that, a non-blank name is required.
     /// </summary>
     private bool HasValidShareSettings()
     {
 
       var childAccessList = FamilyShare.ChildAccessList.ToList();
-      if (childAccessList.All(c => c.AccessLevel != ChildAccessLevelEnum.CustomAccess) &&
-          !childAccessList.Where(c => c.AccessLevel == ChildAccessLevelEnum.FullAccess).Any(c => c.ChildActivityPermissions.Any(a => a.AccessLevel != ActivityAccessLevelEnum.ViewOnly)))
+      if (childAccessList.All(c => c.AccessLevel != ChildAccessLevelEnum.FullAccess) &&
+          !childAccessList.Where(c => c.AccessLevel == ChildAccessLevelEnum.CustomAccess).Any(c => c.ChildActivityPermissions.Any(a => a.AccessLevel != ActivityAccessLevelEnum.Unknown)))
       {
         GlobalServices.NotificationService.DisplayMessage( Resource.Notification_NoChildShared_Message,
           Resource.Notification_NoChildShared_Caption);

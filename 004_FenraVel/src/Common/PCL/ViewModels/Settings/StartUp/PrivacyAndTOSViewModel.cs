@@ -75,8 +75,9 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.StartUp
                 Manufacturer = appInfo.Manufacturer
             };
             await _acceptanceStore.SaveAsync(acceptance);
-            // Listeners find out about acceptance only through this string key, so it must match
-            // on both sides.
+            // The version accepted is kept, so what reads LastPolicyVersionAccepted sees it.
+            _appSettings.LastPolicyVersionAccepted = _lastPolicyVersionAccepted = CurrentPolicyVersion;
+            // Listeners of this string key hear of the acceptance too, so it must match on both sides.
             Messenger.Default.Send("PoliciesAcceptedMessageKey");
         }
 

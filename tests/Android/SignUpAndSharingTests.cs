@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using DalbeTro.Android;
+using FenraVel.Common.PCL.Contracts.Enums.Authentication;
+using FenraVel.Common.Services;
+using FenraVel.ViewModels.Settings.StartUp;
+using Xamarin.Forms;
+using Xunit;
+using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
+
+namespace DalbeTro.Tests.Android
+{
+    /// <summary>A new user's way from the start: sign-up, the end of onboarding, inviting and joining a family.</summary>
+    [Collection(AndroidHostCollection.Name)]
+    public class SignUpAndSharingTests
+    {
+        /// <summary>
+        /// Signs the account up from the welcome page as a person taps through it (Google, the form the
+        /// profile fills, the first child, No to its colours) and returns on the favourites picker.
+        /// </summary>
+        private static MainActivity SignUp(string account, string child, bool freshHome = true)
+        {
+            Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", account);
+            var activity = AndroidHost.StartApp(freshHome);
+            AndroidHost.Settle(activity);
+            Tap(() => App.Locator.StartViewModel.SelectSignInMethodCommand.Execute(null));
+            AndroidHost.Settle(activity);
+            Tap(() => App.Locator.SelectSignInMethodViewModel.AuthenticateUser(AuthProviderTypeEnum.Google));
+            var register = Assert.IsType<RegisterAccountViewModel>(AndroidHost.Settle(activity).BindingContext);
+            Tap(() => register.RegisterAccountCommand.Execute(null));
+            var create = Assert.IsType<CreateChildViewModel>(AndroidHost.Settle(activity).BindingContext);
+            Tap(() => { create.ChildAccount.Name = child; create.AllDoneCommand.Execute(null); });
+            Press(NextDialog(), DialogButtonType.Negative);
+            Assert.IsType<DalbeTro.Pages.Settings.EditFavoritesPage>(AndroidHost.Settle(activity));
+            return activity;
+        }
+
+        private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
+
+        private static void Press(Dialog dialog, DialogButtonType button) => Tap(() => dialog.GetButton((int)button).PerformClick());
+
+        /// <summary>The next dialog the app shows (within ten seconds), or null.</summary>
+        private static AlertDialog NextDialog()
+        {
+            for (var i = 0; i < 50; i++)
+            {
+                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+                if (HostDevice.ShownDialogs.TryDequeue(out var dialog))
+                    return (AlertDialog)dialog;
+                Thread.Sleep(200);
+            }
+            return null;
+        }
+
+        [Fact]
+        public void OnboardingEndsWhenTheFirstActivityIsSaved()
+        {
+            var activity = SignUp("ann.lee@example.com", "Baby");
+            try
+            {
+                // Pick the diaper change as a favourite and save: the first-activity page opens, and a diaper is logged there.
+                var favorites = App.Locator.SelectFavoriteMenuItemsViewModel;
+                var diaper = FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems.Diaper;
+                Tap(() => { favorites.SelectableMenuItems.Single(i => i.MenuItem.MenuItemId == diaper).IsSelected = true; favorites.SaveCommand.Execute(null); });
+                Assert.IsType<DalbeTro.Pages.Settings.StartUp.SelectFirstActivityPage>(AndroidHost.Settle(activity));
+                Tap(() => App.Locator.ExecuteMenuItem.Execute(App.Locator.Main.FavoriteMenuItems.Single(m => m.MenuItemId == diaper)));
+                dynamic vm = AndroidHost.Settle(activity).BindingContext;
+                Tap(() => { vm.AddNewActivity.Type = FenraVel.Models.Enums.DiaperChangeTypeEnum.Wet; ((System.Windows.Input.ICommand)vm.SaveNewActivityCommand).Execute(null); });
+
+                // The app lands on the plain MainPage, not on the favourites picker again.
+                Assert.IsType<MainPage>(AndroidHost.Settle(activity));
+                Assert.False(GlobalSettings.IsOnboarding);
+            }
+            finally
+            {
+                AndroidHost.Stop(activity);
+                Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", null);
+            }
+        }
+    }
+}
