@@ -7,7 +7,9 @@ using Android.Content;
 using Android.OS;
 using DalbeTro.Android;
 using FenraVel.Common.PCL.Contracts.Enums.Authentication;
+using FenraVel.Common.PCL.ViewModels.Settings.Sharing;
 using FenraVel.Common.Services;
+using FenraVel.Resx.Settings.Sharing;
 using FenraVel.ViewModels.Settings.StartUp;
 using Xamarin.Forms;
 using Xunit;
@@ -55,6 +57,67 @@ namespace DalbeTro.Tests.Android
                 Thread.Sleep(200);
             }
             return null;
+        }
+
+        /// <summary>The next start of a signed-up home, on MainPage, with the Sharing page opened from the menu.</summary>
+        private static MainActivity OpenSharing()
+        {
+            AndroidHost.NewProcess();
+            var activity = AndroidHost.StartApp(freshHome: false);
+            Assert.IsType<MainPage>(AndroidHost.Settle(activity));
+            var sharing = App.Locator.GetAllAvailableMenuItems().Single(m => m.GoToPage == GlobalConstants.Pages.Settings.Sharing.ManageSharingPage);
+            Tap(() => App.Locator.ExecuteMenuItem.Execute(sharing));
+            AndroidHost.Settle(activity);
+            return activity;
+        }
+
+        [Fact]
+        public void AnInviteCodeLetsASecondHomeJoinTheFamilyAndSeeItsChild()
+        {
+            // Ann invites Bob with the form's defaults and copies the invite.
+            AndroidHost.Stop(SignUp("ann.lee@example.com", "Baby"));
+            var annHome = Environment.GetEnvironmentVariable("DALBETRO_HOME");
+            var activity = OpenSharing();
+            Tap(() => App.Locator.ManageSharingViewModel.InviteMemberCommand.Execute(null));
+            var invite = Assert.IsType<InviteMemberViewModel>(AndroidHost.Settle(activity).BindingContext);
+            Tap(() => { invite.FamilyShare.Name = "Bob"; invite.InviteMemberCommand.Execute(MemberInviteTypeEnum.CopyLink); });
+            Press(NextDialog(), DialogButtonType.Positive);
+            AndroidHost.Settle(activity);
+            var clipboard = (ClipboardManager)global::Android.App.Application.Context.GetSystemService(Context.ClipboardService);
+            var message = clipboard.PrimaryClip.Text;
+            var code = message.Substring(message.IndexOf(Locale_InviteMember.InviteMember_InviteCodePrefix) + Locale_InviteMember.InviteMember_InviteCodePrefix.Length).Split('\n')[0].Trim();
+            Assert.False(string.IsNullOrEmpty(code));
+            AndroidHost.Stop(activity);
+
+            // Bob, on a second home that shares Ann's cloud, has a child of his own and joins by the code.
+            AndroidHost.UseFreshHome();
+            Directory.CreateSymbolicLink(Path.Combine(Environment.GetEnvironmentVariable("DALBETRO_HOME"), "cloud"), Path.Combine(annHome, "cloud"));
+            AndroidHost.Stop(SignUp("bob.ray@example.com", "Kid", freshHome: false));
+            activity = OpenSharing();
+            try
+            {
+                Tap(() => App.Locator.ManageSharingViewModel.JoinFamilyCommand.Execute(null));
+                var join = Assert.IsType<JoinExistingFamilyViewModel>(AndroidHost.Settle(activity).BindingContext);
+                Tap(() => { join.InviteCode = "WRONG1"; join.JoinFamilyCommand.Execute(null); });
+                var refused = NextDialog();
+                Assert.Equal(Locale_JoinExistingFamily.Notification_AcceptInviteFailed_Caption, refused.Title);
+                Press(refused, DialogButtonType.Positive);
+
+                Tap(() => { join.InviteCode = code; join.JoinFamilyCommand.Execute(null); });
+                var options = Assert.IsType<DupChildJoinOptionsViewModel>(AndroidHost.Settle(activity).BindingContext);
+                // Bob's Kid is Ann's Baby: the second prompt names the shared baby and its sharer.
+                Tap(() => options.ButtonActionCommand.Execute(PromptButtonTypeEnum.SingleFirstYesSame));
+                Assert.Equal("Your own profile of this baby will be marked inactive so you see Baby, shared by Ann, instead.", options.SecondInstructions);
+                Tap(() => options.ButtonActionCommand.Execute(PromptButtonTypeEnum.SingleSecondInactivateChildProfile));
+                Press(NextDialog(), DialogButtonType.Positive);
+                AndroidHost.Settle(activity);
+                Assert.Contains(GlobalSettings.AppSettings.MemberOfFamilies.SelectMany(f => f.Children), c => c.Name == "Baby");
+            }
+            finally
+            {
+                AndroidHost.Stop(activity);
+                Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", null);
+            }
         }
 
         [Fact]
