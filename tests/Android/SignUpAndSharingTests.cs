@@ -59,14 +59,13 @@ namespace DalbeTro.Tests.Android
             return null;
         }
 
-        /// <summary>The next start of a signed-up home, on MainPage, with the Sharing page opened from the menu.</summary>
-        private static MainActivity OpenSharing()
+        /// <summary>The next start of a signed-up home, on MainPage, with a page of the main menu opened as a tap on it does.</summary>
+        private static MainActivity RestartAndOpen(string key)
         {
             AndroidHost.NewProcess();
             var activity = AndroidHost.StartApp(freshHome: false);
             Assert.IsType<MainPage>(AndroidHost.Settle(activity));
-            var sharing = App.Locator.GetAllAvailableMenuItems().Single(m => m.GoToPage == GlobalConstants.Pages.Settings.Sharing.ManageSharingPage);
-            Tap(() => App.Locator.ExecuteMenuItem.Execute(sharing));
+            Tap(() => App.Locator.ExecuteMenuItem.Execute(App.Locator.Main.MainMenu_MenuItems.Single(m => m.GoToPage == key)));
             AndroidHost.Settle(activity);
             return activity;
         }
@@ -77,9 +76,16 @@ namespace DalbeTro.Tests.Android
             // Ann invites Bob with the form's defaults and copies the invite.
             AndroidHost.Stop(SignUp("ann.lee@example.com", "Baby"));
             var annHome = Environment.GetEnvironmentVariable("DALBETRO_HOME");
-            var activity = OpenSharing();
+            var activity = RestartAndOpen(GlobalConstants.Pages.Settings.Sharing.ManageSharingPage);
+            // The next start knows the policy version accepted at sign-up.
+            Assert.Equal(2, GlobalSettings.AppSettings.LastPolicyVersionAccepted);
             Tap(() => App.Locator.ManageSharingViewModel.InviteMemberCommand.Execute(null));
             var invite = Assert.IsType<InviteMemberViewModel>(AndroidHost.Settle(activity).BindingContext);
+            // The form's defaults share the child fully: only the blank name is refused, with its own message.
+            Tap(() => invite.InviteMemberCommand.Execute(MemberInviteTypeEnum.CopyLink));
+            var noName = NextDialog();
+            Assert.Equal(Locale_InviteMember.Notification_NoName_Caption, noName.Title);
+            Press(noName, DialogButtonType.Positive);
             Tap(() => { invite.FamilyShare.Name = "Bob"; invite.InviteMemberCommand.Execute(MemberInviteTypeEnum.CopyLink); });
             Press(NextDialog(), DialogButtonType.Positive);
             AndroidHost.Settle(activity);
@@ -93,7 +99,7 @@ namespace DalbeTro.Tests.Android
             AndroidHost.UseFreshHome();
             Directory.CreateSymbolicLink(Path.Combine(Environment.GetEnvironmentVariable("DALBETRO_HOME"), "cloud"), Path.Combine(annHome, "cloud"));
             AndroidHost.Stop(SignUp("bob.ray@example.com", "Kid", freshHome: false));
-            activity = OpenSharing();
+            activity = RestartAndOpen(GlobalConstants.Pages.Settings.Sharing.ManageSharingPage);
             try
             {
                 Tap(() => App.Locator.ManageSharingViewModel.JoinFamilyCommand.Execute(null));
@@ -112,6 +118,53 @@ namespace DalbeTro.Tests.Android
                 Press(NextDialog(), DialogButtonType.Positive);
                 AndroidHost.Settle(activity);
                 Assert.Contains(GlobalSettings.AppSettings.MemberOfFamilies.SelectMany(f => f.Children), c => c.Name == "Baby");
+            }
+            finally
+            {
+                AndroidHost.Stop(activity);
+                Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", null);
+            }
+        }
+
+        [Fact]
+        public void ACanceledSignInReturnsQuietlyToTheChoiceOfMethod()
+        {
+            Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", null);
+            var activity = AndroidHost.StartApp();
+            try
+            {
+                AndroidHost.Settle(activity);
+                Tap(() => App.Locator.StartViewModel.SelectSignInMethodCommand.Execute(null));
+                var choice = AndroidHost.Settle(activity);
+                foreach (var provider in new[] { AuthProviderTypeEnum.Facebook, AuthProviderTypeEnum.Google })
+                {
+                    Tap(() => App.Locator.SelectSignInMethodViewModel.AuthenticateUser(provider));
+                    Assert.Same(choice, AndroidHost.Settle(activity));
+                    Assert.Null(NextDialog());
+                }
+            }
+            finally
+            {
+                AndroidHost.Stop(activity);
+            }
+        }
+
+        [Fact]
+        public void DeletingTheProfileEndsOnItsCompletionPageWithTheAppRunning()
+        {
+            AndroidHost.Stop(SignUp("ann.lee@example.com", "Baby"));
+            var activity = RestartAndOpen(GlobalConstants.Pages.Settings.Main.MainSettingsPage);
+            try
+            {
+                var vm = (FenraVel.ViewModels.Settings.Main.MainSettingsViewModel)AndroidHost.Settle(activity).BindingContext;
+                Tap(() => vm.DeleteProfileCommand.Execute(null));
+                Assert.IsType<DalbeTro.Pages.Settings.Main.Parts.DeleteProfilePage>(AndroidHost.Settle(activity));
+                Tap(() => vm.DeleteProfileCommand.Execute("True"));
+                Press(NextDialog(), DialogButtonType.Positive);
+
+                Assert.IsType<DalbeTro.Pages.Settings.Main.Parts.DeleteProfileAndDataCompletePage>(AndroidHost.Settle(activity));
+                // Telemetry still records, as the app goes on after the deletion.
+                GlobalServices.Analytics.TrackError(new Exception("after deletion"), "Profile", "Deleted");
             }
             finally
             {
