@@ -15,7 +15,8 @@ namespace FenraVel.Models.Controls
         private bool _overwriteCanDelete;
 
         /// <summary>
-        /// When the sleep ended; set when the timer stops, or by the user.
+        /// When the sleep ended; set when the timer stops, or by the user. It is the end of the sleep
+        /// being timed.
         /// </summary>
         [DataMember]
         public DateTime EndTime
@@ -25,6 +26,8 @@ namespace FenraVel.Models.Controls
             {
                 if (_endTime == value) return;
                 _endTime = value;
+                if (SleepActivity != null)
+                    SleepActivity.EndedAt = value;
                 RaisePropertyChanged(nameof(EndTime));
             }
         }

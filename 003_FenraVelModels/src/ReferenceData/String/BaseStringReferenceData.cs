@@ -20,5 +20,13 @@ namespace FenraVel.Models.ReferenceData.String
                 RaisePropertyChanged(nameof(Name));
             }
         }
+
+        /// <summary>
+        /// The pick-list pages show and return an item as its text: its name.
+        /// </summary>
+        public override string ToString()
+        {
+            return Name;
+        }
     }
 }

@@ -7,8 +7,9 @@ using Xamarin.Forms;
 namespace DalbeTro.Pages.DailyActivities.InputPanels.PanelParts
 {
     /// <summary>
-    /// The times the baby woke during a sleep: one row per interruption (asleep again at / awake
-    /// at). Add starts a new interruption now; Edit shows a delete button on each row.
+    /// The times the baby woke during a sleep: one row per interruption, its begin and end each a
+    /// time picker bound to it. Add starts a new interruption now; Edit shows a delete button on
+    /// each row.
     /// </summary>
     public class SleepInterruptionPanel : StackLayout
     {
@@ -45,10 +46,10 @@ namespace DalbeTro.Pages.DailyActivities.InputPanels.PanelParts
 
         private object CreateRow()
         {
-            var began = new cLabel();
-            began.SetBinding(Label.TextProperty, new Binding("Began", stringFormat: "{0:t}"));
-            var ended = new cLabel();
-            ended.SetBinding(Label.TextProperty, new Binding("Ended", stringFormat: "{0:t}"));
+            var began = new cTimePicker(true);
+            began.SetBinding(cTimePicker.BP_DateTimeProperty, "Began");
+            var ended = new cTimePicker(true);
+            ended.SetBinding(cTimePicker.BP_DateTimeProperty, "Ended");
             var delete = new cButton { Text = "X" };
             delete.SetBinding(IsVisibleProperty, new Binding(nameof(IsEditing), source: this));
             delete.Clicked += (sender, e) => BP_Interruptions?.Remove((SleepingInterruption)((BindableObject)sender).BindingContext);

@@ -6,8 +6,9 @@ using Xamarin.Forms;
 namespace DalbeTro.Pages.DailyActivities.InputPanels.PanelParts
 {
     /// <summary>
-    /// Starts and pauses an activity's timer: a tap runs a stopped or paused timer and pauses a
-    /// running one.
+    /// Starts and stops an activity's timer: a tap runs a stopped or paused timer and stops a
+    /// running one (the view models' pause, which keeps the time counted); the page's own pause
+    /// when it goes out of sight is Paused.
     /// </summary>
     public class TimerButton : ContentView
     {
@@ -22,7 +23,7 @@ namespace DalbeTro.Pages.DailyActivities.InputPanels.PanelParts
             {
                 if (BP_Timer == null)
                     return;
-                BP_Timer.StateEnum = BP_Timer.IsRunning ? TimerStateEnum.Paused : TimerStateEnum.Running;
+                BP_Timer.StateEnum = BP_Timer.IsRunning ? TimerStateEnum.Stopped : TimerStateEnum.Running;
             };
             Content = _button;
             RefreshText();

@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using DalbeTro.Android;
+using DalbeTro.Common.CustomControls;
+using DalbeTro.Common.CustomControls.Base;
+using DalbeTro.Common.CustomControls.ReferenceData;
+using DalbeTro.Pages.Base;
+using DalbeTro.Pages.DailyActivities.InputPanels.PanelParts;
+using DalbeTro.Tests.Android;
+using FenraVel.Common.Services;
+using FenraVel.Models.DailyActivity;
+using FenraVel.Models.Enums;
+using FenraVel.ViewModels;
+using FenraVel.ViewModels.Base.Interfaces;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DalbeTro.Tests.Pages
+{
+    /// <summary>
+    /// The activity pages' input panels used through their own buttons, from the start (the demo flow),
+    /// as a person logs a pumping, a sleep, a breast feeding, a bottle and a crying.
+    /// </summary>
+    [Collection(AndroidHostCollection.Name)]
+    public class LoggingPanelsTests
+    {
+        [Fact]
+        public async Task APumpingTimedLeftThenRightWithDepositSavesItsLengthsAndAmountsAndAddsItsMilkToTheBank()
+        {
+            var activity = DemoApp.Start();
+            try
+            {
+                var (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.PumpingPage);
+                var types = Find<ButtonGroup<PumpingTypeEnum>>(panel).Single();
+                var timer = Find<TimerButton>(panel).Single();
+
+                Tap(Find<Button>(types).Single(b => b.StyleId == "LeftButton"));
+                Tap(timer, 2);
+                Tap(Find<Button>(types).Single(b => b.StyleId == "RightButton"));
+                Tap(timer, 1);
+                var amounts = Find<cEntry>(panel).Where(e => e.Keyboard == Keyboard.Numeric).ToList();
+                Looper.MainLooper.Invoke(() => { amounts[0].Text = "2"; amounts[1].Text = "3"; });
+                Looper.MainLooper.Invoke(() => Find<cCheckBox>(panel).Single().IsChecked = true);
+
+                var saved = (Pumping)Save(vm, "pumped");
+                Assert.InRange(saved.LeftSessionLengthInSeconds, 2, 3);
+                Assert.InRange(saved.RightSessionLengthInSeconds, 1, 2);
+                Assert.Equal((2m, 3m), (saved.LeftAmount, saved.RightAmount));
+
+                // Saving opens the deposit of the pumped milk; its own save puts it in the bank.
+                dynamic deposit = AndroidHost.Settle(activity).BindingContext;
+                Assert.Equal(5m, (decimal)deposit.InventoryItem.DepositAmount);
+                while (HostDevice.ShownDialogs.TryDequeue(out _)) { }
+                Run((ICommand)deposit.SaveInventoryItemCommand);
+                Press(NextDialog(), DialogButtonType.Positive);
+                var bank = ViewModelLocator.GetMilkBankStateManager(GlobalSettings.AppSettings.SelectedFamily.FamilyId);
+                Assert.True(WaitFor(() => saved.MilkBankInventoryItemId.HasValue), "the pumping was not deposited");
+                await bank.RefreshStateFromStores();
+                Assert.Equal(5m, bank.GetInventoryItem(saved.MilkBankInventoryItemId.Value).DepositAmount);
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
+        }
+
+        [Fact]
+        public void ASleepTimedWithThePanelsButtonSavesItsRealStartAndEnd()
+        {
+            var activity = DemoApp.Start();
+            try
+            {
+                var (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.SleepingPage);
+                var started = DateTime.Now;
+                Tap(Find<TimerButton>(panel).Single(), 3);
+                var ended = DateTime.Now;
+
+                var saved = (Sleeping)Save(vm, "slept");
+                Assert.InRange(saved.OccurredDate, started.AddSeconds(-1), started.AddSeconds(1));
+                Assert.InRange(saved.EndedAt, ended.AddSeconds(-1), ended.AddSeconds(1));
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
+        }
+
+        [Fact]
+        public void AWakeUpGivenItsEndOnItsRowSavesWithTheSleep()
+        {
+            var activity = DemoApp.Start();
+            try
+            {
+                var (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.SleepingPage);
+                var timer = Find<TimerButton>(panel).Single();
+                Tap(timer);
+                Thread.Sleep(1000);
+                var interruptions = Find<SleepInterruptionPanel>(panel).Single();
+                Run(interruptions.AddCommand); // as the Add Interruption button runs it
+                var began = ((Sleeping)vm.AddNewActivity).Interruptions.Single().Began.Value;
+                // The row's end picker, set as the person picks a time.
+                var end = Find<TimePicker>(interruptions).ElementAt(1);
+                Looper.MainLooper.Invoke(() => end.Time = began.TimeOfDay + TimeSpan.FromSeconds(1));
+                Thread.Sleep(2000);
+                Tap(timer);
+
+                var saved = (Sleeping)Save(vm, "woke");
+                var interruption = saved.Interruptions.Single();
+                Assert.Equal(began.AddSeconds(1), interruption.Ended);
+                Assert.Equal(1, saved.TotalInterruptionsInSeconds);
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
+        }
+
+        [Fact]
+        public void BreastFeedingLeftThenPauseThenRightTimesEachSideAndIntervalByWhatItRan()
+        {
+            var activity = DemoApp.Start();
+            try
+            {
+                foreach (var intervals in new[] { false, true })
+                {
+                    GlobalSettings.AppSettings.IsBreastFeedingIntervalEnabled = intervals;
+                    var (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.BreastFeedingPage);
+                    var timers = Find<TimerButton>(panel).ToList();
+                    Tap(timers[0], 3);
+                    Tap(timers[1]);
+                    Assert.True(timers[1].BP_Timer.CurrentSessionLength < TimeSpan.FromSeconds(1), "the right side starts with the left side's time");
+                    Thread.Sleep(2000);
+                    Tap(timers[1]);
+
+                    var saved = (BreastFeeding)Save(vm, "fed " + intervals);
+                    Assert.InRange(saved.LeftBreastSessionLengthInSeconds, 3, 4);
+                    Assert.InRange(saved.RightBreastSessionLengthInSeconds, 2, 3);
+                    if (intervals)
+                    {
+                        Assert.InRange((saved.Intervals.Single(i => i.BreastSide == BreastEnum.Left).Stopped.Value - saved.Intervals.Single(i => i.BreastSide == BreastEnum.Left).Started).TotalSeconds, 2.9, 4);
+                        Assert.InRange((saved.Intervals.Single(i => i.BreastSide == BreastEnum.Right).Stopped.Value - saved.Intervals.Single(i => i.BreastSide == BreastEnum.Right).Started).TotalSeconds, 1.9, 3);
+                    }
+                }
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
+        }
+
+        [Fact]
+        public void ABottlesPickedContentAndACryingReasonSaveAsTheItemsName()
+        {
+            var activity = DemoApp.Start();
+            try
+            {
+                var (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.BottleFeedingPage);
+                Assert.True(WaitFor(() => Find<StringReferenceDataPicker>(panel).Any(p => !p.IsMultiSelect)), "the bottle has no content row");
+                var content = ((BottleFeeding)vm.AddNewActivity).ContentItems.First();
+                Looper.MainLooper.Invoke(() => content.Amount = 4m);
+                Pick(activity, Find<StringReferenceDataPicker>(panel).First(p => !p.IsMultiSelect), "Donor milk");
+                Assert.Equal("Donor milk", content.Contents);
+                Assert.Equal("Donor milk", ((BottleFeeding)Save(vm, "bottle")).ContentItems.First().Contents);
+
+                (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.CryingPage);
+                Pick(activity, Find<StringReferenceDataPicker>(panel).First(), "Overtired");
+                Assert.Equal(new[] { "Overtired" }, ((Crying)Save(vm, "cried")).PotentialReasons);
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
+        }
+
+        /// <summary>
+        /// Taps the picker, adds an item of that name on the pick-list page (its add button and the
+        /// add page's save), then picks it as a tap on its row does (and, on the many-items page, its
+        /// done button).
+        /// </summary>
+        private static void Pick(MainActivity activity, StringReferenceDataPicker picker, string name)
+        {
+            Run(picker.SelectItemCommand);
+            var page = (StringReferenceDataPickerPageBase)AndroidHost.Settle(activity);
+            Run(page.AddItemCommand);
+            var add = AndroidHost.Settle(activity);
+            Looper.MainLooper.Invoke(() => Find<Entry>(add).Single().Text = name);
+            Run((ICommand)((dynamic)add.BindingContext).SaveItemCommand);
+            Assert.Same(page, AndroidHost.Settle(activity));
+            var item = page.AvailableItems.Single(i => i.Item.Name == name);
+            Looper.MainLooper.Invoke(() => Find<ListView>(page).Single().SelectedItem = item);
+            if (page is MultipleStringReferenceDataPickerPage many)
+                Run(many.SelectManyCommand);
+            Assert.IsAssignableFrom<ActivityMaintenancePage>(AndroidHost.Settle(activity));
+        }
+
+        private static (dynamic vm, View panel) OpenPanel(MainActivity activity, string key)
+        {
+            var page = (ActivityMaintenancePage)DemoApp.OpenMenuItem(activity, key);
+            return (page.BindingContext, page.ActivityPanelContent);
+        }
+
+        /// <summary>Saves the new entry as the add tab's save button does and returns it as stored.</summary>
+        private static object Save(dynamic vm, string comment)
+        {
+            var count = Count(vm);
+            vm.AddNewActivity.Comment = comment;
+            Run((ICommand)vm.SaveNewActivityCommand);
+            Assert.True(WaitFor(() => Count(vm) == count + 1), comment + " was not saved");
+            Assert.True(WaitFor(() => ((IEnumerable<dynamic>)vm.History).Any(h => (string)h.Activity.Comment == comment)), comment + " is not in the history");
+            return ((IEnumerable<dynamic>)vm.History).First(h => (string)h.Activity.Comment == comment).Activity;
+        }
+
+        private static int Count(IActivityViewModel vm) => Task.Run(() => vm.GetActivityCount()).Result;
+
+        private static IEnumerable<T> Find<T>(Element root) where T : Element
+        {
+            foreach (var child in ((IElementController)root).LogicalChildren)
+            {
+                if (child is T found)
+                    yield return found;
+                foreach (var inner in Find<T>(child))
+                    yield return inner;
+            }
+        }
+
+        /// <summary>Taps the timer's button, then (when given) lets it run that many seconds and taps it again.</summary>
+        private static void Tap(TimerButton timer, int seconds = 0)
+        {
+            Tap((Button)timer.Content);
+            if (seconds == 0)
+                return;
+            Thread.Sleep(seconds * 1000);
+            Tap((Button)timer.Content);
+        }
+
+        private static void Tap(Button button)
+        {
+            Looper.MainLooper.Invoke(() => button.SendClicked());
+            Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+        }
+
+        private static void Run(ICommand command) => Device.InvokeOnMainThreadAsync(() => command.Execute(null)).Wait();
+
+        private static Dialog NextDialog()
+        {
+            for (var i = 0; i < 100; i++)
+            {
+                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+                if (HostDevice.ShownDialogs.TryDequeue(out var dialog))
+                    return dialog;
+                Thread.Sleep(100);
+            }
+            return null;
+        }
+
+        private static void Press(Dialog dialog, DialogButtonType button)
+        {
+            Looper.MainLooper.Invoke(() => dialog.GetButton((int)button).PerformClick());
+            Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+        }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 100; i++)
+            {
+                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+                if (condition())
+                    return true;
+                Thread.Sleep(100);
+            }
+            return false;
+        }
+    }
+}
