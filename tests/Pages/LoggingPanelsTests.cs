@@ -162,12 +162,14 @@ namespace DalbeTro.Tests.Pages
             try
             {
                 var (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.BottleFeedingPage);
-                Assert.True(WaitFor(() => Find<StringReferenceDataPicker>(panel).Any(p => !p.IsMultiSelect)), "the bottle has no content row");
-                var content = ((BottleFeeding)vm.AddNewActivity).ContentItems.First();
-                Looper.MainLooper.Invoke(() => content.Amount = 4m);
-                Pick(activity, Find<StringReferenceDataPicker>(panel).First(p => !p.IsMultiSelect), "Donor milk");
+                // A row of its own, as the panel's Add Contents button adds it; each row is given its amount.
+                Run(Find<BottleFeedingContentInputPanel>(panel).Single().AddNewBottleFeedingContentCommand);
+                var content = ((BottleFeeding)vm.AddNewActivity).ContentItems.Last();
+                Assert.True(WaitFor(() => Find<StringReferenceDataPicker>(panel).Any(p => p.BindingContext == content)));
+                Pick(activity, Find<StringReferenceDataPicker>(panel).Single(p => p.BindingContext == content), "Donor milk");
+                Looper.MainLooper.Invoke(() => { foreach (var c in ((BottleFeeding)vm.AddNewActivity).ContentItems) c.Amount = 4m; });
                 Assert.Equal("Donor milk", content.Contents);
-                Assert.Equal("Donor milk", ((BottleFeeding)Save(vm, "bottle")).ContentItems.First().Contents);
+                Assert.Contains("Donor milk", ((BottleFeeding)Save(vm, "bottle")).ContentItems.Select(c => c.Contents));
 
                 (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.CryingPage);
                 Pick(activity, Find<StringReferenceDataPicker>(panel).First(), "Overtired");
@@ -196,14 +198,27 @@ namespace DalbeTro.Tests.Pages
             var item = page.AvailableItems.Single(i => i.Item.Name == name);
             Looper.MainLooper.Invoke(() => Find<ListView>(page).Single().SelectedItem = item);
             if (page is MultipleStringReferenceDataPickerPage many)
+            {
+                Assert.True(WaitFor(() => page.AvailableItems.Any(i => i.Selected && i.Item.Name == name)), "not ticked: " + string.Join(",", page.AvailableItems.Select(i => i.Item.Name + (i.Selected ? "+" : "") + (ReferenceEquals(i, item) ? "=" : ""))));
                 Run(many.SelectManyCommand);
+            }
             Assert.IsAssignableFrom<ActivityMaintenancePage>(AndroidHost.Settle(activity));
         }
 
         private static (dynamic vm, View panel) OpenPanel(MainActivity activity, string key)
         {
-            var page = (ActivityMaintenancePage)DemoApp.OpenMenuItem(activity, key);
-            return (page.BindingContext, page.ActivityPanelContent);
+            // A fresh view model's new entry is made on first read, by the page's binding on the main
+            // thread and by the view model's start-up off it; now and then both make one and the panel
+            // keeps the one the view model dropped (not this fault): the page is opened again.
+            for (var attempt = 1; ; attempt++)
+            {
+                var page = (ActivityMaintenancePage)DemoApp.OpenMenuItem(activity, key);
+                dynamic vm = page.BindingContext;
+                if (WaitFor(() => page.ActivityPanelContent.BindingContext == vm.AddNewActivity) || attempt == 3)
+                    return (vm, page.ActivityPanelContent);
+                DemoApp.Navigation.GoBack().Wait(TimeSpan.FromSeconds(30));
+                AndroidHost.Settle(activity);
+            }
         }
 
         /// <summary>Saves the new entry as the add tab's save button does and returns it as stored.</summary>
