@@ -611,6 +611,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             {
                 Reminder.EventId = eventToSave.Id;
                 await _reminderStore.SaveAsync(Reminder);
+                Messenger.Default.Send(new ReminderChangedMessage(Reminder));
             }
 
             Messenger.Default.Send(new EventChangedMessage(eventToSave));
@@ -718,14 +719,18 @@ namespace FenraVel.Common.PCL.ViewModels.Events
         #region Helper Methods
 
         /// <summary>
-        /// The edit works on a copy, so the source event stays unchanged until Save stores the
-        /// copy.
+        /// The edit works on copies of the event and its reminder, so the sources stay unchanged
+        /// until Save stores the copies.
         /// </summary>
-        public void PrepForEdit(Event sourceEvent)
+        public void PrepForEdit(Event sourceEvent, Reminder sourceReminder)
         {
             var eventCopy = new Event();
             eventCopy.CopyFrom(sourceEvent);
             Event = eventCopy;
+
+            var reminderCopy = new Reminder();
+            reminderCopy.CopyFrom(sourceReminder);
+            Reminder = reminderCopy;
 
             ExtendedActivitySettings.PrepFromEvent(sourceEvent);
 

@@ -245,12 +245,16 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 			Event = eventToUse;
 
 			// With no stored reminder, an inactive placeholder tied to the event is shown, so the
-			// reminder editor always receives a non-null reminder.
-			Reminder = reminder ?? new Reminder
+			// reminder editor always receives a non-null reminder. It starts from a new event's
+			// reminder defaults (intervals, active days and times), so switching it on later sets
+			// its alarms.
+			if (reminder == null)
 			{
-				EventId = eventToUse.Id,
-				IsActive = false
-			};
+				reminder = AddEditEventViewModel.CreateDefaultReminder();
+				reminder.EventId = eventToUse.Id;
+				reminder.IsActive = false;
+			}
+			Reminder = reminder;
 
 			var menuItem = _appDependencyHelper.GetMenuItemForValidMenuItem(eventToUse.MenuItem);
 
@@ -334,7 +338,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
 			_currentlyNavigating = true;
 			// init the new and edit data model
 			_locator.AddEditEventViewModel = null;
-			_locator.AddEditEventViewModel.PrepForEdit(Event);
+			_locator.AddEditEventViewModel.PrepForEdit(Event, Reminder);
 			// navigate
 			await _navigationService.NavigateToAsync(GlobalConstants.Pages.Events.AddEditEventPage).ConfigureAwait(false);
 			// If navigation throws, this is never reached and both edit commands stay blocked.
