@@ -157,6 +157,11 @@ namespace DalbeTro.Tests.Pages
                     var child = Assert.IsType<CreateChildViewModel>(AndroidHost.Settle(activity).BindingContext);
                     Tap(() => { child.ChildAccount.Name = "Baby"; child.AllDoneCommand.Execute(null); });
                     Answer(DialogButtonType.Negative);
+                    // The next start finds the profile and lands on MainPage.
+                    AndroidHost.Settle(activity);
+                    AndroidHost.Stop(activity);
+                    AndroidHost.NewProcess();
+                    activity = AndroidHost.StartApp(freshHome: false);
                 }
                 else
                 {
@@ -164,7 +169,7 @@ namespace DalbeTro.Tests.Pages
                     Answer(DialogButtonType.Positive);
                     while (HostDevice.ShownDialogs.TryDequeue(out _)) { }
                 }
-                AndroidHost.Settle(activity);
+                Assert.IsType<MainPage>(AndroidHost.Settle(activity));
                 return activity;
             }
             finally
