@@ -147,6 +147,8 @@ namespace DalbeTro.Tests.Pages
             {
                 var activity = AndroidHost.StartApp(freshHome: newAccount);
                 AndroidHost.Settle(activity);
+                // Dialogs an earlier run left on the host are not this phone's.
+                while (HostDevice.ShownDialogs.TryDequeue(out _)) { }
                 Tap(() => App.Locator.StartViewModel.SelectSignInMethodCommand.Execute(null));
                 AndroidHost.Settle(activity);
                 Tap(() => App.Locator.SelectSignInMethodViewModel.AuthenticateUser(AuthProviderTypeEnum.Google));
