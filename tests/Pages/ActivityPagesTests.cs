@@ -80,7 +80,7 @@ namespace DalbeTro.Tests.Pages
     public class ActivityPagesTests
     {
         /// <summary>What each activity needs before it saves (its required fields).</summary>
-        private static readonly Dictionary<string, Action<dynamic>> ActivityKeys = new Dictionary<string, Action<dynamic>>
+        internal static readonly Dictionary<string, Action<dynamic>> ActivityKeys = new Dictionary<string, Action<dynamic>>
         {
             { GlobalConstants.Pages.DailyActivity.BreastFeedingPage, a => a.LeftBreastSessionLengthInSeconds = 300 },
             { GlobalConstants.Pages.DailyActivity.BottleFeedingPage, a => { if (a.ContentItems.Count == 0) a.ContentItems.Add(new BottleFeedingContent()); foreach (var c in a.ContentItems) { c.Amount = 4m; c.Contents = "Formula"; } } },

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -86,6 +87,106 @@ namespace DalbeTro.Tests.Pages
         {
             Device.BeginInvokeOnMainThread(() => GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new FenraVel.Common.PCL.Common.Messages.SelectFamilyForFamilyIAPMessage(AppPurchaseLevelEnum.ProFamily)));
             return AndroidHost.Settle(activity);
+        }
+
+        [Fact]
+        public void EveryListTemplateOfEveryPageBuildsARowForItsItems()
+        {
+            var activity = DemoApp.Start();
+            var failures = new List<string>();
+            try
+            {
+                // Every item picked in the favourites picker the demo opens, and saved: the demo logs its
+                // days of entries, an event and milk bank deposits; then an entry of each other kind.
+                var favorites = App.Locator.SelectFavoriteMenuItemsViewModel;
+                Device.InvokeOnMainThreadAsync(async () =>
+                {
+                    foreach (var item in favorites.SelectableMenuItems)
+                        item.IsSelected = true;
+                    favorites.RefreshSortingItems();
+                    await favorites.Save();
+                }).Wait();
+                Assert.IsType<MainPage>(AndroidHost.Settle(activity));
+                var entries = new Dictionary<string, Action<dynamic>>(ActivityPagesTests.ActivityKeys)
+                {
+                    { GlobalConstants.Pages.BabyCare.BathTimePage, a => a.BathType = FenraVel.Models.Enums.BabyCare.BathTimeTypeEnum.HeadAndBody },
+                    { GlobalConstants.Pages.BabyCare.MassagePage, a => a.IsMassageTypeLegs = true },
+                    { GlobalConstants.Pages.BabyCare.NailClippingPage, a => a.IsClippingTypeHands = true },
+                };
+                foreach (var entry in entries)
+                {
+                    dynamic vm = DemoApp.OpenMenuItem(activity, entry.Key).BindingContext;
+                    entry.Value(vm.AddNewActivity);
+                    Device.InvokeOnMainThreadAsync(() => ((System.Windows.Input.ICommand)vm.SaveNewActivityCommand).Execute(null)).Wait();
+                    AndroidHost.Settle(activity);
+                }
+
+                foreach (var key in PageKeys(typeof(GlobalConstants.Pages)).Distinct())
+                {
+                    var page = key == GlobalConstants.Pages.ProFamilyAssignmentPage ? OpenFamilyAssignment(activity) : DemoApp.Open(activity, key);
+                    // A tabbed page builds a tab's content when the tab is first shown, as a tap on it does.
+                    if (page is MultiPage<Page> tabbed)
+                        foreach (var tab in tabbed.Children.ToList())
+                            Device.InvokeOnMainThreadAsync(() => tabbed.CurrentPage = tab).Wait();
+                    // The lists load in the background.
+                    var rows = new List<string>();
+                    for (var i = 0; i < 5 && (i == 0 || rows.Any(r => r.EndsWith("no items"))); i++)
+                    {
+                        Thread.Sleep(i * 300);
+                        Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(10));
+                        rows = Device.InvokeOnMainThreadAsync(() => BuildRows(page)).Result;
+                    }
+                    failures.AddRange(rows.Select(f => key + ": " + f));
+                }
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
+            Assert.True(failures.Count == 0, string.Join(Environment.NewLine, failures));
+        }
+
+        private static IEnumerable<Element> Tree(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.ToList().SelectMany(Tree));
+
+        /// <summary>A row of each list's template for each kind of item it holds, as the list makes its cells.</summary>
+        private static List<string> BuildRows(Page page)
+        {
+            var failures = new List<string>();
+            foreach (var list in Tree(page).ToList())
+            {
+                var template = BindableLayout.GetItemTemplateSelector(list) ?? BindableLayout.GetItemTemplate(list)
+                    ?? list.GetType().GetProperty("ItemTemplate")?.GetValue(list) as DataTemplate;
+                if (template == null)
+                    continue;
+                var items = (BindableLayout.GetItemsSource(list) ?? list.GetType().GetProperty("ItemsSource")?.GetValue(list) as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
+                var rows = items.Select(item => (template, item)).ToList();
+                if (list is ListView listView && listView.IsGroupingEnabled)
+                    rows = items.SelectMany(group => ((IEnumerable)group).Cast<object>().Select(item => (template, item))
+                        .Prepend((listView.GroupHeaderTemplate, group))).Where(r => r.Item1 != null).ToList();
+                var name = list.GetType().Name + " " + list.StyleId + " in " + list.Parent?.GetType().Name + "/" + list.Parent?.Parent?.GetType().Name;
+                if (rows.Count == 0)
+                {
+                    failures.Add(name + ": no items");
+                    rows.Add((template, null));
+                }
+                foreach (var (rowTemplate, item) in rows.GroupBy(r => (r.Item1, r.item?.GetType())).Select(g => g.First()))
+                {
+                    try
+                    {
+                        var content = (rowTemplate is DataTemplateSelector selector ? item == null ? null : selector.SelectTemplate(item, list) : rowTemplate)?.CreateContent();
+                        if (content is Element row)
+                            row.Parent = list;
+                        if (content is BindableObject bindable && item != null)
+                            bindable.BindingContext = item;
+                    }
+                    catch (Exception ex)
+                    {
+                        failures.Add(name + " row of " + item?.GetType().Name + ": " + ex.GetType().Name + ": " + ex.Message);
+                    }
+                }
+            }
+            return failures;
         }
     }
 }

@@ -228,7 +228,9 @@ namespace DalbeTro
             Resources.Add("BreastFeedingEnumToStringConverter", new BreastFeedingEnumToStringConverter());
             Resources.Add("BreastFeedingToStartAndEndStringConverter", new BreastFeedingToStartAndEndStringConverter());
             Resources.Add("CryingIntensityEnumToIconStringConverter", new CryingIntensityEnumToIconStringConverter());
+            Resources.Add("DaysOfWeekToStringConverter", new DaysOfWeekToStringConverter());
             Resources.Add("DiaperChangeTypeEnumToStringConverter", new DiaperChangeTypeEnumToStringConverter());
+            Resources.Add("EventTypeToStringConverter", new EventTypeToStringConverter());
             Resources.Add("ListToCommaSeperatedStringConverter", new ListToCommaSeperatedStringConverter());
             Resources.Add("MassageTypeToStringConverter", new MassageTypeToStringConverter());
             Resources.Add("NailClippingMethodToStringConverter", new NailClippingMethodToStringConverter());
@@ -237,6 +239,11 @@ namespace DalbeTro
             Resources.Add("SleepInterruptionsToReasonsStringConverter", new SleepInterruptionsToReasonsStringConverter());
             Resources.Add("SleepTypeEnumToStringConverter", new SleepTypeEnumToStringConverter());
             Resources.Add("SleepingToStartAndEndStringConverter", new SleepingToStartAndEndStringConverter());
+            Resources.Add("SolidFoodAmountAndTypesToString", new SolidFoodAmountAndTypesToString());
+            Resources.Add("StringCompareToBoolConverter", new StringCompareToBoolConverter());
+            Resources.Add("TimeRangesToStringConverter", new TimeRangesToStringConverter());
+            Resources.Add("TimeSpanToTimeOfDayStringConverter", new TimeSpanToTimeOfDayStringConverter());
+            Resources.Add("ValidMenuItemsEnumToStringForEventConverter", new ValidMenuItemsEnumToStringForEventConverter());
         }
 
         /// <summary>

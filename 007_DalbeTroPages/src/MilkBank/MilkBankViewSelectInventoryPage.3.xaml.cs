@@ -93,7 +93,7 @@ namespace DalbeTro.Pages.MilkBank
             {
                 Conditions =
                 {
-                    new BindingCondition { Binding = new Binding("IsChecked", source: FindByName("ShowNotesCheckbox")), Value = "True" },
+                    new BindingCondition { Binding = new Binding("IsChecked", source: ShowNotesCheckbox), Value = "True" },
                     new BindingCondition { Binding = new Binding("Item.Notes", converter: stringEmptyToBoolConverter), Value = "True" }
                 },
                 Setters = { new Setter { Property = VisualElement.IsVisibleProperty, Value = true } }

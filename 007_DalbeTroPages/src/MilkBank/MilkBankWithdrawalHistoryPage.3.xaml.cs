@@ -167,7 +167,7 @@ namespace DalbeTro.Pages.MilkBank
 				var notesTrigger = new MultiTrigger(typeof(LabeledContent));
 				notesTrigger.Conditions.Add(new BindingCondition
 				{
-					Binding = new Binding("IsChecked", source: root.FindByName("ShowNotesCheckbox")),
+					Binding = new Binding("IsChecked", source: root.ShowNotesCheckbox),
 					Value = "True"
 				});
 				notesTrigger.Conditions.Add(new BindingCondition

@@ -1,0 +1,23 @@
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace DalbeTro.Common.Resources.Converters
+{
+    /// <summary>
+    /// Shows a time of day (a TimeSpan since midnight) in the culture's short time, for example
+    /// "14:30"; a value that is not a TimeSpan shows nothing.
+    /// </summary>
+    public class TimeSpanToTimeOfDayStringConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value is TimeSpan timeOfDay ? $"{DateTime.Today.Add(timeOfDay):t}" : string.Empty;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
