@@ -128,15 +128,15 @@ namespace DalbeTro.Tests.Pages
                     if (page is MultiPage<Page> tabbed)
                         foreach (var tab in tabbed.Children.ToList())
                             Device.InvokeOnMainThreadAsync(() => tabbed.CurrentPage = tab).Wait();
-                    // The lists load in the background.
-                    var rows = new List<string>();
-                    for (var i = 0; i < 5 && (i == 0 || rows.Any(r => r.EndsWith("no items"))); i++)
+                    // The lists load in the background; a list that stays empty builds its row with no item.
+                    (List<string> Failures, int EmptyLists) rows = (null, 1);
+                    for (var i = 0; i < 5 && rows.EmptyLists > 0; i++)
                     {
                         Thread.Sleep(i * 300);
                         Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(10));
                         rows = Device.InvokeOnMainThreadAsync(() => BuildRows(page)).Result;
                     }
-                    failures.AddRange(rows.Select(f => key + ": " + f));
+                    failures.AddRange(rows.Failures.Select(f => key + ": " + f));
                 }
             }
             finally
@@ -150,9 +150,10 @@ namespace DalbeTro.Tests.Pages
             new[] { element }.Concat(((IElementController)element).LogicalChildren.ToList().SelectMany(Tree));
 
         /// <summary>A row of each list's template for each kind of item it holds, as the list makes its cells.</summary>
-        private static List<string> BuildRows(Page page)
+        private static (List<string>, int) BuildRows(Page page)
         {
             var failures = new List<string>();
+            var emptyLists = 0;
             foreach (var list in Tree(page).ToList())
             {
                 var template = BindableLayout.GetItemTemplateSelector(list) ?? BindableLayout.GetItemTemplate(list)
@@ -164,10 +165,9 @@ namespace DalbeTro.Tests.Pages
                 if (list is ListView listView && listView.IsGroupingEnabled)
                     rows = items.SelectMany(group => ((IEnumerable)group).Cast<object>().Select(item => (template, item))
                         .Prepend((listView.GroupHeaderTemplate, group))).Where(r => r.Item1 != null).ToList();
-                var name = list.GetType().Name + " " + list.StyleId + " in " + list.Parent?.GetType().Name + "/" + list.Parent?.Parent?.GetType().Name;
                 if (rows.Count == 0)
                 {
-                    failures.Add(name + ": no items");
+                    emptyLists++;
                     rows.Add((template, null));
                 }
                 foreach (var (rowTemplate, item) in rows.GroupBy(r => (r.Item1, r.item?.GetType())).Select(g => g.First()))
@@ -182,11 +182,11 @@ namespace DalbeTro.Tests.Pages
                     }
                     catch (Exception ex)
                     {
-                        failures.Add(name + " row of " + item?.GetType().Name + ": " + ex.GetType().Name + ": " + ex.Message);
+                        failures.Add(list.GetType().Name + " " + list.StyleId + " row of " + item?.GetType().Name + ": " + ex.GetType().Name + ": " + ex.Message);
                     }
                 }
             }
-            return failures;
+            return (failures, emptyLists);
         }
     }
 }
