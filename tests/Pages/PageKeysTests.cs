@@ -94,6 +94,7 @@ namespace DalbeTro.Tests.Pages
         {
             var activity = DemoApp.Start();
             var failures = new List<string>();
+            global::Android.App.Dialog confirm = null;
             try
             {
                 // Every item picked in the favourites picker the demo opens, and saved: the demo logs its
@@ -120,23 +121,29 @@ namespace DalbeTro.Tests.Pages
                     Device.InvokeOnMainThreadAsync(() => ((System.Windows.Input.ICommand)vm.SaveNewActivityCommand).Execute(null)).Wait();
                     AndroidHost.Settle(activity);
                 }
+                // The freezer's inventory as the milk bank page's freezer tile opens it, then a withdrawal of
+                // its item, as the withdrawal page makes one for an item picked on it.
+                var milkBank = (DalbeTro.Pages.MilkBank.MilkBankMainPage)DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankMainPage);
+                Device.BeginInvokeOnMainThread(() => milkBank.ViewFreezerInventoryCommand.Execute(null));
+                var inventory = AndroidHost.Settle(activity);
+                AddRows(GlobalConstants.Pages.MilkBank.MilkBankViewSelectInventoryPage, inventory);
+                var frozen = ((FenraVel.Common.PCL.ViewModels.MilkBank.MilkBankViewSelectInventoryViewModel)inventory.BindingContext).InventoryItems.First().Item;
+                var withdrawal = (FenraVel.Common.PCL.ViewModels.MilkBank.MilkBankWithdrawalViewModel)DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankWithdrawalPage).BindingContext;
+                Device.BeginInvokeOnMainThread(() => { withdrawal.PrepSingleItemForWithdraw(frozen); withdrawal.PerformWithdrawalCommand.Execute(null); });
+                Assert.True(SpinWait.SpinUntil(() => global::Android.Content.HostDevice.ShownDialogs.TryDequeue(out confirm), TimeSpan.FromSeconds(10)));
+                Looper.MainLooper.Invoke(() => confirm.GetButton((int)global::Android.Content.DialogButtonType.Positive).PerformClick());
+                AndroidHost.Settle(activity);
 
                 foreach (var key in PageKeys(typeof(GlobalConstants.Pages)).Distinct())
                 {
                     var page = key == GlobalConstants.Pages.ProFamilyAssignmentPage ? OpenFamilyAssignment(activity) : DemoApp.Open(activity, key);
-                    // A tabbed page builds a tab's content when the tab is first shown, as a tap on it does.
-                    if (page is MultiPage<Page> tabbed)
-                        foreach (var tab in tabbed.Children.ToList())
-                            Device.InvokeOnMainThreadAsync(() => tabbed.CurrentPage = tab).Wait();
-                    // The lists load in the background; a list that stays empty builds its row with no item.
-                    (List<string> Failures, int EmptyLists) rows = (null, 1);
-                    for (var i = 0; i < 5 && rows.EmptyLists > 0; i++)
+                    // The event's details open from its row on the events page, as a tap on the row does.
+                    if (page is DalbeTro.Pages.Event.ManageEventsPage events)
                     {
-                        Thread.Sleep(i * 300);
-                        Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(10));
-                        rows = Device.InvokeOnMainThreadAsync(() => BuildRows(page)).Result;
+                        Device.BeginInvokeOnMainThread(() => events.SelectedEvent = ((FenraVel.Common.PCL.ViewModels.Events.ManageEventsViewModel)events.BindingContext).EventsForDisplay.First());
+                        AddRows(GlobalConstants.Pages.Events.EventDetailsPage, AndroidHost.Settle(activity));
                     }
-                    failures.AddRange(rows.Failures.Select(f => key + ": " + f));
+                    AddRows(key, page);
                 }
             }
             finally
@@ -144,6 +151,23 @@ namespace DalbeTro.Tests.Pages
                 DemoApp.Stop(activity);
             }
             Assert.True(failures.Count == 0, string.Join(Environment.NewLine, failures));
+
+            void AddRows(string key, Page page)
+            {
+                // A tabbed page builds a tab's content when the tab is first shown, as a tap on it does.
+                if (page is MultiPage<Page> tabbed)
+                    foreach (var tab in tabbed.Children.ToList())
+                        Device.InvokeOnMainThreadAsync(() => tabbed.CurrentPage = tab).Wait();
+                // The lists load in the background; a list that stays empty builds its row with no item.
+                (List<string> Failures, int EmptyLists) rows = (null, 1);
+                for (var i = 0; i < 5 && rows.EmptyLists > 0; i++)
+                {
+                    Thread.Sleep(i * 300);
+                    Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(10));
+                    rows = Device.InvokeOnMainThreadAsync(() => BuildRows(page)).Result;
+                }
+                failures.AddRange(rows.Failures.Select(f => key + ": " + f));
+            }
         }
 
         private static IEnumerable<Element> Tree(Element element) =>
