@@ -207,18 +207,8 @@ namespace DalbeTro.Tests.Pages
 
         private static (dynamic vm, View panel) OpenPanel(MainActivity activity, string key)
         {
-            // A fresh view model's new entry is made on first read, by the page's binding on the main
-            // thread and by the view model's start-up off it; now and then both make one and the panel
-            // keeps the one the view model dropped (not this fault): the page is opened again.
-            for (var attempt = 1; ; attempt++)
-            {
-                var page = (ActivityMaintenancePage)DemoApp.OpenMenuItem(activity, key);
-                dynamic vm = page.BindingContext;
-                if (WaitFor(() => page.ActivityPanelContent.BindingContext == vm.AddNewActivity) || attempt == 3)
-                    return (vm, page.ActivityPanelContent);
-                DemoApp.Navigation.GoBack().Wait(TimeSpan.FromSeconds(30));
-                AndroidHost.Settle(activity);
-            }
+            var page = (ActivityMaintenancePage)DemoApp.OpenMenuItem(activity, key);
+            return (page.BindingContext, page.ActivityPanelContent);
         }
 
         /// <summary>Saves the new entry as the add tab's save button does and returns it as stored.</summary>

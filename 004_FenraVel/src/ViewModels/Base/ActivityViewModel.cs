@@ -48,6 +48,7 @@ namespace FenraVel.ViewModels.Base
         internal readonly IActivityStore<T> _activityStore;
 
         private T _addNewActivity;
+        private readonly object _addNewActivityLock = new object();
         private T _viewEditActivity;
         private bool _isInitComplete;
 
@@ -88,15 +89,20 @@ namespace FenraVel.ViewModels.Base
             get
             {
                 // A fresh activity only gets handlers once InitComplete has run. Before that,
-                // InitComplete attaches them, so handlers are never attached twice.
-                if (_addNewActivity == null)
+                // InitComplete attaches them, so handlers are never attached twice. The page's
+                // binding (main thread) and the start-up (off it) may both make the first read:
+                // one instance is made under the lock.
+                lock (_addNewActivityLock)
                 {
-                    _addNewActivity = CreateNewActivity();
-                    _addNewActivity.IsBeingEdited = true;
-
-                    if (_isInitComplete)
+                    if (_addNewActivity == null)
                     {
-                        AttachAddNewActivityEventHandlers(_addNewActivity);
+                        _addNewActivity = CreateNewActivity();
+                        _addNewActivity.IsBeingEdited = true;
+
+                        if (_isInitComplete)
+                        {
+                            AttachAddNewActivityEventHandlers(_addNewActivity);
+                        }
                     }
                 }
 
