@@ -5,8 +5,11 @@ using System.Linq;
 using System.Threading;
 using Android.App;
 using Android.BillingClient.Api;
+using Android.Content;
 using Android.OS;
 using DalbeTro.Android;
+using FenraVel.Common.PCL.Contracts.Enums.Authentication;
+using FenraVel.ViewModels.Settings.StartUp;
 using Xamarin.Forms;
 using Xunit;
 
@@ -81,6 +84,76 @@ namespace DalbeTro.Tests.Android
         {
             if (!work.Wait(TimeSpan.FromSeconds(30)))
                 throw new TimeoutException("The main thread did not finish the work in time.");
+        }
+
+        /// <summary>Waits (up to about ten seconds, the main thread idle between tries) until the condition holds.</summary>
+        public static bool WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 100; i++)
+            {
+                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+                if (condition())
+                    return true;
+                Thread.Sleep(100);
+            }
+            return false;
+        }
+
+        /// <summary>Drops the dialogs left on the host (by earlier taps or tests).</summary>
+        public static void ClearDialogs()
+        {
+            while (HostDevice.ShownDialogs.TryDequeue(out _)) { }
+        }
+
+        /// <summary>The next dialog the app shows (waits up to ten seconds), or null.</summary>
+        public static Dialog NextDialog()
+        {
+            Dialog dialog = null;
+            return WaitFor(() => HostDevice.ShownDialogs.TryDequeue(out dialog)) ? dialog : null;
+        }
+
+        public static void Press(Dialog dialog, DialogButtonType button)
+        {
+            Looper.MainLooper.Invoke(() => dialog.GetButton((int)button).PerformClick());
+            Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
+        }
+
+        /// <summary>Presses the button of the next dialog the app shows; fails when none is shown.</summary>
+        public static void Answer(DialogButtonType button)
+        {
+            var dialog = NextDialog();
+            Assert.True(dialog != null, "no prompt was shown");
+            Press(dialog, button);
+        }
+
+        /// <summary>
+        /// The start flow as a person taps through it (as StartTests does): Google sign-in as the account,
+        /// the form the profile fills, the first child, No to its colours; returns on the favourites picker.
+        /// </summary>
+        public static MainActivity SignUp(string account = "ann.lee@example.com", string child = "Baby", bool freshHome = true)
+        {
+            var before = Environment.GetEnvironmentVariable("DALBETRO_ACCOUNT");
+            Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", account);
+            try
+            {
+                var activity = StartApp(freshHome);
+                Settle(activity);
+                Looper.MainLooper.Invoke(() => App.Locator.StartViewModel.SelectSignInMethodCommand.Execute(null));
+                Settle(activity);
+                Looper.MainLooper.Invoke(() => App.Locator.SelectSignInMethodViewModel.AuthenticateUser(AuthProviderTypeEnum.Google));
+                var register = Assert.IsType<RegisterAccountViewModel>(Settle(activity).BindingContext);
+                Looper.MainLooper.Invoke(() => register.RegisterAccountCommand.Execute(null));
+                var create = Assert.IsType<CreateChildViewModel>(Settle(activity).BindingContext);
+                ClearDialogs();
+                Looper.MainLooper.Invoke(() => { create.ChildAccount.Name = child; create.AllDoneCommand.Execute(null); });
+                Answer(DialogButtonType.Negative);
+                Assert.IsType<DalbeTro.Pages.Settings.EditFavoritesPage>(Settle(activity));
+                return activity;
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", before);
+            }
         }
 
         /// <summary>The page on screen once it has stayed the same for two seconds (at most a minute).</summary>

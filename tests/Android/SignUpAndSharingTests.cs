@@ -14,6 +14,7 @@ using FenraVel.ViewModels.Settings.StartUp;
 using Xamarin.Forms;
 using Xunit;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
+using static DalbeTro.Tests.Android.AndroidHost;
 
 namespace DalbeTro.Tests.Android
 {
@@ -21,43 +22,7 @@ namespace DalbeTro.Tests.Android
     [Collection(AndroidHostCollection.Name)]
     public class SignUpAndSharingTests
     {
-        /// <summary>
-        /// Signs the account up from the welcome page as a person taps through it (Google, the form the
-        /// profile fills, the first child, No to its colours) and returns on the favourites picker.
-        /// </summary>
-        private static MainActivity SignUp(string account, string child, bool freshHome = true)
-        {
-            Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", account);
-            var activity = AndroidHost.StartApp(freshHome);
-            AndroidHost.Settle(activity);
-            Tap(() => App.Locator.StartViewModel.SelectSignInMethodCommand.Execute(null));
-            AndroidHost.Settle(activity);
-            Tap(() => App.Locator.SelectSignInMethodViewModel.AuthenticateUser(AuthProviderTypeEnum.Google));
-            var register = Assert.IsType<RegisterAccountViewModel>(AndroidHost.Settle(activity).BindingContext);
-            Tap(() => register.RegisterAccountCommand.Execute(null));
-            var create = Assert.IsType<CreateChildViewModel>(AndroidHost.Settle(activity).BindingContext);
-            Tap(() => { create.ChildAccount.Name = child; create.AllDoneCommand.Execute(null); });
-            Press(NextDialog(), DialogButtonType.Negative);
-            Assert.IsType<DalbeTro.Pages.Settings.EditFavoritesPage>(AndroidHost.Settle(activity));
-            return activity;
-        }
-
         private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
-
-        private static void Press(Dialog dialog, DialogButtonType button) => Tap(() => dialog.GetButton((int)button).PerformClick());
-
-        /// <summary>The next dialog the app shows (within ten seconds), or null.</summary>
-        private static AlertDialog NextDialog()
-        {
-            for (var i = 0; i < 50; i++)
-            {
-                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
-                if (HostDevice.ShownDialogs.TryDequeue(out var dialog))
-                    return (AlertDialog)dialog;
-                Thread.Sleep(200);
-            }
-            return null;
-        }
 
         /// <summary>The next start of a signed-up home, on MainPage, with a page of the main menu opened as a tap on it does.</summary>
         private static MainActivity RestartAndOpen(string key)
@@ -83,7 +48,7 @@ namespace DalbeTro.Tests.Android
             var invite = Assert.IsType<InviteMemberViewModel>(AndroidHost.Settle(activity).BindingContext);
             // The form's defaults share the child fully: only the blank name is refused, with its own message.
             Tap(() => invite.InviteMemberCommand.Execute(MemberInviteTypeEnum.CopyLink));
-            var noName = NextDialog();
+            var noName = (AlertDialog)NextDialog();
             Assert.Equal(Locale_InviteMember.Notification_NoName_Caption, noName.Title);
             Press(noName, DialogButtonType.Positive);
             Tap(() => { invite.FamilyShare.Name = "Bob"; invite.InviteMemberCommand.Execute(MemberInviteTypeEnum.CopyLink); });
@@ -105,7 +70,7 @@ namespace DalbeTro.Tests.Android
                 Tap(() => App.Locator.ManageSharingViewModel.JoinFamilyCommand.Execute(null));
                 var join = Assert.IsType<JoinExistingFamilyViewModel>(AndroidHost.Settle(activity).BindingContext);
                 Tap(() => { join.InviteCode = "WRONG1"; join.JoinFamilyCommand.Execute(null); });
-                var refused = NextDialog();
+                var refused = (AlertDialog)NextDialog();
                 Assert.Equal(Locale_JoinExistingFamily.Notification_AcceptInviteFailed_Caption, refused.Title);
                 Press(refused, DialogButtonType.Positive);
 

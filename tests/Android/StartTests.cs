@@ -8,6 +8,7 @@ using FenraVel.Common.PCL.Contracts.Enums.Authentication;
 using FenraVel.ViewModels.Settings.StartUp;
 using Xamarin.Forms;
 using Xunit;
+using static DalbeTro.Tests.Android.AndroidHost;
 
 namespace DalbeTro.Tests.Android
 {
@@ -71,18 +72,5 @@ namespace DalbeTro.Tests.Android
         }
 
         private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
-
-        /// <summary>The next dialog the app shows (within ten seconds), or null.</summary>
-        private static Dialog NextDialog()
-        {
-            for (var i = 0; i < 50; i++)
-            {
-                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
-                if (HostDevice.ShownDialogs.TryDequeue(out var dialog))
-                    return dialog;
-                Thread.Sleep(200);
-            }
-            return null;
-        }
     }
 }

@@ -16,6 +16,7 @@ using FenraVel.ViewModels;
 using FenraVel.ViewModels.Base.Interfaces;
 using Xamarin.Forms;
 using Xunit;
+using static DalbeTro.Tests.Android.AndroidHost;
 
 namespace DalbeTro.Tests.Pages
 {
@@ -151,17 +152,5 @@ namespace DalbeTro.Tests.Pages
 
         /// <summary>The entries in the page's store, counted off the main thread as the store reads are.</summary>
         private static int Count(IActivityViewModel vm) => Task.Run(() => vm.GetActivityCount()).Result;
-
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (var i = 0; i < 100; i++)
-            {
-                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
-                if (condition())
-                    return true;
-                Thread.Sleep(100);
-            }
-            return false;
-        }
     }
 }

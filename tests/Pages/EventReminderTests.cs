@@ -23,6 +23,7 @@ using FenraVel.ViewModels.Settings.StartUp;
 using Xamarin.Forms;
 using Xunit;
 using ValidMenuItems = FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems;
+using static DalbeTro.Tests.Android.AndroidHost;
 
 namespace DalbeTro.Tests.Pages
 {
@@ -148,7 +149,7 @@ namespace DalbeTro.Tests.Pages
                 var activity = AndroidHost.StartApp(freshHome: newAccount);
                 AndroidHost.Settle(activity);
                 // Dialogs an earlier run left on the host are not this phone's.
-                while (HostDevice.ShownDialogs.TryDequeue(out _)) { }
+                ClearDialogs();
                 Tap(() => App.Locator.StartViewModel.SelectSignInMethodCommand.Execute(null));
                 AndroidHost.Settle(activity);
                 Tap(() => App.Locator.SelectSignInMethodViewModel.AuthenticateUser(AuthProviderTypeEnum.Google));
@@ -169,7 +170,7 @@ namespace DalbeTro.Tests.Pages
                 {
                     // "An account already exists for this sign-in. Your existing activities will be loaded."
                     Answer(DialogButtonType.Positive);
-                    while (HostDevice.ShownDialogs.TryDequeue(out _)) { }
+                    ClearDialogs();
                 }
                 Assert.IsType<MainPage>(AndroidHost.Settle(activity));
                 return activity;
@@ -244,24 +245,5 @@ namespace DalbeTro.Tests.Pages
             ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
 
         private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
-
-        private static void Answer(DialogButtonType button)
-        {
-            Dialog dialog = null;
-            Assert.True(WaitFor(() => HostDevice.ShownDialogs.TryDequeue(out dialog)), "no prompt was shown");
-            Tap(() => dialog.GetButton((int)button).PerformClick());
-        }
-
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (var i = 0; i < 100; i++)
-            {
-                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
-                if (condition())
-                    return true;
-                Thread.Sleep(100);
-            }
-            return false;
-        }
     }
 }

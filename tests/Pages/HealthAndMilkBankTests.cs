@@ -20,6 +20,7 @@ using FenraVel.ViewModels.Reporting.Health.Parts;
 using Syncfusion.SfChart.XForms;
 using Xamarin.Forms;
 using Xunit;
+using static DalbeTro.Tests.Android.AndroidHost;
 
 namespace DalbeTro.Tests.Pages
 {
@@ -202,42 +203,6 @@ namespace DalbeTro.Tests.Pages
             yield return element;
             foreach (var child in ((IElementController)element).LogicalChildren.SelectMany(Descendants))
                 yield return child;
-        }
-
-        private static void ClearDialogs()
-        {
-            while (HostDevice.ShownDialogs.TryDequeue(out _)) { }
-        }
-
-        /// <summary>The next dialog the app shows (waits up to ten seconds), or null.</summary>
-        private static Dialog NextDialog()
-        {
-            for (var i = 0; i < 100; i++)
-            {
-                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
-                if (HostDevice.ShownDialogs.TryDequeue(out var dialog))
-                    return dialog;
-                Thread.Sleep(100);
-            }
-            return null;
-        }
-
-        private static void Press(Dialog dialog, DialogButtonType button)
-        {
-            Looper.MainLooper.Invoke(() => dialog.GetButton((int)button).PerformClick());
-            Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
-        }
-
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (var i = 0; i < 100; i++)
-            {
-                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
-                if (condition())
-                    return true;
-                Thread.Sleep(100);
-            }
-            return false;
         }
     }
 }

@@ -21,6 +21,7 @@ using FenraVel.ViewModels;
 using FenraVel.ViewModels.Base.Interfaces;
 using Xamarin.Forms;
 using Xunit;
+using static DalbeTro.Tests.Android.AndroidHost;
 
 namespace DalbeTro.Tests.Pages
 {
@@ -57,7 +58,7 @@ namespace DalbeTro.Tests.Pages
                 // Saving opens the deposit of the pumped milk; its own save puts it in the bank.
                 dynamic deposit = AndroidHost.Settle(activity).BindingContext;
                 Assert.Equal(5m, (decimal)deposit.InventoryItem.DepositAmount);
-                while (HostDevice.ShownDialogs.TryDequeue(out _)) { }
+                ClearDialogs();
                 Run((ICommand)deposit.SaveInventoryItemCommand);
                 Press(NextDialog(), DialogButtonType.Positive);
                 var bank = ViewModelLocator.GetMilkBankStateManager(GlobalSettings.AppSettings.SelectedFamily.FamilyId);
@@ -262,35 +263,5 @@ namespace DalbeTro.Tests.Pages
         }
 
         private static void Run(ICommand command) => Device.InvokeOnMainThreadAsync(() => command.Execute(null)).Wait();
-
-        private static Dialog NextDialog()
-        {
-            for (var i = 0; i < 100; i++)
-            {
-                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
-                if (HostDevice.ShownDialogs.TryDequeue(out var dialog))
-                    return dialog;
-                Thread.Sleep(100);
-            }
-            return null;
-        }
-
-        private static void Press(Dialog dialog, DialogButtonType button)
-        {
-            Looper.MainLooper.Invoke(() => dialog.GetButton((int)button).PerformClick());
-            Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
-        }
-
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (var i = 0; i < 100; i++)
-            {
-                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
-                if (condition())
-                    return true;
-                Thread.Sleep(100);
-            }
-            return false;
-        }
     }
 }

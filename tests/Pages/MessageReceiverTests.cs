@@ -19,6 +19,7 @@ using FenraVel.ViewModels.DailyActivity;
 using FenraVel.ViewModels.Settings.StartUp;
 using Xamarin.Forms;
 using Xunit;
+using static DalbeTro.Tests.Android.AndroidHost;
 
 namespace DalbeTro.Tests.Pages
 {
@@ -70,8 +71,9 @@ namespace DalbeTro.Tests.Pages
                 Tap(() => milkBank.MakeADepositCommand.Execute(null));
                 AndroidHost.Settle(activity);
                 var deposit = App.Locator.MilkBankDepositViewModel;
-                var confirm = DialogAfter(() => { deposit.InventoryItem.DepositAmount = 4m; deposit.SaveInventoryItemCommand.Execute(null); });
-                Tap(() => confirm.GetButton((int)DialogButtonType.Positive).PerformClick());
+                ClearDialogs();
+                Tap(() => { deposit.InventoryItem.DepositAmount = 4m; deposit.SaveInventoryItemCommand.Execute(null); });
+                Answer(DialogButtonType.Positive);
                 Assert.IsType<MilkBankMainPage>(AndroidHost.Settle(activity));
 
                 // The freezer's inventory, and a tap on its row.
@@ -94,48 +96,7 @@ namespace DalbeTro.Tests.Pages
             }
         }
 
-        /// <summary>The start flow as a new user taps through it (as StartTests does): a free account with a child.</summary>
-        private static MainActivity SignUp()
-        {
-            var account = Environment.GetEnvironmentVariable("DALBETRO_ACCOUNT");
-            Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", "ann.lee@example.com");
-            try
-            {
-                var activity = AndroidHost.StartApp();
-                AndroidHost.Settle(activity);
-                Tap(() => App.Locator.StartViewModel.SelectSignInMethodCommand.Execute(null));
-                AndroidHost.Settle(activity);
-                Tap(() => App.Locator.SelectSignInMethodViewModel.AuthenticateUser(AuthProviderTypeEnum.Google));
-                var register = Assert.IsType<RegisterAccountViewModel>(AndroidHost.Settle(activity).BindingContext);
-                Tap(() => register.RegisterAccountCommand.Execute(null));
-                var child = Assert.IsType<CreateChildViewModel>(AndroidHost.Settle(activity).BindingContext);
-                var prompt = DialogAfter(() => { child.ChildAccount.Name = "Baby"; child.AllDoneCommand.Execute(null); });
-                Tap(() => prompt.GetButton((int)DialogButtonType.Negative).PerformClick());
-                AndroidHost.Settle(activity);
-                return activity;
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", account);
-            }
-        }
-
         private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
-
-        /// <summary>The dialog the tap makes the app show (within ten seconds); the host's list holds earlier tests' too.</summary>
-        private static Dialog DialogAfter(Action tap)
-        {
-            while (HostDevice.ShownDialogs.TryDequeue(out _)) { }
-            Tap(tap);
-            for (var i = 0; i < 50; i++)
-            {
-                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
-                if (HostDevice.ShownDialogs.TryDequeue(out var dialog))
-                    return dialog;
-                Thread.Sleep(200);
-            }
-            throw new TimeoutException("No dialog was shown.");
-        }
 
         /// <summary>The text of every label shown on the page.</summary>
         private static IEnumerable<string> Texts(Element element) =>

@@ -19,6 +19,7 @@ using FenraVel.ViewModels;
 using FenraVel.ViewModels.Settings.StartUp;
 using Xamarin.Forms;
 using Xunit;
+using static DalbeTro.Tests.Android.AndroidHost;
 
 namespace DalbeTro.Tests.Pages
 {
@@ -68,35 +69,6 @@ namespace DalbeTro.Tests.Pages
             AndroidHost.Stop(activity);
         }
 
-        /// <summary>The start flow on a fresh home, as StartTests taps through it; ends on the favourites picker.</summary>
-        private static MainActivity SignUp()
-        {
-            var account = Environment.GetEnvironmentVariable("DALBETRO_ACCOUNT");
-            Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", "ann.lee@example.com");
-            try
-            {
-                var activity = AndroidHost.StartApp();
-                AndroidHost.Settle(activity);
-                Tap(() => App.Locator.StartViewModel.SelectSignInMethodCommand.Execute(null));
-                AndroidHost.Settle(activity);
-                Tap(() => App.Locator.SelectSignInMethodViewModel.AuthenticateUser(AuthProviderTypeEnum.Google));
-                var register = Assert.IsType<RegisterAccountViewModel>(AndroidHost.Settle(activity).BindingContext);
-                Tap(() => register.RegisterAccountCommand.Execute(null));
-                var child = Assert.IsType<CreateChildViewModel>(AndroidHost.Settle(activity).BindingContext);
-                HostDevice.ShownDialogs.Clear(); // dialogs left by earlier tests
-                Tap(() => { child.ChildAccount.Name = "Baby"; child.AllDoneCommand.Execute(null); });
-                Dialog prompt = null;
-                Assert.True(WaitFor(() => HostDevice.ShownDialogs.TryDequeue(out prompt)), "no colours prompt");
-                Tap(() => prompt.GetButton((int)DialogButtonType.Negative).PerformClick());
-                Assert.IsType<DalbeTro.Pages.Settings.EditFavoritesPage>(AndroidHost.Settle(activity));
-                return activity;
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", account);
-            }
-        }
-
         private static MainActivity Restart(MainActivity activity)
         {
             AndroidHost.Stop(activity);
@@ -107,17 +79,5 @@ namespace DalbeTro.Tests.Pages
         }
 
         private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
-
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (var i = 0; i < 100; i++)
-            {
-                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
-                if (condition())
-                    return true;
-                Thread.Sleep(100);
-            }
-            return false;
-        }
     }
 }

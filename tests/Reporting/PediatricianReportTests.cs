@@ -23,6 +23,7 @@ using PdfSharpCore.Pdf.IO;
 using Xamarin.Forms;
 using Xunit;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
+using static DalbeTro.Tests.Android.AndroidHost;
 
 namespace DalbeTro.Tests.Reporting
 {
@@ -41,7 +42,7 @@ namespace DalbeTro.Tests.Reporting
 
             AndroidHost.WaitFor(container.Resolve<INavigationService>().NavigateToAsync(GlobalConstants.Pages.Reporting.PediatricianReportPage));
             while (HostDevice.StartedActivities.TryDequeue(out _)) { }
-            while (HostDevice.ShownDialogs.TryDequeue(out _)) { }
+            ClearDialogs();
             return (activity, Assert.IsType<PediatricianReportPage>(App.NavigationPage.CurrentPage));
         }
 

@@ -19,6 +19,7 @@ using FenraVel.ViewModels.Base.Interfaces;
 using Xamarin.Forms;
 using Xunit;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
+using static DalbeTro.Tests.Android.AndroidHost;
 
 namespace DalbeTro.Tests.ViewModels
 {
@@ -35,30 +36,6 @@ namespace DalbeTro.Tests.ViewModels
             var activity = DemoApp.Start();
             ClearDialogs();
             return activity;
-        }
-
-        private static void ClearDialogs()
-        {
-            while (HostDevice.ShownDialogs.TryDequeue(out _)) { }
-        }
-
-        /// <summary>The next dialog the app shows (waits up to ten seconds), or null.</summary>
-        private static Dialog NextDialog()
-        {
-            for (var i = 0; i < 100; i++)
-            {
-                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
-                if (HostDevice.ShownDialogs.TryDequeue(out var dialog))
-                    return dialog;
-                System.Threading.Thread.Sleep(100);
-            }
-            return null;
-        }
-
-        private static void Press(Dialog dialog, DialogButtonType button)
-        {
-            Looper.MainLooper.Invoke(() => dialog.GetButton((int)button).PerformClick());
-            Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
         }
 
         private static async Task<bool> WaitFor(Func<Task<bool>> condition)
