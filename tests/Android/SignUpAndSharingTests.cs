@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
-using Android.App;
 using Android.Content;
 using Android.OS;
 using DalbeTro.Android;
@@ -10,7 +8,6 @@ using FenraVel.Common.PCL.Contracts.Enums.Authentication;
 using FenraVel.Common.PCL.ViewModels.Settings.Sharing;
 using FenraVel.Common.Services;
 using FenraVel.Resx.Settings.Sharing;
-using FenraVel.ViewModels.Settings.StartUp;
 using Xamarin.Forms;
 using Xunit;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
-using Android.App;
 using Android.Content;
 using Android.OS;
 using FenraVel.Common.PCL.Contracts.Enums.Authentication;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Android.App;
 using Android.Content;
 using Android.OS;
 using DalbeTro.Android;
