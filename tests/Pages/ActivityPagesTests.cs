@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Threading.Tasks;
-using Android.OS;
 using DalbeTro.Android;
 using DalbeTro.Tests.Android;
 using FenraVel.Common.Services;
@@ -16,6 +14,7 @@ using FenraVel.ViewModels;
 using FenraVel.ViewModels.Base.Interfaces;
 using Xamarin.Forms;
 using Xunit;
+using static DalbeTro.Tests.Android.AndroidHost;
 
 namespace DalbeTro.Tests.Pages
 {
@@ -151,17 +150,5 @@ namespace DalbeTro.Tests.Pages
 
         /// <summary>The entries in the page's store, counted off the main thread as the store reads are.</summary>
         private static int Count(IActivityViewModel vm) => Task.Run(() => vm.GetActivityCount()).Result;
-
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (var i = 0; i < 100; i++)
-            {
-                Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
-                if (condition())
-                    return true;
-                Thread.Sleep(100);
-            }
-            return false;
-        }
     }
 }
