@@ -9,10 +9,12 @@ using Android.OS;
 using DalbeTro.Android;
 using DalbeTro.Pages.MilkBank;
 using DalbeTro.Pages.Settings;
+using DalbeTro.Pages.Settings.AppStore;
 using DalbeTro.Tests.Android;
 using FenraVel.Common.PCL.Common.Helpers;
 using FenraVel.Common.PCL.Contracts.Enums.Authentication;
 using FenraVel.Common.PCL.ViewModels.Settings;
+using FenraVel.Common.PCL.ViewModels.Settings.AppStore;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Enums;
 using FenraVel.ViewModels.DailyActivity;
@@ -56,6 +58,30 @@ namespace DalbeTro.Tests.Pages
             Assert.IsType<PurchaseAnUpgradePage>(AndroidHost.Settle(activity));
             Assert.True(App.Locator.PurchaseAddOnsViewModel.IsLaunchedFromExport);
             Assert.False(GlobalSettings.AddOnFeatures.IsExportEnabled);
+            AndroidHost.Stop(activity);
+        }
+
+        [Fact]
+        public void AFreeUsersTapOnASingleAddOnOnTheUpgradePageOpensItsOfferPageAndGrantsNothing()
+        {
+            var activity = SignUp();
+            PlayStore.AddProduct(new ProductDetails("pro", "Pro", "Every add-on", 4_990_000, "USD", "$4.99"));
+            PlayStore.AddProduct(new ProductDetails("health", "Health", "Health records", 1_990_000, "USD", "$1.99"));
+
+            // Buying Health on the Upgrade page offers the Pro upsell on the offer page first.
+            var page = Assert.IsType<ProductUpgradeOptionsPage>(DemoApp.Open(activity, GlobalConstants.Pages.ProductUpgradeOptionsPage));
+            var vm = App.Locator.PurchaseAddOnsViewModel;
+            var health = Assert.Single(vm.AddOnProducts, p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.Health);
+            Tap(() => { vm.SelectedAddOnProduct = health; page.PurchaseOrStartTrialForSelectedProductCommand.Execute(null); });
+            var offer = Assert.IsType<UpgradeOfferViewModel>(Assert.IsType<ProductUpgradePage>(AndroidHost.Settle(activity)).BindingContext);
+            Assert.Equal(UpgradeOfferTypeEnum.UpsellFromNonProProduct, offer.UpgradeOfferType);
+            Assert.Same(health, offer.SelectedProduct);
+            Assert.False(vm.IsBusyDisplayingOffer);
+
+            // Bought from the offer, the store's purchase screen closes unpaid.
+            AndroidHost.WaitFor(Device.InvokeOnMainThreadAsync(() => offer.PurchaseProduct(offer.SelectedProduct)));
+            AndroidHost.Settle(activity);
+            Assert.False(GlobalSettings.AddOnFeatures.ActualPurchaseLevel.HasFlag(AppPurchaseLevelEnum.Health));
             AndroidHost.Stop(activity);
         }
 

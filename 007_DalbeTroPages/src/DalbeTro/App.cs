@@ -11,12 +11,14 @@ using DalbeTro.Common.Messages;
 using DalbeTro.Pages.Base;
 using DalbeTro.Pages.MilkBank;
 using DalbeTro.Pages.Settings;
+using DalbeTro.Pages.Settings.AppStore;
 using DalbeTro.Pages.Settings.Main;
 using DalbeTro.Pages.Settings.Main.Parts;
 using DalbeTro.ThemeResources;
 using FenraVel.Common.PCL.Common.Messages;
 using FenraVel.Common.PCL.ViewModels.Messages;
 using FenraVel.Common.PCL.ViewModels.Settings;
+using FenraVel.Common.PCL.ViewModels.Settings.AppStore;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Enums;
 using FenraVel.Contracts.Services;
@@ -218,6 +220,22 @@ namespace DalbeTro
                     BP_ActionCommand = new Command(() => prompt.Dismiss()),
                 };
                 prompt.Show();
+            }));
+
+            // A product's offer details, or the upsell from an offer or a product tapped: its offer page,
+            // after which the sender may show another.
+            Messenger.Default.Register<DisplayUpgradeOrUpsellOfferMessage>(this, message => Device.BeginInvokeOnMainThread(async () =>
+            {
+                var offer = Locator.CreateUpgradeOfferViewModel();
+                if (message.UpgradeOfferViewModel != null)
+                    offer.PrepDataForUpsell(message.UpgradeOfferViewModel);
+                else
+                    offer.PrepDataFromSelectedProduct(message.PurchaseAddOnsViewModel, message.OfferType);
+                await MainPage.Navigation.PushModalAsync(new ProductUpgradePage { BindingContext = offer });
+                if (message.UpgradeOfferViewModel != null)
+                    message.UpgradeOfferViewModel.IsBusyDisplayingOffer = false;
+                else
+                    message.PurchaseAddOnsViewModel.IsBusyDisplayingOffer = false;
             }));
 
             Messenger.Default.Register<DisplayMilkBankInventoryItemMessage>(this, message =>
