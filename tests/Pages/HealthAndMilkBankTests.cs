@@ -100,7 +100,8 @@ namespace DalbeTro.Tests.Pages
                 Assert.Equal(growth.IsMetric ? median.MetricValue : median.NonMetricValue, median.GetType().GetProperty(chart.Series[2].YBindingPath).GetValue(median));
 
                 // CDC curves and the other units (the demo's are imperial) reload the chart.
-                Device.InvokeOnMainThreadAsync(() => growth.SelectedChartScaleType = GrowthChartScaleTypeEnum.CDC).Wait();
+                var scalePicker = Descendants(((ContentPage)((TabbedPage)page).Children[0]).Content).OfType<Picker>().Single(p => p.ItemsSource == growth.AvailableChartScales);
+                Device.InvokeOnMainThreadAsync(() => scalePicker.SelectedItem = GrowthChartScaleTypeEnum.CDC).Wait();
                 Assert.Equal(49.286m, ((PercentilePoint)Items(chart.Series[2])[0]).MetricValue);
                 Device.InvokeOnMainThreadAsync(() => growth.IsMetric = !growth.IsMetric).Wait();
                 Assert.All(chart.Series, s => Assert.Equal(growth.IsMetric ? "MetricValue" : "NonMetricValue", s.YBindingPath));

@@ -89,6 +89,7 @@ namespace DalbeTro.Pages.Reporting.Health
                 {
                     new ColumnDefinition { Width = new GridLength(4, GridUnitType.Star) },
                     new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) },
+                    new ColumnDefinition { Width = new GridLength(2, GridUnitType.Star) },
                 },
             };
 
@@ -117,6 +118,18 @@ namespace DalbeTro.Pages.Reporting.Health
             timeSpanContent.Children.Add(timeSpanPicker);
             ChartLayoutRoot.Children.Add(timeSpanContent);
 
+            // The percentile tables the curves come from (WHO or CDC).
+            var chartScalePicker = new cPicker
+            {
+                ItemDisplayBinding = new Binding(".", converter: new GrowthChartScaleTypeEnumToStringConverter()),
+            };
+            chartScalePicker.SetBinding(Picker.ItemsSourceProperty, "AvailableChartScales");
+            chartScalePicker.SetBinding(Picker.SelectedItemProperty, "SelectedChartScaleType", BindingMode.TwoWay);
+            var chartScaleContent = new LabeledContent();
+            Grid.SetColumn(chartScaleContent, 2);
+            chartScaleContent.Children.Add(chartScalePicker);
+            ChartLayoutRoot.Children.Add(chartScaleContent);
+
             // Percentile legend
             ChartLegend = new SfBorder
             {
@@ -127,7 +140,7 @@ namespace DalbeTro.Pages.Reporting.Health
                 CornerRadius = new Thickness(8),
             };
             Grid.SetRow(ChartLegend, 1);
-            Grid.SetColumnSpan(ChartLegend, 2);
+            Grid.SetColumnSpan(ChartLegend, 3);
             ChartLegend.SetDynamicResource(SfBorder.BorderColorProperty, "ColorSecondaryUnselected");
             ChartLegend.SetDynamicResource(SfBorder.BackgroundColorProperty, "PageBackgroundColor");
 
@@ -190,7 +203,7 @@ namespace DalbeTro.Pages.Reporting.Health
                 },
             };
             Grid.SetRow(ChartGrid, 1);
-            Grid.SetColumnSpan(ChartGrid, 2);
+            Grid.SetColumnSpan(ChartGrid, 3);
 
             var yAxisLabel = new cLabel();
             yAxisLabel.SetBinding(Label.TextProperty, "YAxisLabel");
