@@ -171,7 +171,8 @@ namespace DalbeTro.Tests.Pages
                     Answer(DialogButtonType.Positive);
                     ClearDialogs();
                 }
-                Assert.IsType<MainPage>(AndroidHost.Settle(activity));
+                // Loading an existing account's records may keep the start on its blank page a while.
+                Assert.True(WaitFor(() => AndroidHost.Settle(activity) is MainPage), "MainPage did not open");
                 return activity;
             }
             finally
