@@ -61,8 +61,9 @@ namespace DalbeTro.Tests.ViewModels
             {
                 (GlobalConstants.Pages.DailyActivity.DiaperChangePage, a => { }, a => a.Type = DiaperChangeTypeEnum.Wet,
                     FenraVel.Resx.DailyActivity.DiaperChange.Locale_DiaperChange.Notification_TypeRequired_Message),
-                // A sleep that ends when it starts (times as the pickers give them, in whole minutes).
-                (GlobalConstants.Pages.DailyActivity.SleepingPage, a => { a.OccurredDate = DateTime.Today.AddHours(1); a.EndedAt = a.OccurredDate; }, a => a.EndedAt = ((DateTime)a.OccurredDate).AddMinutes(30),
+                // A sleep that ends when it starts (times as the pickers give them, in whole minutes; an hour
+                // ago, so no prompt for a time in the past or the future comes first).
+                (GlobalConstants.Pages.DailyActivity.SleepingPage, a => { a.OccurredDate = DateTime.Today.AddMinutes((int)(DateTime.Now - DateTime.Today).TotalMinutes - 60); a.EndedAt = a.OccurredDate; }, a => a.EndedAt = ((DateTime)a.OccurredDate).AddMinutes(30),
                     FenraVel.Resx.DailyActivity.Sleeping.Locale_Sleeping.Notification_NoEndTime_Message),
             };
 
