@@ -87,6 +87,19 @@ namespace DalbeTro.Tests.Android
         }
 
         /// <summary>Waits (up to about ten seconds, the main thread idle between tries) until the condition holds.</summary>
+        /// <summary>A tap: runs on the main thread, as a touch does.</summary>
+        public static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
+
+        /// <summary>Runs a command on the main thread, as a tap on its button does.</summary>
+        public static void Run(System.Windows.Input.ICommand command) => Device.InvokeOnMainThreadAsync(() => command.Execute(null)).Wait();
+
+        /// <summary>The entries an activity page's store holds.</summary>
+        public static int Count(FenraVel.ViewModels.Base.Interfaces.IActivityViewModel vm) => System.Threading.Tasks.Task.Run(() => vm.GetActivityCount()).Result;
+
+        /// <summary>An element and every element below it.</summary>
+        public static System.Collections.Generic.IEnumerable<Element> Descendants(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.ToList().SelectMany(Descendants));
+
         public static bool WaitFor(Func<bool> condition)
         {
             for (var i = 0; i < 100; i++)

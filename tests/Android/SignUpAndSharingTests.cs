@@ -19,7 +19,6 @@ namespace DalbeTro.Tests.Android
     [Collection(AndroidHostCollection.Name)]
     public class SignUpAndSharingTests
     {
-        private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
 
         /// <summary>The next start of a signed-up home, on MainPage, with a page of the main menu opened as a tap on it does.</summary>
         private static MainActivity RestartAndOpen(string key)

@@ -69,6 +69,5 @@ namespace DalbeTro.Tests.Android
             }
         }
 
-        private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
     }
 }

@@ -149,6 +149,5 @@ namespace DalbeTro.Tests.Pages
         }
 
         /// <summary>The entries in the page's store, counted off the main thread as the store reads are.</summary>
-        private static int Count(IActivityViewModel vm) => Task.Run(() => vm.GetActivityCount()).Result;
     }
 }

@@ -241,9 +241,6 @@ namespace DalbeTro.Tests.Pages
             return fired;
         }
 
-        private static IEnumerable<Element> Descendants(Element element) =>
-            ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
 
-        private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
     }
 }

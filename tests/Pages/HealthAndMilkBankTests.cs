@@ -192,15 +192,8 @@ namespace DalbeTro.Tests.Pages
             return deposit.InventoryItem;
         }
 
-        private static void Run(ICommand command) => Device.InvokeOnMainThreadAsync(() => command.Execute(null)).Wait();
 
         private static IList Items(ChartSeries series) => ((IEnumerable)series.ItemsSource).Cast<object>().ToList();
 
-        private static IEnumerable<Element> Descendants(Element element)
-        {
-            yield return element;
-            foreach (var child in ((IElementController)element).LogicalChildren.SelectMany(Descendants))
-                yield return child;
-        }
     }
 }

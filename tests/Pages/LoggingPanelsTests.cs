@@ -39,16 +39,16 @@ namespace DalbeTro.Tests.Pages
             try
             {
                 var (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.PumpingPage);
-                var types = Find<ButtonGroup<PumpingTypeEnum>>(panel).Single();
-                var timer = Find<TimerButton>(panel).Single();
+                var types = Descendants(panel).OfType<ButtonGroup<PumpingTypeEnum>>().Single();
+                var timer = Descendants(panel).OfType<TimerButton>().Single();
 
-                Tap(Find<Button>(types).Single(b => b.StyleId == "LeftButton"));
+                Tap(Descendants(types).OfType<Button>().Single(b => b.StyleId == "LeftButton"));
                 Tap(timer, 2);
-                Tap(Find<Button>(types).Single(b => b.StyleId == "RightButton"));
+                Tap(Descendants(types).OfType<Button>().Single(b => b.StyleId == "RightButton"));
                 Tap(timer, 1);
-                var amounts = Find<cEntry>(panel).Where(e => e.Keyboard == Keyboard.Numeric).ToList();
+                var amounts = Descendants(panel).OfType<cEntry>().Where(e => e.Keyboard == Keyboard.Numeric).ToList();
                 Looper.MainLooper.Invoke(() => { amounts[0].Text = "2"; amounts[1].Text = "3"; });
-                Looper.MainLooper.Invoke(() => Find<cCheckBox>(panel).Single().IsChecked = true);
+                Looper.MainLooper.Invoke(() => Descendants(panel).OfType<cCheckBox>().Single().IsChecked = true);
 
                 var saved = (Pumping)Save(vm, "pumped");
                 Assert.InRange(saved.LeftSessionLengthInSeconds, 2, 3);
@@ -80,7 +80,7 @@ namespace DalbeTro.Tests.Pages
             {
                 var (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.SleepingPage);
                 var started = DateTime.Now;
-                Tap(Find<TimerButton>(panel).Single(), 3);
+                Tap(Descendants(panel).OfType<TimerButton>().Single(), 3);
                 var ended = DateTime.Now;
 
                 var saved = (Sleeping)Save(vm, "slept");
@@ -100,14 +100,14 @@ namespace DalbeTro.Tests.Pages
             try
             {
                 var (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.SleepingPage);
-                var timer = Find<TimerButton>(panel).Single();
+                var timer = Descendants(panel).OfType<TimerButton>().Single();
                 Tap(timer);
                 Thread.Sleep(1000);
-                var interruptions = Find<SleepInterruptionPanel>(panel).Single();
+                var interruptions = Descendants(panel).OfType<SleepInterruptionPanel>().Single();
                 Run(interruptions.AddCommand); // as the Add Interruption button runs it
                 var began = ((Sleeping)vm.AddNewActivity).Interruptions.Single().Began.Value;
                 // The row's end picker, set as the person picks a time.
-                var end = Find<TimePicker>(interruptions).ElementAt(1);
+                var end = Descendants(interruptions).OfType<TimePicker>().ElementAt(1);
                 Looper.MainLooper.Invoke(() => end.Time = began.TimeOfDay + TimeSpan.FromSeconds(1));
                 Thread.Sleep(2000);
                 Tap(timer);
@@ -133,7 +133,7 @@ namespace DalbeTro.Tests.Pages
                 {
                     GlobalSettings.AppSettings.IsBreastFeedingIntervalEnabled = intervals;
                     var (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.BreastFeedingPage);
-                    var timers = Find<TimerButton>(panel).ToList();
+                    var timers = Descendants(panel).OfType<TimerButton>().ToList();
                     Tap(timers[0], 3);
                     Tap(timers[1]);
                     Assert.True(timers[1].BP_Timer.CurrentSessionLength < TimeSpan.FromSeconds(1), "the right side starts with the left side's time");
@@ -164,16 +164,16 @@ namespace DalbeTro.Tests.Pages
             {
                 var (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.BottleFeedingPage);
                 // A row of its own, as the panel's Add Contents button adds it; each row is given its amount.
-                Run(Find<BottleFeedingContentInputPanel>(panel).Single().AddNewBottleFeedingContentCommand);
+                Run(Descendants(panel).OfType<BottleFeedingContentInputPanel>().Single().AddNewBottleFeedingContentCommand);
                 var content = ((BottleFeeding)vm.AddNewActivity).ContentItems.Last();
-                Assert.True(WaitFor(() => Find<StringReferenceDataPicker>(panel).Any(p => p.BindingContext == content)));
-                Pick(activity, Find<StringReferenceDataPicker>(panel).Single(p => p.BindingContext == content), "Donor milk");
+                Assert.True(WaitFor(() => Descendants(panel).OfType<StringReferenceDataPicker>().Any(p => p.BindingContext == content)));
+                Pick(activity, Descendants(panel).OfType<StringReferenceDataPicker>().Single(p => p.BindingContext == content), "Donor milk");
                 Looper.MainLooper.Invoke(() => { foreach (var c in ((BottleFeeding)vm.AddNewActivity).ContentItems) c.Amount = 4m; });
                 Assert.Equal("Donor milk", content.Contents);
                 Assert.Contains("Donor milk", ((BottleFeeding)Save(vm, "bottle")).ContentItems.Select(c => c.Contents));
 
                 (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.CryingPage);
-                Pick(activity, Find<StringReferenceDataPicker>(panel).First(), "Overtired");
+                Pick(activity, Descendants(panel).OfType<StringReferenceDataPicker>().First(), "Overtired");
                 Assert.Equal(new[] { "Overtired" }, ((Crying)Save(vm, "cried")).PotentialReasons);
             }
             finally
@@ -193,11 +193,11 @@ namespace DalbeTro.Tests.Pages
             var page = (StringReferenceDataPickerPageBase)AndroidHost.Settle(activity);
             Run(page.AddItemCommand);
             var add = AndroidHost.Settle(activity);
-            Looper.MainLooper.Invoke(() => Find<Entry>(add).Single().Text = name);
+            Looper.MainLooper.Invoke(() => Descendants(add).OfType<Entry>().Single().Text = name);
             Run((ICommand)((dynamic)add.BindingContext).SaveItemCommand);
             Assert.Same(page, AndroidHost.Settle(activity));
             var item = page.AvailableItems.Single(i => i.Item.Name == name);
-            Looper.MainLooper.Invoke(() => Find<ListView>(page).Single().SelectedItem = item);
+            Looper.MainLooper.Invoke(() => Descendants(page).OfType<ListView>().Single().SelectedItem = item);
             if (page is MultipleStringReferenceDataPickerPage many)
             {
                 Assert.True(WaitFor(() => page.AvailableItems.Any(i => i.Selected && i.Item.Name == name)), "not ticked: " + string.Join(",", page.AvailableItems.Select(i => i.Item.Name + (i.Selected ? "+" : "") + (ReferenceEquals(i, item) ? "=" : ""))));
@@ -223,18 +223,7 @@ namespace DalbeTro.Tests.Pages
             return ((IEnumerable<dynamic>)vm.History).First(h => (string)h.Activity.Comment == comment).Activity;
         }
 
-        private static int Count(IActivityViewModel vm) => Task.Run(() => vm.GetActivityCount()).Result;
 
-        private static IEnumerable<T> Find<T>(Element root) where T : Element
-        {
-            foreach (var child in ((IElementController)root).LogicalChildren)
-            {
-                if (child is T found)
-                    yield return found;
-                foreach (var inner in Find<T>(child))
-                    yield return inner;
-            }
-        }
 
         /// <summary>Taps the timer's button, then (when given) lets it run that many seconds and taps it again.</summary>
         private static void Tap(TimerButton timer, int seconds = 0)
@@ -252,6 +241,5 @@ namespace DalbeTro.Tests.Pages
             Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(5));
         }
 
-        private static void Run(ICommand command) => Device.InvokeOnMainThreadAsync(() => command.Execute(null)).Wait();
     }
 }

@@ -118,7 +118,6 @@ namespace DalbeTro.Tests.Pages
             }
         }
 
-        private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
 
         /// <summary>The text of every label shown on the page.</summary>
         private static IEnumerable<string> Texts(Element element) =>

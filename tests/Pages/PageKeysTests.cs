@@ -170,15 +170,13 @@ namespace DalbeTro.Tests.Pages
             }
         }
 
-        private static IEnumerable<Element> Tree(Element element) =>
-            new[] { element }.Concat(((IElementController)element).LogicalChildren.ToList().SelectMany(Tree));
 
         /// <summary>A row of each list's template for each kind of item it holds, as the list makes its cells.</summary>
         private static (List<string>, int) BuildRows(Page page)
         {
             var failures = new List<string>();
             var emptyLists = 0;
-            foreach (var list in Tree(page).ToList())
+            foreach (var list in AndroidHost.Descendants(page).ToList())
             {
                 var template = BindableLayout.GetItemTemplateSelector(list) ?? BindableLayout.GetItemTemplate(list)
                     ?? list.GetType().GetProperty("ItemTemplate")?.GetValue(list) as DataTemplate;

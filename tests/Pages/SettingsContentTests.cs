@@ -73,6 +73,5 @@ namespace DalbeTro.Tests.Pages
             return activity;
         }
 
-        private static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
     }
 }

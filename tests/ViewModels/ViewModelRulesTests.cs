@@ -50,7 +50,6 @@ namespace DalbeTro.Tests.ViewModels
         }
 
         /// <summary>Runs the command on the main thread, as a tap does, and waits there until it yields.</summary>
-        private static void Run(ICommand command) => Device.InvokeOnMainThreadAsync(() => command.Execute(null)).Wait();
 
         [Fact]
         public async Task AnActivityIsRefusedWithoutItsRequiredFieldAndSavedWithIt()
