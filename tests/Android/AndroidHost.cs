@@ -86,7 +86,6 @@ namespace DalbeTro.Tests.Android
                 throw new TimeoutException("The main thread did not finish the work in time.");
         }
 
-        /// <summary>Waits (up to about ten seconds, the main thread idle between tries) until the condition holds.</summary>
         /// <summary>A tap: runs on the main thread, as a touch does.</summary>
         public static void Tap(Action tap) => Looper.MainLooper.Invoke(tap);
 
@@ -100,6 +99,7 @@ namespace DalbeTro.Tests.Android
         public static System.Collections.Generic.IEnumerable<Element> Descendants(Element element) =>
             new[] { element }.Concat(((IElementController)element).LogicalChildren.ToList().SelectMany(Descendants));
 
+        /// <summary>Waits (up to about ten seconds, the main thread idle between tries) until the condition holds.</summary>
         public static bool WaitFor(Func<bool> condition)
         {
             for (var i = 0; i < 100; i++)

@@ -21,7 +21,7 @@ namespace DalbeTro.Tests.Android
     {
 
         /// <summary>The next start of a signed-up home, on MainPage, with a page of the main menu opened as a tap on it does.</summary>
-        private static MainActivity RestartAndOpen(string key)
+        internal static MainActivity RestartAndOpen(string key)
         {
             AndroidHost.NewProcess();
             var activity = AndroidHost.StartApp(freshHome: false);
@@ -29,6 +29,19 @@ namespace DalbeTro.Tests.Android
             Tap(() => App.Locator.ExecuteMenuItem.Execute(App.Locator.Main.MainMenu_MenuItems.Single(m => m.GoToPage == key)));
             AndroidHost.Settle(activity);
             return activity;
+        }
+
+        /// <summary>The invite form sent for the member by Copy Link; returns the invite code the copied message holds.</summary>
+        internal static string CopyInvite(MainActivity activity, InviteMemberViewModel invite, string name)
+        {
+            Tap(() => { invite.FamilyShare.Name = name; invite.InviteMemberCommand.Execute(MemberInviteTypeEnum.CopyLink); });
+            Press(NextDialog(), DialogButtonType.Positive);
+            AndroidHost.Settle(activity);
+            var clipboard = (ClipboardManager)global::Android.App.Application.Context.GetSystemService(Context.ClipboardService);
+            var message = clipboard.PrimaryClip.Text;
+            var code = message.Substring(message.IndexOf(Locale_InviteMember.InviteMember_InviteCodePrefix) + Locale_InviteMember.InviteMember_InviteCodePrefix.Length).Split('\n')[0].Trim();
+            Assert.False(string.IsNullOrEmpty(code));
+            return code;
         }
 
         [Fact]
@@ -47,13 +60,7 @@ namespace DalbeTro.Tests.Android
             var noName = (AlertDialog)NextDialog();
             Assert.Equal(Locale_InviteMember.Notification_NoName_Caption, noName.Title);
             Press(noName, DialogButtonType.Positive);
-            Tap(() => { invite.FamilyShare.Name = "Bob"; invite.InviteMemberCommand.Execute(MemberInviteTypeEnum.CopyLink); });
-            Press(NextDialog(), DialogButtonType.Positive);
-            AndroidHost.Settle(activity);
-            var clipboard = (ClipboardManager)global::Android.App.Application.Context.GetSystemService(Context.ClipboardService);
-            var message = clipboard.PrimaryClip.Text;
-            var code = message.Substring(message.IndexOf(Locale_InviteMember.InviteMember_InviteCodePrefix) + Locale_InviteMember.InviteMember_InviteCodePrefix.Length).Split('\n')[0].Trim();
-            Assert.False(string.IsNullOrEmpty(code));
+            var code = CopyInvite(activity, invite, "Bob");
             AndroidHost.Stop(activity);
 
             // Bob, on a second home that shares Ann's cloud, has a child of his own and joins by the code.

@@ -182,7 +182,7 @@ namespace DalbeTro.Tests.Pages
         }
 
         /// <summary>Manage events -> Add: a daily Bottle Feeding event on AddEditEventPage.</summary>
-        private static Page AddEvent(MainActivity activity, Action<AddEditEventViewModel> fill)
+        internal static Page AddEvent(MainActivity activity, Action<AddEditEventViewModel> fill)
         {
             var manage = DemoApp.OpenMenuItem(activity, GlobalConstants.Pages.Events.ManageEventsPage);
             Tap(() => ((System.Windows.Input.ICommand)((DalbeTro.Pages.Event.ManageEventsPage)manage).AddNewEventCommand).Execute(null));
@@ -198,7 +198,7 @@ namespace DalbeTro.Tests.Pages
         }
 
         /// <summary>Save on the event page; a new event's reminder prompt is answered No.</summary>
-        private static void Save(MainActivity activity, AddEditEventViewModel vm)
+        internal static void Save(MainActivity activity, AddEditEventViewModel vm)
         {
             var isNew = vm.IsNewEvent && vm.Reminder.IsActive;
             Tap(() => vm.SaveCommand.Execute(true));

@@ -179,7 +179,7 @@ namespace DalbeTro.Tests.Pages
         }
 
         /// <summary>A deposit made on the deposit page, as the milk bank's Make a Deposit opens it.</summary>
-        private static FenraVel.Models.MilkBank.InventoryItem Deposit(MainActivity activity, InventoryLocationEnum location, decimal amount)
+        internal static FenraVel.Models.MilkBank.InventoryItem Deposit(MainActivity activity, InventoryLocationEnum location, decimal amount)
         {
             App.Locator.MilkBankDepositViewModel = null;
             var deposit = (MilkBankDepositViewModel)DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankDepositPage).BindingContext;

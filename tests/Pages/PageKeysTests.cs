@@ -1,13 +1,17 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using Android.BillingClient.Api;
+using Android.Content;
 using Android.OS;
 using DalbeTro.Android;
 using DalbeTro.Tests.Android;
+using FenraVel.Common.PCL.ViewModels.Settings.Sharing;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Enums;
 using FenraVel.Contracts.Services.Navigation;
@@ -18,6 +22,7 @@ using FenraVel.ViewModels;
 using FenraVel.ViewModels.Base.Interfaces;
 using Xamarin.Forms;
 using Xunit;
+using static DalbeTro.Tests.Android.AndroidHost;
 
 namespace DalbeTro.Tests.Pages
 {
@@ -89,25 +94,31 @@ namespace DalbeTro.Tests.Pages
             return AndroidHost.Settle(activity);
         }
 
+        /// <summary>
+        /// A row of every list of every page key's page, with data made through the app: a signed-up profile with an
+        /// entry of each kind, an event, a milk bank item and its withdrawal, an accepted share and a pending invite.
+        /// </summary>
         [Fact]
         public void EveryListTemplateOfEveryPageBuildsARowForItsItems()
         {
-            var activity = DemoApp.Start();
             var failures = new List<string>();
-            global::Android.App.Dialog confirm = null;
+            // Ann, a Pro user (the store holds her purchase), signs up and picks every favourite.
+            AndroidHost.UseFreshHome();
+            var annHome = Environment.GetEnvironmentVariable("DALBETRO_HOME");
+            PlayStore.AddPurchase("pro");
+            var activity = SignUp("ann.lee@example.com", "Baby", freshHome: false);
             try
             {
-                // Every item picked in the favourites picker the demo opens, and saved: the demo logs its
-                // days of entries, an event and milk bank deposits; then an entry of each other kind.
                 var favorites = App.Locator.SelectFavoriteMenuItemsViewModel;
-                Device.InvokeOnMainThreadAsync(async () =>
+                Tap(() =>
                 {
                     foreach (var item in favorites.SelectableMenuItems)
                         item.IsSelected = true;
                     favorites.RefreshSortingItems();
-                    await favorites.Save();
-                }).Wait();
-                Assert.IsType<MainPage>(AndroidHost.Settle(activity));
+                    favorites.SaveCommand.Execute(null);
+                });
+                AndroidHost.Settle(activity);
+                // An entry of each kind, each saved on its page (the first one ends the onboarding).
                 var entries = new Dictionary<string, Action<dynamic>>(ActivityPagesTests.ActivityKeys)
                 {
                     { GlobalConstants.Pages.BabyCare.BathTimePage, a => a.BathType = FenraVel.Models.Enums.BabyCare.BathTimeTypeEnum.HeadAndBody },
@@ -118,37 +129,85 @@ namespace DalbeTro.Tests.Pages
                 {
                     dynamic vm = DemoApp.OpenMenuItem(activity, entry.Key).BindingContext;
                     entry.Value(vm.AddNewActivity);
-                    Device.InvokeOnMainThreadAsync(() => ((System.Windows.Input.ICommand)vm.SaveNewActivityCommand).Execute(null)).Wait();
+                    Run((System.Windows.Input.ICommand)vm.SaveNewActivityCommand);
                     AndroidHost.Settle(activity);
                 }
-                // The freezer's inventory as the milk bank page's freezer tile opens it, then a withdrawal of
-                // its item, as the withdrawal page makes one for an item picked on it.
+                Assert.False(GlobalSettings.IsOnboarding);
+                // An event, on the events page's Add.
+                var eventPage = EventReminderTests.AddEvent(activity, e => e.Event.CustomLabel = "Bottle");
+                EventReminderTests.Save(activity, (FenraVel.Common.PCL.ViewModels.Events.AddEditEventViewModel)eventPage.BindingContext);
+                // A deposit in the freezer; its inventory as the milk bank page's freezer tile opens it, then a
+                // withdrawal of the item, as the withdrawal page makes one for an item picked on it.
+                var frozen = HealthAndMilkBankTests.Deposit(activity, FenraVel.Models.Enums.MilkBank.InventoryLocationEnum.Freezer, 4m);
                 var milkBank = (DalbeTro.Pages.MilkBank.MilkBankMainPage)DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankMainPage);
-                Device.BeginInvokeOnMainThread(() => milkBank.ViewFreezerInventoryCommand.Execute(null));
-                var inventory = AndroidHost.Settle(activity);
-                AddRows(GlobalConstants.Pages.MilkBank.MilkBankViewSelectInventoryPage, inventory);
-                var frozen = ((FenraVel.Common.PCL.ViewModels.MilkBank.MilkBankViewSelectInventoryViewModel)inventory.BindingContext).InventoryItems.First().Item;
-                var withdrawal = (FenraVel.Common.PCL.ViewModels.MilkBank.MilkBankWithdrawalViewModel)DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankWithdrawalPage).BindingContext;
-                Device.BeginInvokeOnMainThread(() => { withdrawal.PrepSingleItemForWithdraw(frozen); withdrawal.PerformWithdrawalCommand.Execute(null); });
-                Assert.True(SpinWait.SpinUntil(() => global::Android.Content.HostDevice.ShownDialogs.TryDequeue(out confirm), TimeSpan.FromSeconds(10)));
-                Looper.MainLooper.Invoke(() => confirm.GetButton((int)global::Android.Content.DialogButtonType.Positive).PerformClick());
-                AndroidHost.Settle(activity);
+                Tap(() => milkBank.ViewFreezerInventoryCommand.Execute(null));
+                AddRows(GlobalConstants.Pages.MilkBank.MilkBankViewSelectInventoryPage, AndroidHost.Settle(activity));
+                var withdrawalPage = DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankWithdrawalPage);
+                var withdrawal = (FenraVel.Common.PCL.ViewModels.MilkBank.MilkBankWithdrawalViewModel)withdrawalPage.BindingContext;
+                Tap(() => withdrawal.PrepSingleItemForWithdraw(frozen));
+                AddRows(GlobalConstants.Pages.MilkBank.MilkBankWithdrawalPage, withdrawalPage);
+                ClearDialogs();
+                Tap(() => withdrawal.PerformWithdrawalCommand.Execute(null));
+                Answer(DialogButtonType.Positive);
+                // Ann invites Bob and Cara; Cara's invite stays pending.
+                DemoApp.OpenMenuItem(activity, GlobalConstants.Pages.Settings.Sharing.ManageSharingPage);
+                var codes = new[] { "Bob", "Cara" }.Select(name =>
+                {
+                    Tap(() => App.Locator.ManageSharingViewModel.InviteMemberCommand.Execute(null));
+                    return SignUpAndSharingTests.CopyInvite(activity, (InviteMemberViewModel)AndroidHost.Settle(activity).BindingContext, name);
+                }).ToList();
+                AndroidHost.Stop(activity);
 
+                // Bob, on a home of his own that shares Ann's cloud, joins with his code; his Kid is Ann's Baby.
+                AndroidHost.UseFreshHome();
+                Directory.CreateSymbolicLink(Path.Combine(Environment.GetEnvironmentVariable("DALBETRO_HOME"), "cloud"), Path.Combine(annHome, "cloud"));
+                AndroidHost.Stop(SignUp("bob.ray@example.com", "Kid", freshHome: false));
+                activity = SignUpAndSharingTests.RestartAndOpen(GlobalConstants.Pages.Settings.Sharing.ManageSharingPage);
+                Tap(() => App.Locator.ManageSharingViewModel.JoinFamilyCommand.Execute(null));
+                var join = (JoinExistingFamilyViewModel)AndroidHost.Settle(activity).BindingContext;
+                Tap(() => { join.InviteCode = codes[0]; join.JoinFamilyCommand.Execute(null); });
+                var options = AndroidHost.Settle(activity);
+                AddRows(GlobalConstants.Pages.Settings.Sharing.DupChildJoinOptionsPage, options);
+                Tap(() => ((DupChildJoinOptionsViewModel)options.BindingContext).ButtonActionCommand.Execute(PromptButtonTypeEnum.SingleFirstYesSame));
+                Tap(() => ((DupChildJoinOptionsViewModel)options.BindingContext).ButtonActionCommand.Execute(PromptButtonTypeEnum.SingleSecondInactivateChildProfile));
+                Answer(DialogButtonType.Positive);
+                AndroidHost.Settle(activity);
+                // Bob's sharing page lists the family he joined; its Manage Family opens that family's settings.
+                var sharing = DemoApp.OpenMenuItem(activity, GlobalConstants.Pages.Settings.Sharing.ManageSharingPage);
+                AddRows(GlobalConstants.Pages.Settings.Sharing.ManageSharingPage, sharing);
+                Tap(() => App.Locator.ManageSharingViewModel.ManageFamilyCommand.Execute(App.Locator.ManageSharingViewModel.MemberOfShares.Single().Share));
+                AddRows(GlobalConstants.Pages.Settings.Sharing.ManageFamilyPage, AndroidHost.Settle(activity));
+                AndroidHost.Stop(activity);
+
+                // Ann's next start: every page of every key, with her entries, event, milk bank and shares.
+                AndroidHost.NewProcess();
+                Environment.SetEnvironmentVariable("DALBETRO_HOME", annHome);
+                PlayStore.AddPurchase("pro");
+                activity = AndroidHost.StartApp(freshHome: false);
+                Assert.True(WaitFor(() => AndroidHost.Settle(activity) is MainPage), "MainPage did not open");
                 foreach (var key in PageKeys(typeof(GlobalConstants.Pages)).Distinct())
                 {
                     var page = key == GlobalConstants.Pages.ProFamilyAssignmentPage ? OpenFamilyAssignment(activity) : DemoApp.Open(activity, key);
-                    // The event's details open from its row on the events page, as a tap on the row does.
+                    // The event's details open from its row on the events page, a member's settings from the
+                    // sharing page's row, as a tap on the row does.
                     if (page is DalbeTro.Pages.Event.ManageEventsPage events)
                     {
-                        Device.BeginInvokeOnMainThread(() => events.SelectedEvent = ((FenraVel.Common.PCL.ViewModels.Events.ManageEventsViewModel)events.BindingContext).EventsForDisplay.First());
+                        Tap(() => events.SelectedEvent = ((FenraVel.Common.PCL.ViewModels.Events.ManageEventsViewModel)events.BindingContext).EventsForDisplay.First());
                         AddRows(GlobalConstants.Pages.Events.EventDetailsPage, AndroidHost.Settle(activity));
+                    }
+                    if (page is DalbeTro.Pages.Settings.Sharing.ManageSharingPage)
+                    {
+                        Assert.True(WaitFor(() => App.Locator.ManageSharingViewModel.ActiveShares.Count == 1 && App.Locator.ManageSharingViewModel.PendingShareInvites.Count == 1),
+                            "Bob's accepted share and Cara's pending invite are not listed apart");
+                        Tap(() => App.Locator.ManageSharingViewModel.ManageShareCommand.Execute(App.Locator.ManageSharingViewModel.ActiveShares.Single()));
+                        AddRows(GlobalConstants.Pages.Settings.Sharing.ManageMemberPage, AndroidHost.Settle(activity));
                     }
                     AddRows(key, page);
                 }
             }
             finally
             {
-                DemoApp.Stop(activity);
+                AndroidHost.Stop(activity);
             }
             Assert.True(failures.Count == 0, string.Join(Environment.NewLine, failures));
 
@@ -178,8 +237,10 @@ namespace DalbeTro.Tests.Pages
             var emptyLists = 0;
             foreach (var list in AndroidHost.Descendants(page).ToList())
             {
+                // A cItemsControl<T> makes a T for each item.
                 var template = BindableLayout.GetItemTemplateSelector(list) ?? BindableLayout.GetItemTemplate(list)
-                    ?? list.GetType().GetProperty("ItemTemplate")?.GetValue(list) as DataTemplate;
+                    ?? list.GetType().GetProperty("ItemTemplate")?.GetValue(list) as DataTemplate
+                    ?? (list.GetType().IsGenericType && list.GetType().GetGenericTypeDefinition() == typeof(DalbeTro.Common.CustomControls.Base.cItemsControl<>) ? new DataTemplate(list.GetType().GetGenericArguments()[0]) : null);
                 if (template == null)
                     continue;
                 var items = (BindableLayout.GetItemsSource(list) ?? list.GetType().GetProperty("ItemsSource")?.GetValue(list) as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();

@@ -300,13 +300,13 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
     }
 
     /// <summary>
-    /// New shares start Active, with view-only milk bank access.
+    /// New shares start Pending (until the member accepts the invite), with view-only milk bank access.
     /// </summary>
     private FamilyShare CreateNewFamilyShare(Guid familyId)
     {
       var newFamilyShare = new FamilyShare
       {
-        ShareStatus = FamilyShareStatusEnum.Accepted,
+        ShareStatus = FamilyShareStatusEnum.Pending,
         FamilyId = familyId,
         MilkBankAccessLevel = FenraVel.Models.Enums.Setting.Sharing.MilkBankAccessLevelEnum.ViewOnly
       };

@@ -96,8 +96,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
         GlobalServices.Analytics.TrackError(ex, "Invite Code", inviteCode, isWarning: false);
       }
 
-      // A missing share and an inactive share get the same message and support option.
-      if (share == null || share.ShareStatus != global::FenraVel.Common.PCL.Models.Enums.Setting.Sharing.FamilyShareStatusEnum.Accepted)
+      // A missing share and a share no longer pending (accepted, revoked, removed, left) get the same message and support option.
+      if (share == null || share.ShareStatus != global::FenraVel.Common.PCL.Models.Enums.Setting.Sharing.FamilyShareStatusEnum.Pending)
       {
         string contactUsLabel = Resource.Notify_AcceptInviteFailed_ContactUs_ButtonLabel;
         var resp = await GlobalServices.NotificationService.DisplayMessageWithPromptAsync(
