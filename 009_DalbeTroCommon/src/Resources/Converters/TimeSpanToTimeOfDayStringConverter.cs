@@ -1,18 +1,19 @@
 using System;
+using FenraVel.Common.PCL.Common.Helpers;
 using System.Globalization;
 using Xamarin.Forms;
 
 namespace DalbeTro.Common.Resources.Converters
 {
     /// <summary>
-    /// Shows a time of day (a TimeSpan since midnight) in the culture's short time, for example
-    /// "14:30"; a value that is not a TimeSpan shows nothing.
+    /// Shows a time of day (a TimeSpan since midnight) in the device's short time format, as
+    /// DateTimeToTimeConverter shows a time; a value that is not a TimeSpan shows nothing.
     /// </summary>
     public class TimeSpanToTimeOfDayStringConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value is TimeSpan timeOfDay ? $"{DateTime.Today.Add(timeOfDay):t}" : string.Empty;
+            return value is TimeSpan timeOfDay ? DateTime.Today.Add(timeOfDay).ToDeviceShortTimeString() : string.Empty;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
