@@ -160,7 +160,9 @@ namespace DalbeTro.Tests.Android
                 ClearDialogs();
                 Looper.MainLooper.Invoke(() => { create.ChildAccount.Name = child; create.AllDoneCommand.Execute(null); });
                 Answer(DialogButtonType.Negative);
-                Assert.IsType<DalbeTro.Pages.Settings.EditFavoritesPage>(Settle(activity));
+                // MainPage opens first and pushes the picker once its view model has loaded, which can take
+                // longer than Settle's two quiet seconds on a busy machine.
+                Assert.True(WaitFor(() => Settle(activity) is DalbeTro.Pages.Settings.EditFavoritesPage), "the favourites picker did not open");
                 return activity;
             }
             finally
