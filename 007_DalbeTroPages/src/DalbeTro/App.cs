@@ -56,10 +56,12 @@ namespace DalbeTro
 
         public App(IContainerLocator containerLocator)
         {
-            // The receivers of RegisterMessages are the running app's: an app the activity, made
-            // anew in the same process, replaced stops receiving.
+            // The receivers of RegisterMessages and of the locator's global messages are the running
+            // app's: an app the activity, made anew in the same process, replaced stops receiving.
             if (Constants.App != null)
                 Messenger.Default.Unregister(Constants.App);
+            if (Locator != null)
+                Messenger.Default.Unregister(Locator);
             Constants.App = this;
 
             CommonBootStrapper = new CommonBootStrapper(containerLocator);
