@@ -23,6 +23,10 @@ namespace DalbeTro.Tests.Common
 
         public TrialServiceTests()
         {
+            // The rules alone: an app a test before left running would take a started trial's sync
+            // message and poll the settings these tests replace (and one sets to null).
+            if (DalbeTro.App.Locator != null)
+                GalaSoft.MvvmLight.Messaging.Messenger.Default.Unregister(DalbeTro.App.Locator);
             GlobalSettings.AppSettings = new ApplicationSettings(new DemoApplicationStore(), null, null, true);
         }
 
@@ -68,11 +72,18 @@ namespace DalbeTro.Tests.Common
         [Fact]
         public async System.Threading.Tasks.Task NoTrialWithoutAUserAccount()
         {
+            var settings = GlobalSettings.AppSettings;
             GlobalSettings.AppSettings = null;
             var health = new AddOnProduct { AppPurchaseLevelEnum = AppPurchaseLevelEnum.Health, IsTrialAllowed = true };
-
-            Assert.False(await _trialService.StartTrial(health));
-            Assert.Equal(AppPurchaseLevelEnum.Unknown, await _trialService.GetActiveTrialPurchaseLevel());
+            try
+            {
+                Assert.False(await _trialService.StartTrial(health));
+                Assert.Equal(AppPurchaseLevelEnum.Unknown, await _trialService.GetActiveTrialPurchaseLevel());
+            }
+            finally
+            {
+                GlobalSettings.AppSettings = settings;
+            }
         }
     }
 }
