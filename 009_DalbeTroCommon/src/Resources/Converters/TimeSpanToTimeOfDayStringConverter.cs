@@ -1,6 +1,6 @@
 using System;
-using FenraVel.Common.PCL.Common.Helpers;
 using System.Globalization;
+using FenraVel.Common.PCL.Common.Helpers;
 using Xamarin.Forms;
 
 namespace DalbeTro.Common.Resources.Converters
