@@ -23,9 +23,13 @@ namespace FenraVel.ViewModels.DemoStores
         /// </summary>
         public void Save(T inProcessActivity, bool doNotStoreSyncRecord = false)
         {
-            // Saving again replaces the entry for the same wrapped activity.
-            Items.Remove(i => i.Activity.Id == inProcessActivity.Activity.Id);
-            Items.Add(inProcessActivity);
+            // Saving again replaces the entry for the same wrapped activity. View models save and
+            // the glance reads on pool threads, so the list is changed and read under its lock.
+            lock (Items)
+            {
+                Items.Remove(i => i.Activity.Id == inProcessActivity.Activity.Id);
+                Items.Add(inProcessActivity);
+            }
         }
 
         /// <summary>
@@ -43,7 +47,8 @@ namespace FenraVel.ViewModels.DemoStores
         public bool Delete(T activity, bool doNotStoreSyncRecord = false)
         {
             // Matches on the wrapped activity's Id and reports true even when nothing was removed.
-            Items.Remove(i => i.Activity.Id == activity.Activity.Id);
+            lock (Items)
+                Items.Remove(i => i.Activity.Id == activity.Activity.Id);
             return true;
         }
 

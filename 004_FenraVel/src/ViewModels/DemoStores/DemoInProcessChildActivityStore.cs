@@ -17,7 +17,8 @@ namespace FenraVel.ViewModels.DemoStores
         public T LoadByChildId(Guid childId)
         {
             // Returns the first in-process item for that child, or default when none exists.
-            return Items.FirstOrDefault(i => i.Activity.ChildId == childId);
+            lock (Items)
+                return Items.FirstOrDefault(i => i.Activity.ChildId == childId);
         }
     }
 }

@@ -17,7 +17,8 @@ namespace FenraVel.ViewModels.DemoStores
         public T LoadByFamilyId(Guid familyId)
         {
             // Returns the first in-process item for that family, or default when none exists.
-            return Items.FirstOrDefault(i => i.Activity.FamilyId == familyId);
+            lock (Items)
+                return Items.FirstOrDefault(i => i.Activity.FamilyId == familyId);
         }
     }
 }
