@@ -5,9 +5,11 @@ using Android.BillingClient.Api;
 using Android.Content;
 using Android.OS;
 using DalbeTro.Android;
+using DalbeTro.Common.CustomControls;
 using DalbeTro.Pages.MilkBank;
 using DalbeTro.Pages.Settings;
 using DalbeTro.Pages.Settings.AppStore;
+using DalbeTro.Pages.Settings.AppStore.Parts;
 using DalbeTro.Tests.Android;
 using FenraVel.Common.PCL.Common.Helpers;
 using FenraVel.Common.PCL.ViewModels.Settings;
@@ -15,6 +17,7 @@ using FenraVel.Common.PCL.ViewModels.Settings.AppStore;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Enums;
 using FenraVel.ViewModels.DailyActivity;
+using Firebase.Analytics;
 using Xamarin.Forms;
 using Xunit;
 using static DalbeTro.Tests.Android.AndroidHost;
@@ -59,7 +62,7 @@ namespace DalbeTro.Tests.Pages
         }
 
         [Fact]
-        public void AFreeUsersTapOnASingleAddOnOnTheUpgradePageOpensItsOfferPageAndGrantsNothing()
+        public void AFreeUsersTapOnASingleAddOnOnTheUpgradePageOpensItsOfferPageWhoseCardBuysAndGrantsNothing()
         {
             var activity = SignUp();
             PlayStore.AddProduct(new ProductDetails("pro", "Pro", "Every add-on", 4_990_000, "USD", "$4.99"));
@@ -69,16 +72,39 @@ namespace DalbeTro.Tests.Pages
             var page = Assert.IsType<ProductUpgradeOptionsPage>(DemoApp.Open(activity, GlobalConstants.Pages.ProductUpgradeOptionsPage));
             var vm = App.Locator.PurchaseAddOnsViewModel;
             var health = Assert.Single(vm.AddOnProducts, p => p.AddOnProduct.AppPurchaseLevelEnum == AppPurchaseLevelEnum.Health);
-            Tap(() => { vm.SelectedAddOnProduct = health; page.PurchaseOrStartTrialForSelectedProductCommand.Execute(null); });
-            var offer = Assert.IsType<UpgradeOfferViewModel>(Assert.IsType<ProductUpgradePage>(AndroidHost.Settle(activity)).BindingContext);
+            ProductUpgradePage OpenOffer()
+            {
+                Tap(() => { vm.SelectedAddOnProduct = health; page.PurchaseOrStartTrialForSelectedProductCommand.Execute(null); });
+                return Assert.IsType<ProductUpgradePage>(AndroidHost.Settle(activity));
+            }
+            var offerPage = OpenOffer();
+            var offer = Assert.IsType<UpgradeOfferViewModel>(offerPage.BindingContext);
             Assert.Equal(UpgradeOfferTypeEnum.UpsellFromNonProProduct, offer.UpgradeOfferType);
             Assert.Same(health, offer.SelectedProduct);
             Assert.False(vm.IsBusyDisplayingOffer);
 
-            // Bought from the offer, the store's purchase screen closes unpaid.
-            AndroidHost.WaitFor(Device.InvokeOnMainThreadAsync(() => offer.PurchaseProduct(offer.SelectedProduct)));
-            AndroidHost.Settle(activity);
+            // It shows the upsell's title and headline, and a card for Health and for Pro with their prices.
+            var texts = Texts(offerPage).ToList();
+            Assert.Equal("Pro", texts.FirstOrDefault());
+            Assert.Contains(offer.HeadlineText, texts);
+            var cards = Descendants(offerPage).OfType<ProductOfferItem>().Where(c => c.IsVisible).ToList();
+            Assert.Equal(new[] { health.Title, "Pro" }, cards.Select(c => c.BP_Title));
+            Assert.Contains("$1.99", Texts(cards[0]));
+            Assert.Contains("$4.99", Texts(cards[1]));
+
+            // A tap on Health's card opens the store's purchase screen, which closes unpaid: the offer closes, nothing is granted.
+            var analytics = FirebaseAnalytics.GetInstance(null);
+            var logged = analytics.Events.Count;
+            var tap = Descendants(cards[0]).OfType<View>().SelectMany(v => v.GestureRecognizers).OfType<TapGestureRecognizer>().Single();
+            Tap(() => tap.Command.Execute(null));
+            Assert.IsType<ProductUpgradeOptionsPage>(AndroidHost.Settle(activity));
+            Assert.Contains(analytics.Events.Skip(logged), e => e.Parameters?.GetString("Detail") == "PurchaseAddOnCancelled" && e.Parameters.GetString("Product") == "Health");
             Assert.False(GlobalSettings.AddOnFeatures.ActualPurchaseLevel.HasFlag(AppPurchaseLevelEnum.Health));
+
+            // Opened again, its close button goes back to the Upgrade page.
+            offerPage = OpenOffer();
+            Tap(() => Descendants(offerPage).OfType<CloseButtonView>().Single().CloseCommand.Execute(null));
+            Assert.IsType<ProductUpgradeOptionsPage>(AndroidHost.Settle(activity));
             AndroidHost.Stop(activity);
         }
 

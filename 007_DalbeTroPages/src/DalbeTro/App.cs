@@ -378,6 +378,9 @@ namespace DalbeTro
             Resources.Add("TimeRangesToStringConverter", new TimeRangesToStringConverter());
             Resources.Add("TimeSpanToTimeOfDayStringConverter", new TimeSpanToTimeOfDayStringConverter());
             Resources.Add("ValidMenuItemsEnumToStringForEventConverter", new ValidMenuItemsEnumToStringForEventConverter());
+            // The offer page's product card: its feature badge, shown only when the card has a feature label.
+            Resources.Add("IsNullToBoolConverter", new IsNullToBoolConverter());
+            Resources.Add("PopularBackgroundColor", Color.FromHex("#E3124F"));
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace DalbeTro.Pages.Settings.AppStore
                 _isClosingPage = true;
 
                 // Offer to extend the trial when the user leaves the end-of-trial offer
-                if (_vm?.UpgradeOfferType == UpgradeOfferTypeEnum.EndOfTrialDualMessaging)
+                if (_vm?.UpgradeOfferType == UpgradeOfferTypeEnum.ProTrialExpired)
                 {
                     // Awaited before popping so the extension prompt is shown while the offer page
                     // is still on the modal stack.
@@ -45,7 +45,7 @@ namespace DalbeTro.Pages.Settings.AppStore
                     ? $"Purchase{GetProductNameForAnalytics(product.AddOnProduct)}-Pending"
                     : $"Purchase{GetProductNameForAnalytics(product.AddOnProduct)}");
 
-                await AnimateTo_ThankYou();
+                // The thank-you is the purchase-complete prompt the purchase has already sent.
 
                 await CloseAllPages();
 
@@ -54,8 +54,8 @@ namespace DalbeTro.Pages.Settings.AppStore
                 Messenger.Default.Send(new RefreshAddOnStatusMessage(false));
             }
 
-            //User canceled the transaction
-            if (purchaseResult?.Result == PurchaseOrStartTrialResultEnum.TransactionCanceledByUser)
+            //User canceled the transaction (or it failed)
+            if (purchaseResult?.Result == PurchaseOrStartTrialResultEnum.PurchaseFailed)
             {
                 // A cancelled purchase has no PurchaseResult, so it skips the thank-you and only
                 // closes the pages.
