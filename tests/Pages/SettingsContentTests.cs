@@ -9,6 +9,7 @@ using FenraVel.Common.PCL.Contracts.Services.Serializer;
 using FenraVel.Common.PCL.Models.Enums.Setting;
 using FenraVel.Common.PCL.ViewModels.Settings.Marketing;
 using FenraVel.Common.Services;
+using FenraVel.Models.Setting;
 using FenraVel.Models.Setting.Marketing;
 using FenraVel.Resx;
 using FenraVel.ViewModels;
@@ -61,6 +62,29 @@ namespace DalbeTro.Tests.Pages
             var onServer = new SyncService(ViewModelLocator.ContainerLocator.Container.Resolve<ISerializer>())
                 .GetGlobalEntities<MarketingCampaignState>(user.SessionId, "device-2", null, user.UserId).Result;
             Assert.Single(onServer.Entities, s => s.ReadOn.HasValue);
+            AndroidHost.Stop(activity);
+        }
+
+        [Fact]
+        public void AChildsColourSavedInSettingsIsTheSelectedChildsOnEveryStart()
+        {
+            var activity = SignUp();
+            for (var i = 0; i < 10; i++)
+            {
+                AndroidHost.Stop(activity);
+                AndroidHost.NewProcess();
+                activity = AndroidHost.StartApp(freshHome: false);
+                var settings = GlobalSettings.AppSettings;
+                Assert.Contains(settings.SelectedChild, settings.UserAccount.Families.SelectMany(f => f.Children));
+                // As the settings page's child row and the edit page's Save do.
+                var vm = App.Locator.MainSettingsViewModel;
+                var colour = "#9E4D" + i.ToString("D2");
+                Tap(() => { vm.SelectChildToEdit(vm.ActiveChildren.Single()); vm.CopyOfSelectedChildToEdit.Color = colour; });
+                AndroidHost.Run(vm.SaveEditSelectedChildCommand);
+                Assert.Equal(colour, settings.SelectedChild.Color);
+                // Kept before the next start reads it (the stopped app's save runs on a pool thread).
+                Assert.True(WaitFor(() => settings.ApplicationSettingsStore.LoadSettings<User>("UserAccount").Families.Single().Children.Single().Color == colour), "the colour was not kept");
+            }
             AndroidHost.Stop(activity);
         }
 

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using FenraVel.Common.Helpers;
 using FenraVel.Common.PCL.Contracts.Services.Analytics;
@@ -585,11 +586,14 @@ namespace FenraVel.Models.Setting
                 // UserAccount never being null.
                 if (_userAccount == null)
                 {
-                    _userAccount = ApplicationSettingsStore.LoadSettings<User>(UserAccountKey);
-                    if (_userAccount == null)
+                    var userAccount = ApplicationSettingsStore.LoadSettings<User>(UserAccountKey);
+                    if (userAccount == null)
                     {
-                        _userAccount = new User();
+                        userAccount = new User();
                     }
+                    // At start the preload and the UI thread can both get here: only the first copy is
+                    // kept, so the selected family and child are always taken from the account.
+                    Interlocked.CompareExchange(ref _userAccount, userAccount, null);
                 }
                 return _userAccount;
             }
