@@ -15,8 +15,10 @@ using DalbeTro.Pages.Base;
 using DalbeTro.Pages.DailyActivities.InputPanels.PanelParts;
 using DalbeTro.Tests.Android;
 using FenraVel.Common.Services;
+using FenraVel.Contracts.Services.Stores.ApplicationSettings;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Enums;
+using FenraVel.Models.Setting;
 using FenraVel.ViewModels;
 using FenraVel.ViewModels.Base.Interfaces;
 using Xamarin.Forms;
@@ -94,11 +96,12 @@ namespace DalbeTro.Tests.Pages
         }
 
         [Fact]
-        public void AWakeUpGivenItsEndOnItsRowSavesWithTheSleep()
+        public void AWakeUpGivenItsEndOnItsRowSavesWithTheSleepAndThePageThenOffersAFreshEntryForAPastSleep()
         {
             var activity = DemoApp.Start();
             try
             {
+                Looper.MainLooper.Invoke(() => GlobalSettings.AppSettings.FavoriteMenuItemParts = new List<MenuItemPart> { new MenuItemPart { MenuItemId = ValidMenuItems.Sleeping, Rank = 1 } });
                 var (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.SleepingPage);
                 var timer = Descendants(panel).OfType<TimerButton>().Single();
                 Tap(timer);
@@ -116,6 +119,36 @@ namespace DalbeTro.Tests.Pages
                 var interruption = saved.Interruptions.Single();
                 Assert.Equal(began.AddSeconds(1), interruption.Ended);
                 Assert.Equal(1, saved.TotalInterruptionsInSeconds);
+
+                // The page's next entry is a fresh one, also when opened again, and the Sleeping favourite is not marked running.
+                Assert.True(WaitFor(() => (bool)(vm.AddNewActivity.Id != saved.Id)), "the page's next entry is the saved sleep");
+                (vm, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.SleepingPage);
+                Sleeping fresh = vm.AddNewActivity;
+                Assert.True(fresh.Id != saved.Id && fresh.Comment == null && fresh.Interruptions.Count == 0, "the saved sleep is offered again");
+                Assert.True(WaitFor(() => !App.Locator.Main.FavoriteMenuItems.Single(m => m.MenuItemId == ValidMenuItems.Sleeping).IsTimerRunning), "the Sleeping favourite is marked running");
+
+                // A past sleep from two hours ago to one hour ago, through the pickers (kept on today's date, where a wake-up row puts its times).
+                var start = DateTime.Today.AddMinutes(Math.Max(0, (int)DateTime.Now.TimeOfDay.TotalMinutes - 120));
+                Looper.MainLooper.Invoke(() =>
+                {
+                    Descendants(Descendants(panel).OfType<cDatePicker>().First(p => p.IsVisible)).OfType<DatePicker>().Single().Date = start.Date;
+                    var times = Descendants(panel).OfType<cTimePicker>().Where(p => p.IsVisible).Select(p => Descendants(p).OfType<TimePicker>().Single()).ToList();
+                    times[0].Time = start.TimeOfDay;
+                    times[1].Time = start.AddHours(1).TimeOfDay;
+                });
+                interruptions = Descendants(panel).OfType<SleepInterruptionPanel>().Single();
+                Run(interruptions.AddCommand);
+                Looper.MainLooper.Invoke(() =>
+                {
+                    var row = Descendants(interruptions).OfType<TimePicker>().ToList();
+                    row[0].Time = start.AddMinutes(20).TimeOfDay;
+                    row[1].Time = start.AddMinutes(30).TimeOfDay;
+                });
+                var past = (Sleeping)Save(vm, "past");
+                Assert.Equal((start, start.AddHours(1)), (past.OccurredDate, past.EndedAt));
+                Assert.Equal((start.AddMinutes(20), start.AddMinutes(30)), (past.Interruptions.Single().Began, past.Interruptions.Single().Ended));
+                var stored = ((IEnumerable<dynamic>)vm.History).Select(h => (string)h.Activity.Comment).ToList();
+                Assert.True(stored.Contains("woke") && stored.Contains("past"), "both sleeps are not stored: " + string.Join(",", stored));
             }
             finally
             {

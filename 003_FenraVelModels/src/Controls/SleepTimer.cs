@@ -13,6 +13,7 @@ namespace FenraVel.Models.Controls
     {
         private DateTime _endTime;
         private bool _overwriteCanDelete;
+        private Sleeping _sleepActivity;
 
         /// <summary>
         /// When the sleep ended; set when the timer stops, or by the user. It is the end of the sleep
@@ -47,9 +48,29 @@ namespace FenraVel.Models.Controls
         }
 
         /// <summary>
-        /// The sleep being timed; its interruptions are taken off the session length.
+        /// The sleep being timed; its interruptions are taken off the session length. The timer
+        /// starts where the sleep does, and its start and end are the sleep's.
         /// </summary>
-        public Sleeping SleepActivity { get; set; }
+        public Sleeping SleepActivity
+        {
+            get { return _sleepActivity; }
+            set
+            {
+                _sleepActivity = value;
+                if (value != null)
+                    StartTime = value.OccurredDate;
+            }
+        }
+
+        /// <summary>
+        /// The timer's start (set when it starts, or by the user) is the start of the sleep.
+        /// </summary>
+        public override void PropertyChangedFinished(string propertyName)
+        {
+            base.PropertyChangedFinished(propertyName);
+            if (propertyName == nameof(StartTime) && SleepActivity != null)
+                SleepActivity.OccurredDate = StartTime;
+        }
 
         public override TimeSpan CurrentSessionLength
         {
@@ -62,6 +83,18 @@ namespace FenraVel.Models.Controls
                 length -= TimeSpan.FromSeconds(SleepActivity.TotalInterruptionsInSeconds);
                 return length < TimeSpan.Zero ? TimeSpan.Zero : length;
             }
+        }
+
+        /// <summary>
+        /// A sleep started again goes on from its start, which stays the sleep's: the time counted
+        /// before is counted from that start again.
+        /// </summary>
+        protected override void StartCounting(DateTime now)
+        {
+            if (PreviousSessionLength == TimeSpan.Zero)
+                base.StartCounting(now);
+            else
+                PreviousSessionLength = TimeSpan.Zero;
         }
 
         protected override void StopCounting(DateTime now)

@@ -125,6 +125,9 @@ namespace FenraVel.ViewModels.DailyActivity
 
         public override async Task SaveInProcessActivityAsync()
         {
+            if (_isSavingNewActivity || _isCancellingNewActivity)
+                return;
+
             var ipa = InProcessActivity;
             await Task.Run(() => InProcessActivityStore.Save(ipa, false)).ConfigureAwait(false);
             await base.SaveInProcessActivityAsync().ConfigureAwait(false);
@@ -143,13 +146,14 @@ namespace FenraVel.ViewModels.DailyActivity
         }
 
         /// <summary>
-        /// Once a new session is saved the next one starts with a fresh timer and record.
+        /// Once a new session is saved the next one starts with a fresh session, timer and record.
         /// </summary>
         public override async Task SaveActivityCompleted(Sleeping activity, Guid id, bool wasNew)
         {
             await base.SaveActivityCompleted(activity, id, wasNew);
             if (wasNew)
             {
+                AddNewActivity = null;
                 SleepTimer = null;
                 InProcessActivity = null;
             }
