@@ -148,6 +148,56 @@ namespace DalbeTro.Tests.Pages
             }
         }
 
-        /// <summary>The entries in the page's store, counted off the main thread as the store reads are.</summary>
+        [Fact]
+        public void AJournalCardOpensItsEntryWhereItIsEditedAndDeleted()
+        {
+            var activity = SignUp();
+            try
+            {
+                // The new profile picks its favourites; its first entry, a bottle, ends the onboarding.
+                Tap(() => App.Locator.SelectFavoriteMenuItemsViewModel.SaveCommand.Execute(null));
+                AndroidHost.Settle(activity);
+                dynamic vm = DemoApp.OpenMenuItem(activity, GlobalConstants.Pages.DailyActivity.BottleFeedingPage).BindingContext;
+                ((ICollection<BottleFeedingContent>)vm.AddNewActivity.ContentItems).Clear();
+                vm.AddNewActivity.ContentItems.Add(new BottleFeedingContent { Amount = 100m, Contents = "Formula", IsMetric = true });
+                vm.AddNewActivity.Comment = "latest bottle";
+                Run((System.Windows.Input.ICommand)vm.SaveNewActivityCommand);
+
+                // The bottle's card opens that bottle; its amount, changed and saved there, shows on its card.
+                var edit = TapCard(activity, "100 - Formula");
+                var amount = Descendants(edit).OfType<Entry>().Single(e => e.StyleId == "LiquidAmountInputBox");
+                Assert.Equal(100m, decimal.Parse(amount.Text));
+                Assert.Contains(Descendants(edit).OfType<Editor>(), e => e.Text == "latest bottle");
+                Tap(() => amount.Text = "120");
+                Tap(() => Descendants(edit).OfType<Button>().Single(b => b.StyleId == "SaveButton").SendClicked());
+
+                // Delete from there removes it from the journal.
+                edit = TapCard(activity, "120 - Formula");
+                ClearDialogs();
+                Tap(() => ((IMenuItemController)edit.ToolbarItems.Concat(((TabbedPage)edit).CurrentPage.ToolbarItems).Single()).Activate());
+                Answer(global::Android.Content.DialogButtonType.Positive);
+                Assert.True(WaitFor(() => AndroidHost.Settle(activity) is MainPage && !App.Locator.DailyJournalViewModel.IsBusy
+                    && !App.Locator.DailyJournalViewModel.JournalDayGroupItems.SelectMany(d => d).Any()), "the deleted bottle is still in the journal");
+            }
+            finally
+            {
+                AndroidHost.Stop(activity);
+            }
+        }
+
+        /// <summary>Taps the journal card that shows the text, as a touch on its card does; returns the page it opens.</summary>
+        private static Page TapCard(MainActivity activity, string text)
+        {
+            View card = null;
+            Assert.True(WaitFor(() =>
+            {
+                var list = AndroidHost.Settle(activity) is MainPage main ? Descendants(main).OfType<DalbeTro.Pages.MainPage.DailyJournalPanel>().Single().Children.OfType<ListView>().Single() : null;
+                card = list == null ? null : Device.InvokeOnMainThreadAsync(() => Enumerable.Range(0, list.TemplatedItems.Count).SelectMany(g => ((ITemplatedItemsList<Cell>)list.TemplatedItems).GetGroup(g).Cast<ViewCell>())
+                    .Select(c => c.View).FirstOrDefault(v => Descendants(v).OfType<Label>().Any(l => l.Text == text))).Result;
+                return card != null;
+            }), text + " is not in the journal");
+            Tap(() => ((TapGestureRecognizer)Descendants(card).OfType<Syncfusion.XForms.EffectsView.SfEffectsView>().Single().GestureRecognizers.Single()).SendTapped(card));
+            return AndroidHost.Settle(activity);
+        }
     }
 }

@@ -1,10 +1,13 @@
 using System;
 using System.Linq;
 using DalbeTro.Common.CustomControls.Base;
+using DalbeTro.Pages.Base;
+using FenraVel.Resx.Shared.Activity;
 using FenraVel.Models.BabyCare;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Health;
 using FenraVel.ViewModels.Main;
+using GalaSoft.MvvmLight.Messaging;
 using Xamarin.Forms;
 
 namespace DalbeTro.Pages.MainPage
@@ -56,15 +59,48 @@ namespace DalbeTro.Pages.MainPage
         private cListView JournalItems;
 
         /// <summary>
-        /// A tapped card opens its activity's page, where the entry can be viewed and edited.
+        /// A tapped card opens its entry for viewing and editing, as a row of its activity page's
+        /// history does (ActivityMaintenancePage.EditActivity): the kind's view model, fresh as its
+        /// menu item gives it, takes the entry, and its input panel is pushed with a Delete item.
+        /// Leaving the page shows MainPage again, which reloads the journal.
         /// </summary>
         public Command<FenraVel.Contracts.Models.Activity.IActivity> EditActivityCommand => new Command<FenraVel.Contracts.Models.Activity.IActivity>(activity =>
         {
             if (activity == null)
                 return;
             var menuItem = App.Locator.GetAllAvailableMenuItems().FirstOrDefault(m => m.TypeOfActivity == activity.GetType());
-            if (menuItem != null)
-                App.Locator.ExecuteMenuItem.Execute(menuItem);
+            if (menuItem == null)
+                return;
+            menuItem.MenuItemAction?.Invoke();
+            var vm = App.Locator.GetViewModelForMenuItem(menuItem.MenuItemId);
+            // Each kind's input panel is named after it (BottleFeeding: BottleFeedingInputPanel).
+            var inputPanelType = GetType().Assembly.GetTypes().FirstOrDefault(t => t.Name == activity.GetType().Name + "InputPanel");
+            if (vm == null || inputPanelType == null || !vm.SetViewEditActivity(activity))
+                return;
+
+            var viewEdit = new ViewEditActivityView { InputPanelType = inputPanelType, BindingContext = vm };
+            viewEdit.PostInit();
+            var deleteActivity = new ToolbarItem { Text = Locale_Activity.Delete_Activity_ButtonLabel };
+            deleteActivity.SetBinding(MenuItem.CommandProperty, new Binding("DeleteExistingActivityCommand", source: vm));
+            if (Device.RuntimePlatform != Device.iOS)
+                deleteActivity.Order = ToolbarItemOrder.Secondary;
+            Page editActivityPage = new cBasePage { Content = viewEdit, Title = Locale_Activity.ViewEdit_Header_Label, Padding = new Thickness(0) };
+            editActivityPage.ToolbarItems.Add(deleteActivity);
+            // On Android, the page is navigated to within a tabbed page, titled as the kind's page.
+            if (Device.RuntimePlatform == Device.Android)
+                editActivityPage = new cTabbedPage { Title = menuItem.DisplayName, Children = { editActivityPage } };
+
+            var navigation = App.NavigationPage.Navigation;
+            editActivityPage.Appearing += (sender, args) => Messenger.Default.Register<string>(editActivityPage, async message =>
+            {
+                if (message != "CloseViewEditActivity")
+                    return;
+                Messenger.Default.Unregister(editActivityPage);
+                if (navigation.NavigationStack.Count > 1)
+                    await navigation.PopAsync();
+            });
+            editActivityPage.Disappearing += (sender, args) => Messenger.Default.Unregister(editActivityPage);
+            navigation.PushAsync(editActivityPage);
         });
 
         private Func<object> FromResource(string key)
