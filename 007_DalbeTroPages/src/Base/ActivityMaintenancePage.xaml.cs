@@ -154,10 +154,25 @@ namespace DalbeTro.Pages.Base
 			{
                 return;
             }
-			
+
+			PushViewEditActivity(Navigation, vm, InputPanelType, this.Title);
+
+			GlobalServices.Analytics.TrackEventDuringOnboarding("EditHistoryItem", new Dictionary<string, string>()
+			{
+				{ "Activity", vm.TypeOfActivity.Name }
+			});
+		}
+
+        /// <summary>
+        /// Pushes the page that views and edits the entry the view model has taken (SetViewEditActivity):
+        /// the kind's input panel with a Delete item, popped on CloseViewEditActivity. An activity page's
+        /// history row and a Daily Journal card open their entry through it.
+        /// </summary>
+        internal static void PushViewEditActivity(INavigation navigation, IActivityViewModel vm, Type inputPanelType, string title)
+		{
 			var viewEdit = new ViewEditActivityView()
 			{
-				InputPanelType = InputPanelType,
+				InputPanelType = inputPanelType,
 				BindingContext = vm
 			};
 			
@@ -167,7 +182,7 @@ namespace DalbeTro.Pages.Base
 			deleteActivity.Text = Locale_Activity.Delete_Activity_ButtonLabel;
 			// Bound to the view model object that exists now, not to the new page's own context,
 			// so delete runs on the same view model as the edit view.
-			deleteActivity.SetBinding(MenuItem.CommandProperty, new Binding("DeleteExistingActivityCommand", source: BindingContext));
+			deleteActivity.SetBinding(MenuItem.CommandProperty, new Binding("DeleteExistingActivityCommand", source: vm));
 			
 			if (Device.RuntimePlatform != Device.iOS)
 			{
@@ -189,7 +204,7 @@ namespace DalbeTro.Pages.Base
 			{
 				var tabbedPage = new cTabbedPage
 				{
-					Title = this.Title
+					Title = title
 				};
 				
 				tabbedPage.Children.Add(editActivityPage);
@@ -209,9 +224,9 @@ namespace DalbeTro.Pages.Base
 						
 						// Pops only when something lies beneath the edit page, so the root page is
 						// never popped.
-						if (Navigation.NavigationStack.Count > 1)
+						if (navigation.NavigationStack.Count > 1)
 						{
-							await Navigation.PopAsync();
+							await navigation.PopAsync();
 						}
 					}
 				});
@@ -225,12 +240,7 @@ namespace DalbeTro.Pages.Base
 				vm.RemoveAndReloadActivityInHistory();
 			};
 			
-			Navigation.PushAsync(editActivityPage);
-		
-			GlobalServices.Analytics.TrackEventDuringOnboarding("EditHistoryItem", new Dictionary<string, string>()
-			{
-				{ "Activity", vm.TypeOfActivity.Name }
-			});			
+			navigation.PushAsync(editActivityPage);
 		}
         
         public Command NavigateToAddNewFromHistoryButtonCommand

@@ -2,12 +2,10 @@ using System;
 using System.Linq;
 using DalbeTro.Common.CustomControls.Base;
 using DalbeTro.Pages.Base;
-using FenraVel.Resx.Shared.Activity;
 using FenraVel.Models.BabyCare;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Health;
 using FenraVel.ViewModels.Main;
-using GalaSoft.MvvmLight.Messaging;
 using Xamarin.Forms;
 
 namespace DalbeTro.Pages.MainPage
@@ -78,29 +76,7 @@ namespace DalbeTro.Pages.MainPage
             if (vm == null || inputPanelType == null || !vm.SetViewEditActivity(activity))
                 return;
 
-            var viewEdit = new ViewEditActivityView { InputPanelType = inputPanelType, BindingContext = vm };
-            viewEdit.PostInit();
-            var deleteActivity = new ToolbarItem { Text = Locale_Activity.Delete_Activity_ButtonLabel };
-            deleteActivity.SetBinding(MenuItem.CommandProperty, new Binding("DeleteExistingActivityCommand", source: vm));
-            if (Device.RuntimePlatform != Device.iOS)
-                deleteActivity.Order = ToolbarItemOrder.Secondary;
-            Page editActivityPage = new cBasePage { Content = viewEdit, Title = Locale_Activity.ViewEdit_Header_Label, Padding = new Thickness(0) };
-            editActivityPage.ToolbarItems.Add(deleteActivity);
-            // On Android, the page is navigated to within a tabbed page, titled as the kind's page.
-            if (Device.RuntimePlatform == Device.Android)
-                editActivityPage = new cTabbedPage { Title = menuItem.DisplayName, Children = { editActivityPage } };
-
-            var navigation = App.NavigationPage.Navigation;
-            editActivityPage.Appearing += (sender, args) => Messenger.Default.Register<string>(editActivityPage, async message =>
-            {
-                if (message != "CloseViewEditActivity")
-                    return;
-                Messenger.Default.Unregister(editActivityPage);
-                if (navigation.NavigationStack.Count > 1)
-                    await navigation.PopAsync();
-            });
-            editActivityPage.Disappearing += (sender, args) => Messenger.Default.Unregister(editActivityPage);
-            navigation.PushAsync(editActivityPage);
+            ActivityMaintenancePage.PushViewEditActivity(App.NavigationPage.Navigation, vm, inputPanelType, menuItem.DisplayName);
         });
 
         private Func<object> FromResource(string key)
