@@ -1,6 +1,7 @@
 // Stand-in for Android.OS.Looper and Handler of Mono.Android: the app's main (UI) thread. Posted work runs
 // one item at a time, in order, on one dedicated thread; activity lifecycle calls and broadcasts run there
-// too, as on a device.
+// too, as on a device. As on Android, the thread has a SynchronizationContext (Post queues on the looper,
+// Send runs there through Invoke), so an await begun on the main thread resumes on it.
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -72,6 +73,7 @@ namespace Android.OS
 
         void Loop()
         {
+            SynchronizationContext.SetSynchronizationContext(new LooperContext(this));
             foreach (var action in _queue.GetConsumingEnumerable())
             {
                 try { action(); }
@@ -90,6 +92,15 @@ namespace Android.OS
                 }
             }
         }
+    }
+
+    sealed class LooperContext : SynchronizationContext
+    {
+        readonly Looper _looper;
+        public LooperContext(Looper looper) { _looper = looper; }
+        public override void Post(SendOrPostCallback d, object state) => _looper.Post(() => d(state));
+        public override void Send(SendOrPostCallback d, object state) => _looper.Invoke(() => d(state));
+        public override SynchronizationContext CreateCopy() => this;
     }
 
     public class Handler : Java.Lang.Object

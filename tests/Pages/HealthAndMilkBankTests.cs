@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using Android.BillingClient.Api;
 using Android.Content;
 using DalbeTro.Android;
 using DalbeTro.Pages.Health.InputPanels.PanelParts;
@@ -155,9 +156,15 @@ namespace DalbeTro.Tests.Pages
         [Fact]
         public void ADepositRightAfterChangingTheExpiryRulesExpiresByTheNewRule()
         {
-            var activity = DemoApp.Start();
+            // A new user who bought the milk bank (the demo's stores answer at once, a user's from disk), two deposits.
+            AndroidHost.UseFreshHome();
+            PlayStore.AddPurchase("milkbank");
+            var activity = SignUp(freshHome: false);
             try
             {
+                Deposit(activity, InventoryLocationEnum.Freezer, 2m);
+                Deposit(activity, InventoryLocationEnum.DeepFreezer, 3m);
+
                 // Expiration Settings: freezer 4 months, deep freezer 9, saved.
                 var settingsPage = (DalbeTro.Pages.Settings.MilkBank.MilkBankMainSettingsPage)DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankSettingsPage);
                 Device.BeginInvokeOnMainThread(() => settingsPage.ExpirationSettingsCommand.Execute(null));
@@ -168,22 +175,25 @@ namespace DalbeTro.Tests.Pages
                 AndroidHost.Settle(activity);
 
                 // The next deposit, into the freezer.
-                var item = Deposit(activity, InventoryLocationEnum.Freezer, 4m);
+                var item = Deposit(activity, InventoryLocationEnum.Freezer, 4m, expiresInMonths: 4);
                 var state = FenraVel.ViewModels.ViewModelLocator.GetMilkBankStateManager(GlobalSettings.AppSettings.SelectedFamily.FamilyId);
                 Assert.Equal(item.DepositedOn.AddMonths(4), state.GetInventoryItem(item.Id).ExpiresOn);
             }
             finally
             {
-                DemoApp.Stop(activity);
+                AndroidHost.Stop(activity);
             }
         }
 
         /// <summary>A deposit made on the deposit page, as the milk bank's Make a Deposit opens it.</summary>
-        internal static FenraVel.Models.MilkBank.InventoryItem Deposit(MainActivity activity, InventoryLocationEnum location, decimal amount)
+        internal static FenraVel.Models.MilkBank.InventoryItem Deposit(MainActivity activity, InventoryLocationEnum location, decimal amount, int? expiresInMonths = null)
         {
             App.Locator.MilkBankDepositViewModel = null;
             var deposit = (MilkBankDepositViewModel)DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankDepositPage).BindingContext;
             Assert.True(WaitFor(() => !deposit.IsBusy));
+            // The expiry the page shows when it opens (the freezer's, by the rule in force).
+            if (expiresInMonths != null)
+                Assert.Equal(deposit.InventoryItem.DepositedOn.AddMonths(expiresInMonths.Value), deposit.InventoryItem.ExpiresOn);
             Device.InvokeOnMainThreadAsync(() => { deposit.InventoryItem.Location = location; deposit.InventoryItem.DepositAmount = amount; }).Wait();
             ClearDialogs();
             Run(deposit.SaveInventoryItemCommand);
