@@ -56,10 +56,14 @@ namespace DalbeTro.Tests.Android
             return PendingIntent.GetBroadcast(global::Android.App.Application.Context, 0, boot, PendingIntentFlags.UpdateCurrent).SendAsync();
         }
 
+        /// <summary>Time since the last start (StartApp).</summary>
+        private static readonly Stopwatch SinceStart = new Stopwatch();
+
         public static MainActivity StartApp(bool freshHome = true)
         {
             if (freshHome)
                 UseFreshHome();
+            SinceStart.Restart();
             var activity = new MainActivity();
             activity.PerformCreate(null);
             activity.PerformStart();
@@ -74,6 +78,17 @@ namespace DalbeTro.Tests.Android
             activity.PerformStop();
             activity.PerformDestroy();
             Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(30));
+            // The process lives on, and so does the app's sync: the start's begins 1.8 s after it, and one asked for
+            // while another runs waits its turn (looking each half second). It writes to the home and the account
+            // the process holds when it gets there, so a later start or a fresh home waits until it is over: past
+            // the start's delay, with no sync for a second.
+            var quiet = Stopwatch.StartNew();
+            Assert.True(WaitFor(() =>
+            {
+                if (FenraVel.Common.Services.GlobalSettings.AppSettings.IsBusySyncing)
+                    quiet.Restart();
+                return SinceStart.Elapsed > TimeSpan.FromSeconds(3) && quiet.Elapsed > TimeSpan.FromSeconds(1);
+            }), "the stopped app's sync did not end");
         }
 
         /// <summary>

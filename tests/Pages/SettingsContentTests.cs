@@ -58,10 +58,11 @@ namespace DalbeTro.Tests.Pages
             // Kept on the device and in the cloud: the next start, which syncs the states, finds it read.
             activity = Restart(activity);
             Assert.Equal(unread - 1, GlobalServices.MarketingEngine.GetCountOfNewMessages().Result);
+            // The start's sync sends the state up.
             var user = GlobalSettings.AppSettings.UserAccount;
-            var onServer = new SyncService(ViewModelLocator.ContainerLocator.Container.Resolve<ISerializer>())
-                .GetGlobalEntities<MarketingCampaignState>(user.SessionId, "device-2", null, user.UserId).Result;
-            Assert.Single(onServer.Entities, s => s.ReadOn.HasValue);
+            var service = new SyncService(ViewModelLocator.ContainerLocator.Container.Resolve<ISerializer>());
+            Assert.True(WaitFor(() => service.GetGlobalEntities<MarketingCampaignState>(user.SessionId, "device-2", null, user.UserId).Result
+                .Entities?.Count(s => s.ReadOn.HasValue) == 1), "the cloud does not hold the read state");
             AndroidHost.Stop(activity);
         }
 
