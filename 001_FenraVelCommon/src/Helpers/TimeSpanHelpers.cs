@@ -13,7 +13,7 @@ namespace FenraVel.Common.Helpers
         /// </summary>
         public static string TimeSpanToFormattedString(TimeSpan timeSpan)
         {
-            if (timeSpan.Hours > 0)
+            if (timeSpan.Hours > 0 || timeSpan.Days > 0)
                 return timeSpan.Days > 0 ? timeSpan.ToString("dd\\:hh\\:mm\\:ss") : timeSpan.ToString("hh\\:mm\\:ss");
 
             return timeSpan.ToString("mm\\:ss");
@@ -29,7 +29,7 @@ namespace FenraVel.Common.Helpers
                 return new TimeSpan().ToString("mm\\:ss");
 
             var timeSpan = new TimeSpan(0,0,seconds);
-            if (timeSpan.Hours > 0)
+            if (timeSpan.Hours > 0 || timeSpan.Days > 0)
                 return timeSpan.Days > 0 ? timeSpan.ToString("%d\\.hh\\:mm\\:ss") : timeSpan.ToString("%h\\:mm\\:ss");
 
             return timeSpan.ToString("%m\\:ss");
@@ -51,7 +51,7 @@ namespace FenraVel.Common.Helpers
 
             if (timeSpan.Days == 0)
             {
-                if (timeSpan.Minutes != 0 || timeSpan.TotalMinutes == 0)
+                if (timeSpan.Minutes != 0 || retval == string.Empty)
                     retval = $"{retval}{timeSpan.Minutes} {Shared.Locale_Shared.Minutes_Abbreviation} ";
             }
 
