@@ -375,10 +375,10 @@ namespace FenraVel.Common.PCL.Common.Services.Marketing
                 });
 
             //build the url
-            var url = canOpenPost ? Path.Combine("https://parenting.example", relativeUrlForPost) : "https://parenting.example/blog";
+            var url = canOpenPost ? "https://parenting.example/" + relativeUrlForPost.TrimStart('/') : "https://parenting.example/blog";
             // Takes the first two characters of the referrer as the medium. A referrer shorter
             // than two characters throws here.
-            url = Path.Combine(url, "?utm_source=app&utm_medium=" + referrer.ToLowerInvariant().Substring(0, 2));
+            url = url.TrimEnd('/') + "/?utm_source=app&utm_medium=" + referrer.ToLowerInvariant().Substring(0, 2);
 
             //save that its opened
             var appSettings = GlobalSettings.AppSettings;
