@@ -63,11 +63,11 @@ namespace FenraVel.Common.PCL.Common.Services.Store.MilkBank
                     // enumeration is unaffected.
                     settingsChildren.Remove(childSetting);
                 }
-                else if (childSetting == null)
+                else if (childSetting == null && !child.IsInactive)
                 {
                     settingsChildren.Add(new MilkBankSettingsChild { Child = child, ChildId = child.ChildId});
                 }
-                else
+                else if (childSetting != null)
                 {
                     // Existing entries keep their values and only get the current child object.
                     childSetting.Child = child;
