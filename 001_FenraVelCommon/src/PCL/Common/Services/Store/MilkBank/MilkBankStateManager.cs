@@ -119,7 +119,9 @@ namespace FenraVel.Common.PCL.Common.Services.Store.MilkBank
 				}
 			}
 
-			foreach (var withdrawal in _withdrawals)
+			// Withdrawals are applied in the order they were recorded, so an individual withdrawal
+			// counts only what earlier bulk withdrawals left in the item.
+			foreach (var withdrawal in _withdrawals.OrderBy(w => w.CreatedOn))
 			{
 				foreach (var withdrawItem in withdrawal.InventoryIndividualItems)
 				{
@@ -127,14 +129,14 @@ namespace FenraVel.Common.PCL.Common.Services.Store.MilkBank
 					if (foundInventory != null)
 					{
 						withdrawItem.InventoryItemForDisplay = foundInventory;
+						// The total counts the remaining balance, so an item already partly
+						// transferred or withdrawn adds only what was actually left in it.
+						withdrawal.TotalAmount += MathHelpers.NormalizeAmount(foundInventory.Balance, foundInventory.IsMetric, UseMetric);
+
 						// An individual withdrawal takes the whole item, so the balance is forced
 						// to zero whatever partial moves came before.
 						foundInventory.Balance = 0;
 						foundInventory.IsFullyWithdrawn = true;
-
-						// The total counts the full deposit amount, not the remaining balance; an
-						// item already partly transferred adds more than was actually left in it.
-						withdrawal.TotalAmount += MathHelpers.NormalizeAmount(foundInventory.DepositAmount, foundInventory.IsMetric, UseMetric);
 					}
 				}
 				foreach (var withdrawItem in withdrawal.InventoryBulkItems)
@@ -286,7 +288,7 @@ namespace FenraVel.Common.PCL.Common.Services.Store.MilkBank
 			withdrawalRequest.CreatedByUserId = _userId;
 			withdrawalRequest.CreatedOn = DateTime.Now;
 			// Only item ids are stored; the amount taken is worked out on refresh from each item's
-			// deposit.
+			// remaining balance.
 			withdrawalRequest.InventoryIndividualItems.ClearWithAddRange(inventoryItems.Select(i => new WithdrawalIndividualItem
 			{
 				InventoryItemId = i.Id
