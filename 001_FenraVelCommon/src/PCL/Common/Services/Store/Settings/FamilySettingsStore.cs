@@ -99,10 +99,9 @@ namespace FenraVel.Common.PCL.Common.Services.Store.Settings
         {
             var selectedFamily = appSettings.SelectedFamily;
 
-            // This compares object references, not family ids. Both null passes the check, and
-            // then the next line throws NullReferenceException on selectedFamily.FamilyId. Two
-            // distinct objects with the same id are refused.
-            if (selectedFamily != appSettings.OwnerOfFamily)
+            // Saving is allowed only when the selected family's id equals the owner's FamilyId.
+            // With no selected family or no owner, saving always throws.
+            if (selectedFamily == null || appSettings.OwnerOfFamily == null || selectedFamily.FamilyId != appSettings.OwnerOfFamily.FamilyId)
             {
                 throw new UnauthorizedAccessException("Not owner of family. Unable to save Reference Report settings.");
             }
