@@ -65,14 +65,14 @@ namespace FenraVel.Models.DailyActivity
 		}
 
         /// <summary>
-        /// Reasons is assigned by reference, so the copy and the donor share one collection.
+        /// Reasons is copied into a new collection, so the copy and the donor do not share one.
         /// </summary>
         public void CopyFrom(SleepingInterruption donor)
         {
             this.Id = donor.Id;
             this.Began = donor.Began;
             this.Ended = donor.Ended;
-            this.Reasons = donor.Reasons;
+            this.Reasons = new ObservableCollection<string>(donor.Reasons);
         }
 
         public override void ValidateEntity()
@@ -154,8 +154,6 @@ namespace FenraVel.Models.DailyActivity
 
         public override string ToString()
         {
-			// Pauses an attached debugger on every call.
-			System.Diagnostics.Debugger.Break();
             return this.Began.ToString()+ " - " + this.Ended.ToString() + " " + string.Join("|", Reasons);
         }
     }
