@@ -224,11 +224,11 @@ namespace FenraVel.Models.Setting
             if (this._isFirstLoad == false)
             {
                 // A second call clears every cached field whose name starts with an underscore,
-                // except the device info service, so the lazy getters below read again from the
+                // except the readonly ones, so the lazy getters below read again from the
                 // new store instead of returning values cached from the old one.
                 foreach (var field in GetType().GetRuntimeFields().Where(p => p.Name.StartsWith("_")))
                 {
-                    if (field.Name == "_deviceInfoService")
+                    if (field.Name == "_deviceInfoService" || field.IsInitOnly)
                         continue;
 
                     field.SetValue(this, null);
@@ -699,6 +699,7 @@ namespace FenraVel.Models.Setting
                 _favoriteMenuItemParts = null;
                 _glanceSortingMenuItemParts = null;
                 _statsSortingMenuItemParts = null;
+                _activitySummarySettings = null;
 
                 if (shouldRaisePropertyChanged)
                 {
@@ -741,6 +742,7 @@ namespace FenraVel.Models.Setting
                 _favoriteMenuItemParts = null;
                 _glanceSortingMenuItemParts = null;
                 _statsSortingMenuItemParts = null;
+                _activitySummarySettings = null;
 
                 // The lists are read here to load them for the new child before listeners are
                 // notified.
