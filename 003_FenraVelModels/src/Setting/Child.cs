@@ -427,9 +427,9 @@ namespace FenraVel.Models.Setting
             DueDate = source.DueDate;
             IsPreemie = source.IsPreemie;
             // Builds a new VitalStat instead of sharing the source's instance, so later edits to
-            // one child's birth stats don't change the other. Throws if source.BirthVitalStat is
-            // null.
-            Health.VitalStat birth = new Health.VitalStat
+            // one child's birth stats don't change the other. A null source.BirthVitalStat is
+            // copied as null.
+            Health.VitalStat birth = source.BirthVitalStat == null ? null : new Health.VitalStat
             {
                 CreatedOn = source.BirthVitalStat.CreatedOn,
                 HeadCircumference = source.BirthVitalStat.HeadCircumference,
@@ -441,7 +441,7 @@ namespace FenraVel.Models.Setting
                 IsLengthMetric = source.BirthVitalStat.IsLengthMetric,
                 IsWeightMetric = source.BirthVitalStat.IsWeightMetric,
             };
-            // VitalStat is compared by reference, so this new instance always raises
+            // VitalStat is compared by reference, so a new instance always raises
             // BirthVitalStat change notification.
             BirthVitalStat = birth;
             BloodType = source.BloodType;
