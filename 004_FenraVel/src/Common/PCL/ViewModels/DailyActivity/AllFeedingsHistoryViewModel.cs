@@ -25,6 +25,7 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
 	{
 		private readonly IContainerLocator _locator;
 		private IDisposable _disposableObservable;
+		private object _currentLoadToken;
 
 	    private RangeObservableCollection<ActivityHistoryItem> _historyList;
 
@@ -53,6 +54,8 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
 		{
 			IsBusy = true;
 			var newList = new List<IActivity>();
+			var loadToken = new object();
+			_currentLoadToken = loadToken;
 			if (_disposableObservable != null) _disposableObservable.Dispose();
 			HistoryList = null;
 
@@ -81,6 +84,7 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
 					GlobalServices.DispatcherService.BeginInvoke(async () =>
 					{
 					    var calcSettings = await GlobalSettings.FamilySettingsStore.GetCalcSettingsForCurrentFamily();
+						if (_currentLoadToken != loadToken) return;
 
 						IsBusy = false;
 						HistoryList.ClearWithAddRange(SortHistoryListAndUpdatePreviousActivityTimeSpan(newList.Select(a => new ActivityHistoryItem(a, calcSettings))));
@@ -134,6 +138,7 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
 
 		public void StopLoadingHistory()
 		{
+			_currentLoadToken = null;
 			if (_disposableObservable != null) _disposableObservable.Dispose();
 			IsBusy = false;
 		}
