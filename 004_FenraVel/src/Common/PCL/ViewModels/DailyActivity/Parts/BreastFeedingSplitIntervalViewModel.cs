@@ -107,8 +107,9 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity.Parts
             // part ending 10:08:00 it runs from 10:08:01 to 10:20:01.
             secondInterval.Started = originalInterval.Stopped.AddSeconds(1);
 
-            // Each run of this step adds another pair, so the list does not hold only the latest
+            // Each run of this step replaces the previous pair, so the list holds only the latest
             // split.
+            Intervals.Clear();
             Intervals.Add(originalInterval);
             Intervals.Add(secondInterval);
 
