@@ -127,7 +127,7 @@ namespace FenraVel.Common.PCL.ViewModels.Events
             {
                 // Each event costs one reminder lookup, so a load takes as many store calls as
                 // there are events shown.
-                var reminder = await  _reminderStore.GetReminderByEventIdAsync(eventToFormat.Id).ConfigureAwait(false);
+                var reminder = await  _reminderStore.GetReminderByEventIdAsync(eventToFormat.Id);
 
                 string extendedActivityLabel = null;
                 var helper = _activityEventHelperFactory.GetHelperForEvent(eventToFormat);
