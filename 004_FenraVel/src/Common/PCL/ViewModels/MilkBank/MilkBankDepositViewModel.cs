@@ -475,9 +475,9 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
         {
             _pumpingToDeposit = pumpingToDeposit;
 
-            // While loading, or before the item exists, the copy happens later when the item is
+            // Before the item exists, the copy happens later when the item is
             // created. This call only updates an item that is already live.
-            if (IsBusy == false && _inventoryItem != null)
+            if (_inventoryItem != null)
             {
                 RefreshInventoryItemFromPumpingToDeposit(_inventoryItem);
             }
@@ -538,6 +538,11 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
             // The copy's Id is not default, so SetDefaultExpiration leaves its stored expiry
             // alone. Reading it through the setter hooks the handler without creating a new item.
             InventoryItem = editCopy;
+
+            // The months value is taken from the item's own dates without rewriting its expiry.
+            _automaticallyUpdatingGoodForMonthsFromExpiration = true;
+            GoodForMonths = (editCopy.ExpiresOn - editCopy.DepositedOn).TotalDays / 30d;
+            _automaticallyUpdatingGoodForMonthsFromExpiration = false;
 
             // The balance is refreshed by hand because the setter does not raise a Location
             // change.
