@@ -58,12 +58,13 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
                 if (value == this._totalBalance) return;
                 this._totalBalance = value;
                 this.RaisePropertyChanged();
+                this.RaisePropertyChanged(nameof(this.TotalBalanceAsString));
             }
         }
 
         /// <summary>
-        /// The setter for TotalBalance does not raise a change for this string, so a binding to it
-        /// will not update when the balance changes.
+        /// The setter for TotalBalance also raises a change for this string, so a binding to it
+        /// updates when the balance changes.
         /// </summary>
         public string TotalBalanceAsString => this.TotalBalance.ToString(GlobalConstants.DecimalAmountToStringFormatter) + " " + (this._milkBankStateManager.UseMetric 
                                                   ? Locale_Shared.FluidMillilitersSuffix
