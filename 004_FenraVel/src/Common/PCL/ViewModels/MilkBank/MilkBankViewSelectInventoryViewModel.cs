@@ -545,6 +545,7 @@ namespace FenraVel.Common.PCL.ViewModels.MilkBank
             RefreshSelectedUnSelectedStatus();
             RaisePropertyChanged(() => AmountSelected);
             RaisePropertyChanged(() => AmountDisplayed);
+            RaisePropertyChanged(() => AmountDisplayedAsString);
         }
 
         private void RefreshSelectedUnSelectedStatus()
