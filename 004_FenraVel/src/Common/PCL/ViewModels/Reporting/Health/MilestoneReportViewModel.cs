@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Concurrency;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
@@ -84,15 +85,18 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Health
             // completing the new task.
             _tcs?.TrySetCanceled();
             _disposableObservable?.Dispose();
-            _tcs = new TaskCompletionSource<List<Milestone>>();
+            var tcs = new TaskCompletionSource<List<Milestone>>();
+            _tcs = tcs;
+            var subscription = new SingleAssignmentDisposable();
+            _disposableObservable = subscription;
 
             Task.Run(() =>
             {
                 var results = new List<Milestone>();
 
-                // The callbacks read _tcs when they run, not when subscribed, so a late event from
-                // an older subscription can reach the newest task.
-                _disposableObservable = _milestoneStore.LoadActivitiesByDateRange(start, end)
+                // The callbacks use the task created for this load, so a late event from an
+                // older subscription cannot reach the newest task.
+                subscription.Disposable = _milestoneStore.LoadActivitiesByDateRange(start, end)
                     .SubscribeOn(Scheduler.Default)
                     .Subscribe(item =>
                     {
@@ -100,13 +104,13 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Health
                     },
                     error => 
                     {
-                        _tcs.TrySetException(error);
+                        tcs.TrySetException(error);
                     },
                     () =>
                     {
                         // Sorted by date on completion; null entries sort first rather than
                         // throwing.
-                        _tcs.TrySetResult(results.OrderBy(m => m?.OccurredDate).ToList());
+                        tcs.TrySetResult(results.OrderBy(m => m?.OccurredDate).ToList());
                     });
             });
 
