@@ -437,11 +437,11 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
                 CalcAvgOrMed(rightPumpings.Select(a => a.RightSessionLengthInMinutes));
 
             result.PumpingAmountPerSession =
-                CalcAvgOrMed(pumpings.Select(a => a.TotalAmount));
+                CalcAvgOrMed(pumpings.Select(a => MathHelpers.NormalizeAmount(a.TotalAmount, a.IsMetric, _useMetric)));
             result.PumpingLBAmountPerSession =
-                CalcAvgOrMed(leftPumpings.Select(a => a.LeftAmount));
+                CalcAvgOrMed(leftPumpings.Select(a => MathHelpers.NormalizeAmount(a.LeftAmount, a.IsMetric, _useMetric)));
             result.PumpingRBAmountPerSession =
-                CalcAvgOrMed(rightPumpings.Select(a => a.RightAmount));
+                CalcAvgOrMed(rightPumpings.Select(a => MathHelpers.NormalizeAmount(a.RightAmount, a.IsMetric, _useMetric)));
 
         }
 
