@@ -68,6 +68,7 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
 			_disposableObservable?.Dispose();
 
 			_tcs = new TaskCompletionSource<T>();
+			TaskCompletionSource<T> tcs = _tcs;
 
 			// The query is built and subscribed off the calling thread, so this method returns the
 			// task at once and the caller awaits it.
@@ -119,11 +120,10 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
 							}
 							break;
 						case ValidMenuItems.Pumping:
-							// Pumping is resolved as a family activity straight from the
-							// container, not through the child or family id lookups used
-							// elsewhere.
+							// Pumping is resolved as a family activity through the family id
+							// lookup rather than the child one.
 							d = d.Merge(LoadHistoryForActivity<Pumping>(startDate, endDate,
-								_container.Resolve<IFamilyActivityStore<Pumping>>()));
+								GetFamilyActivityStore<Pumping>()));
 							break;
 						case ValidMenuItems.TummyTime:
 							d = d.Merge(LoadHistoryForActivity<TummyTime>(startDate, endDate,
@@ -147,16 +147,21 @@ namespace FenraVel.Common.PCL.ViewModels.Reporting.Service
 
 				// The list is filled only by this subscription and read only in the completion
 				// callback; an error faults the task and no result is built.
-				_disposableObservable = d.SubscribeOn(Scheduler.Default).Subscribe(item => { newList.Add(item); },
-					error => { _tcs.TrySetException(error); }, () =>
+				IDisposable subscription = d.SubscribeOn(Scheduler.Default).Subscribe(item => { newList.Add(item); },
+					error => { tcs.TrySetException(error); }, () =>
 					{
 						T data = CreateResult();
 						data.LoadData(newList, startDate, endDate, familyReportCalcSettings);
-						_tcs.TrySetResult(data);
+						tcs.TrySetResult(data);
 					});
-			});
+				// A newer load has already cancelled this task; its subscription is not kept.
+				if (tcs.Task.IsCanceled)
+					subscription.Dispose();
+				else
+					_disposableObservable = subscription;
+			}).ContinueWith(t => tcs.TrySetException(t.Exception.InnerExceptions), TaskContinuationOptions.OnlyOnFaulted);
 
-			return _tcs.Task;
+			return tcs.Task;
 		}
 
 		private IChildActivityStore<TA> GetChildActivityStore<TA>()
