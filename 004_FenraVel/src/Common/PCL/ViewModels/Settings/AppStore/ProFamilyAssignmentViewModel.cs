@@ -155,8 +155,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.AppStore
             {
                 // Builds labels like "Smith (Ann, Ben)" so the prompt names both families with
                 // their children.
-                string oldFamilyChildren = String.Join(", ", _currentlySelectedFamily.Children.Select(c => c.Name));
-                string oldFamilyDisplayName = String.Concat(_currentlySelectedFamily.Name, " (", oldFamilyChildren, ")");
+                string oldFamilyChildren = _currentlySelectedFamily == null ? String.Empty : String.Join(", ", _currentlySelectedFamily.Children.Select(c => c.Name));
+                string oldFamilyDisplayName = _currentlySelectedFamily == null ? String.Empty : String.Concat(_currentlySelectedFamily.Name, " (", oldFamilyChildren, ")");
                 string newFamilyChildren = String.Join(", ", SelectedFamily.Children.Select(c => c.Name));
                 string newFamilyDisplayName = String.Concat(SelectedFamily.Name, " (", newFamilyChildren, ")");
 
