@@ -49,7 +49,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Marketing
 
             // States for which the engine returns no message are dropped, so an empty store or no
             // usable states yields an empty list.
-            var messages = (await StateStore.LoadAllAsync().ConfigureAwait(false)).ToEnumerable().Select(s => engine.GetMessageForCampaignState(s)).Where(m => m != null).OrderByDescending(m => m.CreatedOn);
+            var messages = (await StateStore.LoadAllAsync()).ToEnumerable().Select(s => engine.GetMessageForCampaignState(s)).Where(m => m != null).OrderByDescending(m => m.CreatedOn);
             // Replaces the contents of the existing collection in one call, so bound views keep
             // the same instance.
             Messages.ClearWithAddRange(messages);
