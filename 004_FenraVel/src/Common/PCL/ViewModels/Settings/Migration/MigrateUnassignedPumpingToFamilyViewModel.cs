@@ -4,6 +4,7 @@ using FenraVel.Common.Services;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Resx.Settings.Migration;
 using FenraVel.ViewModels.Base;
+using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
@@ -163,10 +164,20 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Migration
 
             
 
-            // IsBusy is not reset if the migration throws.
+            // IsBusy is reset even if the migration throws.
             IsBusy = true;
-            await _updateManager.MigrateUnassignedPumpingToFamily(SelectedFamily.FamilyId);
-            IsBusy = false;
+            try
+            {
+                await _updateManager.MigrateUnassignedPumpingToFamily(SelectedFamily.FamilyId);
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
             await _navigationService.GoBack();
 
             // The sharing prompt appears only after returning from this page and only when active
