@@ -183,7 +183,7 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Reporting
 
                 // Copied to a list so adding the Other group does not modify the stored settings'
                 // group collection.
-                var groups = _settingsForSelectedReferenceType.Groups.ToList();
+                var groups = _settingsForSelectedReferenceType.Groups.Where(g => g.GroupName != Resx.Settings.Reporting.Locale_ReferenceDataReportingGroups.Other_Group).ToList();
 
                 var otherGroup = GenerateOtherGroup(groups);
                 groups.Add(otherGroup);
@@ -206,8 +206,8 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Reporting
         /// </summary>
         private ReferenceDataReportingGroup GenerateOtherGroup(ICollection<ReferenceDataReportingGroup> groups)
         {
-            // A stored Other group is also in the list, so its old items count in itemsInGroups
-            // and are excluded from the recomputed list.
+            // The caller leaves a stored Other group out of the list, so its old items do not
+            // count in itemsInGroups.
             var otherGroup = groups.FirstOrDefault(g => g.GroupName == Resx.Settings.Reporting.Locale_ReferenceDataReportingGroups.Other_Group);
             if (otherGroup == null)
             {
