@@ -354,11 +354,11 @@ namespace FenraVel.ViewModels.DailyActivity
                         {
                             // Restarting a side within a minute of its last stop continues that
                             // interval instead of opening a new one. Note that the minute
-                            // comparison uses the Minutes component of the difference.
+                            // comparison uses the total minutes of the difference.
                             var maybeRestartOfCurrentInterval = AddNewActivity.Intervals
                                 .FirstOrDefault(s => s.BreastSide == breastSide
                                                 && s.Stopped.HasValue &&
-                                                Math.Abs((startingIntervalStartTime - s.Stopped.Value).Minutes) < 1);
+                                                Math.Abs((startingIntervalStartTime - s.Stopped.Value).TotalMinutes) < 1);
 
                             if (maybeRestartOfCurrentInterval != null)
                             {
@@ -860,7 +860,7 @@ namespace FenraVel.ViewModels.DailyActivity
                     var occurredDate = AddNewActivity.OccurredDate;
                     var now = DateTime.Now;
                     if (TimerHasBeenStoppedOrReloaded ||
-                        (occurredDate.Date - now).TotalHours > 24)
+                        Math.Abs((occurredDate - now).TotalHours) > 24)
                         return;
 
                     if (RightBreastTimer.StateEnum == TimerStateEnum.Running)
