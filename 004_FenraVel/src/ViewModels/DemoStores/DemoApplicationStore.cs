@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -23,7 +24,7 @@ namespace FenraVel.ViewModels.DemoStores
             var setting = _settings.FirstOrDefault(i => i.Key == key).Value;
             // Types must match exactly: a stored subclass or a different type gives default(T)
             // instead of a cast error.
-            return (setting == null || setting.GetType() != typeof (T))
+            return (setting == null || setting.GetType() != (Nullable.GetUnderlyingType(typeof (T)) ?? typeof (T)))
                 ? default(T)
                 : (T) setting;
         }
