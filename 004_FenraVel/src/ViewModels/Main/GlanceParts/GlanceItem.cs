@@ -68,10 +68,14 @@ namespace FenraVel.ViewModels.Main.GlanceParts
         /// <summary>
         /// Under a day the result is "h:mm", e.g. 1h05m gives "1:05". From one day up it switches
         /// to total hours, e.g. 1 day 3h 20m gives "27h 20m", because the "h" format drops days.
-        /// Negative spans are not handled by the day branch.
+        /// A negative span is shown by its size, the overdue header telling which way it goes.
         /// </summary>
         internal string TimeSpanToTime(TimeSpan timeSpan)
         {
+            if (timeSpan < TimeSpan.Zero)
+            {
+                return TimeSpanToTime(timeSpan.Negate());
+            }
             if (timeSpan.Days >= 1)
             {
                 return string.Format("{0}h {1}m", Math.Floor(timeSpan.TotalHours), timeSpan.Minutes);
@@ -90,7 +94,7 @@ namespace FenraVel.ViewModels.Main.GlanceParts
 
         public string TimeUntilNextOccurrenceFormatted
         {
-            // Shows the time left until the next occurrence; it goes negative once overdue.
+            // Shows the time left until the next occurrence; once overdue, the time past it.
             get { return (NextOccurrence.HasValue ? TimeSpanToTime(NextOccurrence.Value - DateTime.Now) : string.Empty); }
         }
 
