@@ -560,14 +560,14 @@ namespace FenraVel.ViewModels.Main
                     IsEventReminderAvailable = false,
                 };
 
-                // The combined baby-care card takes the latest reminder time among its members,
-                // not the earliest. Each member card is then removed so it appears only inside the
+                // The combined baby-care card takes the earliest reminder time among its members.
+                // Each member card is then removed so it appears only inside the
                 // group.
                 foreach (var babyCareItem in babyCareItems)
                 {
                     if (babyCareItem.HasEvent && babyCareItem.NextOccurrence.HasValue)
                     {
-                        if (!babyCareGlanceItem.NextOccurrence.HasValue || babyCareItem.NextOccurrence.Value > babyCareGlanceItem.NextOccurrence.Value)
+                        if (!babyCareGlanceItem.NextOccurrence.HasValue || babyCareItem.NextOccurrence.Value < babyCareGlanceItem.NextOccurrence.Value)
                         {
                             babyCareGlanceItem.NextOccurrence = babyCareItem.NextOccurrence;
                             babyCareGlanceItem.HasEvent = babyCareItem.HasEvent;
@@ -1135,7 +1135,7 @@ namespace FenraVel.ViewModels.Main
             {
                 var timer = inProcessSleeping.SleepTimer;
                 //last ended to start of the in progress timer
-                if (lastSleepingSessionEndedAt.HasValue && lastSleepingSessionEndedAt < timer.StartTime)
+                if (sleepingActivities.Count > 0 && lastSleepingSessionEndedAt.HasValue && lastSleepingSessionEndedAt < timer.StartTime)
                 {
                     TimeSpan awakeTime = timer.StartTime - lastSleepingSessionEndedAt.Value;
                     if (awakeTime > TimeSpan.Zero)
