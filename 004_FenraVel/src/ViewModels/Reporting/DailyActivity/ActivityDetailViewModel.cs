@@ -164,6 +164,13 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
                     .Subscribe(Observer.Create<IActivity>(item =>
                     {
                         newHistoryList.Add(item);
+                    }, ex =>
+                    {
+                        GlobalServices.DispatcherService.BeginInvoke(() =>
+                        {
+                            IsBusy = false;
+                            RaiseDisplayNoItemsFoundMessageChanged();
+                        });
                     }, () =>
                     {
                         // Results arrive on a background scheduler; the handler is async because
