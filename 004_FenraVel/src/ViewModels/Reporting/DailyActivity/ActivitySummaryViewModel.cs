@@ -26,6 +26,7 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
         #region Variables
 
         private IDisposable _disposableObservable;
+        private int _loadVersion;
         readonly IFamilySettingsStore _familySettingsStore;
         private RangeObservableCollection<HistoryItem> _summaryList;
         private ObservableCollection<HistoryItem> _totalAndAverageList;
@@ -236,6 +237,7 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
             // otherwise complete later and overwrite the list with results for the old range or
             // filter.
             _disposableObservable?.Dispose();
+            var loadVersion = ++_loadVersion;
 
             // Starts from an empty stream so that any number of activity types can be merged onto
             // it. With no types included, it completes at once and the report shows the no-items
@@ -284,6 +286,15 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
                 {
                     newHistoryList.Add(item);
                 }
+            }, ex =>
+            {
+                GlobalServices.DispatcherService.BeginInvoke(() =>
+                {
+                    if (loadVersion != _loadVersion)
+                        return;
+                    IsBusy = false;
+                    RaiseDisplayNoItemsFoundMessageChanged();
+                });
             }, () =>
             {
                 //On Delete Item From Current Selected Date Range,
@@ -291,6 +302,8 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
                 //since it had elements before.
                 GlobalServices.DispatcherService.BeginInvoke(async () =>
                 {
+                    if (loadVersion != _loadVersion)
+                        return;
                     // Busy is cleared before the empty check. DisplayNoItemsFoundMessage depends
                     // on both values, so the message only shows once loading has finished.
                     IsBusy = false;
@@ -301,6 +314,8 @@ namespace FenraVel.ViewModels.Reporting.DailyActivity
                     }
 
                     var calcSettings = await _familySettingsStore.GetCalcSettingsForCurrentFamily();
+                    if (loadVersion != _loadVersion)
+                        return;
                     // Activities are grouped into calendar days. When the family setting is
                     // BasedOnDayEndTime, a sleep session counts on the day it ended. For example,
                     // a sleep from 21:00 Monday to 06:00 Tuesday lands on Tuesday. Every other
