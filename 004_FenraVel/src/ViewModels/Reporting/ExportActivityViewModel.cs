@@ -255,7 +255,7 @@ namespace FenraVel.ViewModels.Reporting
             // Strings, and any value whose text contains a comma, are wrapped in quotes so the
             // commas don't split the cell. This check runs before the bool branch.
             if (val is string || val.ToString().Contains(","))
-                return "\"" + val + '"';
+                return "\"" + val.ToString().Replace("\"", "\"\"") + '"';
             if (val is bool)
             {
                 // Booleans are written with the localised true and false labels, not True/False.
