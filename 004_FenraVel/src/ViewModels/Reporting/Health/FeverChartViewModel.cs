@@ -132,6 +132,13 @@ namespace FenraVel.ViewModels.Reporting.Health
                                               // once loading completes.
                                               newIllnesses.Add(item);
                                           },
+                                          ex =>
+                                          {
+                                              GlobalServices.DispatcherService.BeginInvoke(() =>
+                                              {
+                                                  IsBusy = false;
+                                              });
+                                          },
                                           () =>
                                           {
                                               GlobalServices.DispatcherService.BeginInvoke(() =>
