@@ -101,14 +101,22 @@ namespace FenraVel.ViewModels.Reporting.Health
                     .Subscribe(Observer.Create<IChildActivity>(item =>
                     {
                         // Read by reflection because IChildActivity has no Vaccines member; a type
-                        // without that property makes GetRuntimeProperty return null and this line
-                        // throws.
-                        var vaccineArray = item.GetType().GetRuntimeProperty("Vaccines").GetValue(item, null) as IList<string>;
+                        // without that property makes GetRuntimeProperty return null and the item
+                        // is skipped.
+                        var vaccineArray = item.GetType().GetRuntimeProperty("Vaccines")?.GetValue(item, null) as IList<string>;
 
                         if (vaccineArray == null || vaccineArray.Count == 0)
                             return;
 
                         newList.Add(item);
+                    }, ex =>
+                    {
+                        GlobalServices.DispatcherService.BeginInvoke(() =>
+                        {
+                            IsBusy = false;
+                            History.ClearWithAddRange(newList.OrderByDescending(i => i.OccurredDate));
+                            RaisePropertyChangedForNoItemsFoundMessage();
+                        });
                     }, () =>
                     {
                         // The completion callback runs off the UI thread, so collection and flag
