@@ -51,9 +51,9 @@ namespace FenraVel.ViewModels.Settings
 
             var action = Observable.ToAsync(() =>
             {
-                // The field is replaced directly rather than through the setter so that no
-                // notification fires before the new list is filled.
-                _inProcessActivities = new List<IActivity>();
+                // A local list is filled here and is handed to the field on the UI thread only
+                // once it is complete.
+                var _inProcessActivities = new List<IActivity>();
 
                 // Each store is resolved by its child or family interface, then cast to
                 // IInProcessActivityStore to call LoadAll. The registered type must implement both
@@ -156,6 +156,7 @@ namespace FenraVel.ViewModels.Settings
                 // read.
                 GlobalServices.DispatcherService.BeginInvoke(() =>
                 {
+                    this._inProcessActivities = _inProcessActivities;
                     RaisePropertyChanged("InProcessActivities");
                 });
             });
