@@ -634,8 +634,8 @@ namespace FenraVel.ViewModels.Settings.StartUp
                 {
                     new SleepingInterruption
                     {
-                        Began = occurredDate.AddDays(1).AddHours(5).AddMinutes(30 + _randomizer.Next(0, 4)),
-                        Ended = occurredDate.AddDays(1).AddHours(6).AddMinutes(_randomizer.Next(0, 6)),
+                        Began = occurredDate.AddHours(5).AddMinutes(30 + _randomizer.Next(0, 4)),
+                        Ended = occurredDate.AddHours(6).AddMinutes(_randomizer.Next(0, 6)),
                         Reasons = new ObservableCollection<string>
                         {
                             _hungryString
@@ -643,8 +643,8 @@ namespace FenraVel.ViewModels.Settings.StartUp
                     },
                     new SleepingInterruption
                     {
-                        Began = occurredDate.AddDays(1).AddHours(2).AddMinutes(20 + _randomizer.Next(0, 4)),
-                        Ended = occurredDate.AddDays(1).AddHours(3).AddMinutes(_randomizer.Next(0, 6)),
+                        Began = occurredDate.AddHours(2).AddMinutes(20 + _randomizer.Next(0, 4)),
+                        Ended = occurredDate.AddHours(3).AddMinutes(_randomizer.Next(0, 6)),
                         Reasons = new ObservableCollection<string>
                         {
                             _hungryString
@@ -652,8 +652,8 @@ namespace FenraVel.ViewModels.Settings.StartUp
                     },
                     new SleepingInterruption
                     {
-                        Began = occurredDate.AddHours(22).AddMinutes(42 + _randomizer.Next(0, 4)),
-                        Ended = occurredDate.AddHours(23).AddMinutes(5 + _randomizer.Next(0, 2)),
+                        Began = occurredDate.AddDays(-1).AddHours(22).AddMinutes(42 + _randomizer.Next(0, 4)),
+                        Ended = occurredDate.AddDays(-1).AddHours(23).AddMinutes(5 + _randomizer.Next(0, 2)),
                         Reasons = new ObservableCollection<string>
                         {
                             _hungryString
