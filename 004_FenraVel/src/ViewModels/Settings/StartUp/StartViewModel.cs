@@ -475,7 +475,7 @@ namespace FenraVel.ViewModels.Settings.StartUp
             if (await Task.Run(() => appSettings.SelectedChild) == null)
             {
                 // The check above guarantees at least one non-null, active child in this family.
-                appSettings.SelectedChild = selectedFamily.Children.FirstOrDefault(c => !c.IsInactive);
+                appSettings.SelectedChild = selectedFamily.Children.FirstOrDefault(c => c != null && !c.IsInactive);
 
                 // notify the ui that we have a family with a child and that it needs to build the main-menu-header related views
                 Messenger.Default.Send(new FamilyChildChangedMessage());
