@@ -397,9 +397,9 @@ namespace FenraVel.ViewModels
 		public RegisterAccountViewModel RegisterAccountViewModel
 		{
 			// The built view model is never stored in the field, so each read gives a new instance
-			// unless one was assigned. The field is read directly, so StartViewModel must have
-			// been read before this or it throws.
-			get { return _registerAccountViewModel ?? new RegisterAccountViewModel(ContainerLocator.Container.Resolve<INavigationService>(), _startViewModel.StartUpFlowMode == StartUpFlowMode.CreateFamily, PrivacyAndTOSViewModel); }
+			// unless one was assigned. The flow mode is read through the StartViewModel property,
+			// which builds it when needed.
+			get { return _registerAccountViewModel ?? new RegisterAccountViewModel(ContainerLocator.Container.Resolve<INavigationService>(), StartViewModel.StartUpFlowMode == StartUpFlowMode.CreateFamily, PrivacyAndTOSViewModel); }
             set
             {
                 if (_registerAccountViewModel != null)
