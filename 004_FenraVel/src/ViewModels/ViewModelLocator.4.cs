@@ -927,8 +927,7 @@ namespace FenraVel.ViewModels
 
         /// <summary>
         /// Sends device info unless this is a demo build or a sync is already running. The busy
-        /// flag brackets the call. If CreateUpdateDeviceInfo throws, the flag is not reset here,
-        /// which would hold off later syncs and leave the wait loop above spinning.
+        /// flag brackets the call and is reset even if CreateUpdateDeviceInfo throws.
         /// </summary>
         public static async Task SyncDeviceInfoAsync ()
         {
@@ -945,8 +944,14 @@ namespace FenraVel.ViewModels
             }
 
             SetIsBusySyncingFlag(true);
-            await CreateUpdateDeviceInfo ().ConfigureAwait(false);
-            SetIsBusySyncingFlag(false);
+            try
+            {
+                await CreateUpdateDeviceInfo ().ConfigureAwait(false);
+            }
+            finally
+            {
+                SetIsBusySyncingFlag(false);
+            }
         }
 	}
 }
