@@ -890,7 +890,7 @@ namespace FenraVel.ViewModels
                 // once, so there is at most one waiter. The check and the set are separate steps,
                 // so two calls on different threads can both pass the check. The flag is only set
                 // inside the loop, so a call that finds the network ready does not block others.
-                while (GlobalServices.DeviceInfoService == null || !GlobalServices.DeviceInfoService.IsNetworkAvailable || GlobalSettings.AppSettings.IsBusySyncing)
+                while (GlobalServices.DeviceInfoService == null || !GlobalServices.DeviceInfoService.IsNetworkAvailable || !TryClaimSync())
                 {
                     _isWaitingToCheckAndPeformInitialSyncing = true;
                     await Task.Delay(500).ConfigureAwait(false);
@@ -938,7 +938,7 @@ namespace FenraVel.ViewModels
 
             // Skips the call instead of queueing it. A request made during a sync is dropped, not
             // deferred.
-            if (GlobalSettings.AppSettings.IsBusySyncing)
+            if (!TryClaimSync())
             {
                 return;
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Messaging;
 using FenraVel.Common.PCL.Contracts.Services;
@@ -236,6 +237,11 @@ namespace FenraVel.ViewModels
 		/// </summary>
 		private static void SetIsBusySyncingFlag(bool isSyncing)
 		{
+			if (!isSyncing)
+			{
+				ReleaseSyncClaim();
+			}
+
 			// We have to make sure that we set this on the UI Thread
 			if (GlobalServices.DispatcherService.CheckAccess())
 			{
@@ -245,6 +251,18 @@ namespace FenraVel.ViewModels
 			{
 				GlobalServices.DispatcherService.BeginInvoke(() => GlobalSettings.AppSettings.IsBusySyncing = isSyncing);
 			}
+		}
+
+		private static int _syncClaim;
+
+		private static bool TryClaimSync()
+		{
+			return !GlobalSettings.AppSettings.IsBusySyncing && Interlocked.CompareExchange(ref _syncClaim, 1, 0) == 0;
+		}
+
+		private static void ReleaseSyncClaim()
+		{
+			Interlocked.Exchange(ref _syncClaim, 0);
 		}
 
 		public static async Task SyncSharesAsync(bool displayError = false)
@@ -271,7 +289,7 @@ namespace FenraVel.ViewModels
 
 			// This is in a while loop to make sure that even if a new data update request comes in we wait for the previous to finish data update
 			while ((GlobalServices.DeviceInfoService == null) || (!GlobalServices.DeviceInfoService.IsNetworkAvailable) ||
-				(GlobalSettings.AppSettings.IsBusySyncing))
+				(!TryClaimSync()))
 			{
 				_isWaitingToSyncShares = true;
 				await Task.Delay(TimeSpan.FromMilliseconds(500)).ConfigureAwait(false);
@@ -283,6 +301,7 @@ namespace FenraVel.ViewModels
 			// instead of this partial one.
 			if (GlobalServices.SyncEngine == null)
 			{
+				ReleaseSyncClaim();
 				await CheckAndPeformInitialSyncingAsync(displayError, false).ConfigureAwait(false);
 				return;
 			}
@@ -346,7 +365,7 @@ namespace FenraVel.ViewModels
 
 			// This is in a while loop to make sure that even if a new data update request comes in we wait for the previous to finish data update
 			while ((GlobalServices.DeviceInfoService == null) || (!GlobalServices.DeviceInfoService.IsNetworkAvailable) ||
-				(GlobalSettings.AppSettings.IsBusySyncing && !isCalledFromResume))
+				(!isCalledFromResume && !TryClaimSync()))
 			{
 				_isWaitingToSyncActivities = true;
 				await Task.Delay(TimeSpan.FromMilliseconds(500)).ConfigureAwait(false);
@@ -356,6 +375,10 @@ namespace FenraVel.ViewModels
 
 			if (GlobalServices.SyncEngine == null)
 			{
+				if (!isCalledFromResume)
+				{
+					ReleaseSyncClaim();
+				}
 				await CheckAndPeformInitialSyncingAsync(displayError, false).ConfigureAwait(false);
 				return;
 			}
@@ -444,7 +467,7 @@ namespace FenraVel.ViewModels
 
 			// This is in a while loop to make sure that even if a new data update request comes in we wait for the previous to finish data update.
 			while ((GlobalServices.DeviceInfoService == null) || (!GlobalServices.DeviceInfoService.IsNetworkAvailable) ||
-				(GlobalSettings.AppSettings.IsBusySyncing && !isCalledFromResume))
+				(!isCalledFromResume && !TryClaimSync()))
 			{
 				_isWaitingToSyncInProcessActivities = true;
 				await Task.Delay(TimeSpan.FromMilliseconds(500)).ConfigureAwait(false);
@@ -454,6 +477,10 @@ namespace FenraVel.ViewModels
 
 			if (GlobalServices.SyncEngine == null)
 			{
+				if (!isCalledFromResume)
+				{
+					ReleaseSyncClaim();
+				}
 				await CheckAndPeformInitialSyncingAsync(false, false).ConfigureAwait(false);
 				return;
 			}
@@ -531,7 +558,7 @@ namespace FenraVel.ViewModels
 
 			// This is in a while loop to make sure that even if a new data update request comes in we wait for the previous to finish data update
 			while ((GlobalServices.DeviceInfoService == null) || (!GlobalServices.DeviceInfoService.IsNetworkAvailable) ||
-				(GlobalSettings.AppSettings.IsBusySyncing && !isCalledFromResume))
+				(!isCalledFromResume && !TryClaimSync()))
 			{
 				_isWaitingToSyncEventInfo = true;
 				await Task.Delay(TimeSpan.FromMilliseconds(500)).ConfigureAwait(false);
@@ -541,6 +568,10 @@ namespace FenraVel.ViewModels
 
 			if (GlobalServices.SyncEngine == null)
 			{
+				if (!isCalledFromResume)
+				{
+					ReleaseSyncClaim();
+				}
 				await CheckAndPeformInitialSyncingAsync(false, false).ConfigureAwait(false);
 				return;
 			}
@@ -599,13 +630,14 @@ namespace FenraVel.ViewModels
 		{
 			while ((GlobalServices.DeviceInfoService == null) ||
 				(GlobalServices.DeviceInfoService != null && !GlobalServices.DeviceInfoService.IsNetworkAvailable) ||
-				(GlobalSettings.AppSettings.IsBusySyncing))
+				(!TryClaimSync()))
 			{
 				await Task.Delay(TimeSpan.FromMilliseconds(500)).ConfigureAwait(false);
 			}
 
 			if (GlobalServices.SyncEngine == null)
 			{
+				ReleaseSyncClaim();
 				await CheckAndPeformInitialSyncingAsync(false, false).ConfigureAwait(false);
 				return;
 			}
