@@ -109,6 +109,10 @@ namespace FenraVel.DataServiceClient
                 var pumpingStore = _locator.Container.Resolve<IFamilyActivityStore<Models.DailyActivity.Pumping>, Guid>(family.FamilyId);
                 await SendActivityToCloud(pumpingStore).ConfigureAwait(false);
 
+                // Medicine Cabinet
+                var medicineCabinetStore = _locator.Container.Resolve<IFamilyActivityStore<Models.Health.MedicineCabinet>, Guid>(family.FamilyId);
+                await SendActivityToCloud(medicineCabinetStore).ConfigureAwait(false);
+
                 // Materialised once so the child stores below are resolved only for active
                 // children. The same filter is used when building the download list, which keeps
                 // the upload and download sets in step.
@@ -200,10 +204,6 @@ namespace FenraVel.DataServiceClient
                     // Supplement
                     var supplementStore = _locator.Container.Resolve<IChildActivityStore<Models.Health.Supplement>, ChildActivityStoreSettings>(childSettings);
                     await SendActivityToCloud(supplementStore).ConfigureAwait(false);                    
-
-                    // Medicine Cabinet
-                    var medicineCabinetStore = _locator.Container.Resolve<IFamilyActivityStore<Models.Health.MedicineCabinet>>();
-                    await SendActivityToCloud(medicineCabinetStore).ConfigureAwait(false);
                 }
             }
         }
@@ -1603,9 +1603,8 @@ namespace FenraVel.DataServiceClient
 			var store = _locator.Container.Resolve<IEntityStore<LiveEvent>>();
 
 			var queryResponse = await GetAndProcessGlobalEntitiesFromServer(store).ConfigureAwait(false);
-			// Throws NullReferenceException when the fetch threw, because
-			// GetAndProcessGlobalEntitiesFromServer then returns null.
-			if (queryResponse.IsSuccess && queryResponse.WasLocalUpdatedFromServer)
+			// GetAndProcessGlobalEntitiesFromServer returns null when the fetch threw.
+			if (queryResponse != null && queryResponse.IsSuccess && queryResponse.WasLocalUpdatedFromServer)
 			{
 				return true;
 			}
