@@ -651,7 +651,7 @@ namespace DalbeTro.Pages.Base
                 GlobalServices.DeviceInfoService.SetKeepScreenOnFlag(true);
                 _keepScreenOnFeatureCurrentlyEnabled = true;
             }
-            else 
+            else if (!(IsKeepScreenOnSettingEnabled && CurrentPage == AddNewPage))
             {
                 DisableKeepScreenOnFlagAsNeeded();
             }
