@@ -186,8 +186,8 @@ namespace DalbeTro.Common.CustomControls.Rotators
             if (itemSource != null && itemSource.Count > 0)
             {
 
-                // Without a template the grid is dropped entirely, so later lists are ignored
-                // because Content is no longer a Grid.
+                // Without a template the grid is dropped entirely; a later list with a template
+                // builds a new one.
                 if (ItemTemplate != null)
                 {
                     int count = 0;
@@ -195,6 +195,8 @@ namespace DalbeTro.Common.CustomControls.Rotators
                     var gridLengthTypeConverter = new GridLengthTypeConverter();
                     // Columns are replaced below but children are not cleared here, so earlier
                     // cells stay unless ResetTemplates ran first.
+                    if (!(Content is Grid))
+                        Content = new Grid { RowDefinitions = { new RowDefinition { Height = (GridLength)gridLengthTypeConverter.ConvertFromInvariantString("*") } } };
                     var parentContainer = (Content as Grid).Children;
                     (Content as Grid).ColumnSpacing = 20;
                     var rowDefinition = (Content as Grid).RowDefinitions;
