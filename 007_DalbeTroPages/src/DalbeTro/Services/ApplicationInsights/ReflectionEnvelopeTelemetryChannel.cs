@@ -286,13 +286,13 @@ namespace DalbeTro.Services.ApplicationInsights
             // like any other item.
             if (attempts % 100 == 0 && attempts < MaxAttempts && attempts != 0)   // 100 / 200 / 300 / 400
             {
-                _telemetryClient.TrackTrace($"Telemetry record {recordId} has reached {attempts} attempts.", Microsoft.ApplicationInsights.DataContracts.SeverityLevel.Warning);
+                Task.Run(() => _telemetryClient.TrackTrace($"Telemetry record {recordId} has reached {attempts} attempts.", Microsoft.ApplicationInsights.DataContracts.SeverityLevel.Warning));
             }
 
             // Fires on the 499th failure, since the 500th failure deletes the record.
             if (attempts == 499)
             {
-                _telemetryClient.TrackTrace($"Telemetry record {recordId} is about to be removed. Attempts={attempts}.", Microsoft.ApplicationInsights.DataContracts.SeverityLevel.Warning);
+                Task.Run(() => _telemetryClient.TrackTrace($"Telemetry record {recordId} is about to be removed. Attempts={attempts}.", Microsoft.ApplicationInsights.DataContracts.SeverityLevel.Warning));
             }
         }
         // ------------------------------------------------------------------
