@@ -31,6 +31,7 @@ namespace DalbeTro.Services.Data.Activity
         internal readonly string BaseStoreDirName;
 
         private DateTime? _lastSyncedOn = null;
+        private string _lastSyncedOnDirName = null;
         
         public ActivityStore(string storeDirName, IFileStore fileStore)
         {
@@ -272,16 +273,21 @@ namespace DalbeTro.Services.Data.Activity
         }
 
         /// <summary>
-        /// Cached after the first successful read and never reloaded from disk, so a change to the
+        /// Cached per sync directory after the first successful read and not reloaded from disk, so a change to the
         /// file made outside the setter is not seen.
         /// </summary>
         public DateTime? LastSyncedOn
         {
             get
             {
+                UpdateStorePath();
+                if (_lastSyncedOnDirName != SyncStoreDirName)
+                {
+                    _lastSyncedOn = null;
+                    _lastSyncedOnDirName = SyncStoreDirName;
+                }
                 if (_lastSyncedOn == null)
                 {
-                    UpdateStorePath();
                     if (FileStore.DirectoryExists(SyncStoreDirName))
                     {
                         // Checks existence through a name search before loading, so a missing file
@@ -342,6 +348,7 @@ namespace DalbeTro.Services.Data.Activity
                 }
 
                 _lastSyncedOn = value;
+                _lastSyncedOnDirName = SyncStoreDirName;
             }
         }
 
