@@ -284,10 +284,11 @@ namespace DalbeTro.Pages.Health.InputPanels.PanelParts
                 }
                 else
                 {
-                    // An existing chart is kept, and its series stays bound to the list it was
-                    // given.
+                    // An existing chart is kept, and its series is pointed at the new list.
                     if (_chart == null)
                         CreateChart();
+                    else
+                        _chart.Series[0].ItemsSource = ((FeverChartViewModel)BindingContext).Illnesses;
                 }
             }
         }
