@@ -66,7 +66,7 @@ namespace DalbeTro.Pages.Health.InputPanels.PanelParts
                 // panel blank, while the old row definitions are kept.
                 Children.Clear();
 
-                int count = medicationUsages.Count;
+                int count = medicationUsages?.Count ?? 0;
                 if (count == 0) return;
 
                 // One row per item, each sized to its content
