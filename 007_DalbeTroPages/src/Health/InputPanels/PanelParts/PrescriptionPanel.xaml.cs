@@ -71,6 +71,10 @@ namespace DalbeTro.Pages.Health.InputPanels.PanelParts
             Device.BeginInvokeOnMainThread(() =>
             {
                 var list = BP_Prescriptions;
+                if (list == null)
+                {
+                    return;
+                }
 
                 // Clear current layout
                 Children.Clear(); // List
