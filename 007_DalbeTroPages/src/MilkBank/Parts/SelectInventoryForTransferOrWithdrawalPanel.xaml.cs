@@ -107,7 +107,8 @@ namespace DalbeTro.Pages.MilkBank.Parts
             propertyName: nameof(BP_SelectedBulkItem),
             returnType: typeof(InventoryItem),
             defaultBindingMode: BindingMode.OneWay,
-            declaringType: typeof(SelectInventoryForTransferOrWithdrawalPanel));
+            declaringType: typeof(SelectInventoryForTransferOrWithdrawalPanel),
+            propertyChanged: OnAmountSelectedChanged);
 
         public decimal BP_AmountSelected
         {
@@ -132,7 +133,7 @@ namespace DalbeTro.Pages.MilkBank.Parts
                 return;
             }
 
-            // Both derived values read BP_AmountSelected.
+            // Both derived values read BP_AmountSelected and BP_SelectedBulkItem.
             myself.OnPropertyChanged(nameof(NewBulkBalanceAsString));
             myself.OnPropertyChanged(nameof(IsPartialAmountSelected));
         }
