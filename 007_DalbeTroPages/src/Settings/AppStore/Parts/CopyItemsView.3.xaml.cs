@@ -11,10 +11,14 @@ namespace DalbeTro.Pages.Settings.AppStore.Parts
     {
         #region Bindable Properties
         /// <summary>
-        /// This auto-property is not backed by BP_CopyItemsProperty, so values set through a
-        /// binding land in the bindable property and are never read back through BP_CopyItems.
+        /// This property is backed by BP_CopyItemsProperty, so values set through a
+        /// binding land in the bindable property and are read back through BP_CopyItems.
         /// </summary>
-        public List<CopyItem> BP_CopyItems { get; set; } = null;
+        public List<CopyItem> BP_CopyItems
+        {
+            get => (List<CopyItem>)GetValue(BP_CopyItemsProperty);
+            set => SetValue(BP_CopyItemsProperty, value);
+        }
         public static readonly BindableProperty BP_CopyItemsProperty = BindableProperty.Create(
             propertyName: nameof(BP_CopyItems),
             returnType: typeof(List<CopyItem>),
