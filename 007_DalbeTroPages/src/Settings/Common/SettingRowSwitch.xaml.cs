@@ -32,7 +32,7 @@ namespace DalbeTro.Pages.Settings.Common
         /// switch changes.
         /// </summary>
         public static readonly BindableProperty IsToggledProperty =
-                   BindableProperty.Create(nameof(IsToggled), typeof(bool), typeof(SettingRowSwitch), false);
+                   BindableProperty.Create(nameof(IsToggled), typeof(bool), typeof(SettingRowSwitch), false, BindingMode.TwoWay);
         public bool IsToggled
         {
             get => (bool)GetValue(IsToggledProperty);
