@@ -126,9 +126,9 @@ namespace DalbeTro.Pages.Settings.Main
         {
             if (await _devicePermissionService.IsSchedulingOfNotificationsEnabled(true))
             {
-                await GlobalServices.ReminderEngine.RefreshReminderNotificationsAsync().ConfigureAwait(false);
+                await GlobalServices.ReminderEngine.RefreshReminderNotificationsAsync();
 
-                await PopPage(true).ConfigureAwait(false);
+                await PopPage(true);
             }
             else
             {
