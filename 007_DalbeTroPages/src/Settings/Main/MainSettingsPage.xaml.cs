@@ -103,6 +103,9 @@ namespace DalbeTro.Pages.Settings.Main
                 return;
             }
 
+            ChildrenSettingsGroupView.IsVisible = true;
+            FamilySettingsGroupView.IsVisible = true;
+
             foreach (var child in vm.ActiveChildren)
             {
                 var row = new SettingRowNavigation
