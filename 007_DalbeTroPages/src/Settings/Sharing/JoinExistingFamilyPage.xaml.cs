@@ -39,6 +39,7 @@ namespace DalbeTro.Pages.Settings.Sharing
 			
 			//listen to the VM for IsBusy changes
 			vm.PropertyChanged += OnVMPropertyChanged;
+			RefreshIsBusy(((BrimebexViewModelBase)BindingContext).IsBusy);
 
 			// The duplicate child prompt is reported as not completed only when it was prepared
 			// and nothing was chosen on it.
