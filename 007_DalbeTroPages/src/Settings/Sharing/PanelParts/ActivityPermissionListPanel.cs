@@ -63,6 +63,8 @@ namespace DalbeTro.Pages.Settings.Sharing.PanelParts
             Device.BeginInvokeOnMainThread(() =>
             {
                 var source = BP_ActivityPermissionItems;
+                if (source == null)
+                    return;
                 Children.Clear();
                 int icnt = source.Count;
                 // An empty list ends with no rows, after the clear above.
