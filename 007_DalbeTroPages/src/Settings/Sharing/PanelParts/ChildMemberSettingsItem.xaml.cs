@@ -39,10 +39,10 @@ namespace DalbeTro.Pages.Settings.Sharing.PanelParts
 
         private static void OnBP_ColorChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
-            // The parameters are typed object, so == compares references. It returns early only
-            // for the same non-null string instance, and a null new value always reaches
+            // The parameters are typed object, so == compares references. It returns early
+            // for the same string instance, and a null new value never reaches
             // RefreshColor.
-            if (oldvalue == newvalue && newvalue != null)
+            if (oldvalue == newvalue || newvalue == null)
                 return;
 
             var child = bindable as ChildMemberSettingsItem;
