@@ -23,6 +23,7 @@ namespace DalbeTro.Pages.Settings.StartUp
         {
             base.OnAppearing();
             ((CreateFamilyViewModel)this.BindingContext).PropertyChanged += this.OnVMPropertyChanged;
+            this.OnVMPropertyChanged(this.BindingContext, new System.ComponentModel.PropertyChangedEventArgs(nameof(CreateFamilyViewModel.IsBusy)));
         }
         #endregion
 
