@@ -17,10 +17,10 @@ namespace DalbeTro.Android.CustomRenderers.AdBanner
         protected DalbeTro.Common.CustomControls.AdBanner AdModel;
         private Action<View, double> _setViewAction;
         /// <summary>
-        /// Held weakly, so a provider never keeps the error handler's owner alive; once that target
-        /// is collected, errors are dropped silently.
+        /// Held until CleanUp, so the error handler stays reachable while it is set.
         /// </summary>
         private WeakReference<Action<IAdProvider, string, Exception>> _onErrorAction;
+        private Action<IAdProvider, string, Exception> _onErrorActionHandler;
         private bool _adViewSet;
 
 
@@ -50,6 +50,7 @@ namespace DalbeTro.Android.CustomRenderers.AdBanner
 
         public void SetOnErrorAction(Action<IAdProvider, string, Exception> onErrorAction)
         {
+            _onErrorActionHandler = onErrorAction;
             _onErrorAction = new WeakReference<Action<IAdProvider, string, Exception>>(onErrorAction);
         }
 
@@ -67,6 +68,7 @@ namespace DalbeTro.Android.CustomRenderers.AdBanner
         public virtual void CleanUp()
         {
             _onErrorAction = null;
+            _onErrorActionHandler = null;
         }
 
         public virtual void Dispose()
