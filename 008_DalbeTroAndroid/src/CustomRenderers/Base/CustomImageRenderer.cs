@@ -55,9 +55,14 @@ namespace DalbeTro.Android.CustomRenderers.Base
                 || e.PropertyName == Xamarin.Forms.Image.SourceProperty.PropertyName)
             {
                 // Assigning Source here raises this handler again; the checks stop it looping.
-                if (this.Element.IsVisible && this.Element.Source == null)
+                if (this.Element.IsVisible && this.Element.Source == null
+                    && e.PropertyName == Xamarin.Forms.Image.IsVisibleProperty.PropertyName)
                 {
                     this.Element.Source = _imageSource;
+                }
+                else if (this.Element.IsVisible)
+                {
+                    _imageSource = this.Element.Source;
                 }
                 else if (!this.Element.IsVisible && this.Element.Source != null)
                 {
