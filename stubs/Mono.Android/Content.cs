@@ -160,6 +160,7 @@ namespace Android.Content
         public const string ActionBatteryChanged = "android.intent.action.BATTERY_CHANGED";
         public const string ActionBootCompleted = "android.intent.action.BOOT_COMPLETED";
         public const string ActionSend = "android.intent.action.SEND";
+        public const string ActionSendMultiple = "android.intent.action.SEND_MULTIPLE";
         public const string ActionSendto = "android.intent.action.SENDTO";
         public const string ActionView = "android.intent.action.VIEW";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
@@ -202,6 +203,7 @@ namespace Android.Content
         public Intent PutExtra(string name, int value) { _extras.Put(name, value); return this; }
         public Intent PutExtra(string name, string[] value) { _extras.Put(name, value); return this; }
         public Intent PutExtra(string name, IParcelable value) { _extras.Put(name, value); return this; }
+        public Intent PutParcelableArrayListExtra(string name, IList<IParcelable> value) { _extras.Put(name, value); return this; }
 
         public Intent PutExtras(Bundle extras)
         {

@@ -1,4 +1,5 @@
 using Android.Content;
+using Android.OS;
 using System;
 using System.IO;
 using System.Linq;
@@ -47,6 +48,7 @@ namespace DalbeTro.Android.Services
 
                 if (!Directory.Exists(cachePath))
                     Directory.CreateDirectory(cachePath);
+                var attachmentUris = new List<IParcelable>();
                 foreach (var key in attachments)
                 {
                     var file = Path.Combine(cachePath, key.Key);
@@ -72,9 +74,16 @@ namespace DalbeTro.Android.Services
 
                     javaFile.SetReadable(true, false);
 
-                    // Each call replaces the single ExtraStream value, so with several attachments
-                    // only the last one is attached.
-                    emailIntent.PutExtra(Intent.ExtraStream, uri);
+                    // Each uri is collected so that all attachments are sent together.
+                    attachmentUris.Add(uri);
+                }
+
+                if (attachmentUris.Count == 1)
+                    emailIntent.PutExtra(Intent.ExtraStream, attachmentUris[0]);
+                else
+                {
+                    emailIntent.SetAction(Intent.ActionSendMultiple);
+                    emailIntent.PutParcelableArrayListExtra(Intent.ExtraStream, attachmentUris);
                 }
             }
             try
