@@ -46,7 +46,10 @@ namespace DalbeTro.Common.Behaviors
             base.OnBindingContextChanged();
             // Assigning the object's context here raises this method again with the same value,
             // which makes no further change.
-            BindingContext = AssociatedObject.BindingContext;
+            if (AssociatedObject != null)
+            {
+                BindingContext = AssociatedObject.BindingContext;
+            }
         }
     }
 }
