@@ -41,7 +41,10 @@ namespace DalbeTro.Common.CustomControls.Base
                 oldObservable.CollectionChanged -= itemsControl.ListItemChanging;
 
             if (newvalue == null)
+            {
+                itemsControl.Children.Clear();
                 return;
+            }
 
             if (newvalue is INotifyCollectionChanged observable)
                 observable.CollectionChanged += itemsControl.ListItemChanging;
