@@ -81,8 +81,11 @@ namespace DalbeTro.Common.CustomControls
             if (itemSource == null || BP_ItemConverter == null)
                 return;
 
-            // Old buttons are neither removed from Children nor from _buttons, so a rebuild adds
-            // to what is already there.
+            // Old buttons are removed from Children and from _buttons, so a rebuild starts from
+            // an empty group.
+            foreach (var oldButton in _buttons)
+                Children.Remove(oldButton);
+            _buttons.Clear();
             ColumnDefinitions = new ColumnDefinitionCollection();
 
             for (int i = 0; i < itemSource.Count; i++)
