@@ -87,10 +87,10 @@ namespace DalbeTro.Common.CustomControls
 
         async Task SelectColor()
         {
-            // Reads BP_SelectedItem with no null check, so Select pressed before any colour is
-            // chosen or preselected throws here rather than sending a message; the message goes
-            // out before the page is popped.
-            Messenger.Default.Send(new UserSelectedNewColorMessage(BP_SelectedItem.Item.Color));
+            // Select pressed before any colour is chosen or preselected sends no message but still
+            // closes the page; the message goes out before the page is popped.
+            if (BP_SelectedItem?.Item != null)
+                Messenger.Default.Send(new UserSelectedNewColorMessage(BP_SelectedItem.Item.Color));
             await Navigation.PopAsync();
         }
     }
