@@ -5,8 +5,12 @@ namespace DalbeTro.Common.CustomControls.Base
 {
     public class ExpandingLabelContainer : ContentView
     {
+        private double _processedWidth;
+        private double _processedHeight;
+        private int _processCnt;
+
         /// <summary>
-        /// Plain Label version of the HTML container. Every size change reruns the font search.
+        /// Plain Label version of the HTML container. A change to a new size reruns the font search.
         /// </summary>
         public ExpandingLabelContainer()
         {
@@ -15,6 +19,15 @@ namespace DalbeTro.Common.CustomControls.Base
 
         private void ExpandingLabel_SizeChanged(object sender, EventArgs e)
         {
+            // Changing the font can resize the container and raise SizeChanged again: changes
+            // under one unit count as settled, and at most five searches run.
+            if (this.Width <= 0 || this.Height <= 0 || _processCnt > 4
+                || (Math.Abs(this.Width - _processedWidth) < 1 && Math.Abs(this.Height - _processedHeight) < 1))
+                return;
+
+            _processCnt++;
+            _processedWidth = this.Width;
+            _processedHeight = this.Height;
             RefreshLabelAndResize();
         }
 
