@@ -21,7 +21,7 @@ namespace DalbeTro.Common.CustomControls
                 await Task.Delay(1500);
 
                 Device.BeginInvokeOnMainThread(() => {
-                    GlobalSettings.AppSettings.PropertyChanged += AppSettings_PropertyChanged;
+                    SubscribeWeakly(this);
                     RefreshIndicator();
                 });
             });
@@ -29,6 +29,26 @@ namespace DalbeTro.Common.CustomControls
             // Starts hidden; nothing shows until the first refresh, which runs no sooner than 1.5
             // seconds after construction.
             Opacity = 0;
+        }
+
+        /// <summary>
+        /// Listen to App setting changes without keeping the indicator alive
+        /// </summary>
+        private static void SubscribeWeakly(SyncingIndicator indicator)
+        {
+            var weakIndicator = new WeakReference<SyncingIndicator>(indicator);
+            PropertyChangedEventHandler handler = null;
+            handler = (sender, e) => {
+                if(weakIndicator.TryGetTarget(out SyncingIndicator target))
+                {
+                    target.AppSettings_PropertyChanged(sender, e);
+                }
+                else
+                {
+                    GlobalSettings.AppSettings.PropertyChanged -= handler;
+                }
+            };
+            GlobalSettings.AppSettings.PropertyChanged += handler;
         }
 
         /// <summary>
