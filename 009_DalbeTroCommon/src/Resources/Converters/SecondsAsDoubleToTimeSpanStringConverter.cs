@@ -5,8 +5,7 @@ using Xamarin.Forms;
 namespace DalbeTro.Common.Resources.Converters
 {
     /// <summary>
-    /// The value is cast straight to int, so only a boxed int converts despite the class name; a
-    /// boxed double makes the cast throw.
+    /// The value may be a boxed double or a boxed int; a double is truncated to whole seconds.
     /// </summary>
     public class SecondsAsDoubleToTimeSpanStringConverter : IValueConverter
     {
@@ -15,7 +14,7 @@ namespace DalbeTro.Common.Resources.Converters
             try
             {
                 // Example: 3725 seconds gives 1:02:05 in the "g" format of the current UI culture.
-                TimeSpan timeSpan = new TimeSpan(0, 0, (int)value);
+                TimeSpan timeSpan = new TimeSpan(0, 0, value is double seconds ? (int)seconds : (int)value);
                 return timeSpan.ToString("g", CultureInfo.CurrentUICulture);
             }
             catch
@@ -23,7 +22,7 @@ namespace DalbeTro.Common.Resources.Converters
 
             }
 
-            // Any failure, including null or a non-int value, shows a zero duration.
+            // Any failure, including null or a value that is neither int nor double, shows a zero duration.
             return (new TimeSpan()).ToString();
         }
 
