@@ -39,9 +39,8 @@ namespace DalbeTro.XDataService
 
             try
             {
-                // Task.Run only hands back the query object; the request runs when it is
-                // enumerated by FirstOrDefault below, outside this try.
-                result = await Task.Run(() => subquery).ConfigureAwait(false);
+                // The query is enumerated inside Task.Run, so the request runs within this try.
+                result = await Task.Run(() => subquery.ToList()).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -112,7 +111,7 @@ namespace DalbeTro.XDataService
                         IEnumerable<TS> latestResult;
                         try
                         {
-                            latestResult = await Task.Run(() => queryForLatest).ConfigureAwait(false);
+                            latestResult = await Task.Run(() => queryForLatest.ToList()).ConfigureAwait(false);
                         }
                         catch (Exception ex)
                         {
