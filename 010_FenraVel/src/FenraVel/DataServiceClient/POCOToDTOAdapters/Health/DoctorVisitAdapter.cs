@@ -115,9 +115,14 @@ namespace FenraVel.DataServiceClient.POCOToDTOAdapters.Health
 			}
 			else
 			{
-				// The stat is deleted here, but toValue.VitalStat and VitalStatId are left as they
-				// are.
-				if(toValue.VitalStat != null) context.DeleteObject(toValue.VitalStat);
+				// The stat is deleted here, and toValue.VitalStat and VitalStatId are cleared.
+				if(toValue.VitalStat != null)
+				{
+					context.DeleteObject(toValue.VitalStat);
+
+					toValue.VitalStat = null;
+					toValue.VitalStatId = null;
+				}
 			}
 
 			// Prescriptions
