@@ -38,9 +38,9 @@ namespace FenraVel.DataServiceClient.POCOToDTOAdapters.Health
 						DosageType = item.DosageType
 					};
 
-					// Trailing zeros are trimmed from the string form before parsing, e.g. 2.500
-					// becomes 2.5. This depends on the current culture's number format.
-					if(item.DosageAmount != null) usage.DosageAmount = Convert.ToDecimal(item.DosageAmount.ToString().TrimEnd('0'));
+					// Trailing fractional zeros are removed from the amount, e.g. 2.500
+					// becomes 2.5.
+					if(item.DosageAmount != null) usage.DosageAmount = Convert.ToDecimal(item.DosageAmount) / 1.0000000000000000000000000000m;
 
 					toValue.MedicationUsages.Add(usage); 
 				}
