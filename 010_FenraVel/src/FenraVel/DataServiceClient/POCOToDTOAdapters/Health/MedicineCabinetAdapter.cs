@@ -40,11 +40,15 @@ namespace FenraVel.DataServiceClient.POCOToDTOAdapters.Health
             toValue.Frequency = fromValue.Frequency;
             toValue.Comment = fromValue.Comment;
 
-            // Local times go up as UTC; with no expiry the service field is left as it was on the
+            // Local times go up as UTC; with no expiry the service field is cleared on the
             // tracked entity.
             if (fromValue.ExpiresOn.HasValue)
             {
                 toValue.ExpiresOn = fromValue.ExpiresOn.Value.ToUniversalTime();
+            }
+            else
+            {
+                toValue.ExpiresOn = null;
             }
         }
     }
