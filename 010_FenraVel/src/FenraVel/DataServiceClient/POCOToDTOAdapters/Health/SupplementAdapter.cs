@@ -44,10 +44,9 @@ namespace FenraVel.DataServiceClient.POCOToDTOAdapters.Health
                                };
                     if (usage.DosageAmount != null)
                     {
-                        // Trailing zeros are trimmed from the text form, so 2.500 becomes 2.5. A
-                        // value like 10 with no decimal point would become 1, and the parse
-                        // follows the current culture's number format.
-                        newUsage.DosageAmount = Convert.ToDecimal(usage.DosageAmount.ToString().TrimEnd('0'));
+                        // Trailing decimal zeros are trimmed from the value, so 2.500 becomes 2.5.
+                        // Whole numbers such as 10 keep their value.
+                        newUsage.DosageAmount = Convert.ToDecimal(usage.DosageAmount) / 1.000000000000000000000000000000000m;
                     }
                     toValue.SupplementUsages.Add(newUsage);
                 }
