@@ -81,7 +81,7 @@ namespace FenraVel.Common.PCL.ViewModels.DemoStores
             var ownerOfFamily = appSettings.OwnerOfFamily;
 
             //Only family owners are allowed to edit their family settings - this indicates a bug in the UX
-            if (selectedFamily != ownerOfFamily)
+            if (selectedFamily == null || ownerOfFamily == null || selectedFamily.FamilyId != ownerOfFamily.FamilyId)
             {
                 return;
             }
