@@ -132,7 +132,7 @@ namespace DalbeTro
 				#endregion
 			}
 			else if ((appSettings.SelectedChild is null || appSettings.SelectedChild.Gender == GenderEnum.Unknown || appSettings.SelectedChild.BirthDate == null) &&
-				appSettings.SelectedFamily == appSettings.OwnerOfFamily &&
+				appSettings.SelectedFamily?.FamilyId == appSettings.OwnerOfFamily?.FamilyId &&
 				appSettings.MarketingAnalytics.ActivitiesRecordedCount < 3)
 			{
 				await Task.Delay(1000);
