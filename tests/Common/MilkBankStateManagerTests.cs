@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using DalbeTro.Android.Services.Data;
 using FenraVel.Common.PCL.Common.Services.Store;
@@ -93,6 +94,28 @@ namespace DalbeTro.Tests.Common
             Assert.False(reopened.IsBankEmpty());
             Assert.Equal(0, reopened.GetBalance(InventoryLocationEnum.All));
             Assert.Equal(3, reopened.GetAllWithdrawals().Count);
+        }
+
+        [Fact]
+        public async Task AnIndividualWithdrawalCountsOnlyWhatWasLeftInTheItem()
+        {
+            var bank = NewManager();
+            await bank.RefreshStateFromStores();
+            var a = Milk(100, InventoryLocationEnum.Freezer);
+            await bank.DepositItem(a);
+            await bank.TransferPartialItem(new Transfer { TransferToLocation = InventoryLocationEnum.DeepFreezer }, bank.GetInventoryItem(a.Id), 40, Milk(0, InventoryLocationEnum.Unknown));
+            await bank.WithdrawBulkItem(new Withdrawal { Location = InventoryLocationEnum.Freezer }, bank.GetInventoryItem(a.Id), 25);
+
+            // Ids decide the order the stores list records in; the total must not depend on it.
+            for (var i = 0; i < 4; i++)
+                await bank.WithdrawBulkItem(new Withdrawal { Location = InventoryLocationEnum.Freezer }, bank.GetInventoryItem(a.Id), 1);
+            var individual = new Withdrawal { Location = InventoryLocationEnum.Freezer };
+            await bank.WithdrawIndividualItems(individual, new[] { bank.GetInventoryItem(a.Id) });
+
+            var reopened = NewManager();
+            await reopened.RefreshStateFromStores();
+            Assert.Equal(31, reopened.GetAllWithdrawals().Single(w => w.Id == individual.Id).TotalAmount);
+            Assert.Equal(40, reopened.GetBalance(InventoryLocationEnum.All));
         }
     }
 }
