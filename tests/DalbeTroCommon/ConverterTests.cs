@@ -96,6 +96,15 @@ namespace DalbeTro.Tests.DalbeTroCommon
             Assert.Equal(string.Empty, converter.Convert(null, typeof(string), null, CultureInfo.InvariantCulture));
         }
 
+        [Fact]
+        public void SessionLengthOfOverADayKeepsItsDays()
+        {
+            var converter = new SecondsToFormattedStringConverter();
+
+            Assert.Equal("1.00:01:05", converter.Convert(86465, typeof(string), null, CultureInfo.InvariantCulture));
+            Assert.Equal("1:02:05", converter.Convert(3725, typeof(string), null, CultureInfo.InvariantCulture));
+        }
+
         public class DepositModel
         {
             public double GoodForMonths { get; set; }
