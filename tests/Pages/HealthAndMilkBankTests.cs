@@ -185,6 +185,41 @@ namespace DalbeTro.Tests.Pages
             }
         }
 
+        [Fact]
+        public void AnEditedDepositDateKeepsTheItemsOwnShelfLife()
+        {
+            var activity = DemoApp.Start();
+            try
+            {
+                // A freezer deposit kept for 4 months, not the freezer's default.
+                App.Locator.MilkBankDepositViewModel = null;
+                var deposit = (MilkBankDepositViewModel)DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankDepositPage).BindingContext;
+                Assert.True(WaitFor(() => !deposit.IsBusy));
+                Device.InvokeOnMainThreadAsync(() => { deposit.InventoryItem.DepositAmount = 3m; deposit.InventoryItem.ExpiresOn = deposit.InventoryItem.DepositedOn.AddMonths(4); }).Wait();
+                ClearDialogs();
+                Run(deposit.SaveInventoryItemCommand);
+                Press(NextDialog(), DialogButtonType.Positive);
+                AndroidHost.Settle(activity);
+                var state = FenraVel.ViewModels.ViewModelLocator.GetMilkBankStateManager(GlobalSettings.AppSettings.SelectedFamily.FamilyId);
+                var item = state.GetInventoryItem(deposit.InventoryItem.Id);
+
+                // Opened from the inventory and edited: deposited a day earlier.
+                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new FenraVel.Common.PCL.ViewModels.Messages.DisplayMilkBankInventoryItemMessage(item));
+                var details = Assert.IsType<DalbeTro.Pages.MilkBank.MilkBankViewItemDetailsPage>(AndroidHost.Settle(activity));
+                Run(details.EditItemCommand);
+                var edit = (MilkBankDepositViewModel)AndroidHost.Settle(activity).BindingContext;
+                var depositedOn = item.DepositedOn.AddDays(-1);
+                Device.InvokeOnMainThreadAsync(() => edit.InventoryItem.DepositedOn = depositedOn).Wait();
+                Run(edit.SaveInventoryItemCommand);
+                AndroidHost.Settle(activity);
+                Assert.Equal(depositedOn.AddMonths(4), state.GetInventoryItem(item.Id).ExpiresOn);
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
+        }
+
         /// <summary>A deposit made on the deposit page, as the milk bank's Make a Deposit opens it.</summary>
         internal static FenraVel.Models.MilkBank.InventoryItem Deposit(MainActivity activity, InventoryLocationEnum location, decimal amount, int? expiresInMonths = null)
         {
