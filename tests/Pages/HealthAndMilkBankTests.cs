@@ -220,6 +220,32 @@ namespace DalbeTro.Tests.Pages
             }
         }
 
+        [Fact]
+        public void TheFreezerInventorysBalanceFollowsItsFilter()
+        {
+            var activity = DemoApp.Start();
+            try
+            {
+                var milkBank = Assert.IsType<DalbeTro.Pages.MilkBank.MilkBankMainPage>(DemoApp.OpenMenuItem(activity, GlobalConstants.Pages.MilkBank.MilkBankMainPage));
+                Deposit(activity, InventoryLocationEnum.Freezer, 4m);
+                Tap(() => milkBank.ViewFreezerInventoryCommand.Execute(null));
+                var inventory = Assert.IsType<DalbeTro.Pages.MilkBank.MilkBankViewSelectInventoryPage>(AndroidHost.Settle(activity));
+                var vm = App.Locator.MilkBankViewSelectInventoryViewModel;
+                var balance = Descendants(inventory).OfType<DalbeTro.Common.CustomControls.LabeledContent>()
+                    .Single(c => c.HeaderLabel == FenraVel.Resx.MilkBank.Locale_MilkBank_Shared.Balance_Label).Children.OfType<Label>().Last();
+                Assert.Equal(vm.AmountDisplayedAsString, balance.Text);
+
+                // A label filter that no portion matches: nothing is listed, and the balance shows none.
+                Tap(() => vm.LabelFilter = "no such label");
+                Assert.Empty(vm.InventoryItems);
+                Assert.Equal(vm.AmountDisplayedAsString, balance.Text);
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
+        }
+
         /// <summary>A deposit made on the deposit page, as the milk bank's Make a Deposit opens it.</summary>
         internal static FenraVel.Models.MilkBank.InventoryItem Deposit(MainActivity activity, InventoryLocationEnum location, decimal amount, int? expiresInMonths = null)
         {
