@@ -182,6 +182,17 @@ namespace DalbeTro.Tests.Pages
                         Assert.InRange((saved.Intervals.Single(i => i.BreastSide == BreastEnum.Right).Stopped.Value - saved.Intervals.Single(i => i.BreastSide == BreastEnum.Right).Started).TotalSeconds, 1.9, 3);
                     }
                 }
+
+                // A side started again an hour after it stopped opens a new interval and leaves the stopped one as it was.
+                var (feeding, again) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.BreastFeedingPage);
+                var left = Descendants(again).OfType<TimerButton>().First();
+                Tap(left, 1);
+                var first = ((BreastFeeding)feeding.AddNewActivity).Intervals.Single();
+                Looper.MainLooper.Invoke(() => { first.Started = first.Started.AddHours(-1); first.Stopped = first.Stopped.Value.AddHours(-1); });
+                var stopped = first.Stopped;
+                Tap(left);
+                Assert.Equal(2, ((BreastFeeding)feeding.AddNewActivity).Intervals.Count(i => i.BreastSide == BreastEnum.Left));
+                Assert.Equal(stopped, first.Stopped);
             }
             finally
             {
