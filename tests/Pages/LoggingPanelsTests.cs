@@ -15,12 +15,15 @@ using DalbeTro.Pages.Base;
 using DalbeTro.Pages.DailyActivities.InputPanels.PanelParts;
 using DalbeTro.Tests.Android;
 using FenraVel.Common.Services;
+using FenraVel.Contracts.Services.Stores.Activity;
 using FenraVel.Contracts.Services.Stores.ApplicationSettings;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Enums;
+using FenraVel.Models.Enums.Reporting;
 using FenraVel.Models.Setting;
 using FenraVel.ViewModels;
 using FenraVel.ViewModels.Base.Interfaces;
+using FenraVel.ViewModels.Main.GlanceParts;
 using Xamarin.Forms;
 using Xunit;
 using static DalbeTro.Tests.Android.AndroidHost;
@@ -92,6 +95,35 @@ namespace DalbeTro.Tests.Pages
             finally
             {
                 DemoApp.Stop(activity);
+            }
+        }
+
+        [Fact]
+        public void TheGlanceCountsTheAwakeTimeBeforeASleepInProgressOnce()
+        {
+            var activity = SignUp();
+            try
+            {
+                // The only sleep ended last night, before the glance's range (today); a new one is timed now.
+                App.CommonBootStrapper.Container.Resolve<IChildActivityStore<Sleeping>>().SaveActivity(new Sleeping { ChildId = GlobalSettings.AppSettings.SelectedChild.ChildId, OccurredDate = DateTime.Today.AddHours(-4), EndedAt = DateTime.Today.AddHours(-1) });
+                var (_, panel) = OpenPanel(activity, GlobalConstants.Pages.DailyActivity.SleepingPage);
+                var started = DateTime.Now;
+                Tap(Descendants(panel).OfType<TimerButton>().Single());
+
+                var glance = App.Locator.GlanceViewModel;
+                Looper.MainLooper.Invoke(() =>
+                {
+                    GlobalSettings.AppSettings.ShowAwakeWindowDetailsInGlance = true;
+                    glance.SelectedDateRange = DateRangeEnum.Today;
+                    glance.RefreshGlanceItems();
+                });
+                Assert.True(WaitFor(() => glance.IsDataLoaded), "the glance did not load");
+                var awake = glance.GlanceItems.OfType<SleepingGlanceItem>().Single().AwakeTotalLength;
+                Assert.InRange(awake, started - DateTime.Today - TimeSpan.FromSeconds(2), started - DateTime.Today + TimeSpan.FromSeconds(2));
+            }
+            finally
+            {
+                AndroidHost.Stop(activity);
             }
         }
 
