@@ -350,7 +350,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event
             var response = await _syncEngine.GetAndProcessGlobalEntitiesFromServer<Event>(_eventStore).ConfigureAwait(false);
             await _syncEngine.SendEntitiesToCloudAsync(_eventStore).ConfigureAwait(false);
 
-            if (response.DeletedIds != null && response.DeletedIds.Any())
+            if (response?.DeletedIds != null && response.DeletedIds.Any())
             {
                 foreach (var deletedId in response.DeletedIds)
                 {
@@ -382,8 +382,8 @@ namespace FenraVel.Common.PCL.Common.Services.Event
             // Returns true when anything changed locally (pulled, deleted or hidden), so callers
             // know when to refresh.
             return (hiddenEventsResponse?.Entities != null && hiddenEventsResponse.Entities.Any()) ||
-                   (response.Entities != null && response.Entities.Any()) ||
-                   (response.DeletedIds != null && response.DeletedIds.Any());
+                   (response?.Entities != null && response.Entities.Any()) ||
+                   (response?.DeletedIds != null && response.DeletedIds.Any());
         }
 
         private bool VerifySyncEngineExists()
