@@ -91,6 +91,22 @@ namespace DalbeTro.Tests.Android
         }
 
         [Fact]
+        public async Task AMedicineOfAFamilyWithNoChildYetGoesUp()
+        {
+            await SignInAsync();
+            var second = await Container.Resolve<IRegistrationService>().AddFamily(_user.SessionId,
+                new Family { FamilyId = Guid.NewGuid(), Name = "Grandma's", OwnerId = _user.UserId, LastUpdatedOn = DateTime.Now });
+            second.Children = new ObservableCollection<Child>();
+            _user.Families.Add(second);
+            var store = Container.Resolve<IFamilyActivityStore<MedicineCabinet>, Guid>(second.FamilyId);
+            var id = store.SaveActivity(new MedicineCabinet { FamilyId = second.FamilyId, CreatedBy = _user.UserId, Medication = "Ibuprofen" });
+
+            ViewModelLocator.CreateSyncEngine();
+            await GlobalServices.SyncEngine.SyncActivities();
+            Assert.DoesNotContain(store.GetCreateOrUpdateActivitiesToSync(SyncActionEnum.Create) ?? new List<MedicineCabinet>(), a => a.Id == id);
+        }
+
+        [Fact]
         public async Task ADeleteGoesUpAndClears()
         {
             await SignInAsync();
