@@ -6,6 +6,8 @@ using System.Windows.Input;
 using Android.BillingClient.Api;
 using Android.Content;
 using DalbeTro.Android;
+using DalbeTro.Common.CustomControls;
+using DalbeTro.Pages.MilkBank.Parts;
 using DalbeTro.Pages.Health.InputPanels.PanelParts;
 using DalbeTro.Tests.Android;
 using FenraVel.Common.PCL.ViewModels.MilkBank;
@@ -13,6 +15,7 @@ using FenraVel.Common.Services;
 using FenraVel.Models.Enums.MilkBank;
 using FenraVel.Models.Enums.Reporting;
 using FenraVel.Models.Health;
+using FenraVel.Resx.MilkBank;
 using FenraVel.ViewModels.Reporting.Health;
 using FenraVel.ViewModels.Reporting.Health.Parts;
 using Syncfusion.SfChart.XForms;
@@ -247,7 +250,44 @@ namespace DalbeTro.Tests.Pages
         }
 
         /// <summary>A deposit made on the deposit page, as the milk bank's Make a Deposit opens it.</summary>
-        internal static FenraVel.Models.MilkBank.InventoryItem Deposit(MainActivity activity, InventoryLocationEnum location, decimal amount, int? expiresInMonths = null)
+        [Fact]
+        public void LeavingTheSelectPageWithNoBulkPortionBlanksTheWithdrawalsNewBalance()
+        {
+            var activity = DemoApp.Start();
+            try
+            {
+                var bulk = Deposit(activity, InventoryLocationEnum.Freezer, 20m, type: InventoryTypeEnum.Bulk);
+
+                // A bulk withdrawal; the panel's Select Inventory button, the portion ticked, Select.
+                App.Locator.MilkBankWithdrawalViewModel = null;
+                var page = DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankWithdrawalPage);
+                var withdrawal = (MilkBankWithdrawalViewModel)page.BindingContext;
+                Device.InvokeOnMainThreadAsync(() => withdrawal.SelectedInventoryType = InventoryTypeEnum.Bulk).Wait();
+                var panel = Descendants(page).OfType<SelectInventoryForTransferOrWithdrawalPanel>().Single();
+                var newBalance = (Label)Descendants(panel).OfType<LabeledContent>().Single(c => c.HeaderLabel == Locale_MilkBank_Shared.Balance_Label).Content;
+                Run(panel.SelectInventoryCommand);
+                var select = (MilkBankViewSelectInventoryViewModel)AndroidHost.Settle(activity).BindingContext;
+                Device.InvokeOnMainThreadAsync(() => select.InventoryItems.Single(i => i.Item.Id == bulk.Id).Selected = true).Wait();
+                Run(select.SelectInventoryCommand);
+                AndroidHost.Settle(activity);
+                Assert.Equal(bulk.Id, withdrawal.SelectedBulkItem?.Id);
+                Assert.False(string.IsNullOrEmpty(newBalance.Text));
+
+                // Again, and back with nothing ticked: no portion, so no new balance either.
+                Run(panel.SelectInventoryCommand);
+                Run(((MilkBankViewSelectInventoryViewModel)AndroidHost.Settle(activity).BindingContext).SelectInventoryCommand);
+                AndroidHost.Settle(activity);
+                Assert.Null(withdrawal.SelectedBulkItem);
+                Assert.True(string.IsNullOrEmpty(newBalance.Text), newBalance.Text);
+            }
+            finally
+            {
+                DemoApp.Stop(activity);
+            }
+        }
+
+        /// <summary>A deposit made on the deposit page, as the milk bank's Make a Deposit opens it.</summary>
+        internal static FenraVel.Models.MilkBank.InventoryItem Deposit(MainActivity activity, InventoryLocationEnum location, decimal amount, int? expiresInMonths = null, InventoryTypeEnum type = InventoryTypeEnum.Individual)
         {
             App.Locator.MilkBankDepositViewModel = null;
             var deposit = (MilkBankDepositViewModel)DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankDepositPage).BindingContext;
@@ -255,7 +295,7 @@ namespace DalbeTro.Tests.Pages
             // The expiry the page shows when it opens (the freezer's, by the rule in force).
             if (expiresInMonths != null)
                 Assert.Equal(deposit.InventoryItem.DepositedOn.AddMonths(expiresInMonths.Value), deposit.InventoryItem.ExpiresOn);
-            Device.InvokeOnMainThreadAsync(() => { deposit.InventoryItem.Location = location; deposit.InventoryItem.DepositAmount = amount; }).Wait();
+            Device.InvokeOnMainThreadAsync(() => { deposit.InventoryItem.Location = location; deposit.InventoryItem.DepositAmount = amount; deposit.InventoryItem.Type = type; }).Wait();
             ClearDialogs();
             Run(deposit.SaveInventoryItemCommand);
             Press(NextDialog(), DialogButtonType.Positive);
