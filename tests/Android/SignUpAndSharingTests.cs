@@ -95,6 +95,45 @@ namespace DalbeTro.Tests.Android
         }
 
         [Fact]
+        public void BackFromTheChildStepTheFamilyFormTakesInputAgain()
+        {
+            // Cara signs up to join a family but has no invite; on the next start she signs in again and is asked to create one.
+            Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", "cara.kim@example.com");
+            var activity = AndroidHost.StartApp();
+            try
+            {
+                AndroidHost.Settle(activity);
+                Tap(() => App.Locator.StartViewModel.JoinExistingFamilyCommand.Execute(null));
+                AndroidHost.Settle(activity);
+                Tap(() => App.Locator.SelectSignInMethodViewModel.AuthenticateUser(AuthProviderTypeEnum.Google));
+                var register = Assert.IsType<FenraVel.ViewModels.Settings.StartUp.RegisterAccountViewModel>(AndroidHost.Settle(activity).BindingContext);
+                Tap(() => register.RegisterAccountCommand.Execute(null));
+                Assert.IsType<DalbeTro.Pages.Settings.Sharing.JoinExistingFamilyPage>(AndroidHost.Settle(activity));
+                AndroidHost.Stop(activity);
+
+                AndroidHost.NewProcess();
+                activity = AndroidHost.StartApp(freshHome: false);
+                AndroidHost.Settle(activity);
+                Tap(() => App.Locator.StartViewModel.SelectSignInMethodCommand.Execute(null));
+                AndroidHost.Settle(activity);
+                Tap(() => App.Locator.SelectSignInMethodViewModel.AuthenticateUser(AuthProviderTypeEnum.Google));
+                var form = AndroidHost.Settle(activity);
+                var create = Assert.IsType<FenraVel.ViewModels.Settings.StartUp.CreateFamilyViewModel>(form.BindingContext);
+                Tap(() => { create.FamilyAccount.Name = "Kims"; create.CreateFamilyCommand.Execute(null); });
+                Assert.IsType<DalbeTro.Pages.Settings.StartUp.CreateChildPage>(AndroidHost.Settle(activity));
+                // Back, as the child page's arrow goes, the form is no longer under the busy overlay.
+                AndroidHost.WaitFor(DalbeTro.Tests.Pages.DemoApp.Navigation.GoBack());
+                Assert.Same(form, AndroidHost.Settle(activity));
+                Assert.False(form.FindByName<Grid>("IsBusyPanel").IsVisible);
+            }
+            finally
+            {
+                AndroidHost.Stop(activity);
+                Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", null);
+            }
+        }
+
+        [Fact]
         public void ACanceledSignInReturnsQuietlyToTheChoiceOfMethod()
         {
             Environment.SetEnvironmentVariable("DALBETRO_ACCOUNT", null);
