@@ -126,6 +126,19 @@ namespace DalbeTro.Tests.DalbeTroCommon
             Assert.Equal(0d, model.GoodForMonths);
         }
 
+        public class SleepLengthModel
+        {
+            public double TotalSeconds { get; set; }
+        }
+
+        [Fact]
+        public void SecondsGivenAsADoubleShowAsTheirDuration()
+        {
+            var text = LabelBoundTo(new SleepLengthModel { TotalSeconds = 3725d }, Label.TextProperty, nameof(SleepLengthModel.TotalSeconds),
+                new SecondsAsDoubleToTimeSpanStringConverter()).Text;
+            Assert.Equal(TimeSpan.FromSeconds(3725).ToString("g", CultureInfo.CurrentUICulture), text);
+        }
+
         [Fact]
         public void BabyMoodIconFollowsTheMood()
         {
