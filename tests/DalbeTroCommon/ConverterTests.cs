@@ -139,6 +139,28 @@ namespace DalbeTro.Tests.DalbeTroCommon
             Assert.Equal(TimeSpan.FromSeconds(3725).ToString("g", CultureInfo.CurrentUICulture), text);
         }
 
+        public class TintModel
+        {
+            public Color Tint { get; set; }
+        }
+
+        [Fact]
+        public void AnAlphaFactorWrittenWithADotDimsTheColourWhereTheDecimalSeparatorIsAComma()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var label = LabelBoundTo(new TintModel { Tint = Color.Red }, VisualElement.BackgroundColorProperty, nameof(TintModel.Tint),
+                    new ColorWithMultiplyAlphaConverter(), "0.5");
+                Assert.Equal(0.5, label.BackgroundColor.A, 3);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         [Fact]
         public void BabyMoodIconFollowsTheMood()
         {
