@@ -96,6 +96,15 @@ namespace DalbeTro.Tests.DalbeTroCommon
             Assert.Equal(string.Empty, converter.Convert(null, typeof(string), null, CultureInfo.InvariantCulture));
         }
 
+        [Fact]
+        public void SessionLengthOfOverADayKeepsItsDays()
+        {
+            var converter = new SecondsToFormattedStringConverter();
+
+            Assert.Equal("1.00:01:05", converter.Convert(86465, typeof(string), null, CultureInfo.InvariantCulture));
+            Assert.Equal("1:02:05", converter.Convert(3725, typeof(string), null, CultureInfo.InvariantCulture));
+        }
+
         public class DepositModel
         {
             public double GoodForMonths { get; set; }
@@ -115,6 +124,41 @@ namespace DalbeTro.Tests.DalbeTroCommon
 
             entry.Text = "abc";
             Assert.Equal(0d, model.GoodForMonths);
+        }
+
+        public class SleepLengthModel
+        {
+            public double TotalSeconds { get; set; }
+        }
+
+        [Fact]
+        public void SecondsGivenAsADoubleShowAsTheirDuration()
+        {
+            var text = LabelBoundTo(new SleepLengthModel { TotalSeconds = 3725d }, Label.TextProperty, nameof(SleepLengthModel.TotalSeconds),
+                new SecondsAsDoubleToTimeSpanStringConverter()).Text;
+            Assert.Equal(TimeSpan.FromSeconds(3725).ToString("g", CultureInfo.CurrentUICulture), text);
+        }
+
+        public class TintModel
+        {
+            public Color Tint { get; set; }
+        }
+
+        [Fact]
+        public void AnAlphaFactorWrittenWithADotDimsTheColourWhereTheDecimalSeparatorIsAComma()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var label = LabelBoundTo(new TintModel { Tint = Color.Red }, VisualElement.BackgroundColorProperty, nameof(TintModel.Tint),
+                    new ColorWithMultiplyAlphaConverter(), "0.5");
+                Assert.Equal(0.5, label.BackgroundColor.A, 3);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

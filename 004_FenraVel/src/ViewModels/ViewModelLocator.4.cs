@@ -890,7 +890,7 @@ namespace FenraVel.ViewModels
                 // once, so there is at most one waiter. The check and the set are separate steps,
                 // so two calls on different threads can both pass the check. The flag is only set
                 // inside the loop, so a call that finds the network ready does not block others.
-                while (GlobalServices.DeviceInfoService == null || !GlobalServices.DeviceInfoService.IsNetworkAvailable || GlobalSettings.AppSettings.IsBusySyncing)
+                while (GlobalServices.DeviceInfoService == null || !GlobalServices.DeviceInfoService.IsNetworkAvailable || !TryClaimSync())
                 {
                     _isWaitingToCheckAndPeformInitialSyncing = true;
                     await Task.Delay(500).ConfigureAwait(false);
@@ -927,8 +927,7 @@ namespace FenraVel.ViewModels
 
         /// <summary>
         /// Sends device info unless this is a demo build or a sync is already running. The busy
-        /// flag brackets the call. If CreateUpdateDeviceInfo throws, the flag is not reset here,
-        /// which would hold off later syncs and leave the wait loop above spinning.
+        /// flag brackets the call and is reset even if CreateUpdateDeviceInfo throws.
         /// </summary>
         public static async Task SyncDeviceInfoAsync ()
         {
@@ -939,14 +938,20 @@ namespace FenraVel.ViewModels
 
             // Skips the call instead of queueing it. A request made during a sync is dropped, not
             // deferred.
-            if (GlobalSettings.AppSettings.IsBusySyncing)
+            if (!TryClaimSync())
             {
                 return;
             }
 
             SetIsBusySyncingFlag(true);
-            await CreateUpdateDeviceInfo ().ConfigureAwait(false);
-            SetIsBusySyncingFlag(false);
+            try
+            {
+                await CreateUpdateDeviceInfo ().ConfigureAwait(false);
+            }
+            finally
+            {
+                SetIsBusySyncingFlag(false);
+            }
         }
 	}
 }
