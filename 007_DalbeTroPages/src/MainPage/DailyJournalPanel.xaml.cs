@@ -38,8 +38,8 @@ namespace DalbeTro.Pages.MainPage
             selector.Add<Illness>(CreateIllnessJournalItemTemplate().CreateContent);
             selector.Add<Supplement>(LoadSupplementJournalTemplate);
 
-            // The journal: one group per day (its header from DailyJournalPanel.2), one card per
-            // activity of that day.
+            // The journal: one group per day (its header from DailyJournalPanel.DayHeaderTemplate), one
+            // card per activity of that day.
             JournalItems = new cListView
             {
                 IsGroupingEnabled = true,
