@@ -57,8 +57,8 @@ namespace DalbeTro.Pages.MainPage
             Resources.Add("GlanceItemLastOccurredPanelTemplate", lastOccurredPanelTemplate);
             var reminderPanelTemplate = new ControlTemplate(new vv { parentValues = new object[] { this } }.LoadDataTemplate);
             Resources.Add("GlanceItemEventReminderPanelTemplate", reminderPanelTemplate);
-            // The tile template (GlancePanel.2) looks the last-occurred and reminder panel templates
-            // up among the application resources.
+            // The tile template (GlancePanel.TileTemplate) looks the last-occurred and reminder panel
+            // templates up among the application resources.
             if (!Application.Current.Resources.ContainsKey("GlanceItemLastOccurredPanelTemplate"))
                 Application.Current.Resources.Add("GlanceItemLastOccurredPanelTemplate", lastOccurredPanelTemplate);
             if (!Application.Current.Resources.ContainsKey("GlanceItemEventReminderPanelTemplate"))
@@ -144,7 +144,7 @@ namespace DalbeTro.Pages.MainPage
             return new ViewCell { View = itemView };
         }
 
-        // State of the compiled templates (GlancePanel.xaml.cs, .cs, .Sources, .3).
+        // State of the compiled templates (GlancePanel.xaml.cs, .cs, .Sources, .BottleFeedingTemplate).
         private sealed partial class vw { internal object[] parentValues; }
         private sealed partial class HealthTileTemplate { internal object[] parentValues; }
         private sealed partial class vv { internal object[] parentValues; }
