@@ -153,28 +153,28 @@ namespace DalbeTro.Pages.MainPage
 
         #region Templates the hand-written InitializeComponent loads
 
-        // The card frame with the activity icon (StatSummaryPanel.2).
+        // The card frame with the activity icon (StatSummaryPanel.StatItemTemplate).
         private sealed class StatItemTemplateLoader
         {
             internal StatSummaryPanel root;
             internal object LoadDataTemplate() => root.LoadStatItemTemplate().CreateContent();
         }
 
-        // StatSummaryPanel.3
+        // StatSummaryPanel.BottleFeedingTemplate
         private sealed class BottleFeedingStatTemplateLoader
         {
             internal StatSummaryPanel root;
             internal object LoadDataTemplate() => root.CreateBottleFeedingStatTemplate().CreateContent();
         }
 
-        // StatSummaryPanel.4
+        // StatSummaryPanel.BreastFeedingTemplate
         private sealed class BreastFeedingStatTemplateLoader
         {
             internal StatSummaryPanel root;
             internal object LoadDataTemplate() => root.CreateBreastFeedingStatTemplate().CreateContent();
         }
 
-        // StatSummaryPanel.5
+        // StatSummaryPanel.CryingTemplate
         private sealed partial class xa
         {
             internal object[] parentValues;
@@ -198,21 +198,21 @@ namespace DalbeTro.Pages.MainPage
             internal object LoadDataTemplate() => new xb { parentValues = new object[] { root } }.LoadDataTemplate();
         }
 
-        // StatSummaryPanel.6
+        // StatSummaryPanel.PumpingTemplate
         private sealed class PumpingStatTemplateLoader
         {
             internal StatSummaryPanel root;
             internal object LoadDataTemplate() => ((DataTemplate)root.LoadDataTemplate()).CreateContent();
         }
 
-        // StatSummaryPanel.7
+        // StatSummaryPanel.SolidFoodFeedingTemplate
         private sealed class SolidFoodFeedingStatTemplateLoader
         {
             internal StatSummaryPanel root;
             internal object LoadDataTemplate() => new SolidFoodFeedingStatTemplate { parentValues = new object[] { root } }.LoadDataTemplate();
         }
 
-        // StatSummaryPanel.9
+        // StatSummaryPanel.TummyTimeTemplate
         private sealed class TummyTimeStatTemplateLoader
         {
             internal StatSummaryPanel root;
