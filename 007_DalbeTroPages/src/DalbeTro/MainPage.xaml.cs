@@ -28,14 +28,14 @@ namespace DalbeTro
         private Pages.MainPage.StatSummaryPanel StatSummaryPanel;
         private bool _hasAppeared;
 
-        // A favorite tile (MainPage.2).
+        // A favorite tile (MainPage.FavoritesAndStartUp).
         private object LoadFavoriteMenuItemTemplate() => FavoriteMenuItemTemplate.CreateContent();
 
         /// <summary>
         /// Each time the page shows (at start, and back from logging an entry) the glance, journal
         /// and stats tabs load afresh; the journal loads all history, as the all-feedings history
         /// does. The first time, its view model has finished loading: the start-up prompts run
-        /// then (MainPage.2).
+        /// then (MainPage.FavoritesAndStartUp).
         /// </summary>
         protected override void OnAppearing()
         {
