@@ -16,7 +16,7 @@ namespace DalbeTro.Pages.Event
         public ManageEventsPage()
         {
             InitializeComponent();
-            // The event rows are built in code (ManageEventsPage.3).
+            // The event rows are built in code (ManageEventsPage.EventCellTemplate).
             EventsListView.ItemTemplate = new DataTemplate(new EventCellTemplate { root = this }.LoadDataTemplate);
 
             // Remove the back button text
@@ -30,7 +30,7 @@ namespace DalbeTro.Pages.Event
             internal ManageEventsPage root;
         }
 
-        // One day-and-time interval of an event's schedule (ManageEventsPage.4).
+        // One day-and-time interval of an event's schedule (ManageEventsPage.ScheduleTemplate).
         private sealed class DayTimeIntervalTemplate
         {
             internal ManageEventsPage root;
