@@ -8,8 +8,9 @@ namespace DalbeTro.Pages.MilkBank
     [XamlFilePath("Pages\\MilkBank\\MilkBankTransferHistoryPage.xaml")]
     public partial class MilkBankTransferHistoryPage : cBasePage
     {
-        // The row the hand-written InitializeComponent (MilkBankTransferHistoryPage.2) lists
-        // transfers with (MilkBankTransferHistoryPage.3), and its full and partial item rows.
+        // The row the hand-written InitializeComponent (MilkBankTransferHistoryPage.InitializeComponent)
+        // lists transfers with (MilkBankTransferHistoryPage.TransferRowTemplate), and its full and
+        // partial item rows.
         private object LoadItemDataTemplate() => CreateTransferHistoryCell();
 
         private DataTemplate CreateFullInventoryItemTemplate() =>
