@@ -7,12 +7,14 @@ namespace DalbeTro.Pages.MilkBank
 	[Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	public partial class MilkBankWithdrawalHistoryPage : cBasePage
 	{
-		// Named elements that the hand-written InitializeComponent (MilkBankWithdrawalHistoryPage.2) assigns.
+		// Named elements that the hand-written InitializeComponent (MilkBankWithdrawalHistoryPage.InitializeComponent)
+		// assigns.
 		private MilkBankWithdrawalHistoryPage thisPage;
 		private cCheckBox ShowNotesCheckbox;
 		private cListView WithdrawalsListView;
 
-		// One withdrawal row (MilkBankWithdrawalHistoryPage.3), with its individual and bulk item rows.
+		// One withdrawal row (MilkBankWithdrawalHistoryPage.WithdrawalRowTemplate), with its individual
+		// and bulk item rows.
 		private object LoadItemDataTemplate() => new tb { parentValues = new object[] { this }, root = this }.LoadDataTemplate();
 
 		private sealed partial class tb
@@ -21,7 +23,8 @@ namespace DalbeTro.Pages.MilkBank
 			internal MilkBankWithdrawalHistoryPage root;
 		}
 
-		// An individual item withdrawn whole: its deposited amount (MilkBankWithdrawalHistoryPage.4).
+		// An individual item withdrawn whole: its deposited amount
+		// (MilkBankWithdrawalHistoryPage.WithdrawalItemTemplate).
 		private sealed class tc
 		{
 			internal object[] parentValues;
