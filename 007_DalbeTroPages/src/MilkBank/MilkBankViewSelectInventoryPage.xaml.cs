@@ -15,8 +15,9 @@ namespace DalbeTro.Pages.MilkBank
     {
         private MilkBankViewSelectInventoryViewModel _vm;
 
-        // The inventory row (MilkBankViewSelectInventoryPage.3) that the hand-written
-        // InitializeComponent (MilkBankViewSelectInventoryPage.2) lists items with.
+        // The inventory row (MilkBankViewSelectInventoryPage.InventoryItemTemplate) that the
+        // hand-written InitializeComponent (MilkBankViewSelectInventoryPage.InitializeComponent)
+        // lists items with.
         private object LoadInventoryItemTemplate() => LoadDataTemplate();
 
         public MilkBankViewSelectInventoryPage()
