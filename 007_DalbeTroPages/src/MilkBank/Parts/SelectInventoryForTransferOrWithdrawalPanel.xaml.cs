@@ -17,7 +17,8 @@ namespace DalbeTro.Pages.MilkBank.Parts
         public SelectInventoryForTransferOrWithdrawalPanel()
         {
             this.InitializeComponent();
-            // Each selected item, and the bulk item, shows as an inventory row (SelectInventoryForTransferOrWithdrawalPanel.3).
+            // Each selected item, and the bulk item, shows as an inventory row
+            // (SelectInventoryForTransferOrWithdrawalPanel.InventoryItemTemplate).
             BindableLayout.SetItemTemplate(SelectedItemsLayout, new DataTemplate(CreateInventoryItemView));
             BulkItemLayout.Children.Add(CreateInventoryItemView());
         }
