@@ -7,7 +7,7 @@ using FenraVel.Resx.Shared;
 namespace DalbeTro.Pages.Reporting.ActivityDetailParts {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PumpingList : Grid {
-		// Named elements that the hand-written InitializeComponent (PumpingList.2) assigns.
+		// Named elements that the hand-written InitializeComponent (PumpingList.InitializeComponent) assigns.
 		private DalbeTro.Common.CustomControls.SubtleLabel DateLabel;
 		private Grid AmountPanel;
 		private DalbeTro.Common.CustomControls.SubtleLabel AmountHeaderLabel;
