@@ -4,14 +4,15 @@ namespace DalbeTro.Pages.Reporting.ActivityDetailParts
 {
     public partial class SleepingList : Grid
     {
-        // State of the compiled summary row template (SleepingList.5).
+        // State of the compiled summary row template (SleepingList.SummaryItemTemplate).
         private sealed partial class sa
         {
             internal object[] parentValues;
         }
 
-        // The two row templates the hand-written InitializeComponent (SleepingList.2) loads:
-        // day rows (SleepingList.4) and the total/average rows (SleepingList.5).
+        // The two row templates the hand-written InitializeComponent (SleepingList.InitializeComponent)
+        // loads: day rows (SleepingList.DayTemplate) and the total/average rows
+        // (SleepingList.SummaryItemTemplate).
         private object LoadDetailItemTemplate() => CreateDayTemplate();
 
         private object LoadSummaryItemTemplate() => new sa { parentValues = new object[] { Resources, this } }.LoadDataTemplate();
