@@ -6,7 +6,8 @@ namespace DalbeTro.Pages.Reporting.ActivityStatsParts
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BottleFeedingStatsPanel : StackLayout
     {
-        // Named element that the hand-written InitializeComponent (BottleFeedingStatsPanel.2) assigns.
+        // Named element that the hand-written InitializeComponent (BottleFeedingStatsPanel.InitializeComponent)
+        // assigns.
         private BottleFeedingStatsPanel thisPanel;
 
         public BottleFeedingStatsPanel()
