@@ -24,7 +24,8 @@ namespace DalbeTro.Pages.Reporting.Health
         private IActivityViewModel _currentActivityViewModel;
         private Command _addItemCommand;
 
-        // A history row (GrowthPage.3) for the hand-written InitializeComponent (GrowthPage.2).
+        // A history row (GrowthPage.HistoryItemTemplate) for the hand-written InitializeComponent
+        // (GrowthPage.InitializeComponent).
         private object LoadHistoryItemTemplate() => CreateHistoryItemTemplate().CreateContent();
 
         #region Private Methods
