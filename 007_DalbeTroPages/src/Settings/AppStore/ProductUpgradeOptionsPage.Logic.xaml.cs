@@ -69,7 +69,7 @@ namespace DalbeTro.Pages.Settings.AppStore
                 await Navigation.PopAsync();
         }
 
-        /// <summary>One product in the carousel: its header (ProductUpgradeOptionsPage.3).</summary>
+        /// <summary>One product in the carousel: its header (ProductUpgradeOptionsPage.HeaderTemplate).</summary>
         private sealed class RotatorItemTemplateLoader
         {
             internal object[] parentValues;
@@ -78,7 +78,7 @@ namespace DalbeTro.Pages.Settings.AppStore
             internal object LoadDataTemplate() => root.LoadHeaderTemplate();
         }
 
-        /// <summary>The offer card under the carousel (ProductUpgradeOptionsPage.4).</summary>
+        /// <summary>The offer card under the carousel (ProductUpgradeOptionsPage.UpgradeOptionTemplate).</summary>
         private sealed class ProductOfferHorizontalTemplateLoader
         {
             internal object[] parentValues;
