@@ -24,7 +24,7 @@ namespace DalbeTro.Pages.Settings.Main
 		/// </summary>
 		private bool _firstLoad = true;
 
-		// Named elements that the hand-written InitializeComponent (MainSettingsPage.2) assigns.
+		// Named elements that the hand-written InitializeComponent (MainSettingsPage.InitializeComponent) assigns.
 		private MainSettingsPage thisPage;
 		private SettingsGroupView ChildrenSettingsGroupView;
 		private StackLayout ChildrenSettingsStackLayout;
