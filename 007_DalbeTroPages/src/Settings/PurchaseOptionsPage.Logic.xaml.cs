@@ -69,7 +69,7 @@ namespace DalbeTro.Pages.Settings
                 await Navigation.PopAsync();
         }
 
-        /// <summary>One product in the rotator: its option card (PurchaseOptionsPage.2).</summary>
+        /// <summary>One product in the rotator: its option card (PurchaseOptionsPage.OptionCardTemplate).</summary>
         private sealed class RotatorItemTemplateLoader
         {
             internal object[] parentValues;
