@@ -4,7 +4,7 @@ namespace DalbeTro.Pages.MainPage
 {
 	public partial class DailyJournalPanel : global::Xamarin.Forms.Grid
 	{
-		private sealed partial class uk
+		private sealed partial class DayHeaderTemplate
 		{
 			internal object LoadDataTemplate()
 			{

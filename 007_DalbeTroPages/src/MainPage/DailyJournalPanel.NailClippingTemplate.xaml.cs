@@ -11,7 +11,7 @@ namespace DalbeTro.Pages.MainPage
 {
     public partial class DailyJournalPanel : global::Xamarin.Forms.Grid
     {
-        private sealed partial class uf
+        private sealed partial class NailClippingItemTemplate
         {
             internal object LoadDataTemplate()
             {

@@ -10,7 +10,7 @@ namespace DalbeTro.Pages.MainPage
 {
 	public partial class DailyJournalPanel : Grid
 	{
-		private sealed partial class ui
+		private sealed partial class OutdoorItemTemplate
 		{
 			/// <summary>
 			/// Builds the card for one outdoor outing: each call returns a fresh JournalItemView

@@ -12,7 +12,7 @@ namespace DalbeTro.Pages.MainPage
 {
 	public partial class DailyJournalPanel : Grid
 	{
-		private sealed partial class tw
+		private sealed partial class PumpingItemTemplate
 		{
 			internal object LoadDataTemplate()
 			{

@@ -10,7 +10,7 @@ using Xamarin.Forms.Xaml;
 namespace DalbeTro.Pages.MainPage {
 	public partial class DailyJournalPanel : Grid
 	{
-		private sealed partial class tx
+		private sealed partial class SleepingItemTemplate
 		{
 			internal object LoadDataTemplate()
 			{

@@ -9,7 +9,7 @@ namespace DalbeTro.Pages.MainPage
 {
     public partial class DailyJournalPanel : global::Xamarin.Forms.Grid
     {
-        private sealed partial class tp
+        private sealed partial class JournalItemControlTemplate
         {
             internal object LoadDataTemplate()
             {

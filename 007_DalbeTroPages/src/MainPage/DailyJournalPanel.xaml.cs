@@ -17,23 +17,23 @@ namespace DalbeTro.Pages.MainPage
             InitializeComponent();
 
             SetBinding(BindingContextProperty, new Binding("DailyJournalViewModel", source: Application.Current.Resources["Locator"]));
-            Resources.Add("JournalItemTemplate", new ControlTemplate(new tp { parentValues = new object[] { this } }.LoadDataTemplate));
+            Resources.Add("JournalItemTemplate", new ControlTemplate(new JournalItemControlTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
 
             var selector = new JournalItemTemplateSelector();
             selector.Add<BottleFeeding>(FromResource("BottleFeedingTemplate"));
             selector.Add<BreastFeeding>(LoadBreastFeedingJournalItem);
             selector.Add<DiaperChange>(new DiaperChangeItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
             selector.Add<Crying>(new CryingItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
-            selector.Add<Pumping>(new tw { parentValues = new object[] { this } }.LoadDataTemplate);
-            selector.Add<Sleeping>(new tx { parentValues = new object[] { this } }.LoadDataTemplate);
+            selector.Add<Pumping>(new PumpingItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
+            selector.Add<Sleeping>(new SleepingItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
             selector.Add<SolidFoodFeeding>(CreateSolidFoodFeedingTemplate().CreateContent);
             selector.Add<TummyTime>(FromResource("TummyTimeJournalItemTemplate"));
             selector.Add<BathTime>(CreateBathTimeJournalItem);
             selector.Add<Massage>(FromResource("MassageTemplate"));
-            selector.Add<NailClipping>(new uf { parentValues = new object[] { this } }.LoadDataTemplate);
+            selector.Add<NailClipping>(new NailClippingItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
             selector.Add<Playtime>(LoadPlaytimeJournalItem);
             selector.Add<OralCare>(LoadOralCareJournalItemTemplate);
-            selector.Add<Outdoor>(new ui { parentValues = new object[] { this } }.LoadDataTemplate);
+            selector.Add<Outdoor>(new OutdoorItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
             selector.Add<Reading>(FromResource("ReadingTemplate"));
             selector.Add<Illness>(CreateIllnessJournalItemTemplate().CreateContent);
             selector.Add<Supplement>(LoadSupplementJournalTemplate);
@@ -46,7 +46,7 @@ namespace DalbeTro.Pages.MainPage
                 HasUnevenRows = true,
                 SeparatorVisibility = SeparatorVisibility.None,
                 BackgroundColor = Color.Transparent,
-                GroupHeaderTemplate = new DataTemplate(() => AsCell(new uk { parentValues = new object[] { this } }.LoadDataTemplate())),
+                GroupHeaderTemplate = new DataTemplate(() => AsCell(new DayHeaderTemplate { parentValues = new object[] { this } }.LoadDataTemplate())),
                 ItemTemplate = selector
             };
             JournalItems.SetBinding(ListView.ItemsSourceProperty, "JournalDayGroupItems");
@@ -88,14 +88,14 @@ namespace DalbeTro.Pages.MainPage
         private static object AsCell(object content) => content is Cell ? content : new ViewCell { View = (View)content };
 
         // State of the compiled templates (DailyJournalPanel.cs, .2, .3, .4, .5, .6, .12, .15).
-        private sealed partial class tp { internal object[] parentValues; }
-        private sealed partial class uk { internal object[] parentValues; }
+        private sealed partial class JournalItemControlTemplate { internal object[] parentValues; }
+        private sealed partial class DayHeaderTemplate { internal object[] parentValues; }
         private sealed partial class CryingItemTemplate { internal object[] parentValues; }
         private sealed partial class DiaperChangeItemTemplate { internal object[] parentValues; }
-        private sealed partial class tw { internal object[] parentValues; }
-        private sealed partial class tx { internal object[] parentValues; }
-        private sealed partial class uf { internal object[] parentValues; }
-        private sealed partial class ui { internal object[] parentValues; }
+        private sealed partial class PumpingItemTemplate { internal object[] parentValues; }
+        private sealed partial class SleepingItemTemplate { internal object[] parentValues; }
+        private sealed partial class NailClippingItemTemplate { internal object[] parentValues; }
+        private sealed partial class OutdoorItemTemplate { internal object[] parentValues; }
 
         /// <summary>
         /// Picks each journal card's template by the type of its activity; every card is a cell.

@@ -53,9 +53,9 @@ namespace DalbeTro.Pages.MainPage
         {
             Resources.Add("GlanceItemTemplate", CreateGlanceTileTemplate());
             Resources.Add("GlanceHealthItemTemplate", new ControlTemplate(new HealthTileTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
-            var lastOccurredPanelTemplate = new ControlTemplate(new vw { parentValues = new object[] { this } }.LoadDataTemplate);
+            var lastOccurredPanelTemplate = new ControlTemplate(new LastOccurredPanelTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
             Resources.Add("GlanceItemLastOccurredPanelTemplate", lastOccurredPanelTemplate);
-            var reminderPanelTemplate = new ControlTemplate(new vv { parentValues = new object[] { this } }.LoadDataTemplate);
+            var reminderPanelTemplate = new ControlTemplate(new EventReminderPanelTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
             Resources.Add("GlanceItemEventReminderPanelTemplate", reminderPanelTemplate);
             // The tile template (GlancePanel.TileTemplate) looks the last-occurred and reminder panel
             // templates up among the application resources.
@@ -145,9 +145,9 @@ namespace DalbeTro.Pages.MainPage
         }
 
         // State of the compiled templates (GlancePanel.xaml.cs, .cs, .Sources, .BottleFeedingTemplate).
-        private sealed partial class vw { internal object[] parentValues; }
+        private sealed partial class LastOccurredPanelTemplate { internal object[] parentValues; }
         private sealed partial class HealthTileTemplate { internal object[] parentValues; }
-        private sealed partial class vv { internal object[] parentValues; }
+        private sealed partial class EventReminderPanelTemplate { internal object[] parentValues; }
         private sealed partial class GlanceItemTemplateLoader { internal object[] parentValues; }
     }
 

@@ -7,7 +7,7 @@ using Xamarin.Forms.Internals;
 
 namespace DalbeTro.Pages.MainPage {
     public partial class GlancePanel : Grid {
-        private sealed partial class vv {
+        private sealed partial class EventReminderPanelTemplate {
             internal object LoadDataTemplate() {
                 var root = new Grid {
                     RowSpacing = 0,

@@ -13,7 +13,7 @@ namespace DalbeTro.Pages.MainPage {
     /// </summary>
     public partial class GlancePanel : Grid {
         
-        private sealed partial class vw {
+        private sealed partial class LastOccurredPanelTemplate {
 
             internal object LoadDataTemplate() {
                 var root = new Grid();

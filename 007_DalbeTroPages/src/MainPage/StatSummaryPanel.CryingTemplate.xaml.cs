@@ -12,7 +12,7 @@ namespace DalbeTro.Pages.MainPage
 {
     public partial class StatSummaryPanel : Grid
     {
-        private sealed partial class xa
+        private sealed partial class CryingStatTemplate
         {
             /// <summary>
             /// Builds one crying summary cell. Column 0 holds sessions and column 1 holds minutes.

@@ -175,7 +175,7 @@ namespace DalbeTro.Pages.MainPage
         }
 
         // StatSummaryPanel.CryingTemplate
-        private sealed partial class xa
+        private sealed partial class CryingStatTemplate
         {
             internal object[] parentValues;
         }
@@ -183,11 +183,11 @@ namespace DalbeTro.Pages.MainPage
         private sealed class CryingStatTemplateLoader
         {
             internal StatSummaryPanel root;
-            internal object LoadDataTemplate() => new xa { parentValues = new object[] { root } }.LoadDataTemplate();
+            internal object LoadDataTemplate() => new CryingStatTemplate { parentValues = new object[] { root } }.LoadDataTemplate();
         }
 
         // StatSummaryPanel.xaml.xmap
-        private sealed partial class xb
+        private sealed partial class DiaperChangeStatTemplate
         {
             internal object[] parentValues;
         }
@@ -195,7 +195,7 @@ namespace DalbeTro.Pages.MainPage
         private sealed class DiaperChangeStatTemplateLoader
         {
             internal StatSummaryPanel root;
-            internal object LoadDataTemplate() => new xb { parentValues = new object[] { root } }.LoadDataTemplate();
+            internal object LoadDataTemplate() => new DiaperChangeStatTemplate { parentValues = new object[] { root } }.LoadDataTemplate();
         }
 
         // StatSummaryPanel.PumpingTemplate

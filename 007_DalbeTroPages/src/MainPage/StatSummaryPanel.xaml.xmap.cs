@@ -10,7 +10,7 @@ namespace DalbeTro.Pages.MainPage {
 
     public partial class StatSummaryPanel : global::Xamarin.Forms.Grid {
 
-        private sealed partial class xb {
+        private sealed partial class DiaperChangeStatTemplate {
             /// <summary>
             /// Builds one list cell: a StatSummaryItemView wrapping a 3×3 grid. Each column is one
             /// measure (total, wet, dirty). The rows are the bound value, its caption and a daily

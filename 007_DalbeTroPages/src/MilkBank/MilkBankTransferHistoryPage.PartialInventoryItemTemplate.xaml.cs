@@ -6,9 +6,9 @@ namespace DalbeTro.Pages.MilkBank
 {
     public partial class MilkBankTransferHistoryPage : cBasePage
     {
-        private sealed partial class sq
+        private sealed partial class InventoryItemTemplates
         {
-            internal sealed partial class ss
+            internal sealed partial class PartialInventoryItemTemplate
             {
                 /// <summary>
                 /// Builds the template for one transfer-history row as a three-column grid: divider

@@ -14,19 +14,19 @@ namespace DalbeTro.Pages.MilkBank
         private object LoadItemDataTemplate() => CreateTransferHistoryCell();
 
         private DataTemplate CreateFullInventoryItemTemplate() =>
-            new DataTemplate(new sq.sr { parentValues = new object[] { this } }.LoadDataTemplate);
+            new DataTemplate(new InventoryItemTemplates.FullInventoryItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
 
         private DataTemplate CreatePartialInventoryItemTemplate() =>
-            new DataTemplate(new sq.ss { parentValues = new object[] { this } }.LoadDataTemplate);
+            new DataTemplate(new InventoryItemTemplates.PartialInventoryItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
 
-        private sealed partial class sq
+        private sealed partial class InventoryItemTemplates
         {
-            internal sealed partial class sr
+            internal sealed partial class FullInventoryItemTemplate
             {
                 internal object[] parentValues;
             }
 
-            internal sealed partial class ss
+            internal sealed partial class PartialInventoryItemTemplate
             {
                 internal object[] parentValues;
             }

@@ -9,9 +9,9 @@ namespace DalbeTro.Pages.MilkBank {
     
     public partial class MilkBankTransferHistoryPage : DalbeTro.Common.CustomControls.Base.cBasePage {
         
-        private sealed partial class sq {
+        private sealed partial class InventoryItemTemplates {
             
-            internal sealed partial class sr {
+            internal sealed partial class FullInventoryItemTemplate {
                 
                 internal object LoadDataTemplate() {
                     Grid grid = new Grid {

@@ -15,7 +15,7 @@ namespace DalbeTro.Pages.MilkBank
 	public partial class MilkBankWithdrawalHistoryPage : cBasePage
 	{
 
-		private sealed partial class tb
+		private sealed partial class WithdrawalRowTemplate
 		{
 			/// <summary>
 			/// Builds one withdrawal cell by hand. Each call returns a new ViewCell, so no view is
@@ -129,7 +129,7 @@ namespace DalbeTro.Pages.MilkBank
 				// individual items leaves no empty block.
 				individualItems.SetBinding(VisualElement.IsVisibleProperty, new Binding("InventoryIndividualItems.Count", converter: (IValueConverter)FindResource("NumberZeroToBoolConverter")));
 				var individualTemplate = new DataTemplate();
-				var individualLoader = new tc
+				var individualLoader = new WholeItemTemplate
 				{
 					parentValues = WithParents(individualTemplate, individualItems, content, cellLayout, cell),
 					root = root
@@ -144,7 +144,7 @@ namespace DalbeTro.Pages.MilkBank
 				// Follows the same rule as the individual list, applied to the bulk items.
 				bulkItems.SetBinding(VisualElement.IsVisibleProperty, new Binding("InventoryBulkItems.Count", converter: (IValueConverter)FindResource("NumberZeroToBoolConverter")));
 				var bulkTemplate = new DataTemplate();
-				var bulkLoader = new td
+				var bulkLoader = new BulkItemTemplate
 				{
 					parentValues = WithParents(bulkTemplate, bulkItems, content, cellLayout, cell),
 					root = root

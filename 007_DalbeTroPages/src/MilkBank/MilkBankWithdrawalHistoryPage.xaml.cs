@@ -15,9 +15,9 @@ namespace DalbeTro.Pages.MilkBank
 
 		// One withdrawal row (MilkBankWithdrawalHistoryPage.WithdrawalRowTemplate), with its individual
 		// and bulk item rows.
-		private object LoadItemDataTemplate() => new tb { parentValues = new object[] { this }, root = this }.LoadDataTemplate();
+		private object LoadItemDataTemplate() => new WithdrawalRowTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate();
 
-		private sealed partial class tb
+		private sealed partial class WithdrawalRowTemplate
 		{
 			internal object[] parentValues;
 			internal MilkBankWithdrawalHistoryPage root;
@@ -25,7 +25,7 @@ namespace DalbeTro.Pages.MilkBank
 
 		// An individual item withdrawn whole: its deposited amount
 		// (MilkBankWithdrawalHistoryPage.WithdrawalItemTemplate).
-		private sealed class tc
+		private sealed class WholeItemTemplate
 		{
 			internal object[] parentValues;
 			internal MilkBankWithdrawalHistoryPage root;
@@ -34,7 +34,7 @@ namespace DalbeTro.Pages.MilkBank
 		}
 
 		// A bulk item: the amount taken from it.
-		private sealed class td
+		private sealed class BulkItemTemplate
 		{
 			internal object[] parentValues;
 			internal MilkBankWithdrawalHistoryPage root;

@@ -10,8 +10,8 @@ namespace DalbeTro.Pages.Reporting.ActivityDetailParts
 	public partial class PumpingList : Grid
 	{
 		/// <summary>
-		/// Builds the pumping report grid in code; template-loading types rx and ry are used as
-		/// they stand.
+		/// Builds the pumping report grid in code; template-loading types DetailItemTemplate and
+		/// SummaryItemTemplate are used as they stand.
 		/// </summary>
 		private void InitializeComponent() {
 			var nameScope = global::Xamarin.Forms.Internals.NameScope.GetNameScope (this) ?? new global::Xamarin.Forms.Internals.NameScope();
@@ -60,7 +60,7 @@ namespace DalbeTro.Pages.Reporting.ActivityDetailParts
 			this.Resources.Add ("SummaryLabelStyle", style1);
 			{
 				var dt = new DataTemplate ();
-				((IDataTemplate)dt).LoadTemplate = new rx {
+				((IDataTemplate)dt).LoadTemplate = new DetailItemTemplate {
 					parentValues = new object[] { dt, this.Resources, this },
 					root = this
 				}.LoadDataTemplate;
@@ -68,7 +68,7 @@ namespace DalbeTro.Pages.Reporting.ActivityDetailParts
 			}
 			{
 				var dt = new DataTemplate ();
-				((IDataTemplate)dt).LoadTemplate = new ry {
+				((IDataTemplate)dt).LoadTemplate = new SummaryItemTemplate {
 					parentValues = new object[] { dt, this.Resources, this },
 					root = this
 				}.LoadDataTemplate;

@@ -9,7 +9,7 @@ namespace DalbeTro.Pages.Reporting.ActivityDetailParts
 
     public partial class PumpingList : global::Xamarin.Forms.Grid
     {
-        private sealed partial class ry
+        private sealed partial class SummaryItemTemplate
         {
             internal object LoadDataTemplate()
             {

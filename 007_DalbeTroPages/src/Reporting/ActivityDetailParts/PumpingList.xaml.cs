@@ -13,12 +13,12 @@ namespace DalbeTro.Pages.Reporting.ActivityDetailParts {
 		private DalbeTro.Common.CustomControls.SubtleLabel AmountHeaderLabel;
 
 		// State of the compiled item templates that InitializeComponent creates.
-		private sealed partial class rx {
+		private sealed partial class DetailItemTemplate {
 			internal object[] parentValues;
 			internal PumpingList root;
 		}
 
-		private sealed partial class ry {
+		private sealed partial class SummaryItemTemplate {
 			internal object[] parentValues;
 			internal PumpingList root;
 		}

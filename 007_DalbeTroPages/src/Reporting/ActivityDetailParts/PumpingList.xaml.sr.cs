@@ -9,7 +9,7 @@ namespace DalbeTro.Pages.Reporting.ActivityDetailParts
 {
     public partial class PumpingList : Xamarin.Forms.Grid
     {
-        private sealed partial class rx
+        private sealed partial class DetailItemTemplate
         {
             internal object LoadDataTemplate()
             {

@@ -5,7 +5,7 @@ namespace DalbeTro.Pages.Reporting.ActivityDetailParts {
 	using DalbeTro.Common.CustomControls.Base;
 
 	public partial class SleepingList : Grid {
-		private sealed partial class sa {
+		private sealed partial class SummaryItemTemplate {
 			/// <summary>
 			/// Builds one list row: date, night sleep summary, a one-unit separator, and nap
 			/// summary. All values come from bindings on the row's data item.

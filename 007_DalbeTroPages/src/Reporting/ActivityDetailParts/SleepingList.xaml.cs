@@ -5,7 +5,7 @@ namespace DalbeTro.Pages.Reporting.ActivityDetailParts
     public partial class SleepingList : Grid
     {
         // State of the compiled summary row template (SleepingList.SummaryItemTemplate).
-        private sealed partial class sa
+        private sealed partial class SummaryItemTemplate
         {
             internal object[] parentValues;
         }
@@ -15,7 +15,7 @@ namespace DalbeTro.Pages.Reporting.ActivityDetailParts
         // (SleepingList.SummaryItemTemplate).
         private object LoadDetailItemTemplate() => CreateDayTemplate();
 
-        private object LoadSummaryItemTemplate() => new sa { parentValues = new object[] { Resources, this } }.LoadDataTemplate();
+        private object LoadSummaryItemTemplate() => new SummaryItemTemplate { parentValues = new object[] { Resources, this } }.LoadDataTemplate();
 
         public SleepingList()
         {
