@@ -111,7 +111,7 @@ namespace DalbeTro.Pages.MainPage
             conditions.SetBinding(BindableLayout.ItemsSourceProperty, "HealthSummary.IllnessConditions");
             var temperature = new ContentView();
             temperature.SetBinding(BindingContextProperty, "HealthSummary.IllnessTemperature");
-            temperature.Content = (View)((ViewCell)selector.OtherTemplate.CreateContent()).View;
+            temperature.Content = ((ViewCell)selector.OtherTemplate.CreateContent()).View;
             var healthSection = new ScrollView { Content = new StackLayout { Children = { temperature, medications, conditions } } };
             Grid.SetRow(healthSection, 1);
             healthSection.SetBinding(IsVisibleProperty, "IsHealthSectionVisible");
