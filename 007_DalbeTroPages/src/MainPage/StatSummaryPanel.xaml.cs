@@ -186,7 +186,7 @@ namespace DalbeTro.Pages.MainPage
             internal object LoadDataTemplate() => new CryingStatTemplate { parentValues = new object[] { root } }.LoadDataTemplate();
         }
 
-        // StatSummaryPanel.xaml.xmap
+        // StatSummaryPanel.DiaperChangeTemplate
         private sealed partial class DiaperChangeStatTemplate
         {
             internal object[] parentValues;
