@@ -87,7 +87,9 @@ namespace DalbeTro.Pages.MainPage
 
         private static object AsCell(object content) => content is Cell ? content : new ViewCell { View = (View)content };
 
-        // State of the compiled templates (DailyJournalPanel.cs, .2, .3, .4, .5, .6, .12, .15).
+        // State of the compiled templates (DailyJournalPanel.JournalItemTemplate, .DayHeaderTemplate,
+        // .CryingTemplate, .DiaperChangeTemplate, .PumpingTemplate, .SleepingTemplate,
+        // .NailClippingTemplate, .OutdoorTemplate).
         private sealed partial class JournalItemControlTemplate { internal object[] parentValues; }
         private sealed partial class DayHeaderTemplate { internal object[] parentValues; }
         private sealed partial class CryingItemTemplate { internal object[] parentValues; }
