@@ -144,8 +144,8 @@ namespace DalbeTro.Pages.MainPage
             return new ViewCell { View = itemView };
         }
 
-        // State of the compiled templates (GlancePanel.xaml.cs, .cs, .EventReminderPanelTemplate,
-        // .BottleFeedingTemplate).
+        // State of the compiled templates (GlancePanel.xaml.cs, .HealthTileTemplate,
+        // .EventReminderPanelTemplate, .BottleFeedingTemplate).
         private sealed partial class LastOccurredPanelTemplate { internal object[] parentValues; }
         private sealed partial class HealthTileTemplate { internal object[] parentValues; }
         private sealed partial class EventReminderPanelTemplate { internal object[] parentValues; }
