@@ -153,29 +153,29 @@ namespace DalbeTro.Pages.MainPage
 
         #region Templates the hand-written InitializeComponent loads
 
-        // The card frame with the activity icon (StatSummaryPanel.2).
+        // The card frame with the activity icon (StatSummaryPanel.StatItemTemplate).
         private sealed class StatItemTemplateLoader
         {
             internal StatSummaryPanel root;
             internal object LoadDataTemplate() => root.LoadStatItemTemplate().CreateContent();
         }
 
-        // StatSummaryPanel.3
+        // StatSummaryPanel.BottleFeedingTemplate
         private sealed class BottleFeedingStatTemplateLoader
         {
             internal StatSummaryPanel root;
             internal object LoadDataTemplate() => root.CreateBottleFeedingStatTemplate().CreateContent();
         }
 
-        // StatSummaryPanel.4
+        // StatSummaryPanel.BreastFeedingTemplate
         private sealed class BreastFeedingStatTemplateLoader
         {
             internal StatSummaryPanel root;
             internal object LoadDataTemplate() => root.CreateBreastFeedingStatTemplate().CreateContent();
         }
 
-        // StatSummaryPanel.5
-        private sealed partial class xa
+        // StatSummaryPanel.CryingTemplate
+        private sealed partial class CryingStatTemplate
         {
             internal object[] parentValues;
         }
@@ -183,11 +183,11 @@ namespace DalbeTro.Pages.MainPage
         private sealed class CryingStatTemplateLoader
         {
             internal StatSummaryPanel root;
-            internal object LoadDataTemplate() => new xa { parentValues = new object[] { root } }.LoadDataTemplate();
+            internal object LoadDataTemplate() => new CryingStatTemplate { parentValues = new object[] { root } }.LoadDataTemplate();
         }
 
-        // StatSummaryPanel.xaml.xmap
-        private sealed partial class xb
+        // StatSummaryPanel.DiaperChangeTemplate
+        private sealed partial class DiaperChangeStatTemplate
         {
             internal object[] parentValues;
         }
@@ -195,24 +195,24 @@ namespace DalbeTro.Pages.MainPage
         private sealed class DiaperChangeStatTemplateLoader
         {
             internal StatSummaryPanel root;
-            internal object LoadDataTemplate() => new xb { parentValues = new object[] { root } }.LoadDataTemplate();
+            internal object LoadDataTemplate() => new DiaperChangeStatTemplate { parentValues = new object[] { root } }.LoadDataTemplate();
         }
 
-        // StatSummaryPanel.6
+        // StatSummaryPanel.PumpingTemplate
         private sealed class PumpingStatTemplateLoader
         {
             internal StatSummaryPanel root;
             internal object LoadDataTemplate() => ((DataTemplate)root.LoadDataTemplate()).CreateContent();
         }
 
-        // StatSummaryPanel.7
+        // StatSummaryPanel.SolidFoodFeedingTemplate
         private sealed class SolidFoodFeedingStatTemplateLoader
         {
             internal StatSummaryPanel root;
             internal object LoadDataTemplate() => new SolidFoodFeedingStatTemplate { parentValues = new object[] { root } }.LoadDataTemplate();
         }
 
-        // StatSummaryPanel.9
+        // StatSummaryPanel.TummyTimeTemplate
         private sealed class TummyTimeStatTemplateLoader
         {
             internal StatSummaryPanel root;

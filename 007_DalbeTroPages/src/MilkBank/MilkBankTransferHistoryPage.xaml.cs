@@ -8,24 +8,25 @@ namespace DalbeTro.Pages.MilkBank
     [XamlFilePath("Pages\\MilkBank\\MilkBankTransferHistoryPage.xaml")]
     public partial class MilkBankTransferHistoryPage : cBasePage
     {
-        // The row the hand-written InitializeComponent (MilkBankTransferHistoryPage.2) lists
-        // transfers with (MilkBankTransferHistoryPage.3), and its full and partial item rows.
+        // The row the hand-written InitializeComponent (MilkBankTransferHistoryPage.InitializeComponent)
+        // lists transfers with (MilkBankTransferHistoryPage.TransferRowTemplate), and its full and
+        // partial item rows.
         private object LoadItemDataTemplate() => CreateTransferHistoryCell();
 
         private DataTemplate CreateFullInventoryItemTemplate() =>
-            new DataTemplate(new sq.sr { parentValues = new object[] { this } }.LoadDataTemplate);
+            new DataTemplate(new InventoryItemTemplates.FullInventoryItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
 
         private DataTemplate CreatePartialInventoryItemTemplate() =>
-            new DataTemplate(new sq.ss { parentValues = new object[] { this } }.LoadDataTemplate);
+            new DataTemplate(new InventoryItemTemplates.PartialInventoryItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
 
-        private sealed partial class sq
+        private sealed partial class InventoryItemTemplates
         {
-            internal sealed partial class sr
+            internal sealed partial class FullInventoryItemTemplate
             {
                 internal object[] parentValues;
             }
 
-            internal sealed partial class ss
+            internal sealed partial class PartialInventoryItemTemplate
             {
                 internal object[] parentValues;
             }

@@ -7,22 +7,25 @@ namespace DalbeTro.Pages.MilkBank
 	[Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	public partial class MilkBankWithdrawalHistoryPage : cBasePage
 	{
-		// Named elements that the hand-written InitializeComponent (MilkBankWithdrawalHistoryPage.2) assigns.
+		// Named elements that the hand-written InitializeComponent (MilkBankWithdrawalHistoryPage.InitializeComponent)
+		// assigns.
 		private MilkBankWithdrawalHistoryPage thisPage;
 		private cCheckBox ShowNotesCheckbox;
 		private cListView WithdrawalsListView;
 
-		// One withdrawal row (MilkBankWithdrawalHistoryPage.3), with its individual and bulk item rows.
-		private object LoadItemDataTemplate() => new tb { parentValues = new object[] { this }, root = this }.LoadDataTemplate();
+		// One withdrawal row (MilkBankWithdrawalHistoryPage.WithdrawalRowTemplate), with its individual
+		// and bulk item rows.
+		private object LoadItemDataTemplate() => new WithdrawalRowTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate();
 
-		private sealed partial class tb
+		private sealed partial class WithdrawalRowTemplate
 		{
 			internal object[] parentValues;
 			internal MilkBankWithdrawalHistoryPage root;
 		}
 
-		// An individual item withdrawn whole: its deposited amount (MilkBankWithdrawalHistoryPage.4).
-		private sealed class tc
+		// An individual item withdrawn whole: its deposited amount
+		// (MilkBankWithdrawalHistoryPage.WithdrawalItemTemplate).
+		private sealed class WholeItemTemplate
 		{
 			internal object[] parentValues;
 			internal MilkBankWithdrawalHistoryPage root;
@@ -31,7 +34,7 @@ namespace DalbeTro.Pages.MilkBank
 		}
 
 		// A bulk item: the amount taken from it.
-		private sealed class td
+		private sealed class BulkItemTemplate
 		{
 			internal object[] parentValues;
 			internal MilkBankWithdrawalHistoryPage root;

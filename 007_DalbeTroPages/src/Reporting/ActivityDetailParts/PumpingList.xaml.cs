@@ -7,18 +7,18 @@ using FenraVel.Resx.Shared;
 namespace DalbeTro.Pages.Reporting.ActivityDetailParts {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PumpingList : Grid {
-		// Named elements that the hand-written InitializeComponent (PumpingList.2) assigns.
+		// Named elements that the hand-written InitializeComponent (PumpingList.InitializeComponent) assigns.
 		private DalbeTro.Common.CustomControls.SubtleLabel DateLabel;
 		private Grid AmountPanel;
 		private DalbeTro.Common.CustomControls.SubtleLabel AmountHeaderLabel;
 
 		// State of the compiled item templates that InitializeComponent creates.
-		private sealed partial class rx {
+		private sealed partial class DetailItemTemplate {
 			internal object[] parentValues;
 			internal PumpingList root;
 		}
 
-		private sealed partial class ry {
+		private sealed partial class SummaryItemTemplate {
 			internal object[] parentValues;
 			internal PumpingList root;
 		}

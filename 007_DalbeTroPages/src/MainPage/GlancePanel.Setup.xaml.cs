@@ -53,12 +53,12 @@ namespace DalbeTro.Pages.MainPage
         {
             Resources.Add("GlanceItemTemplate", CreateGlanceTileTemplate());
             Resources.Add("GlanceHealthItemTemplate", new ControlTemplate(new HealthTileTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
-            var lastOccurredPanelTemplate = new ControlTemplate(new vw { parentValues = new object[] { this } }.LoadDataTemplate);
+            var lastOccurredPanelTemplate = new ControlTemplate(new LastOccurredPanelTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
             Resources.Add("GlanceItemLastOccurredPanelTemplate", lastOccurredPanelTemplate);
-            var reminderPanelTemplate = new ControlTemplate(new vv { parentValues = new object[] { this } }.LoadDataTemplate);
+            var reminderPanelTemplate = new ControlTemplate(new EventReminderPanelTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
             Resources.Add("GlanceItemEventReminderPanelTemplate", reminderPanelTemplate);
-            // The tile template (GlancePanel.2) looks the last-occurred and reminder panel templates
-            // up among the application resources.
+            // The tile template (GlancePanel.TileTemplate) looks the last-occurred and reminder panel
+            // templates up among the application resources.
             if (!Application.Current.Resources.ContainsKey("GlanceItemLastOccurredPanelTemplate"))
                 Application.Current.Resources.Add("GlanceItemLastOccurredPanelTemplate", lastOccurredPanelTemplate);
             if (!Application.Current.Resources.ContainsKey("GlanceItemEventReminderPanelTemplate"))
@@ -111,7 +111,7 @@ namespace DalbeTro.Pages.MainPage
             conditions.SetBinding(BindableLayout.ItemsSourceProperty, "HealthSummary.IllnessConditions");
             var temperature = new ContentView();
             temperature.SetBinding(BindingContextProperty, "HealthSummary.IllnessTemperature");
-            temperature.Content = (View)((ViewCell)selector.OtherTemplate.CreateContent()).View;
+            temperature.Content = ((ViewCell)selector.OtherTemplate.CreateContent()).View;
             var healthSection = new ScrollView { Content = new StackLayout { Children = { temperature, medications, conditions } } };
             Grid.SetRow(healthSection, 1);
             healthSection.SetBinding(IsVisibleProperty, "IsHealthSectionVisible");
@@ -144,10 +144,11 @@ namespace DalbeTro.Pages.MainPage
             return new ViewCell { View = itemView };
         }
 
-        // State of the compiled templates (GlancePanel.xaml.cs, .cs, .Sources, .3).
-        private sealed partial class vw { internal object[] parentValues; }
+        // State of the compiled templates (GlancePanel.xaml.cs, .HealthTileTemplate,
+        // .EventReminderPanelTemplate, .BottleFeedingTemplate).
+        private sealed partial class LastOccurredPanelTemplate { internal object[] parentValues; }
         private sealed partial class HealthTileTemplate { internal object[] parentValues; }
-        private sealed partial class vv { internal object[] parentValues; }
+        private sealed partial class EventReminderPanelTemplate { internal object[] parentValues; }
         private sealed partial class GlanceItemTemplateLoader { internal object[] parentValues; }
     }
 
