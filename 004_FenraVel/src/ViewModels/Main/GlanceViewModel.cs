@@ -561,8 +561,7 @@ namespace FenraVel.ViewModels.Main
                 };
 
                 // The combined baby-care card takes the earliest reminder time among its members.
-                // Each member card is then removed so it appears only inside the
-                // group.
+                // Each member card is then removed so it appears only inside the group.
                 foreach (var babyCareItem in babyCareItems)
                 {
                     if (babyCareItem.HasEvent && babyCareItem.NextOccurrence.HasValue)

@@ -53,7 +53,7 @@ namespace FenraVel.ViewModels.Settings
             {
                 // A local list is filled here and is handed to the field on the UI thread only
                 // once it is complete.
-                var _inProcessActivities = new List<IActivity>();
+                var loadedActivities = new List<IActivity>();
 
                 // Each store is resolved by its child or family interface, then cast to
                 // IInProcessActivityStore to call LoadAll. The registered type must implement both
@@ -66,7 +66,7 @@ namespace FenraVel.ViewModels.Settings
                     {
                         // Activities are added in store order: breastfeeding, sleeping, pumping,
                         // tummy time, crying, playtime, oral care, outdoor, then reading.
-                        _inProcessActivities.Add(item.Activity);
+                        loadedActivities.Add(item.Activity);
                     }
                 }
 
@@ -76,7 +76,7 @@ namespace FenraVel.ViewModels.Settings
                 {
                     foreach (var item in inProcessSleepings)
                     {
-                        _inProcessActivities.Add(item.Activity);
+                        loadedActivities.Add(item.Activity);
                     }
                 }
 
@@ -86,7 +86,7 @@ namespace FenraVel.ViewModels.Settings
                 {
                     foreach (var item in inProcessPumpings)
                     {
-                        _inProcessActivities.Add(item.Activity);
+                        loadedActivities.Add(item.Activity);
                     }
                 }
 
@@ -96,7 +96,7 @@ namespace FenraVel.ViewModels.Settings
                 {
                     foreach (var item in inProcessTummyTimes)
                     {
-                        _inProcessActivities.Add(item.Activity);
+                        loadedActivities.Add(item.Activity);
                     }
                 }
 
@@ -106,7 +106,7 @@ namespace FenraVel.ViewModels.Settings
                 {
                     foreach (var item in inProcessCryings)
                     {
-                        _inProcessActivities.Add(item.Activity);
+                        loadedActivities.Add(item.Activity);
                     }
                 }
 
@@ -116,7 +116,7 @@ namespace FenraVel.ViewModels.Settings
                 {
                     foreach (var item in inProcessPlaytimes)
                     {
-                        _inProcessActivities.Add(item.Activity);
+                        loadedActivities.Add(item.Activity);
                     }
                 }
 
@@ -126,7 +126,7 @@ namespace FenraVel.ViewModels.Settings
                 {
                     foreach (var item in inProcessOralCares)
                     {
-                        _inProcessActivities.Add(item.Activity);
+                        loadedActivities.Add(item.Activity);
                     }
                 }
 
@@ -136,7 +136,7 @@ namespace FenraVel.ViewModels.Settings
                 {
                     foreach (var item in inProcessOutdoors)
                     {
-                        _inProcessActivities.Add(item.Activity);
+                        loadedActivities.Add(item.Activity);
                     }
                 }
 
@@ -146,7 +146,7 @@ namespace FenraVel.ViewModels.Settings
                 {
                     foreach (var item in inProcessReadings)
                     {
-                        _inProcessActivities.Add(item.Activity);
+                        loadedActivities.Add(item.Activity);
                     }
                 }
 
@@ -156,7 +156,7 @@ namespace FenraVel.ViewModels.Settings
                 // read.
                 GlobalServices.DispatcherService.BeginInvoke(() =>
                 {
-                    this._inProcessActivities = _inProcessActivities;
+                    _inProcessActivities = loadedActivities;
                     RaisePropertyChanged("InProcessActivities");
                 });
             });
