@@ -164,7 +164,7 @@ namespace FenraVel.Common.PCL.ViewModels.DailyActivity
 			        return;
 			    }
 
-                SessionTimer.StateEnum = TimerStateEnum.New;
+                SessionTimer.StateEnum = TimerStateEnum.Stopped;
 			}
 
 			// Stored as a non-negative whole number of seconds; example: 95.7 s is saved as 95.
