@@ -100,14 +100,12 @@ namespace FenraVel.Common.PCL.ViewModels.Events
                 new MenuItem() { DisplayName = "Custom" },
             };
 
-            // The design-time list is set before this, because CreateNewEventAndReminder reads the
-            // first item. _appSettings is still unset at this point, so ConfigureAvailableChildren
-            // runs against a null field.
+            // The design-time list and the app settings are set before this, because
+            // ConfigureAvailableChildren and CreateNewEventAndReminder read them.
+            _appSettings = GlobalSettings.AppSettings;
             ConfigureAvailableChildren();
 
             CreateNewEventAndReminder();
-
-            _appSettings = GlobalSettings.AppSettings;
         }
 
         #endregion Constructors
