@@ -221,12 +221,12 @@ namespace FenraVel.Common.PCL.ViewModels.Settings.Sharing
                     "User Id " + user_id);
                 }
               });
-
-          FamilyShare = familyShare; // reassign it for retry
-          IsBusyMessage = string.Empty;
-          IsBusy = false;
-          return;
         }
+
+        FamilyShare = familyShare; // reassign it for retry
+        IsBusyMessage = string.Empty;
+        IsBusy = false;
+        return;
       }
 
       // The share is stored and saved locally only after both the cloud upload and the link have
