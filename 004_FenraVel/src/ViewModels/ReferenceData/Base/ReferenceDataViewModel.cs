@@ -5,6 +5,7 @@ using FenraVel.Contracts.Models.ReferenceData;
 using FenraVel.Contracts.Services.Navigation;
 using FenraVel.Contracts.Services.Stores.ReferenceData;
 using FenraVel.Models.ReferenceData;
+using FenraVel.Resx.Shared.ReferenceData;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -306,6 +307,14 @@ namespace FenraVel.ViewModels.ReferenceData.Base
 
         public virtual void DeleteItem(IReferenceData itemToDelete, bool promptUser, Action<IReferenceData> successfulDeleteAction)
         {
+            // With a prompt, the item is deleted only when the user answers with the delete button.
+            if (promptUser)
+            {
+                GlobalServices.NotificationService.DisplayDestructivePrompt(Locale_ReferenceData.Prompt_Delete_Item_Caption, Locale_ReferenceData.Prompt_Delete_Item_Message,
+                    Locale_ReferenceData.Prompt_Delete_ButtonLabel, Locale_ReferenceData.Prompt_Cancel_ButtonLabel,
+                    response => { if (response == Locale_ReferenceData.Prompt_Delete_ButtonLabel) DeleteItem(itemToDelete, false, successfulDeleteAction); });
+                return;
+            }
             // The item is deleted from the store before it is removed locally. The cast needs
             // itemToDelete to be a T, or it throws after the store delete has already happened.
             _referenceDataStore.DeleteItemById(itemToDelete.Id);
