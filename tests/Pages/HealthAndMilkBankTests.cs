@@ -110,6 +110,23 @@ namespace DalbeTro.Tests.Pages
                 Device.InvokeOnMainThreadAsync(() => growth.IsMetric = !growth.IsMetric).Wait();
                 Assert.All(chart.Series, s => Assert.Equal(growth.IsMetric ? "MetricValue" : "NonMetricValue", s.YBindingPath));
                 Assert.Equal(6, chart.Series.Count);
+
+                // Had she been born 575 days ago, her points would be at 539, 554 and 569 days:
+                // all three within two years, only the first within eighteen months.
+                var child = GlobalSettings.AppSettings.SelectedChild;
+                child.BirthDate = DateTime.Today.AddDays(-575);
+                try
+                {
+                    var older = Device.InvokeOnMainThreadAsync(() => { App.Locator.GrowthViewModel = null; return App.Locator.GrowthViewModel; }).Result;
+                    Assert.Equal(TimeSpanEnum.ZeroTo24Months, older.SelectedTimeSpan);
+                    Assert.True(WaitFor(() => older.ActualGrowth.Count == 3));
+                    Device.InvokeOnMainThreadAsync(() => older.SelectedTimeSpan = TimeSpanEnum.ZeroTo18Months).Wait();
+                    Assert.Single(older.ActualGrowth);
+                }
+                finally
+                {
+                    child.BirthDate = birth;
+                }
             }
             finally
             {

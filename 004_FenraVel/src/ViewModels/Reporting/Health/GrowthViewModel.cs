@@ -599,9 +599,7 @@ namespace FenraVel.ViewModels.Reporting.Health
           endDate = birthdate.AddYears(1);
           break;
         case TimeSpanEnum.ZeroTo18Months:
-          // Last78Weeks ends at two years, the same as Last104Weeks, while its curves are cut at
-          // 18 * 31 + 3 days.
-          endDate = birthdate.AddYears(2);
+          endDate = birthdate.AddMonths(18);
           break;
         case TimeSpanEnum.ZeroTo24Months:
           endDate = birthdate.AddYears(2);
