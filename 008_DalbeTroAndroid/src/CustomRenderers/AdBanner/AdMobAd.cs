@@ -179,27 +179,31 @@ namespace DalbeTro.Android.CustomRenderers.AdBanner
 
             // Nothing to clean up if no ad was ever loaded.
             if (_adView == null && _customAdListener == null) return;
+            // The fields are cleared at once, so a view and listener that a later LoadAd creates
+            // are not the ones released.
+            var adView = _adView;
+            var customAdListener = _customAdListener;
+            _adView = null;
+            _customAdListener = null;
             
             Device.BeginInvokeOnMainThread(() =>
             {
-                if (_adView != null && _adView.Handle != IntPtr.Zero)
+                if (adView != null && adView.Handle != IntPtr.Zero)
                 {
                     try
                     {
-                        _adView.Destroy();
+                        adView.Destroy();
                     }
                     catch (Exception)
                     {
                         //do nothing, this is a Xamarin bug where it won't dispose from javaobjecthandler correctly
                     }
-                    _adView = null;
                 }
             
-                if (_customAdListener != null)
+                if (customAdListener != null)
                 {
                     // Stops a late callback from the listener reaching this object after cleanup.
-                    _customAdListener.RemoveReferenceToAdView();
-                    _customAdListener = null;
+                    customAdListener.RemoveReferenceToAdView();
                 }
             });
         }

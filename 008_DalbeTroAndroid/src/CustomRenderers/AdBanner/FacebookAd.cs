@@ -85,17 +85,18 @@ namespace DalbeTro.Android.CustomRenderers.AdBanner
             _adView.AdLoaded -= AdViewAdLoaded;
             _adView.Error -= _adView_Error;
 
-            // The view is destroyed on the main thread; any exception is swallowed so cleanup
-            // always clears the field.
+            // The view is destroyed on the main thread; any exception is swallowed. The field is
+            // cleared at once, so a view that a later LoadAd creates is not the one destroyed.
+            var adView = _adView;
+            _adView = null;
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
                 try
                 {
-                    _adView.Destroy();
-                    _adView.Dispose();
+                    adView.Destroy();
+                    adView.Dispose();
                 }
                 catch (Exception) { }
-                _adView = null;
             });
         }
     }
