@@ -43,11 +43,12 @@ namespace DalbeTro.Android.CustomRenderers.Base
             this.Control.SetSelectAllOnFocus(true);
 
             var entry = ((cEntry)this.Element);
-            // Cap replaces the whole input type with word capitalization, so it takes priority
-            // over a numeric keyboard.
+            // Name replaces the whole input type with text input that capitalizes each word, so it
+            // takes priority over a numeric keyboard.
             if (entry.CustomKeyboardFlags == CustomKeyboardFlags.Name)
             {
-                this.Control.InputType = global::Android.Text.InputTypes.TextFlagCapWords;
+                this.Control.InputType = global::Android.Text.InputTypes.ClassText
+                    | global::Android.Text.InputTypes.TextFlagCapWords;
             }
             else if (entry.Keyboard == Keyboard.Numeric
                 && global::Android.OS.Build.Manufacturer.ToLowerInvariant() == ManufacturerSamsung)
