@@ -140,6 +140,12 @@ namespace DalbeTro.Tests.Pages
                 Assert.True(WaitFor(() => state.GetBalance(InventoryLocationEnum.Freezer) == freezer - 4m));
                 Assert.Equal(deepFreezer + 4m, state.GetBalance(InventoryLocationEnum.DeepFreezer));
 
+                // The transfer history's sort picker names each order as it sorts.
+                var history = DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankTransferHistoryPage);
+                var sortPicker = Descendants(history).OfType<Picker>().First(p => p.ItemsSource is IEnumerable<InventorySortOptionEnum>);
+                Assert.Equal(new[] { InventorySortOptionEnum.TransferDateNewestToOldest, InventorySortOptionEnum.TransferDateOldestToNewest }, sortPicker.ItemsSource.Cast<InventorySortOptionEnum>());
+                Assert.Equal(new[] { FenraVel.Resx.Enums.Locale_MilkBankEnums.SortOption_TransferDateNewestToOldest, FenraVel.Resx.Enums.Locale_MilkBankEnums.SortOption_TransferDateOldestToNewest }, sortPicker.Items);
+
                 // Withdraw one deep freezer item.
                 App.Locator.MilkBankWithdrawalViewModel = null;
                 var withdrawal = (MilkBankWithdrawalViewModel)DemoApp.Open(activity, GlobalConstants.Pages.MilkBank.MilkBankWithdrawalPage).BindingContext;

@@ -974,9 +974,9 @@ namespace FenraVel.Common.Helpers
                 case InventorySortOptionEnum.ExpirationDateNewestToOldest:
                     return Locale_MilkBankEnums.SortOption_ExpirationDateNewestToOldest;
                 case InventorySortOptionEnum.TransferDateNewestToOldest:
-                    return Locale_MilkBankEnums.SortOption_TransferDateOldestToNewest;
-                case InventorySortOptionEnum.TransferDateOldestToNewest:
                     return Locale_MilkBankEnums.SortOption_TransferDateNewestToOldest;
+                case InventorySortOptionEnum.TransferDateOldestToNewest:
+                    return Locale_MilkBankEnums.SortOption_TransferDateOldestToNewest;
                 case InventorySortOptionEnum.WithdrawalDateOldestToNewest:
                     return Locale_MilkBankEnums.SortOption_WithdrawalDateOldestToNewest;
                 case InventorySortOptionEnum.WithdrawalDateNewestToOldest:
