@@ -1,10 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using FenraVel.Common.Helpers;
+using FenraVel.Common.PCL.Common.Services.Event.Components;
+using FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelper;
 using FenraVel.Common.PCL.Common.Services.Event.Components.Strategies;
+using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Enums.Event;
 using FenraVel.Models.Event;
+using FenraVel.Models.Setting;
 using Xunit;
+using ValidMenuItems = FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems;
 
 namespace DalbeTro.Tests.Common
 {
@@ -63,6 +69,23 @@ namespace DalbeTro.Tests.Common
             // 10:30 falls outside a 07:30-09:00 window: no reminder.
             ev.ActiveDayTimeIntervals[0].TimeRanges[0] = new TimeRange(7, 30, 9, 0);
             Assert.Null(strategy.GetNextOccurrenceForReporting(lastActivity, ev));
+        }
+
+        [Fact]
+        public void RecurringCountsFromTheStartOrTheEndOfTheLastFeedOrSleepAsSet()
+        {
+            var helper = new DefaultActivityEventHelper(null, new AppDependencyHelper(null, new List<MenuItem>(), null), ValidMenuItems.BreastFeeding);
+            var eight = DateTime.Today.AddHours(8);
+            var feed = new BreastFeeding { OccurredDate = eight, EndedAt = eight.AddMinutes(30) };
+            var sleep = new Sleeping { OccurredDate = eight, EndedAt = eight.AddHours(1) };
+            var ev = new Event { Type = EventType.Recurring, RecurringEventIntervalStartMethod = IntervalStartMethod.ActivityStartedAt };
+
+            Assert.Equal(eight, helper.GetIntervalStartFromActivity(ev, feed));
+            Assert.Equal(eight, helper.GetIntervalStartFromActivity(ev, sleep));
+
+            ev.RecurringEventIntervalStartMethod = IntervalStartMethod.ActivityEndedAt;
+            Assert.Equal(eight.AddMinutes(30), helper.GetIntervalStartFromActivity(ev, feed));
+            Assert.Equal(eight.AddHours(1), helper.GetIntervalStartFromActivity(ev, sleep));
         }
     }
 }

@@ -144,13 +144,13 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelp
         }
 
         /// <summary>
-        /// For recurring events that start counting when the activity starts, the interval starts
+        /// For recurring events that start counting when the activity ends, the interval starts
         /// at the end of a breast-feeding or sleeping entry. In every other case it starts at
         /// OccurredDate.
         /// </summary>
         public DateTime GetIntervalStartFromActivity(Event eventToProcess, IActivity activity)
         {
-            if (eventToProcess.Type == EventType.Recurring && eventToProcess.RecurringEventIntervalStartMethod == IntervalStartMethod.ActivityStartedAt)
+            if (eventToProcess.Type == EventType.Recurring && eventToProcess.RecurringEventIntervalStartMethod == IntervalStartMethod.ActivityEndedAt)
             {
                 // The match is on the runtime class name, so renaming those model classes silently
                 // drops them into the default.
