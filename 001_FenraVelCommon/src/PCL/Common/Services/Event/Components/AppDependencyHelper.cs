@@ -140,7 +140,6 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
             if (activity != ValidMenuItems.Sleeping
                 && activity != ValidMenuItems.BreastFeeding
                 && activity != ValidMenuItems.Pumping
-                && activity != ValidMenuItems.Diaper
                 && activity != ValidMenuItems.Crying
                 && activity != ValidMenuItems.Playtime
                 && activity != ValidMenuItems.OralCare
@@ -153,10 +152,7 @@ namespace FenraVel.Common.PCL.Common.Services.Event.Components
 
             switch (activity)
             {
-                // Changing deliberately shares the breast-feeding store, so a running
-                // breast-feeding session is returned for both menu items.
                 case ValidMenuItems.BreastFeeding:
-                case ValidMenuItems.Diaper:
                     return InternalGetChildInProcessActivity<InProcessBreastFeeding, BreastFeeding>(childId);
                 case ValidMenuItems.Sleeping:
                     return InternalGetChildInProcessActivity<InProcessSleeping, Sleeping>(childId);
