@@ -1,20 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using DalbeTro.Android.Services.Data;
-using DalbeTro.Services.Data.InProcessActivity;
 using FenraVel.Common.Helpers;
 using FenraVel.Common.PCL.Common.Services.Event.Components;
 using FenraVel.Common.PCL.Common.Services.Event.Components.ActivityEventHelper;
 using FenraVel.Common.PCL.Common.Services.Event.Components.Strategies;
-using FenraVel.Contracts.Services;
-using FenraVel.Contracts.Services.Stores.InProcessActivity;
 using FenraVel.Models.DailyActivity;
 using FenraVel.Models.Enums.Event;
 using FenraVel.Models.Event;
-using FenraVel.Models.InProcessActivity;
 using FenraVel.Models.Setting;
-using Funq;
 using Xunit;
 using ValidMenuItems = FenraVel.Contracts.Services.Stores.ApplicationSettings.ValidMenuItems;
 
@@ -92,29 +86,6 @@ namespace DalbeTro.Tests.Common
             ev.RecurringEventIntervalStartMethod = IntervalStartMethod.ActivityEndedAt;
             Assert.Equal(eight.AddMinutes(30), helper.GetIntervalStartFromActivity(ev, feed));
             Assert.Equal(eight.AddHours(1), helper.GetIntervalStartFromActivity(ev, sleep));
-        }
-
-        private class Locator : IContainerLocator
-        {
-            public Container Container { get; } = new Container();
-            public void Dispose() { }
-            public void RegisterDataStores() { }
-            public void RegisterDemoDataStores() { }
-            public void RegisterDeviceNotificationService() { }
-        }
-
-        [Fact]
-        public void ARunningBreastFeedingIsNoDiaperChangeInProgress()
-        {
-            var locator = new Locator();
-            var store = new InProcessChildActivityStore<InProcessBreastFeeding, BreastFeeding>(new FileStoreService(new SerializerService()));
-            locator.Container.Register<IInProcessChildActivityStore<InProcessBreastFeeding, BreastFeeding>>(store);
-            var childId = Guid.NewGuid();
-            store.Save(new InProcessBreastFeeding { Activity = new BreastFeeding { ChildId = childId, OccurredDate = DateTime.Now } });
-            var helper = new AppDependencyHelper(null, new List<MenuItem>(), locator);
-
-            Assert.NotNull(helper.GetInProcessActivityIfExists(ValidMenuItems.BreastFeeding, Guid.Empty, childId));
-            Assert.Null(helper.GetInProcessActivityIfExists(ValidMenuItems.Diaper, Guid.Empty, childId));
         }
     }
 }

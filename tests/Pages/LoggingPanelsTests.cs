@@ -14,6 +14,7 @@ using DalbeTro.Common.CustomControls.ReferenceData;
 using DalbeTro.Pages.Base;
 using DalbeTro.Pages.DailyActivities.InputPanels.PanelParts;
 using DalbeTro.Tests.Android;
+using FenraVel.Common.PCL.Common.Services.Event.Contracts;
 using FenraVel.Common.Services;
 using FenraVel.Contracts.Services.Stores.Activity;
 using FenraVel.Contracts.Services.Stores.ApplicationSettings;
@@ -225,6 +226,12 @@ namespace DalbeTro.Tests.Pages
                 Tap(left);
                 Assert.Equal(2, ((BreastFeeding)feeding.AddNewActivity).Intervals.Count(i => i.BreastSide == BreastEnum.Left));
                 Assert.Equal(stopped, first.Stopped);
+
+                // The feed in progress is the child's breast feeding, not a diaper change.
+                var helper = App.CommonBootStrapper.Container.Resolve<IAppDependencyHelper>();
+                var childId = GlobalSettings.AppSettings.SelectedChild.ChildId;
+                Assert.True(WaitFor(() => helper.GetInProcessActivityIfExists(ValidMenuItems.BreastFeeding, Guid.Empty, childId) != null));
+                Assert.Null(helper.GetInProcessActivityIfExists(ValidMenuItems.Diaper, Guid.Empty, childId));
             }
             finally
             {
